@@ -1,0 +1,916 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Drawing;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+
+namespace Reports
+{
+    /// <summary>Interaction logic for the item entry window</summary>
+    public sealed partial class QueryEntryWindow : BaseWindow
+    {
+        private readonly ConfigStore configStore = new ConfigStore();
+
+        private readonly Formatter formatter = new Formatter();
+
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+
+        private DocumentController document;
+
+        private string headerCode;
+
+        private EditMode editMode;
+
+        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+
+        private readonly QueryService queries = new QueryService();
+
+        private TextBox totalBox1;
+
+        private TextBox totalBox2;
+
+        private TextBox totalBox3;
+
+        private TextBox totalBox4;
+
+        private ListView firstListView;
+
+        private ListView secondListView;
+
+        private ObservableCollection<ItemRow> firstItems;
+
+        private ObservableCollection<ItemRow> secondItems;
+
+        private Window parentWindow;
+
+        private readonly List<FieldRow> fieldRows = new List<FieldRow>();
+
+        public QueryEntryWindow(
+          Window owner,
+          string code,
+          ListView firstList,
+          ListView secondList,
+          ObservableCollection<ItemRow> firstCollection,
+          ObservableCollection<ItemRow> secondCollection,
+          TextBox firstTotal,
+          TextBox secondTotal,
+          TextBox thirdTotal,
+          TextBox fourthTotal)
+        {
+            Owner = owner;
+            parentWindow = owner;
+            headerCode = code;
+            firstListView = firstList;
+            secondListView = secondList;
+            firstItems = firstCollection;
+            secondItems = secondCollection;
+            totalBox1 = firstTotal;
+            totalBox2 = secondTotal;
+            totalBox3 = thirdTotal;
+            totalBox4 = fourthTotal;
+            InitializeComponent();
+            BuildFieldRows();
+            SetupForm();
+            Show();
+        }
+
+        private void SetupForm()
+        {
+            int row = 0;
+            document = new DocumentController(this)
+            {
+                ctx = string.Empty,
+                cug = this,
+                cuk = new IsReadyCheck(InitializeHeader),
+                cup = editMode,
+                cuj = new IsEnabledCheck(SaveRows),
+                cul = StatusBar,
+                cum = Button111
+            };
+            document.cun.Add(document.cur("VJ101_01", string.Empty, localizer.dme("VJ101_01"), "##.##", 40, 0, "0.00", new ActionHandler(document.cvb), Label4, Input5, null, null));
+            document.cun.Add(document.cur("V108_01", string.Empty, localizer.dme("V108_01"), "##.##", 25, 0, "@", new ActionHandler(document.cuz), Label6, Input7, null, null));
+            document.cun.Add(document.cur("V108_03", string.Empty, localizer.dme("V108_03"), "##.##", 25, 0, "@", new ActionHandler(document.cuz), Label8, Input9, null, null));
+            document.cun.Add(document.cur("VUP_02", string.Empty, localizer.dme("VUP_02"), "##.##", 10, 0, "-0.::0", new ActionHandler(document.cus), Label10, Input11, new List<KeyBinding>
+            {
+                new KeyBinding()
+                {
+                    cmr = Key.F1,
+                    cms = new IsValidCheck(document.odt)
+                }
+            }, null));
+            document.cun.Add(document.cur("V105_02", string.Empty, localizer.dme("V105_02"), "##.##", 10, 0, "-0.::0", new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
+            {
+                new KeyBinding()
+                {
+                    cmr = Key.F1,
+                    cms = new IsValidCheck(document.odt)
+                }
+            }, null));
+            document.cun.Add(document.cur("VB110_02", string.Empty, localizer.dme("VB110_02"), "##.##", 10, 0, "-0.::0", new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
+            {
+                new KeyBinding()
+                {
+                    cmr = Key.F1,
+                    cms = new IsValidCheck(document.odt)
+                }
+            }, null));
+            document.cun.Add(document.cur("VB200_01", string.Empty, localizer.dme("VB200_01"), "0.00", 14, 2, "0.00000", new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
+            for (int i = 1; i <= 5; i++)
+            {
+                document.cun.Add(document.cur(fieldRows[row].ocr() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].ocr()), "##.##", 8, 0, "-0::0", new ActionHandler(ValidateItemCode), null, fieldRows[row].cmf(), new List<KeyBinding>
+                {
+                    new KeyBinding()
+                    {
+                        cmr = Key.F1,
+                        cms = new IsValidCheck(LookupItemForCurrentField)
+                    },
+                    new KeyBinding()
+                    {
+                        cmr = Key.F2,
+                        cms = new IsValidCheck(LoadTemplate)
+                    }
+                }, null));
+                document.cun.Add(document.cur(fieldRows[row].oct() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].oct()), "##.##", 5, 0, "#.00;;", new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
+                {
+                    new KeyBinding()
+                    {
+                        cmr = Key.F1,
+                        cms = new IsValidCheck(LookupTaxForCurrentField)
+                    }
+                }, null));
+                document.cun.Add(((FormController)document).cur(fieldRows[row].ocv() + "_" + formatter.blj(i, 2), 0.0, localizer.dme(fieldRows[row].ocv()), "0.00", 14, 2, "0.00000", new ActionHandler(document.cuz), null, fieldRows[row].cmi(), null, null));
+                document.cun.Add(document.cur(fieldRows[row].ocx() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].ocx()), "##.##", 8, 0, "0.00;;", new ActionHandler(document.cuz), null, fieldRows[row].cmj(), new List<KeyBinding>
+                {
+                    new KeyBinding()
+                    {
+                        cmr = Key.F1,
+                        cms = new IsValidCheck(LookupAccountForCurrentField)
+                    }
+                }, null));
+                document.cun.Add(document.cur(fieldRows[row + 5].ocr() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].ocr()), "##.##", 8, 0, "-0::0", new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
+                {
+                    new KeyBinding()
+                    {
+                        cmr = Key.F1,
+                        cms = new IsValidCheck(LookupItemForCurrentField)
+                    },
+                    new KeyBinding()
+                    {
+                        cmr = Key.F2,
+                        cms = new IsValidCheck(LoadTemplate)
+                    }
+                }, null));
+                document.cun.Add(document.cur(fieldRows[row + 5].oct() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].oct()), "##.##", 5, 0, "#.00;;", new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
+                {
+                    new KeyBinding()
+                    {
+                        cmr = Key.F1,
+                        cms = new IsValidCheck(LookupTaxForCurrentField)
+                    }
+                }, null));
+                document.cun.Add(((FormController)document).cur(fieldRows[row + 5].ocv() + "_" + formatter.blj(i, 2), 0.0, localizer.dme(fieldRows[row + 5].ocv()), "0.00", 14, 2, "0.00000", new ActionHandler(document.cuz), null, fieldRows[row + 5].cmi(), null, null));
+                document.cun.Add(document.cur(fieldRows[row + 5].ocx() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].ocx()), "##.##", 8, 0, "0.00;;", new ActionHandler(document.cuz), null, fieldRows[row + 5].cmj(), new List<KeyBinding>
+                {
+                    new KeyBinding()
+                    {
+                        cmr = Key.F1,
+                        cms = new IsValidCheck(LookupAccountForCurrentField)
+                    }
+                }, null));
+                row++;
+            }
+            document.cur();
+        }
+
+        private bool DefaultRowAmounts()
+        {
+            if (fieldRows[0].cmi().Text == string.Empty && fieldRows[5].cmi().Text == string.Empty)
+            {
+                fieldRows[0].cmi().Text = document.odv("VB200_01");
+                fieldRows[5].cmi().Text = document.odv("VB200_01");
+            }
+            return true;
+        }
+
+        private void BuildFieldRows()
+        {
+            FieldRow row1 = new FieldRow();
+            row1.cmf(Button29);
+            row1.cmg(Button31);
+            row1.cmh(Button35);
+            row1.cmf(Input28);
+            row1.cmf("##.##");
+            row1.cmg(Input30);
+            row1.cmg("#.00;;");
+            row1.cmh(Input32);
+            row1.cmi(Input33);
+            row1.cmh("0.00");
+            row1.cmi("0.00000");
+            row1.cmj(Input34);
+            fieldRows.Add(row1);
+            FieldRow row2 = new FieldRow();
+            row2.cmf(Button45);
+            row2.cmg(Button47);
+            row2.cmh(Button51);
+            row2.cmf(Input44);
+            row2.cmf("##.##");
+            row2.cmg(Input46);
+            row2.cmg("#.00;;");
+            row2.cmh(Input48);
+            row2.cmi(Input49);
+            row2.cmh("0.00");
+            row2.cmi("0.00000");
+            row2.cmj(Input50);
+            fieldRows.Add(row2);
+            FieldRow row3 = new FieldRow();
+            row3.cmf(Button61);
+            row3.cmg(Button63);
+            row3.cmh(Button67);
+            row3.cmf(Input60);
+            row3.cmf("##.##");
+            row3.cmg(Input62);
+            row3.cmg("#.00;;");
+            row3.cmh(Input64);
+            row3.cmi(Input65);
+            row3.cmh("0.00");
+            row3.cmi("0.00000");
+            row3.cmj(Input66);
+            fieldRows.Add(row3);
+            FieldRow row4 = new FieldRow();
+            row4.cmf(Button77);
+            row4.cmg(Button79);
+            row4.cmh(Button83);
+            row4.cmf(Input76);
+            row4.cmf("##.##");
+            row4.cmg(Input78);
+            row4.cmg("#.00;;");
+            row4.cmh(Input80);
+            row4.cmi(Input81);
+            row4.cmh("0.00");
+            row4.cmi("0.00000");
+            row4.cmj(Input82);
+            fieldRows.Add(row4);
+            FieldRow row5 = new FieldRow();
+            row5.cmf(Button93);
+            row5.cmg(Button95);
+            row5.cmh(Button99);
+            row5.cmf(Input92);
+            row5.cmf("##.##");
+            row5.cmg(Input94);
+            row5.cmg("#.00;;");
+            row5.cmh(Input96);
+            row5.cmi(Input97);
+            row5.cmh("0.00");
+            row5.cmi("0.00000");
+            row5.cmj(Input98);
+            fieldRows.Add(row5);
+            FieldRow row6 = new FieldRow();
+            row6.cmf(Button37);
+            row6.cmg(Button39);
+            row6.cmh(Button43);
+            row6.cmf(Input36);
+            row6.cmf("##.##");
+            row6.cmg(Input38);
+            row6.cmg("#.00;;");
+            row6.cmh(Input40);
+            row6.cmi(Input41);
+            row6.cmh("0.00");
+            row6.cmi("0.00000");
+            row6.cmj(Input42);
+            fieldRows.Add(row6);
+            FieldRow row7 = new FieldRow();
+            row7.cmf(Button53);
+            row7.cmg(Button55);
+            row7.cmh(Button59);
+            row7.cmf(Input52);
+            row7.cmf("##.##");
+            row7.cmg(Input54);
+            row7.cmg("#.00;;");
+            row7.cmh(Input56);
+            row7.cmi(Input57);
+            row7.cmh("0.00");
+            row7.cmi("0.00000");
+            row7.cmj(Input58);
+            fieldRows.Add(row7);
+            FieldRow row8 = new FieldRow();
+            row8.cmf(Button69);
+            row8.cmg(Button71);
+            row8.cmh(Button75);
+            row8.cmf(Input68);
+            row8.cmf("##.##");
+            row8.cmg(Input70);
+            row8.cmg("#.00;;");
+            row8.cmh(Input72);
+            row8.cmi(Input73);
+            row8.cmh("0.00");
+            row8.cmi("0.00000");
+            row8.cmj(Input74);
+            fieldRows.Add(row8);
+            FieldRow row9 = new FieldRow();
+            row9.cmf(Button85);
+            row9.cmg(Button87);
+            row9.cmh(Button91);
+            row9.cmf(Input84);
+            row9.cmf("##.##");
+            row9.cmg(Input86);
+            row9.cmg("#.00;;");
+            row9.cmh(Input88);
+            row9.cmi(Input89);
+            row9.cmh("0.00");
+            row9.cmi("0.00000");
+            row9.cmj(Input90);
+            fieldRows.Add(row9);
+            FieldRow row10 = new FieldRow();
+            row10.cmf(Button101);
+            row10.cmg(Button103);
+            row10.cmh(Button107);
+            row10.cmf(Input100);
+            row10.cmf("##.##");
+            row10.cmg(Input102);
+            row10.cmg("#.00;;");
+            row10.cmh(Input104);
+            row10.cmi(Input105);
+            row10.cmh("0.00");
+            row10.cmi("0.00000");
+            row10.cmj(Input106);
+            fieldRows.Add(row10);
+        }
+
+        private void Button35_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input34);
+        }
+
+        private void Button51_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input50);
+        }
+
+        private void Button67_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input66);
+        }
+
+        private void Button83_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input82);
+        }
+
+        private void Button99_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input98);
+        }
+
+        private void Button43_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input42);
+        }
+
+        private void Button59_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input58);
+        }
+
+        private void Button75_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input74);
+        }
+
+        private void Button91_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input90);
+        }
+
+        private void Button107_Click(object sender, RoutedEventArgs e)
+        {
+            OpenAccountLookup(Input106);
+        }
+
+        private void OpenAccountLookup(TextBox target)
+        {
+            LookupDialog accountDialog = new LookupDialog("1010", new List<TextInputHolder>
+            {
+                new TextInputHolder()
+                {
+                    Caption = "T001_02",
+                    InputBox = target
+                }
+            }, DialogMode.Select)
+            {
+                Owner = (Window)this
+            };
+            accountDialog.ShowDialog();
+        }
+
+        private bool LookupAccountForCurrentField()
+        {
+            LookupDialog accountDialog = new LookupDialog("1010", new List<TextInputHolder>
+            {
+                new TextInputHolder()
+                {
+                    Caption = "T001_02",
+                    InputBox = document.cun[document.cuh].sr
+                }
+            }, DialogMode.Select)
+            {
+                Owner = (Window)this
+            };
+            accountDialog.ShowDialog();
+            return true;
+        }
+
+        private void Button29_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input28);
+        }
+
+        private void Button45_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input44);
+        }
+
+        private void Button61_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input60);
+        }
+
+        private void Button77_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input76);
+        }
+
+        private void Button93_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input92);
+        }
+
+        private void Button37_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input36);
+        }
+
+        private void Button53_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input52);
+        }
+
+        private void Button69_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input68);
+        }
+
+        private void Button85_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input84);
+        }
+
+        private void Button101_Click(object sender, RoutedEventArgs e)
+        {
+            OpenItemLookup(Input100);
+        }
+
+        private void OpenItemLookup(TextBox target)
+        {
+            string filter = string.Format("S.N_30;[A]=\"{0}\"", headerCode);
+            LookupDialog itemDialog = new LookupDialog("1020", new List<TextInputHolder>
+            {
+                new TextInputHolder()
+                {
+                    Caption = "Batch_29",
+                    InputBox = target
+                }
+            }, filter, DialogMode.Select)
+            {
+                Owner = (Window)this
+            };
+            itemDialog.ShowDialog();
+        }
+
+        private bool LookupItemForCurrentField()
+        {
+            string filter = string.Format("S.N_30;[A]=\"{0}\"", headerCode);
+            LookupDialog itemDialog = new LookupDialog("1020", new List<TextInputHolder>
+            {
+                new TextInputHolder()
+                {
+                    Caption = "Batch_29",
+                    InputBox = document.cun[document.cuh].sr
+                }
+            }, filter, DialogMode.Select)
+            {
+                Owner = (Window)this
+            };
+            itemDialog.ShowDialog();
+            return true;
+        }
+
+        private bool ValidateItemCode()
+        {
+            bool valid = true;
+            if (document.cun[document.cuh].sr.Text != string.Empty)
+            {
+                string code = document.cun[document.cuh].sr.Text.Trim().PadRight(8, '0');
+                if (!code.Contains("*"))
+                {
+                    bool unrestricted = formatter.nxb(queries.SaveRecordFields("T001_02", null, null, null)) > 0;
+                    bool allowed = true;
+                    if (!unrestricted)
+                    {
+                        string prefix = queries.SaveRecordFields("K0_27", null, null, null);
+                        allowed = code.Substring(0, prefix.Length) != prefix;
+                        if (allowed)
+                        {
+                            prefix = queries.SaveRecordFields("K1_27", null, null, null);
+                            allowed = code.Substring(0, prefix.Length) != prefix;
+                        }
+                        if (allowed)
+                        {
+                            prefix = queries.SaveRecordFields("K2_27", null, null, null);
+                            allowed = code.Substring(0, prefix.Length) != prefix;
+                        }
+                        if (allowed)
+                        {
+                            prefix = queries.SaveRecordFields("K3_27", null, null, null);
+                            allowed = code.Substring(0, prefix.Length) != prefix;
+                        }
+                    }
+                    if (allowed)
+                    {
+                        document.cun[document.cuh].sr.Text = code;
+                        Shared.MyQuery myQuery = queries.OpenByNameCode(headerCode, code);
+                        valid = myQuery.Status;
+                        if (valid)
+                        {
+                            valid = myQuery.FieldGet("T001_02") != "101";
+                            if (!valid)
+                            {
+                                StatusBar.gcd.Text = localizer.dme("ELS_05");
+                            }
+                        }
+                        else
+                        {
+                            StatusBar.gcd.Text = string.Format(localizer.dme("RN_34"), code);
+                        }
+                        myQuery.FreeQuery();
+                    }
+                    else
+                    {
+                        StatusBar.gcd.Text = localizer.dme("RN_40");
+                    }
+                }
+                else
+                {
+                    StatusBar.gcd.Text = localizer.dme("RN_41");
+                }
+            }
+            return valid;
+        }
+
+        private void Button31_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input30, Input32);
+        }
+
+        private void Button47_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input46, Input48);
+        }
+
+        private void Button63_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input62, Input64);
+        }
+
+        private void Button79_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input78, Input80);
+        }
+
+        private void Button95_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input94, Input96);
+        }
+
+        private void Button39_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input38, Input40);
+        }
+
+        private void Button55_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input54, Input56);
+        }
+
+        private void Button71_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input70, Input72);
+        }
+
+        private void Button87_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input86, Input88);
+        }
+
+        private void Button103_Click(object sender, RoutedEventArgs e)
+        {
+            OpenTaxLookup(Input102, Input104);
+        }
+
+        private void OpenTaxLookup(TextBox codeBox, TextBox nameBox)
+        {
+            LookupDialog taxDialog = new LookupDialog("1030", new List<TextInputHolder>
+            {
+                new TextInputHolder()
+                {
+                    Caption = "SZKOD_50",
+                    InputBox = codeBox
+                },
+                new TextInputHolder()
+                {
+                    Caption = "NYAGDIJ_04",
+                    InputBox = nameBox
+                }
+            }, DialogMode.Select)
+            {
+                Owner = (Window)this
+            };
+            taxDialog.ShowDialog();
+        }
+
+        private bool LookupTaxForCurrentField()
+        {
+            LookupDialog taxDialog = new LookupDialog("1030", new List<TextInputHolder>
+            {
+                new TextInputHolder()
+                {
+                    Caption = "SZKOD_50",
+                    InputBox = document.cun[document.cuh].sr
+                }
+            }, DialogMode.Select)
+            {
+                Owner = (Window)this
+            };
+            taxDialog.ShowDialog();
+            return true;
+        }
+
+        private bool ValidateTaxCode()
+        {
+            int column = (document.cuh - 7) % 8 + 7;
+            bool result = document.cur(document.cuh).Trim().Length == 0;
+            string separator = (column <= 8) ? "_" : "_";
+            if (!result)
+            {
+                int index = 0;
+                List<QueryParameter> parameters = new List<QueryParameter>();
+                QueryParameter parameter = new QueryParameter();
+                parameter.asl("SZKOD_50");
+                parameter.asm(string.Empty);
+                parameters.Add(parameter);
+                string taxName;
+                result = configStore.ccw((FormController)document, document.cun[document.cuh].Name, document.cus(document.cun[document.cuh].Name), 5, ExecutionMode.Validate, "138", parameters, "NYAGDIJ_04", out taxName);
+                for (int i = 0; i < fieldRows.Count; i++)
+                {
+                    string fieldName = fieldRows[i].oct() + separator + formatter.blj(index + 1, 2);
+                    string currentName = document.cun[document.cuh].Name;
+                    if (fieldName == currentName)
+                    {
+                        Shared.MyQuery myQuery = queries.bev(document.odv(document.cun[document.cuh].Name));
+                        if (!myQuery.Status)
+                        {
+                            break;
+                        }
+                        for (int j = 0; j < fieldRows.Count; j++)
+                        {
+                            if (fieldRows[j].cmg() == document.cun[document.cuh].sr)
+                            {
+                                fieldRows[j].cmh().Text = taxName;
+                                break;
+                            }
+                        }
+                        double gross = document.odw("VB200_01");
+                        double net = gross / (myQuery.FieldGetDouble("KEDV_07") + 100.0) * 100.0;
+                        document.cur(fieldRows[i].ocv() + separator + formatter.blj(index + 1, 2), net, 2);
+                        if (column <= 8)
+                        {
+                            document.cun[document.cuh + 5].sr.Text = gross.ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
+                            document.cun[document.cuh + 9].sr.Text = (gross - net).ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
+                        }
+                        else
+                        {
+                            document.cun[document.cuh - 3].sr.Text = gross.ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
+                            document.cun[document.cuh + 9].sr.Text = (gross - net).ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
+                        }
+                        break;
+                    }
+                    index++;
+                }
+            }
+            else
+            {
+                document.cur(document.cun[document.cuh].Name, string.Empty);
+                int index = 0;
+                for (int k = 0; k < fieldRows.Count; k++)
+                {
+                    string fieldName = fieldRows[k].oct() + separator + formatter.blj(index + 1, 2);
+                    string currentName = document.cun[document.cuh].Name;
+                    if (fieldName == currentName)
+                    {
+                        fieldRows[k].cmh().Text = string.Empty;
+                        break;
+                    }
+                    index++;
+                }
+            }
+            return result;
+        }
+
+        private void ClearInputs()
+        {
+            foreach (FieldRow fieldRow in fieldRows)
+            {
+                fieldRow.cmf().Text = string.Empty;
+                fieldRow.cmg().Text = string.Empty;
+                fieldRow.cmh().Text = string.Empty;
+                fieldRow.cmi().Text = string.Empty;
+                fieldRow.cmj().Text = string.Empty;
+            }
+            Input5.Text = string.Empty;
+            Input7.Text = string.Empty;
+            Input9.Text = string.Empty;
+            Input11.Text = string.Empty;
+            Input13.Text = string.Empty;
+            Input15.Text = string.Empty;
+            Input17.Text = string.Empty;
+        }
+
+        private void Button110_Click(object sender, RoutedEventArgs e)
+        {
+            LoadTemplate();
+        }
+
+        private bool LoadTemplate()
+        {
+            Input109.Text = string.Empty;
+            string templateKey = "10i00_04";
+            InputDialog templateDialog = new InputDialog(
+              this,
+              templateKey,
+              "10i00_02",
+              new List<TextInputHolder>
+              {
+                new TextInputHolder()
+                {
+                  Caption = templateKey,
+                  InputBox = Input109
+                }
+              },
+              string.Empty,
+              DialogMode.Select);
+            templateDialog.Owner = (Window)this;
+            if (Input109.Text != string.Empty)
+            {
+                foreach (FieldRow fieldRow in fieldRows)
+                {
+                    fieldRow.cmf().Text = string.Empty;
+                    fieldRow.cmg().Text = string.Empty;
+                    fieldRow.cmh().Text = string.Empty;
+                    fieldRow.cmi().Text = string.Empty;
+                    fieldRow.cmj().Text = string.Empty;
+                }
+                double gross = document.odw("VB200_01");
+                Shared.MyQuery myQuery = queries.OpenByIdentifier(Input109.Text);
+                while (myQuery.Status)
+                {
+                    int slot = formatter.nxb(myQuery.FieldGet("TS_06")) - 1;
+                    if (slot < 5)
+                    {
+                        int offset;
+                        offset = !(myQuery.FieldGet("Key_07") == "_") ? 5 : 0;
+                        fieldRows[slot + offset].cmf().Text = myQuery.FieldGet("T001_02");
+                        fieldRows[slot + offset].cmg().Text = myQuery.FieldGet("MERT_05");
+                        fieldRows[slot + offset].cmh().Text = myQuery.FieldGet("MERT_05").Trim() == string.Empty ? string.Empty : myQuery.FieldGet("NYAGDIJ_04");
+                        fieldRows[slot + offset].cmj().Text = myQuery.FieldGet("SZKOD_50");
+                        double amount = gross * myQuery.FieldGetDouble("SZKOD_50") / 100.0;
+                        fieldRows[slot + offset].cmi().Text = amount.ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
+                    }
+                    myQuery.Skip();
+                }
+            }
+            return true;
+        }
+
+        private bool InitializeHeader()
+        {
+            Input2.Text = headerCode;
+            Input3.Text = queries.BuildSelectedFieldValue("GK_14", "1001", headerCode, "_07", null);
+            return true;
+        }
+
+        private bool SaveRows()
+        {
+            InvoiceController controller = new InvoiceController();
+            string headerValue = queries.ReadFieldByKey(headerCode, null);
+            int index = 0;
+            foreach (FieldRow current in fieldRows)
+            {
+                if (current.cmf().Text != string.Empty)
+                {
+                    string sideKey;
+                    ObservableCollection<ItemRow> targetItems;
+                    string pairedItems;
+                    if (index < 5)
+                    {
+                        sideKey = "_";
+                        targetItems = firstItems;
+                        pairedItems = string.Empty;
+                        for (int i = 5; i < 10; i++)
+                        {
+                            if (fieldRows[i].cmf().Text != string.Empty)
+                            {
+                                pairedItems = pairedItems + fieldRows[i].cmf().Text + ";";
+                            }
+                        }
+                        if (pairedItems.Length > 0)
+                        {
+                            pairedItems = pairedItems.Substring(0, pairedItems.Length - 1);
+                        }
+                    }
+                    else
+                    {
+                        sideKey = "_";
+                        targetItems = secondItems;
+                        pairedItems = string.Empty;
+                        for (int j = 0; j < 5; j++)
+                        {
+                            if (fieldRows[j].cmf().Text != string.Empty)
+                            {
+                                pairedItems = pairedItems + fieldRows[j].cmf().Text + ";";
+                            }
+                        }
+                        if (pairedItems.Length > 0)
+                        {
+                            pairedItems = pairedItems.Substring(0, pairedItems.Length - 1);
+                        }
+                    }
+                    string itemName;
+                    queries.TryGetFieldWithTransaction(headerCode, current.cmf().Text, out itemName, null);
+                    QueryOptions transaction = connection.BeginTransaction();
+                    string number;
+                    number = queries.NextNumberCode("SX_42", transaction);
+                    connection.Commit(transaction);
+                    ItemRow item = new ItemRow
+                    {
+                        T001_02 = current.cmf().Text,
+                        l1lilliIililI = itemName,
+                        ii1i1i1IIlll = formatter.nxq(current.cmi().Text.Replace(";", string.Empty)),
+                        I1iIil1Il1II = pairedItems,
+                        l11iIIlIi1iI1 = Input7.Text,
+                        l1IllliilI1li = Input9.Text,
+                        iilIIiiiliIl = Input5.Text,
+                        IiIIIiIi11lI = current.cmg().Text,
+                        IllliIiiilli = queries.GetAmountTotal(current.cmg().Text, null),
+                        l11ii11Il1iI1 = Input13.Text,
+                        li1lll1i1IIl = Input15.Text,
+                        Illi1lIi11i1 = string.Empty,
+                        lIi1iIlIIIII = string.Empty,
+                        l1li1iill1Il = current.cmj().Text
+                    };
+                    item.cwv(sideKey);
+                    item.II11IliI1lI1 = Input11.Text;
+                    item.l1I1il1I1lI1i = number;
+                    item.lIl11lilI1ll = "101";
+                    item.IlIiI1IlI1lI = headerValue;
+                    item.l1lIiIillIii1 = formatter.nxq(current.cmi().Text.Replace(";", string.Empty));
+                    item.ii1Ilillli1l = 1.0;
+                    item.lIiIlili1l1i = "K3_27";
+                    item.ill1lIlIIlI1 = "00000000";
+                    item.il1IIi11ll1l = Formatter.bku;
+                    item.cwk(0);
+                    item.cxb(string.Empty);
+                    item.cwn(0.0);
+                    item.Icon = InvoiceController.StatusIcons[1];
+                    controller.UpdateItemText(item);
+                    targetItems.Add(item);
+                }
+                index++;
+            }
+            CollectionViewSource.GetDefaultView(firstListView.ItemsSource).Refresh();
+            CollectionViewSource.GetDefaultView(secondListView.ItemsSource).Refresh();
+            ClearInputs();
+            double firstTotal;
+            double secondTotal = firstTotal = 0.0;
+            controller.UpdateTotals(firstItems, secondItems, totalBox1, totalBox2, totalBox3, totalBox4, ref firstTotal, ref secondTotal);
+            Input5.Focus();
+            return false;
+        }
+    }
+}

@@ -1,0 +1,240 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Reports
+{
+	public sealed partial class RecordEditorWindow3 : BaseWindow
+	{
+		private BindingHost host;
+		private readonly CalculationContext popup;
+		private readonly CodeValidator osztalyid = new CodeValidator();
+		private readonly Formatter osztalycikkek = new Formatter();
+		private readonly Shared.MyConnect connect = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+		private readonly Localizer szotar = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private string kodstr = string.Empty;
+		private string cikkstr = string.Empty;
+		private string tulajstr = StringTable.Get(-371513660);
+
+		public RecordEditorWindow3(CalculationContext popupForm)
+		{
+			if (popupForm != null) {
+				this.popup = popupForm;
+				this.Owner = popup.dcz;
+				if (popup.dbw != EditMode.Insert) {
+					kodstr = popup.dfd(StringTable.Get(-371562624));
+					cikkstr = popup.dfd(StringTable.Get(-371562637));
+					tulajstr = popup.dfd(StringTable.Get(-371562706));
+				}
+			}
+			this.InitializeComponent();
+			this.FelvitelModositasTorles();
+			this.Show();
+		}
+
+		private void FelvitelModositasTorles()
+		{
+			string[] cim = { szotar.dme(StringTable.Get(-371466609)), szotar.dme(StringTable.Get(-371466640)), szotar.dme(StringTable.Get(-371466651)) };
+			if (popup != null) {
+				Title = this.popup.dfg() + StringTable.Get(-371551719) + cim[(int)this.popup.dbw];
+			}
+			else {
+				Title = this.szotar.dme(StringTable.Get(-371513656)) + StringTable.Get(-371551719) + cim[0];
+			}
+			host = new BindingHost(this)
+			{
+				ctx = StringTable.Get(-371476927),
+				cug = this,
+				cuk = new InitializeCallback(Khiba),
+				cup = popup != null ? popup.dbw : EditMode.Insert,
+				cuj = new SaveCallback(Rogzit),
+				cul = this.optionsPanel,
+				cum = this.saveButton
+			};
+			host.cun.Add(host.cur(
+				StringTable.Get(-371562624),
+				this.kodstr,
+				szotar.dme(StringTable.Get(-371513672)),
+				StringTable.Get(-371555410),
+				3,
+				0,
+				StringTable.Get(-371555434),
+				new ValidationHandler(EllenorizKod),
+				this.nameLabel,
+				this.nameBox,
+				new List<KeyBinding>()
+				{
+					new KeyBinding()
+					{
+						cmr = System.Windows.Input.Key.F1,
+						cmu = this.nameLookupButton,
+						cms = new CommandHandler(SearchKod)
+					}
+				},
+				null));
+			host.cun.Add(host.cur(
+				StringTable.Get(-371562637),
+				this.cikkstr,
+				szotar.dme(StringTable.Get(-371562637)),
+				StringTable.Get(-371555410),
+				8,
+				0,
+				StringTable.Get(-371540370),
+				new ValidationHandler(EllenorizCikk),
+				this.valueLabel,
+				this.valueBox,
+				new List<KeyBinding>()
+				{
+					new KeyBinding()
+					{
+						cmr = System.Windows.Input.Key.F1,
+						cmu = this.valueLookupButton,
+						cms = new CommandHandler(SearchCikk)
+					}
+				},
+				null));
+			host.cur();
+		}
+
+		private bool Khiba()
+		{
+			if (host.cup != EditMode.Insert) {
+				nameBox.IsEnabled = false;
+				valueBox.IsEnabled = false;
+				nameLookupButton.IsEnabled = false;
+				valueLookupButton.IsEnabled = false;
+			}
+			if (tulajstr.Length >= 5) {
+				flagOneCheck.IsChecked = tulajstr[0] == 'I';
+				flagTwoCheck.IsChecked = tulajstr[1] == 'I';
+				flagThreeCheck.IsChecked = tulajstr[2] == 'I';
+				flagFourCheck.IsChecked = tulajstr[3] == 'I';
+				flagFiveCheck.IsChecked = tulajstr[4] == 'I';
+			}
+			return true;
+		}
+
+		private bool EllenorizKod()
+		{
+			string vanadat = string.Empty;
+			CodeValidator tabla = this.osztalyid;
+			BindingHost fth = this.host;
+			string mezo = StringTable.Get(-371562624);
+			string forras = this.host.cus(StringTable.Get(-371562624));
+			int hossz = 3;
+			ValidationMode elsohossz = ValidationMode.None;
+			string forrasnev = StringTable.Get(-371476975);
+			var parm = new List<QueryParameter>();
+			var szoveg = new QueryParameter();
+			szoveg.asl(StringTable.Get(-371476633));
+			szoveg.asm(string.Empty);
+			parm.Add(szoveg);
+			bool volt = tabla.ccw(fth, mezo, forras, hossz, elsohossz, forrasnev, parm, StringTable.Get(-371513764), out vanadat);
+			return volt;
+		}
+
+		private bool SearchKod()
+		{
+			var kereso = new InputDialog(
+				StringTable.Get(-371513791),
+				new List<DialogField>()
+				{
+					new DialogField() {
+						Caption = StringTable.Get(-371476633),
+						InputBox = nameBox
+					}
+				},
+				DialogKind.Select);
+			kereso.Owner = (Window)this;
+			kereso.ShowDialog();
+			return true;
+		}
+
+		private bool EllenorizCikk()
+		{
+			string vanadat = string.Empty;
+			CodeValidator tabla = this.osztalyid;
+			BindingHost fth = this.host;
+			string mezo = StringTable.Get(-371562637);
+			string forras = this.host.cus(StringTable.Get(-371562637));
+			int hossz = 8;
+			ValidationMode elsohossz = ValidationMode.LeadingZeros;
+			string forrasnev = StringTable.Get(-371476899);
+			var parm = new List<QueryParameter>();
+			var szoveg = new QueryParameter();
+			szoveg.asl(StringTable.Get(-371561946));
+			szoveg.asm(string.Empty);
+			parm.Add(szoveg);
+			bool volt = tabla.ccw(fth, mezo, forras, hossz, elsohossz, forrasnev, parm, StringTable.Get(-371561943), out vanadat);
+			return volt;
+		}
+
+		private bool SearchCikk()
+		{
+			var kereso = new InputDialog(
+				StringTable.Get(-371513801),
+				new List<DialogField>()
+				{
+					new DialogField() {
+						Caption = StringTable.Get(-371561946),
+						InputBox = valueBox
+					}
+				},
+				DialogKind.Select);
+			kereso.Owner = (Window)this;
+			kereso.ShowDialog();
+			return true;
+		}
+
+		private bool Rogzit()
+		{
+			string feltetel = StringTable.Get(-371513705);
+			var parm = new List<QueryParameter>();
+			var kod = new QueryParameter();
+			kod.asl(StringTable.Get(-371562624));
+			kod.asm(this.nameBox.Text);
+			parm.Add(kod);
+			var cikk = new QueryParameter();
+			cikk.asl(StringTable.Get(-371562637));
+			cikk.asm(this.valueBox.Text);
+			parm.Add(cikk);
+			Shared.MyQuery lekerdezes = connect.AddQuery(StringTable.Get(-371513729) + feltetel, parm, true);
+			lekerdezes.ClearFieldsInfo();
+			DbTransaction tranzakcio = connect.BeginTransaction();
+			if (host.cup == EditMode.Insert) {
+				lekerdezes.FieldPut(StringTable.Get(-371562624), this.nameBox.Text);
+				lekerdezes.FieldPut(StringTable.Get(-371562637), this.valueBox.Text);
+			}
+			string tulajdonsag = string.Empty;
+			tulajdonsag += osztalycikkek.bli(flagOneCheck);
+			tulajdonsag += osztalycikkek.bli(flagTwoCheck);
+			tulajdonsag += osztalycikkek.bli(flagThreeCheck);
+			tulajdonsag += osztalycikkek.bli(flagFourCheck);
+			tulajdonsag += osztalycikkek.bli(flagFiveCheck);
+			lekerdezes.FieldPut(StringTable.Get(-371562706), tulajdonsag);
+			bool rogzit;
+			if (host.cup == EditMode.Insert) {
+				rogzit = lekerdezes.Insert(host.ctx, tranzakcio) >= 0;
+			}
+			else if (host.cup == EditMode.Update) {
+				rogzit = lekerdezes.Update(host.ctx, feltetel, parm, tranzakcio) >= 0;
+			}
+			else {
+				rogzit = lekerdezes.Delete(host.ctx, feltetel, parm, tranzakcio) >= 0;
+			}
+			if (rogzit) {
+				if (popup != null) {
+					popup.ddr = connect.Commit(tranzakcio);
+					if (popup.ddr) {
+						popup.ofr();
+					}
+				}
+			}
+			else {
+				connect.Rollback(tranzakcio);
+			}
+			lekerdezes.FreeQuery();
+			return rogzit;
+		}
+	}
+}

@@ -1,0 +1,224 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Collections.Generic;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+namespace Reports
+	{
+	public sealed class RecordEditWindow11 : BaseWindow, System.Windows.Markup.IComponentConnector
+		{
+		private FormController controller;
+		private readonly ReportRequest request;
+		private readonly ConfigStore configStore = new ConfigStore();
+		private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+		private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private readonly QueryService queryService = new QueryService();
+		private System.Windows.Controls.TextBox targetCodeBox;
+		private System.Windows.Controls.TextBox targetValueBox;
+
+		internal System.Windows.Controls.TextBlock LabelName;
+		internal System.Windows.Controls.TextBox NameBox;
+		internal System.Windows.Controls.Button HelpButton;
+		internal System.Windows.Controls.TextBlock LabelValue;
+		internal System.Windows.Controls.TextBox ValueBox;
+		internal StatusPanel LookupBox;
+		internal System.Windows.Controls.Button CloseButton;
+
+		public RecordEditWindow11(ReportRequest request)
+			{
+			if (request != null)
+				{
+				this.request = request;
+				this.Owner = request.dcz;
+				}
+			this.InitializeComponent();
+			this.InitializeForm();
+			this.Show();
+			}
+
+		public RecordEditWindow11(Window owner, TextBox codeBox, TextBox valueBox)
+			{
+			this.Owner = owner;
+			this.targetCodeBox = codeBox;
+			this.targetValueBox = valueBox;
+			this.InitializeComponent();
+			this.InitializeForm();
+			this.Show();
+			}
+
+		private void InitializeForm()
+			{
+			string[] modeTitles = new string[] { this.localizer.dme(StringTable.Get(-371466609)), this.localizer.dme(StringTable.Get(-371466640)), this.localizer.dme(StringTable.Get(-371466651)) };
+			this.Title = this.request != null ? this.request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)this.request.dbw] : this.localizer.dme(StringTable.Get(-371462694)) + StringTable.Get(-371551719) + modeTitles[0];
+
+			this.controller = new FormController
+				{
+				ctx = StringTable.Get(-371541674),
+				cug = this,
+				cuk = new IsReadyCheck(this.PrepareFields),
+				cup = (EditMode)(this.request != null ? (int)this.request.dbw : (int)0),
+				cuj = new IsEnabledCheck(this.SaveRecord),
+				cul = this.LookupBox,
+				cum = this.CloseButton
+				};
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541540), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541540)) : string.Empty, new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(this.ShowNameLookup), cmu = this.HelpButton } }));
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541667), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541667)) : string.Empty, new ActionHandler(this.controller.cvb), this.LabelValue, this.ValueBox));
+
+			this.controller.cur();
+			}
+
+		private bool ShowNameLookup()
+			{
+			LookupDialog lookupDialog = new LookupDialog(StringTable.Get(-371541546), new List<TextInputHolder> { new TextInputHolder { Caption = StringTable.Get(-371541540), InputBox = this.NameBox } }, DialogMode.Select);
+			lookupDialog.Owner = this;
+			lookupDialog.ShowDialog();
+
+			return true;
+			}
+
+		private bool ValidateName()
+			{
+			List<QueryParameter> parameters = new List<QueryParameter>();
+			QueryParameter parameter = new QueryParameter();
+			parameter.asl(StringTable.Get(-371541540));
+			parameter.asm(string.Empty);
+			parameters.Add(parameter);
+
+			return this.configStore.ccw(this.controller, StringTable.Get(-371541540), this.controller.cus(StringTable.Get(-371541540)), 8, ExecutionMode.Validate, this.controller.ctx, parameters);
+			}
+
+
+		private bool PrepareFields()
+			{
+			if (this.controller.cup == EditMode.Update || this.controller.cup == EditMode.Delete)
+				{
+				this.NameBox.IsEnabled = this.HelpButton.IsEnabled = false;
+
+				if (this.controller.cup == EditMode.Delete)
+					this.ValueBox.IsEnabled = false;
+				}
+
+			return true;
+			}
+
+		private bool SaveRecord()
+			{
+			Shared.MyQuery query;
+			QueryOptions transaction;
+			int result;
+			bool closeWindow = false;
+
+			string keyFilter = StringTable.Get(-371462719);
+
+			List<QueryParameter> parameters = new List<QueryParameter>();
+			QueryParameter parameter = new QueryParameter();
+			parameter.asl(StringTable.Get(-371541540));
+			parameter.asm(this.NameBox.Text);
+			parameters.Add(parameter);
+
+			query = this.connection.AddQuery(StringTable.Get(-371462723) + keyFilter, parameters, true);
+
+			transaction = this.connection.BeginTransaction();
+
+			if (this.controller.cup == EditMode.Insert)
+				query.FieldPut(StringTable.Get(-371541540), this.NameBox.Text);
+
+			query.FieldPut(StringTable.Get(-371541667), this.ValueBox.Text);
+
+			query.FieldPut(StringTable.Get(-371541712), StringTable.Get(-371548964));
+			if (this.controller.cup == EditMode.Insert)
+				result = query.Insert(this.controller.ctx, transaction);
+			else if (this.controller.cup == EditMode.Update)
+				result = query.Update(this.controller.ctx, keyFilter, parameters, transaction);
+			else
+				result = this.queryService.VerifyFieldUniqueByValue(transaction, StringTable.Get(-371540356), this.NameBox.Text) ? query.Delete(this.controller.ctx, keyFilter, parameters, transaction) : -1;
+
+			if (result >= 0)
+				{
+				if (this.request != null)
+					{
+					this.request.ddr = this.connection.Commit(transaction);
+
+					if (this.request.ddr)
+						this.request.ofr();
+					}
+				else
+					{
+					this.connection.Commit(transaction);
+
+					if (this.targetCodeBox != null)
+						this.targetCodeBox.Text = this.NameBox.Text;
+					if (this.targetValueBox != null)
+						this.targetValueBox.Text = this.ValueBox.Text;
+
+					closeWindow = true;
+					}
+				}
+			else
+				this.connection.Rollback(transaction);
+			
+			query.FreeQuery();
+
+			if (closeWindow)
+				this.Close();
+
+			return result >= 0;
+			}
+
+		private bool contentLoaded = false;
+		public void InitializeComponent() 
+			{
+			if (contentLoaded) 
+				return;
+
+			contentLoaded = true;
+			System.Uri resourceLocator = new System.Uri(StringTable.Get(-371462755), System.UriKind.Relative);
+			System.Windows.Application.LoadComponent(this, resourceLocator);
+			}
+
+		internal System.Delegate CreateHandler(Type delegateType, string handler)
+			{
+			return System.Delegate.CreateDelegate(delegateType, this, handler); 
+			}
+
+		void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+			{
+			switch (connectionId) 
+				{
+				case 1: 
+					this.LabelName = ((System.Windows.Controls.TextBlock)(target));
+                    break;
+
+				case 2:
+					this.NameBox = ((System.Windows.Controls.TextBox)(target));
+					break;
+				
+				case 3: 
+					this.HelpButton = ((System.Windows.Controls.Button)(target));
+					break;
+				
+				case 4: 
+					this.LabelValue = ((System.Windows.Controls.TextBlock)(target));
+					break;
+				
+				case 5: 
+					this.ValueBox = ((System.Windows.Controls.TextBox)(target));
+                    break;
+
+				case 6: 
+					this.LookupBox = ((StatusPanel)(target));
+                    break;
+				
+				case 7: 
+					this.CloseButton = ((System.Windows.Controls.Button)(target));
+					break;
+				
+				default:
+					this.contentLoaded = true;
+					break;
+				}
+			}
+		}
+	}

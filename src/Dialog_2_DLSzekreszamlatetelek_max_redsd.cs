@@ -1,0 +1,385 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Collections.Generic;
+using System.Collections;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+namespace Reports
+	{
+	public sealed class RecordDetailWindow : BaseWindow, System.Windows.Markup.IComponentConnector
+		{
+		private DocumentController controller;
+		private readonly ReportRequest request;
+		private readonly Formatter formatter = new Formatter();
+		private readonly ConfigStore configStore = new ConfigStore();
+		private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+		private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private readonly QueryService queryService = new QueryService();
+		private System.Collections.Generic.List<ListItem> categoryItems;
+		private System.Collections.Generic.List<ListItem> unitItems;
+		private System.Windows.Controls.TextBox targetCodeBox;
+		private System.Windows.Controls.TextBox targetValueBox;
+
+		internal System.Windows.Controls.TextBlock LabelName;
+		internal System.Windows.Controls.TextBox NameBox;
+		internal System.Windows.Controls.Button HelpButton;
+		internal System.Windows.Controls.TextBlock LabelCode;
+		internal System.Windows.Controls.TextBox CodeBox;
+		internal System.Windows.Controls.TextBlock LabelDetail;
+		internal System.Windows.Controls.TextBox DetailBox;
+		internal System.Windows.Controls.TextBlock LabelAmount;
+		internal System.Windows.Controls.TextBox AmountBox;
+		internal System.Windows.Controls.Button AmountHelpButton;
+		internal System.Windows.Controls.TextBox AmountResultBox;
+		internal System.Windows.Controls.TextBlock LabelRate;
+		internal System.Windows.Controls.TextBox RateBox;
+		internal System.Windows.Controls.Button RateHelpButton;
+		internal System.Windows.Controls.TextBox RateResultBox;
+		internal System.Windows.Controls.TextBlock LabelCategory;
+		internal System.Windows.Controls.ComboBox CategoryCombo;
+		internal System.Windows.Controls.TextBlock LabelUnit;
+		internal System.Windows.Controls.ComboBox UnitCombo;
+		internal System.Windows.Controls.CheckBox FlagOneCheck;
+		internal System.Windows.Controls.CheckBox FlagTwoCheck;
+		internal System.Windows.Controls.CheckBox FlagThreeCheck;
+		internal StatusPanel LookupBox;
+		internal System.Windows.Controls.Button CloseButton;
+
+		public RecordDetailWindow(ReportRequest request)
+			{
+			if (request != null)
+				{
+				this.request = request;
+				this.Owner = request.dcz;
+				}
+			this.InitializeComponent();
+			this.InitializeForm();
+			this.Show();
+			}
+
+		public RecordDetailWindow(Window owner, TextBox codeBox, TextBox valueBox)
+			{
+			this.Owner = owner;
+			this.targetCodeBox = codeBox;
+			this.targetValueBox = valueBox;
+			this.InitializeComponent();
+			this.InitializeForm();
+			this.Show();
+			}
+
+		private void InitializeForm()
+			{
+			string[] modeTitles = new string[] { this.localizer.dme(StringTable.Get(-371466609)), this.localizer.dme(StringTable.Get(-371466640)), this.localizer.dme(StringTable.Get(-371466651)) };
+			if (this.request != null)
+				this.Title = this.request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)this.request.dbw];
+			else
+				this.Title = this.localizer.dme(StringTable.Get(-371462805)) + StringTable.Get(-371551719) + modeTitles[0];
+	
+			this.controller = new DocumentController(this)
+				{
+				ctx = StringTable.Get(-371479902),
+				cug = this,
+				cuk = new IsReadyCheck(this.PrepareFields),
+				cup = (EditMode)(this.request != null ? (int)this.request.dbw : 0),
+				cuj = new IsEnabledCheck(this.SaveRecord),
+				cul = this.LookupBox,
+				cum = this.CloseButton
+				};
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371572162), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371572162)), new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(this.ShowNameLookup), cmu = this.HelpButton } }));
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371551662), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371551662)), new ActionHandler(this.controller.cvb), this.LabelCode, this.CodeBox));
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371588604), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371588604)), new ActionHandler(this.controller.cuz), this.LabelDetail, this.DetailBox));
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371537427), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537427)), new ActionHandler(this.ValidateAmount), this.LabelAmount, this.AmountBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(this.LookupAmount), cmu = this.AmountHelpButton } }, this.AmountResultBox));
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371537413), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537413)), new ActionHandler(this.ValidateRate), this.LabelRate, this.RateBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(this.LookupRate), cmu = this.RateHelpButton } }, this.RateResultBox));
+
+			this.controller.cur();
+			}
+
+		private bool ShowNameLookup()
+			{
+			LookupDialog lookupDialog = new LookupDialog(StringTable.Get(-371487965), new List<TextInputHolder> { new TextInputHolder { Caption = StringTable.Get(-371572162), InputBox = this.NameBox } }, DialogMode.Select);
+			lookupDialog.Owner = this;
+			lookupDialog.ShowDialog();
+
+			return true;
+			}
+
+		private bool ValidateName()
+			{
+			List<QueryParameter> parameters = new List<QueryParameter>();
+			QueryParameter parameter = new QueryParameter();
+			parameter.asl(StringTable.Get(-371572162));
+			parameter.asm(string.Empty);
+			parameters.Add(parameter);
+
+			return this.configStore.ccw((FormController)this.controller, StringTable.Get(-371572162), this.controller.cus(StringTable.Get(-371572162)), 5, ExecutionMode.Validate, this.controller.ctx, parameters);
+			}
+
+		private bool ValidateAmount()
+			{
+			if (this.formatter.nxb(this.AmountBox.Text) != 0)
+				return this.controller.ShowMessageDialog(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.AmountBox, this.AmountResultBox);
+			else
+				{
+				this.AmountBox.Text = string.Empty;
+				return true;
+				}
+			}
+
+		private bool LookupAmount()
+			{
+			return this.controller.ShowLinkedMessage(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.AmountBox.Text, this.AmountBox, this.AmountResultBox, false);
+			}
+
+		private bool ValidateRate()
+			{
+			if (this.formatter.nxb(this.RateBox.Text) != 0)
+				return this.controller.ShowMessageDialog(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.RateBox, this.RateResultBox);
+			else
+				{
+				this.RateBox.Text = string.Empty;
+				return true;
+				}
+			}
+
+		private bool LookupRate()
+			{
+			return this.controller.ShowLinkedMessage(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.RateBox.Text, this.RateBox, this.RateResultBox, false);
+			}
+
+		private bool PrepareFields()
+			{
+			this.categoryItems = this.queryService.BuildCatalogList();
+			this.unitItems = this.queryService.BuildMonthListWithBlank();
+
+			this.CategoryCombo.ItemsSource = (IEnumerable)this.categoryItems;
+			this.UnitCombo.ItemsSource = (IEnumerable)this.unitItems;
+
+			if (this.controller.cup == EditMode.Update || this.controller.cup == EditMode.Delete)
+				{
+				string lookupSource = this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null);
+
+				this.FlagOneCheck.IsChecked = this.request.dfd(StringTable.Get(-371551676)) == StringTable.Get(-371548322);
+				this.FlagTwoCheck.IsChecked = this.request.dfd(StringTable.Get(-371462818)) == StringTable.Get(-371551224);
+				this.FlagThreeCheck.IsChecked = this.request.dfd(StringTable.Get(-371462848)) == StringTable.Get(-371548322);
+
+				this.CategoryCombo.SelectedIndex = this.formatter.bli(this.request.dfd(StringTable.Get(-371490702)),
+					this.request.dfd(StringTable.Get(-371490716)), this.categoryItems);
+
+				this.UnitCombo.SelectedIndex = this.formatter.bli(this.request.dfd(StringTable.Get(-371485768)), this.unitItems);
+
+				this.NameBox.IsEnabled = false;
+				this.HelpButton.IsEnabled = false;
+
+				string description;
+
+				this.queryService.TryGetFieldWithTransaction(lookupSource, this.AmountBox.Text, out description, null);
+				this.AmountResultBox.Text = description;
+				this.queryService.TryGetFieldWithTransaction(lookupSource, this.RateBox.Text, out description, null);
+				this.RateResultBox.Text = description;
+
+				if (this.controller.cup == EditMode.Delete)
+					{
+					this.AmountHelpButton.IsEnabled = false;
+					this.RateHelpButton.IsEnabled = false;
+
+					this.CategoryCombo.IsEnabled = this.UnitCombo.IsEnabled = false;
+					}
+				}
+			else
+				{
+				this.CategoryCombo.SelectedIndex = this.formatter.bli(string.Empty, string.Empty, this.categoryItems);
+				this.UnitCombo.SelectedIndex = this.formatter.bli(string.Empty, this.unitItems);
+				}
+
+			return true;
+			}
+
+		private bool SaveRecord()
+			{
+			Shared.MyQuery query;
+			QueryOptions transaction;
+			bool saved;
+			int categoryIndex, unitIndex;
+
+			string keyFilter = StringTable.Get(-371462862);
+
+			List<QueryParameter> parameters = new List<QueryParameter>();
+			QueryParameter parameter = new QueryParameter();
+			parameter.asl(StringTable.Get(-371572162));
+			parameter.asm(this.NameBox.Text);
+			parameters.Add(parameter);
+
+			query = this.connection.AddQuery(StringTable.Get(-371462866) + keyFilter, parameters, true);
+			transaction = this.connection.BeginTransaction();
+			query.ClearFieldsInfo();
+
+			if (this.NameBox.Text.Trim() == string.Empty && this.controller.cup == EditMode.Insert)
+				this.NameBox.Text = string.Empty.PadRight(5, ' ');
+
+			this.queryService.CopyRecordFields((FormController)this.controller, query);
+
+			query.FieldPut(StringTable.Get(-371551676), this.FlagOneCheck.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
+			query.FieldPut(StringTable.Get(-371462818), this.FlagTwoCheck.IsChecked == true ? StringTable.Get(-371551224) : StringTable.Get(-371550237));
+			query.FieldPut(StringTable.Get(-371462848), this.FlagThreeCheck.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
+
+			categoryIndex = this.CategoryCombo.SelectedIndex;
+			if (categoryIndex >= 0)
+				{
+				query.FieldPut(StringTable.Get(-371490702), this.categoryItems[categoryIndex].Item, true);
+				query.FieldPut(StringTable.Get(-371490716), this.categoryItems[categoryIndex].aka(), true);
+				query.FieldPut(StringTable.Get(-371462898), this.categoryItems[categoryIndex].Desc, true);
+				}
+			else
+				{
+				query.FieldPut(StringTable.Get(-371490702), string.Empty, true);
+				query.FieldPut(StringTable.Get(-371490716), string.Empty, true);
+				query.FieldPut(StringTable.Get(-371462898), string.Empty, true);
+				}
+
+			unitIndex = this.UnitCombo.SelectedIndex;
+			if (unitIndex >= 0)
+				query.FieldPut(StringTable.Get(-371485768), this.unitItems[unitIndex].Item, true);
+			else
+				query.FieldPut(StringTable.Get(-371485768), string.Empty, true);
+
+			if (this.controller.cup == EditMode.Insert)
+				saved = query.Insert(this.controller.ctx, transaction) >= 0;
+			else if (this.controller.cup == EditMode.Update)
+				saved = query.Update(this.controller.ctx, keyFilter, parameters, transaction) >= 0;
+			else
+				saved = this.queryService.VerifyFourTableFields(transaction, this.NameBox.Text) ? query.Delete(this.controller.ctx, keyFilter, parameters, transaction) >= 0 : false;
+
+			if (saved)
+				{
+				if (this.request != null)
+					{
+					this.request.ddr = this.connection.Commit(transaction);
+
+					if (this.request.ddr)
+						this.request.ofr();
+					}
+				else
+					{
+					this.connection.Commit(transaction);
+
+					if (this.targetCodeBox != null)
+						this.targetCodeBox.Text = this.NameBox.Text;
+					if (this.targetValueBox != null)
+						this.targetValueBox.Text = this.CodeBox.Text;
+					}
+				}
+			else
+				this.connection.Rollback(transaction);
+
+			query.FreeQuery();
+			
+			return saved;
+			}
+
+		private bool contentLoaded = false;
+		public void InitializeComponent()
+			{
+			if (contentLoaded)
+				return;
+
+			contentLoaded = true;
+			System.Uri resourceLocator = new System.Uri(StringTable.Get(-371462928), System.UriKind.Relative);
+			System.Windows.Application.LoadComponent(this, resourceLocator);
+			}
+
+		[System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+		[System.Diagnostics.DebuggerNonUserCodeAttribute()]
+
+		internal System.Delegate CreateHandler(Type delegateType, string handler)
+			{
+			return System.Delegate.CreateDelegate(delegateType, this, handler);
+			}
+
+		[System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+		[System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+		void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+			{
+			switch (connectionId)
+				{
+				case 1:
+					this.LabelName = ((System.Windows.Controls.TextBlock)(target));
+					break;
+				case 2:
+					this.NameBox = ((System.Windows.Controls.TextBox)(target));
+					break;
+				case 3:
+					this.HelpButton = ((System.Windows.Controls.Button)(target));
+					break;
+				case 4:
+					this.LabelCode = ((System.Windows.Controls.TextBlock)(target));
+					break;
+				case 5:
+					this.CodeBox = ((System.Windows.Controls.TextBox)(target));
+					break;
+				case 6:
+					this.LabelDetail = ((System.Windows.Controls.TextBlock)(target));
+					break;
+				case 7:
+					this.DetailBox = ((System.Windows.Controls.TextBox)(target));
+					break;
+				case 8:
+					this.LabelAmount = ((System.Windows.Controls.TextBlock)(target));
+					break;
+				case 9:
+					this.AmountBox = ((System.Windows.Controls.TextBox)(target));
+					break;
+				case 10:
+					this.AmountHelpButton = ((System.Windows.Controls.Button)(target));
+					break;
+				case 11:
+					this.AmountResultBox = ((System.Windows.Controls.TextBox)(target));
+					break;
+				case 12:
+					this.LabelRate = ((System.Windows.Controls.TextBlock)(target));
+					break;
+				case 13:
+					this.RateBox = ((System.Windows.Controls.TextBox)(target));
+					break;
+				case 14:
+					this.RateHelpButton = ((System.Windows.Controls.Button)(target));
+					break;
+				case 15:
+					this.RateResultBox = ((System.Windows.Controls.TextBox)(target));
+					break;
+				case 16:
+					this.LabelCategory = ((System.Windows.Controls.TextBlock)(target));
+					break;
+				case 17:
+					this.CategoryCombo = ((System.Windows.Controls.ComboBox)(target));
+					break;
+				case 18:
+					this.LabelUnit = ((System.Windows.Controls.TextBlock)(target));
+					break;
+				case 19:
+					this.UnitCombo = ((System.Windows.Controls.ComboBox)(target));
+					break;
+				case 20:
+					this.FlagOneCheck = ((System.Windows.Controls.CheckBox)(target));
+					break;
+				case 21:
+					this.FlagTwoCheck = ((System.Windows.Controls.CheckBox)(target));
+					break;
+				case 22:
+					this.FlagThreeCheck = ((System.Windows.Controls.CheckBox)(target));
+					break;
+				case 23:
+					this.LookupBox = ((StatusPanel)(target));
+					break;
+				case 24:
+					this.CloseButton = ((System.Windows.Controls.Button)(target));
+					break;
+				default:
+					this.contentLoaded = true;
+					break;
+				}
+			}
+		}
+	}

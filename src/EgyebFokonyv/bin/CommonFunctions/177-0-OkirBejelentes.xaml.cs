@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Shared;
+
+namespace Reports
+{
+    /// <summary>
+    ///  Berendezkedés paraméterei
+    /// </summary>
+    public sealed partial class MergeWindow : BaseWindow
+    {
+        private readonly Localizer _localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));             // A szöveges változók kezeléséhez
+        private FormController _form;                      // Az ablak űrlap menedzser − FocusManager
+        private readonly CalculationContext _caller;                 // Ki hívta meg az űrlapot
+        private readonly CodeValidator _validator = new CodeValidator();      // Üzenetküldő osztály
+
+        private readonly MyConnect _connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));  // Kapcsolódás az adatbázishoz
+        #region Inicializálás
+        public MergeWindow(CalculationContext _Caller)
+        {
+            if (_Caller != null)
+            {
+                _caller = _Caller;
+                Owner = _Caller.dcz;
+            }
+
+            InitializeComponent();
+
+            InitializeForm();
+            Show();
+        }
+
+        private void InitializeForm() // Inicializálás után történtek
+        {
+            string[] tit = new string[] { _localizer.dme(StringTable.Get(-371466609)), _localizer.dme(StringTable.Get(-371466640)), _localizer.dme(StringTable.Get(-371466651)) };
+            Title = _caller != null ? _caller.dfg() + StringTable.Get(-371551719) + tit[(int)_caller.dbw] : _localizer.dme(StringTable.Get(-371458434)) + StringTable.Get(-371551719) + tit[0];
+
+            /// Az űrlap focusmanager létrehozása
+            _form = new FormController
+            {
+                ctx = StringTable.Get(-371478082),   // Az űrlap neve
+                cug = this,                              // Az űrlap címsora
+                cuk = LoadForm,                         // Az űrlapnyitó feltöltő eljárása, init
+                cup = _caller != null ? _caller.dbw : EditMode.Uj,     // Az űrlap nyitási módja            
+                cuj = SaveRecord,                    // A rögzítő eljárás         
+                cul = ListButtonsPanel,             // A lista gombok panelje 
+                cum = OkButton,                       // Az ok ablak gomb panelje
+            };
+
+            // Az adatmezők elemeinek beállítása
+            _form.cun.Add(_form.cur(StringTable.Get(-371458459), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458459)) : string.Empty, // A mező neve és tartalma induláskor
+            new ValidationHandler(ValidateAccountNumber), // Validáló eljárás
+            AccountLabel, // Az adat neve mezőt megjelenítő label
+            AccountBox, // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
+            null, // A keresés gomb eseményei, ha van ilyen
+            null // A keresés mező ha van ilyen
+            ));
+            _form.cun.Add(_form.cur(StringTable.Get(-371458473), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458473)) : string.Empty, new ValidationHandler(_form.cuz), NameLabel, NameBox, null, null));
+            _form.cun.Add(_form.cur(StringTable.Get(-371458471), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458471)) : string.Empty, new ValidationHandler(_form.cuz), ValueLabel, ValueBox, null, null));
+
+            _form.cur();
+        }
+
+        #endregion
+
+        #region Validálás
+        private bool ValidateAccountNumber() // Szamlaszam validálás
+        {
+            List<QueryParameter> parameters = new List<QueryParameter>();
+            parameters.Add(new QueryParameter() { cqz = StringTable.Get(-371458459), cra = string.Empty }); // olyan mintha le lenne kérdezve, ez minden adatra igaz
+
+            return _validator.ccw(_form, /* ctx */ StringTable.Get(-371458459), _form.cus(StringTable.Get(-371458459)) /* text */,
+                /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.ctx /* nev */, parameters);
+        }
+
+        #endregion
+
+        #region űrlap lezárs, Init, Store      
+        private bool LoadForm() // Űrlap feltöltés
+        {
+            if (_form.cup == EditMode.Modosit || _form.cup == EditMode.ReadOnly)
+            {
+
+                AccountBox.IsEnabled = false;
+                if (_form.cup == EditMode.ReadOnly)
+                {
+                    NameBox.IsEnabled = false;
+                    ValueBox.IsEnabled = false;
+                }
+            }
+            return true;
+        }
+
+        private bool SaveRecord() // Rögzítés
+        {
+            string condition = StringTable.Get(-371458485);
+            List<QueryParameter> keys = new List<QueryParameter>
+            {
+                new QueryParameter { cqz = StringTable.Get(-371458459), cra = AccountBox.Text } // A törzsadat azonosítója
+            };
+            MyQuery cmd = _connection.AddQuery(StringTable.Get(-371458521) + condition, keys, true);
+            cmd.ClearFieldsInfo();
+            DbTransaction transaction = _connection.BeginTransaction();
+            if (_form.cup == EditMode.Uj)            // Új elem felvitele
+            {
+                cmd.FieldPut(StringTable.Get(-371458459), AccountBox.Text);
+            }
+            cmd.FieldPut(StringTable.Get(-371458473), _form.odv(StringTable.Get(-371458473)));
+            cmd.FieldPut(StringTable.Get(-371458471), _form.odw(StringTable.Get(-371458471)), 0, false);
+
+            int res;                                  // Az eredmény, 
+            if (_form.cup == EditMode.Uj)         // Mindegyik a transaction szerint!
+            {
+                res = cmd.Insert(_form.ctx, transaction);          // A lekérdezés végrehajtása
+            }
+            else if (_form.cup == EditMode.Modosit)         // Update
+            {
+                res = cmd.Update(_form.ctx, condition, keys, transaction);
+            }
+            else                                      // Delete
+            {
+                res = cmd.Delete(_form.ctx, condition, keys, transaction);
+            }
+
+            if (res >= 0)
+            {
+                if (_caller != null)
+                {
+                    _caller.ddr = _connection.Commit(transaction);
+                    if (_caller.ddr)
+                    {
+                        _caller.ofr();
+                    }
+                }
+            }
+            else
+            {
+                _connection.Rollback(transaction);  //  A tranzakció visszavonása
+            }
+            cmd.FreeQuery();
+
+            return res >= 0;
+        }
+        #endregion
+    }
+}

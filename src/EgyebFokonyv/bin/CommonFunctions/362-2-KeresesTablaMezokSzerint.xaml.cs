@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Shared;
+
+namespace Reports
+{
+    /// <summary>
+    /// 252  Tabla mezo azonosító
+    /// </summary>
+    public sealed partial class ArchiveWindow : BaseWindow
+    {
+        private FormController _form;                      // Az ablak űrlap menedzser − FocusManager
+        private readonly CalculationContext _caller;                 // Ki hívta meg az űrlapot
+        private readonly Formatter _formatter = new Formatter();          // Az összetett adatkezelő eljárások tára
+        private readonly CodeValidator _validator = new CodeValidator();      // Üzenetküldő osztály
+
+        private readonly MyConnect _connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));  // Kapcsolódás az adatbázishoz
+        private readonly Localizer _localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));                    // A szöveges változók kezeléséhez
+        private readonly QueryService _queryService = new QueryService();       // A keresőgombok eseményeit kezelő osztály
+
+        private List<ListItem> _firstItems = new List<ListItem>();      // A lekérdezett elemek listájához kellenek        
+        private List<ListItem> _secondItems = new List<ListItem>();      // A lekérdezett elemek listájához kellenek        
+
+        #region Inicializálás
+        public ArchiveWindow(CalculationContext _Caller)
+        {
+            if (_Caller != null)
+            {
+                _caller = _Caller;
+                Owner = _Caller.dcz;
+            }
+
+            InitializeComponent();
+            InitializeForm();
+            Show();
+        }
+        private void InitializeForm() // Inicializálás után fusson le
+        {
+            // Az ablak megnyitási módjához igazítom a feliratot
+            string[] tit = { _localizer.dme(StringTable.Get(-371466609)), _localizer.dme(StringTable.Get(-371466640)), _localizer.dme(StringTable.Get(-371466651)) };
+            Title = _caller.dfg() + StringTable.Get(-371551719) + tit[(int)_caller.dbw];
+
+            /// Az űrlap focusmanager létrehozása
+            _form = new FormController
+            {
+                ctx = StringTable.Get(-371479946),   // Az űrlap neve
+                cug = this,      // Az űrlap címsora
+                cuk = LoadForm,   // Az űrlapnyitó feltöltő eljárása, init
+                cup = _caller.dbw,     // Az űrlap nyitási módja    
+                cuj = SaveRecord,             // A rögzítő eljárás        
+                cul = ListButtonsPanel,  // A lista gombok panelje 
+                cum = OkButton,            // Az ok ablak gomb panelje
+            };
+
+            // Az adatmezők elemeinek beállítása, annyi mező kell ahanyat vártunk az argumentumokból
+            _form.cun.Add(_form.cur(StringTable.Get(-371580988),
+            (int)_caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371580988)), // A mező neve és tartalma induláskor
+            new ValidationHandler(ValidateTableId), // Validáló eljárás
+            TableIdLabel, // Az adat neve mezőt megjelenítő label
+            TableIdBox, // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
+            new List<KeyBinding>{ // Kereső szűrő mezők
+                new KeyBinding { cmr = Key.F1,cms = new CommandHandler(OpenTableSearch) ,cmu = TableSearchButton }, // Ha több keresés rendelhető hozzá, akkor több kell legyen
+            },
+            null // A keresés mező ha van ilyen
+            ));
+
+            _form.cun.Add(_form.cur(StringTable.Get(-371458208),
+            (int)_caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458208)), // A mező neve és tartalma induláskor            
+            new ValidationHandler(_form.cvb), // Validáló eljárás
+            FieldNameLabel, // Az adat neve mezőt megjelenítő label
+            FieldNameBox // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
+            ));
+
+            _form.cun.Add(_form.cur(StringTable.Get(-371581024),
+            (int)_caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371581024)), // A mező neve és tartalma induláskor            
+            new ValidationHandler(_form.cvb), // Validáló eljárás
+            FieldValueLabel, // Az adat neve mezőt megjelenítő label
+            FieldValueBox // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
+            ));
+
+            _form.cur();
+        }
+
+        private bool OpenTableSearch() // Tabla kereső nyitása
+        {
+            InputDialog searchDialog = new InputDialog(StringTable.Get(-371458222), new List<DialogField> { new DialogField { Caption = StringTable.Get(-371580988), InputBox = TableIdBox } }, DialogKind.JustSearch) { Owner = this };
+            searchDialog.ShowDialog();
+            return true;
+        }
+        #endregion
+
+        #region Validálás
+        private bool ValidateTableId() // Tabla azonosito validálás
+        {
+            List<QueryParameter> parameters = new List<QueryParameter>();
+            parameters.Add(new QueryParameter() { cqz = StringTable.Get(-371580988), cra = string.Empty });
+
+            return _validator.ccw(_form, /* ctx */ StringTable.Get(-371580988), _form.cus(StringTable.Get(-371580988)) /* text */,
+                /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.ctx /* nev */, parameters);
+        }
+
+        #endregion
+
+        #region űrlap lezáró parancsok
+        private bool LoadForm() // Űrlap megnyitása
+        {
+            _firstItems = _queryService.BuildTwoItemListK();                  // A belső listák feltöltése
+            _secondItems = _queryService.BuildTwoItemListL();
+
+            FirstChoiceCombo.ItemsSource = _firstItems;
+            SecondChoiceCombo.ItemsSource = _secondItems;
+            // Az adatok fogadása a combobox-ba
+            if (_form.cup == EditMode.Modosit || _form.cup == EditMode.ReadOnly)
+            {
+                TableIdBox.IsEnabled = false;
+                TableSearchButton.IsEnabled = false;
+
+                FirstChoiceCombo.SelectedIndex = _formatter.bli(_caller.dfd(StringTable.Get(-371581002)), _firstItems);
+                int index = _formatter.bli(_caller.dfd(StringTable.Get(-371458968)), _secondItems);
+                SecondChoiceCombo.SelectedIndex = index == -1 ? 1 : index;
+
+                if (_form.cup == EditMode.ReadOnly)
+                {
+                    FieldNameBox.IsEnabled = false;
+                    FieldValueBox.IsEnabled = false;
+                    FirstChoiceCombo.IsEnabled = false;
+                    SecondChoiceCombo.IsEnabled = false;
+                }
+            }
+            else
+            {
+                FirstChoiceCombo.SelectedIndex = 0;
+                SecondChoiceCombo.SelectedIndex = 0;
+            }
+
+            return true;
+        }
+
+        private bool SaveRecord() // Rögzítés
+        {
+            // A törzs rekord előkészítése
+
+            string condition = StringTable.Get(-371458216);
+
+            List<QueryParameter> keys = new List<QueryParameter>
+            {
+                new QueryParameter { cqz = StringTable.Get(-371580988), cra = TableIdBox.Text } // A törzsadat azonosítója
+            };
+
+            MyQuery cmd = _connection.AddQuery(StringTable.Get(-371458252) + condition, keys, true);
+            DbTransaction transaction = _connection.BeginTransaction();
+            cmd.ClearFieldsInfo();
+            _queryService.CopyRecordFields(_form, cmd);                           // A liha elemek rögzítése előkészítése
+
+            cmd.FieldPut(StringTable.Get(-371581002), (string)FirstChoiceCombo.SelectedValue);
+            cmd.FieldPut(StringTable.Get(-371458968), (string)SecondChoiceCombo.SelectedValue);
+
+            bool rec;
+            if (_form.cup == EditMode.Uj)               // Mindegyik a transaction szerint!
+            {
+                rec = cmd.Insert(_form.ctx, transaction) >= 0; // A lekérdezés végrehajtása
+            }
+            else if (_form.cup == EditMode.Modosit)                        // Update
+            {
+                rec = cmd.Update(_form.ctx, condition, keys, transaction) >= 0;
+            }
+            else
+            {
+                // Delete, ha az ellenőrzés engedi
+                rec = _queryService.VerifyTwoTableFieldsAlt(transaction, TableIdBox.Text) ? cmd.Delete(_form.ctx, condition, keys, transaction) >= 0 : false;
+            }
+            if (rec)    // Ha az eredmény rendben van akkor commit különben rollback
+            {
+                _caller.ddr = _connection.Commit(transaction);
+                if (_caller.ddr)
+                {
+                    _caller.ofr();
+                }
+            }
+            else
+            {
+                _connection.Rollback(transaction);  //  A tranzakció visszavonása
+            }
+            cmd.FreeQuery();                                        //  A lekérdezést leszabadítjuk
+            return rec;
+        }
+
+        #endregion
+    }
+}

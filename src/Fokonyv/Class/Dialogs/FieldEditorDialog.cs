@@ -1,0 +1,129 @@
+using Shared;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Reports
+{
+    /// <summary>
+    /// Interaction logic for FieldEditorDialog.xaml
+    /// </summary>
+    public sealed partial class FieldEditorDialog : BaseWindow
+    {
+        #region Változók 
+
+        // A mezők kezelését végző vezérlő
+        private DocumentController controller;
+
+        // Osztály példányosítása, amely konverziókat hajt végre
+        private readonly Formatter formatter = new Formatter();
+
+        // A kapcsolathoz szükséges objektum
+        private readonly MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+
+        // A műveletekhez szükséges osztály
+        private readonly QueryService queryService = new QueryService();
+        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        #endregion
+
+        #region Listaszerkezetek 
+
+        ObservableCollection<ResultItem> items = new ObservableCollection<ResultItem>();
+        
+        InvoiceController invoiceController = new InvoiceController();
+        private readonly string firstCode = string.Empty, 
+                                secondCode = string.Empty;
+        #endregion
+
+        // Konstruktor
+        public FieldEditorDialog(Window owner, string first, string second)
+        {
+            Owner      = owner;
+            firstCode  = first;
+            secondCode = second;
+            Tag = string.Empty;
+            InitializeComponent();
+
+            InitializeFields(); // Vezérlők feltöltése listába
+        }
+
+        #region Metódusok/Eljárások/Függvények 
+
+        /// <summary>
+        /// A vezérlők felpakolása a vezérlő listájába
+        /// </summary>
+        private void InitializeFields()
+        {
+            controller = new DocumentController(this)
+            {
+                ctx = string.Empty,
+                cug = this,
+                cuk = new IsReadyCheck(LoadFieldValues),
+                cup = EditMode.None,
+                cuj = new IsEnabledCheck(SaveFields),
+                cul = picker,
+                cum = Field5Button
+            };
+
+            controller.cun.Add(controller.cur(StringTable.Get(-371525725), firstCode, localizer.dme(StringTable.Get(-371525725)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.cuz), Field1Label, Field1Box, (List<KeyBinding>)null, (TextBox)null));
+
+            controller.cun.Add(controller.cur(StringTable.Get(-371585877), secondCode, localizer.dme(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(CheckField2), Field2Label, Field2Box, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = Field2Button, cms = new IsValidCheck(Field2Lookup) } }, Field2ResultBox));
+
+            controller.cun.Add(controller.cur(StringTable.Get(-371511445), string.Empty, localizer.dme(StringTable.Get(-371511463)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(controller.cuz), Field3Label, Field3Box, (List<KeyBinding>)null, (TextBox)null));
+
+            controller.cun.Add(controller.cur(StringTable.Get(-371511502), string.Empty, localizer.dme(StringTable.Get(-371511518)), StringTable.Get(-371548330), 16, 6, StringTable.Get(-371467832), new ActionHandler(controller.cuz), Field4Label, Field4Box, (List<KeyBinding>)null, (TextBox)null));
+
+            controller.cun.Add(controller.cur(StringTable.Get(-371511521), string.Empty, localizer.dme(StringTable.Get(-371511538)), StringTable.Get(-371548330), 16, 6, StringTable.Get(-371467832), new ActionHandler(controller.cuz), Field5Label, Field5Box, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = Field5Button, cms = new IsValidCheck(CalculateField5) } }, (TextBox)null));
+
+            controller.cur();
+        }
+
+        #region Call Back functions
+
+        private bool CheckField2()
+        {
+            return controller.dlc(Field1Box.Text, Field2Box, Field2ResultBox, false);
+        }
+
+        private bool Field2Lookup()
+        {
+            return controller.ShowLinkedMessage(Field1Box.Text, Field2Box.Text, Field2Box, Field2ResultBox, false);
+        }
+
+        private bool CalculateField5()
+        {
+            string result = invoiceController.CalculateAverageCost(this, ItemsList, items, Field1Box.Text, Field2Box.Text, formatter.nxh(Field3Box.Text), formatter.nxh(Field4Box.Text));
+            if (formatter.nxh(result) != 0d) Field5Box.Text = result;
+            return true; 
+        }
+
+        private bool LoadFieldValues()
+        {
+            Field1ResultBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), Field1Box.Text, StringTable.Get(-371555588), (QueryOptions)null);
+            string value;
+            queryService.TryGetFieldWithTransaction(Field1Box.Text, Field2Box.Text, out value, (QueryOptions)null);
+            Field2ResultBox.Text = value;
+            return true;
+        }
+
+        private bool SaveFields()
+        {
+            CalculateField5();
+            return false;
+        }
+        #endregion
+        #endregion
+
+        #region Események 
+
+        // Bezárás és visszatöltés a bevitt adatokból
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (formatter.nxh(Field5Box.Text) != 0d) Tag = Field5Box.Text;
+            Close();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,5 @@
+public sealed class TableState
+{
+    public ReportRequest Buffer;
+    public string Label = string.Empty;
+}

@@ -1,0 +1,12 @@
+using System.Collections.ObjectModel;
+
+internal sealed class ItemCollection : ObservableCollection<TableDefinition>
+{
+    public ItemCollection()
+    {
+    }
+
+    public void Refresh()
+    {
+    }
+}

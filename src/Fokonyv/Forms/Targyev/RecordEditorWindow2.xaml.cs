@@ -1,0 +1,265 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Shared;
+
+namespace Reports
+{
+    public sealed partial class RecordEditorWindow2 : BaseWindow
+    {
+        private BindingHost bindingHost;
+        private readonly CalculationContext context;
+
+        private readonly CodeValidator codeValidator = new CodeValidator();
+        private readonly Formatter formatter = new Formatter();
+        private readonly MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly QueryService queryService = new QueryService();
+        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+
+        private List<ListItem> categories = new List<ListItem>();
+        private List<ListItem> subcategories = new List<ListItem>();
+        private List<ListItem> types = new List<ListItem>();
+
+        public RecordEditorWindow2(CalculationContext b)
+        {
+            context = b;
+            Owner = b.dcz;
+            InitializeComponent();
+            SetupFields();
+            Show();
+        }
+
+        private void SetupFields()
+        {
+            bindingHost = new BindingHost(this)
+            {
+                ctx = string.Empty,
+                cug = this,
+                cuk = LoadData,
+                cup = EditMode.Process,
+                cuj = Save,
+                cul = actionBar,
+                cum = saveButton
+            };
+
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371524298), context.dfd(StringTable.Get(-371524298)), localizer.dme(StringTable.Get(-371524298)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ValidateSource, sourceLabel, sourceTextBox, new List<KeyBinding>
+            {
+                new KeyBinding
+                {
+                    cmr = Key.F1,
+                    cmu = sourceLookupButton,
+                    cms = OpenSourceLookup
+                }
+            }, resultTextBox));
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371516539), StringTable.Get(-371521743), localizer.dme(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeStartTextBox, (List<KeyBinding>)null, (TextBox)null));
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371516559), StringTable.Get(-371521780), localizer.dme(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeEndTextBox, (List<KeyBinding>)null, (TextBox)null));
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371526026), string.Empty, localizer.dme(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, firstDateLabel, firstDateTextBox, new List<KeyBinding>
+            {
+                new KeyBinding
+                {
+                    cmr = Key.F1,
+                    cms = bindingHost.odt
+                }
+            }, (TextBox)null));
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371526046), string.Empty, localizer.dme(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateFirstDatesChecked, firstDateLabel, secondDateTextBox, new List<KeyBinding>
+            {
+                new KeyBinding
+                {
+                    cmr = Key.F1,
+                    cms = bindingHost.odt
+                }
+            }, (TextBox)null));
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371531365), string.Empty, localizer.dme(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, secondLabel, secondTextBox, new List<KeyBinding>
+            {
+                new KeyBinding
+                {
+                    cmr = Key.F1,
+                    cms = bindingHost.odt
+                }
+            }, (TextBox)null));
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371531401), string.Empty, localizer.dme(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateSecondDatesChecked, secondLabel, secondAltTextBox, new List<KeyBinding>
+            {
+                new KeyBinding
+                {
+                    cmr = Key.F1,
+                    cms = bindingHost.odt
+                }
+            }, (TextBox)null));
+            bindingHost.cur();
+        }
+
+        private bool UpdateFirstDatesChecked()
+        {
+            firstDatesCheckBox.IsChecked = formatter.nxm(bindingHost.odx(StringTable.Get(-371526026))) && formatter.nxm(bindingHost.odx(StringTable.Get(-371526046)));
+            return true;
+        }
+
+        private bool UpdateSecondDatesChecked()
+        {
+            secondDatesCheckBox.IsChecked = formatter.nxm(bindingHost.odx(StringTable.Get(-371531365))) && formatter.nxm(bindingHost.odx(StringTable.Get(-371531401)));
+            return true;
+        }
+
+        private bool ValidateSource()
+        {
+            return codeValidator.ccw(bindingHost, StringTable.Get(-371524298), bindingHost.cus(StringTable.Get(-371524298)), 3, ValidationMode.Default, StringTable.Get(-371555577), new List<QueryParameter>
+            {
+                new QueryParameter
+                {
+                    asl = StringTable.Get(-371555574),
+                    asm = string.Empty
+                }
+            }, StringTable.Get(-371555588), resultTextBox);
+        }
+
+        private bool OpenSourceLookup()
+        {
+            InputDialog dialog = new InputDialog(StringTable.Get(-371488706), new List<DialogField>
+            {
+                new DialogField
+                {
+                    Caption = StringTable.Get(-371555574),
+                    InputBox = sourceTextBox
+                },
+                new DialogField
+                {
+                    Caption = StringTable.Get(-371555588),
+                    InputBox = resultTextBox
+                }
+            }, DialogKind.Lookup)
+            {
+                Owner = this
+            };
+            dialog.ShowDialog();
+            return true;
+        }
+
+        private bool LoadData()
+        {
+            resultTextBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), sourceTextBox.Text, StringTable.Get(-371555588), null);
+            categories = queryService.BuildOptionalList(false);
+            subcategories = queryService.LoadItemsFromQuery();
+            types = queryService.BuildThreeItemListK();
+            categoryComboBox.ItemsSource = categories;
+            categoryComboBox.SelectedIndex = 0;
+            subcategoryComboBox.ItemsSource = subcategories;
+            subcategoryComboBox.SelectedIndex = formatter.bli(StringTable.Get(-371539712), subcategories, DefaultPosition.First);
+            typeComboBox.ItemsSource = types;
+            typeComboBox.SelectedIndex = 0;
+            return true;
+        }
+
+        private bool Save()
+        {
+            bool firstChecked = firstDatesCheckBox.IsChecked == true;
+            bool secondChecked = secondDatesCheckBox.IsChecked == true;
+
+            if (firstChecked || secondChecked)
+            {
+                string category = (string)categoryComboBox.SelectedValue;
+                string subcategory = (string)subcategoryComboBox.SelectedValue;
+                string type = (string)typeComboBox.SelectedValue;
+                string storedValue = queryService.ReadFieldByKey(sourceTextBox.Text, null);
+                DateTime firstFrom = bindingHost.odx(StringTable.Get(-371526026));
+                DateTime firstTo = bindingHost.odx(StringTable.Get(-371526046));
+                DateTime secondFrom = bindingHost.odx(StringTable.Get(-371531365));
+                DateTime secondTo = bindingHost.odx(StringTable.Get(-371531401));
+                string firstClause = string.Empty;
+                string secondClause = string.Empty;
+                string replaceFormat = StringTable.Get(-371516561);
+                string updateFormat = StringTable.Get(-371516671);
+                string combinedFormat = StringTable.Get(-371516760);
+                string firstClauseFormat = StringTable.Get(-371516868);
+                string secondClauseFormat = StringTable.Get(-371516927);
+
+                List<QueryParameter> parameters = new List<QueryParameter>();
+                parameters.Add(new QueryParameter
+                {
+                    asl = StringTable.Get(-371524298),
+                    asm = sourceTextBox.Text
+                });
+                parameters.Add(new QueryParameter
+                {
+                    asl = StringTable.Get(-371546905),
+                    asm = category
+                });
+                parameters.Add(new QueryParameter
+                {
+                    asl = StringTable.Get(-371523756),
+                    asm = rangeStartTextBox.Text
+                });
+                parameters.Add(new QueryParameter
+                {
+                    asl = StringTable.Get(-371523756),
+                    asm = rangeEndTextBox.Text
+                });
+                parameters.Add(new QueryParameter
+                {
+                    asl = StringTable.Get(-371523656),
+                    asm = subcategory
+                });
+
+                if (firstChecked)
+                {
+                    firstClause = string.Format(firstClauseFormat);
+                    parameters.Add(new QueryParameter
+                    {
+                        asl = StringTable.Get(-371546914),
+                        asm = formatter.blm(firstFrom)
+                    });
+                    parameters.Add(new QueryParameter
+                    {
+                        asl = StringTable.Get(-371546914),
+                        asm = formatter.blm(firstTo)
+                    });
+                }
+
+                if (secondChecked)
+                {
+                    secondClause = string.Format(secondClauseFormat);
+                    parameters.Add(new QueryParameter
+                    {
+                        asl = StringTable.Get(-371546944),
+                        asm = formatter.blm(secondFrom)
+                    });
+                    parameters.Add(new QueryParameter
+                    {
+                        asl = StringTable.Get(-371546944),
+                        asm = formatter.blm(secondTo)
+                    });
+                }
+
+                string selectUpdate = string.Format(combinedFormat, firstClause, secondClause);
+                string cmdText = (storedValue == subcategory)
+                    ? string.Format(replaceFormat, type, type, selectUpdate)
+                    : string.Format(updateFormat, type, selectUpdate);
+
+                DbTransaction transaction = connection.BeginTransaction();
+
+                if (connection.Execute(cmdText, parameters, transaction) >= 0)
+                {
+                    context.ddr = connection.Commit(transaction);
+
+                    if (context.ddr)
+                    {
+                        context.ofr();
+                    }
+
+                    DialogHelper.apf(this, localizer.dme(StringTable.Get(-371523883)), localizer.dme(StringTable.Get(-371517998)), MessageKind.Information);
+                }
+                else
+                {
+                    connection.Rollback(transaction);
+                    DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371518006)), MessageKind.Error);
+                }
+            }
+            else
+            {
+                DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371518046)), MessageKind.Error);
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,1323 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+
+internal abstract class ByteSource
+{
+    public abstract byte ReadByte();
+}
+
+internal sealed class PaddedReader : IBlockReader, IDisposable
+{
+    private RawBlockReader inner;
+    private byte[] buffer;
+    private readonly int headerLength;
+    private readonly int payloadLength;
+
+    public PaddedReader(RawBlockReader reader)
+    {
+        if (reader == null)
+        {
+            throw new ArgumentNullException();
+        }
+        if (reader.IsUnsupported())
+        {
+            throw new NotSupportedException();
+        }
+        inner = reader;
+        buffer = new byte[reader.PayloadLength];
+        headerLength = ComputeHeaderLength();
+        payloadLength = ComputePayloadLength();
+    }
+
+    private int ComputeHeaderLength()
+    {
+        return inner.HeaderLength;
+    }
+
+    private int ComputePayloadLength()
+    {
+        return inner.PayloadLength - 10;
+    }
+
+    public int HeaderLength
+    {
+        get
+        {
+            return headerLength;
+        }
+    }
+
+    public int PayloadLength
+    {
+        get
+        {
+            return payloadLength;
+        }
+    }
+
+    public int ReadPayload(byte[] input, int offset, int length, byte[] output, int outputOffset, RandomNumberGenerator random)
+    {
+        return DecodeBlock(input, offset, length, output, outputOffset, random);
+    }
+
+    private int DecodeBlock(byte[] input, int offset, int length, byte[] output, int outputOffset, RandomNumberGenerator random)
+    {
+        int blockSize = inner.PayloadLength;
+        byte[] block = buffer;
+        inner.ReadPayload(input, offset, length, block, 0, random);
+        byte blockType = block[0];
+        bool badType = blockType != 2;
+        int start = FindSeparator(blockType, block, 0, blockSize);
+        start++;
+        if (badType | start < 10)
+        {
+            throw new InvalidOperationException(StringTable.Get(-371552876));
+        }
+        int count = blockSize - start;
+        Buffer.BlockCopy(block, start, output, outputOffset, count);
+        return count;
+    }
+
+    private static int FindSeparator(byte blockType, byte[] data, int offset, int length)
+    {
+        for (int position = offset + 1; position != offset + length; position++)
+        {
+            if (data[position] == 0)
+            {
+                return position;
+            }
+        }
+        return -1;
+    }
+
+    public void Dispose()
+    {
+        if (inner != null)
+        {
+            inner.Dispose();
+            inner = null;
+        }
+    }
+}
+
+internal struct ItemId
+{
+    public readonly int Value;
+
+    public ItemId(int value)
+    {
+        Value = value;
+    }
+}
+
+internal sealed class CopiedSegment : CompletionCallback
+{
+    private readonly CompletionCallback inner;
+    private readonly byte[] data;
+
+    public CopiedSegment(CompletionCallback inner, byte[] data) : this(inner, data, 0, data.Length)
+    {
+    }
+
+    public CopiedSegment(CompletionCallback inner, byte[] data, int offset, int length)
+    {
+        if (inner == null)
+        {
+            throw new ArgumentNullException(StringTable.Get(-371552782));
+        }
+        if (data == null)
+        {
+            throw new ArgumentNullException(StringTable.Get(-371555359));
+        }
+        this.inner = inner;
+        this.data = new byte[length];
+        Array.Copy(data, offset, this.data, 0, length);
+    }
+
+    public byte[] CopyData()
+    {
+        return (byte[])data.Clone();
+    }
+
+    public CompletionCallback GetInner()
+    {
+        return inner;
+    }
+}
+
+internal sealed class DataExporter
+{
+    private ReportRequest request;
+    private string path;
+    private string format;
+    private Formatter formatter = new Formatter();
+    private readonly Localizer localizer = new Localizer((string)Formatter.GetSetting(StringTable.Get(-371555386)));
+
+    public DataExporter(ReportRequest request, string path, string format)
+    {
+        this.request = request;
+        this.path = path;
+        this.format = format;
+        Export();
+    }
+
+    private void Export()
+    {
+        try
+        {
+            if (ArchiveService.CanWrite(path))
+            {
+                if (format == StringTable.Get(-371683798))
+                {
+                    ExportMarkup(path);
+                }
+                else if (format == StringTable.Get(-371683823))
+                {
+                    ExportDelimited(path);
+                }
+                else if (format == StringTable.Get(-371501824))
+                {
+                    ExportSpreadsheet(path);
+                }
+                if (MessageDialog.Confirm(request.Owner, localizer.Translate(StringTable.Get(-371501357)), string.Format(localizer.Translate(StringTable.Get(-371501362)), path), MessageKind.Question))
+                {
+                    Process.Start(path);
+                }
+            }
+            else
+            {
+                MessageDialog.Show(request.Owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371683833)), path), MessageKind.Error);
+            }
+        }
+        catch (Exception ex)
+        {
+            MessageDialog.Show(request.Owner, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+        }
+    }
+
+    private void ExportSpreadsheet(string fileName)
+    {
+        SpreadsheetApplication application = (SpreadsheetApplication)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringTable.Get(-371501291))));
+        if (application == null)
+        {
+            MessageDialog.Show(request.Owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371501320)), MessageKind.Error);
+            return;
+        }
+        int row = 1;
+        object missing = Missing.Value;
+        ((IDocumentView)application).IsVisible = false;
+        IDefaultItem workbook = ((IDocumentView)application).ActiveSheet.Add(missing);
+        Microsoft.Office.Interop.Excel.Worksheet sheet = (Microsoft.Office.Interop.Excel.Worksheet)workbook.Windows[1];
+        int cell = 1;
+        for (int column = 0; column < request.Columns.Count; column++)
+        {
+            if (!request.Columns[column].Field.Contains(StringTable.Get(-371555223)))
+            {
+                sheet.Cells[row, cell++] = request.Columns[column].Header;
+            }
+        }
+        row++;
+        for (int item = 0; item < request.ResultGrid.Items.Count; item++)
+        {
+            IDataRecord record = (IDataRecord)request.ResultGrid.Items[item];
+            cell = 1;
+            for (int column = 0; column < request.Columns.Count; column++)
+            {
+                if (!request.Columns[column].Field.Contains(StringTable.Get(-371555223)))
+                {
+                    sheet.Cells[row, cell++] = request.FormatCell(record, request.Columns[column].Field);
+                }
+            }
+            row++;
+        }
+        sheet.Columns.AutoFit();
+        ((IApplicationHost)workbook).RunExtended(fileName, WorkbookFormat.xlWorkbookNormal, missing, missing, missing, missing, ItemKind.Exclusive, missing, missing, missing, missing, missing);
+        ((IApplicationHost)workbook).Run(true, missing, missing);
+        ((IDocumentView)application).Quit();
+        Marshal.ReleaseComObject(sheet);
+        Marshal.ReleaseComObject(workbook);
+        Marshal.ReleaseComObject(application);
+    }
+
+    private void ExportDelimited(string fileName)
+    {
+        BufferedFile file = new BufferedFile(fileName, 512);
+        if (file.Open(FileMode.Create))
+        {
+            try
+            {
+                string text = string.Empty;
+                for (int column = 0; column < request.Columns.Count; column++)
+                {
+                    if (!request.Columns[column].Field.Contains(StringTable.Get(-371555223)))
+                    {
+                        text = text + request.Columns[column].Header + StringTable.Get(-371544408);
+                    }
+                }
+                text += StringTable.Get(-371488770);
+                for (int item = 0; item < request.ResultGrid.Items.Count; item++)
+                {
+                    IDataRecord record = (IDataRecord)request.ResultGrid.Items[item];
+                    for (int column = 0; column < request.Columns.Count; column++)
+                    {
+                        if (!request.Columns[column].Field.Contains(StringTable.Get(-371555223)))
+                        {
+                            text = text + request.FormatCell(record, request.Columns[column].Field) + StringTable.Get(-371544408);
+                        }
+                    }
+                    text += StringTable.Get(-371488770);
+                }
+                file.Write(text, 0, text.Length);
+            }
+            finally
+            {
+                file.Close();
+            }
+        }
+    }
+
+    private void ExportMarkup(string fileName)
+    {
+        BufferedFile file = new BufferedFile(fileName, 512);
+        if (file.Open(FileMode.Create))
+        {
+            try
+            {
+                string titleFormat = StringTable.Get(-371684879);
+                string afterTitle = StringTable.Get(-371502810);
+                string tableStart = StringTable.Get(-371502807);
+                string tableEnd = StringTable.Get(-371502840);
+                string rowStart = StringTable.Get(-371502889);
+                string rowEnd = StringTable.Get(-371502886);
+                string headerCellFormat = StringTable.Get(-371502900);
+                string textCellFormat = StringTable.Get(-371502917);
+                string numberCellFormat = StringTable.Get(-371502954);
+                string cellFormat = StringTable.Get(-371684981);
+                string text = string.Empty;
+                text += StringTable.Get(-371685013);
+                text += string.Format(titleFormat, request.GetTitle());
+                text += afterTitle;
+                text += tableStart;
+                text += rowStart;
+                for (int column = 0; column < request.Columns.Count; column++)
+                {
+                    if (!request.Columns[column].Field.Contains(StringTable.Get(-371555223)))
+                    {
+                        text += string.Format(headerCellFormat, request.Columns[column].Header);
+                    }
+                }
+                text += rowEnd;
+                for (int item = 0; item < request.ResultGrid.Items.Count; item++)
+                {
+                    text += rowStart;
+                    IDataRecord record = (IDataRecord)request.ResultGrid.Items[item];
+                    for (int column = 0; column < request.Columns.Count; column++)
+                    {
+                        if (!request.Columns[column].Field.Contains(StringTable.Get(-371555223)))
+                        {
+                            string value = request.FormatCell(record, request.Columns[column].Field);
+                            if (value == string.Empty)
+                            {
+                                text += string.Format(textCellFormat, StringTable.Get(-371549952));
+                            }
+                            else if (request.Columns[column].DataType == StringTable.Get(-371555547))
+                            {
+                                text += string.Format(textCellFormat, formatter.ParseDate(value).ToLongDateString());
+                            }
+                            else if (request.Columns[column].DataType == StringTable.Get(-371548330))
+                            {
+                                text += string.Format(numberCellFormat, value.Replace('.', ','));
+                            }
+                            else
+                            {
+                                text += string.Format(cellFormat, value);
+                            }
+                        }
+                    }
+                    text += rowEnd;
+                }
+                text += tableEnd;
+                file.Write(text, 0, text.Length);
+            }
+            finally
+            {
+                file.Close();
+            }
+        }
+    }
+}
+
+internal sealed class FallbackKeyDerivation : DeriveBytes
+{
+    private static volatile bool nativeFailed;
+    private DeriveBytes derivation;
+    private readonly byte[] password;
+    private readonly byte[] salt;
+    private readonly int iterations;
+
+    public FallbackKeyDerivation(byte[] password, byte[] salt, int iterations)
+    {
+        this.password = password;
+        this.salt = salt;
+        this.iterations = iterations;
+        if (!nativeFailed)
+        {
+            try
+            {
+                derivation = new Rfc2898DeriveBytes(password, salt, iterations);
+            }
+            catch
+            {
+                nativeFailed = true;
+            }
+        }
+        if (derivation == null)
+        {
+            derivation = new ManagedKeyDerivation(password, salt, iterations);
+        }
+    }
+
+    public override byte[] GetBytes(int count)
+    {
+        byte[] result = null;
+        if (!nativeFailed)
+        {
+            try
+            {
+                result = derivation.GetBytes(count);
+            }
+            catch
+            {
+                nativeFailed = true;
+            }
+        }
+        if (result == null)
+        {
+            derivation = new ManagedKeyDerivation(password, salt, iterations);
+            result = derivation.GetBytes(count);
+        }
+        return result;
+    }
+
+    public override void Reset()
+    {
+        throw new NotSupportedException();
+    }
+}
+
+public sealed class ShortcutBinding
+{
+    public string Text;
+    public System.Windows.Input.Key Key;
+    public System.Windows.Controls.Button Button;
+    public CommandTarget Target;
+}
+
+public sealed class ColorEntry
+{
+    public Shared.ColorFunc ColorFunction;
+    public string Label = string.Empty;
+}
+
+internal sealed class ArrayValue : ValueBase2
+{
+    private Array array;
+
+    public ArrayValue() : base(5)
+    {
+    }
+
+    public Array GetArray()
+    {
+        return array;
+    }
+
+    public void SetArray(Array value)
+    {
+        array = value;
+    }
+
+    public override object Value
+    {
+        get
+        {
+            return GetArray();
+        }
+        set
+        {
+            SetArray((Array)value);
+        }
+    }
+
+    public override ValueBase2 Clone()
+    {
+        ArrayValue copy = new ArrayValue();
+        copy.SetArray(array);
+        copy.SetFlags(GetFlags());
+        return copy;
+    }
+
+    public override ValueBase2 AssignFrom(ValueBase2 other)
+    {
+        SetFlags(other.GetFlags());
+        switch (other.GetKind())
+        {
+            case 5:
+                SetArray(((ArrayValue)other).GetArray());
+                break;
+            case 7:
+                SetArray((Array)((ObjectValue)other).GetValue());
+                break;
+            default:
+                throw new ArgumentOutOfRangeException();
+        }
+        return this;
+    }
+}
+
+internal sealed class CryptoTransformAdapter : CryptoTransformBase
+{
+    private ICryptoTransform transform;
+
+    public CryptoTransformAdapter(ICryptoTransform transform)
+    {
+        this.transform = transform;
+    }
+
+    public override void Dispose()
+    {
+        transform.Dispose();
+    }
+
+    public override bool CanReuseTransform
+    {
+        get
+        {
+            return transform.CanReuseTransform;
+        }
+    }
+
+    public override int InputBlockSize
+    {
+        get
+        {
+            return transform.InputBlockSize;
+        }
+    }
+
+    public override int TransformBlock(byte[] input, int inputOffset, int inputCount, byte[] output, int outputOffset)
+    {
+        return transform.TransformBlock(input, inputOffset, inputCount, output, outputOffset);
+    }
+
+    public override byte[] TransformFinalBlock(byte[] input, int inputOffset, int inputCount)
+    {
+        return transform.TransformFinalBlock(input, inputOffset, inputCount);
+    }
+}
+
+public sealed class ViewItem
+{
+    private string name;
+    private string label;
+    private int order;
+    private int width;
+    private bool visible;
+    private bool readOnly;
+    private string hint;
+    private string description;
+    private string caption;
+    private string format;
+    private string unit;
+    public ActionHandler Host;
+    public System.Windows.Controls.TextBlock TitleBlock;
+    public System.Windows.Controls.TextBox ValueBox;
+    public System.Windows.Controls.TextBox HintBox;
+    public List<KeyBinding> Choices;
+    public System.Windows.Media.Brush Fill;
+    public System.Windows.Media.SolidColorBrush HighlightBrush = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 0, 0));
+
+    public string Name
+    {
+        get
+        {
+            return name;
+        }
+        set
+        {
+            name = value;
+        }
+    }
+
+    public string GetLabel()
+    {
+        return label;
+    }
+
+    public void SetLabel(string value)
+    {
+        label = value;
+    }
+
+    public int GetOrder()
+    {
+        return order;
+    }
+
+    public void SetOrder(int value)
+    {
+        order = value;
+    }
+
+    public int GetWidth()
+    {
+        return width;
+    }
+
+    public void SetWidth(int value)
+    {
+        width = value;
+    }
+
+    public bool IsVisible()
+    {
+        return visible;
+    }
+
+    public void SetVisible(bool value)
+    {
+        visible = value;
+    }
+
+    public bool IsReadOnly()
+    {
+        return readOnly;
+    }
+
+    public void SetReadOnly(bool value)
+    {
+        readOnly = value;
+    }
+
+    public string GetHint()
+    {
+        return hint;
+    }
+
+    public void SetHint(string value)
+    {
+        hint = value;
+    }
+
+    public string Description
+    {
+        get
+        {
+            return description;
+        }
+        set
+        {
+            description = value;
+        }
+    }
+
+    public string GetCaption()
+    {
+        return caption;
+    }
+
+    public void SetCaption(string value)
+    {
+        caption = value;
+    }
+
+    public string GetFormat()
+    {
+        return format;
+    }
+
+    public void SetFormat(string value)
+    {
+        format = value;
+    }
+
+    public string GetUnit()
+    {
+        return unit;
+    }
+
+    public void SetUnit(string value)
+    {
+        unit = value;
+    }
+}
+
+public sealed class RecordInfo
+{
+    private string key;
+    private string title;
+    private string group;
+    private string owner;
+    private int priority;
+    private string note;
+    private string source;
+
+    public string GetKey()
+    {
+        return key;
+    }
+
+    public void SetKey(string value)
+    {
+        key = value;
+    }
+
+    public string GetTitle()
+    {
+        return title;
+    }
+
+    public void SetTitle(string value)
+    {
+        title = value;
+    }
+
+    public string GetGroup()
+    {
+        return group;
+    }
+
+    public void SetGroup(string value)
+    {
+        group = value;
+    }
+
+    public string GetOwner()
+    {
+        return owner;
+    }
+
+    public void SetOwner(string value)
+    {
+        owner = value;
+    }
+
+    public int GetPriority()
+    {
+        return priority;
+    }
+
+    public void SetPriority(int value)
+    {
+        priority = value;
+    }
+
+    public string GetNote()
+    {
+        return note;
+    }
+
+    public void SetNote(string value)
+    {
+        note = value;
+    }
+
+    public string GetSource()
+    {
+        return source;
+    }
+
+    public void SetSource(string value)
+    {
+        source = value;
+    }
+}
+
+internal sealed partial class BlockCache
+{
+    private CacheSlot[] slots;
+    private Dictionary<int, CacheSlot> index;
+    private volatile bool initialized;
+    private CacheKey settings;
+    private Dictionary<int, WeakReference> weakBlocks;
+    private object weakLock;
+    private int weakLimit;
+    private object[] keepAlive;
+    private int keepAliveIndex;
+    private readonly object syncRoot = new object();
+
+    public BlockCache(CacheKey settings)
+    {
+        this.settings = settings;
+    }
+
+    private void EnsureInitialized()
+    {
+        if (initialized)
+        {
+            return;
+        }
+        lock (syncRoot)
+        {
+            if (initialized)
+            {
+                return;
+            }
+            slots = new CacheSlot[settings.SlotCount()];
+            for (int i = 0; i < settings.SlotCount(); i++)
+            {
+                slots[i] = new CacheSlot();
+            }
+            index = new Dictionary<int, CacheSlot>();
+            weakBlocks = new Dictionary<int, WeakReference>();
+            weakLock = new object();
+            weakLimit = settings.WeakCapacity();
+            keepAlive = new object[settings.KeepAliveCount()];
+            initialized = true;
+        }
+    }
+
+    public void Put(CacheSlot source)
+    {
+        EnsureInitialized();
+        lock (syncRoot)
+        {
+            CacheSlot slot;
+            if (index.TryGetValue(source.Id, out slot) && slot != null)
+            {
+                slot.LastUsed = source.LastUsed;
+                return;
+            }
+            int oldest = 0;
+            DateTime oldestTime = slots[0].LastUsed;
+            for (int i = 1; i < settings.SlotCount(); i++)
+            {
+                if (slots[i].LastUsed < oldestTime)
+                {
+                    oldest = i;
+                    oldestTime = slots[i].LastUsed;
+                }
+            }
+            slot = slots[oldest];
+            if (slot.Data == null)
+            {
+                slot.Data = new byte[settings.BlockSize()];
+            }
+            else
+            {
+                index[slot.Id] = null;
+            }
+            CopySlot(source, slot);
+            index[slot.Id] = slot;
+            if (index.Count > settings.SlotCount() * 2)
+            {
+                PurgeEmpty();
+            }
+        }
+    }
+
+    private void PurgeEmpty()
+    {
+        Dictionary<int, CacheSlot> entries = index;
+        List<int> emptyKeys = new List<int>();
+        foreach (KeyValuePair<int, CacheSlot> entry in entries)
+        {
+            if (entry.Value == null)
+            {
+                emptyKeys.Add(entry.Key);
+            }
+        }
+        foreach (int key in emptyKeys)
+        {
+            entries.Remove(key);
+        }
+    }
+
+    public bool TryGetSlot(int id, ref CacheSlot target)
+    {
+        if (!initialized)
+        {
+            return false;
+        }
+        lock (syncRoot)
+        {
+            CacheSlot slot;
+            if (index.TryGetValue(id, out slot) && slot != null)
+            {
+                CopySlot(slot, target);
+                return true;
+            }
+        }
+        return false;
+    }
+
+    private void CopySlot(CacheSlot source, CacheSlot target)
+    {
+        source.LastUsed = DateTime.UtcNow;
+        target.Id = source.Id;
+        target.Size = source.Size;
+        target.LastUsed = source.LastUsed;
+        Buffer.BlockCopy(source.Data, 0, target.Data, 0, settings.BlockSize());
+    }
+
+    private void KeepAlive(object block)
+    {
+        for (int i = 0; i < keepAlive.Length; i++)
+        {
+            if (keepAlive[i] == block)
+            {
+                return;
+            }
+        }
+        keepAlive[keepAliveIndex] = block;
+        keepAliveIndex++;
+        if (keepAliveIndex == keepAlive.Length)
+        {
+            keepAliveIndex = 0;
+        }
+    }
+
+    private void CompactWeakEntries()
+    {
+        if (weakBlocks.Count >= weakLimit)
+        {
+            Dictionary<int, WeakReference> alive = new Dictionary<int, WeakReference>();
+            foreach (KeyValuePair<int, WeakReference> entry in weakBlocks)
+            {
+                if (entry.Value.IsAlive)
+                {
+                    alive.Add(entry.Key, entry.Value);
+                }
+            }
+            weakBlocks = alive;
+            weakLimit = Math.Max(alive.Count * 2, 10);
+        }
+    }
+
+    public void PutBytes(int id, byte[] data, int offset, int count, bool complete)
+    {
+        EnsureInitialized();
+        lock (weakLock)
+        {
+            WeakReference reference;
+            CachedBlock block = null;
+            if (weakBlocks.TryGetValue(id, out reference))
+            {
+                block = reference.Target as CachedBlock;
+            }
+            if (block != null)
+            {
+                if (block.Data.Length < count)
+                {
+                    block.Assign(data, offset, count, complete);
+                }
+            }
+            else
+            {
+                CompactWeakEntries();
+                block = new CachedBlock(data, offset, count, complete);
+                weakBlocks[id] = new WeakReference(block);
+            }
+            KeepAlive(block);
+        }
+    }
+
+    public bool TryGetBytes(int id, byte[] buffer, int offset, int count, out int read)
+    {
+        read = 0;
+        if (!initialized)
+        {
+            return false;
+        }
+        lock (weakLock)
+        {
+            WeakReference reference;
+            if (!weakBlocks.TryGetValue(id, out reference))
+            {
+                return false;
+            }
+            CachedBlock block = reference.Target as CachedBlock;
+            if (block == null)
+            {
+                return false;
+            }
+            int available = block.Data.Length;
+            read = count;
+            if (available < count)
+            {
+                if (!block.Complete)
+                {
+                    return false;
+                }
+                read = available;
+            }
+            Buffer.BlockCopy(block.Data, 0, buffer, offset, read);
+            KeepAlive(block);
+            return true;
+        }
+    }
+
+    private sealed partial class CachedBlock
+    {
+        public byte[] Data;
+        public bool Complete;
+
+        public CachedBlock()
+        {
+        }
+
+        public CachedBlock(byte[] data, int offset, int count, bool complete)
+        {
+            Assign(data, offset, count, complete);
+        }
+    }
+}
+
+public sealed class ReportDefinition
+{
+    private string name;
+    private string code;
+    private string header;
+    private string footer;
+    private string sheet;
+    private string path;
+    private string exportFormat;
+    private List<ReportField2> columns;
+
+    public string GetName()
+    {
+        return name;
+    }
+
+    public void SetName(string value)
+    {
+        name = value;
+    }
+
+    public string GetCode()
+    {
+        return code;
+    }
+
+    public void SetCode(string value)
+    {
+        code = value;
+    }
+
+    public string GetHeader()
+    {
+        return header;
+    }
+
+    public void SetHeader(string value)
+    {
+        header = value;
+    }
+
+    public string GetFooter()
+    {
+        return footer;
+    }
+
+    public void SetFooter(string value)
+    {
+        footer = value;
+    }
+
+    public string GetSheet()
+    {
+        return sheet;
+    }
+
+    public void SetSheet(string value)
+    {
+        sheet = value;
+    }
+
+    public string GetPath()
+    {
+        return path;
+    }
+
+    public void SetPath(string value)
+    {
+        path = value;
+    }
+
+    public string GetExportFormat()
+    {
+        return exportFormat;
+    }
+
+    public void SetExportFormat(string value)
+    {
+        exportFormat = value;
+    }
+
+    public List<ReportField2> GetColumns()
+    {
+        return columns;
+    }
+
+    public void SetColumns(List<ReportField2> value)
+    {
+        columns = value;
+    }
+}
+
+public sealed class TableOption
+{
+    private string description;
+    private string table;
+    private bool isChecked;
+
+    public string Description
+    {
+        get
+        {
+            return description;
+        }
+        set
+        {
+            description = value;
+        }
+    }
+
+    public string Table
+    {
+        get
+        {
+            return table;
+        }
+        set
+        {
+            table = value;
+        }
+    }
+
+    public bool Checked
+    {
+        get
+        {
+            return isChecked;
+        }
+        set
+        {
+            isChecked = value;
+        }
+    }
+}
+
+internal sealed class Int16Value : ValueBase2
+{
+    private short value;
+
+    public Int16Value() : base(20)
+    {
+    }
+
+    public short GetValue()
+    {
+        return value;
+    }
+
+    public void SetValue(short newValue)
+    {
+        value = newValue;
+    }
+
+    public override object Value
+    {
+        get
+        {
+            return GetValue();
+        }
+        set
+        {
+            if (value is int)
+            {
+                SetValue((short)(int)value);
+                return;
+            }
+            if (value is long)
+            {
+                SetValue((short)(long)value);
+                return;
+            }
+            if (value is ushort)
+            {
+                SetValue((short)(ushort)value);
+                return;
+            }
+            if (value is uint)
+            {
+                SetValue((short)(uint)value);
+                return;
+            }
+            if (value is ulong)
+            {
+                SetValue((short)(ulong)value);
+                return;
+            }
+            if (value is float)
+            {
+                SetValue((short)(float)value);
+                return;
+            }
+            if (value is double)
+            {
+                SetValue((short)(double)value);
+                return;
+            }
+            SetValue(Convert.ToInt16(value));
+        }
+    }
+
+    public override ValueBase2 Clone()
+    {
+        Int16Value copy = new Int16Value();
+        copy.SetValue(value);
+        copy.SetFlags(GetFlags());
+        return copy;
+    }
+
+    public override ValueBase2 AssignFrom(ValueBase2 other)
+    {
+        SetFlags(other.GetFlags());
+        switch (other.GetKind())
+        {
+            case 19:
+                SetValue((short)Convert.ToByte(((ByteValue)other).GetValue()));
+                break;
+            case 23:
+                SetValue((short)((LongValue2)other).GetValue());
+                break;
+            case 18:
+                SetValue((short)((UShortValue)other).GetValue());
+                break;
+            case 20:
+                SetValue(((Int16Value)other).GetValue());
+                break;
+            case 15:
+                SetValue((short)((ValueNode)other).GetValue());
+                break;
+            case 26:
+                SetValue((short)((DecimalValue2)other).GetValue());
+                break;
+            case 10:
+                SetValue(Convert.ToInt16(((DecimalValue)other).GetValue()));
+                break;
+            case 9:
+                SetValue((short)((UIntValue)other).GetValue());
+                break;
+            case 21:
+                SetValue((short)((DoubleValue)other).GetValue());
+                break;
+            case 17:
+                SetValue((short)((CharValue)other).GetValue());
+                break;
+            case 11:
+                SetValue((short)((FloatValue)other).GetValue());
+                break;
+            case 24:
+                SetValue((short)((LongValue)other).GetValue());
+                break;
+            case 22:
+                SetValue((short)(int)((IntPtrValue)other).GetValue());
+                break;
+            case 7:
+                SetValue(Convert.ToInt16(((ObjectValue)other).GetValue()));
+                break;
+            default:
+                throw new ArgumentOutOfRangeException();
+        }
+        return this;
+    }
+}
+
+public sealed class Dimensions
+{
+    private string label;
+    private double length;
+    private double height;
+    private double depth;
+    private double weight;
+    private double radius;
+    private double angle;
+
+    public string GetLabel()
+    {
+        return label;
+    }
+
+    public void SetLabel(string value)
+    {
+        label = value;
+    }
+
+    public double GetLength()
+    {
+        return length;
+    }
+
+    public void SetLength(double value)
+    {
+        length = value;
+    }
+
+    public double GetHeight()
+    {
+        return height;
+    }
+
+    public void SetHeight(double value)
+    {
+        height = value;
+    }
+
+    public double GetDepth()
+    {
+        return depth;
+    }
+
+    public void SetDepth(double value)
+    {
+        depth = value;
+    }
+
+    public double GetWeight()
+    {
+        return weight;
+    }
+
+    public void SetWeight(double value)
+    {
+        weight = value;
+    }
+
+    public double GetRadius()
+    {
+        return radius;
+    }
+
+    public void SetRadius(double value)
+    {
+        radius = value;
+    }
+
+    public double GetAngle()
+    {
+        return angle;
+    }
+
+    public void SetAngle(double value)
+    {
+        angle = value;
+    }
+}

@@ -1,0 +1,168 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+
+namespace Reports
+{
+    /// <summary>
+    /// Kézi könyvelés
+    /// </summary>
+    public sealed partial class RecordEditWindow2 : BaseWindow
+    {
+        private BindingHost binder;
+        private readonly CodeValidator codeValidator = new CodeValidator();
+        private readonly Formatter formatter = new Formatter();
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly QueryService queryService = new QueryService();
+        private readonly CalculationContext context;
+        private readonly string initialKey = string.Empty;
+
+        /// <summary>
+        /// Kézi könyvelés
+        /// </summary>
+        /// <param name="data">Adatok</param>
+        public RecordEditWindow2(CalculationContext data)
+        {
+            if (data != null)
+            {
+                context = data;
+                Owner = data.dcz;
+                if (data.dbw != EditMode.etpAdd)
+                {
+                    initialKey = data.dfd(StringTable.Get(-371568558));
+                }
+                else if (data.dca.dca != null)
+                {
+                    initialKey = data.dca.dca.dfd(StringTable.Get(-371555574));
+                }
+            }
+            InitializeComponent();
+            SetupForm();
+            Show();
+        }
+
+        private void SetupForm()
+        {
+            string[] tmpStr = { localizer.dme(StringTable.Get(-371466609)), localizer.dme(StringTable.Get(-371466640)), localizer.dme(StringTable.Get(-371466651)) };
+            Title = context.dfg() + StringTable.Get(-371551719) + tmpStr[(int)context.dbw];
+            binder = new BindingHost(this)
+            {
+                ctx = StringTable.Get(-371561792),
+                cug = this,
+                cuk = new InitializeCallback(InitializeForm),
+                cup = context.dbw,
+                cuj = new SaveCallback(SaveRecord),
+                cul = StatusView,
+                cum = SaveButton
+            };
+
+            binder.cun.Add(binder.cur(StringTable.Get(-371568558), initialKey, new ValidationHandler(ValidateKey), KeyLabel, KeyTextBox, new List<KeyBinding> { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(LookupKey), cmu = KeyLookupButton } }, KeyDescriptionBox));
+
+            binder.cun.Add(binder.cur(StringTable.Get(-371568572), context.dbw == EditMode.etpAdd ? string.Empty : context.dfd(StringTable.Get(-371568572)), new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
+            { new KeyBinding() { cmr=Key.F1, cms=new CommandHandler(LookupCode), cmu=CodeLookupButton } }, CodeNameBox));
+
+            binder.cun.Add(binder.cur(StringTable.Get(-371458686), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458686)))), new ValidationHandler(binder.cus), FirstLabel, FirstTextBox, new List<KeyBinding>
+            { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(binder.odt) } }));
+
+            binder.cun.Add(binder.cur(StringTable.Get(-371458700), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458700)))), new ValidationHandler(binder.cus), SecondLabel, SecondTextBox, new List<KeyBinding>
+            { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(binder.odt) } }));
+            binder.cur();
+        }
+
+        private bool ValidateKey()
+        {
+            return codeValidator.ccw(binder, StringTable.Get(-371568558), binder.cus(StringTable.Get(-371568558)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter> { new QueryParameter { asl = StringTable.Get(-371555574), asm = string.Empty } }, StringTable.Get(-371555588), KeyDescriptionBox);
+        }
+
+        private bool LookupKey()
+        {
+            new InputDialog(StringTable.Get(-371488706), new List<DialogField> { new DialogField { Caption = StringTable.Get(-371555574), InputBox = KeyTextBox }, new DialogField { Caption = StringTable.Get(-371555588), InputBox = KeyDescriptionBox } }, DialogKind.etpGlobalRecord) { Owner = this }.ShowDialog();
+            return true;
+        }
+
+        private bool ValidateCode()
+        {
+            CodeTextBox.Text = CodeTextBox.Text.PadLeft(7, '0');
+            Shared.MyQuery tmpQuery = queryService.OpenWithTransactionPairB(KeyTextBox.Text, CodeTextBox.Text, null);
+            bool tmpRes = tmpQuery.Status;
+            CodeNameBox.Text = tmpRes ? tmpQuery.FieldGet(StringTable.Get(-371543885)) : string.Empty;
+            tmpQuery.FreeQuery();
+            return tmpRes;
+        }
+
+        private bool LookupCode()
+        {
+            string tmpFilter = string.Format(StringTable.Get(-371541403), KeyTextBox.Text);
+            new InputDialog(StringTable.Get(-371541411), new List<DialogField> { new DialogField { Caption = StringTable.Get(-371541306), InputBox = CodeTextBox }, new DialogField { Caption = StringTable.Get(-371543885), InputBox = CodeNameBox } }, tmpFilter, DialogKind.etpGlobalRecord) { Owner = this }.ShowDialog();
+            return true;
+        }
+
+        private bool InitializeForm()
+        {
+            KeyDescriptionBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), KeyTextBox.Text, StringTable.Get(-371555588), null);
+            if (context.dbw != EditMode.etpAdd)
+            {
+                binder.cuh = binder.odz(StringTable.Get(-371568572));
+                ValidateCode();
+                KeyTextBox.IsEnabled = false;
+                CodeTextBox.IsEnabled = false;
+                KeyLookupButton.IsEnabled = false;
+                CodeLookupButton.IsEnabled = false;
+                FirstTextBox.IsEnabled = false;
+                SecondTextBox.IsEnabled = false;
+            }
+            return true;
+        }
+
+        private bool SaveRecord()
+        {
+            Shared.MyQuery tmpQuery;
+            DbTransaction tmpTud;
+            bool tmpRes;
+            string elapche = StringTable.Get(-371458714);
+            List<QueryParameter> selapbe = new List<QueryParameter> {
+                    new QueryParameter { asl = StringTable.Get(-371568558), asm = KeyTextBox.Text },
+                    new QueryParameter { asl = StringTable.Get(-371568572), asm = CodeTextBox.Text },
+                    new QueryParameter { asl = StringTable.Get(-371458686), asm = formatter.blm(binder.odx(StringTable.Get(-371458686))) },
+                    new QueryParameter { asl = StringTable.Get(-371458700), asm = formatter.blm(binder.odx(StringTable.Get(-371458700))) }
+                };
+            tmpQuery = connection.AddQuery(StringTable.Get(-371458772) + elapche, selapbe, true);
+            tmpTud = connection.BeginTransaction();
+            tmpQuery.ClearFieldsInfo();
+            queryService.CopyRecordFields(binder, tmpQuery);
+
+            // módosítás vagy beillesztés vagy törlés
+            if (binder.cup == EditMode.etpAdd)
+            {
+                tmpRes = tmpQuery.Insert(binder.ctx, tmpTud) >= 0;
+            }
+            else if (binder.cup == EditMode.etpModify)
+            {
+                tmpRes = tmpQuery.Update(binder.ctx, elapche, selapbe, tmpTud) >= 0;
+            }
+            else
+            {
+                tmpRes = tmpQuery.Delete(binder.ctx, elapche, selapbe, tmpTud) >= 0;
+            }
+
+            if (tmpRes)
+            {
+                context.ddr = connection.Commit(tmpTud);
+                if (context.ddr)
+                {
+                    context.ofr();
+                }
+            }
+            else
+            {
+                connection.Rollback(tmpTud);
+            }
+
+            tmpQuery.FreeQuery();
+            return tmpRes;
+        }
+    }
+}

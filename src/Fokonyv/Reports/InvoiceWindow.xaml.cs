@@ -1,0 +1,147 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+namespace Reports
+{
+
+    public sealed partial class InvoiceWindow : BaseWindow
+    {
+        private readonly Window ownerWindow;
+        private LedgerRow ledgerRow;
+        private BindingHost bindingHost;
+        private ListView listView;
+
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly CodeValidator validator = new();
+        private readonly QueryService queryService = new();
+        private readonly Localizer localizer = new((string)Formatter.nwo(StringTable.Get(-371555386)));
+
+
+        public InvoiceWindow(Window owner, LedgerRow row, ListView list)
+        {
+            Owner = owner;
+            ownerWindow = owner;
+            ledgerRow = row;
+            listView = list;
+
+            InitializeComponent();
+
+            InitializeBindings();
+            Show();
+        }
+
+
+
+        private void InitializeBindings()
+        {
+            bindingHost = new BindingHost(this)
+            {
+                ctx = string.Empty,
+                cug = this,
+                cuk = nev,
+                cup = EditMode.Right,
+                cuj = nex,
+                cul = commandBar,
+                cum = closeButton,
+            };
+
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371555574), ledgerRow.ValueOne, localizer.dme(StringTable.Get(-371555574)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), oni,
+                titleLabel, searchBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { cmr = System.Windows.Input.Key.F1, cms = neq, cmu = searchButton } }, resultBox)
+                );
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548984), ledgerRow.ValueThree, localizer.dme(StringTable.Get(-371548984)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ner,
+                resultLabel, startDateBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { cmr = System.Windows.Input.Key.F1, cms = nes, cmu = startDateButton } }, endDateBox
+            ));
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548378), ledgerRow.t002_02Start, localizer.dme(StringTable.Get(-371486036)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
+                startDateLabel, startTimeBox, null, null
+            ));
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548446), ledgerRow.t002_02End, localizer.dme(StringTable.Get(-371486080)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
+                endTimeLabel, endTimeBox, null, null
+            ));
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371486106), ledgerRow.t002_02Ellenszamla, localizer.dme(StringTable.Get(-371486124)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), net,
+                invoiceNumberLabel, invoiceNumberBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { cmr = System.Windows.Input.Key.F1, cms = neu, cmu = invoiceNumberButton } }, null
+            ));
+            bindingHost.cur();
+        }
+
+
+
+        private bool neq()
+        {
+            var odc = new InputDialog(StringTable.Get(-371488706), new System.Collections.Generic.List<DialogField>()
+            {
+                new() { Caption = StringTable.Get(-371555574), InputBox = searchBox},
+                new() { Caption = StringTable.Get(-371555588), InputBox = resultBox},
+            }, DialogKind.RuleLine_Button) { Owner = this };
+            odc.ShowDialog();
+            return true;
+        }
+
+        private bool oni()
+        {
+            var parameter = new QueryParameter();
+            parameter.asl(StringTable.Get(-371555574));
+            parameter.asm(string.Empty);
+            return validator.ccw(bindingHost, StringTable.Get(-371555574), bindingHost.cus(StringTable.Get(-371555574)), 3, default(ValidationMode), StringTable.Get(-371555577),
+                new System.Collections.Generic.List<QueryParameter>() { parameter }, StringTable.Get(-371555588), resultBox);
+        }
+
+
+
+        bool ner()
+        {
+            return bindingHost.VerifyPageNumber(searchBox.Text, startDateBox, endDateBox);
+        }
+
+
+
+        private bool nes()
+        {
+            return bindingHost.ShowMessageDialog(searchBox.Text, startDateBox, endDateBox);
+        }
+
+
+        private bool net()
+        {
+            return bindingHost.dlc(searchBox.Text, invoiceNumberBox, null, false);
+        }
+
+
+
+        private bool neu()
+        {
+            return bindingHost.ShowLinkedMessage(searchBox.Text, invoiceNumberBox.Text, invoiceNumberBox, null, false);
+        }
+
+
+
+        private bool nev()
+        {
+            resultBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), searchBox.Text, StringTable.Get(-371555588), null);
+            queryService.TryGetFieldValue(searchBox.Text, startDateBox.Text, out string sorszam);
+            endDateBox.Text = sorszam;
+            checkBox.IsChecked = ledgerRow.Checked;
+            return true;
+        }
+
+
+
+        bool nex()
+        {
+            const bool quidProQuo = true;
+
+            ledgerRow.ValueThree = startDateBox.Text;
+            ledgerRow.ValueFour = endDateBox.Text;
+            ledgerRow.t002_02Start = startTimeBox.Text;
+            ledgerRow.t002_02End = endTimeBox.Text;
+            ledgerRow.t002_02Ellenszamla = invoiceNumberBox.Text;
+            ledgerRow.Checked = checkBox.IsChecked == quidProQuo;
+
+            if (listView.ItemsSource != null)
+                CollectionViewSource.GetDefaultView(listView.ItemsSource).Refresh();
+
+            return true;
+        }
+
+    }
+
+}

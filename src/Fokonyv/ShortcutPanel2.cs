@@ -1,0 +1,299 @@
+namespace Reports
+{
+    using Shared;
+    using System;
+    using System.Collections.Generic;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Input;
+    using System.Windows.Markup;
+
+    public sealed class ShortcutPanel2 : UserControl, IComponentConnector
+    {
+        private CalculationContext firstContext;
+        private CalculationContext secondContext;
+        private CalculationContext thirdContext;
+        private Window ownerWindow;
+        internal RecordNavigator FirstSource;
+        internal RecordNavigator SecondSource;
+        internal RecordNavigator ThirdSource;
+        internal Button InsertButton;
+        internal Button ReturnButton;
+        internal Button DeleteButton;
+        internal Button F9Button;
+        internal ContextMenu ContextMenu;
+        internal MenuItem menuItemOne;
+        internal MenuItem menuItemTwo;
+        internal MenuItem menuItemThree;
+        internal MenuItem menuItemFour;
+        internal MenuItem menuItemFive;
+        internal MenuItem menuItemSix;
+        internal MenuItem menuItemSeven;
+        internal MenuItem menuItemEight;
+        internal MenuItem menuItemNine;
+        internal MenuItem menuItemTen;
+        internal MenuItem menuItemEleven;
+        internal MenuItem menuItemTwelve;
+        internal Button F3Button;
+        internal Button EscapeButton;
+        private bool contentLoaded;
+
+        public ShortcutPanel2()
+        {
+            this.InitializeComponent();
+        }
+
+        public void InitializeShortcuts(Window owner, string name, string rights)
+        {
+            this.ownerWindow = owner;
+            MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+            List<ShortcutEntry> firstShortcuts = [];
+            if (rights[0] == 'I')
+            {
+                firstShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371538986), Key = Key.Insert });
+            }
+            if (rights[1] == 'I')
+            {
+                firstShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371470666), Key = Key.Return });
+            }
+            if (rights[2] == 'I')
+            {
+                firstShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371470660), Key = Key.Delete });
+            }
+            if (rights[3] == 'I')
+            {
+                firstShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371470686), Key = Key.F9 });
+            }
+            firstShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371582528), Key = Key.F3 });
+            firstShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371479082), Key = Key.Escape });
+            this.firstContext = new CalculationContext(owner, connection, name, rights, StringTable.Get(-371514950), this.FirstSource, false, firstShortcuts);
+            List<ShortcutEntry> secondShortcuts = [];
+            if (rights[0] == 'I')
+            {
+                secondShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371538986), Key = Key.Insert });
+            }
+            if (rights[1] == 'I')
+            {
+                secondShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371470666), Key = Key.Return });
+            }
+            if (rights[2] == 'I')
+            {
+                secondShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371470660), Key = Key.Delete });
+            }
+            if (rights[3] == 'I')
+            {
+                secondShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371470686), Key = Key.F9 });
+            }
+            secondShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371582528), Key = Key.F3 });
+            secondShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371479082), Key = Key.Escape });
+            this.secondContext = new CalculationContext(owner, connection, name, rights, StringTable.Get(-371582708), this.SecondSource, true, secondShortcuts);
+            List<ShortcutEntry> thirdShortcuts = [];
+            if (rights[0] == 'I')
+            {
+                thirdShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371538986), Button = this.InsertButton, Key = Key.Insert });
+            }
+            if (rights[1] == 'I')
+            {
+                thirdShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371470666), Button = this.ReturnButton, Key = Key.Return });
+            }
+            if (rights[2] == 'I')
+            {
+                thirdShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371470660), Button = this.DeleteButton, Key = Key.Delete });
+            }
+            if (rights[3] == 'I')
+            {
+                thirdShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371470686), Button = this.F9Button, Key = Key.F9 });
+            }
+            thirdShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371582528), Button = this.F3Button, Key = Key.F3 });
+            thirdShortcuts.Add(new ShortcutEntry { Text = StringTable.Get(-371479082), Button = this.EscapeButton, Key = Key.Escape });
+            this.InsertButton.IsEnabled = rights[0] == 'I';
+            this.ReturnButton.IsEnabled = rights[1] == 'I';
+            this.DeleteButton.IsEnabled = rights[2] == 'I';
+            this.F9Button.IsEnabled = rights[3] == 'I';
+            this.thirdContext = new CalculationContext(owner, connection, name, rights, StringTable.Get(-371477462), this.ThirdSource, true, thirdShortcuts)
+            {
+                dcw = this.F9Button
+            };
+            this.firstContext.dfd(new List<CalculationContext> { this.secondContext });
+            this.secondContext.dfd(this.firstContext);
+            this.secondContext.dfd(new List<CalculationContext> { this.thirdContext });
+            this.thirdContext.dfd(this.secondContext);
+        }
+
+        public bool HasPrimaryGroup()
+        {
+            return this.firstContext != null;
+        }
+
+        private void OnMenuItemOneClick(object sender, RoutedEventArgs e)
+        {
+            this.firstContext.ddz = this.firstContext.dfd(StringTable.Get(-371555574));
+            new GroupEditorWindow(this.firstContext)
+            {
+                Owner = this.firstContext.dcz
+            }.Show();
+        }
+
+        private void OnMenuItemTwoClick(object sender, RoutedEventArgs e)
+        {
+            new ReportWindow7(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        private void OnMenuItemThreeClick(object sender, RoutedEventArgs e)
+        {
+            new ReportWindow(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        private void OnMenuItemFourClick(object sender, RoutedEventArgs e)
+        {
+            new ReportWindow9(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        private void OnMenuItemFiveClick(object sender, RoutedEventArgs e)
+        {
+            new ReportWindow10(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        private void OnMenuItemSixClick(object sender, RoutedEventArgs e)
+        {
+            new QueryDialog(this.ownerWindow, (string)Formatter.nwo(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371465168));
+        }
+
+        private void OnMenuItemSevenClick(object sender, RoutedEventArgs e)
+        {
+            new ReportWindow20(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        private void OnMenuItemEightClick(object sender, RoutedEventArgs e)
+        {
+            new ReportWindow21(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        private void OnMenuItemNineClick(object sender, RoutedEventArgs e)
+        {
+            new ReportWindow2(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        private void OnMenuItemTenClick(object sender, RoutedEventArgs e)
+        {
+            new DeleteWindow(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        private void OnMenuItemElevenClick(object sender, RoutedEventArgs e)
+        {
+            new ReportWindow15(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        private void OnMenuItemTwelveClick(object sender, RoutedEventArgs e)
+        {
+            new ExportWindow2(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent()
+        {
+            if (contentLoaded)
+            {
+                return;
+            }
+            contentLoaded = true;
+            Uri resourceLocator = new Uri(StringTable.Get(-371515295), UriKind.Relative);
+            Application.LoadComponent(this, resourceLocator);
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+        internal Delegate CreateEventDelegate(Type delegateType, string handler)
+        {
+            return Delegate.CreateDelegate(delegateType, this, handler);
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0"), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        void IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 1:
+                    this.FirstSource = (RecordNavigator)target;
+                    return;
+                case 2:
+                    this.SecondSource = (RecordNavigator)target;
+                    return;
+                case 3:
+                    this.ThirdSource = (RecordNavigator)target;
+                    return;
+                case 4:
+                    this.InsertButton = (Button)target;
+                    return;
+                case 5:
+                    this.ReturnButton = (Button)target;
+                    return;
+                case 6:
+                    this.DeleteButton = (Button)target;
+                    return;
+                case 7:
+                    this.F9Button = (Button)target;
+                    return;
+                case 8:
+                    this.ContextMenu = (System.Windows.Controls.ContextMenu)target;
+                    return;
+                case 9:
+                    this.menuItemOne = (MenuItem)target;
+                    this.menuItemOne.Click += new RoutedEventHandler(OnMenuItemOneClick);
+                    return;
+                case 10:
+                    this.menuItemTwo = (MenuItem)target;
+                    this.menuItemTwo.Click += new RoutedEventHandler(OnMenuItemTwoClick);
+                    return;
+                case 11:
+                    this.menuItemThree = (MenuItem)target;
+                    this.menuItemThree.Click += new RoutedEventHandler(OnMenuItemThreeClick);
+                    return;
+                case 12:
+                    this.menuItemFour = (MenuItem)target;
+                    this.menuItemFour.Click += new RoutedEventHandler(OnMenuItemFourClick);
+                    return;
+                case 13:
+                    this.menuItemFive = (MenuItem)target;
+                    this.menuItemFive.Click += new RoutedEventHandler(OnMenuItemFiveClick);
+                    return;
+                case 14:
+                    this.menuItemSix = (MenuItem)target;
+                    this.menuItemSix.Click += new RoutedEventHandler(OnMenuItemSixClick);
+                    return;
+                case 15:
+                    this.menuItemSeven = (MenuItem)target;
+                    this.menuItemSeven.Click += new RoutedEventHandler(OnMenuItemSevenClick);
+                    return;
+                case 16:
+                    this.menuItemEight = (MenuItem)target;
+                    this.menuItemEight.Click += new RoutedEventHandler(OnMenuItemEightClick);
+                    return;
+                case 17:
+                    this.menuItemNine = (MenuItem)target;
+                    this.menuItemNine.Click += new RoutedEventHandler(OnMenuItemNineClick);
+                    return;
+                case 18:
+                    this.menuItemTen = (MenuItem)target;
+                    this.menuItemTen.Click += new RoutedEventHandler(OnMenuItemTenClick);
+                    return;
+                case 19:
+                    this.menuItemEleven = (MenuItem)target;
+                    this.menuItemEleven.Click += new RoutedEventHandler(OnMenuItemElevenClick);
+                    return;
+                case 20:
+                    this.menuItemTwelve = (MenuItem)target;
+                    this.menuItemTwelve.Click += new RoutedEventHandler(OnMenuItemTwelveClick);
+                    return;
+                case 21:
+                    this.F3Button = (Button)target;
+                    return;
+                case 22:
+                    this.EscapeButton = (Button)target;
+                    return;
+                default:
+                    this.contentLoaded = true;
+                    return;
+            }
+        }
+    }
+}

@@ -1,0 +1,215 @@
+namespace Reports
+{
+    using System.Collections.Generic;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Input;
+
+    public sealed partial class CodeEditWindow : BaseWindow
+    {
+        #region Változók
+
+        // Routine to edit the tables
+        private FormController mi_Tu;
+        private readonly CalculationContext mi_Uw;
+
+        // Internal variables
+        private readonly CodeValidator mi_UwCe = new CodeValidator();
+        private readonly Shared.MyConnect mi_Ms = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Localizer mi_Ult = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private TextBox mi_Ft, mi_Ltq;
+        #endregion
+
+        #region Konstruktorok
+
+        public CodeEditWindow(CalculationContext b)
+        {
+            if (b != null)
+            {
+                mi_Uw = b;
+                Owner = b.dcz;
+            }
+
+            InitializeComponent();
+            PrepareForm();
+            Show();
+        }
+
+        public CodeEditWindow(Window b, TextBox loAsztl, TextBox loAsztl2)
+        {
+            Owner = b;
+            mi_Ft = loAsztl;
+            mi_Ltq = loAsztl2;
+            InitializeComponent();
+            PrepareForm();
+            Show();
+        }
+        #endregion
+
+        #region Űrlap-felhasználói metódusok
+
+        // A változók előkészítése az űrlap használatához
+        private void PrepareForm()
+        {
+            string[] loEft = { mi_Ult.dme(StringTable.Get(-371466609)), mi_Ult.dme(StringTable.Get(-371466640)), mi_Ult.dme(StringTable.Get(-371466651)) };
+            Title = mi_Uw != null ? mi_Uw.dfg() + StringTable.Get(-371551719) + loEft[(int)mi_Uw.dbw] : mi_Ult.dme(StringTable.Get(-371522085)) + StringTable.Get(-371551719) + loEft[0];
+            mi_Tu = new FormController()
+            {
+                ctx = StringTable.Get(-371479974),
+                cug = this,
+                cuk = LoadRecord,
+                cup = mi_Uw != null ? mi_Uw.dbw : EditMode.New,
+                cuj = SaveRecord,
+                cul = CommandBar,
+                cum = SaveButton
+            };
+
+            mi_Tu.cun.Add(mi_Tu.cur(
+                StringTable.Get(-371532978),
+                mi_Uw != null ? (mi_Uw.dbw == EditMode.New ? string.Empty : mi_Uw.dfd(StringTable.Get(-371532978))) : string.Empty,
+                new ValidationHandler(ValidateCode),
+                CodeLabel,
+                CodeBox,
+                new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(SearchCode) } },
+                null
+            ));
+
+            mi_Tu.cun.Add(mi_Tu.cur(
+                StringTable.Get(-371534682),
+                mi_Uw != null ? (mi_Uw.dbw == EditMode.New ? string.Empty : mi_Uw.dfd(StringTable.Get(-371534682))) : string.Empty,
+                new ValidationHandler(mi_Tu.cvb),
+                NameLabel,
+                NameBox,
+                null,
+                null
+            ));
+            mi_Tu.cur();
+        }
+
+        // Kód keresése gombbal
+        private bool SearchCode()
+        {
+            InputDialog loDialog = new InputDialog(
+                StringTable.Get(-371532968),
+                new List<DialogField>() { new DialogField() { Caption = StringTable.Get(-371532978), InputBox = CodeBox } },
+                DialogKind.Search
+            )
+            {
+                Owner = this
+            };
+            loDialog.ShowDialog();
+            return true;
+        }
+
+        // Kód ellenőrzése
+        private bool ValidateCode()
+        {
+            QueryParameter loPar = new QueryParameter();
+            loPar.asl(StringTable.Get(-371532978));
+            loPar.asm(string.Empty);
+            List<QueryParameter> loKord = new List<QueryParameter>();
+            loKord.Add(loPar);
+
+            return mi_UwCe.ccw(mi_Tu, StringTable.Get(-371532978), mi_Tu.cus(StringTable.Get(-371532978)), 3, 0, mi_Tu.ctx, loKord);
+        }
+
+        // Űrlap initializálása a rekord alapján
+        private bool LoadRecord()
+        {
+            if (mi_Tu.cup == EditMode.Modify || mi_Tu.cup == EditMode.Delete)
+            {
+                CodeBox.IsEnabled = false;
+                if (mi_Tu.cup == EditMode.Delete)
+                {
+                    NameBox.IsEnabled = false;
+                }
+            }
+            return true;
+        }
+
+        // Az adatok mentése
+        private bool SaveRecord()
+        {
+            Shared.MyQuery loTjVaue;
+            DbTransaction loNkSfh;
+            int loFlse;
+            string loFzmsz;
+            bool loClose = false;
+            loFzmsz = StringTable.Get(-371522098);
+            QueryParameter loPar = new QueryParameter();
+            loPar.asl(StringTable.Get(-371532978));
+            loPar.asm(CodeBox.Text);
+            List<QueryParameter> loKord = new List<QueryParameter>();
+            loKord.Add(loPar);
+
+            loTjVaue = mi_Ms.AddQuery(StringTable.Get(-371522118) + loFzmsz, loKord, true);
+
+            // Leolvasó inicializálása
+            loTjVaue.ClearFieldsInfo();
+
+            // Tranzakció megindítása
+            loNkSfh = mi_Ms.BeginTransaction();
+
+            if (mi_Tu.cup == EditMode.New)
+            {
+                loTjVaue.FieldPut(StringTable.Get(-371532978), CodeBox.Text);
+            }
+            loTjVaue.FieldPut(StringTable.Get(-371534682), NameBox.Text);
+
+            // Új rekord felvitele
+            if (mi_Tu.cup == EditMode.New)
+            {
+                loFlse = loTjVaue.Insert(mi_Tu.ctx, loNkSfh);
+            }
+            // Rekord módosítása
+            else if (mi_Tu.cup == EditMode.Modify)
+            {
+                loFlse = loTjVaue.Update(mi_Tu.ctx, loFzmsz, loKord, loNkSfh);
+            }
+            // Rekord törlése
+            else
+            {
+                loFlse = loTjVaue.Delete(mi_Tu.ctx, loFzmsz, loKord, loNkSfh);
+            }
+
+            if (loFlse >= 0)
+            {
+                if (mi_Uw != null)
+                {
+                    mi_Uw.ddr = mi_Ms.Commit(loNkSfh);
+                    if (mi_Uw.ddr)
+                    {
+                        mi_Uw.ofr();
+                    }
+                }
+                else
+                {
+                    mi_Ms.Commit(loNkSfh);
+                    if (mi_Ft != null)
+                    {
+                        mi_Ft.Text = CodeBox.Text;
+                    }
+
+                    if (mi_Ltq != null)
+                    {
+                        mi_Ltq.Text = NameBox.Text;
+                    }
+
+                    loClose = true;
+                }
+            }
+            else
+            {
+                mi_Ms.Rollback(loNkSfh);
+            }
+
+            loTjVaue.FreeQuery();
+            if (loClose)
+            {
+                Close();
+            }
+            return loFlse >= 0;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Reports
+{
+    public partial class RecordEditWindow : BaseWindow
+    {
+        private FormController controller;
+        private readonly CalculationContext context;
+        private TextBox targetFirstBox;
+        private TextBox targetSecondBox;
+        private readonly CodeValidator validator = new CodeValidator();
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+
+        public RecordEditWindow(CalculationContext context)
+        {
+            if (context != null)
+            {
+                this.context = context;
+                Owner = context.dcz;
+            }
+
+            InitializeComponent();
+            SetupForm();
+            Show();
+        }
+
+        public RecordEditWindow(Window owner, TextBox firstTarget, TextBox secondTarget)
+        {
+            Owner = owner;
+            targetFirstBox = firstTarget;
+            targetSecondBox = secondTarget;
+
+            InitializeComponent();
+            SetupForm();
+            Show();
+        }
+
+        private void SetupForm()
+        {
+            string[] modeTitles = new string[]
+            {
+                localizer.dme(StringTable.Get(-371466609)),
+                localizer.dme(StringTable.Get(-371466640)),
+                localizer.dme(StringTable.Get(-371466651))
+            };
+
+            Title = context != null
+                ? context.dfg() + StringTable.Get(-371551719) + modeTitles[(int)context.dbw]
+                : localizer.dme(StringTable.Get(-371522200)) + StringTable.Get(-371551719) + modeTitles[0];
+
+            controller = new FormController
+            {
+                ctx = StringTable.Get(-371478104),
+                cug = this,
+                cuk = new InitializeCallback(PrepareFields),
+                cup = context != null ? context.dbw : EditMode.Insert,
+                cuj = new SaveCallback(SaveRecord),
+                cul = toolbar,
+                cum = confirmButton
+            };
+
+            string firstValue = string.Empty;
+            if (context != null && context.dbw != EditMode.Insert)
+            {
+                firstValue = context.dfd(StringTable.Get(-371562403));
+            }
+
+            string secondValue = string.Empty;
+            if (context != null && context.dbw != EditMode.Insert)
+            {
+                secondValue = context.dfd(StringTable.Get(-371562417));
+            }
+
+            List<KeyBinding> firstKeys = new List<KeyBinding>
+            {
+                new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(ShowLookup) }
+            };
+
+            controller.cun.Add(controller.cur(StringTable.Get(-371562403), firstValue, new ValidationHandler(ValidateCode), firstLabel, firstValueBox, firstKeys, (TextBox)null));
+            controller.cun.Add(controller.cur(StringTable.Get(-371562417), secondValue, new ValidationHandler(controller.cvb), secondLabel, secondValueBox, (List<KeyBinding>)null, (TextBox)null));
+            controller.cur();
+        }
+
+        private bool ShowLookup()
+        {
+            List<DialogField> fields = new List<DialogField>
+            {
+                new DialogField { Caption = StringTable.Get(-371562403), InputBox = firstValueBox }
+            };
+
+            InputDialog dialog = new InputDialog(StringTable.Get(-371467984), fields, DialogKind.Lookup);
+            dialog.Owner = this;
+            dialog.ShowDialog();
+
+            return true;
+        }
+
+        private bool ValidateCode()
+        {
+            List<QueryParameter> parameters = new List<QueryParameter>();
+            QueryParameter parameter = new QueryParameter();
+            parameter.asl(StringTable.Get(-371562403));
+            parameter.asm(string.Empty);
+            parameters.Add(parameter);
+
+            return validator.ccw(controller, StringTable.Get(-371562403), controller.cus(StringTable.Get(-371562403)), 3, ValidationMode.Normal, controller.ctx, parameters);
+        }
+
+        private bool PrepareFields()
+        {
+            if (controller.cup == EditMode.Update || controller.cup == EditMode.Delete)
+            {
+                firstValueBox.IsEnabled = false;
+
+                if (controller.cup == EditMode.Delete)
+                {
+                    secondValueBox.IsEnabled = false;
+                }
+            }
+
+            return true;
+        }
+
+        private bool SaveRecord()
+        {
+            bool closeAfterSave = false;
+            string condition = StringTable.Get(-371522209);
+
+            List<QueryParameter> parameters = new List<QueryParameter>();
+            QueryParameter parameter = new QueryParameter();
+            parameter.asl(StringTable.Get(-371562403));
+            parameter.asm(firstValueBox.Text);
+            parameters.Add(parameter);
+
+            Shared.MyQuery query = connection.AddQuery(StringTable.Get(-371522229) + condition, parameters, true);
+            query.ClearFieldsInfo();
+
+            DbTransaction transaction = connection.BeginTransaction();
+
+            if (controller.cup == EditMode.Insert)
+            {
+                query.FieldPut(StringTable.Get(-371562403), firstValueBox.Text);
+            }
+            query.FieldPut(StringTable.Get(-371562417), secondValueBox.Text);
+
+            int result;
+            if (controller.cup == EditMode.Insert)
+            {
+                result = query.Insert(controller.ctx, transaction);
+            }
+            else if (controller.cup == EditMode.Update)
+            {
+                result = query.Update(controller.ctx, condition, parameters, transaction);
+            }
+            else
+            {
+                result = query.Delete(controller.ctx, condition, parameters, transaction);
+            }
+
+            if (result >= 0)
+            {
+                if (context != null)
+                {
+                    context.ddr = connection.Commit(transaction);
+                    if (context.ddr)
+                    {
+                        context.ofr();
+                    }
+                }
+                else
+                {
+                    connection.Commit(transaction);
+
+                    if (targetFirstBox != null)
+                    {
+                        targetFirstBox.Text = firstValueBox.Text;
+                    }
+                    if (targetSecondBox != null)
+                    {
+                        targetSecondBox.Text = secondValueBox.Text;
+                    }
+
+                    closeAfterSave = true;
+                }
+            }
+            else
+            {
+                connection.Rollback(transaction);
+            }
+
+            query.FreeQuery();
+
+            if (closeAfterSave)
+            {
+                Close();
+            }
+
+            return result >= 0;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+[SourceMarker]
+internal sealed class SourceMarkerAttribute : Attribute
+{
+}

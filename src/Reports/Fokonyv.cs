@@ -1,0 +1,568 @@
+namespace Reports {
+    public sealed class ReportWindow17 : BaseWindow, System.Windows.Markup.IComponentConnector {
+        
+        private readonly Formatter formatter = new Formatter();
+        
+        private readonly CodeValidator codeValidator = new CodeValidator();
+        
+        private readonly Shared.MyConnect connection = ((Shared.MyConnect)(Formatter.nwo(StringTable.Get(-371555370))));
+        
+        private string callerCode = string.Empty;
+        
+        private string callerTitle = string.Empty;
+        
+        private string callerNote = string.Empty;
+        
+        private int callerMode;
+        
+        private BindingHost binding;
+
+        private readonly Localizer localizer = new Localizer(((string)(Formatter.nwo(StringTable.Get(-371555386)))));
+        
+        private readonly QueryService queryService = new QueryService();
+        
+        private PageWriter writer;
+        
+        private TextStyle titleStyle;
+        
+        private TextStyle normalStyle;
+        
+        private TextStyle boldStyle;
+        
+        private TextStyle smallStyle;
+        
+        private string headerText;
+        
+        private string accountName;
+        
+        private System.DateTime printedAt;
+
+        private ReportLayout layout = CreateLayout();
+        
+        private readonly string initialCode = string.Empty;
+        
+        private string initialStartDate = string.Empty;
+        
+        private string initialEndDate = string.Empty;
+        
+        private string initialRangeStart = string.Empty;
+        
+        private string initialRangeEnd = string.Empty;
+        
+        internal System.Windows.Controls.TextBlock queryLabel;
+        
+        internal System.Windows.Controls.TextBox queryBox;
+        
+        internal System.Windows.Controls.Button queryButton;
+        
+        internal System.Windows.Controls.TextBox outputBox;
+        
+        internal System.Windows.Controls.TextBlock startLabel;
+        
+        internal System.Windows.Controls.TextBox startBox;
+        
+        internal System.Windows.Controls.Button startButton;
+        
+        internal System.Windows.Controls.TextBox endBox;
+        
+        internal System.Windows.Controls.Button endButton;
+        
+        internal System.Windows.Controls.TextBlock amountLabel;
+        
+        internal System.Windows.Controls.TextBox minBox;
+        
+        internal System.Windows.Controls.Button minButton;
+        
+        internal System.Windows.Controls.TextBox maxBox;
+        
+        internal System.Windows.Controls.Button maxButton;
+        
+        internal System.Windows.Controls.CheckBox includeZeros;
+        
+        internal System.Windows.Controls.CheckBox useNetTotals;
+        
+        internal System.Windows.Controls.TextBlock statusLabel;
+        
+        internal SelectionPanel formatSelector;
+        
+        internal StatusPanel statusPanel;
+        
+        internal System.Windows.Controls.Button runButton;
+        
+        private bool contentLoaded;
+        
+        public ReportWindow17(string code, string title, string note, string extra, int mode) {
+            this.InitializeComponent();
+            this.Owner = System.Windows.Application.Current.MainWindow;
+            this.callerCode = code;
+            this.callerTitle = title;
+            this.callerMode = mode;
+            this.SetupFields();
+            this.Show();
+        }
+        
+        public ReportWindow17(System.Windows.Window owner, string code, string startDate, string endDate, string rangeStart, string rangeEnd) {
+            this.initialCode = code;
+            this.initialStartDate = startDate;
+            this.initialEndDate = endDate;
+            this.initialRangeStart = rangeStart;
+            this.initialRangeEnd = rangeEnd;
+            this.Owner = owner;
+            this.InitializeComponent();
+            this.SetupFields();
+            this.Show();
+        }
+        
+        private static ReportLayout CreateLayout() {
+            ReportLayout created = new ReportLayout() {Row = 999};
+            created.cnr(4);
+            created.cnp(200);
+            created.cnq(270);
+            created.cns(0);
+            return created;
+        }
+        
+        public static string OpenFromArgs(CalculationContext context) {
+            ReportWindow17 window = new ReportWindow17(context.dda, context.ddz, context.dea, context.deb, context.dec, context.ded);
+            return string.Empty;
+        }
+        
+        private void SetupFields() {
+            if ((this.initialStartDate == string.Empty)) {
+                this.initialStartDate = StringTable.Get(-371541257);
+            }
+            if ((this.initialEndDate == string.Empty)) {
+                this.initialEndDate = StringTable.Get(-371541255);
+            }
+            if ((this.initialRangeStart == string.Empty)) {
+                this.initialRangeStart = StringTable.Get(-371548398);
+            }
+            if ((this.initialRangeEnd == string.Empty)) {
+                this.initialRangeEnd = StringTable.Get(-371548464);
+            }
+            this.headerText = this.queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
+            this.binding = new BindingHost(this) {
+                    ctx = string.Empty,
+                    cug = this,
+                    cuk = new InitializeCallback(this.RefreshDescription),
+                    cup = EditMode.Report,
+                    cuj = new SaveCallback(this.RunReport),
+                    cul = this.statusPanel,
+                    cum = this.runButton};
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371555396), this.initialCode, this.localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.binding.LookupAndFill), this.queryLabel, this.queryBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+                            new KeyBinding() {
+                                cmr = System.Windows.Input.Key.F1,
+                                cmu = this.queryButton,
+                                cms = new CommandHandler(this.binding.ShowDetailsDialog)}}), this.outputBox));
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541269), this.initialStartDate, this.localizer.dme(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.startBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+                            new KeyBinding() {
+                                cmr = System.Windows.Input.Key.F1,
+                                cmu = this.startButton,
+                                cms = new CommandHandler(this.SelectStartDate)}}), null));
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541338), this.initialEndDate, this.localizer.dme(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.endBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+                            new KeyBinding() {
+                                cmr = System.Windows.Input.Key.F1,
+                                cmu = this.endButton,
+                                cms = new CommandHandler(this.SelectEndDate)}}), null));
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541353), this.initialRangeStart, this.localizer.dme(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.minBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+                            new KeyBinding() {
+                                cmr = System.Windows.Input.Key.F1,
+                                cmu = this.minButton,
+                                cms = new CommandHandler(this.SelectRangeStart)}}), null));
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541388), this.initialRangeEnd, this.localizer.dme(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.maxBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+                            new KeyBinding() {
+                                cmr = System.Windows.Input.Key.F1,
+                                cmu = this.maxButton,
+                                cms = new CommandHandler(this.SelectRangeEnd)}}), null));
+            this.binding.cur();
+        }
+        
+        private bool SelectStartDate() {
+            string prompt = string.Format(StringTable.Get(-371541403), this.queryBox.Text);
+            InputDialog dialog = new InputDialog(StringTable.Get(-371541411), new System.Collections.Generic.List<DialogField>(new DialogField[] {
+                            new DialogField() {
+                                Caption = StringTable.Get(-371541306),
+                                InputBox = this.startBox}}), prompt, DialogKind.Selection);
+            dialog.Owner = this;
+            dialog.ShowDialog();
+            return true;
+        }
+        
+        private bool SelectEndDate() {
+            string prompt = string.Format(StringTable.Get(-371541403), this.queryBox.Text);
+            InputDialog dialog = new InputDialog(StringTable.Get(-371541411), new System.Collections.Generic.List<DialogField>(new DialogField[] {
+                            new DialogField() {
+                                Caption = StringTable.Get(-371541306),
+                                InputBox = this.endBox}}), prompt, DialogKind.Selection);
+            dialog.Owner = this;
+            dialog.ShowDialog();
+            return true;
+        }
+        
+        private bool SelectRangeStart() {
+            string prompt = string.Format(StringTable.Get(-371541437), this.queryBox.Text);
+            InputDialog dialog = new InputDialog(StringTable.Get(-371541445), new System.Collections.Generic.List<DialogField>(new DialogField[] {
+                            new DialogField() {
+                                Caption = StringTable.Get(-371548411),
+                                InputBox = this.minBox}}), prompt, DialogKind.Selection);
+            dialog.Owner = this;
+            dialog.ShowDialog();
+            return true;
+        }
+        
+        private bool SelectRangeEnd() {
+            string prompt = string.Format(StringTable.Get(-371541437), this.queryBox.Text);
+            InputDialog dialog = new InputDialog(StringTable.Get(-371541445), new System.Collections.Generic.List<DialogField>(new DialogField[] {
+                            new DialogField() {
+                                Caption = StringTable.Get(-371548411),
+                                InputBox = this.maxBox}}), prompt, DialogKind.Selection);
+            dialog.Owner = this;
+            dialog.ShowDialog();
+            return true;
+        }
+        
+        private bool RefreshDescription() {
+            this.outputBox.Text = this.queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), this.queryBox.Text, StringTable.Get(-371555588), null);
+            return true;
+        }
+        
+        private bool RunReport() {
+            try {
+                string code = this.queryBox.Text;
+                string startDate = this.startBox.Text;
+                string endDate = this.endBox.Text;
+                string rangeStart = this.minBox.Text;
+                string rangeEnd = this.maxBox.Text;
+                bool withZeros = (this.includeZeros.IsChecked == true);
+                bool netTotals = (this.useNetTotals.IsChecked == true);
+                this.accountName = this.outputBox.Text;
+                string outputPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371529746), this.formatter.blo(this.accountName)));
+                this.printedAt = System.DateTime.Now;
+                string sql = StringTable.Get(-371529784);
+                string[] filters = new string[] {
+                        StringTable.Get(-371529981),
+                        string.Empty};
+                string fontName = this.queryService.SaveRecordFields(StringTable.Get(-371529991), null, null, null);
+                this.layout.Row = 999;
+                this.layout.cns(0);
+                System.Collections.Generic.List<QueryParameter> parameters = new System.Collections.Generic.List<QueryParameter>();
+                QueryParameter parameter = new QueryParameter();
+                parameter.asl(StringTable.Get(-371542214));
+                parameter.asm(code);
+                parameters.Add(parameter);
+                parameter = new QueryParameter();
+                parameter.asl(StringTable.Get(-371541306));
+                parameter.asm(startDate);
+                parameters.Add(parameter);
+                parameter = new QueryParameter();
+                parameter.asl(StringTable.Get(-371541306));
+                parameter.asm(endDate);
+                parameters.Add(parameter);
+                parameter = new QueryParameter();
+                parameter.asl(StringTable.Get(-371541374));
+                parameter.asm(rangeStart);
+                parameters.Add(parameter);
+                parameter = new QueryParameter();
+                parameter.asl(StringTable.Get(-371541374));
+                parameter.asm(rangeEnd);
+                parameters.Add(parameter);
+                Shared.MyQuery query = this.connection.AddQuery(string.Format(sql, ((object)(filters[System.Convert.ToInt32(withZeros)]))), parameters, true);
+                if (query.Status) {
+                    System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
+                    this.writer = new PageWriter(this, this.localizer.dme(StringTable.Get(-371530008)), ReportKind.Portrait, FontUnit.Millimeter, this.WritePageHeader, PageSetting.A4, (((this.formatSelector.PrimaryCombo.SelectedValue as string) == StringTable.Get(-371548732)) ? ShowMode.Spreadsheet : ShowMode.Document), this.layout.cnp(), outputPath, (this.formatter.blo(this.accountName) + (StringTable.Get(-371548739) + (this.formatter.blo(this.localizer.dme(StringTable.Get(-371530008))) + (StringTable.Get(-371548739) + (startDate + (StringTable.Get(-371548739) + (endDate + (StringTable.Get(-371552548) + (this.formatSelector.PrimaryCombo.SelectedValue as string).ToLower())))))))));
+                    this.titleStyle = new TextStyle() {
+                            Name = fontName,
+                            ced = new System.Windows.Media.FontFamily(fontName)};
+                    this.titleStyle.ceg(true);
+                    this.titleStyle.cef(false);
+                    this.titleStyle.ceh(false);
+                    this.titleStyle.Size = this.writer.dab(14);
+                    this.titleStyle.cee = this.writer.dab(fontName, false, true, false);
+                    this.normalStyle = new TextStyle() {
+                            Name = fontName,
+                            ced = new System.Windows.Media.FontFamily(fontName)};
+                    this.normalStyle.ceg(false);
+                    this.normalStyle.cef(false);
+                    this.normalStyle.ceh(false);
+                    this.normalStyle.Size = this.writer.dab(8);
+                    this.normalStyle.cee = this.writer.dab(fontName, false, false, false);
+                    this.boldStyle = new TextStyle() {
+                            Name = fontName,
+                            ced = new System.Windows.Media.FontFamily(fontName)};
+                    this.boldStyle.ceg(true);
+                    this.boldStyle.cef(false);
+                    this.boldStyle.ceh(false);
+                    this.boldStyle.Size = this.writer.dab(8);
+                    this.boldStyle.cee = this.writer.dab(fontName, false, true, false);
+                    this.smallStyle = new TextStyle() {
+                            Name = fontName,
+                            ced = new System.Windows.Media.FontFamily(fontName)};
+                    this.smallStyle.ceg(false);
+                    this.smallStyle.cef(false);
+                    this.smallStyle.ceh(false);
+                    this.smallStyle.Size = this.writer.dab(7);
+                    this.smallStyle.cee = this.writer.dab(fontName, false, false, false);
+                    this.layout.Row = 999;
+                    this.layout.cns(0);
+                    this.layout.cnp(this.localizer.dme(StringTable.Get(-371530008)));
+                    this.layout.cnq(this.headerText);
+                    this.layout.cnr(this.accountName);
+                    this.layout.cns(string.Empty);
+                    this.layout.cnt(this.formatter.bll(this.printedAt));
+                    this.layout.cne = this.titleStyle;
+                    this.layout.cnf = this.boldStyle;
+                    this.layout.cng = this.smallStyle;
+                    this.layout.cnp(new System.Collections.Generic.List<ColumnDefinition>());
+                    ColumnDefinition column = new ColumnDefinition() {Left = 1};
+                    column.aiy(18d);
+                    column.Desc = this.localizer.dme(StringTable.Get(-371530018));
+                    column.aiy(System.Windows.TextAlignment.Left);
+                    column.aix = this.normalStyle;
+                    this.layout.odb().Add(column);
+                    column = new ColumnDefinition() {Left = 19};
+                    column.aiy(35d);
+                    column.Desc = this.localizer.dme(StringTable.Get(-371530038));
+                    column.aiy(System.Windows.TextAlignment.Left);
+                    column.aix = this.normalStyle;
+                    this.layout.odb().Add(column);
+                    column = new ColumnDefinition() {Left = 35};
+                    column.aiy(90d);
+                    column.Desc = this.localizer.dme(StringTable.Get(-371530073));
+                    column.aiy(System.Windows.TextAlignment.Left);
+                    column.aix = this.normalStyle;
+                    this.layout.odb().Add(column);
+                    column = new ColumnDefinition() {Left = 90};
+                    column.aiy(115d);
+                    column.Desc = this.localizer.dme(StringTable.Get(-371530090));
+                    column.aiy(System.Windows.TextAlignment.Right);
+                    column.aix = this.normalStyle;
+                    this.layout.odb().Add(column);
+                    column = new ColumnDefinition() {Left = 116};
+                    column.aiy(155d);
+                    column.Desc = this.localizer.dme(StringTable.Get(-371530087));
+                    column.aiy(System.Windows.TextAlignment.Left);
+                    column.aix = this.normalStyle;
+                    this.layout.odb().Add(column);
+                    column = new ColumnDefinition() {Left = 156};
+                    column.aiy(179d);
+                    column.Desc = this.localizer.dme(StringTable.Get(-371530124));
+                    column.aiy(System.Windows.TextAlignment.Right);
+                    column.aix = this.normalStyle;
+                    this.layout.odb().Add(column);
+                    column = new ColumnDefinition() {Left = 179};
+                    column.aiy(199d);
+                    column.Desc = this.localizer.dme(StringTable.Get(-371530140));
+                    column.aiy(System.Windows.TextAlignment.Right);
+                    column.aix = this.normalStyle;
+                    this.layout.odb().Add(column);
+                    this.layout.cnt(0);
+                    this.layout.cnp(new System.Collections.Generic.List<SummaryRow>());
+                    SummaryRow criteria = new SummaryRow();
+                    criteria.Desc = (this.localizer.dme(StringTable.Get(-371541306)) + (StringTable.Get(-371548970) + (this.startBox.Text + (StringTable.Get(-371548739) + (this.endBox.Text + (StringTable.Get(-371551719) + (this.localizer.dme(StringTable.Get(-371541374)) + (StringTable.Get(-371548970) + (this.minBox.Text + (StringTable.Get(-371548739) + this.maxBox.Text))))))))));
+                    criteria.atg(System.Windows.TextAlignment.Center);
+                    criteria.Left = 1;
+                    criteria.atg(((double)((this.layout.cnp() - 1))));
+                    criteria.atf = this.smallStyle;
+                    int criteriaRow = this.layout.odg();
+                    this.layout.cnt((criteriaRow + 1));
+                    criteria.atg(criteriaRow);
+                    this.layout.odc().Add(criteria);
+                    while (query.Status) {
+                        this.layout.Row = 9999;
+                        string group = query.FieldGet(StringTable.Get(-371542214));
+                        double amountTotal = 0;
+                        double balanceTotal = 0;
+                        while ((query.Status && (group == query.FieldGet(StringTable.Get(-371542214))))) {
+                            this.layout.Row = (this.layout.Row + this.layout.cnr());
+                            if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
+                                this.writer.ofg();
+                            }
+                            string account = query.FieldGet(StringTable.Get(-371541374));
+                            string accountTitle = ((query.FieldGet(StringTable.Get(-371549400)).Length > 50) ? query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : query.FieldGet(StringTable.Get(-371549400)));
+                            CellBox cell = new CellBox() {Left = 1, Top = this.layout.Row};
+                            cell.dbs(18d);
+                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            this.writer.dab(cell, account, this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
+                            cell = new CellBox() {Left = 19, Top = this.layout.Row};
+                            cell.dbs(74d);
+                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            this.writer.dab(cell, accountTitle, this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
+                            this.layout.Row = (this.layout.Row + this.layout.cnr());
+                            while ((query.Status && ((group == query.FieldGet(StringTable.Get(-371542214))) && (account == query.FieldGet(StringTable.Get(-371541374)))))) {
+                                if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
+                                    this.writer.ofg();
+                                }
+                                double balance = (query.FieldGetDouble(StringTable.Get(-371530156)) - query.FieldGetDouble((netTotals ? StringTable.Get(-371543084) : StringTable.Get(-371543070))));
+                                amountTotal = (amountTotal + query.FieldGetDouble(StringTable.Get(-371530156)));
+                                balanceTotal = (balanceTotal + balance);
+                                cell = new CellBox() {Left = 1, Top = this.layout.Row};
+                                cell.dbs(18d);
+                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                this.writer.dab(cell, this.formatter.bll(query.FieldGetDate(StringTable.Get(-371543337))), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                                cell = new CellBox() {Left = 19, Top = this.layout.Row};
+                                cell.dbs(35d);
+                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                this.writer.dab(cell, query.FieldGet(StringTable.Get(-371541306)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                                cell = new CellBox() {Left = 35, Top = this.layout.Row};
+                                cell.dbs(90d);
+                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                this.writer.dab(cell, query.FieldGet(StringTable.Get(-371543885)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                                cell = new CellBox() {Left = 90, Top = this.layout.Row};
+                                cell.dbs(115d);
+                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                this.writer.dab(cell, query.FieldGetDouble(StringTable.Get(-371530156)).ToString(StringTable.Get(-371550286)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
+                                cell = new CellBox() {Left = 116, Top = this.layout.Row};
+                                cell.dbs(155d);
+                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                this.writer.dab(cell, query.FieldGet(StringTable.Get(-371543249)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                                cell = new CellBox() {Left = 156, Top = this.layout.Row};
+                                cell.dbs(179d);
+                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                this.writer.dab(cell, balance.ToString(StringTable.Get(-371550286)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
+                                this.writer.dac(180d, ((double)((this.layout.Row + (this.layout.cnr() - 1)))), ((double)(this.layout.cnp())), ((double)((this.layout.Row + (this.layout.cnr() - 1)))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
+                                this.layout.Row = (this.layout.Row + this.layout.cnr());
+                                query.Skip();
+                            }
+                            this.layout.Row = (this.layout.Row + this.layout.cnr());
+                            if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
+                                this.writer.ofg();
+                            }
+                            cell = new CellBox() {Left = 1, Top = this.layout.Row};
+                            cell.dbs(90d);
+                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            this.writer.dab(cell, (account + (StringTable.Get(-371548964) + (accountTitle + (StringTable.Get(-371548964) + this.localizer.dme(StringTable.Get(-371535972)))))), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
+                            cell = new CellBox() {Left = 90, Top = this.layout.Row};
+                            cell.dbs(115d);
+                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            this.writer.dab(cell, amountTotal.ToString(StringTable.Get(-371550286)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Right);
+                            cell = new CellBox() {Left = 156, Top = this.layout.Row};
+                            cell.dbs(179d);
+                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            this.writer.dab(cell, balanceTotal.ToString(StringTable.Get(-371550286)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Right);
+                            this.layout.Row = (this.layout.Row + (this.layout.cnr() * 2));
+                        }
+                        this.layout.Row = (this.layout.Row + (this.layout.cnr() * 2));
+                        if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
+                            this.writer.ofg();
+                        }
+                        this.writer.dac(0d, ((double)((this.layout.Row + this.layout.cnr()))), 30d, ((double)((this.layout.Row + this.layout.cnr()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
+                        this.writer.dac(170d, ((double)((this.layout.Row + this.layout.cnr()))), ((double)(this.layout.cnp())), ((double)((this.layout.Row + this.layout.cnr()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
+                        this.layout.Row = (this.layout.Row + this.layout.cnr());
+                        CellBox footer = new CellBox() {Left = 1, Top = this.layout.Row};
+                        footer.dbs(30d);
+                        footer.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                        this.writer.dab(footer, this.localizer.dme(StringTable.Get(-371530170)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                        footer = new CellBox() {Left = 170, Top = this.layout.Row};
+                        footer.dbs(199d);
+                        footer.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                        this.writer.dab(footer, this.localizer.dme(StringTable.Get(-371530185)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
+                    }
+                    this.writer.ofl();
+                    this.writer.ofn();
+                    this.writer.dae();
+                    if ((this.writer.ofi() > 0)) {
+                        this.writer.dac(false);
+                    }
+                }
+                query.FreeQuery();
+            }
+            catch (System.Exception ex) {
+                DialogHelper.apf(this, this.localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+            }
+            return false;
+        }
+        
+        private void WritePageHeader() {
+            this.layout.cns((this.layout.cns() + 1));
+            this.layout.cnt((this.layout.cns().ToString() + (StringTable.Get(-371552548) + this.localizer.dme(StringTable.Get(-371548228)))));
+            this.writer.dab(this.layout);
+        }
+        
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent() {
+            if (this.contentLoaded) {
+                return;
+            }
+            this.contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri(StringTable.Get(-371530208), System.UriKind.Relative);
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+        }
+        
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        internal System.Delegate CreateEventHandler(System.Type delegateType, string handler) {
+            return System.Delegate.CreateDelegate(delegateType, this, handler);
+        }
+        
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
+            switch (connectionId)
+            {
+            case 1:
+            this.queryLabel = ((System.Windows.Controls.TextBlock)(target));
+            return;
+            case 2:
+            this.queryBox = ((System.Windows.Controls.TextBox)(target));
+            return;
+            case 3:
+            this.queryButton = ((System.Windows.Controls.Button)(target));
+            return;
+            case 4:
+            this.outputBox = ((System.Windows.Controls.TextBox)(target));
+            return;
+            case 5:
+            this.startLabel = ((System.Windows.Controls.TextBlock)(target));
+            return;
+            case 6:
+            this.startBox = ((System.Windows.Controls.TextBox)(target));
+            return;
+            case 7:
+            this.startButton = ((System.Windows.Controls.Button)(target));
+            return;
+            case 8:
+            this.endBox = ((System.Windows.Controls.TextBox)(target));
+            return;
+            case 9:
+            this.endButton = ((System.Windows.Controls.Button)(target));
+            return;
+            case 10:
+            this.amountLabel = ((System.Windows.Controls.TextBlock)(target));
+            return;
+            case 11:
+            this.minBox = ((System.Windows.Controls.TextBox)(target));
+            return;
+            case 12:
+            this.minButton = ((System.Windows.Controls.Button)(target));
+            return;
+            case 13:
+            this.maxBox = ((System.Windows.Controls.TextBox)(target));
+            return;
+            case 14:
+            this.maxButton = ((System.Windows.Controls.Button)(target));
+            return;
+            case 15:
+            this.includeZeros = ((System.Windows.Controls.CheckBox)(target));
+            return;
+            case 16:
+            this.useNetTotals = ((System.Windows.Controls.CheckBox)(target));
+            return;
+            case 17:
+            this.statusLabel = ((System.Windows.Controls.TextBlock)(target));
+            return;
+            case 18:
+            this.formatSelector = ((SelectionPanel)(target));
+            return;
+            case 19:
+            this.statusPanel = ((StatusPanel)(target));
+            return;
+            case 20:
+            this.runButton = ((System.Windows.Controls.Button)(target));
+            return;
+            }
+            this.contentLoaded = true;
+        }
+    }
+}

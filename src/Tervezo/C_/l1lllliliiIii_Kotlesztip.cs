@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+
+namespace Reports
+{
+    /// <summary> Miniig: Felhasználó kotlesztip </summary>
+    public sealed partial class RecordEditWindow10 : BaseWindow
+    {
+        FormController form; // mini lapdefiníció tároló
+        private readonly CalculationContext owningContext;
+        private TextBox ownerKeyBox;
+        private TextBox ownerNameBox;
+
+        // Saját
+        private readonly Formatter formatter = new Formatter(); // Közös művelet osztály
+        private readonly CodeValidator validator = new CodeValidator(); // Közös épités
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370)); // Adatbázis kapcsolat
+        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386))); // Segéd eljárások
+        private readonly QueryService queryService = new QueryService();
+        private List<ListItem> items = new List<ListItem>();
+
+        /// <summary> Inicializálás eseményvezérlőről </summary>
+        public RecordEditWindow10(CalculationContext caller)
+        {
+            
+            if (caller != null)
+            {
+                owningContext = caller;
+                this.Owner = caller.dcz;
+            }
+            this.InitializeComponent();
+            Init();
+            this.Show();
+        }
+
+        /// <summary> Minig: Inicialiizálás közvetlen hívásból </summary>
+        /// <param name="acOwner">Hívó ablak</param>
+        public RecordEditWindow10(Window acOwner, TextBox acAz, TextBox acNev)
+        {
+            this.Owner = acOwner;
+            ownerKeyBox = acAz;
+            ownerNameBox = acNev;
+            this.InitializeComponent();
+            Init();
+            this.Show();
+        }
+
+        /// <summary> Inicialiizálás </summary>
+        private void Init()
+        {
+            // Ablak elemek
+            string[] statusz = { localizer.dme(StringTable.Get(-371466609)), localizer.dme(StringTable.Get(-371466640)), localizer.dme(StringTable.Get(-371466651)) };
+            this.Title = owningContext != null ? owningContext.dfg() + StringTable.Get(-371551719) + statusz[(int)owningContext.dbw] : localizer.dme(StringTable.Get(-371462552)) + StringTable.Get(-371551719) + statusz[0];
+            form = new FormController
+            {
+                ctx = StringTable.Get(-371479895), // Tábla név
+                cug = this, // Ablak
+                cuk = new InitializeCallback(LoadData), // Adatok feltöltése
+                cup = (EditMode)(owningContext != null ? owningContext.dbw : 0), // Lap státuszának tükrözése
+                cuj = new SaveCallback(SaveData), // Commit részkomponens
+                cul = picker,
+                cum = saveButton // Tábla felvitele
+            };          
+
+            // Adatok
+            form.cun.Add(form.cur(StringTable.Get(-371565326), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371565326)) : string.Empty, new ValidationHandler(ValidateKey), keyLabel, keyBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(OpenLookup), cmu = helpButton } }));
+            form.cun.Add(form.cur(StringTable.Get(-371546972), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371546972)) : string.Empty, new ValidationHandler(form.cvb), valueLabel, valueBox));
+
+            // Beolvasás
+            form.cur();
+        }
+
+        /// <summary> Névválasztás hívása </summary>
+        private bool OpenLookup()
+        {
+            InputDialog Miniig = new InputDialog(StringTable.Get(-371470189), new List<DialogField> { new DialogField { Caption = StringTable.Get(-371565326), InputBox = keyBox } }, DialogKind.Select);
+            Miniig.Owner = this;
+            Miniig.ShowDialog();
+            return true;
+        }
+
+        /// <summary> Bevitt adatok átvitele </summary>
+        private bool ValidateKey()
+        {
+            QueryParameter keyParam = new QueryParameter();
+            keyParam.asl(StringTable.Get(-371565326));
+            keyParam.asm(String.Empty);
+            List<QueryParameter> whParams = new List<QueryParameter> { keyParam };
+            return validator.ccw(form, StringTable.Get(-371565326), form.cus(StringTable.Get(-371565326)), 2, ValidationMode.Unique, form.ctx, whParams);
+        }
+
+        /// <summary> Adatok visszaolvasása </summary>
+        private bool LoadData()
+        {
+            // Kotlesztipek
+            items = queryService.BuildFiveItemList();
+            categoryCombo.ItemsSource = items;
+            if(form.cup == EditMode.Update || form.cup == EditMode.Delete) {
+                categoryCombo.SelectedIndex = formatter.bli(owningContext.dfd(StringTable.Get(-371462561)), items, DefaultPosition.First);
+                keyBox.IsEnabled = false;
+                helpButton.IsEnabled = false;
+                if(form.cup == EditMode.Delete)
+                {
+                    valueBox.IsEnabled = false;
+                    categoryCombo.IsEnabled = false;
+                }
+            } else
+            {
+                categoryCombo.SelectedIndex = formatter.bli(StringTable.Get(-371537097), items, DefaultPosition.First);
+            }
+            return true;
+        }
+
+        /// <summary> Saját: Adatok tárolása adatbázisban </summary>
+        private bool SaveData()
+        {
+            // Alap
+            Shared.MyQuery query;
+            DbTransaction transaction;
+            int result;
+
+            // SQL tábla - Legyen elérhető a törléshez is
+            String tableKey = StringTable.Get(-371462591);
+            QueryParameter keyParam = new QueryParameter();
+            keyParam.asl(StringTable.Get(-371565326));
+            keyParam.asm(keyBox.Text);
+            List<QueryParameter> whParams = new List<QueryParameter> { keyParam };
+
+            // Tárolás megnyitása
+            query = connection.AddQuery(StringTable.Get(-371462595) + tableKey, whParams, true);
+            transaction = connection.BeginTransaction();
+            if(form.cup == EditMode.Insert) query.FieldPut(StringTable.Get(-371565326), keyBox.Text); 
+            query.FieldPut(StringTable.Get(-371546972), valueBox.Text); // Nev
+            query.FieldPut(StringTable.Get(-371462561), (string)categoryCombo.SelectedValue); // Csoport.ID
+            // Tárolás és elengedés
+            if(form.cup == EditMode.Insert) result = query.Insert(form.ctx, transaction);
+            else if (form.cup == EditMode.Update) result = query.Update(form.ctx, tableKey, whParams, transaction);
+            else if (queryService.VerifySingleFieldUnique(transaction, keyBox.Text)) result = query.Delete(form.ctx, tableKey, whParams, transaction);
+            else result = -1;
+
+            if (result >= 0)
+            {
+                if (owningContext != null)
+                {
+                    owningContext.ddr = connection.Commit(transaction);
+                    if (owningContext.ddr) owningContext.ofr();
+                }
+                else
+                {
+                    ownerKeyBox.Text = keyBox.Text; // Visszajelzés
+                    ownerNameBox.Text = valueBox.Text;
+                    connection.Commit(transaction);
+                }                
+            } else
+            {
+                connection.Rollback(transaction);
+            }
+            query.FreeQuery();
+            return result >= 0;
+        }
+    }
+}

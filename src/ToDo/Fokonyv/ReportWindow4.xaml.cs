@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Shared;
+
+namespace Reports
+{
+    /// <summary>
+    /// Interaction logic for ReportWindow4.xaml
+    /// </summary>
+    public sealed partial class ReportWindow4 : BaseWindow
+    {
+        #region Definitions
+
+        private readonly Formatter _Functions = new Formatter();
+        private readonly CodeValidator _Cryptography = new CodeValidator();
+        private readonly MyConnect _msSQL = (MyConnect)Formatter.nwo(@"msSQL");
+
+        private readonly string _News = string.Empty;
+        private readonly string _User = string.Empty;
+        private readonly string _Pass = string.Empty;
+        private readonly int _Version;
+
+        private BindingHost _Core;
+
+        private readonly Localizer _DesLoc = new Localizer((string)Formatter.nwo(@"GeneralTexts"));
+        private readonly QueryService _Function = new QueryService();
+
+        private PageWriter _Report;
+        private TextStyle _ReportGridFirstRowFont;
+        private TextStyle _ReportGridFirstRowFontL;
+        private TextStyle _ReportGridRowFont;
+        private TextStyle _ReportGridRowFontL;
+        private string _FileName;
+
+        private readonly string _Path = string.Empty;
+        private DateTime _SnapShot;
+        private readonly ReportLayout _Control = _CreateControl();
+
+        #endregion
+
+        #region ctor
+
+        public ReportWindow4(string p_Info, string p_Param, string p_Path, string p_Rest, int p_Vers)
+        {
+            _News = p_Info;
+            _User = p_Param;
+            _Version = p_Vers;
+            InitializeComponent();
+            Owner = Application.Current.MainWindow;
+            Bld();
+            Show();
+        }
+        public ReportWindow4(Window p_Owner, string p_Param)
+        {
+            Owner = p_Owner;
+            _Path = p_Param;
+            InitializeComponent();
+            Bld();
+            Show();
+        }
+
+        #endregion
+
+        #region Public methods.
+
+        public static string ShowFromRequest(CalculationContext p_Core)
+        {
+            var i_Resp = new ReportWindow4(p_Core.dda, p_Core.dfd(StringTable.Get(-371555396)));
+            return string.Empty;
+        }
+
+        #endregion
+
+        #region Private Methods.
+
+        private static ReportLayout _CreateControl()
+        {
+            var i_Control = new ReportLayout { Row = 999 };
+            i_Control.cnr(5);
+            i_Control.cnp(195);
+            i_Control.cnq(270);
+            i_Control.cns(0);
+            return i_Control;
+        }
+
+        private void Bld()
+        {
+            _Core = new BindingHost(this)
+            {
+                ctx = string.Empty,
+                cug = this,
+                cuk = new InitializeCallback(_RefreshResult),
+                cup = EditMode.Report,
+                cuj = new SaveCallback(LP_Execute_Delegate),
+                cul = ResultViewer,
+                cum = ExportButton
+            };
+
+            _Core.cun.Add(_Core.cur(StringTable.Get(-371555396), _Path, _DesLoc.dme(StringTable.Get(-371555396)), @"Ok_16", 3, 0, @"Btn_LoadTask", new ValidationHandler(_Core.RunReportProcedure), FirstLabel, FirstInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = FirstHelpButton, cms = new CommandHandler(_Core.ShowDetailsDialog) } }, FirstResult));
+            _Core.cun.Add(_Core.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), _DesLoc.dme(StringTable.Get(-371548411)), @"Ok_16", 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, SecondInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = SecondHelpButton, cms = new CommandHandler(_Core.CloseRecord) } }, null));
+            _Core.cun.Add(_Core.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), _DesLoc.dme(StringTable.Get(-371548411)), @"Ok_16", 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, ThirdInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = ThirdHelpButton, cms = new CommandHandler(_Core.ArchiveRecord) } }, null));
+            _Core.cur();
+        }
+        #region Simple Part.
+
+        private bool _RefreshResult()
+        {
+            FirstResult.Text = _Function.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574)
+                , FirstInput.Text, StringTable.Get(-371555588), null);
+            return true;
+        }
+
+        #endregion
+
+        private bool LP_Execute_Delegate()
+        {
+            try
+            {
+                _FileName = FirstResult.Text;
+                var i_FullName = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), string.Format(@"Report_{0}.pdf", _Functions.blo(_FileName)));
+                _SnapShot = DateTime.Now;
+                var i_SubTitle = _Function.SaveRecordFields(@"SnapShot", null, null, null);
+                var i_Columns = new List<QueryParameter>();
+                _Control.Row = 999;
+                _Control.cns(0);
+                var i_FirstParam = new QueryParameter();
+                i_FirstParam.asl(StringTable.Get(-371555396));
+                i_FirstParam.asm(_Core.odv(StringTable.Get(-371555396)));
+                i_Columns.Add(i_FirstParam);
+                var i_SecondParam = new QueryParameter();
+                i_SecondParam.asl(StringTable.Get(-371548411));
+                i_SecondParam.asm(_Core.odv(StringTable.Get(-371548378)));
+                i_Columns.Add(i_SecondParam);
+                var i_ThirdParam = new QueryParameter();
+                i_ThirdParam.asl(StringTable.Get(-371548411));
+                i_ThirdParam.asm(_Core.odv(StringTable.Get(-371548446)));
+                i_Columns.Add(i_ThirdParam);
+                var i_Query = _msSQL.AddQuery(@"Refresh_Now", i_Columns, true);
+                if (i_Query.Status)
+                {
+                    Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
+                    _Report = new PageWriter(this, _DesLoc.dme(StringTable.Get(-371584706)), ReportKind.A4, FontUnit.Vertical, _Report_AddGridHeader_Simple, PageSetting.Free
+                        , (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Yes : ShowMode.No, _Control.cnp(), i_FullName
+                        , _Functions.blo(_FileName) + StringTable.Get(-371584731) + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text
+                    + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + _Functions.blj(DateTime.Now) : string.Empty)
+                    + ((string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? StringTable.Get(-371584751) : StringTable.Get(-371536987)));
+                    var i_FirstRowFont = new TextStyle { Name = i_SubTitle, ced = new System.Windows.Media.FontFamily(i_SubTitle) };
+                    i_FirstRowFont.ceg(true);
+                    i_FirstRowFont.cef(false);
+                    i_FirstRowFont.ceh(false);
+                    i_FirstRowFont.Size = _Report.dab(14);
+                    i_FirstRowFont.cee = _Report.dab(i_SubTitle, false, true, false);
+                    _ReportGridFirstRowFont = i_FirstRowFont;
+                    var i_RowFont = new TextStyle { Name = i_SubTitle, ced = new System.Windows.Media.FontFamily(i_SubTitle) };
+                    i_RowFont.ceg(false);
+                    i_RowFont.cef(false);
+                    i_RowFont.ceh(false);
+                    i_RowFont.Size = _Report.dab(9);
+                    i_RowFont.cee = _Report.dab(i_SubTitle, false, false, false);
+                    _ReportGridRowFont = i_RowFont;
+                    var i_FirstRowFontL = new TextStyle { Name = i_SubTitle, ced = new System.Windows.Media.FontFamily(i_SubTitle) };
+                    i_FirstRowFontL.ceg(true);
+                    i_FirstRowFontL.cef(false);
+                    i_FirstRowFontL.ceh(false);
+                    i_FirstRowFontL.Size = _Report.dab(9);
+                    i_FirstRowFontL.cee = _Report.dab(i_SubTitle, false, true, false);
+                    _ReportGridFirstRowFontL = i_FirstRowFontL;
+                    var i_RowFontL = new TextStyle { Name = i_SubTitle, ced = new System.Windows.Media.FontFamily(i_SubTitle) };
+                    i_RowFontL.ceg(false);
+                    i_RowFontL.cef(false);
+                    i_RowFontL.ceh(false);
+                    i_RowFontL.Size = _Report.dab(7);
+                    i_RowFontL.cee = _Report.dab(i_SubTitle, false, false, false);
+                    _ReportGridRowFontL = i_RowFontL;
+                    _Control.Row = 999;
+                    _Control.cns(0);
+                    _Control.cnp(_DesLoc.dme(StringTable.Get(-371584706)));
+                    _Control.cnq(string.Empty);
+                    _Control.cnr(_FileName);
+                    _Control.cns(_Functions.bll(_SnapShot));
+                    _Control.cnt(string.Empty);
+                    _Control.cne = _ReportGridFirstRowFont;
+                    _Control.cnf = _ReportGridFirstRowFontL;
+                    _Control.cng = _ReportGridRowFontL;
+
+                    _Control.cnp(new List<ColumnDefinition>());
+                    var i_FirstColumns = _Control.odb();
+                    var i_FirstColumn = new ColumnDefinition { Left = 1 };
+                    i_FirstColumn.aiy(25);
+                    i_FirstColumn.Desc = _DesLoc.dme(StringTable.Get(-371548411));
+                    i_FirstColumn.aiy(TextAlignment.Left);
+                    i_FirstColumn.aix = _ReportGridRowFont;
+                    i_FirstColumns.Add(i_FirstColumn);
+                    var i_SecondColumns = _Control.odb();
+                    var i_SecondColumn = new ColumnDefinition { Left = 26 };
+                    i_SecondColumn.aiy(194);
+                    i_SecondColumn.Desc = _DesLoc.dme(StringTable.Get(-371549400));
+                    i_SecondColumn.aiy(TextAlignment.Left);
+                    i_SecondColumn.aix = _ReportGridRowFont;
+                    i_SecondColumns.Add(i_SecondColumn);
+
+                    _Control.cnt(0);
+                    _Control.cnp(new List<SummaryRow>());
+                    var i_Rows = _Control.odc();
+                    var i_Row = new SummaryRow();
+                    i_Row.Desc = _DesLoc.dme(StringTable.Get(-371584706)) + @" - " + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text;
+                    i_Row.atg(TextAlignment.Center);
+                    i_Row.Left = 1;
+                    i_Row.atg((double)(_Control.cnp() - 1));
+                    i_Row.atf = _ReportGridRowFontL;
+                    var i_Top = _Control.odg();
+                    _Control.cnt(i_Top + 1);
+                    i_Row.atg(i_Top);
+                    i_Rows.Add(i_Row);
+
+                    while (i_Query.Status)
+                    {
+                        if (_Control.Row > _Control.cnq() - _Control.cnr())
+                            _Report.ofg();
+                        var i_CodeCell = new CellBox { Left = 1, Top = _Control.Row };
+                        i_CodeCell.dbs(25);
+                        i_CodeCell.dbt((double)(_Control.Row + _Control.cnr()));
+                        _Report.dab(i_CodeCell, i_Query.FieldGet(StringTable.Get(-371548411)), i_Query.FieldGet(StringTable.Get(-371547357)) == @"F" ? _ReportGridFirstRowFontL : _ReportGridRowFont
+                        , System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
+
+                        var i_DescCell = new CellBox { Left = 26, Top = _Control.Row };
+                        i_DescCell.dbs(194);
+                        i_DescCell.dbt((double)(_Control.Row + _Control.cnr()));
+                        _Report.dab(i_DescCell, i_Query.FieldGet(StringTable.Get(-371549400)).Length > 100 ? i_Query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : i_Query.FieldGet(StringTable.Get(-371549400)), i_Query.FieldGet(StringTable.Get(-371547357)) == @"F" ? _ReportGridFirstRowFontL : _ReportGridRowFont
+                        , System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
+
+                        _Control.Row += _Control.cnr();
+                        i_Query.Skip();
+                    }
+                    _Report.ofl();
+                    _Report.ofn();
+                    _Report.dae();
+                    if (_Report.ofi() > 0)
+                        _Report.dac(false);
+                    else
+                        Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                }
+            }
+            catch (Exception i_AnyEx)
+            {
+                DialogHelper.apf(this, _DesLoc.dme(@"Error02a"), i_AnyEx.Message, MessageKind.Warning);
+            }
+            return false;
+        }
+
+        #endregion
+
+        #region Functions
+
+        private void _Report_AddGridHeader_Simple()
+        {
+            _Control.cns(_Control.cns() + 1);
+            _Control.cnt(_Control.cns().ToString() + @"/" + _DesLoc.dme(@"TxtPage"));
+            _Report.dab(_Control);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Editors {
+	public sealed partial class QueryEditWindow : BaseWindow {
+
+		private readonly CalculationContext context;
+		private readonly Shared.MyConnect connect = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+		private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private readonly QueryService queryService = new QueryService();
+		private readonly CodeValidator validator = new CodeValidator();
+
+		private string tableCode = string.Empty;
+		private string initialTableCode = string.Empty;
+		private Shared.MyQuery record;
+		private FormController controller;
+
+		private TextBox codeTarget;
+		private TextBox titleTarget;
+
+		public QueryEditWindow(CalculationContext source) {
+			if (source != null) {
+				context = source;
+				Owner = source.dcz;
+			}
+
+			InitializeComponent();
+			MakeForm();
+			this.Show();
+		}
+
+		public QueryEditWindow(Window owner, string code, TextBox codeBox, TextBox titleBox) {
+			Owner = owner;
+			initialTableCode = code;
+			codeTarget = codeBox;
+			titleTarget = titleBox;
+
+			InitializeComponent();
+			MakeForm();
+			this.Show();
+		}
+
+		private void MakeForm() {
+			if(context != null && context.dbw != EditMode.Add) {
+				tableCode = context.dfd(StringTable.Get(-371571837));
+				record = queryService.OpenByPairItems(tableCode, context.dfd(StringTable.Get(-371571851)));
+			} else if(context != null) {
+				tableCode = context.dfd(StringTable.Get(-371571837));
+			}
+
+			String[] s;
+			s = new[] {
+				localizer.dme(StringTable.Get(-371466609)),
+				localizer.dme(StringTable.Get(-371466640)),
+				localizer.dme(StringTable.Get(-371466651))
+			};
+
+			this.Title = context != null
+				? context.dfg() + StringTable.Get(-371551719) + s[(int)context.dbw]
+				: localizer.dme(StringTable.Get(-371459627)) + StringTable.Get(-371551719) + s[0];
+
+			controller = new FormController() {
+				ctx = StringTable.Get(-371561801),
+				cug = this,
+				cuk = this.PrepareControls,
+				cup = context != null ? context.dbw : EditMode.Add,
+				cuj = this.Save,
+				cul = statusPanel,
+				cum = secondaryButton
+			};
+
+			controller.cun.Add(controller.cur(StringTable.Get(-371571837), tableCode == string.Empty ? initialTableCode : tableCode, this.CheckTable, tableLabel, tableBox, 
+				new List<KeyBinding> { new KeyBinding() { cmr = Key.F1, cms = this.ShowLookup, cmu = helpButton } }, (TextBox)null));
+
+			controller.cun.Add(controller.cur(StringTable.Get(-371571851), context != null ? context.dbw == EditMode.Add 
+				? string.Empty : record.FieldGet(StringTable.Get(-371571851)) : string.Empty, 
+				this.CheckCode, codeLabel, codeBox, (List<KeyBinding>)null, (TextBox)null));
+
+			controller.cun.Add(controller.cur(StringTable.Get(-371459624), context != null ? context.dbw == EditMode.Add 
+				? string.Empty : record.FieldGet(StringTable.Get(-371459624)) : string.Empty, controller.cvb, titleLabel, titleBox, (List<KeyBinding>)null, (TextBox)null));
+
+			controller.cun.Add(controller.cur(StringTable.Get(-371459638), context != null ? context.dbw == EditMode.Add 
+				? string.Empty : record.FieldGet(StringTable.Get(-371459638)) : string.Empty, controller.cuz, valueLabel, valueBox, (List<KeyBinding>)null, (TextBox)null));
+
+			controller.cun.Add(controller.cur(StringTable.Get(-371459652), context != null ? context.dbw == EditMode.Add 
+				? string.Empty : record.FieldGet(StringTable.Get(-371459652)) : string.Empty, controller.cuz, extraLabel, extraBox, (List<KeyBinding>)null, (TextBox)null));
+			controller.cur();
+		}
+
+		private bool ShowLookup() {
+			InputDialog myEditor = new InputDialog(StringTable.Get(-371488706), new List<DialogField> {
+				new DialogField { Caption = StringTable.Get(-371555574), InputBox = tableBox },
+				new DialogField { Caption = StringTable.Get(-371555588), InputBox = messageBox },
+			}, DialogKind.Filter) { Owner = this };
+			myEditor.ShowDialog();
+			return true;
+		}
+
+		private bool CheckTable() {
+			var r = new List<QueryParameter>();
+			QueryParameter parameter = new QueryParameter();
+			parameter.asl(StringTable.Get(-371555574));
+			parameter.asm(string.Empty);
+			r.Add(parameter);
+
+			bool q = validator.ccw(controller, StringTable.Get(-371571837), controller.cus(StringTable.Get(-371571837)), 3, default(ValidationMode), StringTable.Get(-371555577), r, StringTable.Get(-371555588), out var s);
+			messageBox.Text = s;
+			return q;
+		}
+
+		private bool CheckCode() {
+			codeBox.Text = codeBox.Text.PadLeft(5, '0');
+			Shared.MyQuery z = queryService.OpenByPairItems(tableBox.Text, codeBox.Text);
+			bool b = !z.Status;
+
+			if (z.Status) {
+				statusPanel.gcd.Text = localizer.dme(StringTable.Get(-371459666)) + codeBox.Text;
+			} else {
+				statusPanel.gcd.Text = string.Empty;
+			}
+
+			z.FreeQuery();
+			return b;
+		}
+
+		private bool Save() {
+			string table;
+			int count;
+
+			table = StringTable.Get(-371459681);
+			QueryParameter tableParameter = new QueryParameter();
+			tableParameter.asl(StringTable.Get(-371571837));
+			tableParameter.asm(tableBox.Text);
+			QueryParameter codeParameter = new QueryParameter();
+			codeParameter.asl(StringTable.Get(-371571851));
+			codeParameter.asm(codeBox.Text);
+			var values = new List<QueryParameter>() { tableParameter, codeParameter };
+
+			Shared.MyQuery query;
+			query = connect.AddQuery(StringTable.Get(-371459719) + table, values, true);
+			query.ClearFieldsInfo();
+			DbTransaction transaction = connect.BeginTransaction();
+
+			if(controller.cup == EditMode.Add) {
+				query.FieldPut(StringTable.Get(-371571837), tableBox.Text);
+				query.FieldPut(StringTable.Get(-371571851), codeBox.Text);
+			}
+
+			query.FieldPut(StringTable.Get(-371459624), titleBox.Text);
+			query.FieldPut(StringTable.Get(-371459638), valueBox.Text, true);
+			query.FieldPut(StringTable.Get(-371459652), extraBox.Text, true);
+
+			if(controller.cup == EditMode.Add) {
+				count = query.Insert(controller.ctx, transaction);
+			} else if(controller.cup == EditMode.Edit) {
+				count = query.Update(controller.ctx, table, values, transaction);
+			} else if(queryService.VerifyTableFieldUnique(transaction, tableBox.Text, codeBox.Text)) {
+				count = query.Delete(controller.ctx, table, values, transaction);
+			} else {
+				count = -1;
+			}
+
+			bool result = false;
+			if(count >= 0) {
+				if (context != null) {
+					context.ddr = connect.Commit(transaction);
+
+					if(context.ddr) {
+						if(context.dfd(StringTable.Get(-371571837)) == tableCode) {
+							context.ofr();
+						}
+					}
+				} else {
+					connect.Commit(transaction);
+					if (codeTarget != null) {
+						codeTarget.Text = codeBox.Text;
+					}
+
+					if (titleTarget != null) {
+						titleTarget.Text = titleBox.Text;
+					}
+
+					result = true;
+				}
+
+			} else {
+				connect.Rollback(transaction);
+			}
+
+			query.FreeQuery();
+
+			if(result) {
+				Close();
+			}
+
+			return count >= 0;
+		}
+
+		private bool PrepareControls() {
+			if(controller.cup == EditMode.Edit || controller.cup == EditMode.Delete) {
+				tableBox.IsEnabled = false;
+				codeBox.IsEnabled = false;
+				helpButton.IsEnabled = false;
+				messageBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), tableBox.Text, StringTable.Get(-371555588), null);
+
+				if(controller.cup == EditMode.Delete) {
+					titleBox.IsEnabled = false;
+					valueBox.IsEnabled = false;
+					extraBox.IsEnabled = false;
+				}
+			}
+
+			return true;
+		}
+
+		private void Alabak_Closed(object sender, RoutedEventArgs e) {
+			if (record != null) {
+				record.FreeQuery();
+			}
+		}
+	}
+
+}

@@ -1,0 +1,357 @@
+using System.Collections.Generic;
+using System.Windows.Controls;
+using Shared;
+namespace Reports
+{
+
+    /// <summary>
+    /// A wpf kimutatas neveert es datumat vekezo panel logikaja.
+    /// </summary>
+    public sealed partial class ReportWindow20 : BaseWindow
+    {
+
+        private readonly Formatter formatter = new Formatter();
+        private string callerKey = string.Empty;
+        private string callerName = string.Empty;
+        private string callerText = string.Empty;
+        private int callerMode;
+        private BindingHost controller;
+        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly CodeValidator codeValidator = new CodeValidator();
+        private readonly QueryService queryService = new QueryService();
+        private PageWriter writer;
+        private TextStyle titleStyle;
+        private TextStyle normalStyle;
+        private TextStyle boldStyle;
+        private TextStyle smallStyle;
+        private string businessYear;
+        private string outputName;
+        private System.DateTime createdAt;
+        private ReportLayout layout = CreateLayout();
+        private readonly string initialValue = string.Empty;
+
+        public ReportWindow20(string b, string e, string g, string r, int @as)
+        {
+            this.InitializeComponent();
+            this.Owner = System.Windows.Application.Current.MainWindow;
+            this.callerKey = b;
+            this.callerName = e;
+            this.callerMode = @as;
+            this.BuildFields();
+            this.Show();
+        }
+
+        public ReportWindow20(System.Windows.Window b, string e)
+        {
+            this.initialValue = e;
+            this.Owner = b;
+            this.InitializeComponent();
+            this.BuildFields();
+            this.Show();
+        }
+
+        public static string Open(CalculationContext b)
+        {
+            new ReportWindow20(b.dda, b.ddz);
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// A kimutatas elrendezesenek alapertekei.
+        /// </summary>
+        private static ReportLayout CreateLayout()
+        {
+            ReportLayout result = new ReportLayout() { Row = 999 };
+            result.cnr(5);
+            result.cnp(285);
+            result.cnq(195);
+            result.cns(0);
+            return result;
+        }
+
+        /// <summary>
+        /// A kimutatas meghivasakor meghivodo fuggveny, ami a neveert es a datumot kerdezi be.
+        /// </summary>
+        private void BuildFields()
+        {
+            this.businessYear = queryService.SaveRecordFields(StringTable.Get(-371555379), null!, null!, null!);
+            System.DateTime yearStart = new System.DateTime(this.formatter.nxb(this.businessYear), 1, 1);
+            System.DateTime yearEnd = new System.DateTime(this.formatter.nxb(this.businessYear), 12, 31);
+            this.controller = new BindingHost(this)
+            {
+                ctx = string.Empty,
+                cug = this,
+                cuk = new InitializeCallback(this.FillOutputPath),
+                cup = EditMode.Month,
+                cuj = new SaveCallback(this.CreateReport),
+                cul = this.resultGrid,
+                cum = this.runButton
+            };
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371555396), this.initialValue, this.localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.controller.dld), this.periodLabel, this.periodFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.periodFromButton, cms = new CommandHandler(this.controller.dlc) } }, this.outputPathBox));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), this.localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.controller.cuv), this.accountLabel, this.accountFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.accountFromButton, cms = new CommandHandler(this.controller.dlm) } }, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), this.localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.controller.cuv), this.accountLabel, this.accountToBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.accountToButton, cms = new CommandHandler(this.controller.dln) } }, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371534751), string.Empty, this.localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(this.controller.cuz), this.customerLabel, this.customerFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.customerFromButton, cms = new CommandHandler(this.LookupCustomerFrom) } }, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371534755), StringTable.Get(-371540413), this.localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(this.controller.cuz), this.customerLabel, this.customerToBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.customerToButton, cms = new CommandHandler(this.LookupCustomerTo) } }, null));
+            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371555520), yearStart, this.localizer.dme(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(this.controller.cus), this.dateLabel, this.dateFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(this.controller.odt) } }, null));
+            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371555566), yearEnd, this.localizer.dme(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(this.controller.cus), this.dateLabel, this.dateToBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(this.controller.odt) } }, null));
+            this.controller.cur();
+        }
+
+        /// <summary>
+        /// A kimutatas kezdo szereplojenek kivalasztasa.
+        /// </summary>
+        /// <returns>
+        /// bool, ami visszateres utân tovabb hivuja a parancok teljesiteset.
+        /// </returns>
+        private bool LookupCustomerFrom()
+        {
+            InputDialog dialog = new InputDialog(StringTable.Get(-371541546), new List<DialogField> { new DialogField() { bek = StringTable.Get(-371541540), bel = this.customerFromBox } }, DialogKind.Modus);
+            dialog.Owner = this;
+            dialog.ShowDialog();
+            return true;
+        }
+
+        /// <summary>
+        /// A kimutatas zaro szereplojenek kivalasztasa.
+        /// </summary>
+        /// <returns>
+        /// bool, ami visszateres utân tovabb hivuja a parancok teljesiteset.
+        /// </returns>
+        private bool LookupCustomerTo()
+        {
+            InputDialog dialog = new InputDialog(StringTable.Get(-371541546), new List<DialogField> { new DialogField() { bek = StringTable.Get(-371541540), bel = this.customerToBox } }, DialogKind.Modus);
+            dialog.Owner = this;
+            dialog.ShowDialog();
+            return true;
+        }
+
+        /// <summary>
+        /// A megadott kod alapjan kitolti a kimeneti mezot.
+        /// </summary>
+        /// <returns>
+        /// bool, ami visszateres utân tovabb hivuja a parancok teljesiteset.
+        /// </returns>
+        private bool FillOutputPath()
+        {
+            this.outputPathBox.Text = this.queryService
+                .BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), this.periodFromBox.Text, StringTable.Get(-371555588), null!);
+            return true;
+        }
+
+        /// <summary>
+        /// A kimutatas file letrehozasakor meghivodo fuggveny, amiben lefut a PDF generalas.
+        /// </summary>
+        /// <returns>
+        /// bool, ami visszateres utân tovabb hivuja a parancok teljesiteset.
+        /// </returns>
+        private bool CreateReport()
+        {
+            try
+            {
+                this.outputName = this.outputPathBox.Text;
+                string outputFolder = System.IO.Path.Combine(
+                System.IO.Path.GetDirectoryName(System.Diagnostics.Process
+                .GetCurrentProcess().MainModule.FileName)
+                , string.Format(StringTable.Get(-371534773), this.formatter.blo(this.outputName)));
+                this.createdAt = System.DateTime.Now;
+                Shared.MyQuery query;
+                string fontName;
+                SummaryRow summaryRow;
+                double debitTotal, creditTotal;
+                string groupKey, partnerCode, partnerName;
+                int counter;
+                string queryText = StringTable.Get(-371534805);
+                fontName = this.queryService.SaveRecordFields(StringTable.Get(-371533989), null!, null!, null!);
+                System.DateTime dateFrom = this.formatter.nwr(this.dateFromBox.Text);
+                System.DateTime dateTo = this.formatter.nwr(this.dateToBox.Text);
+                this.layout.Row = 999;
+                this.layout.cns(0);
+                query = this.connection.AddQuery(queryText,
+                new List<QueryParameter>
+                {
+                    CreateParameter(StringTable.Get(-371555396), this.periodFromBox.Text),
+                    CreateParameter(StringTable.Get(-371555396), this.periodFromBox.Text),
+                    CreateParameter(StringTable.Get(-371549026), this.accountFromBox.Text),
+                    CreateParameter(StringTable.Get(-371549026), this.accountToBox.Text),
+                    CreateParameter(StringTable.Get(-371549159), this.customerFromBox.Text),
+                    CreateParameter(StringTable.Get(-371549159), this.customerToBox.Text),
+                    CreateParameter(StringTable.Get(-371548683), this.formatter.blm(dateFrom)),
+                    CreateParameter(StringTable.Get(-371548683), this.formatter.blm(dateTo)),
+                }, true);
+                if (query.Status)
+                {
+                    System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
+                    this.writer = new PageWriter(this,
+                    this.localizer.dme(StringTable.Get(-371534006)), ReportKind.Portre, FontUnit.Save,
+                    this.WriteHeader, PageSetting.Export, this.optionsPanel.PrimaryCombo.SelectedValue as string == StringTable.Get(-371548732) ? ShowMode.With_cell_border : ShowMode.No_border,
+                    this.layout.cnp(), outputFolder, this.formatter.blo(this.outputName) + StringTable.Get(-371534019) +
+                    this.dateFromBox.Text.Replace('.', '-') + StringTable.Get(-371548739) +
+                    this.dateToBox.Text.Replace('.', '-') + (this.optionsPanel.SecondaryCombo.SelectedValue as string == StringTable.Get(-371548763) ? StringTable.Get(-371548739) +
+                    this.formatter.blj(System.DateTime.Now) : string.Empty) +
+                    StringTable.Get(-371552548) + (this.optionsPanel.PrimaryCombo.SelectedValue as string)!.ToLower());
+                    this.titleStyle = new() { Name = fontName, ced = new(fontName) };
+                    this.titleStyle.ceg(true); this.titleStyle.cef(false); this.titleStyle.ceh(false); this.titleStyle.Size = this.writer.dab(14); this.titleStyle.cee = this.writer.dab(fontName, false, true, false);
+                    this.normalStyle = new() { Name = fontName, ced = new(fontName) };
+                    this.normalStyle.ceg(false); this.normalStyle.cef(false); this.normalStyle.ceh(false); this.normalStyle.Size = this.writer.dab(10); this.normalStyle.cee = this.writer.dab(fontName, false, false, false);
+                    this.boldStyle = new() { Name = fontName, ced = new(fontName) };
+                    this.boldStyle.ceg(true); this.boldStyle.cef(false); this.boldStyle.ceh(false); this.boldStyle.Size = this.writer.dab(10); this.boldStyle.cee = this.writer.dab(fontName, false, true, false);
+                    this.smallStyle = new() { Name = fontName, ced = new(fontName) };
+                    this.smallStyle.ceg(false); this.smallStyle.cef(false); this.smallStyle.ceh(false); this.smallStyle.Size = this.writer.dab(7); this.smallStyle.cee = this.writer.dab(fontName, false, false, false);
+                    this.layout.Row = 999; this.layout.cns(0);
+                    this.layout.cnp(this.localizer.dme(StringTable.Get(-371534006)));
+                    this.layout.cnq(this.businessYear);
+                    this.layout.cnr(this.outputName);
+                    this.layout.cns(string.Empty);
+                    this.layout.cnt(this.formatter.bll(this.createdAt));
+                    this.layout.cne = this.titleStyle; this.layout.cnf = this.boldStyle; this.layout.cng = this.smallStyle;
+
+                    this.layout.cnp(new List<ColumnDefinition>());
+                    this.AddColumn(1, 20, this.localizer.dme(StringTable.Get(-371534059)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(21, 40, this.localizer.dme(StringTable.Get(-371534073)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(41, 85, this.localizer.dme(StringTable.Get(-371534090)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(86, 135, this.localizer.dme(StringTable.Get(-371534106)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(136, 234, this.localizer.dme(StringTable.Get(-371534104)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(235, 260, this.localizer.dme(StringTable.Get(-371534115)), System.Windows.TextAlignment.Right);
+                    this.AddColumn(260, 284, this.localizer.dme(StringTable.Get(-371534143)), System.Windows.TextAlignment.Right);
+                    this.layout.cnt(0);
+                    this.layout.cnp(new List<SummaryRow>());
+                    summaryRow = new SummaryRow();
+                    summaryRow.Desc = string.Format(this.localizer.dme(StringTable.Get(-371534155)),
+                        this.accountFromBox.Text, this.accountToBox.Text, this.dateFromBox.Text, this.dateToBox.Text, this.customerFromBox.Text, this.customerToBox.Text);
+                    summaryRow.atg(System.Windows.TextAlignment.Center);
+                    summaryRow.Left = 1;
+                    summaryRow.atg((double)(this.layout.cnp() - 1));
+                    summaryRow.atf = this.smallStyle;
+                    counter = this.layout.odg();
+                    this.layout.cnt(counter + 1);
+                    summaryRow.atg(counter);
+                    this.layout.odc().Add(summaryRow);
+                    while (query.Status)
+                    {
+                        groupKey = query.FieldGet(StringTable.Get(-371548998));
+                        while (query.Status && groupKey == query.FieldGet(StringTable.Get(-371548998)))
+                        {
+                            partnerCode = query.FieldGet(StringTable.Get(-371549159));
+                            partnerName = query.FieldGet(StringTable.Get(-371541667));
+                            debitTotal = 0;
+                            creditTotal = 0;
+                            if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.ofg(); }
+                            this.layout.Row += this.layout.cnr();
+                            this.DrawCell(1, 100,
+                            string.Format(StringTable.Get(-371534169), this.localizer.dme(StringTable.Get(-371534189)), partnerCode, partnerName), this.boldStyle, System.Windows.TextAlignment.Left);
+                            this.layout.Row += this.layout.cnr();
+                            while (query.Status && groupKey == query.FieldGet(StringTable.Get(-371548998)) && partnerCode == query.FieldGet(StringTable.Get(-371549159)))
+                            {
+                                if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.ofg(); }
+                                this.layout.Row += this.layout.cnr();
+                                this.DrawCell(1, 20,
+                                this.formatter.bll(query.FieldGetDate(StringTable.Get(-371548683))), this.normalStyle, System.Windows.TextAlignment.Left);
+                                this.DrawCell(21, 40,
+                                this.formatter.bll(query.FieldGetDate(StringTable.Get(-371549056))), this.normalStyle, System.Windows.TextAlignment.Left);
+                                this.DrawCell(41, 85,
+                                query.FieldGet(StringTable.Get(-371549070)), this.normalStyle, System.Windows.TextAlignment.Left);
+                                this.DrawCell(86, 135,
+                                query.FieldGet(StringTable.Get(-371549084)), this.normalStyle, System.Windows.TextAlignment.Left);
+                                this.DrawCell(136, 153,
+                                query.FieldGet(StringTable.Get(-371549026)), this.normalStyle, System.Windows.TextAlignment.Left);
+                                this.DrawCell(154, 244,
+                                query.FieldGet(StringTable.Get(-371549400)).Length > 50 ? query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : query.FieldGet(StringTable.Get(-371549400)), this.normalStyle, System.Windows.TextAlignment.Left);
+                                if (query.FieldGet(StringTable.Get(-371549173)) == StringTable.Get(-371548163))
+                                {
+                                    this.DrawCell(235, 260,
+                                    query.FieldGetDouble(StringTable.Get(-371548201)).ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.TextAlignment.Right);
+                                    debitTotal += query.FieldGetDouble(StringTable.Get(-371548201));
+                                }
+                                else
+                                {
+                                    this.DrawCell(260, 284,
+                                    query.FieldGetDouble(StringTable.Get(-371548187)).ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.TextAlignment.Right);
+                                    creditTotal += query.FieldGetDouble(StringTable.Get(-371548187));
+                                }
+                                query.Skip();
+                            }
+                            this.layout.Row += this.layout.cnr() + this.layout.cnr();
+                            if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.ofg(); }
+                            this.DrawCell(1, 100,
+                            this.localizer.dme(StringTable.Get(-371534204)) + partnerName, this.boldStyle, System.Windows.TextAlignment.Left);
+                            if (debitTotal != 0) { this.DrawCell(235, 260, debitTotal.ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.TextAlignment.Right); }
+                            if (creditTotal != 0) { this.DrawCell(260, 284, creditTotal.ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.TextAlignment.Right); }
+                            this.layout.Row += this.layout.cnr();
+                        }
+                    }
+                    writer.ofl();
+                    writer.ofn();
+                    writer.dae();
+                    if (this.writer.ofi() > 0)
+                    {
+                        writer.dac(false);
+                    }
+                }
+                else
+                {
+                    DialogHelper.apf(
+                    this,
+                    this.localizer.dme(StringTable.Get(-371548216)),
+                    this.localizer.dme(StringTable.Get(-371541195)),
+                    MessageKind.Error);
+                }
+                query.FreeQuery();
+            }
+            catch (System.Exception)
+            {
+                DialogHelper.apf(
+                    this,
+                    this.localizer.dme(StringTable.Get(-371548216)),
+                    this.localizer.dme(StringTable.Get(-371541195)),
+                    MessageKind.Error);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Lekerdezesi parameter letrehozasa nevvel es ertekkel.
+        /// </summary>
+        private static QueryParameter CreateParameter(string name, string value)
+        {
+            QueryParameter parameter = new QueryParameter();
+            parameter.asl(name);
+            parameter.asm(value);
+            return parameter;
+        }
+
+        /// <summary>
+        /// A kimutatas egy oszlopanak felvetele.
+        /// </summary>
+        private void AddColumn(double left, double right, string caption, System.Windows.TextAlignment alignment)
+        {
+            ColumnDefinition column = new ColumnDefinition() { Left = left };
+            column.aiy(right);
+            column.Desc = caption;
+            column.aiy(alignment);
+            column.aix = this.normalStyle;
+            this.layout.odb().Add(column);
+        }
+
+        /// <summary>
+        /// Egy cella kiirasa az aktualis sorba.
+        /// </summary>
+        private void DrawCell(double left, double right, string text, TextStyle style, System.Windows.TextAlignment alignment)
+        {
+            CellBox cell = new CellBox() { Left = left, Top = this.layout.Row };
+            cell.dbs(right);
+            cell.dbt((double)(this.layout.Row + this.layout.cnr()));
+            this.writer.dab(cell, text, style, System.Windows.Media.Color.FromRgb(0, 0, 0), alignment);
+        }
+
+        /// <summary>
+        /// A kimutatas oldalfejlecenek kiirasa.
+        /// </summary>
+        private void WriteHeader()
+        {
+            this.layout.cns(layout.cns() + 1);
+            this.layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + this.localizer.dme(StringTable.Get(-371548228)));
+            writer.dab(this.layout);
+        }
+    }
+}

@@ -1,0 +1,593 @@
+#region FŐPROGRAM OSZTÁLYOK
+
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace Reports
+{
+    #region Kamatszámítás
+
+    /// <summary>
+    /// Kamatszámítási riport
+    /// </summary>
+    public sealed partial class InterestReportWindow : BaseWindow
+    {
+        #region CONSTRUCTOR
+
+        public InterestReportWindow(string bankAccount, string accountNumber, string accountName, string currency, int openingBalance)
+        {
+            InitializeComponent();
+            Owner = Application.Current.MainWindow;
+
+            GLOBAL_bankAccount = bankAccount; GLOBAL_accountNumber = accountNumber; GLOBAL_openingBalance = openingBalance;
+            InitializeFields();
+            this.Show();
+        }
+
+        /// <param name="b">Riport által használt Ablak Owner-e</param>
+        public InterestReportWindow(Window b, string e)
+        {
+            GLOBAL_startCode = e;
+            Owner = b;
+            InitializeComponent();
+
+            InitializeFields();
+            this.Show();
+        }
+
+        #endregion CONSTRUCTOR
+
+        #region PUBLIC METHOD
+
+        public static string OpenReport(CalculationContext b)
+        {
+            new InterestReportWindow(b.dda, b.ddz);
+            return String.Empty;
+        }
+
+        #endregion PUBLIC METHOD
+
+        #region FIELDS
+
+        private readonly Formatter GLOBAL_formatter = new Formatter();
+        private readonly CodeValidator GLOBAL_codeValidator = new CodeValidator();
+        private readonly Shared.MyConnect GLOBAL_connect = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private string GLOBAL_bankAccount = String.Empty;
+        private string GLOBAL_accountNumber = String.Empty;
+        private string GLOBAL_accountName = String.Empty;
+        private int GLOBAL_openingBalance;
+        private BindingHost GLOBAL_binding;
+        private readonly Localizer GLOBAL_localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly QueryService GLOBAL_query = new QueryService();
+        private string GLOBAL_yearText;
+        private string GLOBAL_selectedName;
+        private DateTime GLOBAL_printDate;
+        private DateTime GLOBAL_dateFrom;
+        private DateTime GLOBAL_dateTo;
+        private DateTime GLOBAL_asOfDate;
+        private PageWriter GLOBAL_class_MSPrint;
+        private TextStyle GLOBAL_fontHeDejavu;
+        private TextStyle GLOBAL_fontHeCalibri;
+        private TextStyle GLOBAL_fontHeBCalibri;
+        private TextStyle GLOBAL_fontHeBCalibri08;
+        private ReportLayout GLOBAL_table = CreateTable();
+        private readonly string GLOBAL_startCode = String.Empty;
+        private Shared.MyQuery sq1 = null;
+        private Shared.MyQuery sqKerdes = null;
+
+        #endregion FIELDS
+
+        private static ReportLayout CreateTable()
+        {
+            ReportLayout table = new ReportLayout() { Row = 999 };
+            table.cnr(5);
+            table.cnp(195);
+            table.cnq(270);
+            table.cns(0);
+            return table;
+        }
+
+        private void InitializeFields()
+        {
+            GLOBAL_yearText = GLOBAL_query.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
+
+            DateTime date1 = new DateTime(GLOBAL_formatter.nxb(GLOBAL_yearText), 1, 1);
+            DateTime date2 = new DateTime(GLOBAL_formatter.nxb(GLOBAL_yearText), 12, 31);
+            GLOBAL_binding = new BindingHost(this)
+            {
+                ctx = String.Empty,
+                cug = this,
+                cuk = new InitializeCallback(OK_CommandExecuting),
+                cup = EditMode.Report,
+                cuj = new SaveCallback(SetCommandState),
+                cul = typeCombo,
+                cum = printButton
+            };
+
+            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371555396), GLOBAL_startCode, GLOBAL_localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(GLOBAL_binding.VerifyPageNumber), titleLabel, searchBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = searchButton, cms = new CommandHandler(GLOBAL_binding.ShowDetailsDialog) } }, fromDateBox));
+            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371531269), StringTable.Get(-371531305), GLOBAL_localizer.dme(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, toDateBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = toDateButton, cms = new CommandHandler(GLOBAL_binding.ShowNotice) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371531335), StringTable.Get(-371531369), GLOBAL_localizer.dme(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, accountBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = accountButton, cms = new CommandHandler(GLOBAL_binding.ShowWarning) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526026), date1, GLOBAL_localizer.dme(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, rateBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526046), date2, GLOBAL_localizer.dme(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, asOfBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371587046), DateTime.Now, GLOBAL_localizer.dme(StringTable.Get(-371587072)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), asOfLabel, asOfDateBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371586062), GLOBAL_query.SaveRecordFields(StringTable.Get(-371586055), null, null, null), GLOBAL_localizer.dme(StringTable.Get(-371586071)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(GLOBAL_binding.cvb), noteLabel, noteBox, (List<KeyBinding>)null, (TextBox)null));
+
+            GLOBAL_binding.cur();
+        }
+
+        private void HelpButton_Click(object sender, RoutedEventArgs e)
+        {
+            new RecordListWindow((Window)this, (String)Formatter.nwo(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371586143), StringTable.Get(-371586153), -1);
+        }
+
+        #region QUERIES
+
+        private bool OK_CommandExecuting()
+        {
+            fromDateBox.Text = GLOBAL_query.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), searchBox.Text, StringTable.Get(-371555588), null);
+
+            return true;
+        }
+
+        private static QueryParameter CreateParameter(string name, string value)
+        {
+            QueryParameter parameter = new QueryParameter();
+            parameter.asl(name);
+            parameter.asm(value);
+            return parameter;
+        }
+
+        private static long CountDays(DateTime baseDate, DateTime end, DateTime start, int offset)
+        {
+            double totalDBL = end.Subtract(baseDate).TotalDays;
+            return (long)(totalDBL - (start.Subtract(baseDate).TotalDays - offset));
+        }
+
+        private TextStyle CreateFont(string fontName, bool bold, int size)
+        {
+            TextStyle font = new TextStyle() { Name = fontName, ced = new FontFamily(fontName) };
+            font.ceg(bold);
+            font.cef(false);
+            font.ceh(false);
+            font.Size = GLOBAL_class_MSPrint.dab(size);
+            font.cee = GLOBAL_class_MSPrint.dab(fontName, false, bold, false);
+            return font;
+        }
+
+        private void AddColumn(double left, double right, string desc, TextAlignment alignment)
+        {
+            List<ColumnDefinition> columns = GLOBAL_table.odb();
+            ColumnDefinition column = new ColumnDefinition() { Left = left };
+            column.aiy(right);
+            column.Desc = desc;
+            column.aiy(alignment);
+            column.aix = GLOBAL_fontHeCalibri;
+            columns.Add(column);
+        }
+
+        private void PrintCell(double left, double right, string text, TextAlignment alignment)
+        {
+            CellBox cell = new CellBox() { Left = left, Top = GLOBAL_table.Row };
+            cell.dbs(right);
+            cell.dbt((double)(GLOBAL_table.Row + GLOBAL_table.cnr()));
+            GLOBAL_class_MSPrint.dab(cell, text, GLOBAL_fontHeCalibri, Color.FromRgb(0, 0, 0), alignment);
+        }
+
+        private void PrintInterestRow(DateTime dtDATE1, DateTime dtDATE2, string sREFERENCE, string sREFERENCE_TYPE, double dbJAVITOTT, double dbKamatDates, long retVal, double dbValue, double dtTMDByVALUE)
+        {
+            // Ha a következő sor már nem fér ki, új oldal kezdődik
+            if (GLOBAL_table.Row > GLOBAL_table.cnq() - GLOBAL_table.cnr() * 2)
+            {
+                GLOBAL_class_MSPrint.ofg();
+            }
+            PrintCell(1d, 26d, GLOBAL_formatter.bll(dtDATE1), TextAlignment.Left);
+            PrintCell(26d, 51d, GLOBAL_formatter.bll(dtDATE2), TextAlignment.Left);
+            PrintCell(52d, 74d, sREFERENCE, TextAlignment.Left);
+            PrintCell(75d, 92d, sREFERENCE_TYPE, TextAlignment.Left);
+            PrintCell(92d, 116d, dbJAVITOTT.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
+            PrintCell(116d, 136d, dbKamatDates.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
+            PrintCell(136d, 144d, retVal.ToString(), TextAlignment.Right);
+            PrintCell(144d, 168d, dbValue.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
+            PrintCell(168d, 194d, dtTMDByVALUE.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
+            GLOBAL_table.Row += GLOBAL_table.cnr();
+        }
+
+        /// <summary>
+        /// Kamatszámítás tételenként a kamatperiódusok alapján.
+        /// Nem a riport devizanemében rögzített tételeknél az összeget a tétel árfolyamával váltjuk.
+        /// </summary>
+        private bool SetCommandState()
+        {
+            try
+            {
+                GLOBAL_selectedName = fromDateBox.Text;
+                String outputPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), String.Format(StringTable.Get(-371532021) + GLOBAL_formatter.blo(GLOBAL_localizer.dme(StringTable.Get(-371586149))), (object)GLOBAL_formatter.blo(GLOBAL_selectedName)));
+                GLOBAL_printDate = DateTime.Now;
+                string entriesSql = StringTable.Get(-371586175);
+                string movementsSql = StringTable.Get(-371586374);
+                string ratesSql = StringTable.Get(-371586504);
+                string fontName = GLOBAL_query.SaveRecordFields(StringTable.Get(-371587601), null, null, null);
+                string code = searchBox.Text;
+                GLOBAL_dateFrom = GLOBAL_binding.odx(StringTable.Get(-371526026));
+                GLOBAL_dateTo = GLOBAL_binding.odx(StringTable.Get(-371526046));
+                GLOBAL_asOfDate = GLOBAL_binding.odx(StringTable.Get(-371587046));
+                DateTime date1_1 = new DateTime(1, 1, 1);
+                var dtDispDateKif = GLOBAL_binding.odv(StringTable.Get(-371531269));
+                var dtDispDateNev = GLOBAL_binding.odv(StringTable.Get(-371531335));
+                double dbNev = GLOBAL_binding.odw(StringTable.Get(-371586062));
+
+                sqKerdes = GLOBAL_query.OpenByIdWithTransaction(code, null);
+
+                sq1 = GLOBAL_connect.AddQuery(entriesSql, new List<QueryParameter>() {
+                CreateParameter(StringTable.Get(-371524298), code),
+                CreateParameter(StringTable.Get(-371546803), dtDispDateKif),
+                CreateParameter(StringTable.Get(-371546803), dtDispDateNev),
+                CreateParameter(StringTable.Get(-371546914), GLOBAL_formatter.blm(GLOBAL_dateFrom)),
+                CreateParameter(StringTable.Get(-371546914), GLOBAL_formatter.blm(GLOBAL_dateTo))
+                }, true);
+                if (sq1.Status && sqKerdes.Status)
+                {
+                    Mouse.OverrideCursor = Cursors.Wait;
+
+                    String ezHufe = sqKerdes.FieldGet(StringTable.Get(-371549322));
+                    GLOBAL_class_MSPrint = new PageWriter(this, GLOBAL_localizer.dme(StringTable.Get(-371586149)), ReportKind.Table, FontUnit.Millimeter, new Action(PrintPageHeader), PageSetting.Default, ((String)sortCombo.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Alternate : ShowMode.Default), GLOBAL_table.cnp(), outputPath, GLOBAL_formatter.blo(GLOBAL_selectedName) + GLOBAL_formatter.blo(GLOBAL_localizer.dme(StringTable.Get(-371586149))) + GLOBAL_formatter.bln(GLOBAL_dateFrom) + StringTable.Get(-371548739) + GLOBAL_formatter.bln(GLOBAL_dateTo) + ((String)sortCombo.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + GLOBAL_formatter.blj(DateTime.Now) : String.Empty) + StringTable.Get(-371552548) + ((String)sortCombo.PrimaryCombo.SelectedValue).ToLower());
+
+                    GLOBAL_fontHeDejavu = CreateFont(fontName, true, 14);
+                    GLOBAL_fontHeCalibri = CreateFont(fontName, false, 9);
+                    GLOBAL_fontHeBCalibri = CreateFont(fontName, true, 9);
+                    GLOBAL_fontHeBCalibri08 = CreateFont(fontName, false, 7);
+
+                    GLOBAL_table.cns(0);
+                    GLOBAL_table.cnp(GLOBAL_localizer.dme(StringTable.Get(-371586149)));
+                    GLOBAL_table.cnq(String.Empty);
+                    GLOBAL_table.cnr(String.Empty);
+                    GLOBAL_table.cns(String.Empty);
+                    GLOBAL_table.cnt(String.Empty);
+                    GLOBAL_table.cne = GLOBAL_fontHeDejavu;
+                    GLOBAL_table.cnf = GLOBAL_fontHeBCalibri;
+                    GLOBAL_table.cng = GLOBAL_fontHeBCalibri08;
+
+                    GLOBAL_table.cnp(new List<ColumnDefinition>());
+                    AddColumn(1d, 26d, GLOBAL_localizer.dme(StringTable.Get(-371587618)), TextAlignment.Left);
+                    AddColumn(26d, 51d, GLOBAL_localizer.dme(StringTable.Get(-371587647)), TextAlignment.Left);
+                    AddColumn(52d, 74d, GLOBAL_localizer.dme(StringTable.Get(-371587664)), TextAlignment.Left);
+                    AddColumn(75d, 92d, GLOBAL_localizer.dme(StringTable.Get(-371587677)), TextAlignment.Left);
+                    AddColumn(92d, 116d, GLOBAL_localizer.dme(StringTable.Get(-371587691)), TextAlignment.Right);
+                    AddColumn(116d, 136d, GLOBAL_localizer.dme(StringTable.Get(-371587710)), TextAlignment.Right);
+                    AddColumn(136d, 144d, GLOBAL_localizer.dme(StringTable.Get(-371587728)), TextAlignment.Right);
+                    AddColumn(144d, 168d, GLOBAL_localizer.dme(StringTable.Get(-371587742)), TextAlignment.Right);
+                    AddColumn(168d, 194d, String.Format(GLOBAL_localizer.dme(StringTable.Get(-371587758)), (object)ezHufe), TextAlignment.Right);
+
+                    GLOBAL_table.cnt(0);
+                    GLOBAL_table.cnp(new List<SummaryRow>());
+                    while (sq1.Status)
+                    {
+                        GLOBAL_table.Row = 999;
+                        var dbTMP_VALUE = 0d;
+
+                        #region ACCOUNT_NUMBER SELECT
+
+                        string accountNumber = sq1.FieldGet(StringTable.Get(-371546803));
+                        while (sq1.Status && accountNumber == sq1.FieldGet(StringTable.Get(-371546803)))
+                        {
+                            var dtDATE1 = sq1.FieldGetDate(StringTable.Get(-371546914));
+                            var dtDATE2 = sq1.FieldGetDate(StringTable.Get(-371546958));
+                            var sREFERENCE = sq1.FieldGet(StringTable.Get(-371546891));
+                            var sREFERENCE_TYPE = sq1.FieldGet(StringTable.Get(-371523656));
+                            var dtCurrency = sq1.FieldGetDouble(StringTable.Get(-371587775));
+                            var dbJAVITOTT = 0d;
+                            if (sREFERENCE_TYPE == ezHufe)
+                            {
+                                dbJAVITOTT = sq1.FieldGetDouble(StringTable.Get(-371523670));
+                            }
+                            else
+                            {
+                                dbJAVITOTT = sq1.FieldGetDouble(StringTable.Get(-371523684));
+                            }
+
+                            Shared.MyQuery sq2 = GLOBAL_connect.AddQuery(movementsSql, new List<QueryParameter>() {
+                            CreateParameter(StringTable.Get(-371523698), code),
+                            CreateParameter(StringTable.Get(-371523728), sq1.FieldGet(StringTable.Get(-371546905))),
+                            CreateParameter(StringTable.Get(-371523742), sq1.FieldGet(StringTable.Get(-371523756))),
+                            CreateParameter(StringTable.Get(-371523770), GLOBAL_formatter.blm(GLOBAL_asOfDate))}, true);
+                            Shared.MyQuery sqRates;
+                            if (sq2.Status)
+                            {
+                                DateTime date1kulson = new DateTime(1, 1, 1);
+                                while (sq2.Status)
+                                {
+                                    DateTime movementDate = sq2.FieldGetDate(StringTable.Get(-371523770));
+                                    string movementCurrency = sq2.FieldGet(StringTable.Get(-371523782));
+                                    if (movementDate > dtDATE2)
+                                    {
+                                        sqRates = GLOBAL_connect.AddQuery(ratesSql, new List<QueryParameter>() {
+                                        CreateParameter(StringTable.Get(-371587789), GLOBAL_formatter.blm(dtDATE2))}, true);
+                                        if (sqRates.Status)
+                                        {
+                                            int intNR = 0;
+                                            DateTime dtDate1 = movementDate;
+                                            while (sqRates.Status)
+                                            {
+                                                DateTime DATE_FROM = sqRates.FieldGetDate(StringTable.Get(-371587803));
+                                                DateTime DATE_TO = sqRates.FieldGetDate(StringTable.Get(-371587789));
+                                                double rate = sqRates.FieldGetDouble(StringTable.Get(-371587817));
+                                                if (GLOBAL_asOfDate > DATE_FROM)
+                                                {
+                                                    long retVal = 0;
+                                                    bool counted = true;
+                                                    if (GLOBAL_formatter.nxm(date1kulson))
+                                                    {
+                                                        if (DATE_FROM <= date1kulson && DATE_TO >= date1kulson)
+                                                        {
+                                                            if (DATE_TO >= dtDate1 && DATE_TO >= GLOBAL_asOfDate)
+                                                            {
+                                                                retVal = CountDays(date1_1, GLOBAL_asOfDate, date1kulson, intNR);
+                                                                date1kulson = GLOBAL_asOfDate;
+                                                                date1kulson = date1kulson.AddDays(1d);
+                                                            }
+                                                            else if (DATE_TO >= dtDate1)
+                                                            {
+                                                                if (DATE_TO < GLOBAL_asOfDate)
+                                                                {
+                                                                    retVal = CountDays(date1_1, DATE_TO, date1kulson, intNR);
+                                                                    date1kulson = DATE_TO;
+                                                                    date1kulson = date1kulson.AddDays(1d);
+                                                                }
+                                                                else
+                                                                {
+                                                                    retVal = CountDays(date1_1, dtDate1, date1kulson, intNR);
+                                                                    date1kulson = dtDate1;
+                                                                    date1kulson = date1kulson.AddDays(1d);
+                                                                }
+                                                            }
+                                                            else
+                                                            {
+                                                                retVal = CountDays(date1_1, DATE_TO, date1kulson, intNR);
+                                                                date1kulson = DATE_TO;
+                                                                date1kulson = date1kulson.AddDays(1d);
+                                                            }
+                                                        }
+                                                        else
+                                                        {
+                                                            counted = false;
+                                                        }
+                                                    }
+                                                    else
+                                                    {
+                                                        if (DATE_TO >= dtDate1 && DATE_TO >= GLOBAL_asOfDate)
+                                                        {
+                                                            retVal = CountDays(date1_1, GLOBAL_asOfDate, dtDate1, intNR);
+                                                            date1kulson = GLOBAL_asOfDate;
+                                                            date1kulson = date1kulson.AddDays(1d);
+                                                        }
+                                                        else if (DATE_TO >= dtDate1)
+                                                        {
+                                                            retVal = CountDays(date1_1, dtDate1, dtDATE2, intNR);
+                                                            date1kulson = dtDate1;
+                                                            date1kulson = date1kulson.AddDays(1d);
+                                                        }
+                                                        else
+                                                        {
+                                                            retVal = CountDays(date1_1, DATE_TO, dtDATE2, intNR);
+                                                            date1kulson = DATE_TO;
+                                                            date1kulson = date1kulson.AddDays(1d);
+                                                        }
+                                                    }
+
+                                                    if (counted)
+                                                    {
+                                                        intNR = 1;
+                                                        var dbValue = dbJAVITOTT / 100d * rate * dbNev / 365d * retVal;
+
+                                                        double dtTMDByVALUE = 0;
+
+                                                        if (sREFERENCE_TYPE == ezHufe)
+                                                        {
+                                                            dtTMDByVALUE = dbValue;
+                                                        }
+                                                        else
+                                                        {
+                                                            dtTMDByVALUE = dbValue * dtCurrency;
+                                                        }
+
+                                                        if (dtTMDByVALUE > 0d)
+                                                        {
+                                                            var dbKamatDates = rate * dbNev;
+                                                            PrintInterestRow(dtDATE1, dtDATE2, sREFERENCE, sREFERENCE_TYPE, dbJAVITOTT, dbKamatDates, retVal, dbValue, dtTMDByVALUE);
+                                                            dbTMP_VALUE += dtTMDByVALUE;
+                                                        }
+                                                    }
+                                                }
+                                                sqRates.Skip();
+                                            }
+
+                                            if (movementCurrency == ezHufe)
+                                            {
+                                                dbJAVITOTT -= sq2.FieldGetDouble(StringTable.Get(-371523768));
+                                            }
+                                            else
+                                            {
+                                                dbJAVITOTT -= sq2.FieldGetDouble(StringTable.Get(-371523796));
+                                            }
+                                        }
+                                        sqRates.FreeQuery();
+                                    }
+                                    else if (movementCurrency == ezHufe)
+                                    {
+                                        dbJAVITOTT -= sq2.FieldGetDouble(StringTable.Get(-371523768));
+                                    }
+                                    else
+                                    {
+                                        dbJAVITOTT -= sq2.FieldGetDouble(StringTable.Get(-371523796));
+                                    }
+                                    date1kulson = movementDate;
+                                    sq2.Skip();
+                                }
+                            }
+                            else
+                            {
+                                sqRates = GLOBAL_connect.AddQuery(ratesSql, new List<QueryParameter>() {
+                                CreateParameter(StringTable.Get(-371587789), GLOBAL_formatter.blm(dtDATE2))}, true);
+                                if (sqRates.Status)
+                                {
+                                    int intNR = 0;
+                                    DateTime dtStart = dtDATE2;
+                                    while (sqRates.Status)
+                                    {
+                                        DateTime DATE_FROM = sqRates.FieldGetDate(StringTable.Get(-371587803));
+                                        DateTime DATE_TO = sqRates.FieldGetDate(StringTable.Get(-371587789));
+                                        double rate = sqRates.FieldGetDouble(StringTable.Get(-371587817));
+                                        if (DATE_FROM <= dtStart && GLOBAL_asOfDate > DATE_FROM)
+                                        {
+                                            long retVal;
+                                            if (DATE_TO >= dtStart && DATE_TO >= GLOBAL_asOfDate)
+                                            {
+                                                retVal = CountDays(date1_1, GLOBAL_asOfDate, dtStart, intNR);
+                                            }
+                                            else
+                                            {
+                                                retVal = CountDays(date1_1, DATE_TO, dtStart, intNR);
+                                            }
+                                            intNR = 1;
+                                            dtStart = DATE_TO;
+                                            dtStart = dtStart.AddDays(1d);
+                                            var dbValue = dbJAVITOTT / 100d * rate * dbNev / 365d * retVal;
+
+                                            double dtTMDByVALUE = 0;
+
+                                            if (sREFERENCE_TYPE == ezHufe)
+                                            {
+                                                dtTMDByVALUE = dbValue;
+                                            }
+                                            else
+                                            {
+                                                dtTMDByVALUE = dbValue * dtCurrency;
+                                            }
+
+                                            if (dtTMDByVALUE > 0d)
+                                            {
+                                                var dbKamatDates = rate * dbNev;
+                                                PrintInterestRow(dtDATE1, dtDATE2, sREFERENCE, sREFERENCE_TYPE, dbJAVITOTT, dbKamatDates, retVal, dbValue, dtTMDByVALUE);
+                                                dbTMP_VALUE += dtTMDByVALUE;
+                                            }
+                                        }
+                                        sqRates.Skip();
+                                    }
+                                }
+                                sqRates.FreeQuery();
+                            }
+                            sq2.FreeQuery();
+                            sq1.Skip();
+                        }
+
+                        #endregion ACCOUNT_NUMBER SELECT
+
+                        PrintCell(1d, 51d, GLOBAL_localizer.dme(StringTable.Get(-371546986)) + StringTable.Get(-371549647), TextAlignment.Left);
+                        PrintCell(168d, 194d, dbTMP_VALUE.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
+                    }
+                    Mouse.OverrideCursor = Cursors.Arrow;
+                    GLOBAL_class_MSPrint.ofl();
+                    GLOBAL_class_MSPrint.ofn();
+                    GLOBAL_class_MSPrint.dae();
+                    if (GLOBAL_class_MSPrint.ofi() > 0)
+                    {
+                        GLOBAL_class_MSPrint.dac(false);
+                    }
+                }
+                else
+                {
+                    DialogHelper.apf(this, GLOBAL_localizer.dme(StringTable.Get(-371548216)), GLOBAL_localizer.dme(StringTable.Get(-371523877)), MessageKind.Information);
+                }
+            }
+            catch (Exception ex)
+            {
+                DialogHelper.apf(this, GLOBAL_localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+            }
+            return false;
+        }
+
+        private void AddHeaderCell(string text, TextAlignment alignment, double left, double right, TextStyle font, bool lastInRow)
+        {
+            List<SummaryRow> cells = GLOBAL_table.odc();
+            SummaryRow cell = new SummaryRow() { Desc = text };
+            cell.atg(alignment);
+            cell.Left = left;
+            cell.atg(right);
+            cell.atf = font;
+            if (lastInRow)
+            {
+                int row = GLOBAL_table.odg();
+                GLOBAL_table.cnt(row + 1);
+                cell.atg(row);
+            }
+            else
+            {
+                cell.atg(GLOBAL_table.odg());
+            }
+            cells.Add(cell);
+        }
+
+        private void PrintPageHeader()
+        {
+            GLOBAL_table.cnt(0);
+            GLOBAL_table.odc().Clear();
+            if (sqKerdes != null && sqKerdes.Status && sq1 != null && sq1.Status)
+            {
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587815)) + StringTable.Get(-371549647), TextAlignment.Left, 1d, 96d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587029)) + StringTable.Get(-371549647), TextAlignment.Left, 98d, 194d, GLOBAL_fontHeBCalibri, true);
+
+                AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371555588)), TextAlignment.Left, 1d, 96d, GLOBAL_fontHeCalibri, false);
+                AddHeaderCell(sq1.FieldGet(StringTable.Get(-371546817)), TextAlignment.Left, 98d, 194d, GLOBAL_fontHeCalibri, true);
+
+                AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371540030)) + StringTable.Get(-371548964) + sqKerdes.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + sqKerdes.FieldGet(StringTable.Get(-371540058)), TextAlignment.Left, 1d, 96d, GLOBAL_fontHeCalibri, false);
+                AddHeaderCell(sq1.FieldGet(StringTable.Get(-371585769)) + StringTable.Get(-371548964) + sq1.FieldGet(StringTable.Get(-371585767)) + StringTable.Get(-371552553) + sq1.FieldGet(StringTable.Get(-371585781)), TextAlignment.Left, 98d, 194d, GLOBAL_fontHeCalibri, true);
+
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587831)), TextAlignment.Left, 1d, 24d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 30d, 32d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371527302)), TextAlignment.Left, 33d, 98d, GLOBAL_fontHeCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587831)), TextAlignment.Left, 98d, 124d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 125d, 127d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(sq1.FieldGet(StringTable.Get(-371587845)), TextAlignment.Left, 128d, 194d, GLOBAL_fontHeCalibri, true);
+
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587859)), TextAlignment.Left, 1d, 30d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 30d, 32d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371585680)), TextAlignment.Left, 33d, 98d, GLOBAL_fontHeCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587859)), TextAlignment.Left, 98d, 124d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 125d, 127d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(sq1.FieldGet(StringTable.Get(-371546847)), TextAlignment.Left, 128d, 194d, GLOBAL_fontHeCalibri, true);
+
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587873)), TextAlignment.Left, 1d, 30d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 30d, 32d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371585707)), TextAlignment.Left, 33d, 98d, GLOBAL_fontHeCalibri, true);
+
+                var v3 = GLOBAL_table.odg();
+                GLOBAL_table.cnt(v3 + 1);
+                double v4 = GLOBAL_table.odg() + 2;
+
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587890)), TextAlignment.Left, 1d, 194d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587910)), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587928)), TextAlignment.Right, 1d, 194d, GLOBAL_fontHeBCalibri, true);
+
+                AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_dateFrom), TextAlignment.Left, 1d, 194d, GLOBAL_fontHeCalibri, false);
+                AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_dateTo), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeCalibri, false);
+                AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_asOfDate), TextAlignment.Right, 1d, 194d, GLOBAL_fontHeCalibri, true);
+
+                GLOBAL_class_MSPrint.dab(GLOBAL_table);
+                GLOBAL_class_MSPrint.dac(97d, 10d, 97d, GLOBAL_table.cnr() * v4, Color.FromRgb(0, 0, 0), 1);
+                //A VÍZSZINTES VONAL KIHÚZÁSA
+                GLOBAL_class_MSPrint.dac(0d, GLOBAL_table.cnr() * v4, 195d, GLOBAL_table.cnr() * v4, Color.FromRgb(0, 0, 0), 1);
+            }
+        }
+
+        #endregion QUERIES
+    }
+
+    #endregion Kamatszámítás
+}
+#endregion FŐPROGRAM OSZTÁLYOK
