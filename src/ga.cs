@@ -2933,17 +2933,17 @@ public sealed class QueryService
 					{
 						request.Reload();
 					}
-					MessageDialog.Show(request.Owner, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371564384)), MessageKind.Information);
+					DialogHelper.Show(request.Owner, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371564384)), MessageKind.Information);
 				}
 				else
 				{
 					connection.Rollback(transaction);
-					MessageDialog.Show(request.Owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371564388)), MessageKind.Error);
+					DialogHelper.Show(request.Owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371564388)), MessageKind.Error);
 				}
 			}
 			else
 			{
-				MessageDialog.Show(request.Owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371564388)), MessageKind.Error);
+				DialogHelper.Show(request.Owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371564388)), MessageKind.Error);
 			}
 			return;
 		}

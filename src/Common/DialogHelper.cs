@@ -1,0 +1,17 @@
+using System.Windows;
+
+/// <summary>
+/// Üzenetablakok megjelenítése.
+/// </summary>
+public static class DialogHelper
+{
+    /// <summary>Üzenet a MessageDialog ablakban; true, ha OK-val zárták</summary>
+    public static bool Show(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind)
+    {
+        Reports.MessageDialog dialog = new Reports.MessageDialog(p_Title, p_Message, p_Kind);
+        if (p_Owner != null && p_Owner.IsLoaded)
+            dialog.Owner = p_Owner;
+        dialog.ShowDialog();
+        return (string)dialog.Tag == "Yes";
+    }
+}

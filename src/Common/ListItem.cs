@@ -1,0 +1,15 @@
+/// <summary>
+/// Egy választólista eleme: kód (Item), megjelenő szöveg (Desc) és egy kísérő érték (Tag).
+/// </summary>
+public class ListItem
+{
+    string tag = string.Empty;
+
+    public string Item { get; set; }
+    public string Desc { get; set; }
+
+    public string GetTag() { return tag; }
+    public void SetTag(string p_Tag) { tag = p_Tag; }
+
+    public override string ToString() { return Desc; }
+}

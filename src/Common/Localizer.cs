@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A felület szövegei a megadott nyelven, a programmal szállított nyelvi fájlból (Lang/{nyelv}.txt).
+/// Aminek nincs szövege, az változatlanul jön vissza.
+/// </summary>
+public class Localizer
+{
+    static readonly Dictionary<string, Dictionary<string, string>> languages = new Dictionary<string, Dictionary<string, string>>();
+    readonly Dictionary<string, string> texts;
+
+    public Localizer(string p_Language)
+    {
+        string language = string.IsNullOrEmpty(p_Language) ? "hu" : p_Language;
+        lock (languages)
+        {
+            if (!languages.TryGetValue(language, out texts))
+            {
+                texts = new Dictionary<string, string>();
+                System.IO.Stream stream = typeof(Localizer).Assembly.GetManifestResourceStream("Fokonyv.Lang." + language + ".txt");
+                if (stream != null)
+                {
+                    using (var reader = new System.IO.StreamReader(stream, System.Text.Encoding.UTF8))
+                    {
+                        string line;
+                        while ((line = reader.ReadLine()) != null)
+                        {
+                            int tab = line.IndexOf('\t');
+                            if (tab > 0)
+                                texts[line.Substring(0, tab)] = StringTable.Unescape(line.Substring(tab + 1));
+                        }
+                    }
+                }
+                languages[language] = texts;
+            }
+        }
+    }
+
+    public string Translate(string p_Key)
+    {
+        string text;
+        return p_Key != null && texts.TryGetValue(p_Key, out text) ? text : p_Key;
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Az üzenetablak fajtája (ikonja).
+/// </summary>
+public enum MessageKind
+{
+    Information,
+    Warning,
+    Error
+}

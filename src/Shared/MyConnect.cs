@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+
+namespace Shared
+{
+    /// <summary>
+    /// Adatbázis kapcsolat. A szerver típus MariaDB (MySqlConnector), a fájl típus (.mdf helyett) SQLite fájl.
+    /// </summary>
+    public class MyConnect
+    {
+        private readonly string databaseType;
+        private readonly string serverAddress;
+        private readonly string databaseName;
+        private string loginName;
+        private string password;
+        private readonly string options;
+        private DbConnection connection;
+
+        /// <summary>Az utolsó művelet sikeres volt-e</summary>
+        public bool Status { get; private set; }
+
+        /// <summary>Az utolsó hiba szövege</summary>
+        public string LastError { get; private set; }
+
+        /// <param name="p_Type">Adatbázis típus (szerver vagy fájl)</param>
+        /// <param name="p_Server">Szerver címe (host vagy host:port)</param>
+        /// <param name="p_Database">Adatbázis neve, fájl típusnál a fájl útvonala</param>
+        /// <param name="p_User">Felhasználó</param>
+        /// <param name="p_Password">Jelszó</param>
+        /// <param name="p_Options">További kapcsolati beállítások (név=érték;...)</param>
+        public MyConnect(string p_Type, string p_Server, string p_Database, string p_User, string p_Password, string p_Options)
+        {
+            databaseType = p_Type;
+            serverAddress = p_Server;
+            databaseName = p_Database;
+            loginName = p_User;
+            password = p_Password;
+            options = p_Options;
+            LastError = string.Empty;
+        }
+
+        public string GetDatabaseType() { return databaseType; }
+
+        internal bool IsFile { get { return databaseType == StringTable.Get(-371480318); } }
+
+        /// <summary>
+        /// Kapcsolódás az adatbázishoz
+        /// </summary>
+        public bool Connect(string p_User, string p_Password)
+        {
+            loginName = p_User;
+            password = p_Password;
+            try
+            {
+                if (connection != null)
+                    connection.Dispose();
+                if (IsFile)
+                {
+                    var builder = new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder(options ?? string.Empty) { DataSource = databaseName };
+                    connection = new Microsoft.Data.Sqlite.SqliteConnection(builder.ToString());
+                }
+                else
+                {
+                    var builder = new MySqlConnector.MySqlConnectionStringBuilder(options ?? string.Empty) { Database = databaseName, UserID = loginName, Password = password };
+                    string[] address = (serverAddress ?? string.Empty).Split(':');
+                    builder.Server = address[0];
+                    if (address.Length > 1)
+                        builder.Port = uint.Parse(address[1]);
+                    connection = new MySqlConnector.MySqlConnection(builder.ToString());
+                }
+                connection.Open();
+                return SetStatus(true, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                connection = null;
+                return SetStatus(false, ex.Message);
+            }
+        }
+
+        public void Disconnect()
+        {
+            if (connection != null)
+            {
+                connection.Dispose();
+                connection = null;
+            }
+        }
+
+        internal bool SetStatus(bool p_Status, string p_Error)
+        {
+            Status = p_Status;
+            LastError = p_Error;
+            return p_Status;
+        }
+
+        /// <summary>
+        /// Lekérdezés futtatása; a visszaadott lekérdezés az első soron áll
+        /// </summary>
+        public MyQuery AddQuery(string p_Query, List<QueryParameter> p_Params, bool p_Open, QueryOptions p_Transaction = null)
+        {
+            MyQuery query = new MyQuery(this);
+            if (p_Open)
+                query.Open(p_Query, p_Params, p_Transaction);
+            return query;
+        }
+
+        public MyQuery AddQuery(QueryOptions p_Transaction, string p_Query, List<QueryParameter> p_Params, bool p_Open)
+        {
+            return AddQuery(p_Query, p_Params, p_Open, p_Transaction);
+        }
+
+        public void FreeQuery(MyQuery p_Query)
+        {
+            p_Query.FreeQuery();
+        }
+
+        /// <summary>
+        /// Parancs futtatása; az érintett sorok száma, hibánál -1
+        /// </summary>
+        public int Execute(string p_Command, List<QueryParameter> p_Params, QueryOptions p_Transaction)
+        {
+            try
+            {
+                using (DbCommand command = CreateCommand(p_Command, p_Params, p_Transaction))
+                {
+                    int result = command.ExecuteNonQuery();
+                    SetStatus(true, string.Empty);
+                    return result;
+                }
+            }
+            catch (Exception ex)
+            {
+                SetStatus(false, ex.Message);
+                return -1;
+            }
+        }
+
+        public DbTransaction BeginTransaction()
+        {
+            try
+            {
+                DbTransaction transaction = new DbTransaction { Transaction = connection.BeginTransaction() };
+                SetStatus(true, string.Empty);
+                return transaction;
+            }
+            catch (Exception ex)
+            {
+                SetStatus(false, ex.Message);
+                return null;
+            }
+        }
+
+        public bool Commit(QueryOptions p_Transaction)
+        {
+            try
+            {
+                p_Transaction.Transaction.Commit();
+                p_Transaction.Transaction.Dispose();
+                return SetStatus(true, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                return SetStatus(false, ex.Message);
+            }
+        }
+
+        public bool Rollback(QueryOptions p_Transaction)
+        {
+            try
+            {
+                p_Transaction.Transaction.Rollback();
+                p_Transaction.Transaction.Dispose();
+                return SetStatus(true, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                return SetStatus(false, ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Parancs összeállítása. A paraméterek neve az oszlop neve: az SQL szöveg minden @név előfordulása
+        /// a soron következő azonos nevű paramétert kapja; ha az elfogyott, az utolsót újra.
+        /// A ? helyére a lista következő, még fel nem használt paramétere kerül.
+        /// </summary>
+        internal DbCommand CreateCommand(string p_Command, List<QueryParameter> p_Params, QueryOptions p_Transaction)
+        {
+            if (connection == null)
+                throw new InvalidOperationException("Nincs kapcsolat az adatbázissal");
+            DbCommand command = connection.CreateCommand();
+            if (p_Transaction != null)
+                command.Transaction = p_Transaction.Transaction;
+            var used = new HashSet<QueryParameter>();
+            var last = new Dictionary<string, QueryParameter>(StringComparer.OrdinalIgnoreCase);
+            var text = new System.Text.StringBuilder();
+            char quote = '\0';
+            for (int i = 0; i < p_Command.Length; i++)
+            {
+                char c = p_Command[i];
+                if (quote != '\0')
+                {
+                    if (c == quote) quote = '\0';
+                }
+                else if (c == '\'' || c == '"')
+                {
+                    quote = c;
+                }
+                else if (c == '?')
+                {
+                    // Helyi paraméter: a lista következő, még fel nem használt eleme
+                    QueryParameter parameter = (p_Params ?? new List<QueryParameter>()).Find(p => !used.Contains(p));
+                    if (parameter != null)
+                    {
+                        used.Add(parameter);
+                        text.Append(AddParameter(command, parameter));
+                        continue;
+                    }
+                }
+                else if (c == '@' && i + 1 < p_Command.Length && (char.IsLetter(p_Command[i + 1]) || p_Command[i + 1] == '_'))
+                {
+                    int end = i + 1;
+                    while (end < p_Command.Length && (char.IsLetterOrDigit(p_Command[end]) || p_Command[end] == '_'))
+                        end++;
+                    string name = p_Command.Substring(i + 1, end - i - 1);
+                    QueryParameter parameter = null;
+                    foreach (QueryParameter current in p_Params ?? new List<QueryParameter>())
+                    {
+                        if (!used.Contains(current) && string.Equals(current.Name, name, StringComparison.OrdinalIgnoreCase))
+                        {
+                            parameter = current;
+                            break;
+                        }
+                    }
+                    if (parameter == null)
+                        last.TryGetValue(name, out parameter);
+                    if (parameter != null)
+                    {
+                        used.Add(parameter);
+                        last[name] = parameter;
+                        text.Append(AddParameter(command, parameter));
+                        i = end - 1;
+                        continue;
+                    }
+                }
+                text.Append(c);
+            }
+            command.CommandText = text.ToString();
+            return command;
+        }
+
+        static string AddParameter(DbCommand p_Command, QueryParameter p_Parameter)
+        {
+            DbParameter parameter = p_Command.CreateParameter();
+            parameter.ParameterName = "@p" + p_Command.Parameters.Count;
+            parameter.Value = ToDbValue(p_Parameter.Value);
+            p_Command.Parameters.Add(parameter);
+            return parameter.ParameterName;
+        }
+
+        internal static object ToDbValue(object p_Value)
+        {
+            if (p_Value == null)
+                return DBNull.Value;
+            if (p_Value is DateTime)
+            {
+                DateTime date = (DateTime)p_Value;
+                return date.TimeOfDay == TimeSpan.Zero ? date.ToString("yyyy-MM-dd") : date.ToString("yyyy-MM-dd HH:mm:ss");
+            }
+            return p_Value;
+        }
+    }
+}

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Globalization;
+
+namespace Shared
+{
+    /// <summary>
+    /// Egy lekérdezés eredménye a memóriában, soronként bejárva, és a kiírandó (put) mezők listája
+    /// az Insert / Update parancsokhoz.
+    /// </summary>
+    public class MyQuery
+    {
+        private readonly MyConnect connect;
+        private readonly List<string> names = new List<string>();
+        private readonly List<object[]> rows = new List<object[]>();
+        private readonly List<KeyValuePair<string, object>> putFields = new List<KeyValuePair<string, object>>();
+        private int position;
+
+        internal MyQuery(MyConnect p_Connect)
+        {
+            connect = p_Connect;
+        }
+
+        /// <summary>Van-e aktuális sor</summary>
+        public bool Status { get { return position < rows.Count; } }
+
+        public int FieldCount { get { return names.Count; } }
+
+        internal bool Open(string p_Query, List<QueryParameter> p_Params, QueryOptions p_Transaction)
+        {
+            names.Clear();
+            rows.Clear();
+            position = 0;
+            try
+            {
+                using (DbCommand command = connect.CreateCommand(p_Query, p_Params, p_Transaction))
+                using (DbDataReader reader = command.ExecuteReader())
+                {
+                    for (int i = 0; i < reader.FieldCount; i++)
+                        names.Add(reader.GetName(i));
+                    while (reader.Read())
+                    {
+                        object[] row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                }
+                return connect.SetStatus(true, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                return connect.SetStatus(false, ex.Message);
+            }
+        }
+
+        /// <summary>Következő sor</summary>
+        public void Skip()
+        {
+            if (position < rows.Count)
+                position++;
+        }
+
+        public void FreeQuery()
+        {
+            rows.Clear();
+            names.Clear();
+            putFields.Clear();
+            position = 0;
+        }
+
+        public string FieldName(int p_Index)
+        {
+            return names[p_Index];
+        }
+
+        private object Value(string p_Name)
+        {
+            int index = names.FindIndex(n => string.Equals(n, p_Name, StringComparison.OrdinalIgnoreCase));
+            return index < 0 || !Status ? null : rows[position][index];
+        }
+
+        private static string AsText(object p_Value)
+        {
+            if (p_Value == null || p_Value is DBNull)
+                return string.Empty;
+            if (p_Value is DateTime)
+            {
+                DateTime date = (DateTime)p_Value;
+                return date.TimeOfDay == TimeSpan.Zero ? date.ToString("yyyy-MM-dd") : date.ToString("yyyy-MM-dd HH:mm:ss");
+            }
+            if (p_Value is byte[])
+                return System.Text.Encoding.UTF8.GetString((byte[])p_Value);
+            return Convert.ToString(p_Value, CultureInfo.InvariantCulture);
+        }
+
+        public string FieldGet(string p_Name)
+        {
+            return AsText(Value(p_Name));
+        }
+
+        public string FieldGet(int p_Index)
+        {
+            return Status ? AsText(rows[position][p_Index]) : string.Empty;
+        }
+
+        public double FieldGetDouble(string p_Name)
+        {
+            object value = Value(p_Name);
+            if (value == null || value is DBNull)
+                return 0d;
+            double result;
+            return double.TryParse(AsText(value), NumberStyles.Any, CultureInfo.InvariantCulture, out result) ? result : 0d;
+        }
+
+        public bool FieldGetBool(string p_Name)
+        {
+            string value = FieldGet(p_Name).Trim();
+            return value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        public DateTime FieldGetDate(string p_Name)
+        {
+            object value = Value(p_Name);
+            if (value is DateTime)
+                return (DateTime)value;
+            DateTime result;
+            return DateTime.TryParse(AsText(value), CultureInfo.InvariantCulture, DateTimeStyles.None, out result) ? result : DateTime.MinValue;
+        }
+
+        /// <summary>A kiírandó mezők listájának törlése</summary>
+        public void ClearFieldsInfo()
+        {
+            putFields.Clear();
+        }
+
+        private void Put(string p_Name, object p_Value)
+        {
+            putFields.RemoveAll(f => string.Equals(f.Key, p_Name, StringComparison.OrdinalIgnoreCase));
+            putFields.Add(new KeyValuePair<string, object>(p_Name, p_Value));
+        }
+
+        public void FieldPut(string p_Name, string p_Value)
+        {
+            Put(p_Name, p_Value);
+        }
+
+        /// <param name="p_NullIfEmpty">Üres szöveg helyett NULL kerül a mezőbe</param>
+        public void FieldPut(string p_Name, string p_Value, bool p_NullIfEmpty)
+        {
+            Put(p_Name, p_NullIfEmpty && string.IsNullOrEmpty(p_Value) ? null : p_Value);
+        }
+
+        /// <param name="p_Decimals">Tizedesjegyek száma</param>
+        /// <param name="p_NullIfZero">Nulla helyett NULL kerül a mezőbe</param>
+        public void FieldPut(string p_Name, double p_Value, int p_Decimals, bool p_NullIfZero)
+        {
+            double value = Math.Round(p_Value, p_Decimals, MidpointRounding.AwayFromZero);
+            Put(p_Name, p_NullIfZero && value == 0d ? null : (object)(decimal)value);
+        }
+
+        public void FieldPutDate(string p_Name, DateTime p_Value)
+        {
+            Put(p_Name, p_Value.Date);
+        }
+
+        /// <summary>
+        /// Új sor a kiírandó mezőkkel; az érintett sorok száma, hibánál -1
+        /// </summary>
+        public int Insert(string p_Table, QueryOptions p_Transaction)
+        {
+            var parameters = new List<QueryParameter>();
+            var columns = new List<string>();
+            var values = new List<string>();
+            foreach (KeyValuePair<string, object> field in putFields)
+            {
+                columns.Add(field.Key);
+                values.Add("@f" + parameters.Count);
+                parameters.Add(new QueryParameter { Name = "f" + parameters.Count, Value = field.Value });
+            }
+            return connect.Execute("INSERT INTO " + p_Table + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")", parameters, p_Transaction);
+        }
+
+        /// <summary>
+        /// A feltételnek megfelelő sorok kiírandó mezőinek módosítása
+        /// </summary>
+        public int Update(string p_Table, string p_Condition, List<QueryParameter> p_Params, QueryOptions p_Transaction)
+        {
+            var parameters = new List<QueryParameter>();
+            var sets = new List<string>();
+            foreach (KeyValuePair<string, object> field in putFields)
+            {
+                sets.Add(field.Key + " = @f" + parameters.Count);
+                parameters.Add(new QueryParameter { Name = "f" + parameters.Count, Value = field.Value });
+            }
+            parameters.AddRange(p_Params);
+            return connect.Execute("UPDATE " + p_Table + " SET " + string.Join(", ", sets) + " WHERE " + p_Condition, parameters, p_Transaction);
+        }
+
+        /// <summary>
+        /// A feltételnek megfelelő sorok törlése
+        /// </summary>
+        public int Delete(string p_Table, string p_Condition, List<QueryParameter> p_Params, QueryOptions p_Transaction)
+        {
+            return connect.Execute("DELETE FROM " + p_Table + " WHERE " + p_Condition, p_Params, p_Transaction);
+        }
+
+        public int Execute(string p_Command, List<QueryParameter> p_Params, QueryOptions p_Transaction)
+        {
+            return connect.Execute(p_Command, p_Params, p_Transaction);
+        }
+    }
+}
