@@ -14,4 +14,8 @@ public static class DialogHelper
         dialog.ShowDialog();
         return (string)dialog.Tag == "Yes";
     }
+
+    public static bool apf(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
+    /// <summary>Kérdés: true, ha OK-val zárták</summary>
+    public static bool nuc(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
 }

@@ -27,6 +27,62 @@ public class Formatter
             return globals.TryGetValue(p_Name, out value) ? value : null;
     }
 
+    public static object nwo(string p_Name) { return GetGlobal(p_Name); }
+
+    /// <summary>A megnyitott ablakok listája (másolat)</summary>
+    public static List<ActivityEntry> bli()
+    {
+        lock (windows)
+            return new List<ActivityEntry>(windows);
+    }
+
+    /// <summary>Egy [szakasz] sorai egy kulcsfájl szövegéből (üres, ha nincs ilyen szakasz)</summary>
+    public static string bli(string p_Text, string p_Section)
+    {
+        var result = new System.Text.StringBuilder();
+        bool inside = false;
+        foreach (string line in (p_Text ?? string.Empty).Split('\n'))
+        {
+            string text = line.Trim();
+            if (text.StartsWith("[") && text.EndsWith("]"))
+                inside = string.Equals(text.Substring(1, text.Length - 2).Trim(), p_Section, StringComparison.OrdinalIgnoreCase);
+            else if (inside && text.Length > 0)
+                result.AppendLine(text);
+        }
+        return result.ToString();
+    }
+
+    /// <summary>Egy név=érték sor értéke egy szakasz soraiból (üres, ha nincs)</summary>
+    public static string nxd(string p_Section, string p_Name)
+    {
+        foreach (string line in (p_Section ?? string.Empty).Split('\n'))
+        {
+            int equal = line.IndexOf('=');
+            if (equal > 0 && string.Equals(line.Substring(0, equal).Trim(), p_Name, StringComparison.OrdinalIgnoreCase))
+                return line.Substring(equal + 1).Trim();
+        }
+        return string.Empty;
+    }
+
+    static readonly byte[] cipherKey = System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes("Főkönyv"));
+
+    /// <summary>A tárolt (titkosított, base64) jelszó visszafejtése; hibás szövegre üres</summary>
+    public static string nwz(string p_Text)
+    {
+        try
+        {
+            using (var aes = System.Security.Cryptography.Aes.Create())
+            {
+                aes.Key = cipherKey;
+                return System.Text.Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(p_Text ?? string.Empty), new byte[16]));
+            }
+        }
+        catch (Exception ex) when (ex is FormatException || ex is System.Security.Cryptography.CryptographicException)
+        {
+            return string.Empty;
+        }
+    }
+
     /// <summary>Megnyitott ablak felvétele az ablaklistába</summary>
     public static void bli(string p_ID, string p_Desc, System.Windows.Window p_Window)
     {
@@ -41,6 +97,19 @@ public class Formatter
     {
         lock (windows)
             windows.RemoveAll(w => w.clg() == p_Entry.clg());
+    }
+
+    /// <summary>Menüparancs argumentuma: a körülvevő idézőjelek nélkül</summary>
+    public void bli(ref string p_Argument)
+    {
+        if (p_Argument.Length >= 2 && (p_Argument[0] == '"' || p_Argument[0] == '\'') && p_Argument[p_Argument.Length - 1] == p_Argument[0])
+            p_Argument = p_Argument.Substring(1, p_Argument.Length - 2);
+    }
+
+    /// <summary>Szöveg egész számként; hibás szövegre 0</summary>
+    public int nxb(string p_Text)
+    {
+        return (int)ParseNumber(p_Text);
     }
 
     /// <summary>Dátum az adatbázis és a lista formájában (éééé-hh-nn)</summary>

@@ -5,5 +5,6 @@ public enum MessageKind
 {
     Information,
     Warning,
-    Error
+    Error,
+    Question
 }

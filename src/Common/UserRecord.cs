@@ -3,13 +3,14 @@
 /// </summary>
 public class UserRecord
 {
-    string key = string.Empty, name = string.Empty, code = string.Empty, group = string.Empty, level = string.Empty;
+    string key = string.Empty, password = string.Empty, code = string.Empty, group = string.Empty, level = string.Empty;
     string email = string.Empty, phone = string.Empty, language = string.Empty, note = string.Empty;
     string theme = string.Empty, printer = string.Empty, folder = string.Empty, format = string.Empty;
-    bool disabled;
+    bool checkRights;
 
     public void SetKey(string p_Value) { key = p_Value; }
-    public void SetName(string p_Value) { name = p_Value; }
+    /// <summary>A titkosított jelszó</summary>
+    public void SetName(string p_Value) { password = p_Value; }
     public void SetCode(string p_Value) { code = p_Value; }
     public void SetGroup(string p_Value) { group = p_Value; }
     public void SetLevel(string p_Value) { level = p_Value; }
@@ -17,14 +18,18 @@ public class UserRecord
     public void SetPhone(string p_Value) { phone = p_Value; }
     public void SetLanguage(string p_Value) { language = p_Value; }
     public void SetNote(string p_Value) { note = p_Value; }
-    public void SetKey(bool p_Value) { disabled = p_Value; }
+    /// <summary>A menüjogosultságok ellenőrzése a felhasználónál</summary>
+    public void SetKey(bool p_Value) { checkRights = p_Value; }
     public void SetTheme(string p_Value) { theme = p_Value; }
     public void SetPrinter(string p_Value) { printer = p_Value; }
     public void SetFolder(string p_Value) { folder = p_Value; }
     public void SetFormat(string p_Value) { format = p_Value; }
 
     public string GetKey() { return key; }
-    public string GetName() { return name; }
     public string GetCode() { return code; }
     public string GetLevel() { return level; }
+    public string GetLanguage() { return language; }
+    public bool GetCheckRights() { return checkRights; }
+    /// <summary>A titkosított jelszó</summary>
+    public string alw() { return password; }
 }

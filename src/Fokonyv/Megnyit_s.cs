@@ -129,9 +129,9 @@ namespace Reports
                     Formatter.bli(StringTable.Get(-371480579), dataConnection);
 
                     queryService = new QueryService();
-                    Formatter.bli(StringTable.Get(-371474267), StringTable.Get(-371474287));
+                    Formatter.bli(StringTable.Get(-371474267), (object)StringTable.Get(-371474287));
 
-                    Formatter.bli(StringTable.Get(-371581409), queryService.SaveRecordFields(StringTable.Get(-371581409), null, null, null));
+                    Formatter.bli(StringTable.Get(-371581409), (object)queryService.SaveRecordFields(StringTable.Get(-371581409), null, null, null));
 
                     UserRecord tmpDataSet = queryService.LoadRecordDetails(null, UserTextBox.Text);
                     tmpRes = tmpDataSet != null;
@@ -159,7 +159,7 @@ namespace Reports
                     if (tmpRes)
                     {
                         serverName = UserTextBox.Text;
-                        Formatter.bli(StringTable.Get(-371586104), serverName);
+                        Formatter.bli(StringTable.Get(-371586104), (object)serverName);
                         queryService.WriteLogEntry(localizer.dme(StringTable.Get(-371474298)), null);
                         DialogResult = tmpRes;
                     }

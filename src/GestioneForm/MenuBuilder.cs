@@ -227,7 +227,7 @@ internal sealed class MenuBuilder
                     };
                     if (entries[index].IconPath.Length != 0 && File.Exists(entries[index].IconPath))
                     {
-                        menuItem.Icon = (object) System.Drawing.Image.FromFile(entries[index].IconPath);
+                        menuItem.Icon = (object) new Image() { Source = new BitmapImage(new Uri(entries[index].IconPath)) };
                     }
                     this.BuildSubMenu(entries, menuItem, subCode, ref num);
                     menuItems.Add(menuItem);
@@ -242,7 +242,7 @@ internal sealed class MenuBuilder
                 };
                 if (entries[index].IconPath.Length != 0 && File.Exists(entries[index].IconPath))
                 {
-                    menuItem.Icon = (object) System.Drawing.Image.FromFile(entries[index].IconPath);
+                    menuItem.Icon = (object) new Image() { Source = new BitmapImage(new Uri(entries[index].IconPath)) };
                 }
                 menuItem.Click += new System.Windows.RoutedEventHandler(this.OnMenuItemClick);
                 menuItem.Tag = (object) entries[index].Id;
@@ -274,7 +274,7 @@ internal sealed class MenuBuilder
                     };
                     if (entries[index1].IconPath.Length != 0 && File.Exists(entries[index1].IconPath))
                     {
-                        menuItem1.Icon = (object)System.Drawing.Image.FromFile(entries[index1].IconPath);
+                        menuItem1.Icon = (object) new Image() { Source = new BitmapImage(new Uri(entries[index1].IconPath)) };
                     }
                     parent.Items.Add((object)menuItem1);
                     this.BuildSubMenu(entries, menuItem1, b2, ref level);
@@ -289,7 +289,7 @@ internal sealed class MenuBuilder
                 };
                 if (entries[index1].IconPath.Length != 0 && File.Exists(entries[index1].IconPath))
                 {
-                    menuItem1.Icon = (object)System.Drawing.Image.FromFile(entries[index1].IconPath);
+                    menuItem1.Icon = (object) new Image() { Source = new BitmapImage(new Uri(entries[index1].IconPath)) };
                 }
                 menuItem1.Click += new System.Windows.RoutedEventHandler(this.OnMenuItemClick);
                 menuItem1.Tag = (object)entries[index1].Id;
@@ -366,7 +366,7 @@ internal sealed class MenuBuilder
             }
         }
         else
-            MessageDialog.apf(System.Windows.Application.Current.MainWindow, StringTable.Get(-371500618), StringTable.Get(-371500614), MessageKind.Warning);
+            DialogHelper.apf(System.Windows.Application.Current.MainWindow, StringTable.Get(-371500618), StringTable.Get(-371500614), MessageKind.Warning);
     }
 
     public MenuBuilder()

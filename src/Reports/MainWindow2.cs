@@ -20,7 +20,7 @@ namespace Reports
             Formatter.bli(StringTable.Get(-371484367), TrayImage);
             Formatter.bli(StringTable.Get(-371484227), TitleText);
             Formatter.bli(StringTable.Get(-371484244), StatusText);
-            Formatter.bli(StringTable.Get(-371482834), StringTable.Get(-371514857));
+            Formatter.bli(StringTable.Get(-371482834), (object)StringTable.Get(-371514857));
         }
 
         private void TrayImage_MouseRightButtonDown(object b, MouseButtonEventArgs e)
@@ -221,7 +221,7 @@ namespace Reports
             else if (e.Key == Key.Escape)
             {
                 Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
-                if (MessageDialog.nuc(this, localizer.dme(StringTable.Get(-371489227)), localizer.dme(StringTable.Get(-371508098)), MessageKind.Question))
+                if (DialogHelper.nuc(this, localizer.dme(StringTable.Get(-371489227)), localizer.dme(StringTable.Get(-371508098)), MessageKind.Question))
                     Environment.Exit(0);
             }
             if (command != string.Empty) MenuBuilder.RunMenuAction((string)Formatter.nwo(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.nwo(StringTable.Get(-371508114)), formatter.nxb(command), (bool)Formatter.nwo(StringTable.Get(-371484176)));

@@ -49,6 +49,14 @@ namespace Shared
         /// </summary>
         public bool Connect(string p_User, string p_Password)
         {
+            return Connect(p_User, p_Password, string.Empty, string.Empty);
+        }
+
+        /// <summary>
+        /// Kapcsolódás; a szerverhez ügyféltanúsítvánnyal (kulcsfájl és tanúsítványfájl), ha meg vannak adva
+        /// </summary>
+        public bool Connect(string p_User, string p_Password, string p_CertificateKey, string p_Certificate)
+        {
             loginName = p_User;
             password = p_Password;
             try
@@ -57,7 +65,10 @@ namespace Shared
                     connection.Dispose();
                 if (IsFile)
                 {
+                    // Csak meglévő adatbázis fájlhoz kapcsolódik, hacsak a beállítások (Mode=...) mást nem mondanak
                     var builder = new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder(options ?? string.Empty) { DataSource = databaseName };
+                    if (!(options ?? string.Empty).ToLowerInvariant().Contains("mode="))
+                        builder.Mode = Microsoft.Data.Sqlite.SqliteOpenMode.ReadWrite;
                     connection = new Microsoft.Data.Sqlite.SqliteConnection(builder.ToString());
                 }
                 else
@@ -67,6 +78,12 @@ namespace Shared
                     builder.Server = address[0];
                     if (address.Length > 1)
                         builder.Port = uint.Parse(address[1]);
+                    if (!string.IsNullOrEmpty(p_Certificate))
+                    {
+                        builder.SslCert = p_Certificate;
+                        builder.SslKey = p_CertificateKey;
+                        builder.SslMode = MySqlConnector.MySqlSslMode.Required;
+                    }
                     connection = new MySqlConnector.MySqlConnection(builder.ToString());
                 }
                 connection.Open();
@@ -86,6 +103,15 @@ namespace Shared
                 connection.Dispose();
                 connection = null;
             }
+        }
+
+        /// <summary>A kapcsolat készletben (pool) tartott tétlen kapcsolatainak elengedése</summary>
+        public void FreeResource()
+        {
+            if (connection is MySqlConnector.MySqlConnection)
+                MySqlConnector.MySqlConnection.ClearPool((MySqlConnector.MySqlConnection)connection);
+            else if (connection is Microsoft.Data.Sqlite.SqliteConnection)
+                Microsoft.Data.Sqlite.SqliteConnection.ClearPool((Microsoft.Data.Sqlite.SqliteConnection)connection);
         }
 
         internal bool SetStatus(bool p_Status, string p_Error)

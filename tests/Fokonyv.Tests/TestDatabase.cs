@@ -41,7 +41,7 @@ namespace Fokonyv.Tests
                 connections[engine] = connection;
             }
             Formatter.bli(StringTable.Get(-371555370), connection);
-            Formatter.bli(StringTable.Get(-371555386), "hu");
+            Formatter.bli(StringTable.Get(-371555386), (object)"hu");
             return connection;
         }
 
@@ -56,7 +56,7 @@ namespace Fokonyv.Tests
         {
             string file = Path.Combine(Path.GetTempPath(), "fokonyv_test_" + Environment.ProcessId + ".db");
             File.Delete(file);
-            MyConnect connection = new MyConnect(StringTable.Get(-371480318), string.Empty, file, string.Empty, string.Empty, string.Empty);
+            MyConnect connection = new MyConnect(StringTable.Get(-371480318), string.Empty, file, string.Empty, string.Empty, "Mode=ReadWriteCreate");
             Assert.True(connection.Connect(string.Empty, string.Empty), connection.LastError);
             return connection;
         }

@@ -1,0 +1,12 @@
+/// <summary>
+/// A kapcsolat beállításai a bejelentkezés előtt.
+/// </summary>
+public static class ConnectionSettings
+{
+    /// <summary>A szerver címe (a bejelentkező ablak a registryből adja); üres szövegre nem változik</summary>
+    public static void cbp(string p_Server)
+    {
+        if (!string.IsNullOrEmpty(p_Server))
+            Formatter.bli(StringTable.Get(-371484211), (object)p_Server);
+    }
+}

@@ -1,0 +1,41 @@
+using Microsoft.Win32;
+
+/// <summary>
+/// Ablak helyzete és mérete a registryben, két futás között.
+/// </summary>
+public static class LayoutStore
+{
+    static string KeyPath(string p_Path)
+    {
+        return string.IsNullOrEmpty(p_Path) ? StringTable.Get(-371484604) : p_Path;
+    }
+
+    static object Value(RegistryKey p_Key, string p_Name, int p_Default)
+    {
+        return p_Key == null ? p_Default : p_Key.GetValue(p_Name, p_Default);
+    }
+
+    /// <summary>A mentett helyzet és méret betöltése; ha nincs mentve, a teljes képernyő</summary>
+    public static void cbn(string p_Path, ref int p_Left, ref int p_Top, ref int p_Width, ref int p_Height)
+    {
+        using (RegistryKey key = Registry.CurrentUser.OpenSubKey(KeyPath(p_Path)))
+        {
+            p_Left = (int)Value(key, "Bal", 0);
+            p_Top = (int)Value(key, "Fent", 0);
+            p_Width = (int)Value(key, "Szelesseg", (int)System.Windows.SystemParameters.PrimaryScreenWidth);
+            p_Height = (int)Value(key, "Magassag", (int)System.Windows.SystemParameters.PrimaryScreenHeight);
+        }
+    }
+
+    /// <summary>A helyzet és méret mentése</summary>
+    public static void cbn(string p_Path, int p_Left, int p_Top, int p_Width, int p_Height)
+    {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyPath(p_Path)))
+        {
+            key.SetValue("Bal", p_Left, RegistryValueKind.DWord);
+            key.SetValue("Fent", p_Top, RegistryValueKind.DWord);
+            key.SetValue("Szelesseg", p_Width, RegistryValueKind.DWord);
+            key.SetValue("Magassag", p_Height, RegistryValueKind.DWord);
+        }
+    }
+}

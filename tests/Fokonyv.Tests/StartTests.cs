@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using Shared;
+using Xunit;
+
+namespace Fokonyv.Tests
+{
+    /// <summary>
+    /// A program indulásának szabályai: a bejelentkezés felhasználója és jelszava, a kulcsfájl,
+    /// a felhasználó menüpontjai (jogok, rejtett menük) és a menüparancsok.
+    /// </summary>
+    public class StartTests
+    {
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void LoginFindsTheSeededUserAndChecksThePassword(string engine)
+        {
+            // Ahogy a LoginWindow: a felhasználó a nevével, a jelszó a tárolt titkosított jelszóból
+            UserRecord user = TestDatabase.Service(engine).LoadRecordDetails(null, StringTable.Get(-371474136));
+            Assert.Equal("admin", user.GetKey());
+            Assert.Equal("ADMIN", Formatter.nwz(user.alw()));
+            Assert.NotEqual("admin", Formatter.nwz(user.alw()));
+            Assert.False(user.GetCheckRights());
+            Assert.Equal(string.Empty, Formatter.nwz("nem titkosított"));
+        }
+
+        [Fact]
+        public void KeyFileSectionsAndValues()
+        {
+            string text = "[MASIK]\nKULCS=rossz\n[TANUSITVANY]\r\nKULCS = ugyfel.key\r\nFAJL=ugyfel.pem\n";
+            string section = Formatter.bli(text, StringTable.Get(-371474180));
+            Assert.Equal("ugyfel.key", Formatter.nxd(section, StringTable.Get(-371474196)));
+            Assert.Equal("ugyfel.pem", Formatter.nxd(section, StringTable.Get(-371474212)));
+            Assert.Equal(string.Empty, Formatter.nxd(Formatter.bli(text, "NINCS"), StringTable.Get(-371474196)));
+        }
+
+        static void InsertRow(MyConnect connection, string table, params object[] fieldsAndValues)
+        {
+            MyQuery query = connection.AddQuery("SELECT * FROM " + table + " WHERE 1 = 0", new List<QueryParameter>(), true);
+            for (int i = 0; i < fieldsAndValues.Length; i += 2)
+                query.FieldPut((string)fieldsAndValues[i], Convert.ToString(fieldsAndValues[i + 1]));
+            Assert.True(query.Insert(table, null) == 1, connection.LastError);
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void MenuRowsFollowRightsAndHiddenIds(string engine)
+        {
+            MyConnect connection = TestDatabase.Open(engine);
+            string menu = "MENU";
+            string id = StringTable.Get(-371561666), code = StringTable.Get(-371512333), command = StringTable.Get(-371512364);
+            InsertRow(connection, menu, id, 901, StringTable.Get(-371561695), "&Első", code, StringTable.Get(-371500587), StringTable.Get(-371513485), "00", command, "ELSO(1,2)");
+            InsertRow(connection, menu, id, 902, StringTable.Get(-371561695), "Második", code, StringTable.Get(-371500587), StringTable.Get(-371513485), "00", command, "MASODIK");
+            InsertRow(connection, StringTable.Get(-371476927), StringTable.Get(-371562624), "Második", StringTable.Get(-371562637), "kovacs", StringTable.Get(-371562735), "902", StringTable.Get(-371562706), "NNNIN");
+
+            // A menü sorai kódjuk szerint, a felső szint elöl (ahogy a MenuBuilder olvassa)
+            MyQuery rows = connection.AddQuery(StringTable.Get(-371513411), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371561946), Value = "kovacs" } }, true);
+            var ids = new List<int>();
+            for (; rows.Status; rows.Skip())
+                if (rows.FieldGet(code) == StringTable.Get(-371500587))
+                    ids.Add(int.Parse(rows.FieldGet(id)));
+            Assert.Equal(new[] { 901, 902 }, ids.FindAll(i => i >= 901).ToArray());
+
+            // A felhasználó jogai egy menüponthoz (a 4. vagy 5. jel I: futhat); jog nélkül "00000": nem fut
+            QueryService service = TestDatabase.Service(engine);
+            Assert.Equal("NNNIN", service.FindFieldValue(connection, "kovacs", "902"));
+            string none = service.FindFieldValue(connection, "mas", "902");
+            Assert.False(none[3] == 'I' || none[4] == 'I');
+        }
+
+        [Fact]
+        public void HiddenMenusComeFromTheCompanySetting()
+        {
+            ConnectionDescriptor descriptor = new ConnectionDescriptor(StringTable.Get(-371581407), "NEV=Minta Kft.;REJTETT_MENUK=12,14;");
+            Assert.Equal("12,14", descriptor.vz(StringTable.Get(-371499438)));
+            Assert.Equal(string.Empty, new ConnectionDescriptor(StringTable.Get(-371581407), string.Empty).vz(StringTable.Get(-371499438)));
+        }
+
+        [Fact]
+        public void UnknownMenuActionHasNoProgram()
+        {
+            Assert.Null(ActionRegistry.nyi("NINCS_ILYEN"));
+        }
+    }
+}
