@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Fokonyv.Tests
@@ -7,6 +11,23 @@ namespace Fokonyv.Tests
     /// </summary>
     public class CoreTests
     {
+        [Fact]
+        public void EveryKeyOfTheBuildHasItsText()
+        {
+            // A buildben lévő fájlok: a src alatti .cs fájlok, kivéve a projekt "még nincs a buildben" listáját
+            string root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "src", "Fokonyv.csproj")))
+                root = Path.GetDirectoryName(root);
+            string src = Path.Combine(root, "src");
+            var removed = Regex.Matches(File.ReadAllText(Path.Combine(src, "Fokonyv.csproj")), "Compile Remove=\"([^\"]+)\"")
+                .Select(m => Path.GetFullPath(Path.Combine(src, m.Groups[1].Value.Replace('\\', Path.DirectorySeparatorChar)))).ToHashSet();
+            var missing = Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories)
+                .Where(f => !removed.Contains(Path.GetFullPath(f)) && !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar))
+                .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"StringTable\.Get\((-?\d+)\)").Select(m => int.Parse(m.Groups[1].Value)))
+                .Distinct().Where(k => { try { StringTable.Get(k); return false; } catch (System.Collections.Generic.KeyNotFoundException) { return true; } });
+            Assert.Empty(missing);
+        }
+
         [Fact]
         public void LocalizerTranslatesKnownKeysAndReturnsOthersUnchanged()
         {
