@@ -1,0 +1,4 @@
+internal abstract class ByteSource
+{
+    public abstract byte ReadByte();
+}
