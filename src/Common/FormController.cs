@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -116,14 +115,9 @@ public class FormController
         return new Formatter().ParseNumber(GetText(p_Name));
     }
 
-    /// <summary>A mező értéke dátumként (éééé-hh-nn, éééé.hh.nn vagy a gép formájában)</summary>
+    /// <summary>A mező értéke dátumként (hibás szövegre DateTime.MinValue)</summary>
     public DateTime GetDate(string p_Name)
     {
-        DateTime result;
-        string text = GetText(p_Name).TrimEnd('.');
-        if (DateTime.TryParseExact(text, new[] { "yyyy-MM-dd", "yyyy.MM.dd", "yyyyMMdd" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out result)
-            || DateTime.TryParse(text, out result))
-            return result;
-        return DateTime.MinValue;
+        return new Formatter().nwr(GetText(p_Name));
     }
 }

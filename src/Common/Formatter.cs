@@ -118,6 +118,30 @@ public class Formatter
         return p_Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
     }
 
+    public string blm(DateTime p_Date) { return FormatDate(p_Date); }
+
+    /// <summary>Dátum és idő az adatbázis formájában (éééé-hh-nn óó:pp:mm)</summary>
+    public string nxn(DateTime p_Time)
+    {
+        return p_Time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>Dátum a magyar írásmóddal (éééé.hh.nn.)</summary>
+    public string bll(DateTime p_Date)
+    {
+        return p_Date.ToString("yyyy.MM.dd.", CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>Szöveg dátumként (éééé-hh-nn, éééé.hh.nn., ééééhhnn, időponttal is); hibás szövegre DateTime.MinValue</summary>
+    public DateTime nwr(string p_Text)
+    {
+        DateTime result;
+        string text = (p_Text ?? string.Empty).Trim().TrimEnd('.');
+        if (DateTime.TryParseExact(text, new[] { "yyyy-MM-dd", "yyyy.MM.dd", "yyyy. MM. dd", "yyyyMMdd", "yyyy-MM-dd HH:mm:ss", "yyyy.MM.dd HH:mm:ss" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
+            return result;
+        return DateTime.MinValue;
+    }
+
     /// <summary>Időpont (óó:pp:mm)</summary>
     public string FormatTime(DateTime p_Time)
     {

@@ -1,0 +1,6 @@
+/// <summary>
+/// A nyomtatott kimutatások betűstílusa; a tagjait a nyomtatási motor adja.
+/// </summary>
+public sealed class TextStyle
+{
+}
