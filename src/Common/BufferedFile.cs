@@ -16,10 +16,26 @@ public class BufferedFile
         bufferSize = p_BufferSize;
     }
 
-    /// <summary>A fájl megnyitása</summary>
-    public void ald(FileMode p_Mode)
+    /// <summary>Hibás pozíció jele (mint a Win32 INVALID_SET_FILE_POINTER)</summary>
+    const long InvalidPosition = 4294967295L;
+
+    /// <summary>A fájl megnyitása írásra-olvasásra (más is megnyithatja, a területeket zárolással védjük);
+    /// a létező, nem írható fájl csak olvasásra nyílik. Sikertelen megnyitáskor false.</summary>
+    public bool ald(FileMode p_Mode)
     {
-        stream = new FileStream(path, p_Mode, p_Mode == FileMode.Open ? FileAccess.Read : FileAccess.ReadWrite, FileShare.Read, bufferSize);
+        try
+        {
+            stream = new FileStream(path, p_Mode, FileAccess.ReadWrite, FileShare.ReadWrite, bufferSize);
+        }
+        catch (UnauthorizedAccessException) when (p_Mode == FileMode.Open)
+        {
+            try { stream = new FileStream(path, p_Mode, FileAccess.Read, FileShare.ReadWrite, bufferSize); }
+            catch (IOException) { return false; }
+            catch (UnauthorizedAccessException) { return false; }
+        }
+        catch (IOException) { return false; }
+        catch (UnauthorizedAccessException) { return false; }
+        return true;
     }
 
     /// <summary>A fájl lezárása</summary>
@@ -30,6 +46,96 @@ public class BufferedFile
             stream.Dispose();
             stream = null;
         }
+    }
+
+    /// <summary>Pozicionálás; az új pozíció, hibánál 4294967295</summary>
+    public long ald(long p_Offset, SeekOrigin p_Origin)
+    {
+        if (stream == null)
+            return InvalidPosition;
+        try
+        {
+            return stream.Seek(p_Offset, p_Origin);
+        }
+        catch (IOException) { return InvalidPosition; }
+    }
+
+    /// <summary>Az aktuális pozíció</summary>
+    public long ale()
+    {
+        return stream.Position;
+    }
+
+    /// <summary>A fájl hossza</summary>
+    public long ntu()
+    {
+        return stream.Length;
+    }
+
+    /// <summary>Olvasás a pufferbe az aktuális pozíciótól; a beolvasott bájtok száma (fájl végén kevesebb)</summary>
+    public int nty(byte[] p_Buffer, int p_Offset, int p_Count)
+    {
+        int total = 0;
+        try
+        {
+            while (total < p_Count)
+            {
+                int read = stream.Read(p_Buffer, p_Offset + total, p_Count - total);
+                if (read == 0)
+                    break;
+                total += read;
+            }
+        }
+        catch (IOException) { }
+        return total;
+    }
+
+    /// <summary>Olvasás egy új pufferbe (p_Offset + p_Count hosszú); a beolvasott bájtok száma</summary>
+    public int ald(out byte[] p_Buffer, int p_Offset, int p_Count)
+    {
+        p_Buffer = new byte[p_Offset + p_Count];
+        return nty(p_Buffer, p_Offset, p_Count);
+    }
+
+    /// <summary>Bájtok írása az aktuális pozícióra</summary>
+    public bool ald(byte[] p_Data, int p_Offset, int p_Count)
+    {
+        try
+        {
+            stream.Write(p_Data, p_Offset, p_Count);
+            stream.Flush();
+            return true;
+        }
+        catch (IOException) { return false; }
+    }
+
+    /// <summary>Szöveg (p_Offset-től p_Count karakter) írása az aktuális pozícióra, a rendszer kódlapjával</summary>
+    public bool ald(string p_Text, int p_Offset, int p_Count)
+    {
+        byte[] data = System.Text.Encoding.Default.GetBytes(p_Text.Substring(p_Offset, p_Count));
+        return ald(data, 0, data.Length);
+    }
+
+    /// <summary>Terület zárolása (más folyamat nem írhatja); sikertelen, ha már más zárolta</summary>
+    public bool ald(int p_Offset, int p_Length)
+    {
+        try
+        {
+            stream.Lock(p_Offset, p_Length);
+            return true;
+        }
+        catch (IOException) { return false; }
+    }
+
+    /// <summary>Terület zárolásának feloldása</summary>
+    public bool ale(int p_Offset, int p_Length)
+    {
+        try
+        {
+            stream.Unlock(p_Offset, p_Length);
+            return true;
+        }
+        catch (IOException) { return false; }
     }
 
     /// <summary>A megnyitott fájl teljes szövege (UTF-8)</summary>

@@ -613,9 +613,10 @@ public sealed class DbfTable
                     _memoHeader = (DbtHeader)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(DbtHeader));
                     handle.Free();
                     text += '\u001A'.ToString();
-                    if (length + 1 < 512 && fieldIndex > 0)
+                    int.TryParse(GetFieldValue(fieldIndex), out int block);
+                    if (length + 1 < 512 && block > 0)
                     {
-                        result = _memoFile.ald((long)(fieldIndex * 512), SeekOrigin.Begin) != 4294967295L;
+                        result = _memoFile.ald((long)(block * 512), SeekOrigin.Begin) != 4294967295L;
                         if (result)
                         {
                             result = _memoFile.ald(text, 0, length + 1);
@@ -748,7 +749,7 @@ public sealed class DbfTable
                     return result;
                 }
 
-                field.dgg = StringTable.Get(-371548163);
+                field.dgg = "F";
                 return result;
             }
             if (field.dfz == 'D')
@@ -763,10 +764,10 @@ public sealed class DbfTable
             }
             if (field.dfz == 'C')
             {
-                field.dgg = string.Empty.PadRight(field.dgb, ' ');
+                field.dgg = value.PadRight(field.dgb, ' ');
                 return result;
             }
-            field.dgg = string.Empty.PadRight(field.dgb, ' ');
+            field.dgg = value.PadRight(field.dgb, ' ');
         }
         return result;
     }
@@ -821,6 +822,7 @@ public sealed class DbfTable
 
             terminator = new byte[] { 13, 0 };
             tableFile.ald(terminator, 0, 2);
+            tableFile.ald();
             if (hasMemo)
             {
                 memoFile = new BufferedFile(_memoFileName, 512);
