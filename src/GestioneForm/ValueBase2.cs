@@ -34,16 +34,19 @@ internal abstract class ValueBase2
     /// <summary>A jelzők beállítása (SetFlags)</summary>
     public void cph(int value) => this.flags = value;
 
-    /// <summary>Az érték dobozolva; értéket nem hordozó fajtánál InvalidOperationException</summary>
+    /// <summary>Az érték dobozolva</summary>
     public virtual object Value
     {
         get => this.GetObjectValue();
         set => this.SetObjectValue(value);
     }
 
-    public virtual object GetObjectValue() => throw new InvalidOperationException();
+    private object boxedValue;
 
-    public virtual void SetObjectValue(object value) => throw new InvalidOperationException();
+    /// <summary>Az érték dobozolva; a tipizált fajták felülírják</summary>
+    public virtual object GetObjectValue() => this.boxedValue;
+
+    public virtual void SetObjectValue(object value) => this.boxedValue = value;
 
     /// <summary>Másolat ugyanazzal a fajtával, jelzőkkel és értékkel</summary>
     public virtual ValueBase2 Clone() => (ValueBase2) this.MemberwiseClone();
