@@ -7,11 +7,8 @@ public class FieldValue2
     string value = string.Empty;
     int index;
 
-    public string GetField() { return field; }
     public void SetField(string p_Field) { field = p_Field; }
     public void SetField(int p_Index) { index = p_Index; }
-    public int GetIndex() { return index; }
 
-    public string GetValue() { return value; }
     public void SetValue(string p_Value) { value = p_Value; }
 }

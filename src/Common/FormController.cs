@@ -55,7 +55,7 @@ public class FormController
     }
 
     /// <summary>
-    /// Az ablak indítása: feliratok, kezdőértékek, az elfogadó gomb, majd az indító eljárás
+    /// Az ablak indítása: feliratok, az elfogadó gomb, majd az indító eljárás
     /// </summary>
     public void cur()
     {
@@ -81,7 +81,7 @@ public class FormController
     }
 
     /// <summary>Mezők ellenőrzése, majd mentés; az első hibás mezőre áll</summary>
-    public bool Accept()
+    bool Accept()
     {
         foreach (ViewItem item in Items)
         {

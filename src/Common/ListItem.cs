@@ -8,8 +8,5 @@ public class ListItem
     public string Item { get; set; }
     public string Desc { get; set; }
 
-    public string GetTag() { return tag; }
     public void SetTag(string p_Tag) { tag = p_Tag; }
-
-    public override string ToString() { return Desc; }
 }

@@ -16,21 +16,8 @@ public class Localizer
         {
             if (!languages.TryGetValue(language, out texts))
             {
-                texts = new Dictionary<string, string>();
                 System.IO.Stream stream = typeof(Localizer).Assembly.GetManifestResourceStream("Fokonyv.Lang." + language + ".txt");
-                if (stream != null)
-                {
-                    using (var reader = new System.IO.StreamReader(stream, System.Text.Encoding.UTF8))
-                    {
-                        string line;
-                        while ((line = reader.ReadLine()) != null)
-                        {
-                            int tab = line.IndexOf('\t');
-                            if (tab > 0)
-                                texts[line.Substring(0, tab)] = StringTable.Unescape(line.Substring(tab + 1));
-                        }
-                    }
-                }
+                texts = stream == null ? new Dictionary<string, string>() : StringTable.Load(stream);
                 languages[language] = texts;
             }
         }

@@ -12,16 +12,22 @@ public static class StringTable
     public static string Get(int p_Key)
     {
         if (texts == null)
-            texts = Load(typeof(StringTable).Assembly.GetManifestResourceStream("Fokonyv.StringTable.txt"));
+        {
+            var loaded = new Dictionary<int, string>();
+            foreach (KeyValuePair<string, string> entry in Load(typeof(StringTable).Assembly.GetManifestResourceStream("Fokonyv.StringTable.txt")))
+                loaded[int.Parse(entry.Key)] = entry.Value;
+            texts = loaded;
+        }
         string text;
         if (!texts.TryGetValue(p_Key, out text))
             throw new KeyNotFoundException("StringTable: " + p_Key);
         return text;
     }
 
-    internal static Dictionary<int, string> Load(Stream p_Stream)
+    /// <summary>Egy kulcs TAB szöveg soros fájl: kulcs -> szöveg (escape-ek feloldva)</summary>
+    internal static Dictionary<string, string> Load(Stream p_Stream)
     {
-        var result = new Dictionary<int, string>();
+        var result = new Dictionary<string, string>();
         using (var reader = new StreamReader(p_Stream, System.Text.Encoding.UTF8))
         {
             string line;
@@ -29,7 +35,7 @@ public static class StringTable
             {
                 int tab = line.IndexOf('\t');
                 if (tab > 0)
-                    result[int.Parse(line.Substring(0, tab))] = Unescape(line.Substring(tab + 1));
+                    result[line.Substring(0, tab)] = Unescape(line.Substring(tab + 1));
             }
         }
         return result;

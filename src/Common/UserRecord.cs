@@ -25,10 +25,6 @@ public class UserRecord
     public void SetFolder(string p_Value) { folder = p_Value; }
     public void SetFormat(string p_Value) { format = p_Value; }
 
-    public string GetKey() { return key; }
-    public string GetCode() { return code; }
-    public string GetLevel() { return level; }
-    public string GetLanguage() { return language; }
     public bool GetCheckRights() { return checkRights; }
     /// <summary>A titkosított jelszó</summary>
     public string alw() { return password; }

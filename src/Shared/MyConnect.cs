@@ -180,23 +180,23 @@ namespace Shared
 
         public bool Commit(QueryOptions p_Transaction)
         {
-            try
-            {
-                p_Transaction.Transaction.Commit();
-                p_Transaction.Transaction.Dispose();
-                return SetStatus(true, string.Empty);
-            }
-            catch (Exception ex)
-            {
-                return SetStatus(false, ex.Message);
-            }
+            return EndTransaction(p_Transaction, true);
         }
 
         public bool Rollback(QueryOptions p_Transaction)
         {
+            return EndTransaction(p_Transaction, false);
+        }
+
+        /// <summary>A tranzakció véglegesítése vagy visszagörgetése</summary>
+        private bool EndTransaction(QueryOptions p_Transaction, bool p_Commit)
+        {
             try
             {
-                p_Transaction.Transaction.Rollback();
+                if (p_Commit)
+                    p_Transaction.Transaction.Commit();
+                else
+                    p_Transaction.Transaction.Rollback();
                 p_Transaction.Transaction.Dispose();
                 return SetStatus(true, string.Empty);
             }

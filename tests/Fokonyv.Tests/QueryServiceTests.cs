@@ -5,18 +5,10 @@ using Xunit;
 namespace Fokonyv.Tests
 {
     /// <summary>
-    /// A QueryService szabályai mindkét motoron: beállítások, napló, felhasználó, sorszámok, egyediség, listák.
+    /// A QueryService szabályai mindkét motoron: beállítások, napló, sorszámok, egyediség, listák.
     /// </summary>
     public class QueryServiceTests
     {
-        static void Insert(MyConnect connection, string table, params string[] fieldsAndValues)
-        {
-            MyQuery query = connection.AddQuery("SELECT * FROM " + table + " WHERE 1 = 0", new List<QueryParameter>(), true);
-            for (int i = 0; i < fieldsAndValues.Length; i += 2)
-                query.FieldPut(fieldsAndValues[i], fieldsAndValues[i + 1]);
-            Assert.True(query.Insert(table, null) == 1, connection.LastError);
-        }
-
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
         public void SaveRecordFieldsInsertsThenUpdatesAndReturnsThePreviousValue(string engine)
@@ -48,20 +40,6 @@ namespace Fokonyv.Tests
             Assert.Equal("naplozo", query.FieldGet(StringTable.Get(-371571447)));
             Assert.Equal(System.DateTime.Today, query.FieldGetDate(StringTable.Get(-371571420)));
             Assert.Equal(StringTable.Get(-371548330), query.FieldGet(StringTable.Get(-371571477)));
-        }
-
-        [Theory]
-        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
-        public void LoadRecordDetailsFindsTheUserByLoginName(string engine)
-        {
-            QueryService service = TestDatabase.Service(engine);
-            Insert(TestDatabase.Open(engine), StringTable.Get(-371476899), StringTable.Get(-371561946), "kovacs", StringTable.Get(-371561960), "Kovács Anna", StringTable.Get(-371563014), "9");
-
-            UserRecord user = service.LoadRecordDetails(null, "kovacs");
-            Assert.Equal("kovacs", user.GetKey());
-            Assert.Equal("Kovács Anna", user.GetCode());
-            Assert.Equal("9", user.GetLevel());
-            Assert.Equal(string.Empty, service.LoadRecordDetails(null, "nincsilyen").GetKey());
         }
 
         [Theory]
@@ -98,13 +76,13 @@ namespace Fokonyv.Tests
             string company = "B" + engine.Substring(0, 2).ToUpperInvariant();
             string account = service.BuildNextCode(company, StringTable.Get(-371546177), StringTable.Get(-371565503));
             Assert.Equal("45410000", account);
-            Insert(connection, StringTable.Get(-371561712), StringTable.Get(-371555396), company, StringTable.Get(-371548411), account);
+            TestDatabase.Insert(connection, StringTable.Get(-371561712), StringTable.Get(-371555396), company, StringTable.Get(-371548411), account);
             Assert.Equal("45410001", service.BuildNextCode(company, StringTable.Get(-371546177), StringTable.Get(-371565503)));
             Assert.Equal("31110000", service.BuildNextCode(company, StringTable.Get(-371546177), "VEVO"));
 
             // Tartozás sorszáma: a legnagyobb sorszám
             Assert.Equal(0, service.CountByKey(company));
-            Insert(connection, StringTable.Get(-371564895), StringTable.Get(-371588322), company, StringTable.Get(-371581450), "000007");
+            TestDatabase.Insert(connection, StringTable.Get(-371564895), StringTable.Get(-371588322), company, StringTable.Get(-371581450), "000007");
             Assert.Equal(7, service.CountByKey(company));
         }
 
@@ -115,7 +93,7 @@ namespace Fokonyv.Tests
             QueryService service = TestDatabase.Service(engine);
             string company = "J" + engine.Substring(0, 2).ToUpperInvariant();
             Assert.True(service.VerifyFieldPairUnique(null, company, "N01"));
-            Insert(TestDatabase.Open(engine), StringTable.Get(-371564631), StringTable.Get(-371525725), company, StringTable.Get(-371525681), "V",
+            TestDatabase.Insert(TestDatabase.Open(engine), StringTable.Get(-371564631), StringTable.Get(-371525725), company, StringTable.Get(-371525681), "V",
                 StringTable.Get(-371525711), "1", StringTable.Get(-371564541), "000001", StringTable.Get(-371563531), "1", StringTable.Get(-371555462), "N01");
             Assert.False(service.VerifyFieldPairUnique(null, company, "N01"));
             Assert.True(service.VerifyFieldPairUnique(null, company, "N02"));

@@ -16,12 +16,13 @@ namespace Fokonyv.Tests
         public void LoginFindsTheSeededUserAndChecksThePassword(string engine)
         {
             // Ahogy a LoginWindow: a felhasználó a nevével, a jelszó a tárolt titkosított jelszóból
-            UserRecord user = TestDatabase.Service(engine).LoadRecordDetails(null, StringTable.Get(-371474136));
-            Assert.Equal("admin", user.GetKey());
+            QueryService service = TestDatabase.Service(engine);
+            UserRecord user = service.LoadRecordDetails(null, StringTable.Get(-371474136));
             Assert.Equal("ADMIN", Formatter.nwz(user.alw()));
             Assert.NotEqual("admin", Formatter.nwz(user.alw()));
             Assert.False(user.GetCheckRights());
             Assert.Equal(string.Empty, Formatter.nwz("nem titkosított"));
+            Assert.Equal(string.Empty, service.LoadRecordDetails(null, "nincsilyen").alw());
         }
 
         [Fact]
@@ -34,14 +35,6 @@ namespace Fokonyv.Tests
             Assert.Equal(string.Empty, Formatter.nxd(Formatter.bli(text, "NINCS"), StringTable.Get(-371474196)));
         }
 
-        static void InsertRow(MyConnect connection, string table, params object[] fieldsAndValues)
-        {
-            MyQuery query = connection.AddQuery("SELECT * FROM " + table + " WHERE 1 = 0", new List<QueryParameter>(), true);
-            for (int i = 0; i < fieldsAndValues.Length; i += 2)
-                query.FieldPut((string)fieldsAndValues[i], Convert.ToString(fieldsAndValues[i + 1]));
-            Assert.True(query.Insert(table, null) == 1, connection.LastError);
-        }
-
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
         public void MenuRowsFollowRightsAndHiddenIds(string engine)
@@ -49,9 +42,9 @@ namespace Fokonyv.Tests
             MyConnect connection = TestDatabase.Open(engine);
             string menu = "MENU";
             string id = StringTable.Get(-371561666), code = StringTable.Get(-371512333), command = StringTable.Get(-371512364);
-            InsertRow(connection, menu, id, 901, StringTable.Get(-371561695), "&Első", code, StringTable.Get(-371500587), StringTable.Get(-371513485), "00", command, "ELSO(1,2)");
-            InsertRow(connection, menu, id, 902, StringTable.Get(-371561695), "Második", code, StringTable.Get(-371500587), StringTable.Get(-371513485), "00", command, "MASODIK");
-            InsertRow(connection, StringTable.Get(-371476927), StringTable.Get(-371562624), "Második", StringTable.Get(-371562637), "kovacs", StringTable.Get(-371562735), "902", StringTable.Get(-371562706), "NNNIN");
+            TestDatabase.Insert(connection, menu, id, 901, StringTable.Get(-371561695), "&Első", code, StringTable.Get(-371500587), StringTable.Get(-371513485), "00", command, "ELSO(1,2)");
+            TestDatabase.Insert(connection, menu, id, 902, StringTable.Get(-371561695), "Második", code, StringTable.Get(-371500587), StringTable.Get(-371513485), "00", command, "MASODIK");
+            TestDatabase.Insert(connection, StringTable.Get(-371476927), StringTable.Get(-371562624), "Második", StringTable.Get(-371562637), "kovacs", StringTable.Get(-371562735), "902", StringTable.Get(-371562706), "NNNIN");
 
             // A menü sorai kódjuk szerint, a felső szint elöl (ahogy a MenuBuilder olvassa)
             MyQuery rows = connection.AddQuery(StringTable.Get(-371513411), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371561946), Value = "kovacs" } }, true);

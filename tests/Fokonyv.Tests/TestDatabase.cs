@@ -72,6 +72,15 @@ namespace Fokonyv.Tests
             return connection;
         }
 
+        /// <summary>Egy sor beszúrása a program adatrétegével (mező, érték, mező, érték, ...)</summary>
+        public static void Insert(MyConnect connection, string table, params object[] fieldsAndValues)
+        {
+            MyQuery query = connection.AddQuery("SELECT * FROM " + table + " WHERE 1 = 0", new List<QueryParameter>(), true);
+            for (int i = 0; i < fieldsAndValues.Length; i += 2)
+                query.FieldPut((string)fieldsAndValues[i], Convert.ToString(fieldsAndValues[i + 1]));
+            Assert.True(query.Insert(table, null) == 1, connection.LastError);
+        }
+
         /// <summary>A séma táblái, oszlopaik típusával (tábla -> oszlop -> típus)</summary>
         public static Dictionary<string, Dictionary<string, string>> Columns()
         {
