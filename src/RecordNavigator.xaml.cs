@@ -219,5 +219,13 @@ namespace Reports
         {
             base.EndInit();
         }
+        /// <summary>
+        /// A sor kiválasztása, és a fókusz a rácsra
+        /// </summary>
+        public void kco(int index)
+        {
+            SelectedIndex = index;
+            Focus();
+        }
     }
 }

@@ -1,8 +1,30 @@
 /// <summary>
-/// Az adatbeviteli ablak üzemmódja.
+/// Az adatbeviteli ablak üzemmódja. A lista billentyűi ezt állítják be (Insert: felvitel, Return: módosítás,
+/// Delete: törlés, F9: a lista saját művelete); a szerkesztő ablakok címe és gombja ez szerint készül.
+/// Ugyanaz az érték több néven is áll: a hívók így is, úgy is írják.
 /// </summary>
 public enum EditMode
 {
+    /// <summary>Felvitel</summary>
+    etpAdd = 0,
+    Insert = etpAdd, New = etpAdd, Add = etpAdd, add = etpAdd, Uj = etpAdd, UjFelvetel = etpAdd, UJ_REKORD = etpAdd,
+
+    /// <summary>Módosítás</summary>
+    etpModify = 1,
+    Modify = etpModify, Update = etpModify, Edit = etpModify, edit = etpModify, Modosit = etpModify, MO_REKORD = etpModify, Right = etpModify,
+
+    /// <summary>Törlés (a mezők csak olvashatók)</summary>
+    etpDelete = 2,
+    Delete = etpDelete, delete = etpDelete, Torol = etpDelete, RE_KORD = etpDelete, ReadOnly = etpDelete, List = etpDelete,
+
+    /// <summary>A lista saját művelete (F9): jóváhagyás, feldolgozás</summary>
+    etpCall = 3,
+    Call = etpCall, Approve = etpCall, Process = etpCall, Mindketto = etpCall,
+
+    /// <summary>Kimutatás, nyomtatás</summary>
+    etpPrint = 4,
+    Print = etpPrint, Report = etpPrint, IDF = etpPrint,
+
     /// <summary>Bejelentkezés a szerverre</summary>
-    etpGetServer
+    etpGetServer = 5
 }

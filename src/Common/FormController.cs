@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 /// <summary>
 /// Adatbeviteli ablak mezőinek kezelése: a mezők (ViewItem) és beviteli dobozaik, az ablak indítása,
-/// a mezők ellenőrzése és a mentés az elfogadó gombra.
+/// a mező ellenőrzése elhagyásakor és mentés előtt, a mezők billentyűi (F1 ...), az állapotsor és a mentés
+/// az elfogadó gombra. A hívók ugyanazt a tagot több néven írják: a második nevek az elsőre mutatnak.
 /// </summary>
 public class FormController
 {
@@ -21,103 +23,446 @@ public class FormController
     public EditMode cup;
     /// <summary>Mentés (az elfogadó gombra)</summary>
     public IsEnabledCheck cuj;
-    /// <summary>Állapotkijelző</summary>
-    public FrameworkElement cul;
+    /// <summary>Állapotsor</summary>
+    public Reports.StatusPanel cul;
     /// <summary>Elfogadó gomb</summary>
     public Button cum;
+    /// <summary>Az éppen szerkesztett (ellenőrzött) mező sorszáma</summary>
+    public int cuh;
+    /// <summary>A mezőknek van beviteli dobozuk (az ablakon)</summary>
+    bool boxes;
 
-    /// <summary>Az éppen ellenőrzött mező</summary>
-    ViewItem current;
+    readonly Formatter formatter = new Formatter();
 
     /// <summary>A mezők listája</summary>
     public List<ViewItem> cun { get { return Items; } }
+    public List<ViewItem> Fields { get { return Items; } }
+
+    public string TableName { get { return ctx; } set { ctx = value; } }
+    public string Title { get { return ctx; } set { ctx = value; } }
+    public string Filter { get { return ctx; } set { ctx = value; } }
+    public string ContextText { get { return ctx; } set { ctx = value; } }
+    public Window Window { get { return cug; } set { cug = value; } }
+    public Window HostWindow { get { return cug; } set { cug = value; } }
+    public Window Owner { get { return cug; } set { cug = value; } }
+    public Window OwnerWindow { get { return cug; } set { cug = value; } }
+    public IsReadyCheck Prepare { get { return cuk; } set { cuk = value; } }
+    public IsReadyCheck InitHandler { get { return cuk; } set { cuk = value; } }
+    public IsReadyCheck InitializeHandler { get { return cuk; } set { cuk = value; } }
+    public IsReadyCheck OnInitialize { get { return cuk; } set { cuk = value; } }
+    public IsReadyCheck LoadHandler { get { return cuk; } set { cuk = value; } }
+    public EditMode Mode { get { return cup; } set { cup = value; } }
+    public IsEnabledCheck Save { get { return cuj; } set { cuj = value; } }
+    public IsEnabledCheck SaveHandler { get { return cuj; } set { cuj = value; } }
+    public IsEnabledCheck OnSave { get { return cuj; } set { cuj = value; } }
+    public Reports.StatusPanel StatusDisplay { get { return cul; } set { cul = value; } }
+    public Reports.StatusPanel StatusPanel { get { return cul; } set { cul = value; } }
+    public Reports.StatusPanel MessagePanel { get { return cul; } set { cul = value; } }
+    public Reports.StatusPanel Panel { get { return cul; } set { cul = value; } }
+    public Reports.StatusPanel StatusBar { get { return cul; } set { cul = value; } }
+    public Reports.StatusPanel Status { get { return cul; } set { cul = value; } }
+    public Button SaveButton { get { return cum; } set { cum = value; } }
+    public Button AcceptButton { get { return cum; } set { cum = value; } }
+    public Button ConfirmButton { get { return cum; } set { cum = value; } }
+    public Button ActionButton { get { return cum; } set { cum = value; } }
+    public int CurrentIndex { get { return cuh; } set { cuh = value; } }
+
+    /// <summary>A mező sorszáma a neve alapján (-1, ha nincs)</summary>
+    public int odz(string p_Name)
+    {
+        return Items.FindIndex(i => i.Name == p_Name);
+    }
+
+    public int IndexOf(string p_Name) { return odz(p_Name); }
 
     ViewItem Find(string p_Name)
     {
-        return Items.Find(i => i.Name == p_Name);
+        int index = odz(p_Name);
+        return index < 0 ? null : Items[index];
     }
 
     /// <summary>
     /// Mező létrehozása: név, kezdőérték, felirat, típus (C, N, D), hossz, tizedesek, súgó szöveg,
-    /// ellenőrző eljárás, a felirat és a beviteli doboz
+    /// ellenőrző eljárás, a felirat és a beviteli doboz, a mező billentyűi és a kiegészítő (név) doboz
     /// </summary>
-    public ViewItem cur(string p_Name, string p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box)
+    public ViewItem cur(string p_Name, string p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
     {
-        ViewItem item = new ViewItem { Name = p_Name, Host = p_Validator, TitleBlock = p_Label, ValueBox = p_Box };
+        ViewItem item = new ViewItem { Name = p_Name, Host = p_Validator, TitleBlock = p_Label, ValueBox = p_Box, HintBox = p_HintBox, Choices = p_Keys };
+        boxes = boxes || p_Box != null;
         item.SetCaption(p_Caption);
         item.SetLabel(p_Type);
         item.SetWidth(p_Width);
+        item.SetOrder(p_Decimals);
         item.SetHint(p_Hint);
         item.SetVisible(true);
         if (p_Box != null)
-            p_Box.Text = p_Value;
+            p_Box.Text = p_Value ?? string.Empty;
         return item;
     }
 
+    /// <summary>Számmező a tizedesjegyeivel formázott kezdőértékkel</summary>
+    public ViewItem cur(string p_Name, double p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
+    {
+        return cur(p_Name, formatter.FormatValue(p_Value, p_Decimals), p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
+    }
+
+    /// <summary>Dátummező</summary>
+    public ViewItem cur(string p_Name, DateTime p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
+    {
+        return cur(p_Name, formatter.FormatDate(p_Value), p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
+    }
+
+    /// <summary>Mező a nevével mint felirattal (a nyelvi fájlból), hossz nélkül</summary>
+    public ViewItem cur(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
+    {
+        return cur(p_Name, p_Value, Localizer().Translate(p_Name), StringTable.Get(-371555410), 0, 0, string.Empty, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
+    }
+
+    /// <summary>Számmező a nevével mint felirattal</summary>
+    public ViewItem cur(string p_Name, double p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
+    {
+        return cur(p_Name, formatter.FormatValue(p_Value, 2), Localizer().Translate(p_Name), StringTable.Get(-371548330), 0, 2, string.Empty, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
+    }
+
+    public ViewItem CreateField(string p_Name, string p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
+    public ViewItem CreateField(string p_Name, double p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
+    public ViewItem CreateField(string p_Name, DateTime p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
+    public ViewItem CreateField(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
+    public ViewItem CreateField(string p_Name, double p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
+    public ViewItem Build(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
+
+    Localizer Localizer()
+    {
+        return new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+    }
+
     /// <summary>
-    /// Az ablak indítása: feliratok, az elfogadó gomb, majd az indító eljárás
+    /// Az ablak indítása: feliratok, hosszak, a mezők eseményei (belépés, Enter: ellenőrzés és tovább,
+    /// a mező billentyűi és gombjai), az elfogadó gomb, majd az indító eljárás
     /// </summary>
     public void cur()
     {
-        Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
-        foreach (ViewItem item in Items)
+        Localizer localizer = Localizer();
+        for (int i = 0; i < Items.Count; i++)
         {
+            ViewItem item = Items[i];
+            int index = i;
             if (item.TitleBlock != null)
                 item.TitleBlock.Text = item.GetCaption();
             if (item.ValueBox != null)
             {
                 item.ValueBox.MaxLength = item.GetWidth();
                 item.ValueBox.ToolTip = localizer.Translate(item.GetHint());
+                item.ValueBox.GotFocus += (sender, e) => cuh = index;
+                item.ValueBox.PreviewKeyDown += (sender, e) => OnFieldKey(index, e);
             }
+            if (item.Choices != null)
+                foreach (KeyBinding key in item.Choices)
+                    if (key.cmu != null)
+                    {
+                        KeyBinding pressed = key;
+                        key.cmu.Click += (sender, e) => { cuh = index; Run(pressed); };
+                    }
         }
         if (cum != null)
         {
-            cum.Content = localizer.Translate("Mod_" + cup);
+            cum.Content = localizer.Translate("Mod_" + (int)cup);
             cum.IsDefault = true;
             cum.Click += (sender, e) => Accept();
         }
         if (cuk != null)
             cuk();
+        if (Items.Count > 0 && Items[0].ValueBox != null)
+            Items[0].ValueBox.Focus();
     }
 
-    /// <summary>Mezők ellenőrzése, majd mentés; az első hibás mezőre áll</summary>
-    bool Accept()
+    public void Start() { cur(); }
+    public void Initialize() { cur(); }
+    public void Activate() { cur(); }
+    public void Load() { cur(); }
+    public void Setup() { cur(); }
+    public void BuildCursorList() { cur(); }
+
+    /// <summary>Billentyű egy mezőn: a mező billentyűje futtatja a parancsát, az Enter ellenőriz és továbblép</summary>
+    void OnFieldKey(int p_Index, KeyEventArgs p_Event)
     {
-        foreach (ViewItem item in Items)
+        cuh = p_Index;
+        List<KeyBinding> keys = Items[p_Index].Choices;
+        if (keys != null)
+            foreach (KeyBinding key in keys)
+                if (key.cmr == p_Event.Key)
+                {
+                    p_Event.Handled = true;
+                    Run(key);
+                    return;
+                }
+        if (p_Event.Key == Key.Enter && Leave(p_Index))
         {
-            current = item;
-            if (item.Host != null && !item.Host())
-            {
-                if (item.ValueBox != null)
-                    item.ValueBox.Focus();
-                return false;
-            }
+            p_Event.Handled = true;
+            for (int i = p_Index + 1; i < Items.Count; i++)
+                if (Items[i].ValueBox != null && Items[i].ValueBox.IsEnabled)
+                {
+                    Items[i].ValueBox.Focus();
+                    return;
+                }
+            if (cum != null)
+                cum.Focus();
         }
-        return cuj == null || cuj();
     }
 
-    /// <summary>Ellenőrzés: az éppen ellenőrzött mező nem üres</summary>
+    static void Run(KeyBinding p_Key)
+    {
+        if (p_Key.cms != null)
+            p_Key.cms();
+        else if (p_Key.cmt != null)
+            _ = p_Key.cmt();
+    }
+
+    /// <summary>A mező elhagyása: az ellenőrző eljárása; hibánál az állapotsor mondja meg, mi a baj</summary>
+    public bool Leave(int p_Index)
+    {
+        cuh = p_Index;
+        ViewItem item = Items[p_Index];
+        if (item.Host == null || boxes && !BoxEnabled(item) || item.Host())
+            return true;
+        if (boxes)
+            FocusBox(item);
+        return false;
+    }
+
+    /// <summary>Mentés: minden mező ellenőrzése sorban, majd a mentő eljárás; sikeres mentés után a szerkesztő ablak bezárul</summary>
+    public bool Accept()
+    {
+        for (int i = 0; i < Items.Count; i++)
+            if (!Leave(i))
+                return false;
+        bool saved = cuj == null || cuj();
+        if (saved && boxes && cup <= EditMode.etpDelete)
+            CloseWindow();
+        return saved;
+    }
+
+    bool BoxEnabled(ViewItem p_Item)
+    {
+        return p_Item.ValueBox == null || p_Item.ValueBox.IsEnabled;
+    }
+
+    void FocusBox(ViewItem p_Item)
+    {
+        if (p_Item.ValueBox != null)
+            p_Item.ValueBox.Focus();
+    }
+
+    void CloseWindow()
+    {
+        if (cug != null && cug.IsLoaded)
+            cug.Close();
+    }
+
+    static string BoxText(ViewItem p_Item)
+    {
+        return p_Item.ValueBox == null ? string.Empty : p_Item.ValueBox.Text;
+    }
+
+    static void SetBoxText(ViewItem p_Item, string p_Text)
+    {
+        if (p_Item.ValueBox != null)
+            p_Item.ValueBox.Text = p_Text;
+    }
+
+    /// <summary>Üzenet az állapotsorba</summary>
+    public void ShowStatus(string p_Text)
+    {
+        if (boxes)
+            StatusText(p_Text);
+    }
+
+    void StatusText(string p_Text)
+    {
+        if (cul != null)
+            cul.gcd.Text = p_Text;
+    }
+
+    string CurrentText()
+    {
+        return boxes && cuh >= 0 && cuh < Items.Count ? BoxText(Items[cuh]).Trim() : string.Empty;
+    }
+
+    bool Fail(string p_Key)
+    {
+        ShowStatus(Localizer().Translate(p_Key) + (cuh >= 0 && cuh < Items.Count ? ": " + Items[cuh].GetCaption() : string.Empty));
+        return false;
+    }
+
+    /// <summary>Ellenőrzés: az éppen ellenőrzött mező nem üres, és értéke a típusának megfelelő</summary>
     public bool cvb()
     {
-        return current == null || current.ValueBox == null || current.ValueBox.Text.Trim().Length > 0;
+        return CurrentText().Length == 0 ? Fail("Hiba_Kotelezo") : cuz();
     }
 
-    /// <summary>A mező beviteli dobozának szövege</summary>
-    public string GetText(string p_Name)
+    /// <summary>Ellenőrzés a mező típusa szerint: szám (N) vagy dátum (D) legyen, ha ki van töltve</summary>
+    public bool cuz()
+    {
+        string text = CurrentText();
+        string type = cuh >= 0 && cuh < Items.Count ? Items[cuh].GetLabel() : string.Empty;
+        if (text.Length == 0)
+            return true;
+        if (type == StringTable.Get(-371548330))
+        {
+            double number;
+            if (!double.TryParse(text.Replace(" ", string.Empty).Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
+                return Fail("Hiba_Szam");
+        }
+        else if (type == StringTable.Get(-371555547))
+            return cut();
+        return true;
+    }
+
+    /// <summary>Ellenőrzés: az éppen ellenőrzött mező érvényes dátum (éééé-hh-nn)</summary>
+    public bool cus()
+    {
+        return formatter.nwr(CurrentText()) == DateTime.MinValue ? Fail("Hiba_Datum") : Normalize(formatter.FormatDate(formatter.nwr(CurrentText())));
+    }
+
+    /// <summary>Ellenőrzés: az éppen ellenőrzött mező üres vagy érvényes dátum</summary>
+    public bool cut()
+    {
+        return CurrentText().Length == 0 || cus();
+    }
+
+    /// <summary>Ellenőrzés: csupa számjegy, balról nullákkal a mező hosszára kiegészítve (kódtartomány)</summary>
+    public bool cuu() { return Digits(true); }
+
+    /// <summary>Ellenőrzés: főkönyvi számlaszám, csupa számjegy, jobbról nullákkal a mező hosszára kiegészítve</summary>
+    public bool cuv() { return Digits(false); }
+
+    bool Digits(bool p_Left)
+    {
+        string text = CurrentText();
+        foreach (char c in text)
+            if (!char.IsDigit(c))
+                return Fail("Hiba_Szam");
+        int width = Items[cuh].GetWidth();
+        return Normalize(p_Left ? text.PadLeft(width, '0') : text.PadRight(width, '0'));
+    }
+
+    bool Normalize(string p_Text)
+    {
+        if (boxes)
+            SetBoxText(Items[cuh], p_Text);
+        ShowStatus(string.Empty);
+        return true;
+    }
+
+    public bool ValidateRequired() { return cvb(); }
+    public bool CheckRequired() { return cvb(); }
+    public bool ValidateNotEmpty() { return cvb(); }
+    public bool ValidateValue() { return cuz(); }
+    public bool ValidateDefault() { return cuz(); }
+    public bool ValidateText() { return cuz(); }
+    public bool CheckText() { return cuz(); }
+    public bool AcceptAny() { return cuz(); }
+    public bool CheckOptional() { return cuz(); }
+    public bool ValidateNumber() { return cuz(); }
+    public bool ValidateDecimal() { return cuz(); }
+    public bool ValidateField() { return cuz(); }
+    public bool ValidateRecordKey() { return cvb(); }
+    public bool ValidateDate() { return cus(); }
+    public bool CheckDate() { return cus(); }
+    public bool PickDate() { return cus(); }
+    public bool PickText() { return odt(); }
+
+    /// <summary>Naptár a dátummezőhöz (F1): a kiválasztott nap kerül a mezőbe</summary>
+    public bool odt()
+    {
+        ViewItem item = cuh >= 0 && cuh < Items.Count ? Items[cuh] : null;
+        if (item == null || item.ValueBox == null)
+            return true;
+        Calendar calendar = new Calendar();
+        DateTime date = formatter.nwr(item.ValueBox.Text);
+        if (date != DateTime.MinValue)
+            calendar.DisplayDate = (calendar.SelectedDate = date).Value;
+        Window window = new Window { Content = calendar, SizeToContent = SizeToContent.WidthAndHeight, WindowStyle = WindowStyle.ToolWindow, Owner = cug, WindowStartupLocation = WindowStartupLocation.CenterOwner, Title = item.GetCaption() };
+        calendar.SelectedDatesChanged += (sender, e) =>
+        {
+            if (calendar.SelectedDate.HasValue)
+                item.ValueBox.Text = formatter.FormatDate(calendar.SelectedDate.Value);
+            window.Close();
+        };
+        window.ShowDialog();
+        return true;
+    }
+
+    public bool ShowCalendar() { return odt(); }
+    public bool ShowDatePicker() { return odt(); }
+
+    /// <summary>A mező beviteli dobozának szövege (szóközök nélkül)</summary>
+    public string cus(string p_Name)
     {
         ViewItem item = Find(p_Name);
-        return item == null || item.ValueBox == null ? string.Empty : item.ValueBox.Text.Trim();
+        return item == null || !boxes ? string.Empty : BoxText(item).Trim();
     }
+
+    /// <summary>A mező beviteli dobozának szövege, ahogy áll</summary>
+    public string odv(string p_Name)
+    {
+        ViewItem item = Find(p_Name);
+        return item == null || !boxes ? string.Empty : BoxText(item);
+    }
+
+    public string GetText(string p_Name) { return cus(p_Name); }
+    public string GetFieldText(string p_Name) { return cus(p_Name); }
+    public string GetKeyValue(string p_Name) { return cus(p_Name); }
+    public string GetFieldValue(string p_Name) { return cus(p_Name); }
+    public string GetValue(string p_Name) { return cus(p_Name); }
 
     /// <summary>A mező értéke számként</summary>
-    public double GetNumber(string p_Name)
+    public double odw(string p_Name)
     {
-        return new Formatter().ParseNumber(GetText(p_Name));
+        return formatter.ParseNumber(cus(p_Name));
     }
 
+    public double GetNumber(string p_Name) { return odw(p_Name); }
+    public double GetDouble(string p_Name) { return odw(p_Name); }
+
     /// <summary>A mező értéke dátumként (hibás szövegre DateTime.MinValue)</summary>
-    public DateTime GetDate(string p_Name)
+    public DateTime odx(string p_Name)
     {
-        return new Formatter().nwr(GetText(p_Name));
+        return formatter.nwr(cus(p_Name));
     }
+
+    public DateTime GetDate(string p_Name) { return odx(p_Name); }
+    public DateTime GetDateValue(string p_Name) { return odx(p_Name); }
+    public DateTime GetFieldDate(string p_Name) { return odx(p_Name); }
+
+    /// <summary>A mező beviteli dobozába írás</summary>
+    public void SetValue(string p_Name, string p_Value)
+    {
+        ViewItem item = Find(p_Name);
+        if (item != null && boxes)
+            SetBoxText(item, p_Value);
+    }
+
+    public void SetFieldValue(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
+
+    /// <summary>Szám a mező beviteli dobozába, adott számú tizedesjeggyel</summary>
+    public void SetValue(string p_Name, double p_Value, int p_Decimals)
+    {
+        SetValue(p_Name, formatter.FormatValue(p_Value, p_Decimals));
+    }
+
+    /// <summary>A sorszámú mező szövege</summary>
+    public string GetText(int p_Index)
+    {
+        return p_Index < 0 || p_Index >= Items.Count ? string.Empty : cus(Items[p_Index].Name);
+    }
+
+    /// <summary>A sorszámú mező értéke számként</summary>
+    public double GetNumber(int p_Index)
+    {
+        return formatter.ParseNumber(GetText(p_Index));
+    }
+
+    /// <summary>Az éppen szerkesztett mező ellenőrzése a típusa szerint</summary>
+    public bool ApplyCurrent() { return cuz(); }
 }

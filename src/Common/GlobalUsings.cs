@@ -2,3 +2,10 @@
 global using ValidationHandler = ActionHandler;
 global using InitializeCallback = IsReadyCheck;
 global using SaveCallback = IsEnabledCheck;
+global using CalculationContext = ReportRequest;
+global using BindingHost = FormController;
+global using DialogField = Fokonyv.TextInputHolder;
+global using CommandHandler = IsValidCheck;
+global using TextInputHolder = Fokonyv.TextInputHolder;
+global using ShortcutEntry = ShortcutBinding;
+global using RefreshHandler = Shared.PreDefinedFunc;

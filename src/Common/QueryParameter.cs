@@ -9,6 +9,9 @@ public class QueryParameter
     public string Name { get { return name; } set { name = value; } }
     public object Value { get { return value; } set { this.value = value; } }
 
+    public string cqz { get { return name; } set { name = value; } }
+    public object cra { get { return value; } set { this.value = value; } }
+
     public void SetName(string p_Name) { name = p_Name; }
     public void SetValue(object p_Value) { value = p_Value; }
 

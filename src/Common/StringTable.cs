@@ -3,7 +3,7 @@ using System.IO;
 
 /// <summary>
 /// A program szövegtáblája: kulcs -> szöveg, a beágyazott StringTable.txt-ből
-/// (soronként kulcs TAB szöveg; \n, \t, \0 és \\ escape-elve).
+/// (soronként kulcs TAB szöveg; \n, \r, \t, \0 és \\ escape-elve).
 /// </summary>
 public static class StringTable
 {
@@ -50,7 +50,7 @@ public static class StringTable
             if (c == '\\' && i + 1 < p_Text.Length)
             {
                 char next = p_Text[++i];
-                text.Append(next == 'n' ? '\n' : next == 't' ? '\t' : next == '0' ? '\0' : next);
+                text.Append(next == 'n' ? '\n' : next == 'r' ? '\r' : next == 't' ? '\t' : next == '0' ? '\0' : next);
             }
             else
                 text.Append(c);

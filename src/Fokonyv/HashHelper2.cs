@@ -406,14 +406,6 @@ internal sealed class FallbackKeyDerivation : DeriveBytes
     }
 }
 
-public sealed class ShortcutBinding
-{
-    public string Text;
-    public System.Windows.Input.Key Key;
-    public System.Windows.Controls.Button Button;
-    public CommandTarget Target;
-}
-
 public sealed class ColorEntry
 {
     public Shared.ColorFunc ColorFunction;

@@ -17,6 +17,9 @@ public sealed class ViewItem
     public System.Windows.Controls.TextBlock TitleBlock;
     public System.Windows.Controls.TextBox ValueBox;
     public System.Windows.Controls.TextBox HintBox;
+    /// <summary>A beviteli doboz (ValueBox)</summary>
+    public System.Windows.Controls.TextBox Editor { get { return ValueBox; } }
+    public System.Windows.Controls.TextBox Box { get { return ValueBox; } }
     public List<KeyBinding> Choices;
     public System.Windows.Media.Brush Fill;
     public System.Windows.Media.SolidColorBrush HighlightBrush = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 0, 0));

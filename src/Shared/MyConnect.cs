@@ -41,6 +41,18 @@ namespace Shared
         }
 
         public string GetDatabaseType() { return databaseType; }
+        public string GetServerAddress() { return serverAddress; }
+        public string GetLoginName() { return loginName; }
+        public string GetPassword() { return password; }
+
+        /// <summary>Megszakadt kapcsolatnál a következő parancs előtt újra kapcsolódik</summary>
+        public bool Reconnect { get; set; } = true;
+
+        /// <summary>Kapcsolódás a kapott felhasználóval és jelszóval</summary>
+        public bool Login()
+        {
+            return Connect(loginName, password);
+        }
 
         internal bool IsFile { get { return databaseType == StringTable.Get(-371480318); } }
 
@@ -137,6 +149,30 @@ namespace Shared
             return AddQuery(p_Query, p_Params, p_Open, p_Transaction);
         }
 
+        /// <summary>
+        /// A lekérdezés sorai rekordokként (a listák rácsának); hibánál üres lista
+        /// </summary>
+        public List<DbDataRecord> ReadRecords(string p_Query, List<QueryParameter> p_Params)
+        {
+            var records = new List<DbDataRecord>();
+            try
+            {
+                using (DbCommand command = CreateCommand(p_Query, p_Params, null))
+                using (DbDataReader reader = command.ExecuteReader())
+                {
+                    DbEnumerator rows = new DbEnumerator(reader, false);
+                    while (rows.MoveNext())
+                        records.Add((DbDataRecord)rows.Current);
+                }
+                SetStatus(true, string.Empty);
+            }
+            catch (Exception ex)
+            {
+                SetStatus(false, ex.Message);
+            }
+            return records;
+        }
+
         public void FreeQuery(MyQuery p_Query)
         {
             p_Query.FreeQuery();
@@ -215,6 +251,8 @@ namespace Shared
         {
             if (connection == null)
                 throw new InvalidOperationException("Nincs kapcsolat az adatbázissal");
+            if (Reconnect && connection.State != System.Data.ConnectionState.Open)
+                connection.Open();
             DbCommand command = connection.CreateCommand();
             if (p_Transaction != null)
                 command.Transaction = p_Transaction.Transaction;

@@ -80,7 +80,7 @@ namespace Shared
             return index < 0 || !Status ? null : rows[position][index];
         }
 
-        private static string AsText(object p_Value)
+        internal static string AsText(object p_Value)
         {
             if (p_Value == null || p_Value is DBNull)
                 return string.Empty;
@@ -158,6 +158,33 @@ namespace Shared
             double value = Math.Round(p_Value, p_Decimals, MidpointRounding.AwayFromZero);
             Put(p_Name, p_NullIfZero && value == 0d ? null : (object)(decimal)value);
         }
+
+        /// <summary>Szám szövegként (tizedesvesszővel is), adott számú tizedesjeggyel</summary>
+        public void FieldPut(string p_Name, string p_Value, int p_Decimals, bool p_NullIfZero)
+        {
+            FieldPut(p_Name, new Formatter().ParseNumber(p_Value), p_Decimals, p_NullIfZero);
+        }
+
+        /// <summary>Időpont a mezőbe</summary>
+        public void FieldPut(string p_Name, DateTime p_Value)
+        {
+            Put(p_Name, p_Value);
+        }
+
+        /// <summary>NULL a mezőbe</summary>
+        public void SetNull(string p_Name)
+        {
+            Put(p_Name, null);
+        }
+
+        /// <summary>Időpont (éééé-hh-nn óó:pp:mm szöveg) a mezőbe</summary>
+        public void FieldPutDateTime(string p_Name, string p_Value)
+        {
+            Put(p_Name, p_Value);
+        }
+
+        /// <summary>A kapcsolat utolsó hibája</summary>
+        public string LastError { get { return connect.LastError; } }
 
         public void FieldPutDate(string p_Name, DateTime p_Value)
         {

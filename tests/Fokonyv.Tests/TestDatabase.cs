@@ -33,6 +33,9 @@ namespace Fokonyv.Tests
             if (!connections.TryGetValue(engine, out connection))
             {
                 connection = engine == Sqlite ? OpenSqlite() : OpenMariaDb();
+                foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Database", "schema.sql")))
+                    if (line.StartsWith("CREATE VIEW "))
+                        connection.Execute("DROP VIEW IF EXISTS " + line.Split(' ')[2], new List<QueryParameter>(), null);
                 foreach (string table in Columns().Keys)
                     connection.Execute("DROP TABLE IF EXISTS " + table, new List<QueryParameter>(), null);
                 foreach (string file in new[] { "schema.sql", "seed.sql" })

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.Windows.Controls;
+
+/// <summary>
+/// A kód ellenőrzésének módja. Ugyanaz az érték több néven is áll.
+/// </summary>
+public enum ValidationMode
+{
+    /// <summary>A kód a megadott hosszúságú lehet</summary>
+    mdcDefault = 0,
+    Default = mdcDefault, Normal = mdcDefault, Standard = mdcDefault, None = mdcDefault, MustExist = mdcDefault, Required = mdcDefault,
+    Lookup = mdcDefault, Kod = mdcDefault, NotExists = mdcDefault, MustNotExist = mdcDefault, Unique = mdcDefault, mdcOwnName = mdcDefault,
+    /// <summary>Számkód: balról nullákkal a hosszára kiegészítve</summary>
+    LeadingZeros = 1,
+    Integer = LeadingZeros,
+    /// <summary>Üresen is elfogadható</summary>
+    Optional = 2
+}
+
+/// <summary>
+/// Kódmezők ellenőrzése: a kód hossza (számkódnál a bevezető nullák), és hogy szerepel-e a táblájában.
+/// A tábla a paraméterlista első, üres értékű paraméterének oszlopában keresi a kódot, a többi paraméter
+/// szűrő. A szerkesztő ablak saját táblájában (a FormController táblája) felvitelkor a kód még nem
+/// létezhet; minden más esetben léteznie kell. Hibánál az állapotsor mondja meg, mi a baj.
+/// </summary>
+public class CodeValidator
+{
+    /// <summary>
+    /// A kód ellenőrzése; sikeres ellenőrzésnél a (kiegészített) kód a mezőbe, a megnevezés oszlop értéke a p_Name-be kerül
+    /// </summary>
+    /// <param name="p_Form">Az adatbeviteli ablak mezői</param>
+    /// <param name="p_Field">A mező neve</param>
+    /// <param name="p_Text">A mező szövege</param>
+    /// <param name="p_Length">A kód hossza</param>
+    /// <param name="p_Mode">Ellenőrzés módja</param>
+    /// <param name="p_Table">A tábla, amelyben a kódot keresi</param>
+    /// <param name="p_Params">A kód oszlopa (üres értékkel) és a szűrő oszlopok értékeikkel</param>
+    /// <param name="p_NameField">A megnevezés oszlopa (üres: nincs)</param>
+    public bool ccw(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name)
+    {
+        p_Name = string.Empty;
+        Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+        string code = (p_Text ?? string.Empty).Trim();
+        if (code.Length == 0)
+            return p_Mode == ValidationMode.Optional || Fail(p_Form, localizer.Translate("Hiba_Kotelezo"));
+        if (p_Mode == ValidationMode.LeadingZeros)
+        {
+            foreach (char c in code)
+                if (!char.IsDigit(c))
+                    return Fail(p_Form, localizer.Translate("Hiba_Szam") + ": " + code);
+            code = code.PadLeft(p_Length, '0');
+        }
+        if (code.Length > p_Length)
+            return Fail(p_Form, string.Format(localizer.Translate("Hiba_KodHossz"), p_Length) + ": " + code);
+
+        var parameters = new List<QueryParameter>();
+        var conditions = new List<string>();
+        bool codeSet = false;
+        foreach (QueryParameter parameter in p_Params ?? new List<QueryParameter>())
+        {
+            object value = parameter.Value;
+            if (!codeSet && (value == null || value.ToString() == string.Empty))
+            {
+                value = code;
+                codeSet = true;
+            }
+            parameters.Add(new QueryParameter { Name = parameter.Name, Value = value });
+            conditions.Add(parameter.Name + " = @" + parameter.Name);
+        }
+        Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + p_Table + (conditions.Count > 0 ? " WHERE " + string.Join(" AND ", conditions) : string.Empty), parameters, true);
+        bool exists = query.Status;
+        if (exists && !string.IsNullOrEmpty(p_NameField))
+            p_Name = query.FieldGet(p_NameField);
+        query.FreeQuery();
+
+        if (p_Form != null)
+            p_Form.SetValue(p_Field, code);
+        bool ownTable = p_Form != null && p_Form.ctx == p_Table && p_Form.cup == EditMode.etpAdd;
+        if (ownTable && exists)
+            return Fail(p_Form, localizer.Translate("Hiba_KodVan") + ": " + code);
+        if (!ownTable && !exists)
+            return Fail(p_Form, localizer.Translate("Hiba_KodNincs") + ": " + code);
+        if (p_Form != null)
+            p_Form.ShowStatus(string.Empty);
+        return true;
+    }
+
+    public bool ccw(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params)
+    {
+        string name;
+        return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, string.Empty, out name);
+    }
+
+    /// <summary>Ellenőrzés, a megnevezés a megadott dobozba kerül</summary>
+    public bool ccw(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox)
+    {
+        string name;
+        bool result = ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out name);
+        if (p_NameBox != null)
+            p_NameBox.Text = name;
+        return result;
+    }
+
+    static bool Fail(FormController p_Form, string p_Message)
+    {
+        if (p_Form != null)
+            p_Form.ShowStatus(p_Message);
+        return false;
+    }
+
+    public bool Validate(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
+    public bool Validate(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out p_Name); }
+    public bool ValidateCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
+    public bool ValidateCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out p_Name); }
+    public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
+    public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out p_Name); }
+    public bool IsUnique(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
+    public bool ValidateLookup(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// A listák függvényei (a lista definíciójában név szerint állnak, LISTAK tábla): a billentyűk függvényei
+/// (Shared.PreDefinedFunc), a sorok színe (Shared.ColorFunc), a sorok képe (Shared.ImageFunc) és a kiválasztott
+/// sor változásakor futó függvény (Shared.SelectionChanged). A függvények ablakai csak híváskor töltődnek be.
+/// </summary>
+public static class ListRegistry
+{
+    static readonly Dictionary<string, Shared.PreDefinedFunc> functions = new Dictionary<string, Shared.PreDefinedFunc>(StringComparer.OrdinalIgnoreCase)
+    {
+    };
+
+    static readonly Dictionary<string, Shared.ColorFunc> colors = new Dictionary<string, Shared.ColorFunc>(StringComparer.OrdinalIgnoreCase)
+    {
+    };
+
+    static readonly Dictionary<string, Shared.ImageFunc> images = new Dictionary<string, Shared.ImageFunc>(StringComparer.OrdinalIgnoreCase)
+    {
+    };
+
+    static readonly Dictionary<string, Shared.SelectionChanged> selections = new Dictionary<string, Shared.SelectionChanged>(StringComparer.OrdinalIgnoreCase)
+    {
+    };
+
+    static T Find<T>(Dictionary<string, T> p_Table, string p_Name) where T : class
+    {
+        T item;
+        return p_Name != null && p_Table.TryGetValue(p_Name, out item) ? item : null;
+    }
+
+    /// <summary>Billentyű függvénye (null, ha nincs ilyen)</summary>
+    public static Shared.PreDefinedFunc Function(string p_Name) { return Find(functions, p_Name); }
+    /// <summary>Sorszínező függvény (null, ha nincs ilyen)</summary>
+    public static Shared.ColorFunc Color(string p_Name) { return Find(colors, p_Name); }
+    /// <summary>Sorkép függvény (null, ha nincs ilyen)</summary>
+    public static Shared.ImageFunc Image(string p_Name) { return Find(images, p_Name); }
+    /// <summary>A kiválasztott sor változásakor futó függvény (null, ha nincs ilyen)</summary>
+    public static Shared.SelectionChanged Selection(string p_Name) { return Find(selections, p_Name); }
+
+    /// <summary>Van-e ilyen nevű függvény valamelyik fajtából</summary>
+    public static bool Contains(string p_Name)
+    {
+        return Function(p_Name) != null || Color(p_Name) != null || Image(p_Name) != null || Selection(p_Name) != null;
+    }
+}

@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Shared;
+using Xunit;
+
+namespace Fokonyv.Tests
+{
+    /// <summary>
+    /// Az adatbeviteli ablakok szabályai: a kódmezők ellenőrzése (CodeValidator.ccw) és a mentés útja (FormController).
+    /// </summary>
+    public class FormTests
+    {
+        static List<QueryParameter> CompanyCode()
+        {
+            return new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371555574), Value = string.Empty } };
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void CodeIsCheckedForLengthPaddingAndExistence(string engine)
+        {
+            MyConnect connection = TestDatabase.Open(engine);
+            TestDatabase.Insert(connection, StringTable.Get(-371555577), StringTable.Get(-371555574), "071", StringTable.Get(-371555588), "Ellenőrzött Kft.");
+            var validator = new CodeValidator();
+            var form = new FormController { ctx = "SZAMLATUKOR", cup = EditMode.etpModify };
+            string name;
+
+            Assert.True(validator.ccw(form, "KOD", "071", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
+            Assert.Equal("Ellenőrzött Kft.", name);
+            // Számkód: a bevezető nullák pótolódnak
+            Assert.True(validator.ccw(form, "KOD", "71", 3, ValidationMode.LeadingZeros, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
+            Assert.Equal("Ellenőrzött Kft.", name);
+            // Kiegészítés nélkül a rövid kód nem létezik; a hosszú kód hibás; az ismeretlen kód hibás
+            Assert.False(validator.ccw(form, "KOD", "71", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+            Assert.False(validator.ccw(form, "KOD", "0071", 3, ValidationMode.LeadingZeros, StringTable.Get(-371555577), CompanyCode()));
+            Assert.False(validator.ccw(form, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
+            Assert.Equal(string.Empty, name);
+            // Üres kód csak a nem kötelező mezőben jó
+            Assert.False(validator.ccw(form, "KOD", " ", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+            Assert.True(validator.ccw(form, "KOD", string.Empty, 3, ValidationMode.Optional, StringTable.Get(-371555577), CompanyCode()));
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void NewRecordKeyMustNotExistInItsOwnTable(string engine)
+        {
+            MyConnect connection = TestDatabase.Open(engine);
+            TestDatabase.Insert(connection, StringTable.Get(-371555577), StringTable.Get(-371555574), "072", StringTable.Get(-371555588), "Meglévő Kft.");
+            var validator = new CodeValidator();
+            var insert = new FormController { ctx = StringTable.Get(-371555577), cup = EditMode.etpAdd };
+            var modify = new FormController { ctx = StringTable.Get(-371555577), cup = EditMode.etpModify };
+
+            Assert.False(validator.ccw(insert, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+            Assert.True(validator.ccw(insert, "KOD", "073", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+            Assert.True(validator.ccw(modify, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+        }
+
+        static ViewItem Field(string name, ActionHandler check)
+        {
+            // A mező beviteli doboz nélkül (a dobozok WPF nélkül nem jönnek létre)
+            var item = (ViewItem)RuntimeHelpers.GetUninitializedObject(typeof(ViewItem));
+            item.Name = name;
+            item.Host = check;
+            return item;
+        }
+
+        [Fact]
+        public void FieldThatFailsItsCheckStopsTheSave()
+        {
+            bool saved = false, lastChecked = false;
+            var form = new FormController { cup = EditMode.etpModify, cuj = () => saved = true };
+            form.cun.Add(Field("ELSO", () => true));
+            form.cun.Add(Field("MASODIK", form.cvb));
+            form.cun.Add(Field("HARMADIK", () => lastChecked = true));
+
+            // A kötelező, üres második mezőnél megáll: a harmadikat nem ellenőrzi, nem ment
+            Assert.False(form.Accept());
+            Assert.False(saved);
+            Assert.False(lastChecked);
+            Assert.Equal(1, form.cuh);
+
+            form.cun[1].Host = () => true;
+            Assert.True(form.Accept());
+            Assert.True(saved);
+            Assert.True(lastChecked);
+        }
+    }
+}
