@@ -27,6 +27,25 @@ namespace Fokonyv.Tests
             { -371566722, new object[] { StringTable.Get(-371546891) } },
             { -371563545, new object[] { StringTable.Get(-371546847) } },
             { -371563634, new object[] { StringTable.Get(-371563742) } },
+            { -371464432, new object[] { StringTable.Get(-371465764) } },
+            { -371465837, new object[] { StringTable.Get(-371465764) } },
+            { -371517605, new object[] { StringTable.Get(-371522697) } },
+            { -371465283, new object[] { string.Empty } },
+            { -371466193, new object[] { string.Empty } },
+            { -371517742, new object[] { string.Empty } },
+            { -371516561, new object[] { 1, 0, string.Format(StringTable.Get(-371516760), string.Empty, string.Empty) } },
+            { -371516671, new object[] { 1, string.Format(StringTable.Get(-371516760), string.Empty, string.Empty) } },
+        };
+
+        /// <summary>Az SQL eleje és a feltétel, amelyet a hívói hozzáfűznek (a feltételt a Update / Delete is kapja)</summary>
+        static readonly Dictionary<int, int> conditions = new Dictionary<int, int>
+        {
+            { -371458068, -371459070 }, { -371458252, -371458216 }, { -371458521, -371458485 }, { -371458772, -371458714 },
+            { -371459719, -371459681 }, { -371459862, -371459842 }, { -371460456, -371460416 }, { -371460497, -371459160 },
+            { -371461687, -371461667 }, { -371462595, -371462591 }, { -371463257, -371463221 }, { -371463677, -371463605 },
+            { -371463830, -371463808 }, { -371464805, -371464783 }, { -371465086, -371465066 }, { -371467266, -371468268 },
+            { -371468299, -371469269 }, { -371513729, -371513705 }, { -371522118, -371522098 }, { -371522229, -371522209 },
+            { -371522358, -371522338 }, { -371680438, -371571923 },
         };
 
         public static IEnumerable<object[]> Texts()
@@ -62,6 +81,8 @@ namespace Fokonyv.Tests
             string sql = StringTable.Get(key);
             if (templateArguments.ContainsKey(key))
                 sql = string.Format(sql, templateArguments[key]);
+            if (conditions.ContainsKey(key))
+                sql += StringTable.Get(conditions[key]);
             Assert.DoesNotMatch(@"\{\d+\}", sql);
 
             Dictionary<string, string> types = TestDatabase.Columns().Values.SelectMany(c => c).GroupBy(c => c.Key, StringComparer.OrdinalIgnoreCase)
