@@ -1,4 +1,4 @@
-public sealed class QueryService
+public sealed partial class QueryService
 {
 	readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
 

@@ -28,6 +28,10 @@ public class Formatter
     }
 
     public static object nwo(string p_Name) { return GetGlobal(p_Name); }
+    public static object GetSetting(string p_Name) { return GetGlobal(p_Name); }
+    public static object GetResource(string p_Name) { return GetGlobal(p_Name); }
+    public static object GetValue(string p_Name) { return GetGlobal(p_Name); }
+    public static object GetShared(string p_Name) { return GetGlobal(p_Name); }
 
     /// <summary>A megnyitott ablakok listája (másolat)</summary>
     public static List<ActivityEntry> bli()
@@ -112,6 +116,17 @@ public class Formatter
         return (int)ParseNumber(p_Text);
     }
 
+    public int ToInt(string p_Text) { return nxb(p_Text); }
+
+    /// <summary>A választólista elemének sorszáma a kódja alapján; ha nincs ilyen, az első elem</summary>
+    public int bli(string p_Item, List<ListItem> p_Items, DefaultPosition p_Default = DefaultPosition.First)
+    {
+        int index = p_Items == null ? -1 : p_Items.FindIndex(i => i.Item == p_Item);
+        return index >= 0 ? index : (int)p_Default;
+    }
+
+    public int FindIndex(string p_Item, List<ListItem> p_Items, DefaultPosition p_Default) { return bli(p_Item, p_Items, p_Default); }
+
     /// <summary>Dátum az adatbázis és a lista formájában (éééé-hh-nn)</summary>
     public string FormatDate(DateTime p_Date)
     {
@@ -119,6 +134,7 @@ public class Formatter
     }
 
     public string blm(DateTime p_Date) { return FormatDate(p_Date); }
+    public string ToDbDate(DateTime p_Date) { return FormatDate(p_Date); }
 
     /// <summary>Dátum és idő az adatbázis formájában (éééé-hh-nn óó:pp:mm)</summary>
     public string nxn(DateTime p_Time)
@@ -165,6 +181,9 @@ public class Formatter
     {
         return Math.Round(p_Value, p_Decimals, MidpointRounding.AwayFromZero).ToString("F" + p_Decimals, CultureInfo.InvariantCulture);
     }
+
+    public string FormatNumber(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
+    public double ToDouble(string p_Text) { return ParseNumber(p_Text); }
 
     /// <summary>Egész szám balról nullákkal kiegészítve</summary>
     public string PadNumber(double p_Value, int p_Length)

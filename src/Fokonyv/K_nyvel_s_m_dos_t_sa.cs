@@ -97,7 +97,7 @@ namespace Reports
             string tmpText;
             bool tmpRes = codeValidator.ccw(controller, StringTable.Get(-371547371), controller.cus(StringTable.Get(-371547371)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter>()
             {
-                new QueryParameter() { asl = StringTable.Get(-371555574), asm = string.Empty }
+                new QueryParameter() { Name = StringTable.Get(-371555574), Value = string.Empty }
             }, StringTable.Get(-371555588), out tmpText);
             CodeDescriptionBox.Text = tmpText;
             return tmpRes;
@@ -117,7 +117,7 @@ namespace Reports
             string tmpText;
             bool tmpRes = codeValidator.ccw(controller, StringTable.Get(-371547385), controller.cus(StringTable.Get(-371547385)), 2, ValidationMode.mdcOwnName, StringTable.Get(-371546168), new List<QueryParameter>()
             {
-                new QueryParameter() { asl = StringTable.Get(-371546156), asm = string.Empty }
+                new QueryParameter() { Name = StringTable.Get(-371546156), Value = string.Empty }
             }, StringTable.Get(-371546170), out tmpText);
             NameDescriptionBox.Text = tmpText;
             return tmpRes;
@@ -181,9 +181,9 @@ namespace Reports
             int tmpRes;
             string elapche = StringTable.Get(-371463605);
             List<QueryParameter> selapbe = new List<QueryParameter> {
-                    new QueryParameter { asl = StringTable.Get(-371547371), asm = CodeTextBox.Text },
-                    new QueryParameter { asl = StringTable.Get(-371547385), asm = NameTextBox.Text },
-                    new QueryParameter { asl = StringTable.Get(-371547411), asm = LevelTextBox.Text }
+                    new QueryParameter { Name = StringTable.Get(-371547371), Value = CodeTextBox.Text },
+                    new QueryParameter { Name = StringTable.Get(-371547385), Value = NameTextBox.Text },
+                    new QueryParameter { Name = StringTable.Get(-371547411), Value = LevelTextBox.Text }
                 };
             tmpQuery = connection.AddQuery(StringTable.Get(-371463677) + elapche, selapbe, true);
             tmpQuery.ClearFieldsInfo();

@@ -74,7 +74,7 @@ namespace Reports
 
         private bool ValidateKey()
         {
-            return codeValidator.ccw(binder, StringTable.Get(-371568558), binder.cus(StringTable.Get(-371568558)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter> { new QueryParameter { asl = StringTable.Get(-371555574), asm = string.Empty } }, StringTable.Get(-371555588), KeyDescriptionBox);
+            return codeValidator.ccw(binder, StringTable.Get(-371568558), binder.cus(StringTable.Get(-371568558)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371555574), Value = string.Empty } }, StringTable.Get(-371555588), KeyDescriptionBox);
         }
 
         private bool LookupKey()
@@ -124,10 +124,10 @@ namespace Reports
             bool tmpRes;
             string elapche = StringTable.Get(-371458714);
             List<QueryParameter> selapbe = new List<QueryParameter> {
-                    new QueryParameter { asl = StringTable.Get(-371568558), asm = KeyTextBox.Text },
-                    new QueryParameter { asl = StringTable.Get(-371568572), asm = CodeTextBox.Text },
-                    new QueryParameter { asl = StringTable.Get(-371458686), asm = formatter.blm(binder.odx(StringTable.Get(-371458686))) },
-                    new QueryParameter { asl = StringTable.Get(-371458700), asm = formatter.blm(binder.odx(StringTable.Get(-371458700))) }
+                    new QueryParameter { Name = StringTable.Get(-371568558), Value = KeyTextBox.Text },
+                    new QueryParameter { Name = StringTable.Get(-371568572), Value = CodeTextBox.Text },
+                    new QueryParameter { Name = StringTable.Get(-371458686), Value = formatter.blm(binder.odx(StringTable.Get(-371458686))) },
+                    new QueryParameter { Name = StringTable.Get(-371458700), Value = formatter.blm(binder.odx(StringTable.Get(-371458700))) }
                 };
             tmpQuery = connection.AddQuery(StringTable.Get(-371458772) + elapche, selapbe, true);
             tmpTud = connection.BeginTransaction();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Input;
+using Reports;
 using Shared;
 
 namespace Editors
@@ -15,9 +16,9 @@ namespace Editors
 
 		private readonly Formatter formatter = new Formatter();
 
-		private readonly MyConnect connection = (MyConnect)Formatter.GetShared(";|{y;MzGxGAqx}4z1G4?A");
+		private readonly MyConnect connection = (MyConnect)Formatter.GetShared(StringTable.Get(-371555370));
 
-		private readonly Localizer localizer = new Localizer((string)Formatter.GetShared(";|{y;MzGwG9zA\x007fB:{z00;|{v"));
+		private readonly Localizer localizer = new Localizer((string)Formatter.GetShared(StringTable.Get(-371555386)));
 
 		private readonly QueryService queryService = new QueryService();
 
@@ -37,11 +38,11 @@ namespace Editors
 
 		private void SetupFields()
 		{
-            string[] modeTitles = new string[3] { localizer.Translate(";|{y;MzGxHDel}"), localizer.Translate(";|{y;MzGxHDel}"), localizer.Translate(";|{y;MzGxHDel}") };
-			Title = context.GetTitle() + ";|{y;MzGxHHA203148\0132@C" + modeTitles[(int)context.Mode];
+            string[] modeTitles = new string[3] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
+			Title = context.GetTitle() + StringTable.Get(-371551719) + modeTitles[(int)context.Mode];
 			controller = new FormController
 			{
-				TableName = "value_price",
+				TableName = StringTable.Get(-371561756),
 				Window = this,
 				OnInitialize = InitializeForm,
 				Mode = context.Mode,
@@ -49,7 +50,7 @@ namespace Editors
 				Panel = TotalsPanel,
 				SaveButton = ApplyButton
 			};
-			controller.Fields.Add(controller.CreateField("unique_id", context.Mode == EditMode.New ? string.Empty : context.GetValue("unique_id"), ValidateCode, CodeLabel, CodeBox, new List<KeyBinding>
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371540732), context.Mode == EditMode.New ? string.Empty : context.GetValue(StringTable.Get(-371540732)), ValidateCode, CodeLabel, CodeBox, new List<KeyBinding>
 				{
 					new KeyBinding
 					{
@@ -58,7 +59,7 @@ namespace Editors
                         Button = CodeLookupButton
 					}
 				}, null));
-			controller.Fields.Add(controller.CreateField("value_unit_id", context.Mode == EditMode.New ? string.Empty : context.GetValue("value_unit_id"), ValidateName, NameLabel, NameBox, new List<KeyBinding>
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371464287), context.Mode == EditMode.New ? string.Empty : context.GetValue(StringTable.Get(-371464287)), ValidateName, NameLabel, NameBox, new List<KeyBinding>
 				{
 					new KeyBinding
 					{
@@ -67,11 +68,11 @@ namespace Editors
                         Button = NameLookupButton
 					}
 				}, null));
-			controller.Fields.Add(controller.CreateField("price_net", context.Mode == EditMode.New ? string.Empty : context.GetValue("price_net"), controller.ValidateNumber, FirstValueLabel, FirstValueBox, null, null));
-			controller.Fields.Add(controller.CreateField("price_vat", context.Mode == EditMode.New ? string.Empty : context.GetValue("price_vat"), controller.ValidateNumber, SecondValueLabel, SecondValueBox, null, null));
-			controller.Fields.Add(controller.CreateField("price_gross", context.Mode == EditMode.New ? string.Empty : context.GetValue("price_gross"), controller.ValidateNumber, ThirdValueLabel, ThirdValueBox, null, null));
-			controller.Fields.Add(controller.CreateField("servicing_start", context.Mode == EditMode.New ? string.Empty : context.GetValue("servicing_start"), controller.ValidateNumber, FourthValueLabel, FourthValueBox, null, null));
-			controller.Fields.Add(controller.CreateField("servicing_end", context.Mode == EditMode.New ? string.Empty : context.GetValue("servicing_end"), controller.ValidateNumber, FifthValueLabel, FifthValueBox, null, null));
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371540893), context.Mode == EditMode.New ? string.Empty : context.GetValue(StringTable.Get(-371540893)), controller.ValidateNumber, FirstValueLabel, FirstValueBox, null, null));
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371464301), context.Mode == EditMode.New ? string.Empty : context.GetValue(StringTable.Get(-371464301)), controller.ValidateNumber, SecondValueLabel, SecondValueBox, null, null));
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371540907), context.Mode == EditMode.New ? string.Empty : context.GetValue(StringTable.Get(-371540907)), controller.ValidateNumber, ThirdValueLabel, ThirdValueBox, null, null));
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371540919), context.Mode == EditMode.New ? string.Empty : context.GetValue(StringTable.Get(-371540919)), controller.ValidateNumber, FourthValueLabel, FourthValueBox, null, null));
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371540921), context.Mode == EditMode.New ? string.Empty : context.GetValue(StringTable.Get(-371540921)), controller.ValidateNumber, FifthValueLabel, FifthValueBox, null, null));
 			controller.Load();
 		}
 
@@ -81,12 +82,12 @@ namespace Editors
 				{
 					new DialogField
 					{
-						Caption = "unique_id",
+						Caption = StringTable.Get(-371555574),
 						InputBox = CodeBox
 					},
 					new DialogField
 					{
-						Caption = "value_price",
+						Caption = StringTable.Get(-371555588),
 						InputBox = CodeDetailBox
 					}
 				}, DialogKind.Select)
@@ -100,10 +101,10 @@ namespace Editors
 		{
 			List<QueryParameter> filters = new List<QueryParameter>
 			{
-				new QueryParameter { Name = "unique_id", Value = string.Empty }
+				new QueryParameter { Name = StringTable.Get(-371555574), Value = string.Empty }
 			};
 			string detail;
-			bool result = validator.Validate(controller, "unique_id", controller.GetValue("unique_id"), 3, ValidationMode.Default, "value_unit_id", filters, "value_price", out detail);
+			bool result = validator.Validate(controller, StringTable.Get(-371540732), controller.GetValue(StringTable.Get(-371540732)), 3, ValidationMode.Default, StringTable.Get(-371555577), filters, StringTable.Get(-371555588), out detail);
 			CodeDetailBox.Text = detail;
 			return result;
 		}
@@ -114,12 +115,12 @@ namespace Editors
 				{
 					new DialogField
 					{
-						Caption = "servicing_period",
+						Caption = StringTable.Get(-371472842),
 						InputBox = NameBox
 					},
 					new DialogField
 					{
-						Caption = "price_unit",
+						Caption = StringTable.Get(-371540853),
 						InputBox = NameDetailBox
 					}
 				}, DialogKind.Select)
@@ -133,17 +134,17 @@ namespace Editors
 		{
 			List<QueryParameter> filters = new List<QueryParameter>
 			{
-				new QueryParameter { Name = "servicing_period", Value = string.Empty }
+				new QueryParameter { Name = StringTable.Get(-371472842), Value = string.Empty }
 			};
 			string detail;
-			bool result = validator.Validate(controller, "unique_id", controller.GetValue("unique_id"), 6, ValidationMode.Default, "value_price", filters, "price_unit", out detail);
+			bool result = validator.Validate(controller, StringTable.Get(-371464287), controller.GetValue(StringTable.Get(-371464287)), 6, ValidationMode.Default, StringTable.Get(-371478063), filters, StringTable.Get(-371540853), out detail);
 			NameDetailBox.Text = detail;
 			return result;
 		}
 
 		private bool InitializeForm()
 		{
-			CodeDetailBox.Text = queryService.BuildSelectedFieldValue("value_unit_id", "unique_id", CodeBox.Text, "value_price", null);
+			CodeDetailBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), CodeBox.Text, StringTable.Get(-371555588), null);
 			if (controller.Mode == EditMode.Edit || controller.Mode == EditMode.Delete)
 			{
 				CodeBox.IsEnabled = false;
@@ -164,14 +165,14 @@ namespace Editors
 
         private bool Save()
 		{
-            string table = "value";
+            string table = "EGYENLEGEK_01 = @EGYENLEGEK_01 AND EGYENLEGEK_02 = @EGYENLEGEK_02";
             List<QueryParameter> list = new List<QueryParameter>
             {
-                { new QueryParameter() { Name = "unique_id", Value = CodeBox.Text } },
-                { new QueryParameter() { Name = "value_unit_id", Value = NameBox.Text } }
+                { new QueryParameter() { Name = StringTable.Get(-371540732), Value = CodeBox.Text } },
+                { new QueryParameter() { Name = StringTable.Get(-371464287), Value = NameBox.Text } }
             };
 
-            MyQuery myQuery = this.connection.AddQuery("INSERT OR REPLACE INTO " + table, list, true);
+            MyQuery myQuery = this.connection.AddQuery("SELECT * FROM EGYENLEGEK WHERE " + table, list, true);
             DbTransaction myTransaction = this.connection.BeginTransaction();
             myQuery.ClearFieldsInfo();
             this.queryService.CopyRecordFields(this.controller, myQuery);
@@ -212,7 +213,7 @@ namespace Editors
 
         private void RecalculateTotals()
 		{
-            string table = "value";
+            string table = "EGYENLEGEK_01 = @EGYENLEGEK_01 AND EGYENLEGEK_02 = @EGYENLEGEK_02";
             string text = this.CodeBox.Text;
             List<AccountBalance> items = new List<AccountBalance>();
             List<QueryParameter> list = new List<QueryParameter>
@@ -220,7 +221,7 @@ namespace Editors
                 {
                     new QueryParameter
                     {
-                        Name = "unique_id",
+                        Name = StringTable.Get(-371540732),
                         Value = text
                     }
                 }
@@ -230,17 +231,17 @@ namespace Editors
             if (myQuery.Status)
             {
                 bool ok = true;
-                string countFormat = "SELECT IFNULL(COUNT(1), 0) FROM {0} WHERE value_unit_id = @value_unit_id";
+                string countFormat = StringTable.Get(-371464432);
                 string firstRowsQuery = StringTable.Get(-371464457);
                 string secondRowsQuery = StringTable.Get(-371464528);
                 string thirdRowsQuery = StringTable.Get(-371464626);
 
                 list = new List<QueryParameter>();
-                MyQuery countQuery = connection.AddQuery(string.Format(countFormat, "price"), list, true);
+                MyQuery countQuery = connection.AddQuery(string.Format(countFormat, StringTable.Get(-371465764)), list, true);
 
                 if (countQuery.Status)
                 {
-                    if (formatter.ToInt(countQuery.FieldGet("COUNT(1)")) > 0)
+                    if (formatter.ToInt(countQuery.FieldGet(StringTable.Get(-371466351))) > 0)
                     {
                         LoadChildRows(items, firstRowsQuery);
                         LoadChildRows(items, secondRowsQuery);
@@ -251,13 +252,13 @@ namespace Editors
                             foreach (AccountBalance item in items)
                             {
                                 if (item.Formula == string.Empty
-                                    && (myQuery.FieldGet("price_net") != string.Empty || myQuery.FieldGet("price_vat") != string.Empty || myQuery.FieldGet("price_gross") != string.Empty)
-                                    && myQuery.FieldGet("value_unit_id") == item.Code)
+                                    && (myQuery.FieldGet(StringTable.Get(-371540893)) != string.Empty || myQuery.FieldGet(StringTable.Get(-371464301)) != string.Empty || myQuery.FieldGet(StringTable.Get(-371540907)) != string.Empty)
+                                    && myQuery.FieldGet(StringTable.Get(-371464287)) == item.Code)
                                 {
-                                    item.FirstValue = myQuery.FieldGetDouble("price_net");
-                                    item.SecondValue = myQuery.FieldGetDouble("price_vat");
-                                    item.ThirdValue = myQuery.FieldGetDouble("price_gross");
-                                    item.FifthValue = myQuery.FieldGetDouble("servicing_end");
+                                    item.FirstValue = myQuery.FieldGetDouble(StringTable.Get(-371540893));
+                                    item.SecondValue = myQuery.FieldGetDouble(StringTable.Get(-371464301));
+                                    item.ThirdValue = myQuery.FieldGetDouble(StringTable.Get(-371540907));
+                                    item.FifthValue = myQuery.FieldGetDouble(StringTable.Get(-371540921));
                                     break;
                                 }
                             }
@@ -273,22 +274,22 @@ namespace Editors
                             list.Clear();
                             list.Add(new QueryParameter
                             {
-                                Name = "unique_id",
+                                Name = StringTable.Get(-371540732),
                                 Value = text
                             });
                             list.Add(new QueryParameter
                             {
-                                Name = "value_unit_id",
+                                Name = StringTable.Get(-371464287),
                                 Value = items[i].Code
                             });
 
                             myQuery.ClearFieldsInfo();
-                            myQuery.FieldPut("unique_id", text);
-                            myQuery.FieldPut("value_unit_id", items[i].Code);
-                            myQuery.FieldPut("price_net", items[i].FirstValue, 0, false);
-                            myQuery.FieldPut("price_vat", items[i].SecondValue, 0, false);
-                            myQuery.FieldPut("price_gross", items[i].ThirdValue, 0, false);
-                            myQuery.FieldPut("servicing_end", items[i].FifthValue, 0, false);
+                            myQuery.FieldPut(StringTable.Get(-371540732), text);
+                            myQuery.FieldPut(StringTable.Get(-371464287), items[i].Code);
+                            myQuery.FieldPut(StringTable.Get(-371540893), items[i].FirstValue, 0, false);
+                            myQuery.FieldPut(StringTable.Get(-371464301), items[i].SecondValue, 0, false);
+                            myQuery.FieldPut(StringTable.Get(-371540907), items[i].ThirdValue, 0, false);
+                            myQuery.FieldPut(StringTable.Get(-371540921), items[i].FifthValue, 0, false);
                             ok = myQuery.Update(controller.TableName, table, list, myTransaction) >= 0;
                         }
 
@@ -303,14 +304,14 @@ namespace Editors
                     }
                     else
                     {
-                        DialogHelper.Show(this, localizer.Translate(";|{y;MzGxHFA@I583l3H8lh80;|{v0"), localizer.Translate(StringTable.Get(-371465801)), MessageKind.Error);
+                        DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465801)), MessageKind.Error);
                     }
                 }
                 countQuery.FreeQuery();
             }
             else
             {
-                DialogHelper.Show(this, localizer.Translate(";|{y;MzGxHFA@I583l3H8lh80;|{v0"), localizer.Translate(";|{y;MzGxHMJxGEA503647\x007fG;;g80;|{v7"), MessageKind.Error);
+                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate("Hiba_EgyenlegNincs"), MessageKind.Error);
             }
             
             myQuery.FreeQuery();
@@ -319,7 +320,7 @@ namespace Editors
 
 		public static void LoadChildRows(List<AccountBalance> items, string query)
 		{
-			MyConnect connection = (MyConnect)Formatter.GetShared(";|{y;MzGxGAqx}4z1G4?A");
+			MyConnect connection = (MyConnect)Formatter.GetShared(StringTable.Get(-371555370));
 			Formatter formatter = new Formatter();
 			MyQuery myQuery = connection.AddQuery(query, new List<QueryParameter>(), true);
 			if (myQuery.Status)
@@ -329,17 +330,17 @@ namespace Editors
 				{
 					items.Add(new AccountBalance
 					{
-						Code = myQuery.FieldGet("servicing_period"),
-						Name = myQuery.FieldGet("value"),
-						FirstCaption = myQuery.FieldGet("price_net"),
-						SecondCaption = myQuery.FieldGet("price_vat"),
-						ThirdCaption = myQuery.FieldGet("price_gross"),
-						Unit = myQuery.FieldGet("price_unit"),
+						Code = myQuery.FieldGet(StringTable.Get(-371472842)),
+						Name = myQuery.FieldGet(StringTable.Get(-371540853)),
+						FirstCaption = myQuery.FieldGet(StringTable.Get(-371540841)),
+						SecondCaption = myQuery.FieldGet(StringTable.Get(-371540839)),
+						ThirdCaption = myQuery.FieldGet(StringTable.Get(-371540827)),
+						Unit = myQuery.FieldGet(StringTable.Get(-371465024)),
 						Level = formatter.ToInt(myQuery.FieldGet(StringTable.Get(-371540933))),
-						Formula = myQuery.FieldGet("id"),
-						StartText = myQuery.FieldGet("servicing_start"),
-						EndText = myQuery.FieldGet("servicing_end"),
-						Comment = myQuery.FieldGet("comment"),
+						Formula = myQuery.FieldGet(StringTable.Get(-371464887)),
+						StartText = myQuery.FieldGet(StringTable.Get(-371465038)),
+						EndText = myQuery.FieldGet(StringTable.Get(-371464901)),
+						Comment = myQuery.FieldGet(StringTable.Get(-371465052)),
 						FirstValue = 0.0,
 						SecondValue = 0.0,
 						ThirdValue = 0.0,
@@ -349,16 +350,16 @@ namespace Editors
 
 					List<QueryParameter> countParameters = new List<QueryParameter>
 					{
-						new QueryParameter { Name = StringTable.Get(-371472854), Value = myQuery.FieldGet("servicing_period") }
+						new QueryParameter { Name = StringTable.Get(-371472854), Value = myQuery.FieldGet(StringTable.Get(-371472842)) }
 					};
-					MyQuery countQuery = connection.AddQuery(string.Format(detailFormat, "price"), countParameters, true);
-					if (countQuery.FieldGetDouble("COUNT(1)") > 0.0)
+					MyQuery countQuery = connection.AddQuery(string.Format(detailFormat, StringTable.Get(-371465764)), countParameters, true);
+					if (countQuery.FieldGetDouble(StringTable.Get(-371466351)) > 0.0)
 					{
-						items[items.Count - 1].ChildCount = (int)countQuery.FieldGetDouble("COUNT(1)");
+						items[items.Count - 1].ChildCount = (int)countQuery.FieldGetDouble(StringTable.Get(-371466351));
 						items[items.Count - 1].Details = new List<BalanceDetail>();
 						List<QueryParameter> detailParameters = new List<QueryParameter>
 						{
-							new QueryParameter { Name = StringTable.Get(-371472854), Value = myQuery.FieldGet("servicing_period") }
+							new QueryParameter { Name = StringTable.Get(-371472854), Value = myQuery.FieldGet(StringTable.Get(-371472842)) }
 						};
 						MyQuery detailQuery = connection.AddQuery(string.Format(detailFormat, StringTable.Get(-371555223)), detailParameters, true);
 						while (detailQuery.Status)
@@ -367,7 +368,7 @@ namespace Editors
 							{
 								Value = detailQuery.FieldGet(StringTable.Get(-371465886)),
 								Text = detailQuery.FieldGet(StringTable.Get(-371465900)),
-								IsChecked = detailQuery.FieldGet(StringTable.Get(-371465886)) == StringTable.Get(-371548322)
+								IsChecked = detailQuery.FieldGet(StringTable.Get(-371465704)) == StringTable.Get(-371548322)
 							});
 							detailQuery.Skip();
 						}

@@ -8,10 +8,8 @@ using Reports;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
-using HPDF.Unsafe.Net.Core;
 using System.Timers;
 using static System.Net.WebRequestMethods;
-using Haru;
 using System.Windows.Shell;
 
 namespace Reports
@@ -46,7 +44,7 @@ namespace Reports
         {
             if (context.Mode != EditMode.Insert)
             {
-                record = queryService.OpenByCodePair(formatter.NormalizeDate(context.GetFieldValue(StringTable.Get(-371587803))), formatter.NormalizeDate(context.GetFieldValue(StringTable.Get(-371587789))));
+                record = queryService.OpenByDateRange(formatter.nwr(context.GetFieldValue(StringTable.Get(-371587803))), formatter.nwr(context.GetFieldValue(StringTable.Get(-371587789))));
             }
             var str = new[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
             Title = context.GetTitle() + StringTable.Get(-371551719) + str[(int)context.Mode];

@@ -107,8 +107,8 @@ namespace Reports
             {
                 new QueryParameter
                 {
-                    asl = StringTable.Get(-371555574),
-                    asm = string.Empty
+                    Name = StringTable.Get(-371555574),
+                    Value = string.Empty
                 }
             }, StringTable.Get(-371555588), resultTextBox);
         }
@@ -176,28 +176,28 @@ namespace Reports
                 List<QueryParameter> parameters = new List<QueryParameter>();
                 parameters.Add(new QueryParameter
                 {
-                    asl = StringTable.Get(-371524298),
-                    asm = sourceTextBox.Text
+                    Name = StringTable.Get(-371524298),
+                    Value = sourceTextBox.Text
                 });
                 parameters.Add(new QueryParameter
                 {
-                    asl = StringTable.Get(-371546905),
-                    asm = category
+                    Name = StringTable.Get(-371546905),
+                    Value = category
                 });
                 parameters.Add(new QueryParameter
                 {
-                    asl = StringTable.Get(-371523756),
-                    asm = rangeStartTextBox.Text
+                    Name = StringTable.Get(-371523756),
+                    Value = rangeStartTextBox.Text
                 });
                 parameters.Add(new QueryParameter
                 {
-                    asl = StringTable.Get(-371523756),
-                    asm = rangeEndTextBox.Text
+                    Name = StringTable.Get(-371523756),
+                    Value = rangeEndTextBox.Text
                 });
                 parameters.Add(new QueryParameter
                 {
-                    asl = StringTable.Get(-371523656),
-                    asm = subcategory
+                    Name = StringTable.Get(-371523656),
+                    Value = subcategory
                 });
 
                 if (firstChecked)
@@ -205,13 +205,13 @@ namespace Reports
                     firstClause = string.Format(firstClauseFormat);
                     parameters.Add(new QueryParameter
                     {
-                        asl = StringTable.Get(-371546914),
-                        asm = formatter.blm(firstFrom)
+                        Name = StringTable.Get(-371546914),
+                        Value = formatter.blm(firstFrom)
                     });
                     parameters.Add(new QueryParameter
                     {
-                        asl = StringTable.Get(-371546914),
-                        asm = formatter.blm(firstTo)
+                        Name = StringTable.Get(-371546914),
+                        Value = formatter.blm(firstTo)
                     });
                 }
 
@@ -220,13 +220,13 @@ namespace Reports
                     secondClause = string.Format(secondClauseFormat);
                     parameters.Add(new QueryParameter
                     {
-                        asl = StringTable.Get(-371546944),
-                        asm = formatter.blm(secondFrom)
+                        Name = StringTable.Get(-371546944),
+                        Value = formatter.blm(secondFrom)
                     });
                     parameters.Add(new QueryParameter
                     {
-                        asl = StringTable.Get(-371546944),
-                        asm = formatter.blm(secondTo)
+                        Name = StringTable.Get(-371546944),
+                        Value = formatter.blm(secondTo)
                     });
                 }
 

@@ -8,19 +8,11 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Resources;
 namespace Reports {
-    public sealed class RecordEditDialog: BaseWindow, System.Windows.Markup.IComponentConnector {
+    public sealed partial class RecordEditDialog: BaseWindow {
         private readonly CalculationContext callerContext;
         private FormController controller;
-        internal TextBlock CodeLabel;
-        internal TextBox CodeTextBox;
-        internal TextBlock NameLabel;
-        internal TextBox NameTextBox;
-        internal TextBlock AmountLabel;
-        internal TextBox DescriptionTextBox;
-        internal StatusPanel StatusPanelControl;
-        internal Button SaveButton;
         private readonly MyConnect connection = (MyConnect)Formatter.GetValue(StringTable.Get(-371555370));
-        private readonly Localizer localizer = new Localizer((string)Formatter.GetValue("UNslUndzAzP"));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetValue(StringTable.Get(-371555386)));
         private readonly CodeValidator validator = new CodeValidator();
         public RecordEditDialog(CalculationContext context) {
             InitializeComponent();
@@ -32,9 +24,9 @@ namespace Reports {
         {
             string codeValue;
             string[] modeNames = new string[] {
-                localizer.Translate("YWpPKwLBFGpMHm"),
-                localizer.Translate("wrvWvtizzTOUxCn"),
-                localizer.Translate("QryCoDEihpPPCCzr")
+                localizer.Translate(StringTable.Get(-371466609)),
+                localizer.Translate(StringTable.Get(-371466640)),
+                localizer.Translate(StringTable.Get(-371466651))
             };
             if (context.Mode == EditMode.Insert)
             {
@@ -42,7 +34,7 @@ namespace Reports {
             }
             else
             {
-                codeValue = context.GetFieldValue("WWBisDnFvxLyj");
+                codeValue = context.GetFieldValue(StringTable.Get(-371571914));
             }
             Title = context.GetCaption() + StringTable.Get(-371551719) + modeNames[(int)context.Mode];
             this.controller = new FormController()
@@ -55,19 +47,19 @@ namespace Reports {
                 StatusPanel = StatusPanelControl,
                 SaveButton = SaveButton
             };
-            this.controller.Fields.Add(this.controller.CreateField("WWBisDnFvxLyj", codeValue, new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, null, null));
-            this.controller.Fields.Add(this.controller.CreateField("fbCHHjKXxP", context.Mode == EditMode.Insert ? string.Empty : context.GetFieldValue("fbCHHjKXxP"), new ValidationHandler(this.controller.ValidateNotEmpty), NameLabel, NameTextBox, null, null));
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371571914), codeValue, new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, null, null));
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371571962), context.Mode == EditMode.Insert ? string.Empty : context.GetFieldValue(StringTable.Get(-371571962)), new ValidationHandler(this.controller.ValidateNotEmpty), NameLabel, NameTextBox, null, null));
             this.controller.Initialize();
         }
         private bool PrepareFields()
         {
             if (controller.Mode == EditMode.Update || controller.Mode == EditMode.Delete)
             {
-                this.DescriptionTextBox.Text = this.callerContext.GetFieldValue("NRuoZnvOOfPO");
-                this.controller.Fields[this.controller.IndexOf("WWBisDnFvxLyj")].Editor.IsEnabled = false;
+                this.DescriptionTextBox.Text = this.callerContext.GetFieldValue(StringTable.Get(-371527261));
+                this.controller.Fields[this.controller.IndexOf(StringTable.Get(-371571914))].Editor.IsEnabled = false;
                 if (controller.Mode == EditMode.Delete)
                 {
-                    this.controller.Fields[this.controller.IndexOf("fbCHHjKXxP")].Editor.IsEnabled = false;
+                    this.controller.Fields[this.controller.IndexOf(StringTable.Get(-371571962))].Editor.IsEnabled = false;
                     this.DescriptionTextBox.IsEnabled = false;
                 }
             }
@@ -75,30 +67,30 @@ namespace Reports {
         }
         private bool ValidateCode()
         {
-            bool isValid = this.controller.GetText("WWBisDnFvxLyj").Length > 0;
+            bool isValid = this.controller.GetText(StringTable.Get(-371571914)).Length > 0;
             if (isValid)
             {
                 List<QueryParameter> parameters = new List<QueryParameter>();
                 List<QueryParameter> target = parameters;
                 QueryParameter parameter = new QueryParameter();
-                parameter.SetName("WWBisDnFvxLyj");
+                parameter.SetName(StringTable.Get(-371571914));
                 parameter.SetValue(string.Empty);
                 target.Add(parameter);
                 List<QueryParameter> filter = parameters;
-                isValid = this.validator.IsUnique(this.controller, "WWBisDnFvxLyj", this.controller.GetValue("WWBisDnFvxLyj"), 10, ValidationMode.NotExists, this.controller.TableName, filter);
+                isValid = this.validator.IsUnique(this.controller, StringTable.Get(-371571914), this.controller.GetValue(StringTable.Get(-371571914)), 10, ValidationMode.NotExists, this.controller.TableName, filter);
             }
             else
             {
-                this.StatusPanelControl.MessageBlock.Text = this.localizer.Translate("BCWLrYntklYuz");
+                this.StatusPanelControl.MessageBlock.Text = this.localizer.Translate("Hiba_Kotelezo");
             }
             return isValid;
         }
         private bool Save()
         {
-            string condition = "WpejvPHDWSdmqd";
+            string condition = StringTable.Get(-371571923);
             List<QueryParameter> parameters = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.SetName("WWBisDnFvxLyj");
+            parameter.SetName(StringTable.Get(-371571914));
             parameter.SetValue(this.CodeTextBox.Text);
             parameters.Add(parameter);
             MyQuery query = this.connection.AddQuery(StringTable.Get(-371680438) + condition, parameters, true);
@@ -107,9 +99,9 @@ namespace Reports {
             if (this.controller.Mode == EditMode.Insert)
             {
                 query.ClearFieldsInfo();
-                query.FieldPut("WWBisDnFvxLyj", this.CodeTextBox.Text);
-                query.FieldPut("fbCHHjKXxP", this.NameTextBox.Text);
-                query.FieldPut("NRuoZnvOOfPO", this.DescriptionTextBox.Text);
+                query.FieldPut(StringTable.Get(-371571914), this.CodeTextBox.Text);
+                query.FieldPut(StringTable.Get(-371571962), this.NameTextBox.Text);
+                query.FieldPut(StringTable.Get(-371527261), this.DescriptionTextBox.Text);
                 result = query.Insert(this.controller.TableName, transaction);
             }
             else
@@ -117,8 +109,8 @@ namespace Reports {
                 if (controller.Mode == EditMode.Update)
                 {
                     query.ClearFieldsInfo();
-                    query.FieldPut("fbCHHjKXxP", NameTextBox.Text);
-                    query.FieldPut("NRuoZnvOOfPO", DescriptionTextBox.Text, true);
+                    query.FieldPut(StringTable.Get(-371571962), NameTextBox.Text);
+                    query.FieldPut(StringTable.Get(-371527261), DescriptionTextBox.Text, true);
                     result = query.Update(this.controller.TableName, condition, parameters, transaction);
                 }
                 else
@@ -138,58 +130,5 @@ namespace Reports {
             query.FreeQuery();
             return result >= 0;
         }
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(StringTable.Get(-371680469), System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate CreateEventDelegate(System.Type delegateType, string handler)
-        {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-                this.CodeLabel = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 2:
-                this.CodeTextBox = ((System.Windows.Controls.TextBox)(target));
-                return;
-            case 3:
-                this.NameLabel = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 4:
-                this.NameTextBox = ((System.Windows.Controls.TextBox)(target));
-                return;
-            case 5:
-                this.AmountLabel = ((System.Windows.Controls.TextBlock)(target));
-                return;
-            case 6:
-                this.DescriptionTextBox = ((System.Windows.Controls.TextBox)(target));
-                return;
-            case 7:
-                this.StatusPanelControl = ((StatusPanel)(target));
-                return;
-            case 8:
-                this.SaveButton = ((System.Windows.Controls.Button)(target));
-                return;
-            }
-            this._contentLoaded = true;
-        }
-
-        private bool _contentLoaded;
     }
 }
