@@ -35,6 +35,11 @@ namespace Fokonyv.Tests
             { -371517742, new object[] { string.Empty } },
             { -371516561, new object[] { 1, 0, string.Format(StringTable.Get(-371516760), string.Empty, string.Empty) } },
             { -371516671, new object[] { 1, string.Format(StringTable.Get(-371516760), string.Empty, string.Empty) } },
+            { -371558687, new object[] { StringTable.Get(-371546891), StringTable.Get(-371523840) } },
+            { -371488522, new object[] { StringTable.Get(-371488405) } },
+            { -371488306, new object[] { StringTable.Get(-371487079) } },
+            { -371488350, new object[] { StringTable.Get(-371487079) } },
+            { -371558268, new object[] { StringTable.Get(-371531540) } },
         };
 
         /// <summary>Az SQL eleje és a feltétel, amelyet a hívói hozzáfűznek (a feltételt a Update / Delete is kapja)</summary>
