@@ -10,4 +10,26 @@ public static class ArchiveService
     {
         return File.Exists(p_Path);
     }
+
+    /// <summary>Létezik-e a mappa</summary>
+    public static bool bdh(string p_Path)
+    {
+        return Directory.Exists(p_Path);
+    }
+
+    /// <summary>A feldolgozott fájl áthelyezése a mappája Archiv almappájába</summary>
+    public static bool bdj(string p_Path)
+    {
+        try
+        {
+            string folder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(p_Path)), "Archiv");
+            Directory.CreateDirectory(folder);
+            File.Move(p_Path, Path.Combine(folder, Path.GetFileName(p_Path)), true);
+            return true;
+        }
+        catch (System.Exception ex) when (ex is IOException || ex is System.UnauthorizedAccessException)
+        {
+            return false;
+        }
+    }
 }

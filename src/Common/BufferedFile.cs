@@ -145,6 +145,8 @@ public class BufferedFile
             return reader.ReadToEnd();
     }
 
+    public static void ntx(string p_Message) { Write(p_Message); }
+
     /// <summary>Sor hozzáírása a hibanaplóhoz, időbélyeggel</summary>
     public static void Write(string p_Message)
     {

@@ -10,6 +10,7 @@ public enum ValidationMode
     mdcDefault = 0,
     Default = mdcDefault, Normal = mdcDefault, Standard = mdcDefault, None = mdcDefault, MustExist = mdcDefault, Required = mdcDefault,
     Lookup = mdcDefault, Kod = mdcDefault, NotExists = mdcDefault, MustNotExist = mdcDefault, Unique = mdcDefault, mdcOwnName = mdcDefault,
+    Extended = mdcDefault, Strict = mdcDefault, Success = mdcDefault, Validate = mdcDefault,
     /// <summary>Számkód: balról nullákkal a hosszára kiegészítve</summary>
     LeadingZeros = 1,
     Integer = LeadingZeros,
@@ -116,5 +117,8 @@ public class CodeValidator
     public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
     public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out p_Name); }
     public bool IsUnique(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
+    public bool Validate(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
+    public bool ValidateCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
+    public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
     public bool ValidateLookup(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
 }

@@ -15,6 +15,16 @@ public static class DialogHelper
         return (string)dialog.Tag == "Yes";
     }
 
+    /// <summary>Színválasztó ablak a megadott helyen; a választott szín (RGB egész) szövegként, üres, ha nem választottak</summary>
+    public static string Show(Window p_Owner, DialogKind p_Place)
+    {
+        Reports.ColorPickerWindow picker = new Reports.ColorPickerWindow(p_Place);
+        if (p_Owner != null && p_Owner.IsLoaded)
+            picker.Owner = p_Owner;
+        picker.ShowDialog();
+        return picker.Tag as string ?? string.Empty;
+    }
+
     public static bool apf(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
     /// <summary>Kérdés: true, ha OK-val zárták</summary>
     public static bool nuc(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }

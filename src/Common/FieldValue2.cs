@@ -11,4 +11,8 @@ public class FieldValue2
     public void SetField(int p_Index) { index = p_Index; }
 
     public void SetValue(string p_Value) { value = p_Value; }
+
+    public string djo() { return field; }
+    public string djp() { return value; }
+    public int ogq() { return index; }
 }

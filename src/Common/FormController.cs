@@ -89,6 +89,7 @@ public class FormController
     {
         ViewItem item = new ViewItem { Name = p_Name, Host = p_Validator, TitleBlock = p_Label, ValueBox = p_Box, HintBox = p_HintBox, Choices = p_Keys };
         boxes = boxes || p_Box != null;
+        item.sz(p_Value);
         item.SetCaption(p_Caption);
         item.SetLabel(p_Type);
         item.SetWidth(p_Width);
@@ -177,6 +178,7 @@ public class FormController
     }
 
     public void Start() { cur(); }
+    public void Build() { cur(); }
     public void Initialize() { cur(); }
     public void Activate() { cur(); }
     public void Load() { cur(); }
@@ -444,6 +446,14 @@ public class FormController
     }
 
     public void SetFieldValue(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
+    public void cur(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
+    public void cur(string p_Name, double p_Value, int p_Decimals) { SetValue(p_Name, p_Value, p_Decimals); }
+
+    /// <summary>Dátum a mező beviteli dobozába</summary>
+    public void SetValue(string p_Name, DateTime p_Value)
+    {
+        SetValue(p_Name, formatter.FormatDate(p_Value));
+    }
 
     /// <summary>Szám a mező beviteli dobozába, adott számú tizedesjeggyel</summary>
     public void SetValue(string p_Name, double p_Value, int p_Decimals)

@@ -12,6 +12,13 @@ public class Formatter
     static readonly List<ActivityEntry> windows = new List<ActivityEntry>();
     static readonly CultureInfo hungarian = new CultureInfo("hu-HU");
 
+    /// <summary>A könyvelési tételek fajtái (T136_31): vevő számla, befizetései, vevő oldali tétel, alapértelmezett
+    /// rekordtípus, kapcsolt tétel, szállítói számla, kifizetései, szállítói oldali tétel, negált összegű tétel</summary>
+    public const int bkq = 1, bkr = 2, bks = 3, bkt = 4, bku = 5, bkx = 8, bkz = 10, bla = 11, blb = 12, blc = 13, ble = 15;
+    public const int DebitInvoice = bkq, DebitSide = bkt, BaseValue = bku, CreditInvoice = bkz, CreditSide = blc;
+    /// <summary>Igaz jelző (ParseFlag eredménye)</summary>
+    public const bool TrueValue = true;
+
     /// <summary>Globális érték beállítása</summary>
     public static void bli(string p_Name, object p_Value)
     {
@@ -32,6 +39,7 @@ public class Formatter
     public static object GetResource(string p_Name) { return GetGlobal(p_Name); }
     public static object GetValue(string p_Name) { return GetGlobal(p_Name); }
     public static object GetShared(string p_Name) { return GetGlobal(p_Name); }
+    public static object GetService(string p_Name) { return GetGlobal(p_Name); }
 
     /// <summary>A megnyitott ablakok listája (másolat)</summary>
     public static List<ActivityEntry> bli()
@@ -110,6 +118,12 @@ public class Formatter
             p_Argument = p_Argument.Substring(1, p_Argument.Length - 2);
     }
 
+    /// <summary>Számlaszám a kiegészítő nullák nélkül (a számlatükör kereséséhez)</summary>
+    public string bli(string p_Account) { return FormatValue(p_Account); }
+
+    /// <summary>Számjegy-e a karakter</summary>
+    public bool bli(char p_Char) { return char.IsDigit(p_Char); }
+
     /// <summary>Szöveg egész számként; hibás szövegre 0</summary>
     public int nxb(string p_Text)
     {
@@ -117,6 +131,15 @@ public class Formatter
     }
 
     public int ToInt(string p_Text) { return nxb(p_Text); }
+    public double nxc(string p_Text) { return ParseNumber(p_Text); }
+    public double nxq(string p_Text) { return ParseNumber(p_Text); }
+    public double ToNumber(string p_Text) { return ParseNumber(p_Text); }
+
+    /// <summary>I/N jelző: igaz, ha I</summary>
+    public bool ParseFlag(string p_Text) { return (p_Text ?? string.Empty).Trim() == StringTable.Get(-371548322); }
+
+    /// <summary>Jelölőnégyzet állapota I/N jelzőként</summary>
+    public string bli(System.Windows.Controls.CheckBox p_Box) { return p_Box.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330); }
 
     /// <summary>A választólista elemének sorszáma a kódja alapján; ha nincs ilyen, az első elem</summary>
     public int bli(string p_Item, List<ListItem> p_Items, DefaultPosition p_Default = DefaultPosition.First)
@@ -135,6 +158,20 @@ public class Formatter
 
     public string blm(DateTime p_Date) { return FormatDate(p_Date); }
     public string ToDbDate(DateTime p_Date) { return FormatDate(p_Date); }
+    public string FormatDbDate(DateTime p_Date) { return FormatDate(p_Date); }
+    public string FormatIsoDate(DateTime p_Date) { return FormatDate(p_Date); }
+
+    /// <summary>Érvényes dátum-e (nem DateTime.MinValue)</summary>
+    public bool nxm(DateTime p_Date) { return p_Date != DateTime.MinValue; }
+    public bool IsValidDate(DateTime p_Date) { return nxm(p_Date); }
+
+    /// <summary>Érvényes dátum-e a szöveg</summary>
+    public bool nxg(string p_Text) { return nxm(nwr(p_Text)); }
+    public DateTime ParseDate(string p_Text) { return nwr(p_Text); }
+    public DateTime ToDate(string p_Text) { return nwr(p_Text); }
+
+    /// <summary>Szám szövege az adatbázis formájában (tizedespont, kerekítés nélkül)</summary>
+    public string blm(string p_Number) { return ParseNumber(p_Number).ToString(CultureInfo.InvariantCulture); }
 
     /// <summary>Dátum és idő az adatbázis formájában (éééé-hh-nn óó:pp:mm)</summary>
     public string nxn(DateTime p_Time)
@@ -183,6 +220,12 @@ public class Formatter
     }
 
     public string FormatNumber(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
+    public string bli(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
+    public string blj(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
+    public string blj(int p_Value, int p_Length) { return PadNumber(p_Value, p_Length); }
+
+    /// <summary>Szám a magyar írásmóddal (ezres tagolás, tizedesvessző), a képernyőre</summary>
+    public string FormatDisplay(double p_Value, int p_Decimals) { return p_Value.ToString("N" + p_Decimals, hungarian); }
     public double ToDouble(string p_Text) { return ParseNumber(p_Text); }
 
     /// <summary>Egész szám balról nullákkal kiegészítve</summary>

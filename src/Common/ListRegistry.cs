@@ -10,6 +10,8 @@ public static class ListRegistry
 {
     static readonly Dictionary<string, Shared.PreDefinedFunc> functions = new Dictionary<string, Shared.PreDefinedFunc>(StringComparer.OrdinalIgnoreCase)
     {
+        { "InterestWindow.ShowFromContext", r => Reports.InterestWindow.ShowFromContext(r) },
+        { "PaymentEntryWindow.OpenFor", r => Reports.PaymentEntryWindow.OpenFor(r) },
     };
 
     static readonly Dictionary<string, Shared.ColorFunc> colors = new Dictionary<string, Shared.ColorFunc>(StringComparer.OrdinalIgnoreCase)

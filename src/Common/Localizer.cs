@@ -30,4 +30,5 @@ public class Localizer
     }
 
     public string dme(string p_Key) { return Translate(p_Key); }
+    public string Text(string p_Key) { return Translate(p_Key); }
 }

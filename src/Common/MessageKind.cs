@@ -6,5 +6,6 @@ public enum MessageKind
     Information,
     Warning,
     Error,
-    Question
+    Question,
+    Info = Information, Elkeszult = Information, Hiba = Error, Stop = Warning
 }

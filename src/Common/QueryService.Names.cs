@@ -5,4 +5,9 @@ public sealed partial class QueryService
 {
     public Shared.MyQuery OpenByRecordId(string p_Id) { return OpenByIdentifier(p_Id); }
     public Shared.MyQuery OpenByCode(string p_Code) { return OpenByRateCode(p_Code); }
+    public Shared.MyQuery bev(string p_Code) { return OpenByRateCode(p_Code); }
+    public Shared.MyQuery bey(string p_Code) { return OpenBySubClassKey(p_Code); }
+    public Shared.MyQuery bew(string p_Code) { return OpenByGroupKey(p_Code); }
+    public Shared.MyQuery bex(string p_Code) { return OpenByClassKey(p_Code); }
+    public Shared.MyQuery bez(string p_Code) { return OpenByCategoryKey(p_Code); }
 }

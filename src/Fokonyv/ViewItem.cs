@@ -20,6 +20,19 @@ public sealed class ViewItem
     /// <summary>A beviteli doboz (ValueBox)</summary>
     public System.Windows.Controls.TextBox Editor { get { return ValueBox; } }
     public System.Windows.Controls.TextBox Box { get { return ValueBox; } }
+
+    private string startValue = string.Empty;
+
+    /// <summary>A mező kezdőértéke (az ablak indításakor)</summary>
+    public string sz()
+    {
+        return startValue;
+    }
+
+    public void sz(string value)
+    {
+        startValue = value ?? string.Empty;
+    }
     public List<KeyBinding> Choices;
     public System.Windows.Media.Brush Fill;
     public System.Windows.Media.SolidColorBrush HighlightBrush = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 0, 0));

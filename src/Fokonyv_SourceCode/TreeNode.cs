@@ -42,6 +42,9 @@ namespace Reports {
 			SetExtraChildren(null);
 		}
 
+		public TreeNode(string s) : this(s, null) {
+		}
+
 		public TreeNode(string s, string s2) {
 			if(s2 != null) { SetThirdValue(s2); } else { SetThirdValue(null); }
 			Name = s;

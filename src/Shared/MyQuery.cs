@@ -16,14 +16,15 @@ namespace Shared
         private readonly List<object[]> rows = new List<object[]>();
         private readonly List<KeyValuePair<string, object>> putFields = new List<KeyValuePair<string, object>>();
         private int position;
+        private bool forced;
 
         internal MyQuery(MyConnect p_Connect)
         {
             connect = p_Connect;
         }
 
-        /// <summary>Van-e aktuális sor</summary>
-        public bool Status { get { return position < rows.Count; } }
+        /// <summary>Van-e aktuális sor; beállítva: a lekérdezés sor nélkül is használható (pl. új sor írásához)</summary>
+        public bool Status { get { return forced || position < rows.Count; } set { forced = value; } }
 
         public int FieldCount { get { return names.Count; } }
 
@@ -57,6 +58,7 @@ namespace Shared
         /// <summary>Következő sor</summary>
         public void Skip()
         {
+            forced = false;
             if (position < rows.Count)
                 position++;
         }
@@ -171,6 +173,12 @@ namespace Shared
             Put(p_Name, p_Value);
         }
 
+        /// <summary>Szám adott számú tizedesjeggyel</summary>
+        public void FieldPut(string p_Name, double p_Value, int p_Decimals)
+        {
+            FieldPut(p_Name, p_Value, p_Decimals, false);
+        }
+
         /// <summary>NULL a mezőbe</summary>
         public void SetNull(string p_Name)
         {
@@ -205,7 +213,10 @@ namespace Shared
                 values.Add("@f" + parameters.Count);
                 parameters.Add(new QueryParameter { Name = "f" + parameters.Count, Value = field.Value });
             }
-            return connect.Execute("INSERT INTO " + p_Table + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")", parameters, p_Transaction);
+            int result = connect.Execute("INSERT INTO " + p_Table + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")", parameters, p_Transaction);
+            if (result < 0)
+                forced = false;
+            return result;
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 
-public sealed class DocumentController : FormController
+public sealed partial class DocumentController : FormController
 {
 
   //###########################################################

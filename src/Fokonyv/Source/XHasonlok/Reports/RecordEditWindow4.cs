@@ -5,6 +5,7 @@ namespace Reports
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
+    using KeyBinding = global::KeyBinding;
 
     public sealed partial class RecordEditWindow4 : BaseWindow
     {
