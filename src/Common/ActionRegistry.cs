@@ -9,6 +9,7 @@ public static class ActionRegistry
 {
     static readonly Dictionary<string, Shared.MenuPrg> actions = new Dictionary<string, Shared.MenuPrg>(StringComparer.OrdinalIgnoreCase)
     {
+        { "REPORTWINDOW15", (user, rights, first, second, id) => new Reports.ReportWindow15(user, rights, first, second, id) },
     };
 
     /// <summary>Az akció eljárása (null, ha nincs ilyen akció)</summary>

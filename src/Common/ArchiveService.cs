@@ -17,6 +17,12 @@ public static class ArchiveService
         return Directory.Exists(p_Path);
     }
 
+    /// <summary>A fájl törlése (ha nincs, nem hiba)</summary>
+    public static void DeleteFile(string p_Path)
+    {
+        File.Delete(p_Path);
+    }
+
     /// <summary>A feldolgozott fájl áthelyezése a mappája Archiv almappájába</summary>
     public static bool bdj(string p_Path)
     {

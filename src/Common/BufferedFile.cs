@@ -9,6 +9,7 @@ public class BufferedFile
     readonly string path;
     readonly int bufferSize;
     FileStream stream;
+    System.Text.Encoding encoding = System.Text.Encoding.Default;
 
     public BufferedFile(string p_Path, int p_BufferSize)
     {
@@ -38,7 +39,14 @@ public class BufferedFile
         return true;
     }
 
+    public bool Open(FileMode p_Mode) { return ald(p_Mode); }
+
+    /// <summary>A szövegírás kódlapja</summary>
+    public void SetEncoding(System.Text.Encoding p_Encoding) { encoding = p_Encoding; }
+
     /// <summary>A fájl lezárása</summary>
+    public void Close() { ald(); }
+
     public void ald()
     {
         if (stream != null)
@@ -97,6 +105,8 @@ public class BufferedFile
         return nty(p_Buffer, p_Offset, p_Count);
     }
 
+    public bool Write(string p_Text, int p_Offset, int p_Count) { return ald(p_Text, p_Offset, p_Count); }
+
     /// <summary>Bájtok írása az aktuális pozícióra</summary>
     public bool ald(byte[] p_Data, int p_Offset, int p_Count)
     {
@@ -109,10 +119,10 @@ public class BufferedFile
         catch (IOException) { return false; }
     }
 
-    /// <summary>Szöveg (p_Offset-től p_Count karakter) írása az aktuális pozícióra, a rendszer kódlapjával</summary>
+    /// <summary>Szöveg (p_Offset-től p_Count karakter) írása az aktuális pozícióra, a beállított kódlappal</summary>
     public bool ald(string p_Text, int p_Offset, int p_Count)
     {
-        byte[] data = System.Text.Encoding.Default.GetBytes(p_Text.Substring(p_Offset, p_Count));
+        byte[] data = encoding.GetBytes(p_Text.Substring(p_Offset, p_Count));
         return ald(data, 0, data.Length);
     }
 

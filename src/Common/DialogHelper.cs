@@ -25,6 +25,16 @@ public static class DialogHelper
         return picker.Tag as string ?? string.Empty;
     }
 
+    /// <summary>Mappaválasztó ablak a megadott mappától; a választott mappa, üres, ha nem választottak</summary>
+    public static string apf(Window p_Owner, string p_Folder)
+    {
+        Reports.FolderBrowserWindow browser = new Reports.FolderBrowserWindow(p_Folder);
+        if (p_Owner != null && p_Owner.IsLoaded)
+            browser.Owner = p_Owner;
+        browser.ShowDialog();
+        return browser.Tag as string ?? string.Empty;
+    }
+
     public static bool apf(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
     /// <summary>Kérdés: true, ha OK-val zárták</summary>
     public static bool nuc(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 
 /// <summary>
 /// A program globális értékei (név -> érték), a megnyitott ablakok listája,
@@ -160,6 +162,20 @@ public class Formatter
     public string ToDbDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatDbDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatIsoDate(DateTime p_Date) { return FormatDate(p_Date); }
+    public string ToQueryDate(DateTime p_Date) { return FormatDate(p_Date); }
+
+    /// <summary>Az adószám, bankszámlaszám csak a betűivel és számjegyeivel (kötőjelek, szóközök nélkül)</summary>
+    public string StripSeparators(string p_Text)
+    {
+        return new string((p_Text ?? string.Empty).Where(char.IsLetterOrDigit).ToArray());
+    }
+
+    /// <summary>A szöveg fájlnévként: a fájlnévben nem állható karakterek helyett aláhúzás</summary>
+    public string ToFileName(string p_Text)
+    {
+        char[] invalid = Path.GetInvalidFileNameChars().Concat("\\/:*?\"<>|").ToArray();
+        return new string((p_Text ?? string.Empty).Trim().Select(c => invalid.Contains(c) ? '_' : c).ToArray());
+    }
 
     /// <summary>Érvényes dátum-e (nem DateTime.MinValue)</summary>
     public bool nxm(DateTime p_Date) { return p_Date != DateTime.MinValue; }

@@ -191,7 +191,8 @@ public class InvoiceDraft
         return node;
     }
 
-    /// <summary>Az elem kiírása: gyermekek nélkül a szövege a Date</summary>
+    /// <summary>Az elem kiírása: gyermekek nélkül a szövege a Date; az ötelemű TreeNode (név, attribútum, értéke,
+    /// szöveg, -) attribútummal, mint az ÁNYK &lt;mezo eazon="kód"&gt;érték&lt;/mezo&gt; mezői</summary>
     void WriteNode(XmlWriter p_Writer, TreeNode p_Node, bool p_Root)
     {
         string prefix, localName, ns;
@@ -206,6 +207,8 @@ public class InvoiceDraft
                 if (item.Key != prefix)
                     p_Writer.WriteAttributeString("xmlns", item.Key, null, item.Value);
         }
+        if (p_Node.GetSecondValue() != null)
+            p_Writer.WriteAttributeString(p_Node.GetFirstValue(), p_Node.GetSecondValue());
         if (p_Node.Children != null && p_Node.Children.Count > 0)
         {
             foreach (TreeNode child in p_Node.Children)
@@ -226,7 +229,7 @@ public class InvoiceDraft
         int colon = name.IndexOf(':');
         p_Prefix = colon > 0 ? name.Substring(0, colon) : null;
         p_LocalName = colon >= 0 ? name.Substring(colon + 1) : name;
-        p_Namespace = string.IsNullOrEmpty(p_Node.GetFirstValue()) ? (p_Prefix == null ? rootNamespace : null) : p_Node.GetFirstValue();
+        p_Namespace = string.IsNullOrEmpty(p_Node.GetFirstValue()) || p_Node.GetSecondValue() != null ? (p_Prefix == null ? rootNamespace : null) : p_Node.GetFirstValue();
     }
 
     /// <summary>Az előtagos elemek névterei a csomópontban és leszármazottaiban</summary>
@@ -241,13 +244,10 @@ public class InvoiceDraft
                 CollectPrefixes(child, p_Prefixes);
     }
 
-    /// <summary>A csomópont teljes neve: "előtag:név", vagy előtag nélkül a név</summary>
+    /// <summary>A csomópont teljes neve ("előtag:név" vagy név)</summary>
     static string QualifiedName(TreeNode p_Node)
     {
-        string localName = p_Node.GetSecondValue();
-        if (localName == null)
-            return p_Node.Name ?? string.Empty;
-        return string.IsNullOrEmpty(p_Node.Name) ? localName : p_Node.Name + ":" + localName;
+        return p_Node.Name ?? string.Empty;
     }
 
     /// <summary>A név előtag nélkül</summary>

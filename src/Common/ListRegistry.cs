@@ -12,6 +12,7 @@ public static class ListRegistry
     {
         { "InterestWindow.ShowFromContext", r => Reports.InterestWindow.ShowFromContext(r) },
         { "PaymentEntryWindow.OpenFor", r => Reports.PaymentEntryWindow.OpenFor(r) },
+        { "ReportWindow15.ShowForRecord", r => Reports.ReportWindow15.ShowForRecord(r) },
     };
 
     static readonly Dictionary<string, Shared.ColorFunc> colors = new Dictionary<string, Shared.ColorFunc>(StringComparer.OrdinalIgnoreCase)

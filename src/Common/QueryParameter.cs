@@ -16,5 +16,6 @@ public class QueryParameter
     public void SetValue(object p_Value) { value = p_Value; }
 
     public void asl(string p_Name) { SetName(p_Name); }
+    public void SetField(string p_Name) { SetName(p_Name); }
     public void asm(object p_Value) { SetValue(p_Value); }
 }

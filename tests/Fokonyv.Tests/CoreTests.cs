@@ -23,7 +23,7 @@ namespace Fokonyv.Tests
                 .Select(m => Path.GetFullPath(Path.Combine(src, m.Groups[1].Value.Replace('\\', Path.DirectorySeparatorChar)))).ToHashSet();
             var missing = Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories)
                 .Where(f => !removed.Contains(Path.GetFullPath(f)) && !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar))
-                .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"StringTable\.Get\((-?\d+)\)").Select(m => int.Parse(m.Groups[1].Value)))
+                .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"StringTable\.Get\(\s*(-?\d+)\s*\)").Select(m => int.Parse(m.Groups[1].Value)))
                 .Distinct().Where(k => { try { StringTable.Get(k); return false; } catch (System.Collections.Generic.KeyNotFoundException) { return true; } });
             Assert.Empty(missing);
         }

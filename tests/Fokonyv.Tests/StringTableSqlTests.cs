@@ -17,6 +17,9 @@ namespace Fokonyv.Tests
         static readonly Dictionary<int, object[]> templateArguments = new Dictionary<int, object[]>
         {
             { -371572192, new object[] { StringTable.Get(-371588604) } },
+            { -371577990, new object[] { StringTable.Get(-371546891), StringTable.Get(-371546891) } },
+            { -371578509, new object[] { StringTable.Get(-371546891), StringTable.Get(-371546891) } },
+            { -371579523, new object[] { StringTable.Get(-371546891), StringTable.Get(-371546891) } },
             { -371560650, new object[] { StringTable.Get(-371472759), StringTable.Get(-371479968) } },
             { -371562485, new object[] { StringTable.Get(-371564631) } },
             { -371564644, new object[] { StringTable.Get(-371564631), StringTable.Get(-371525725), StringTable.Get(-371555462) } },

@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Controls;
+using Fokonyv;
 
 namespace Reports
 {
