@@ -154,7 +154,7 @@ namespace Reports
                 {
                     System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
-                    doc = new ReportDocument(this, loc.Translate(StringTable.Get(-371545516)), PageOrientation.Landscape, PageOrientation2.Horizontal, new Action(PrintPageHeader), PageMargin.Normal, (string)optionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, ctx.PageWidth(), sPath, CS.ToSafeName(sAccount) + StringTable.Get(-371545522) + startDateBox.Text.Replace('.', '-') + StringTable.Get(-371548739) + endDateBox.Text.Replace('.', '-') + ((string)optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + CS.FormatTimestamp(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string)optionsPanel.PrimaryCombo.SelectedValue).ToLower());
+                    doc = new ReportDocument(this, loc.Translate(StringTable.Get(-371545516)), PageOrientation.Landscape, PageOrientation2.Horizontal, new Action(PrintPageHeader), PageMargin.Normal, (string)optionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, ctx.PageWidth, sPath, CS.ToSafeName(sAccount) + StringTable.Get(-371545522) + startDateBox.Text.Replace('.', '-') + StringTable.Get(-371548739) + endDateBox.Text.Replace('.', '-') + ((string)optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + CS.FormatTimestamp(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string)optionsPanel.PrimaryCombo.SelectedValue).ToLower());
 
                     titleFont = CreateFont(fontName, true, false, 14);
                     normalFont = CreateFont(fontName, false, false, 9);
@@ -167,7 +167,7 @@ namespace Reports
                     ctx.SetTitle(loc.Translate(StringTable.Get(-371545516)));
                     ctx.SetYear(sClick);
                     ctx.SetAccount(sAccount);
-                    ctx.SetSubtitle(string.Empty);
+                    ctx.SetNote(string.Empty);
                     ctx.SetFooter(CS.FormatDate(printTime));
                     ctx.TitleFont = titleFont;
                     ctx.BoldFont = boldFont;
@@ -175,17 +175,17 @@ namespace Reports
                     ctx.SetColumns(new List<ReportColumn>());
                     if (showDetails)
                     {
-                        ctx.Columns().Add(CreateColumn(1d, 30d, -371545561, TextAlignment.Left));
-                        ctx.Columns().Add(CreateColumn(30d, 55d, -371545580, TextAlignment.Left));
-                        ctx.Columns().Add(CreateColumn(55d, 80d, -371545598, TextAlignment.Left));
-                        ctx.Columns().Add(CreateColumn(80d, 105d, -371546639, TextAlignment.Left));
-                        ctx.Columns().Add(CreateColumn(105d, 130d, -371546644, TextAlignment.Left));
-                        ctx.Columns().Add(CreateColumn(130d, 155d, -371546661, TextAlignment.Right));
-                        ctx.Columns().Add(CreateColumn(155d, 180d, -371546678, TextAlignment.Right));
-                        ctx.Columns().Add(CreateColumn(180d, 205d, -371546691, TextAlignment.Right));
-                        ctx.Columns().Add(CreateColumn(205d, 230d, -371546708, TextAlignment.Right));
-                        ctx.Columns().Add(CreateColumn(230d, 255d, -371546721, TextAlignment.Right));
-                        ctx.Columns().Add(CreateColumn(255d, 280d, -371546738, TextAlignment.Right));
+                        ctx.Columns.Add(CreateColumn(1d, 30d, -371545561, TextAlignment.Left));
+                        ctx.Columns.Add(CreateColumn(30d, 55d, -371545580, TextAlignment.Left));
+                        ctx.Columns.Add(CreateColumn(55d, 80d, -371545598, TextAlignment.Left));
+                        ctx.Columns.Add(CreateColumn(80d, 105d, -371546639, TextAlignment.Left));
+                        ctx.Columns.Add(CreateColumn(105d, 130d, -371546644, TextAlignment.Left));
+                        ctx.Columns.Add(CreateColumn(130d, 155d, -371546661, TextAlignment.Right));
+                        ctx.Columns.Add(CreateColumn(155d, 180d, -371546678, TextAlignment.Right));
+                        ctx.Columns.Add(CreateColumn(180d, 205d, -371546691, TextAlignment.Right));
+                        ctx.Columns.Add(CreateColumn(205d, 230d, -371546708, TextAlignment.Right));
+                        ctx.Columns.Add(CreateColumn(230d, 255d, -371546721, TextAlignment.Right));
+                        ctx.Columns.Add(CreateColumn(255d, 280d, -371546738, TextAlignment.Right));
                     }
 
                     ctx.SetCellCount(0);
@@ -194,12 +194,12 @@ namespace Reports
                     titleCell.Desc = loc.Translate(StringTable.Get(-371544337)) + StringTable.Get(-371548970) + startDateBox.Text + StringTable.Get(-371548739) + endDateBox.Text + StringTable.Get(-371551719) + loc.Translate(StringTable.Get(-371544499)) + StringTable.Get(-371548970) + sLimit;
                     titleCell.SetAlignment(TextAlignment.Center);
                     titleCell.Left = 1d;
-                    titleCell.SetRight(ctx.PageWidth() - 1);
+                    titleCell.SetRight(ctx.PageWidth - 1);
                     titleCell.Font = smallFont;
                     int cellIndex = ctx.CellCount();
                     ctx.SetCellCount(cellIndex + 1);
                     titleCell.SetIndex(cellIndex);
-                    ctx.Cells().Add(titleCell);
+                    ctx.Cells.Add(titleCell);
 
                     double totalA = 0d;
                     double totalB = 0d;
@@ -209,8 +209,8 @@ namespace Reports
                     double totalCD = 0d;
                     while (myq2.Status)
                     {
-                        ctx.Row += ctx.RowHeight();
-                        if (ctx.Row > ctx.PageHeight() - ctx.RowHeight() * 3)
+                        ctx.Row += ctx.RowHeight;
+                        if (ctx.Row > ctx.PageHeight - ctx.RowHeight * 3)
                             doc.NewPage();
 
                         double valueA = myq2.FieldGetDouble(StringTable.Get(-371546767));
@@ -256,7 +256,7 @@ namespace Reports
                             {
                                 while (myQuery.Status)
                                 {
-                                    if (ctx.Row > ctx.PageHeight() - ctx.RowHeight() * 3)
+                                    if (ctx.Row > ctx.PageHeight - ctx.RowHeight * 3)
                                         doc.NewPage();
                                     valueA = myQuery.FieldGetDouble(StringTable.Get(-371546767));
                                     valueB = myQuery.FieldGetDouble(StringTable.Get(-371546781));
@@ -272,7 +272,7 @@ namespace Reports
                                     sumCD = Math.Round(sumCD, 2, MidpointRounding.AwayFromZero);
                                     if (valueA != 0d || valueB != 0d || sumAB != 0d || valueC != 0d || valueD != 0d || sumCD != 0d)
                                     {
-                                        ctx.Row += ctx.RowHeight();
+                                        ctx.Row += ctx.RowHeight;
                                         TextStyle rowFont = myQuery.FieldGet(StringTable.Get(-371546905)) == StringTable.Get(-371546903) ? italicFont : normalFont;
                                         Color rowColor = valueB >= limit || valueD >= limit ? Color.FromRgb(255, 0, 0) : Color.FromRgb(0, 0, 0);
                                         DrawCell(1d, 30d, myQuery.FieldGet(StringTable.Get(-371546891)), rowFont, rowColor, TextAlignment.Left);
@@ -298,8 +298,8 @@ namespace Reports
                         myq2.Skip();
                     }
 
-                    ctx.Row += ctx.RowHeight();
-                    if (ctx.Row > ctx.PageHeight() - ctx.RowHeight() * 3)
+                    ctx.Row += ctx.RowHeight;
+                    if (ctx.Row > ctx.PageHeight - ctx.RowHeight * 3)
                         doc.NewPage();
                     DrawCell(1d, 30d, loc.Translate(StringTable.Get(-371546986)), normalFont, blue, TextAlignment.Left);
                     DrawCell(130d, 155d, totalA.ToString(amountFormat), boldFont, blue, TextAlignment.Right);
@@ -358,14 +358,14 @@ namespace Reports
         {
             ReportCell2 cell = new ReportCell2() { Left = left, Top = ctx.Row };
             cell.SetRight(right);
-            cell.SetBottom(ctx.Row + ctx.RowHeight());
+            cell.SetBottom(ctx.Row + ctx.RowHeight);
             doc.DrawText(cell, text, font, color, alignment);
         }
 
         private void PrintPageHeader()
         {
-            ctx.SetPageNumber(ctx.PageNumber() + 1);
-            ctx.SetFooter(ctx.PageNumber().ToString() + StringTable.Get(-371552548) + loc.Translate(StringTable.Get(-371548228)));
+            ctx.SetPageNumber(ctx.PageNumber + 1);
+            ctx.SetFooter(ctx.PageNumber.ToString() + StringTable.Get(-371552548) + loc.Translate(StringTable.Get(-371548228)));
             doc.DrawHeader(ctx);
         }
     }

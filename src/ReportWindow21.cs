@@ -433,7 +433,7 @@ namespace Reports
                     this.layout.SetTitle(this.localizer.Translate(StringTable.Get(-371541104)));
                     this.layout.SetPeriod(this.workDate);
                     this.layout.SetHeaderName(this.lookupName);
-                    this.layout.SetSubtitle(string.Empty);
+                    this.layout.SetNote(string.Empty);
                     this.layout.SetFooterText(this.formatter.ToDateTimeText(this.printTime));
                     this.layout.TitleStyle = this.titleStyle;
                     this.layout.BoldStyle = this.boldStyle;

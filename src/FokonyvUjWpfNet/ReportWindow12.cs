@@ -95,9 +95,9 @@ namespace Reports
         private static ReportLayout CreateLayout()
         {
             ReportLayout layout = new ReportLayout() { Row = 999 };
-            layout.RowHeight(4);
-            layout.PageWidth(195);
-            layout.PageHeight(270);
+            layout.RowHeight = 4;
+            layout.PageWidth = 195;
+            layout.PageHeight = 270;
             layout.TopMargin(0);
             return layout;
         }
@@ -158,7 +158,7 @@ namespace Reports
                     + ((string)optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + _fn.FormatTimestamp(DateTime.Now) : string.Empty)
                     + StringTable.Get(-371552548) + format.ToLower();
                 _document = new ReportDocument(this, _tr.Translate(StringTable.Get(-371540520)), PageOrientation.Portrait, PageOrientation2.Landscape, null, PageMargin.None,
-                    format == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, _layout.PageWidth(), folder, fileName);
+                    format == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, _layout.PageWidth, folder, fileName);
 
                 string sql = StringTable.Get(-371540552);
                 Shared.MyQuery main = OpenSection(sql, StringTable.Get(-371540744));
@@ -247,7 +247,7 @@ namespace Reports
                     AddCell(document, layout, 151, 169, (query.FieldGetDouble(StringTable.Get(-371540921)) + query.FieldGetDouble(StringTable.Get(-371540919))).ToString(format), document.Styles[7], TextAlignment.Right);
                 AddCell(document, layout, 171, 179, query.FieldGet(StringTable.Get(-371540933)), document.Styles[7], TextAlignment.Left);
 
-                layout.Row += layout.RowHeight();
+                layout.Row += layout.RowHeight;
                 query.Skip();
             }
         }
@@ -259,7 +259,7 @@ namespace Reports
         {
             ReportCell2 cell = new ReportCell2() { Left = left, Top = layout.Row };
             cell.SetRight(right);
-            cell.SetBottom((double)(layout.Row + layout.RowHeight()));
+            cell.SetBottom((double)(layout.Row + layout.RowHeight));
             document.Add(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
         }
 

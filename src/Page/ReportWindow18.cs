@@ -77,9 +77,9 @@ namespace Reports
         private static ReportLayout CreateLayout()
         {
             ReportLayout layout = new ReportLayout { Row = 999 };
-            layout.LineHeight(5);
-            layout.PageWidth(200);
-            layout.PageHeight(270);
+            layout.LineHeight = 5;
+            layout.PageWidth = 200;
+            layout.PageHeight = 270;
             layout.StartRow(0);
             return layout;
         }
@@ -246,8 +246,8 @@ namespace Reports
                     string sen = StringTable.Get(-371539347);
                     string separator = StringTable.Get(-371548739);
                     pr = new PageWriter(this, myLang.Translate(StringTable.Get(-371532389)), ReportKind.Standard, FontUnit.Point, null, PageSetting.Default,
-                        (string)optionsForm.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Preview : ShowMode.Direct,
-                        ConfigCan.PageWidth(), fil,
+                        (string)optionsForm.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Export : ShowMode.Direct,
+                        ConfigCan.PageWidth, fil,
                         myList.ToFileName(NameText) + separator + myList.ToFileName(myLang.Translate(StringTable.Get(-371532415))) + separator + monthBox.Text + separator + startBox.Text + separator + endBox.Text +
                         ((string)optionsForm.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? separator + myList.FormatValue(DateTime.Now) : string.Empty) +
                         StringTable.Get(-371552548) + ((string)optionsForm.PrimaryCombo.SelectedValue).ToLower());
@@ -315,10 +315,10 @@ namespace Reports
                                     color = black;
                                 }
 
-                                ConfigCan.Row = copy * ConfigCan.PageHeight() / 2;
+                                ConfigCan.Row = copy * ConfigCan.PageHeight / 2;
                                 pr.ResizerImage();
-                                int width = ConfigCan.PageWidth();
-                                int lines = (itemCount - 1) * ConfigCan.LineHeight();
+                                int width = ConfigCan.PageWidth;
+                                int lines = (itemCount - 1) * ConfigCan.LineHeight;
                                 pr.DrawRectangle(0d, 10 + ConfigCan.Row, width, 22 + ConfigCan.Row, black, 1);
                                 pr.DrawRectangle(190d, 10 + ConfigCan.Row, width, 22 + ConfigCan.Row, black, 1);
                                 pr.DrawRectangle(0d, 22 + ConfigCan.Row, width, 34 + ConfigCan.Row, black, 1);
@@ -327,7 +327,7 @@ namespace Reports
                                 pr.DrawRectangle(0d, 54 + lines + ConfigCan.Row, width / 2, 85 + lines + ConfigCan.Row, black, 1);
                                 pr.DrawRectangle(width / 2, 54 + lines + ConfigCan.Row, width, 85 + lines + ConfigCan.Row, black, 1);
 
-                                int h = ConfigCan.LineHeight();
+                                int h = ConfigCan.LineHeight;
                                 int row = ConfigCan.Row;
                                 PrintCell(0d, row, width, row + h * 2, title, Vkf_Font01, black, TextAlignment.Left);
 

@@ -173,7 +173,7 @@ namespace Reports
                     _table.Subtitle = _tab1;
                     _table.Description = _tab2;
                     _table.Note = string.Empty;
-                    _table.Footer = _cConvert.ToDateText(_ido);
+                    _table.PageText = _cConvert.ToDateText(_ido);
                     _table.TitleFont = _titleStyle;
                     _table.HeaderFont = _boldStyle;
                     _table.SmallFont = _smallStyle;
@@ -349,7 +349,7 @@ namespace Reports
         {
             int k2 = _table.PageNumber;
             _table.PageNumber = k2 + 1;
-            _table.Footer = _table.PageNumber.ToString() + StringTable.Get(-371552548) + _localizer.Translate(StringTable.Get(-371548228));
+            _table.PageText = _table.PageNumber.ToString() + StringTable.Get(-371552548) + _localizer.Translate(StringTable.Get(-371548228));
             _feltoltes.WriteLayout(_table);
         }
     }

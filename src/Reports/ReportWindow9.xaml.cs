@@ -245,7 +245,7 @@ namespace Reports
 					layout.PageNumber = 0;
 					layout.Title = localizer.Translate(StringTable.Get(-371548713));
 					layout.Period = periodText;
-					layout.Subtitle = customerName;
+					layout.Company = customerName;
 					layout.Note = string.Empty;
 					layout.PageText = formatter.ToDateText(printTime);
 					layout.TitleStyle = titleStyle;

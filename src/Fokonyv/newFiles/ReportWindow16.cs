@@ -225,7 +225,7 @@ namespace Reports
 					this.layout.SetPageNumber(0);
 					this.layout.SetTitle(this.localizer.Translate(StringTable.Get(-371588374)) + StringTable.Get(-371551719) + this.localizer.Translate(StringTable.Get(-371588318)));
 					this.layout.SetHeader(this.reportHeader);
-					this.layout.SetSubtitle(this.titleName);
+					this.layout.SetCompany(this.titleName);
 					this.layout.SetNote(string.Empty);
 					this.layout.SetFooter(this.formatter.FormatDate(this.printedAt));
 					this.layout.TitleStyle = this.titleStyle;

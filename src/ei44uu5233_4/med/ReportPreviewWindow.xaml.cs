@@ -361,7 +361,7 @@ namespace Reports
         private void Oke()
         {
             layout.cns(layout.cns() + 1);
-            layout.cnq(layout.cns().ToString() + StringTable.Get(-371552548) + otthon.dme(StringTable.Get(-371548228)));
+            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + otthon.dme(StringTable.Get(-371548228)));
             layout.cnt(0);
             layout.odc().Clear();
             if (innen != null && innen.Status && partnerQuery != null && partnerQuery.Status)

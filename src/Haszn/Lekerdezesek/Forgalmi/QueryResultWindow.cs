@@ -298,7 +298,7 @@ namespace Reports
                     int rowCount = 0;
 
                     this.document = new ReportDocument(this, this.localizer.Translate("Forgalmi_VonalkodStat"), PageOrientation.Portrait, PageOrientation2.Normal, new Action(WritePageHeader), PageMargin.Default,
-                        (String)this.optionsPanel.PrimaryCombo.SelectedValue == "PDF" ? SortOrder.Descending : SortOrder.Ascending,
+                        (String)this.optionsPanel.PrimaryCombo.SelectedValue == "XLSX" ? SortOrder.Descending : SortOrder.Ascending,
                         this.layout.PageWidth, folder, this.formatter.SafeFileName(this.reportName) + "_" + this.formatter.SafeFileName(this.localizer.Translate("Forgalmi_VonalkodStat")) + "_" + firstFrom + "_" + firstTo +
                         ((String)this.optionsPanel.SecondaryCombo.SelectedValue == "Igen" ? "_" + this.formatter.FileDate(DateTime.Now) : System.String.Empty)
                                         + "." + ((String)this.optionsPanel.PrimaryCombo.SelectedValue).ToLower());
@@ -349,7 +349,7 @@ namespace Reports
                     this.layout.Title = this.localizer.Translate("Forgalmi_VonalkodStat");
                     this.layout.SubTitle = this.headerText;
                     this.layout.Caption = this.reportName;
-                    this.layout.Footer = string.Empty;
+                    this.layout.Extra = string.Empty;
                     this.layout.PageInfo = this.formatter.FormatDateTime(this.reportTime);
                     this.layout.TitleStyle = this.titleStyle;
                     this.layout.HeaderStyle = this.boldStyle;
