@@ -41,6 +41,11 @@ public class BufferedFile
 
     public bool Open(FileMode p_Mode) { return ald(p_Mode); }
 
+    /// <summary>A fájl neve</summary>
+    public string ntz() { return path; }
+    public string FileName() { return path; }
+    public string GetFileName() { return path; }
+
     /// <summary>A szövegírás kódlapja</summary>
     public void SetEncoding(System.Text.Encoding p_Encoding) { encoding = p_Encoding; }
 
@@ -156,6 +161,7 @@ public class BufferedFile
     }
 
     public static void ntx(string p_Message) { Write(p_Message); }
+    public static void WriteLog(string p_Message) { Write(p_Message); }
 
     /// <summary>Sor hozzáírása a hibanaplóhoz, időbélyeggel</summary>
     public static void Write(string p_Message)

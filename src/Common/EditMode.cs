@@ -23,7 +23,7 @@ public enum EditMode
 
     /// <summary>Kimutatás, nyomtatás</summary>
     etpPrint = 4,
-    Print = etpPrint, Report = etpPrint, IDF = etpPrint,
+    Print = etpPrint, Report = etpPrint, IDF = etpPrint, Month = etpPrint, Szam = etpPrint,
 
     /// <summary>Bejelentkezés a szerverre</summary>
     etpGetServer = 5

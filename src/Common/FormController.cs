@@ -66,6 +66,15 @@ public class FormController
     public Button ConfirmButton { get { return cum; } set { cum = value; } }
     public Button ActionButton { get { return cum; } set { cum = value; } }
     public int CurrentIndex { get { return cuh; } set { cuh = value; } }
+    public string Caption { get { return ctx; } set { ctx = value; } }
+    public Window Host { get { return cug; } set { cug = value; } }
+    public Window ObjOwner { get { return cug; } set { cug = value; } }
+    public IsReadyCheck ctxSelect { get { return cuk; } set { cuk = value; } }
+    public IsEnabledCheck ctxFocus { get { return cuj; } set { cuj = value; } }
+    public Reports.StatusPanel ObjStatus { get { return cul; } set { cul = value; } }
+    public Button ObjBtn { get { return cum; } set { cum = value; } }
+    public Button RunButton { get { return cum; } set { cum = value; } }
+    public List<ViewItem> ctxList { get { return Items; } }
 
     /// <summary>A mező sorszáma a neve alapján (-1, ha nincs)</summary>
     public int odz(string p_Name)
@@ -130,6 +139,7 @@ public class FormController
     public ViewItem CreateField(string p_Name, DateTime p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
     public ViewItem CreateField(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
     public ViewItem CreateField(string p_Name, double p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
+    public ViewItem lfAdd(string p_Name, string p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
     public ViewItem Build(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
 
     Localizer Localizer()
@@ -183,6 +193,7 @@ public class FormController
     public void Activate() { cur(); }
     public void Load() { cur(); }
     public void Setup() { cur(); }
+    public void lfInitialize() { cur(); }
     public void BuildCursorList() { cur(); }
 
     /// <summary>Billentyű egy mezőn: a mező billentyűje futtatja a parancsát, az Enter ellenőriz és továbblép</summary>
@@ -337,6 +348,39 @@ public class FormController
 
     /// <summary>Ellenőrzés: főkönyvi számlaszám, csupa számjegy, jobbról nullákkal a mező hosszára kiegészítve</summary>
     public bool cuv() { return Digits(false); }
+
+    /// <summary>Ellenőrzés: az éppen ellenőrzött mező érvényes időszak (év és hónap, éééé.hh)</summary>
+    public bool cuw()
+    {
+        string text = CurrentText();
+        int year = 0, month = 0;
+        bool valid = text.Length == 7
+            && int.TryParse(text.Substring(0, 4), System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out year)
+            && int.TryParse(text.Substring(5, 2), System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out month)
+            && year >= 2000 && year <= 2200 && month >= 1 && month <= 12;
+        return valid ? Normalize(text.Substring(0, 4) + StringTable.Get(-371552548) + text.Substring(5, 2)) : Fail("Hiba_Honap");
+    }
+
+    /// <summary>Sorszám: csupa számjegy, balról nullákkal a mező hosszára (így is írják)</summary>
+    public bool ValidateChoice() { return cuu(); }
+    public bool ValidateLookupCode() { return cuz(); }
+    public bool ValidateRangeEnd() { return cuv(); }
+
+    /// <summary>Ellenőrzés: vesszővel elválasztott számlaszám-előtagok (mindegyik 1-8 számjegy); a szóközök kimaradnak</summary>
+    public bool ValidateList()
+    {
+        string text = CurrentText().Replace(" ", string.Empty);
+        if (text.Length > 0)
+            foreach (string prefix in text.Split(','))
+            {
+                if (prefix.Length == 0 || prefix.Length > 8)
+                    return Fail("Hiba_Szam");
+                foreach (char c in prefix)
+                    if (!char.IsDigit(c))
+                        return Fail("Hiba_Szam");
+            }
+        return Normalize(text);
+    }
 
     bool Digits(bool p_Left)
     {

@@ -18,6 +18,8 @@ public class Formatter
     /// rekordtípus, kapcsolt tétel, szállítói számla, kifizetései, szállítói oldali tétel, negált összegű tétel</summary>
     public const int bkq = 1, bkr = 2, bks = 3, bkt = 4, bku = 5, bkx = 8, bkz = 10, bla = 11, blb = 12, blc = 13, ble = 15;
     public const int DebitInvoice = bkq, DebitSide = bkt, BaseValue = bku, CreditInvoice = bkz, CreditSide = blc;
+    /// <summary>A szállítói (S) tétel oldala a követel, a vevői a tartozik</summary>
+    public const int PrimarySide = CreditSide, SecondarySide = DebitSide;
     /// <summary>Igaz jelző (ParseFlag eredménye)</summary>
     public const bool TrueValue = true;
 
@@ -42,6 +44,8 @@ public class Formatter
     public static object GetValue(string p_Name) { return GetGlobal(p_Name); }
     public static object GetShared(string p_Name) { return GetGlobal(p_Name); }
     public static object GetService(string p_Name) { return GetGlobal(p_Name); }
+    public static object GetGlobalValue(string p_Name) { return GetGlobal(p_Name); }
+    public static object GetProperty(string p_Name) { return GetGlobal(p_Name); }
 
     /// <summary>A megnyitott ablakok listája (másolat)</summary>
     public static List<ActivityEntry> bli()
@@ -133,6 +137,7 @@ public class Formatter
     }
 
     public int ToInt(string p_Text) { return nxb(p_Text); }
+    public int GetYear(string p_Text) { return nxb(p_Text); }
     public double nxc(string p_Text) { return ParseNumber(p_Text); }
     public double nxq(string p_Text) { return ParseNumber(p_Text); }
     public double ToNumber(string p_Text) { return ParseNumber(p_Text); }
@@ -151,6 +156,7 @@ public class Formatter
     }
 
     public int FindIndex(string p_Item, List<ListItem> p_Items, DefaultPosition p_Default) { return bli(p_Item, p_Items, p_Default); }
+    public int IndexOfValue(string p_Item, List<ListItem> p_Items, DefaultPosition p_Default) { return bli(p_Item, p_Items, p_Default); }
 
     /// <summary>Dátum az adatbázis és a lista formájában (éééé-hh-nn)</summary>
     public string FormatDate(DateTime p_Date)
@@ -163,6 +169,22 @@ public class Formatter
     public string FormatDbDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatIsoDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string ToQueryDate(DateTime p_Date) { return FormatDate(p_Date); }
+    public string FormatSqlDate(DateTime p_Date) { return FormatDate(p_Date); }
+    public string ToSqlDate(DateTime p_Date) { return FormatDate(p_Date); }
+    /// <summary>Dátum a fájlnévben (éééé-hh-nn)</summary>
+    public string bln(DateTime p_Date) { return FormatDate(p_Date); }
+
+    /// <summary>Időbélyeg a fájlnévben (ééééhhnnóóppmm)</summary>
+    public string blj(DateTime p_Time)
+    {
+        return p_Time.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
+    }
+
+    public string FormatTimestamp(DateTime p_Time) { return blj(p_Time); }
+    public string ToTimeStamp(DateTime p_Time) { return blj(p_Time); }
+    public string FormatDateTime(DateTime p_Time) { return blj(p_Time); }
+    public string DateStamp(DateTime p_Time) { return blj(p_Time); }
+    public string FormatValue(DateTime p_Time) { return blj(p_Time); }
 
     /// <summary>Az adószám, bankszámlaszám csak a betűivel és számjegyeivel (kötőjelek, szóközök nélkül)</summary>
     public string StripSeparators(string p_Text)
@@ -171,6 +193,10 @@ public class Formatter
     }
 
     /// <summary>A szöveg fájlnévként: a fájlnévben nem állható karakterek helyett aláhúzás</summary>
+    public string blo(string p_Text) { return ToFileName(p_Text); }
+    public string CleanFileName(string p_Text) { return ToFileName(p_Text); }
+    public string Normalize(string p_Text) { return ToFileName(p_Text); }
+
     public string ToFileName(string p_Text)
     {
         char[] invalid = Path.GetInvalidFileNameChars().Concat("\\/:*?\"<>|").ToArray();
@@ -201,6 +227,10 @@ public class Formatter
         return p_Date.ToString("yyyy.MM.dd.", CultureInfo.InvariantCulture);
     }
 
+    public string ToDateText(DateTime p_Date) { return bll(p_Date); }
+    public string FormatPrintDate(DateTime p_Date) { return bll(p_Date); }
+    public string ToDateTimeText(DateTime p_Date) { return bll(p_Date); }
+
     /// <summary>Szöveg dátumként (éééé-hh-nn, éééé.hh.nn., ééééhhnn, időponttal is); hibás szövegre DateTime.MinValue</summary>
     public DateTime nwr(string p_Text)
     {
@@ -224,6 +254,8 @@ public class Formatter
     }
 
     /// <summary>Főkönyvi számlaszám a 8 jegyre kiegészítő nullák nélkül</summary>
+    public string TrimCode(string p_Account) { return FormatValue(p_Account); }
+
     public string FormatValue(string p_Account)
     {
         return (p_Account ?? string.Empty).Trim().TrimEnd('0');
@@ -239,6 +271,7 @@ public class Formatter
     public string bli(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
     public string blj(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
     public string blj(int p_Value, int p_Length) { return PadNumber(p_Value, p_Length); }
+    public string RoundToString(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
 
     /// <summary>Szám a magyar írásmóddal (ezres tagolás, tizedesvessző), a képernyőre</summary>
     public string FormatDisplay(double p_Value, int p_Decimals) { return p_Value.ToString("N" + p_Decimals, hungarian); }

@@ -243,6 +243,7 @@ public class PageWriter
     }
 
     public void ofg() { NewPage(); }
+    public void ResizerImage() { NewPage(); }
     public double dab(double p_Size) { return ToFontSize(p_Size); }
     public double ScaleSize(double p_Size) { return ToFontSize(p_Size); }
     public double FontSize(double p_Size) { return ToFontSize(p_Size); }

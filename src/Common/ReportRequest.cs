@@ -53,6 +53,8 @@ public class ReportRequest
     public string ddy = string.Empty;
     /// <summary>A listából nyíló ablakoknak átadott érték (pl. a kiválasztott cég kódja)</summary>
     public string ddz = string.Empty;
+    /// <summary>A listából nyíló ablakoknak átadott további értékek (pl. a pénztár, a sorszámok, a fajta)</summary>
+    public string dea = string.Empty, deb = string.Empty, dec = string.Empty, ded = string.Empty;
     /// <summary>Lapozás (null: a lista nem lapoz)</summary>
     public dp deh;
     /// <summary>Betöltéskor kiválasztandó sor (-1: nincs)</summary>
@@ -457,6 +459,9 @@ public class ReportRequest
     public Window OwnerWindow { get { return dcz; } }
     public Window MainWindow { get { return dcz; } }
     public Window CallerWindow { get { return dcz; } }
+    public Window ParentWindow { get { return dcz; } }
+    /// <summary>A lista maga (a kiválasztott sorának értékeivel)</summary>
+    public ReportRequest Record { get { return this; } }
 
     public EditMode Mode { get { return dbw; } set { dbw = value; } }
     public bool Saved { get { return ddr; } set { ddr = value; } }
@@ -469,5 +474,17 @@ public class ReportRequest
     public ReportRequest Parameters { get { return dca; } }
     public string Argument { get { return ddz; } }
     public string CallerCode { get { return ddz; } }
+    public string Code { get { return ddz; } }
+    public string Table { get { return ddz; } }
+    public string ID { get { return ddz; } }
+    public string FirstCode { get { return ddz; } }
+    public string SecondCode { get { return dea; } }
+    public string CallerWhere { get { return dea; } }
+    public string StartValue { get { return deb; } }
+    public string CallerClassName { get { return deb; } }
+    public string EndValue { get { return dec; } }
+    public string Sorrend { get { return dec; } }
+    public string Kind { get { return ded; } }
+    public string Dk { get { return ded; } }
     public string GetField(string p_Column) { return dfd(p_Column); }
 }

@@ -214,6 +214,29 @@ namespace Shared
             }
         }
 
+        /// <summary>
+        /// Bejegyzés ennek az adatbázisnak az eseménynaplójába (dátum, idő, gép, felhasználó, szöveg) a megadott
+        /// tranzakcióban, vagy ha nincs, a sajátjában.
+        /// </summary>
+        public void Log(string p_Message, QueryOptions p_Transaction = null)
+        {
+            QueryOptions transaction = p_Transaction ?? BeginTransaction();
+            MyQuery query = AddQuery(StringTable.Get(-371571370), new List<QueryParameter>(), true, transaction);
+            query.ClearFieldsInfo();
+            query.FieldPutDate(StringTable.Get(-371571420), DateTime.Now);
+            query.FieldPut(StringTable.Get(-371571433), DateTime.Now.ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+            query.FieldPut(StringTable.Get(-371571450), Environment.MachineName);
+            query.FieldPut(StringTable.Get(-371571447), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
+            query.FieldPut(StringTable.Get(-371571464), p_Message);
+            query.FieldPut(StringTable.Get(-371571477), StringTable.Get(-371548330));
+            bool inserted = query.Insert(StringTable.Get(-371571494), transaction) >= 0;
+            query.FreeQuery();
+            if (p_Transaction == null && inserted)
+                Commit(transaction);
+            else if (p_Transaction == null)
+                Rollback(transaction);
+        }
+
         public bool Commit(QueryOptions p_Transaction)
         {
             return EndTransaction(p_Transaction, true);

@@ -71,6 +71,41 @@ namespace Shared
             position = 0;
         }
 
+        /// <summary>
+        /// A lekérdezés sorai (az aktuálistól) HTML táblázatként a fájlba: cím, a megadott feliratok fejléce, a megadott
+        /// mezők oszlopai (p_Right: jobbra igazított oszlopok, null: mind balra). Hamis, ha a fájl nem írható.
+        /// </summary>
+        public bool SaveToHTML(string p_File, string p_Title, string[] p_Captions, string[] p_Fields, int p_Count, bool[] p_Right)
+        {
+            System.Text.StringBuilder html = new System.Text.StringBuilder("<html><head><meta charset=\"utf-8\"><title>");
+            html.Append(Html(p_Title)).Append("</title></head><body><h3>").Append(Html(p_Title)).Append("</h3><table border=\"1\"><tr>");
+            for (int i = 0; i < p_Count; i++)
+                html.Append("<th>").Append(Html(p_Captions[i])).Append("</th>");
+            html.Append("</tr>");
+            for (; Status; Skip())
+            {
+                html.Append("<tr>");
+                for (int i = 0; i < p_Count; i++)
+                    html.Append(p_Right != null && p_Right[i] ? "<td align=\"right\">" : "<td>").Append(Html(FieldGet(p_Fields[i]))).Append("</td>");
+                html.Append("</tr>");
+            }
+            html.Append("</table></body></html>");
+            try
+            {
+                System.IO.File.WriteAllText(p_File, html.ToString(), new System.Text.UTF8Encoding(false));
+                return true;
+            }
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
+            {
+                return false;
+            }
+        }
+
+        static string Html(string p_Text)
+        {
+            return (p_Text ?? string.Empty).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+        }
+
         public string FieldName(int p_Index)
         {
             return names[p_Index];

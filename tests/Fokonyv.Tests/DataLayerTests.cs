@@ -138,5 +138,40 @@ namespace Fokonyv.Tests
             query.Skip();
             Assert.False(query.Status);
         }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void EventLogEntryKeepsItsOwnCommitAndFollowsTheCallersTransaction(string engine)
+        {
+            MyConnect connection = TestDatabase.Open(engine);
+            string log = StringTable.Get(-371571494), text = StringTable.Get(-371571464);
+            connection.Log("Saját tranzakció");
+            QueryOptions transaction = connection.BeginTransaction();
+            connection.Log("Visszavont", transaction);
+            connection.Rollback(transaction);
+            MyQuery query = connection.AddQuery("SELECT * FROM " + log, new List<QueryParameter>(), true);
+            var texts = new List<string>();
+            for (; query.Status; query.Skip())
+                texts.Add(query.FieldGet(text));
+            Assert.Contains("Saját tranzakció", texts);
+            Assert.DoesNotContain("Visszavont", texts);
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void QueryRowsAreSavedAsAnHtmlTableOrFailOnAFolderThatCannotBeWritten(string engine)
+        {
+            MyConnect connection = TestDatabase.Open(engine);
+            Assert.Equal(1, Insert(connection, "HTML_A", "<első> & 1", null));
+            Assert.Equal(1, Insert(connection, "HTML_B", "második", null));
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fokonyv-" + System.Guid.NewGuid().ToString("N") + ".html");
+            MyQuery query = connection.AddQuery("SELECT * FROM " + Table + " WHERE " + Key + " LIKE 'HTML_%' ORDER BY " + Key, new List<QueryParameter>(), true);
+            Assert.True(query.SaveToHTML(file, "Lista", new[] { "Kulcs", "Érték" }, new[] { Key, Value }, 2, new[] { false, true }));
+            Assert.False(query.SaveToHTML(System.IO.Path.Combine(file, "x.html"), "Lista", new[] { "Kulcs", "Érték" }, new[] { Key, Value }, 2, null));
+            string html = System.IO.File.ReadAllText(file);
+            System.IO.File.Delete(file);
+            Assert.Contains("<th>Kulcs</th><th>Érték</th>", html);
+            Assert.Contains("<tr><td>HTML_A</td><td align=\"right\">&lt;első&gt; &amp; 1</td></tr><tr><td>HTML_B</td>", html);
+        }
     }
 }
