@@ -261,7 +261,7 @@ namespace Reports
 
                 var dateKey = StringTable.Get(-371543337);
                 var yearKey = StringTable.Get(-371543774);
-                var accountKey = StringTable.Get(-371530463);
+                var accountKey = StringTable.Get(-371541374);
                 var mainTable = mainTables[groupIndex];
                 var otherTable = otherTables[groupIndex];
                 var periodFilter = periodFilters[periodIndex];
@@ -645,7 +645,7 @@ namespace Reports
             var query = connection.AddQuery(sql, parameters, true);
             while (query.Status)
             {
-                var account = FindByCode(accounts, query.FieldGet(StringTable.Get(-371530463)));
+                var account = FindByCode(accounts, query.FieldGet(StringTable.Get(-371541374)));
                 if (account != null)
                 {
                     apply(account, query.FieldGetDouble(StringTable.Get(-371544472)));

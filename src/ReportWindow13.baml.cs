@@ -9,7 +9,7 @@ using Shared;
 
 namespace Reports
 {
-    public sealed class ReportWindow13 : BaseWindow, System.Windows.Markup.IComponentConnector
+    public sealed partial class ReportWindow13 : BaseWindow
     {
         private readonly Formatter formatter = new Formatter();
 
@@ -77,8 +77,6 @@ namespace Reports
 
         private readonly NumberFormatInfo numberFormatInfo = global::System.Globalization.CultureInfo.CurrentCulture.NumberFormat;
 
-        private bool contentLoaded;
-        
         public ReportWindow13(string code, string name, string filter, string reference, int mode)
         {
             this.InitializeComponent();
@@ -810,122 +808,6 @@ namespace Reports
             layout.Row += layout.cnr();
             pageWriter.dac(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
             layout.Row -= layout.cnr();
-        }
-        
-        internal TextBlock titleLabel;
-
-        
-        internal TextBox codeTextBox;
-
-        
-        internal Button helpButton;
-
-        
-        internal TextBox nameTextBox;
-
-        
-        internal TextBlock dateLabel;
-
-        
-        internal TextBox startDateTextBox;
-
-        
-        internal TextBox endDateTextBox;
-
-        
-        internal CheckBox showBalanceCheckBox;
-
-        
-        internal CheckBox saveToFileCheckBox;
-
-        
-        internal CheckBox currencyFormatCheckBox;
-
-        
-        internal TextBlock statusLabel;
-
-        
-        internal SelectionPanel optionsPanel;
-
-        
-        internal StatusPanel commandBar;
-
-        
-        internal Button runButton;
-
-        [System.Diagnostics.DebuggerNonUserCode]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (contentLoaded)
-            {
-                return;
-            }
-
-            contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(StringTable.Get(-371581344), System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate CreateEventDelegate(global::System.Type delegateType, string handler)
-        {
-            return global::System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-        [System.Diagnostics.DebuggerNonUserCode]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.titleLabel = ((System.Windows.Controls.TextBlock) (target));
-                    return;
-                case 2:
-                    this.codeTextBox = ((System.Windows.Controls.TextBox) (target));
-                    return;
-                case 3:
-                    this.helpButton = ((System.Windows.Controls.Button) (target));
-                    return;
-                case 4:
-                    this.nameTextBox = ((System.Windows.Controls.TextBox) (target));
-                    return;
-                case 5:
-                    this.dateLabel = ((System.Windows.Controls.TextBlock) (target));
-                    return;
-                case 6:
-                    this.startDateTextBox = ((System.Windows.Controls.TextBox) (target));
-                    return;
-                case 7:
-                    this.endDateTextBox = ((System.Windows.Controls.TextBox) (target));
-                    return;
-                case 8:
-                    this.showBalanceCheckBox = ((System.Windows.Controls.CheckBox) (target));
-                    return;
-                case 9:
-                    this.saveToFileCheckBox = ((System.Windows.Controls.CheckBox) (target));
-                    return;
-                case 10:
-                    this.currencyFormatCheckBox = ((System.Windows.Controls.CheckBox) (target));
-                    return;
-                case 11:
-                    this.statusLabel = ((System.Windows.Controls.TextBlock) (target));
-                    return;
-                case 12:
-                    this.optionsPanel = ((Reports.SelectionPanel) (target));
-                    return;
-                case 13:
-                    this.commandBar = ((Reports.StatusPanel) (target));
-                    return;
-                case 14:
-                    this.runButton = ((System.Windows.Controls.Button) (target));
-                    return;
-            }
-
-            this.contentLoaded = true;
         }
     }
 }

@@ -406,7 +406,7 @@ namespace Reports
                     Mouse.OverrideCursor = Cursors.Wait;
                     foreach (ReportDefinition definition in definitions)
                     {
-                        Shared.MyQuery subQuery = this.connection.AddQuery(string.Format(StringTable.Get(-371541029), definition.GetName(), definition.GetHeader(), definition.GetHeader()), new List<QueryParameter> { }, true);
+                        Shared.MyQuery subQuery = this.connection.AddQuery(string.Format(StringTable.Get(-371541029), definition.GetName(), definition.GetExportFormat(), definition.GetHeader()), new List<QueryParameter> { }, true);
                         while (subQuery.Status)
                         {
                             ReportField2 field = new ReportField2();

@@ -9,6 +9,18 @@ public static class ActionRegistry
 {
     static readonly Dictionary<string, Shared.MenuPrg> actions = new Dictionary<string, Shared.MenuPrg>(StringComparer.OrdinalIgnoreCase)
     {
+        { "REPORTWINDOW3", (user, rights, first, second, id) => new Reports.ReportWindow3(user, rights, first, second, id) },
+        { "REPORTWINDOW4", (user, rights, first, second, id) => new Reports.ReportWindow4(user, rights, first, second, id) },
+        { "REPORTWINDOW5", (user, rights, first, second, id) => new Reports.ReportWindow5(user, rights, first, second, id) },
+        { "REPORTWINDOW7", (user, rights, first, second, id) => new Reports.ReportWindow7(user, rights, first, second, id) },
+        { "REPORTWINDOW11", (user, rights, first, second, id) => new Reports.ReportWindow11(user, rights, first, second, id) },
+        { "REPORTWINDOW13", (user, rights, first, second, id) => new Reports.ReportWindow13(user, rights, first, second, id) },
+        { "REPORTWINDOW16", (user, rights, first, second, id) => new Reports.ReportWindow16(user, rights, first, second, id) },
+        { "REPORTWINDOW17", (user, rights, first, second, id) => new Reports.ReportWindow17(user, rights, first, second, id) },
+        { "REPORTWINDOW18", (user, rights, first, second, id) => new Reports.ReportWindow18(user, rights, first, second, id) },
+        { "REPORTWINDOW20", (user, rights, first, second, id) => new Reports.ReportWindow20(user, rights, first, second, id) },
+        { "REPORTWINDOW21", (user, rights, first, second, id) => new Reports.ReportWindow21(user, rights, first, second, id) },
+        { "STATEMENTWINDOW", (user, rights, first, second, id) => new Reports.StatementWindow(user, rights, first, second, id) },
         { "REPORTWINDOW15", (user, rights, first, second, id) => new Reports.ReportWindow15(user, rights, first, second, id) },
     };
 

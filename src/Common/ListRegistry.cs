@@ -12,6 +12,18 @@ public static class ListRegistry
     {
         { "InterestWindow.ShowFromContext", r => Reports.InterestWindow.ShowFromContext(r) },
         { "PaymentEntryWindow.OpenFor", r => Reports.PaymentEntryWindow.OpenFor(r) },
+        { "ReportWindow5.Open", r => Reports.ReportWindow5.Open(r) },
+        { "ReportWindow16.OpenReport", r => Reports.ReportWindow16.OpenReport(r) },
+        { "ReportWindow18.OpenFromArguments", r => Reports.ReportWindow18.OpenFromArguments(r) },
+        { "ReportWindow13.ShowReport", r => Reports.ReportWindow13.ShowReport(r) },
+        { "ReportWindow21.OpenFromArgs", r => Reports.ReportWindow21.OpenFromArgs(r) },
+        { "ReportWindow17.OpenFromArgs", r => Reports.ReportWindow17.OpenFromArgs(r) },
+        { "ReportWindow11.CreateFromArgs", r => Reports.ReportWindow11.CreateFromArgs(r) },
+        { "ReportWindow3.ShowReport", r => Reports.ReportWindow3.ShowReport(r) },
+        { "StatementWindow.OpenStatement", r => Reports.StatementWindow.OpenStatement(r) },
+        { "ReportWindow4.ShowFromRequest", r => Reports.ReportWindow4.ShowFromRequest(r) },
+        { "ReportWindow20.Open", r => Reports.ReportWindow20.Open(r) },
+        { "ReportWindow7.Open", r => Reports.ReportWindow7.Open(r) },
         { "ReportWindow15.ShowForRecord", r => Reports.ReportWindow15.ShowForRecord(r) },
     };
 

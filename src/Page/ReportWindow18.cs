@@ -160,13 +160,13 @@ namespace Reports
                     new KeyBinding { Key = Key.F1, ObjBtn = monthHelpButton, Selected = new CommandHandler(modalClassViewObject.ShowDeleteConfirmation) }
                 }, monthNameBox));
             modalClassViewObject.ctxList.Add(modalClassViewObject.lfAdd(StringTable.Get(-371538994), NamGaz, myLang.Translate(StringTable.Get(-371539011)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025),
-                new ValidationHandler(modalClassViewObject.CheckDate), startLabel, startBox,
+                new ValidationHandler(modalClassViewObject.cuu), startLabel, startBox,
                 new List<KeyBinding>
                 {
                     new KeyBinding { Key = Key.F1, ObjBtn = startHelpButton, Selected = new CommandHandler(ModalClassViewObject_Per) }
                 }, null));
             modalClassViewObject.ctxList.Add(modalClassViewObject.lfAdd(StringTable.Get(-371539044), AdoPer, myLang.Translate(StringTable.Get(-371539011)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025),
-                new ValidationHandler(modalClassViewObject.CheckDate), startLabel, endBox,
+                new ValidationHandler(modalClassViewObject.cuu), startLabel, endBox,
                 new List<KeyBinding>
                 {
                     new KeyBinding { Key = Key.F1, ObjBtn = endHelpButton, Selected = new CommandHandler(ModalClassViewObject_Ord) }
@@ -315,8 +315,8 @@ namespace Reports
                                     color = black;
                                 }
 
-                                ConfigCan.Row = copy * ConfigCan.PageHeight / 2;
-                                pr.ResizerImage();
+                                ConfigCan.Row = copy % 2 * ConfigCan.PageHeight / 2;
+                                if (copy % 2 == 0) pr.ResizerImage();
                                 int width = ConfigCan.PageWidth;
                                 int lines = (itemCount - 1) * ConfigCan.LineHeight;
                                 pr.DrawRectangle(0d, 10 + ConfigCan.Row, width, 22 + ConfigCan.Row, black, 1);
@@ -360,7 +360,7 @@ namespace Reports
                                 PrintCell(170d, row + 36, width - 1, row + 36 + h, myLang.Translate(StringTable.Get(-371532765)), Vkf_Font02, color, TextAlignment.Right);
 
                                 int Korrealt = 0;
-                                ConfigCan.Row = 44;
+                                ConfigCan.Row = row + 44;
                                 double SumUsed = 0d;
                                 string unit = query.FieldGet(StringTable.Get(-371532784));
                                 while (query.Status)

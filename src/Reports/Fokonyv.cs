@@ -1,5 +1,5 @@
 namespace Reports {
-    public sealed class ReportWindow17 : BaseWindow, System.Windows.Markup.IComponentConnector {
+    public sealed partial class ReportWindow17 : BaseWindow {
         
         private readonly Formatter formatter = new Formatter();
         
@@ -48,48 +48,6 @@ namespace Reports {
         private string initialRangeStart = string.Empty;
         
         private string initialRangeEnd = string.Empty;
-        
-        internal System.Windows.Controls.TextBlock queryLabel;
-        
-        internal System.Windows.Controls.TextBox queryBox;
-        
-        internal System.Windows.Controls.Button queryButton;
-        
-        internal System.Windows.Controls.TextBox outputBox;
-        
-        internal System.Windows.Controls.TextBlock startLabel;
-        
-        internal System.Windows.Controls.TextBox startBox;
-        
-        internal System.Windows.Controls.Button startButton;
-        
-        internal System.Windows.Controls.TextBox endBox;
-        
-        internal System.Windows.Controls.Button endButton;
-        
-        internal System.Windows.Controls.TextBlock amountLabel;
-        
-        internal System.Windows.Controls.TextBox minBox;
-        
-        internal System.Windows.Controls.Button minButton;
-        
-        internal System.Windows.Controls.TextBox maxBox;
-        
-        internal System.Windows.Controls.Button maxButton;
-        
-        internal System.Windows.Controls.CheckBox includeZeros;
-        
-        internal System.Windows.Controls.CheckBox useNetTotals;
-        
-        internal System.Windows.Controls.TextBlock statusLabel;
-        
-        internal SelectionPanel formatSelector;
-        
-        internal StatusPanel statusPanel;
-        
-        internal System.Windows.Controls.Button runButton;
-        
-        private bool contentLoaded;
         
         public ReportWindow17(string code, string title, string note, string extra, int mode) {
             this.InitializeComponent();
@@ -476,93 +434,6 @@ namespace Reports {
             this.layout.cns((this.layout.cns() + 1));
             this.layout.cnt((this.layout.cns().ToString() + (StringTable.Get(-371552548) + this.localizer.dme(StringTable.Get(-371548228)))));
             this.writer.dab(this.layout);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (this.contentLoaded) {
-                return;
-            }
-            this.contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(StringTable.Get(-371530208), System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate CreateEventHandler(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.queryLabel = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 2:
-            this.queryBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 3:
-            this.queryButton = ((System.Windows.Controls.Button)(target));
-            return;
-            case 4:
-            this.outputBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 5:
-            this.startLabel = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 6:
-            this.startBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 7:
-            this.startButton = ((System.Windows.Controls.Button)(target));
-            return;
-            case 8:
-            this.endBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 9:
-            this.endButton = ((System.Windows.Controls.Button)(target));
-            return;
-            case 10:
-            this.amountLabel = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 11:
-            this.minBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 12:
-            this.minButton = ((System.Windows.Controls.Button)(target));
-            return;
-            case 13:
-            this.maxBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 14:
-            this.maxButton = ((System.Windows.Controls.Button)(target));
-            return;
-            case 15:
-            this.includeZeros = ((System.Windows.Controls.CheckBox)(target));
-            return;
-            case 16:
-            this.useNetTotals = ((System.Windows.Controls.CheckBox)(target));
-            return;
-            case 17:
-            this.statusLabel = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 18:
-            this.formatSelector = ((SelectionPanel)(target));
-            return;
-            case 19:
-            this.statusPanel = ((StatusPanel)(target));
-            return;
-            case 20:
-            this.runButton = ((System.Windows.Controls.Button)(target));
-            return;
-            }
-            this.contentLoaded = true;
         }
     }
 }

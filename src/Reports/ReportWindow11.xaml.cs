@@ -79,7 +79,7 @@ namespace Reports {
                 new ValidationHandler(controller.LookupAndFill), yearLabel, yearBox,
                 new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = yearHelpButton, cms = new CommandHandler(controller.ShowDetailsDialog) } }, yearValueBox));
             controller.cun.Add(controller.cur(StringTable.Get(-371555462), string.Empty, localizer.dme(StringTable.Get(-371555462)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
-                new ValidationHandler(controller.FindByReference), startLabel, startBox,
+                new ValidationHandler(controller.CheckPageCode), startLabel, startBox,
                 new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = startHelpButton, cms = new CommandHandler(controller.AddEntryWithSecondary) } }, filterBox));
             controller.cun.Add(controller.cur(StringTable.Get(-371585857), StringTable.Get(-371548398), localizer.dme(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425),
                 new ValidationHandler(controller.cuv), filterLabel, filterNameBox,

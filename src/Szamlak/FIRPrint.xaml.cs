@@ -103,13 +103,13 @@ namespace Reports
 
             oecs.Fields.Add(oecs.CreateField(StringTable.Get(-371555396), initialAccount, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(oecs.LookupAndFill), accountLabel, accountBox,
                 new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = accountButton, Handler = new CommandHandler(oecs.ShowDetailsDialog) } }, resultBox));
-            oecs.Fields.Add(oecs.CreateField(StringTable.Get(-371541269), initialStartDate, localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(oecs.ValidateDate), startDateLabel, startDateBox,
+            oecs.Fields.Add(oecs.CreateField(StringTable.Get(-371541269), initialStartDate, localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(oecs.cuu), startDateLabel, startDateBox,
                 new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = startDateButton, Handler = new CommandHandler(PickStartDate) } }, null));
-            oecs.Fields.Add(oecs.CreateField(StringTable.Get(-371541338), initialEndDate, localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(oecs.ValidateDate), startDateLabel, endDateBox,
+            oecs.Fields.Add(oecs.CreateField(StringTable.Get(-371541338), initialEndDate, localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(oecs.cuu), startDateLabel, endDateBox,
                 new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = endDateButton, Handler = new CommandHandler(PickEndDate) } }, null));
-            oecs.Fields.Add(oecs.CreateField(StringTable.Get(-371541353), initialFromAmount, localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(oecs.ValidateAmount), fromAmountLabel, fromAmountBox,
+            oecs.Fields.Add(oecs.CreateField(StringTable.Get(-371541353), initialFromAmount, localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(oecs.cuv), fromAmountLabel, fromAmountBox,
                 new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = fromAmountButton, Handler = new CommandHandler(PickFromAmount) } }, null));
-            oecs.Fields.Add(oecs.CreateField(StringTable.Get(-371541388), initialToAmount, localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(oecs.ValidateAmount), fromAmountLabel, toAmountBox,
+            oecs.Fields.Add(oecs.CreateField(StringTable.Get(-371541388), initialToAmount, localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(oecs.cuv), fromAmountLabel, toAmountBox,
                 new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = toAmountButton, Handler = new CommandHandler(PickToAmount) } }, null));
             oecs.Start();
         }

@@ -117,7 +117,7 @@ namespace Reports
 				}
 			}, yearResult));
 
-			bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371548378), StringTable.Get(-371548398), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.ValidateAccount, fromLabel, fromInput, new List<KeyBinding>
+			bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371548378), StringTable.Get(-371548398), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv, fromLabel, fromInput, new List<KeyBinding>
 			{
 				new KeyBinding()
 				{
@@ -127,7 +127,7 @@ namespace Reports
 				}
 			}, null));
 
-			bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371548446), StringTable.Get(-371548464), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.ValidateAccount, fromLabel, toInput, new List<KeyBinding>
+			bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371548446), StringTable.Get(-371548464), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv, fromLabel, toInput, new List<KeyBinding>
 			{
 				new KeyBinding()
 				{
@@ -344,7 +344,7 @@ namespace Reports
 									{
 										CreateParameter(StringTable.Get(-371547371), mainResult.FieldGet(StringTable.Get(-371555396))),
 										CreateParameter(StringTable.Get(-371547385), level),
-										CreateParameter(StringTable.Get(-371548411), groupCode)
+										CreateParameter(StringTable.Get(-371547411), groupCode)
 									}, true);
 									if (nameResult.Status)
 									{
@@ -398,7 +398,7 @@ namespace Reports
 										{
 											CreateParameter(StringTable.Get(-371547371), companyCode),
 											CreateParameter(StringTable.Get(-371547385), level),
-											CreateParameter(StringTable.Get(-371548411), accountCode)
+											CreateParameter(StringTable.Get(-371547411), accountCode)
 										}, true);
 										if (nameResult.Status)
 										{

@@ -78,7 +78,7 @@ namespace Reports
 			this.reportHeader = this.queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
 			this.bindingHost = new BindingHost(this)
 			{
-				HeaderText = string.Empty,
+				Title = string.Empty,
 				OwnerWindow = this,
 				InitializeHandler = new InitializeCallback(this.LoadTitle),
 				Mode = EditMode.Report,
@@ -86,35 +86,35 @@ namespace Reports
 				StatusBar = this.toolbarPanel,
 				ActionButton = this.printButton
 			};
-			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371555396), this.initialCode, this.localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.bindingHost.ValidateTitle), this.titleLabel, this.titleTextBox, new List<KeyBinding>
+			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371555396), this.initialCode, this.localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.bindingHost.RunReportProcedure), this.titleLabel, this.titleTextBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{
 					ShortcutKey = Key.F1,
 					Target = this.fetchButton,
-					Command = new CommandHandler(this.bindingHost.ShowTitleList)
+					Command = new CommandHandler(this.bindingHost.ShowDetailsDialog)
 				}
 			}, this.resultTextBox));
-			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371588736), StringTable.Get(-371548398), this.localizer.Translate(StringTable.Get(-371588740)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.bindingHost.ValidateDate), this.startDateLabel, this.startDateBox, new List<KeyBinding>
+			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371588736), StringTable.Get(-371548398), this.localizer.Translate(StringTable.Get(-371588740)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.bindingHost.cuv), this.startDateLabel, this.startDateBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{
 					ShortcutKey = Key.F1,
 					Target = this.startPickButton,
-					Command = new CommandHandler(this.bindingHost.PickStartDate)
+					Command = new CommandHandler(this.bindingHost.ShowViewDialog)
 				}
 			}, null));
-			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371588754), StringTable.Get(-371548464), this.localizer.Translate(StringTable.Get(-371588740)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.bindingHost.ValidateDate), this.startDateLabel, this.endDateBox, new List<KeyBinding>
+			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371588754), StringTable.Get(-371548464), this.localizer.Translate(StringTable.Get(-371588740)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.bindingHost.cuv), this.startDateLabel, this.endDateBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{
 					ShortcutKey = Key.F1,
 					Target = this.endPickButton,
-					Command = new CommandHandler(this.bindingHost.PickEndDate)
+					Command = new CommandHandler(this.bindingHost.ShowPreviewDialog)
 				}
 			}, null));
-			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371588772), this.reportHeader + StringTable.Get(-371588792), this.localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(this.bindingHost.ValidateCode), this.fromLabel, this.fromBox, null, null));
-			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371588847), this.reportHeader + StringTable.Get(-371588849), this.localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(this.bindingHost.ValidateCode), this.fromLabel, this.toBox, null, null));
+			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371588772), this.reportHeader + StringTable.Get(-371588792), this.localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(this.bindingHost.cuw), this.fromLabel, this.fromBox, null, null));
+			this.bindingHost.Fields.Add(this.bindingHost.CreateField(StringTable.Get(-371588847), this.reportHeader + StringTable.Get(-371588849), this.localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(this.bindingHost.cuw), this.fromLabel, this.toBox, null, null));
 			this.bindingHost.Activate();
 		}
 

@@ -18,7 +18,7 @@ namespace Reports
 
         private readonly Formatter _Functions = new Formatter();
         private readonly CodeValidator _Cryptography = new CodeValidator();
-        private readonly MyConnect _msSQL = (MyConnect)Formatter.nwo(@"msSQL");
+        private readonly MyConnect _msSQL = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
 
         private readonly string _News = string.Empty;
         private readonly string _User = string.Empty;
@@ -27,7 +27,7 @@ namespace Reports
 
         private BindingHost _Core;
 
-        private readonly Localizer _DesLoc = new Localizer((string)Formatter.nwo(@"GeneralTexts"));
+        private readonly Localizer _DesLoc = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
         private readonly QueryService _Function = new QueryService();
 
         private PageWriter _Report;
@@ -101,9 +101,9 @@ namespace Reports
                 cum = ExportButton
             };
 
-            _Core.cun.Add(_Core.cur(StringTable.Get(-371555396), _Path, _DesLoc.dme(StringTable.Get(-371555396)), @"Ok_16", 3, 0, @"Btn_LoadTask", new ValidationHandler(_Core.RunReportProcedure), FirstLabel, FirstInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = FirstHelpButton, cms = new CommandHandler(_Core.ShowDetailsDialog) } }, FirstResult));
-            _Core.cun.Add(_Core.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), _DesLoc.dme(StringTable.Get(-371548411)), @"Ok_16", 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, SecondInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = SecondHelpButton, cms = new CommandHandler(_Core.CloseRecord) } }, null));
-            _Core.cun.Add(_Core.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), _DesLoc.dme(StringTable.Get(-371548411)), @"Ok_16", 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, ThirdInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = ThirdHelpButton, cms = new CommandHandler(_Core.ArchiveRecord) } }, null));
+            _Core.cun.Add(_Core.cur(StringTable.Get(-371555396), _Path, _DesLoc.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(_Core.RunReportProcedure), FirstLabel, FirstInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = FirstHelpButton, cms = new CommandHandler(_Core.ShowDetailsDialog) } }, FirstResult));
+            _Core.cun.Add(_Core.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), _DesLoc.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, SecondInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = SecondHelpButton, cms = new CommandHandler(_Core.CloseRecord) } }, null));
+            _Core.cun.Add(_Core.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), _DesLoc.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, ThirdInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = ThirdHelpButton, cms = new CommandHandler(_Core.ArchiveRecord) } }, null));
             _Core.cur();
         }
         #region Simple Part.
@@ -122,9 +122,9 @@ namespace Reports
             try
             {
                 _FileName = FirstResult.Text;
-                var i_FullName = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), string.Format(@"Report_{0}.pdf", _Functions.blo(_FileName)));
+                var i_FullName = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371532021) + _Functions.blo(_DesLoc.dme(StringTable.Get(-371584706))), _Functions.blo(_FileName)));
                 _SnapShot = DateTime.Now;
-                var i_SubTitle = _Function.SaveRecordFields(@"SnapShot", null, null, null);
+                var i_SubTitle = _Function.SaveRecordFields("SZAMLATUKOR_BETUTIPUS", null, null, null);
                 var i_Columns = new List<QueryParameter>();
                 _Control.Row = 999;
                 _Control.cns(0);
@@ -140,7 +140,7 @@ namespace Reports
                 i_ThirdParam.asl(StringTable.Get(-371548411));
                 i_ThirdParam.asm(_Core.odv(StringTable.Get(-371548446)));
                 i_Columns.Add(i_ThirdParam);
-                var i_Query = _msSQL.AddQuery(@"Refresh_Now", i_Columns, true);
+                var i_Query = _msSQL.AddQuery("SELECT * FROM SZAMLATUKOR WHERE SZAMLATUKOR_01 = @SZAMLATUKOR_01 AND SZAMLATUKOR_02 >= @SZAMLATUKOR_02 AND SZAMLATUKOR_02 <= @SZAMLATUKOR_02 ORDER BY SZAMLATUKOR_02", i_Columns, true);
                 if (i_Query.Status)
                 {
                     Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
@@ -208,7 +208,7 @@ namespace Reports
                     _Control.cnp(new List<SummaryRow>());
                     var i_Rows = _Control.odc();
                     var i_Row = new SummaryRow();
-                    i_Row.Desc = _DesLoc.dme(StringTable.Get(-371584706)) + @" - " + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text;
+                    i_Row.Desc = _DesLoc.dme(StringTable.Get(-371584706)) + StringTable.Get(-371551719) + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text;
                     i_Row.atg(TextAlignment.Center);
                     i_Row.Left = 1;
                     i_Row.atg((double)(_Control.cnp() - 1));
@@ -225,13 +225,13 @@ namespace Reports
                         var i_CodeCell = new CellBox { Left = 1, Top = _Control.Row };
                         i_CodeCell.dbs(25);
                         i_CodeCell.dbt((double)(_Control.Row + _Control.cnr()));
-                        _Report.dab(i_CodeCell, i_Query.FieldGet(StringTable.Get(-371548411)), i_Query.FieldGet(StringTable.Get(-371547357)) == @"F" ? _ReportGridFirstRowFontL : _ReportGridRowFont
+                        _Report.dab(i_CodeCell, i_Query.FieldGet(StringTable.Get(-371548411)), i_Query.FieldGet(StringTable.Get(-371547357)) == StringTable.Get(-371555223) ? _ReportGridFirstRowFontL : _ReportGridRowFont
                         , System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
                         var i_DescCell = new CellBox { Left = 26, Top = _Control.Row };
                         i_DescCell.dbs(194);
                         i_DescCell.dbt((double)(_Control.Row + _Control.cnr()));
-                        _Report.dab(i_DescCell, i_Query.FieldGet(StringTable.Get(-371549400)).Length > 100 ? i_Query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : i_Query.FieldGet(StringTable.Get(-371549400)), i_Query.FieldGet(StringTable.Get(-371547357)) == @"F" ? _ReportGridFirstRowFontL : _ReportGridRowFont
+                        _Report.dab(i_DescCell, i_Query.FieldGet(StringTable.Get(-371549400)).Length > 100 ? i_Query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : i_Query.FieldGet(StringTable.Get(-371549400)), i_Query.FieldGet(StringTable.Get(-371547357)) == StringTable.Get(-371555223) ? _ReportGridFirstRowFontL : _ReportGridRowFont
                         , System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
                         _Control.Row += _Control.cnr();
@@ -248,7 +248,7 @@ namespace Reports
             }
             catch (Exception i_AnyEx)
             {
-                DialogHelper.apf(this, _DesLoc.dme(@"Error02a"), i_AnyEx.Message, MessageKind.Warning);
+                DialogHelper.apf(this, _DesLoc.dme(StringTable.Get(-371548216)), i_AnyEx.Message, MessageKind.Warning);
             }
             return false;
         }
@@ -260,7 +260,7 @@ namespace Reports
         private void _Report_AddGridHeader_Simple()
         {
             _Control.cns(_Control.cns() + 1);
-            _Control.cnt(_Control.cns().ToString() + @"/" + _DesLoc.dme(@"TxtPage"));
+            _Control.cnt(_Control.cns().ToString() + StringTable.Get(-371552548) + _DesLoc.dme(StringTable.Get(-371548228)));
             _Report.dab(_Control);
         }
 
