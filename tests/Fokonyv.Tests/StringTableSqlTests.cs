@@ -39,6 +39,9 @@ namespace Fokonyv.Tests
             { -371547650, new object[] { 1 } },
             { -371521884, new object[] { StringTable.Get(-371522697) } },
             { -371521959, new object[] { StringTable.Get(-371555223), StringTable.Get(-371523179) } },
+            { -371527500, new object[] { StringTable.Get(-371585610), "HUF", StringTable.Get(-371527330), StringTable.Get(-371526981) } },
+            { -371545614, new object[] { StringTable.Get(-371545375), string.Format(StringTable.Get(-371545415), "100000", "100000"), "100000", "100000", "100000", "100000" } },
+            { -371545975, new object[] { StringTable.Get(-371545375), "100000" } },
             { -371577990, new object[] { StringTable.Get(-371546891), StringTable.Get(-371546891) } },
             { -371578509, new object[] { StringTable.Get(-371546891), StringTable.Get(-371546891) } },
             { -371579523, new object[] { StringTable.Get(-371546891), StringTable.Get(-371546891) } },
@@ -76,6 +79,8 @@ namespace Fokonyv.Tests
             { -371463830, -371463808 }, { -371464805, -371464783 }, { -371465086, -371465066 }, { -371467266, -371468268 },
             { -371468299, -371469269 }, { -371513729, -371513705 }, { -371522118, -371522098 }, { -371522229, -371522209 },
             { -371522358, -371522338 }, { -371680438, -371571923 },
+            { -371462723, -371462719 }, { -371462389, -371462367 }, { -371464142, -371464070 }, { -371462027, -371461973 },
+            { -371458604, -371465718 }, { -371462866, -371462862 },
         };
 
         public static IEnumerable<object[]> Texts()
