@@ -594,7 +594,7 @@ namespace Reports
 
                         if (DialogHelper.nuc(this, localizer.dme(StringTable.Get(-371549691)), string.Format(localizer.dme(StringTable.Get(-371550730)), exportPath), MessageKind.Question))
                         {
-                            Process.Start(exportPath);
+                            Process.Start(new ProcessStartInfo(exportPath) { UseShellExecute = true });
                         }
                     }
                 }

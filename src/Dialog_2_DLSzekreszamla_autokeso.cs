@@ -7,7 +7,7 @@ using System.Windows.Threading;
 
 namespace Reports
 	{
-	public sealed class RecordEditWindow11 : BaseWindow, System.Windows.Markup.IComponentConnector
+	public sealed partial class RecordEditWindow11 : BaseWindow
 		{
 		private FormController controller;
 		private readonly ReportRequest request;
@@ -17,14 +17,6 @@ namespace Reports
 		private readonly QueryService queryService = new QueryService();
 		private System.Windows.Controls.TextBox targetCodeBox;
 		private System.Windows.Controls.TextBox targetValueBox;
-
-		internal System.Windows.Controls.TextBlock LabelName;
-		internal System.Windows.Controls.TextBox NameBox;
-		internal System.Windows.Controls.Button HelpButton;
-		internal System.Windows.Controls.TextBlock LabelValue;
-		internal System.Windows.Controls.TextBox ValueBox;
-		internal StatusPanel LookupBox;
-		internal System.Windows.Controls.Button CloseButton;
 
 		public RecordEditWindow11(ReportRequest request)
 			{
@@ -165,60 +157,6 @@ namespace Reports
 				this.Close();
 
 			return result >= 0;
-			}
-
-		private bool contentLoaded = false;
-		public void InitializeComponent() 
-			{
-			if (contentLoaded) 
-				return;
-
-			contentLoaded = true;
-			System.Uri resourceLocator = new System.Uri(StringTable.Get(-371462755), System.UriKind.Relative);
-			System.Windows.Application.LoadComponent(this, resourceLocator);
-			}
-
-		internal System.Delegate CreateHandler(Type delegateType, string handler)
-			{
-			return System.Delegate.CreateDelegate(delegateType, this, handler); 
-			}
-
-		void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-			{
-			switch (connectionId) 
-				{
-				case 1: 
-					this.LabelName = ((System.Windows.Controls.TextBlock)(target));
-                    break;
-
-				case 2:
-					this.NameBox = ((System.Windows.Controls.TextBox)(target));
-					break;
-				
-				case 3: 
-					this.HelpButton = ((System.Windows.Controls.Button)(target));
-					break;
-				
-				case 4: 
-					this.LabelValue = ((System.Windows.Controls.TextBlock)(target));
-					break;
-				
-				case 5: 
-					this.ValueBox = ((System.Windows.Controls.TextBox)(target));
-                    break;
-
-				case 6: 
-					this.LookupBox = ((StatusPanel)(target));
-                    break;
-				
-				case 7: 
-					this.CloseButton = ((System.Windows.Controls.Button)(target));
-					break;
-				
-				default:
-					this.contentLoaded = true;
-					break;
-				}
 			}
 		}
 	}

@@ -8,7 +8,7 @@ using System.Windows.Threading;
 
 namespace Reports
 	{
-	public sealed class RecordDetailWindow : BaseWindow, System.Windows.Markup.IComponentConnector
+	public sealed partial class RecordDetailWindow : BaseWindow
 		{
 		private DocumentController controller;
 		private readonly ReportRequest request;
@@ -21,31 +21,6 @@ namespace Reports
 		private System.Collections.Generic.List<ListItem> unitItems;
 		private System.Windows.Controls.TextBox targetCodeBox;
 		private System.Windows.Controls.TextBox targetValueBox;
-
-		internal System.Windows.Controls.TextBlock LabelName;
-		internal System.Windows.Controls.TextBox NameBox;
-		internal System.Windows.Controls.Button HelpButton;
-		internal System.Windows.Controls.TextBlock LabelCode;
-		internal System.Windows.Controls.TextBox CodeBox;
-		internal System.Windows.Controls.TextBlock LabelDetail;
-		internal System.Windows.Controls.TextBox DetailBox;
-		internal System.Windows.Controls.TextBlock LabelAmount;
-		internal System.Windows.Controls.TextBox AmountBox;
-		internal System.Windows.Controls.Button AmountHelpButton;
-		internal System.Windows.Controls.TextBox AmountResultBox;
-		internal System.Windows.Controls.TextBlock LabelRate;
-		internal System.Windows.Controls.TextBox RateBox;
-		internal System.Windows.Controls.Button RateHelpButton;
-		internal System.Windows.Controls.TextBox RateResultBox;
-		internal System.Windows.Controls.TextBlock LabelCategory;
-		internal System.Windows.Controls.ComboBox CategoryCombo;
-		internal System.Windows.Controls.TextBlock LabelUnit;
-		internal System.Windows.Controls.ComboBox UnitCombo;
-		internal System.Windows.Controls.CheckBox FlagOneCheck;
-		internal System.Windows.Controls.CheckBox FlagTwoCheck;
-		internal System.Windows.Controls.CheckBox FlagThreeCheck;
-		internal StatusPanel LookupBox;
-		internal System.Windows.Controls.Button CloseButton;
 
 		public RecordDetailWindow(ReportRequest request)
 			{
@@ -93,6 +68,12 @@ namespace Reports
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371537427), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537427)), new ActionHandler(this.ValidateAmount), this.LabelAmount, this.AmountBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(this.LookupAmount), cmu = this.AmountHelpButton } }, this.AmountResultBox));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371537413), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537413)), new ActionHandler(this.ValidateRate), this.LabelRate, this.RateBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(this.LookupRate), cmu = this.RateHelpButton } }, this.RateResultBox));
 
+			this.LabelCategory.Text = this.localizer.dme(StringTable.Get(-371490702));
+			this.LabelUnit.Text = this.localizer.dme(StringTable.Get(-371485768));
+			this.FlagOneCheck.Content = this.localizer.dme(StringTable.Get(-371551676));
+			this.FlagTwoCheck.Content = this.localizer.dme(StringTable.Get(-371462818));
+			this.FlagThreeCheck.Content = this.localizer.dme(StringTable.Get(-371462848));
+
 			this.controller.cur();
 			}
 
@@ -119,7 +100,7 @@ namespace Reports
 		private bool ValidateAmount()
 			{
 			if (this.formatter.nxb(this.AmountBox.Text) != 0)
-				return this.controller.ShowMessageDialog(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.AmountBox, this.AmountResultBox);
+				return this.controller.VerifyCodeState(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.AmountBox, this.AmountResultBox, false);
 			else
 				{
 				this.AmountBox.Text = string.Empty;
@@ -135,7 +116,7 @@ namespace Reports
 		private bool ValidateRate()
 			{
 			if (this.formatter.nxb(this.RateBox.Text) != 0)
-				return this.controller.ShowMessageDialog(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.RateBox, this.RateResultBox);
+				return this.controller.VerifyCodeState(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.RateBox, this.RateResultBox, false);
 			else
 				{
 				this.RateBox.Text = string.Empty;
@@ -276,110 +257,6 @@ namespace Reports
 			query.FreeQuery();
 			
 			return saved;
-			}
-
-		private bool contentLoaded = false;
-		public void InitializeComponent()
-			{
-			if (contentLoaded)
-				return;
-
-			contentLoaded = true;
-			System.Uri resourceLocator = new System.Uri(StringTable.Get(-371462928), System.UriKind.Relative);
-			System.Windows.Application.LoadComponent(this, resourceLocator);
-			}
-
-		[System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-		[System.Diagnostics.DebuggerNonUserCodeAttribute()]
-
-		internal System.Delegate CreateHandler(Type delegateType, string handler)
-			{
-			return System.Delegate.CreateDelegate(delegateType, this, handler);
-			}
-
-		[System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-		[System.Diagnostics.DebuggerNonUserCodeAttribute()]
-		[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-		void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-			{
-			switch (connectionId)
-				{
-				case 1:
-					this.LabelName = ((System.Windows.Controls.TextBlock)(target));
-					break;
-				case 2:
-					this.NameBox = ((System.Windows.Controls.TextBox)(target));
-					break;
-				case 3:
-					this.HelpButton = ((System.Windows.Controls.Button)(target));
-					break;
-				case 4:
-					this.LabelCode = ((System.Windows.Controls.TextBlock)(target));
-					break;
-				case 5:
-					this.CodeBox = ((System.Windows.Controls.TextBox)(target));
-					break;
-				case 6:
-					this.LabelDetail = ((System.Windows.Controls.TextBlock)(target));
-					break;
-				case 7:
-					this.DetailBox = ((System.Windows.Controls.TextBox)(target));
-					break;
-				case 8:
-					this.LabelAmount = ((System.Windows.Controls.TextBlock)(target));
-					break;
-				case 9:
-					this.AmountBox = ((System.Windows.Controls.TextBox)(target));
-					break;
-				case 10:
-					this.AmountHelpButton = ((System.Windows.Controls.Button)(target));
-					break;
-				case 11:
-					this.AmountResultBox = ((System.Windows.Controls.TextBox)(target));
-					break;
-				case 12:
-					this.LabelRate = ((System.Windows.Controls.TextBlock)(target));
-					break;
-				case 13:
-					this.RateBox = ((System.Windows.Controls.TextBox)(target));
-					break;
-				case 14:
-					this.RateHelpButton = ((System.Windows.Controls.Button)(target));
-					break;
-				case 15:
-					this.RateResultBox = ((System.Windows.Controls.TextBox)(target));
-					break;
-				case 16:
-					this.LabelCategory = ((System.Windows.Controls.TextBlock)(target));
-					break;
-				case 17:
-					this.CategoryCombo = ((System.Windows.Controls.ComboBox)(target));
-					break;
-				case 18:
-					this.LabelUnit = ((System.Windows.Controls.TextBlock)(target));
-					break;
-				case 19:
-					this.UnitCombo = ((System.Windows.Controls.ComboBox)(target));
-					break;
-				case 20:
-					this.FlagOneCheck = ((System.Windows.Controls.CheckBox)(target));
-					break;
-				case 21:
-					this.FlagTwoCheck = ((System.Windows.Controls.CheckBox)(target));
-					break;
-				case 22:
-					this.FlagThreeCheck = ((System.Windows.Controls.CheckBox)(target));
-					break;
-				case 23:
-					this.LookupBox = ((StatusPanel)(target));
-					break;
-				case 24:
-					this.CloseButton = ((System.Windows.Controls.Button)(target));
-					break;
-				default:
-					this.contentLoaded = true;
-					break;
-				}
 			}
 		}
 	}

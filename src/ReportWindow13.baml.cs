@@ -741,7 +741,7 @@ namespace Reports
                         if (DialogHelper.nuc(this, localizer.dme(StringTable.Get(-371549691)),
                             string.Format(localizer.dme(StringTable.Get(-371581309)), exportPath), MessageKind.Question))
                         {
-                            System.Diagnostics.Process.Start(exportPath);
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(exportPath) { UseShellExecute = true });
                         }
                     }
                 }

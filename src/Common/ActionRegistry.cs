@@ -21,6 +21,12 @@ public static class ActionRegistry
         { "REPORTWINDOW20", (user, rights, first, second, id) => new Reports.ReportWindow20(user, rights, first, second, id) },
         { "REPORTWINDOW21", (user, rights, first, second, id) => new Reports.ReportWindow21(user, rights, first, second, id) },
         { "STATEMENTWINDOW", (user, rights, first, second, id) => new Reports.StatementWindow(user, rights, first, second, id) },
+        { "REPORTWINDOW", (user, rights, first, second, id) => new Reports.ReportWindow(user, rights, first, second, id) },
+        { "REPORTWINDOW2", (user, rights, first, second, id) => new Reports.ReportWindow2(user, rights, first, second, id) },
+        { "REPORTWINDOW9", (user, rights, first, second, id) => new Reports.ReportWindow9(user, rights, first, second, id) },
+        { "REPORTWINDOW12", (user, rights, first, second, id) => new Reports.ReportWindow12(user, rights, first, second, id) },
+        { "REPORTPREVIEWWINDOW", (user, rights, first, second, id) => new Reports.ReportPreviewWindow(user, rights, first, second, id) },
+        { "QUERYRESULTWINDOW", (user, rights, first, second, id) => new Reports.QueryResultWindow(user, rights, first, second, id) },
         { "REPORTWINDOW15", (user, rights, first, second, id) => new Reports.ReportWindow15(user, rights, first, second, id) },
     };
 

@@ -17,6 +17,25 @@ public static class ArchiveService
         return Directory.Exists(p_Path);
     }
 
+    /// <summary>Írható-e a fájl: létrehozható, vagy a meglévő felülírható (nem csak olvasható, más nem tartja nyitva)</summary>
+    public static bool CanWrite(string p_Path)
+    {
+        try
+        {
+            bool existed = File.Exists(p_Path);
+            using (new FileStream(p_Path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+            {
+            }
+            if (!existed)
+                File.Delete(p_Path);
+            return true;
+        }
+        catch (System.Exception ex) when (ex is IOException || ex is System.UnauthorizedAccessException || ex is System.ArgumentException || ex is System.NotSupportedException)
+        {
+            return false;
+        }
+    }
+
     /// <summary>A fájl törlése (ha nincs, nem hiba)</summary>
     public static void DeleteFile(string p_Path)
     {

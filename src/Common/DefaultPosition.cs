@@ -4,5 +4,7 @@
 public enum DefaultPosition
 {
     /// <summary>Az első elem</summary>
-    First = 0
+    First = 0,
+    /// <summary>Nincs alapértelmezés: -1, ha nincs egyező elem</summary>
+    Exact = -1
 }

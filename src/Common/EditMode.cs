@@ -5,6 +5,8 @@
 /// </summary>
 public enum EditMode
 {
+    /// <summary>Nincs megadva (a hívó nem adott üzemmódot)</summary>
+    None = -1,
     /// <summary>Felvitel</summary>
     etpAdd = 0,
     Insert = etpAdd, New = etpAdd, Add = etpAdd, add = etpAdd, Uj = etpAdd, UjFelvetel = etpAdd, UJ_REKORD = etpAdd,
@@ -23,7 +25,7 @@ public enum EditMode
 
     /// <summary>Kimutatás, nyomtatás</summary>
     etpPrint = 4,
-    Print = etpPrint, Report = etpPrint, IDF = etpPrint, Month = etpPrint, Szam = etpPrint,
+    Print = etpPrint, Report = etpPrint, IDF = etpPrint, Month = etpPrint, Szam = etpPrint, Query = etpPrint,
 
     /// <summary>Bejelentkezés a szerverre</summary>
     etpGetServer = 5

@@ -75,6 +75,19 @@ public class FormController
     public Button ObjBtn { get { return cum; } set { cum = value; } }
     public Button RunButton { get { return cum; } set { cum = value; } }
     public List<ViewItem> ctxList { get { return Items; } }
+    public string Context { get { return ctx; } set { ctx = value; } }
+    public IsReadyCheck AfterLoad { get { return cuk; } set { cuk = value; } }
+    public IsEnabledCheck RunHandler { get { return cuj; } set { cuj = value; } }
+    public Reports.StatusPanel PreviewPanel { get { return cul; } set { cul = value; } }
+    public Button PrintButton { get { return cum; } set { cum = value; } }
+    public IsReadyCheck ReadyCheck { get { return cuk; } set { cuk = value; } }
+    public IsReadyCheck OnLoad { get { return cuk; } set { cuk = value; } }
+    public IsEnabledCheck OnRun { get { return cuj; } set { cuj = value; } }
+    public IsEnabledCheck SaveAction { get { return cuj; } set { cuj = value; } }
+    public Reports.StatusPanel StatusControl { get { return cul; } set { cul = value; } }
+    public Button CloseControl { get { return cum; } set { cum = value; } }
+    public Button CancelButton { get { return cum; } set { cum = value; } }
+    public int ActiveField { get { return cuh; } set { cuh = value; } }
 
     /// <summary>A mező sorszáma a neve alapján (-1, ha nincs)</summary>
     public int odz(string p_Name)
@@ -83,6 +96,7 @@ public class FormController
     }
 
     public int IndexOf(string p_Name) { return odz(p_Name); }
+    public int FindField(string p_Name) { return odz(p_Name); }
 
     ViewItem Find(string p_Name)
     {
@@ -364,6 +378,34 @@ public class FormController
     /// <summary>Sorszám: csupa számjegy, balról nullákkal a mező hosszára (így is írják)</summary>
     public bool ValidateChoice() { return cuu(); }
     public bool ValidateLookupCode() { return cuz(); }
+    /// <summary>Szabad szöveges mező (név, cím): ellenőrzés a típusa szerint, üresen is jó</summary>
+    public bool cva() { return cuz(); }
+    public bool NoValidation() { return cuz(); }
+    public bool ValidateOptionalDate() { return cut(); }
+
+    /// <summary>A mezők beviteli dobozainak és gombjainak engedélyezése / tiltása (törlésnél csak olvashatók)</summary>
+    public void SetEditable(bool p_Enabled)
+    {
+        foreach (ViewItem item in Items)
+        {
+            if (item.ValueBox != null)
+                item.ValueBox.IsEnabled = p_Enabled;
+            if (item.Choices != null)
+                foreach (KeyBinding key in item.Choices)
+                    if (key.cmu != null)
+                        key.cmu.IsEnabled = p_Enabled;
+        }
+    }
+
+    /// <summary>A mezők beviteli dobozainak ürítése a következő felvitelhez (a név-dobozok maradnak, az állapotsor törlődik)</summary>
+    public void ClearFields()
+    {
+        foreach (ViewItem item in Items)
+            if (item.ValueBox != null)
+                item.ValueBox.Text = string.Empty;
+        cuh = 0;
+        StatusText(string.Empty);
+    }
     public bool ValidateRangeEnd() { return cuv(); }
 
     /// <summary>Ellenőrzés: vesszővel elválasztott számlaszám-előtagok (mindegyik 1-8 számjegy); a szóközök kimaradnak</summary>
@@ -415,7 +457,7 @@ public class FormController
     public bool ValidateRecordKey() { return cvb(); }
     public bool ValidateDate() { return cus(); }
     public bool CheckDate() { return cus(); }
-    public bool PickDate() { return cus(); }
+    public bool PickDate() { return odt(); }
     public bool PickText() { return odt(); }
 
     /// <summary>Naptár a dátummezőhöz (F1): a kiválasztott nap kerül a mezőbe</summary>
@@ -461,6 +503,7 @@ public class FormController
     public string GetKeyValue(string p_Name) { return cus(p_Name); }
     public string GetFieldValue(string p_Name) { return cus(p_Name); }
     public string GetValue(string p_Name) { return cus(p_Name); }
+    public string FieldValue(string p_Name) { return cus(p_Name); }
 
     /// <summary>A mező értéke számként</summary>
     public double odw(string p_Name)
@@ -490,6 +533,7 @@ public class FormController
     }
 
     public void SetFieldValue(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
+    public void SetNumber(string p_Name, double p_Value, int p_Decimals) { SetValue(p_Name, p_Value, p_Decimals); }
     public void cur(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
     public void cur(string p_Name, double p_Value, int p_Decimals) { SetValue(p_Name, p_Value, p_Decimals); }
 

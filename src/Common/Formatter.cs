@@ -46,6 +46,8 @@ public class Formatter
     public static object GetService(string p_Name) { return GetGlobal(p_Name); }
     public static object GetGlobalValue(string p_Name) { return GetGlobal(p_Name); }
     public static object GetProperty(string p_Name) { return GetGlobal(p_Name); }
+    public static object FindResource(string p_Name) { return GetGlobal(p_Name); }
+    public static object Resolve(string p_Name) { return GetGlobal(p_Name); }
 
     /// <summary>A megnyitott ablakok listája (másolat)</summary>
     public static List<ActivityEntry> bli()
@@ -138,6 +140,8 @@ public class Formatter
 
     public int ToInt(string p_Text) { return nxb(p_Text); }
     public int GetYear(string p_Text) { return nxb(p_Text); }
+    public int ToInt32(string p_Text) { return nxb(p_Text); }
+    public double ParseDouble(string p_Text) { return ParseNumber(p_Text); }
     public double nxc(string p_Text) { return ParseNumber(p_Text); }
     public double nxq(string p_Text) { return ParseNumber(p_Text); }
     public double ToNumber(string p_Text) { return ParseNumber(p_Text); }
@@ -157,6 +161,14 @@ public class Formatter
 
     public int FindIndex(string p_Item, List<ListItem> p_Items, DefaultPosition p_Default) { return bli(p_Item, p_Items, p_Default); }
     public int IndexOfValue(string p_Item, List<ListItem> p_Items, DefaultPosition p_Default) { return bli(p_Item, p_Items, p_Default); }
+    public int IndexOf(string p_Item, List<ListItem> p_Items, DefaultPosition p_Default) { return bli(p_Item, p_Items, p_Default); }
+
+    /// <summary>A kódú és címkéjű elem sorszáma a listában (nincs ilyen: az első)</summary>
+    public int bli(string p_Item, string p_Tag, List<ListItem> p_Items)
+    {
+        int index = p_Items.FindIndex(i => i.Item == p_Item && i.aka() == p_Tag);
+        return index >= 0 ? index : 0;
+    }
 
     /// <summary>Dátum az adatbázis és a lista formájában (éééé-hh-nn)</summary>
     public string FormatDate(DateTime p_Date)
@@ -185,6 +197,7 @@ public class Formatter
     public string FormatDateTime(DateTime p_Time) { return blj(p_Time); }
     public string DateStamp(DateTime p_Time) { return blj(p_Time); }
     public string FormatValue(DateTime p_Time) { return blj(p_Time); }
+    public string FileDate(DateTime p_Time) { return blj(p_Time); }
 
     /// <summary>Az adószám, bankszámlaszám csak a betűivel és számjegyeivel (kötőjelek, szóközök nélkül)</summary>
     public string StripSeparators(string p_Text)
@@ -196,6 +209,8 @@ public class Formatter
     public string blo(string p_Text) { return ToFileName(p_Text); }
     public string CleanFileName(string p_Text) { return ToFileName(p_Text); }
     public string Normalize(string p_Text) { return ToFileName(p_Text); }
+    public string SafeFileName(string p_Text) { return ToFileName(p_Text); }
+    public string ToSafeName(string p_Text) { return ToFileName(p_Text); }
 
     public string ToFileName(string p_Text)
     {
@@ -210,6 +225,8 @@ public class Formatter
     /// <summary>Érvényes dátum-e a szöveg</summary>
     public bool nxg(string p_Text) { return nxm(nwr(p_Text)); }
     public DateTime ParseDate(string p_Text) { return nwr(p_Text); }
+    /// <summary>Üres vagy érvénytelen dátum-e a szöveg</summary>
+    public bool nxa(string p_Text) { return !nxg(p_Text); }
     public DateTime ToDate(string p_Text) { return nwr(p_Text); }
 
     /// <summary>Szám szövege az adatbázis formájában (tizedespont, kerekítés nélkül)</summary>

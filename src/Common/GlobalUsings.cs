@@ -7,6 +7,7 @@ global using BindingHost = DocumentController;
 global using ConfigStore = CodeValidator;
 global using DialogMode = DialogKind;
 global using ExecutionMode = ValidationMode;
+global using MatchMode = DefaultPosition;
 global using LookupDialog = Reports.InputDialog;
 global using ItemRegistry = InvoiceController;
 global using RecordValidator = FieldLookupHelper;

@@ -9,4 +9,5 @@ public class ListItem
     public string Desc { get; set; }
 
     public void SetTag(string p_Tag) { tag = p_Tag; }
+    public string aka() { return tag; }
 }

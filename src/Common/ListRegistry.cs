@@ -24,6 +24,12 @@ public static class ListRegistry
         { "ReportWindow4.ShowFromRequest", r => Reports.ReportWindow4.ShowFromRequest(r) },
         { "ReportWindow20.Open", r => Reports.ReportWindow20.Open(r) },
         { "ReportWindow7.Open", r => Reports.ReportWindow7.Open(r) },
+        { "ReportWindow.OpenReportRequest", r => Reports.ReportWindow.OpenReportRequest(r) },
+        { "ReportWindow2.OpenFromRequest", r => Reports.ReportWindow2.OpenFromRequest(r) },
+        { "ReportWindow9.OpenReport", r => Reports.ReportWindow9.OpenReport(r) },
+        { "ReportWindow12.ShowFromRequest", r => Reports.ReportWindow12.ShowFromRequest(r) },
+        { "ReportPreviewWindow.ShowForRequest", r => Reports.ReportPreviewWindow.ShowForRequest(r) },
+        { "QueryResultWindow.Launch", r => Reports.QueryResultWindow.Launch(r) },
         { "ReportWindow15.ShowForRecord", r => Reports.ReportWindow15.ShowForRecord(r) },
     };
 

@@ -40,6 +40,16 @@ public class PageWriter
     bool numbered, saved;
     /// <summary>A lapok száma (a mentett dokumentum már nem kérdezhető)</summary>
     int pages;
+    /// <summary>A nyomtatvány fejlécének címe és mezői (Add), és a fejléc alja (mm)</summary>
+    string formTitle = string.Empty;
+    List<ReportField> formFields = new List<ReportField>();
+    double headerBottom;
+    readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+
+    /// <summary>
+    /// A nyomtatványok betűstílusai: 0 cím, 1 alcím, 2 fejléc mező, 3 félkövér, 4 félkövér dőlt, 5 normál, 6 dőlt, 7 szám
+    /// </summary>
+    public readonly List<TextStyle> Styles = new List<TextStyle>();
     /// <summary>A táblázatba kerülő szövegek: lap, a cella teteje és bal széle, szöveg, jobbra igazított-e</summary>
     readonly List<Tuple<int, double, double, string, bool>> cells = new List<Tuple<int, double, double, string, bool>>();
 
@@ -64,6 +74,8 @@ public class PageWriter
         landscape = p_Width > A4Width;
         margin = Math.Max(0d, ((landscape ? A4Height : A4Width) - p_Width) / 2d);
         document.Info.Title = p_Title ?? string.Empty;
+        foreach (var style in new[] { (14d, true, false), (10d, true, false), (9d, false, false), (8d, true, false), (8d, true, true), (8d, false, false), (8d, false, true), (8d, false, false) })
+            Styles.Add(new TextStyle { Name = "Arial", Size = style.Item1, Bold = style.Item2, Italic = style.Item3, Font = CreateFont("Arial", style.Item3, style.Item2, false) });
     }
 
     double PageHeightMm { get { return landscape ? A4Width : A4Height; } }
@@ -171,6 +183,40 @@ public class PageWriter
             DrawBox(0d, y, width, y, black, 1d);
         }
         p_Layout.Row = (int)Math.Ceiling(y) + 1;
+    }
+
+    /// <summary>A nyomtatvány fejlécének címe és mezői (a mezők p_Start-tól p_Count darab)</summary>
+    public void Add(string p_Title, List<ReportField> p_Fields, int p_Start, int p_Count)
+    {
+        formTitle = p_Title ?? string.Empty;
+        formFields = p_Fields.GetRange(p_Start, p_Count);
+    }
+
+    /// <summary>A nyomtatvány fejléce a lap tetejére: a cím, alatta a mezők (a megnevezés a nyelvi fájlból, az érték)</summary>
+    public void DrawHeader()
+    {
+        XColor black = XColors.Black;
+        Write(new CellBox { Left = 0d, Top = 0d, Right = width, Bottom = 8d }, formTitle, Styles[0], black, 2);
+        headerBottom = 8d;
+        foreach (ReportField field in formFields)
+        {
+            Write(new CellBox { Left = 1d, Top = headerBottom, Right = 50d, Bottom = headerBottom + 5d }, localizer.Translate(field.GetName()), Styles[1], black, 0);
+            Write(new CellBox { Left = 51d, Top = headerBottom, Right = width, Bottom = headerBottom + 5d }, field.GetValue(), Styles[2], black, 0);
+            headerBottom += 5d;
+        }
+    }
+
+    /// <summary>A fejléc alá az utoljára rajzolt elrendezés oszlopfeliratai (ha volt), alattuk vonal</summary>
+    public void DrawColumnTitles()
+    {
+        double row = layout != null && layout.RowHeight > 0 ? layout.RowHeight : 4d;
+        if (layout != null && layout.Columns.Count > 0)
+        {
+            foreach (ColumnDefinition column in layout.Columns)
+                Write(new CellBox { Left = column.Left, Top = headerBottom, Right = column.Right, Bottom = headerBottom + row }, column.Desc, column.Style ?? Styles[3], XColors.Black, column.AlignmentValue);
+            headerBottom += row;
+        }
+        DrawBox(0d, headerBottom, width, headerBottom, XColors.Black, 1d);
     }
 
     /// <summary>Az utolsó lap lezárása (a rajzolás befejezése)</summary>

@@ -6,3 +6,4 @@ global using PageOrientation = ReportKind;
 global using PageOrientation2 = FontUnit;
 global using PageMargin = PageSetting;
 global using SortOrder = ShowMode;
+global using ReportDocument = PageWriter;

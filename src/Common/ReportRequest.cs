@@ -13,7 +13,7 @@ using System.Windows.Input;
 /// kiválasztott sorának kulcsára szűr, és újratölt, ha a szülő sora változik.
 /// A lista adatai és szabályai WPF nélkül is működnek; a rács (RecordNavigator) csak megjeleníti őket.
 /// </summary>
-public class ReportRequest
+public partial class ReportRequest
 {
     readonly Shared.MyConnect connection;
     readonly string user = string.Empty;
@@ -460,6 +460,7 @@ public class ReportRequest
     public Window MainWindow { get { return dcz; } }
     public Window CallerWindow { get { return dcz; } }
     public Window ParentWindow { get { return dcz; } }
+    public Window Window { get { return dcz; } }
     /// <summary>A lista maga (a kiválasztott sorának értékeivel)</summary>
     public ReportRequest Record { get { return this; } }
 
@@ -475,6 +476,7 @@ public class ReportRequest
     public string Argument { get { return ddz; } }
     public string CallerCode { get { return ddz; } }
     public string Code { get { return ddz; } }
+    public string Parameter { get { return ddz; } }
     public string Table { get { return ddz; } }
     public string ID { get { return ddz; } }
     public string FirstCode { get { return ddz; } }
@@ -487,4 +489,7 @@ public class ReportRequest
     public string Kind { get { return ded; } }
     public string Dk { get { return ded; } }
     public string GetField(string p_Column) { return dfd(p_Column); }
+    public string FieldValue(string p_Column) { return dfd(p_Column); }
+    public string Get(string p_Column) { return dfd(p_Column); }
+    public string Caption() { return dfg(); }
 }

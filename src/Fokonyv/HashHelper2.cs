@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
+using Reports;
 
 internal sealed class PaddedReader : IBlockReader, IDisposable
 {
@@ -182,7 +183,7 @@ internal sealed class DataExporter
                 }
                 if (MessageDialog.Confirm(request.Owner, localizer.Translate(StringTable.Get(-371501357)), string.Format(localizer.Translate(StringTable.Get(-371501362)), path), MessageKind.Question))
                 {
-                    Process.Start(path);
+                    Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
                 }
             }
             else
@@ -198,7 +199,7 @@ internal sealed class DataExporter
 
     private void ExportSpreadsheet(string fileName)
     {
-        SpreadsheetApplication application = (SpreadsheetApplication)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringTable.Get(-371501291))));
+        SpreadsheetApplication application = new SpreadsheetApplication();
         if (application == null)
         {
             MessageDialog.Show(request.Owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371501320)), MessageKind.Error);
@@ -206,9 +207,9 @@ internal sealed class DataExporter
         }
         int row = 1;
         object missing = Missing.Value;
-        ((IDocumentView)application).IsVisible = false;
-        IDefaultItem workbook = ((IDocumentView)application).ActiveSheet.Add(missing);
-        Microsoft.Office.Interop.Excel.Worksheet sheet = (Microsoft.Office.Interop.Excel.Worksheet)workbook.Windows[1];
+        ((IDocumentView)application).Visible = false;
+        IDefaultItem workbook = ((IDocumentView)application).Workbooks.Add(missing);
+        Microsoft.Office.Interop.Excel.Worksheet sheet = (Microsoft.Office.Interop.Excel.Worksheet)workbook.Worksheets[1];
         int cell = 1;
         for (int column = 0; column < request.Columns.Count; column++)
         {
@@ -232,12 +233,12 @@ internal sealed class DataExporter
             row++;
         }
         sheet.Columns.AutoFit();
-        ((IApplicationHost)workbook).RunExtended(fileName, WorkbookFormat.xlWorkbookNormal, missing, missing, missing, missing, ItemKind.Exclusive, missing, missing, missing, missing, missing);
-        ((IApplicationHost)workbook).Run(true, missing, missing);
+        ((IApplicationHost)workbook).SaveAs(fileName, WorkbookFormat.xlWorkbookNormal, missing, missing, missing, missing, ItemKind.xlExclusive, missing, missing, missing, missing, missing);
+        ((IApplicationHost)workbook).Close(true, missing, missing);
         ((IDocumentView)application).Quit();
-        Marshal.ReleaseComObject(sheet);
-        Marshal.ReleaseComObject(workbook);
-        Marshal.ReleaseComObject(application);
+        if (Marshal.IsComObject(sheet)) Marshal.ReleaseComObject(sheet);
+        if (Marshal.IsComObject(workbook)) Marshal.ReleaseComObject(workbook);
+        if (Marshal.IsComObject(application)) Marshal.ReleaseComObject(application);
     }
 
     private void ExportDelimited(string fileName)
@@ -468,7 +469,7 @@ internal sealed class ArrayValue : ValueBase2
     }
 }
 
-internal sealed class CryptoTransformAdapter : CryptoTransformBase
+internal sealed class CryptoTransformAdapter : BlockTransformBase
 {
     private ICryptoTransform transform;
 

@@ -505,7 +505,7 @@ namespace Reports {
                         csvFile.ald();
 
                         if (MessageDialog.nuc(this, localizer.dme(StringTable.Get(-371549691)), string.Format(localizer.dme(StringTable.Get(-371550730)), filePath), MessageKind.Question)) {
-                            System.Diagnostics.Process.Start(filePath);
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filePath) { UseShellExecute = true });
                         }
                     }
                 }

@@ -402,7 +402,7 @@ namespace Reports {
                             if (!exportQuery.SaveToHTML(fileName, reportTitle, captions, fields, fields.Length, null)) {
                                 DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371586957)), (object)fileName), MessageKind.Error);
                             } else if (DialogHelper.nuc(this, localizer.dme(StringTable.Get(-371549691)), string.Format(localizer.dme(StringTable.Get(-371586963)), (object)fileName), MessageKind.Question)) {
-                                Process.Start(fileName);
+                                Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
                             }
                         }
                     }

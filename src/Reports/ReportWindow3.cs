@@ -331,7 +331,7 @@ namespace Reports
                             }
                             else if (DialogHelper.Ask(this, _localizer.Translate(StringTable.Get(-371549691)), string.Format(_localizer.Translate(StringTable.Get(-371588665)), myKimenetpath), MessageKind.Information))
                             {
-                                Process.Start(myKimenetpath);
+                                Process.Start(new ProcessStartInfo(myKimenetpath) { UseShellExecute = true });
                             }
                         }
                     }

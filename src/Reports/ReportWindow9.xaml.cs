@@ -112,7 +112,7 @@ namespace Reports
 					Handler = new IsValidCheck(controller.ShowDetailsDialog)
 				}
 			}, customerNameBox));
-			controller.Fields.Add(controller.CreateField(StringTable.Get(-371555432), StringTable.Get(-371555468), localizer.Translate(StringTable.Get(-371555462)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.ValidateCode), fromLabel, fromDateBox, new List<KeyBinding>
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371555432), StringTable.Get(-371555468), localizer.Translate(StringTable.Get(-371555462)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.cuu), fromLabel, fromDateBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{
@@ -121,7 +121,7 @@ namespace Reports
 					Handler = new IsValidCheck(controller.AddEntryFromSelection)
 				}
 			}, (TextBox)null));
-			controller.Fields.Add(controller.CreateField(StringTable.Get(-371555476), StringTable.Get(-371555494), localizer.Translate(StringTable.Get(-371555462)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.ValidateCode), fromLabel, toDateBox, new List<KeyBinding>
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371555476), StringTable.Get(-371555494), localizer.Translate(StringTable.Get(-371555462)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.cuu), fromLabel, toDateBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{

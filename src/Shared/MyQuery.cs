@@ -215,6 +215,13 @@ namespace Shared
         }
 
         /// <summary>NULL a mezőbe</summary>
+        /// <summary>A kiírandó (put) mezők között a mező értéke szövegként (üres, ha nincs ilyen)</summary>
+        public string FieldGetBuffer(string p_Name)
+        {
+            int index = putFields.FindLastIndex(f => string.Equals(f.Key, p_Name, StringComparison.OrdinalIgnoreCase));
+            return index < 0 ? string.Empty : AsText(putFields[index].Value);
+        }
+
         public void SetNull(string p_Name)
         {
             Put(p_Name, null);

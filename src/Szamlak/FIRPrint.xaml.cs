@@ -434,7 +434,7 @@ namespace Reports
                         exportFile = null;
                         if (DialogHelper.Confirm(this, localizer.Translate(StringTable.Get(-371549691)), string.Format(localizer.Translate(StringTable.Get(-371543872)), exportFileName), MessageKind.Question))
                         {
-                            Process.Start(exportFileName);
+                            Process.Start(new ProcessStartInfo(exportFileName) { UseShellExecute = true });
                         }
                     }
                 }

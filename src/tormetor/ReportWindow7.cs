@@ -485,7 +485,7 @@ namespace Reports
 					exportWriter.Close();
 					if (DialogHelper.Confirm(this, localizer.Translate(StringTable.Get(-371549691)), string.Format(localizer.Translate(StringTable.Get(-371547473)), exportFileName), MessageKind.Question))
 					{
-						Process.Start(exportFileName);
+						Process.Start(new ProcessStartInfo(exportFileName) { UseShellExecute = true });
 					}
 				}
 			}

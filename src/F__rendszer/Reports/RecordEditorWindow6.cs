@@ -52,7 +52,7 @@ namespace Reports
         {
             string[] titles = { this.localizer.Translate(StringTable.Get(-371466609)), this.localizer.Translate(StringTable.Get(-371466640)), this.localizer.Translate(StringTable.Get(-371466651)) };
             this.Title = this.localizer.Translate(StringTable.Get(-371523043)) + StringTable.Get(-371551719) + titles[(int)this.request.Mode];
-            this.controller = new DocumentController(this) { Context = string.Empty, Window = this, Initialize = this.LoadForm, Mode = this.request.Mode, Save = this.SaveForm, StatusPanel = this.noteControl, SaveButton = this.saveButton };
+            this.controller = new DocumentController(this) { Context = string.Empty, Window = this, InitHandler = this.LoadForm, Mode = this.request.Mode, Save = this.SaveForm, StatusPanel = this.noteControl, SaveButton = this.saveButton };
             this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371524298), this.recordKey, this.localizer.Translate(StringTable.Get(-371524298)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), this.ValidateKey, this.keyLabel, this.keyBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = this.keyButton, Handler = this.ShowKeyLookup } }, this.keyNoteBox));
             this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371546803), string.Empty, this.localizer.Translate(StringTable.Get(-371546803)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), this.ValidateName, this.nameLabel, this.nameBox, new List<KeyBinding>() {
                  new KeyBinding() { Key = Key.F1, Button = this.nameButton, Handler = this.ShowNameDetails },

@@ -17,13 +17,13 @@ namespace Reports
     {
         private readonly Formatter formatter = new Formatter();
         private readonly ConfigStore configStore = new ConfigStore();
-        private readonly MyConnect connection = (MyConnect)Formatter.FindResource("myConnect");
+        private readonly MyConnect connection = (MyConnect)Formatter.FindResource(StringTable.Get(-371555370));
         private string openerName = String.Empty;
         private string captionText = String.Empty;
         private string extraText = String.Empty;
         private int modeValue;
         private DocumentController controller;
-        private readonly Localizer localizer = new Localizer((String)Formatter.FindResource("Forgalmi_VonalkodStat"));
+        private readonly Localizer localizer = new Localizer((String)Formatter.FindResource(StringTable.Get(-371555386)));
         private readonly QueryService queryService = new QueryService();
         private ReportDocument document;
         private TextStyle titleStyle;
@@ -69,7 +69,7 @@ namespace Reports
 
         public static String Launch(ReportRequest request)
         {
-            new QueryResultWindow(request.Owner, request.Title, request.FirstCaption, request.SecondCaption, request.ThirdCaption, request.FourthCaption);
+            new QueryResultWindow(request.Owner, request.ddz, request.dea, request.deb, request.dec, request.ded);
             return String.Empty;
         } // Function
 
@@ -77,25 +77,25 @@ namespace Reports
         {
             if (this.firstCaption == String.Empty)
             {
-                this.firstCaption = "Rendszámok";
+                this.firstCaption = StringTable.Get(-371541257);
             } // if
 
             if (this.secondCaption == String.Empty)
             {
-                this.secondCaption = "Forgalmiszámok";
+                this.secondCaption = StringTable.Get(-371541255);
             } // if
 
             if (this.thirdCaption == String.Empty)
             {
-                this.thirdCaption = "Stranak";
+                this.thirdCaption = StringTable.Get(-371548398);
             } // if
 
             if (this.fourthCaption == String.Empty)
             {
-                this.fourthCaption = "Időszak";
+                this.fourthCaption = StringTable.Get(-371548464);
             } // if
 
-            this.headerText = this.queryService.SaveRecordFields("Haszn\\Folyolista", null, null, null);
+            this.headerText = this.queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
 
             this.controller = new DocumentController(this)
             {
@@ -107,7 +107,7 @@ namespace Reports
                 Status = this.columnPicker,
                 RunButton = this.runButton
             }; // With
-            this.controller.Fields.Add(this.controller.CreateField("KIRJ.Kir", this.windowTitle, this.localizer.Translate("KIRJ.Kir"), "SQuery", 3, 0, "PK_KIRJ", new ActionHandler(this.controller.LookupAndFill), this.titleLabel, this.sourceBox, new List<KeyBinding>()
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371555396), this.windowTitle, this.localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(this.controller.LookupAndFill), this.titleLabel, this.sourceBox, new List<KeyBinding>()
             {
                 new KeyBinding()
                 {
@@ -116,7 +116,7 @@ namespace Reports
                     Handler = new IsValidCheck(this.controller.ShowDetailsDialog)
                 }
             }, this.outputNameBox));
-            this.controller.Fields.Add(this.controller.CreateField("TOLFORG.Front", this.firstCaption, this.localizer.Translate("Folyamat"), "SQuery", 7, 0, "TOLFORG.Front", new ActionHandler(this.controller.CheckTextField), this.firstFieldLabel, this.firstFieldBox, new List<KeyBinding>()
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371541269), this.firstCaption, this.localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ActionHandler(this.controller.cuu), this.firstFieldLabel, this.firstFieldBox, new List<KeyBinding>()
             {
                 new KeyBinding()
                 {
@@ -125,7 +125,7 @@ namespace Reports
                     Handler = new IsValidCheck(this.LookupFirstField)
                 }
             }, (TextBox)null));
-            this.controller.Fields.Add(this.controller.CreateField("TOLFORG.Hatul", this.secondCaption, this.localizer.Translate("Folyamat"), "SQuery", 7, 0, "TOLFORG.Front", new ActionHandler(this.controller.CheckTextField), this.firstFieldLabel, this.secondFieldBox, new List<KeyBinding>()
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371541338), this.secondCaption, this.localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ActionHandler(this.controller.cuu), this.firstFieldLabel, this.secondFieldBox, new List<KeyBinding>()
             {
                 new KeyBinding()
                 {
@@ -134,7 +134,7 @@ namespace Reports
                     Handler = new IsValidCheck(this.LookupSecondField)
                 }
             }, (TextBox)null));
-            this.controller.Fields.Add(this.controller.CreateField("ParkValas", this.thirdCaption, this.localizer.Translate("Stra"), "SQuery", 8, 0, "Stra", new ActionHandler(this.controller.CheckDateField), this.thirdFieldLabel, this.thirdFieldBox, new List<KeyBinding>()
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371541353), this.thirdCaption, this.localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(this.controller.cuv), this.thirdFieldLabel, this.thirdFieldBox, new List<KeyBinding>()
             {
                 new KeyBinding()
                 {
@@ -143,7 +143,7 @@ namespace Reports
                     Handler = new IsValidCheck(this.LookupThirdField)
                 }
             }, (TextBox)null));
-            this.controller.Fields.Add(this.controller.CreateField("TOLFORG.Parking", this.fourthCaption, this.localizer.Translate("Stra"), "SQuery", 8, 0, "Stra", new ActionHandler(this.controller.CheckDateField), this.thirdFieldLabel, this.fourthFieldBox, new List<KeyBinding>()
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371541388), this.fourthCaption, this.localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(this.controller.cuv), this.thirdFieldLabel, this.fourthFieldBox, new List<KeyBinding>()
             {
                 new KeyBinding()
                 {
@@ -157,12 +157,12 @@ namespace Reports
 
         private Boolean LookupFirstField()
         {
-            System.String title = System.String.Format("({0}) Rendszámok", this.sourceBox.Text);
-            LookupDialog dialog = new LookupDialog("TOLFORG", new System.Collections.Generic.List<TextInputHolder>
+            System.String title = System.String.Format(StringTable.Get(-371541403), this.sourceBox.Text);
+            LookupDialog dialog = new LookupDialog(StringTable.Get(-371541411), new System.Collections.Generic.List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "Folyamat",
+                    Caption = StringTable.Get(-371541306),
                     InputBox = this.firstFieldBox
                 }
             }, title, DialogMode.Lookup);
@@ -173,12 +173,12 @@ namespace Reports
 
         private Boolean LookupSecondField()
         {
-            System.String title = System.String.Format("({0}) Rendszámok", this.sourceBox.Text);
-            LookupDialog dialog = new LookupDialog("TOLFORG", new System.Collections.Generic.List<TextInputHolder>
+            System.String title = System.String.Format(StringTable.Get(-371541403), this.sourceBox.Text);
+            LookupDialog dialog = new LookupDialog(StringTable.Get(-371541411), new System.Collections.Generic.List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "Folyamat",
+                    Caption = StringTable.Get(-371541306),
                     InputBox = this.secondFieldBox
                 }
             }, title, DialogMode.Lookup);
@@ -189,12 +189,12 @@ namespace Reports
 
         private Boolean LookupThirdField()
         {
-            System.String title = System.String.Format("({0}) Parkolás", this.sourceBox.Text);
-            LookupDialog dialog = new LookupDialog("Parkolás", new System.Collections.Generic.List<TextInputHolder>
+            System.String title = System.String.Format(StringTable.Get(-371541437), this.sourceBox.Text);
+            LookupDialog dialog = new LookupDialog(StringTable.Get(-371541445), new System.Collections.Generic.List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "Parkolás",
+                    Caption = StringTable.Get(-371548411),
                     InputBox = this.thirdFieldBox
                 }
             }, title, DialogMode.Lookup);
@@ -205,12 +205,12 @@ namespace Reports
 
         private Boolean LookupFourthField()
         {
-            System.String title = System.String.Format("({0}) Parkolás", this.sourceBox.Text);
-            LookupDialog dialog = new LookupDialog("Parkolás", new System.Collections.Generic.List<TextInputHolder>
+            System.String title = System.String.Format(StringTable.Get(-371541437), this.sourceBox.Text);
+            LookupDialog dialog = new LookupDialog(StringTable.Get(-371541445), new System.Collections.Generic.List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "Parkolás",
+                    Caption = StringTable.Get(-371548411),
                     InputBox = this.fourthFieldBox
                 }
             }, title, DialogMode.Lookup);
@@ -221,7 +221,7 @@ namespace Reports
 
         private Boolean LoadDefaults()
         {
-            this.outputNameBox.Text = this.queryService.BuildSelectedFieldValue("Bitxuviirv_Avaialbe", "LD", this.sourceBox.Text, "Nev", null);
+            this.outputNameBox.Text = this.queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), this.sourceBox.Text, StringTable.Get(-371555588), null);
             this.firstFilterCombo.ItemsSource = (System.Collections.IEnumerable)this.queryService.BuildThreeItemListB();
             this.firstFilterCombo.SelectedIndex = 0;
 
@@ -250,13 +250,13 @@ namespace Reports
                 this.reportName = this.outputNameBox.Text;
 
                 System.String folder = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(
-                Process.GetCurrentProcess().MainModule.FileName), System.String.Format("{0}", this.formatter.SafeFileName(this.reportName)));
+                Process.GetCurrentProcess().MainModule.FileName), System.String.Format(StringTable.Get(-371532021), this.formatter.SafeFileName(this.reportName)));
                 this.reportTime = DateTime.Now;
 
-                String queryName = "Forgalmi_VonalkodStat";
-                String[] firstParts = { string.Empty, "_1", "_2" };
-                String[] secondParts = { string.Empty, "_A", "_B" };
-                String fontName = this.queryService.SaveRecordFields("Haszn\\Folyolista", null, null, null);
+                String queryName = "SELECT FOLYOSZAMLAK.FOLYOSZAMLAK_01 AS FOLYOSZAMLAK_01, COALESCE(T103.T103_02, '') AS T103_02, FOLYOSZAMLAK.FOLYOSZAMLAK_12 AS FOLYOSZAMLAK_12, COALESCE(SZAMLATUKOR.SZAMLATUKOR_03, '') AS SZAMLATUKOR_03, FOLYOSZAMLAK.FOLYOSZAMLAK_02 AS FOLYOSZAMLAK_02, FOLYOSZAMLAK.FOLYOSZAMLAK_04 AS FOLYOSZAMLAK_04, COALESCE(FOLYOSZAMLAK.FOLYOSZAMLAK_23, 0) AS FOLYOSZAMLAK_23, COALESCE(FOLYOSZAMLAK.FOLYOSZAMLAK_22, 0) AS FOLYOSZAMLAK_22, COALESCE(FOLYOSZAMLAK.FOLYOSZAMLAK_23, 0) - COALESCE(FOLYOSZAMLAK.FOLYOSZAMLAK_22, 0) AS SZAMVITELI_NETTO, COALESCE(FOLYOSZAMLAK.FOLYOSZAMLAK_28, 0) AS FOLYOSZAMLAK_28, COALESCE(FOLYOSZAMLAK.FOLYOSZAMLAK_27, 0) AS FOLYOSZAMLAK_27, COALESCE(FOLYOSZAMLAK.FOLYOSZAMLAK_28, 0) - COALESCE(FOLYOSZAMLAK.FOLYOSZAMLAK_27, 0) AS ADOZASI_NETTO FROM FOLYOSZAMLAK LEFT JOIN T103 ON T103.T103_01 = FOLYOSZAMLAK.FOLYOSZAMLAK_01 LEFT JOIN SZAMLATUKOR ON SZAMLATUKOR.SZAMLATUKOR_01 = FOLYOSZAMLAK.FOLYOSZAMLAK_01 AND SZAMLATUKOR.SZAMLATUKOR_02 = FOLYOSZAMLAK.FOLYOSZAMLAK_12 WHERE FOLYOSZAMLAK.FOLYOSZAMLAK_01 = @FOLYOSZAMLAK_01 AND FOLYOSZAMLAK.FOLYOSZAMLAK_02 >= @FOLYOSZAMLAK_02 AND FOLYOSZAMLAK.FOLYOSZAMLAK_02 <= @FOLYOSZAMLAK_02 AND FOLYOSZAMLAK.FOLYOSZAMLAK_12 >= @FOLYOSZAMLAK_12 AND FOLYOSZAMLAK.FOLYOSZAMLAK_12 <= @FOLYOSZAMLAK_12{0}{1} ORDER BY FOLYOSZAMLAK.FOLYOSZAMLAK_01, FOLYOSZAMLAK.FOLYOSZAMLAK_12, FOLYOSZAMLAK.FOLYOSZAMLAK_02";
+                String[] firstParts = { string.Empty, StringTable.Get(-371529981), " AND FOLYOSZAMLAK.FOLYOSZAMLAK_17 IS NOT NULL" };
+                String[] secondParts = { string.Empty, StringTable.Get(-371536796), StringTable.Get(-371536805) };
+                String fontName = this.queryService.SaveRecordFields(StringTable.Get(-371530434), null, null, null);
                 Boolean saveHtml = this.includeTotalsBox.IsChecked == true;
 
                 this.layout.Row = 999;
@@ -267,27 +267,27 @@ namespace Reports
                     {
                         new QueryParameter()
                         {
-                            Name = "WbHely",
+                            Name = StringTable.Get(-371542214),
                             Value = sourceCode
                         },
                         new QueryParameter()
                         {
-                            Name = "Folyamat",
+                            Name = StringTable.Get(-371541306),
                             Value = firstFrom
                         },
                         new QueryParameter()
                         {
-                            Name = "Folyamat",
+                            Name = StringTable.Get(-371541306),
                             Value = firstTo
                         },
                         new QueryParameter()
                         {
-                            Name = "Stra",
+                            Name = StringTable.Get(-371541374),
                             Value = secondFrom
                         },
                         new QueryParameter()
                         {
-                            Name = "Stra",
+                            Name = StringTable.Get(-371541374),
                             Value = secondTo
                         }
                     }, true);
@@ -297,11 +297,11 @@ namespace Reports
                     double[,] totals = new double[2, 6];
                     int rowCount = 0;
 
-                    this.document = new ReportDocument(this, this.localizer.Translate("Forgalmi_VonalkodStat"), PageOrientation.Portrait, PageOrientation2.Normal, new Action(WritePageHeader), PageMargin.Default,
-                        (String)this.optionsPanel.PrimaryCombo.SelectedValue == "XLSX" ? SortOrder.Descending : SortOrder.Ascending,
-                        this.layout.PageWidth, folder, this.formatter.SafeFileName(this.reportName) + "_" + this.formatter.SafeFileName(this.localizer.Translate("Forgalmi_VonalkodStat")) + "_" + firstFrom + "_" + firstTo +
-                        ((String)this.optionsPanel.SecondaryCombo.SelectedValue == "Igen" ? "_" + this.formatter.FileDate(DateTime.Now) : System.String.Empty)
-                                        + "." + ((String)this.optionsPanel.PrimaryCombo.SelectedValue).ToLower());
+                    this.document = new ReportDocument(this, this.localizer.Translate("EszkozErtek_Cim"), PageOrientation.Portrait, PageOrientation2.Normal, new Action(WritePageHeader), PageMargin.Default,
+                        (String)this.optionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending,
+                        this.layout.PageWidth, folder, this.formatter.SafeFileName(this.reportName) + StringTable.Get(-371545522) + this.formatter.SafeFileName(this.localizer.Translate("EszkozErtek_Cim")) + StringTable.Get(-371545522) + firstFrom + StringTable.Get(-371545522) + firstTo +
+                        ((String)this.optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371545522) + this.formatter.FileDate(DateTime.Now) : System.String.Empty)
+                                        + StringTable.Get(-371552548) + ((String)this.optionsPanel.PrimaryCombo.SelectedValue).ToLower());
 
                     this.titleStyle = new TextStyle
                     {
@@ -346,7 +346,7 @@ namespace Reports
 
                     this.layout.Row = 999;
                     this.layout.PageNumber = 0;
-                    this.layout.Title = this.localizer.Translate("Forgalmi_VonalkodStat");
+                    this.layout.Title = this.localizer.Translate("EszkozErtek_Cim");
                     this.layout.SubTitle = this.headerText;
                     this.layout.Caption = this.reportName;
                     this.layout.Extra = string.Empty;
@@ -360,7 +360,7 @@ namespace Reports
                     {
                         Left = 1.0,
                         Right = 18.0,
-                        Desc = this.localizer.Translate("Kezdete"),
+                        Desc = this.localizer.Translate(StringTable.Get(-371530492)),
                         Alignment = TextAlignment.Left,
                         Style = this.normalStyle
                     });
@@ -369,7 +369,7 @@ namespace Reports
                     {
                         Left = 19.0,
                         Right = 74.0,
-                        Desc = this.localizer.Translate("Folyam azonosító"),
+                        Desc = this.localizer.Translate(StringTable.Get(-371530512)),
                         Alignment = TextAlignment.Left,
                         Style = this.normalStyle
                     });
@@ -378,7 +378,7 @@ namespace Reports
                     {
                         Left = 74.0,
                         Right = 95.0,
-                        Desc = this.localizer.Translate("Folyamat"),
+                        Desc = this.localizer.Translate(StringTable.Get(-371543988)),
                         Alignment = TextAlignment.Right,
                         Style = this.normalStyle
                     });
@@ -387,7 +387,7 @@ namespace Reports
                     {
                         Left = 95.0,
                         Right = 116.0,
-                        Desc = this.localizer.Translate("SortiMozgo"),
+                        Desc = this.localizer.Translate(StringTable.Get(-371543070)),
                         Alignment = TextAlignment.Right,
                         Style = this.normalStyle
                     });
@@ -396,7 +396,7 @@ namespace Reports
                     {
                         Left = 116.0,
                         Right = 137.0,
-                        Desc = this.localizer.Translate("Elfutott"),
+                        Desc = this.localizer.Translate(StringTable.Get(-371543627)),
                         Alignment = TextAlignment.Right,
                         Style = this.normalStyle
                     });
@@ -405,7 +405,7 @@ namespace Reports
                     {
                         Left = 137.0,
                         Right = 158.0,
-                        Desc = this.localizer.Translate("Kibol"),
+                        Desc = this.localizer.Translate(StringTable.Get(-371544002)),
                         Alignment = TextAlignment.Right,
                         Style = this.normalStyle
                     });
@@ -414,7 +414,7 @@ namespace Reports
                     {
                         Left = 158.0,
                         Right = 179.0,
-                        Desc = this.localizer.Translate("Eletszakadt"),
+                        Desc = this.localizer.Translate(StringTable.Get(-371543084)),
                         Alignment = TextAlignment.Right,
                         Style = this.normalStyle
                     });
@@ -423,7 +423,7 @@ namespace Reports
                     {
                         Left = 179.0,
                         Right = 199.0,
-                        Desc = this.localizer.Translate("Rossz"),
+                        Desc = this.localizer.Translate(StringTable.Get(-371543667)),
                         Alignment = TextAlignment.Right,
                         Style = this.normalStyle
                     });
@@ -432,7 +432,7 @@ namespace Reports
 
                     ReportCell headerCell = new ReportCell()
                     {
-                        Desc = new System.Text.StringBuilder(this.localizer.Translate("Folyamat")).Append(": ").Append(this.firstFieldBox.Text).Append("_").Append(this.secondFieldBox.Text).Append("; ").Append(this.localizer.Translate("Stra")).Append(": ").Append(this.thirdFieldBox.Text).Append("_").Append(this.fourthFieldBox.Text).ToString(),
+                        Desc = new System.Text.StringBuilder(this.localizer.Translate(StringTable.Get(-371541306))).Append(StringTable.Get(-371548970)).Append(this.firstFieldBox.Text).Append(StringTable.Get(-371548739)).Append(this.secondFieldBox.Text).Append(StringTable.Get(-371551719)).Append(this.localizer.Translate(StringTable.Get(-371541374))).Append(StringTable.Get(-371548970)).Append(this.thirdFieldBox.Text).Append(StringTable.Get(-371548739)).Append(this.fourthFieldBox.Text).ToString(),
                         Alignment = TextAlignment.Center,
                         Left = 1.0d,
                         Right = this.layout.PageWidth - 1,
@@ -449,9 +449,9 @@ namespace Reports
                         } // For
                         this.layout.Row = 9999;
 
-                        System.String groupKey = query.FieldGet("WbHely");
-                        System.String groupName = query.FieldGet("Nev");
-                        while (query.Status && groupKey == query.FieldGet("WbHely"))
+                        System.String groupKey = query.FieldGet(StringTable.Get(-371542214));
+                        System.String groupName = query.FieldGet(StringTable.Get(-371555588));
+                        while (query.Status && groupKey == query.FieldGet(StringTable.Get(-371542214)))
                         {
                             for (int i = 0; i < 6; i++)
                             {
@@ -462,39 +462,39 @@ namespace Reports
                                 this.document.NewPage();
                             } // If
 
-                            System.String subKey = query.FieldGet("Stra");
-                            System.String exitText = query.FieldGet("ExitF");
+                            System.String subKey = query.FieldGet(StringTable.Get(-371541374));
+                            System.String exitText = query.FieldGet(StringTable.Get(-371549400));
                             exitText = exitText.Length > 50 ? exitText.Substring(0, 50) : exitText;
 
                             this.document.WriteText(new ReportCell2() { Left = 1.0, Top = this.layout.Row, Right = 18.0, Bottom = this.layout.Row + this.layout.RowHeight }, subKey, this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
                             this.document.WriteText(new ReportCell2() { Left = 19.0, Top = this.layout.Row, Right = 74.0, Bottom = this.layout.Row + this.layout.RowHeight }, exitText, this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
                             this.layout.Row += this.layout.RowHeight;
 
-                            while (query.Status && (groupKey == query.FieldGet("WbHely") && subKey == query.FieldGet("Stra")))
+                            while (query.Status && (groupKey == query.FieldGet(StringTable.Get(-371542214)) && subKey == query.FieldGet(StringTable.Get(-371541374))))
                             {
                                 if (this.layout.Row > this.layout.PageHeight - this.layout.RowHeight * 3)
                                 {
                                     this.document.NewPage();
                                 } // If
                                 this.layout.Row += this.layout.RowHeight;
-                                this.document.WriteText(new ReportCell2() { Left = 1.0, Top = this.layout.Row, Right = 18.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGet("Folyamat"), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                                this.document.WriteText(new ReportCell2() { Left = 19.0, Top = this.layout.Row, Right = 74.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGet("FolyamID"), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                                this.document.WriteText(new ReportCell2() { Left = 74.0, Top = this.layout.Row, Right = 95.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGetDouble("VDb").ToString(System.String.Empty), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
-                                this.document.WriteText(new ReportCell2() { Left = 95.0, Top = this.layout.Row, Right = 116.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGetDouble("Mozgottdb").ToString(System.String.Empty), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
-                                totals[1, 0] += query.FieldGetDouble("VDb");
-                                totals[1, 1] += query.FieldGetDouble("Mozgottdb");
-                                Double difference = query.FieldGetDouble("VDb");
-                                difference -= query.FieldGetDouble("Mozgottdb");
+                                this.document.WriteText(new ReportCell2() { Left = 1.0, Top = this.layout.Row, Right = 18.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGet(StringTable.Get(-371541306)), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                                this.document.WriteText(new ReportCell2() { Left = 19.0, Top = this.layout.Row, Right = 74.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGet(StringTable.Get(-371543885)), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                                this.document.WriteText(new ReportCell2() { Left = 74.0, Top = this.layout.Row, Right = 95.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGetDouble(StringTable.Get(-371543988)).ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                                this.document.WriteText(new ReportCell2() { Left = 95.0, Top = this.layout.Row, Right = 116.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGetDouble(StringTable.Get(-371543070)).ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                                totals[1, 0] += query.FieldGetDouble(StringTable.Get(-371543988));
+                                totals[1, 1] += query.FieldGetDouble(StringTable.Get(-371543070));
+                                Double difference = query.FieldGetDouble(StringTable.Get(-371543988));
+                                difference -= query.FieldGetDouble(StringTable.Get(-371543070));
                                 totals[1, 2] += difference;
-                                this.document.WriteText(new ReportCell2() { Left = 116.0, Top = this.layout.Row, Right = 137.0, Bottom = this.layout.Row + this.layout.RowHeight }, difference.ToString(System.String.Empty), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
-                                this.document.WriteText(new ReportCell2() { Left = 137.0, Top = this.layout.Row, Right = 158.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGetDouble("KVWDb").ToString(System.String.Empty), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
-                                this.document.WriteText(new ReportCell2() { Left = 158.0, Top = this.layout.Row, Right = 179.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGetDouble("ELSZ").ToString(System.String.Empty), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
-                                totals[1, 3] += query.FieldGetDouble("KVWDb");
-                                totals[1, 4] += query.FieldGetDouble("ELSZ");
-                                difference = query.FieldGetDouble("KVWDb");
-                                difference -= query.FieldGetDouble("ELSZ");
+                                this.document.WriteText(new ReportCell2() { Left = 116.0, Top = this.layout.Row, Right = 137.0, Bottom = this.layout.Row + this.layout.RowHeight }, difference.ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                                this.document.WriteText(new ReportCell2() { Left = 137.0, Top = this.layout.Row, Right = 158.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGetDouble(StringTable.Get(-371544002)).ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                                this.document.WriteText(new ReportCell2() { Left = 158.0, Top = this.layout.Row, Right = 179.0, Bottom = this.layout.Row + this.layout.RowHeight }, query.FieldGetDouble(StringTable.Get(-371543084)).ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                                totals[1, 3] += query.FieldGetDouble(StringTable.Get(-371544002));
+                                totals[1, 4] += query.FieldGetDouble(StringTable.Get(-371543084));
+                                difference = query.FieldGetDouble(StringTable.Get(-371544002));
+                                difference -= query.FieldGetDouble(StringTable.Get(-371543084));
                                 totals[1, 5] += difference;
-                                this.document.WriteText(new ReportCell2() { Left = 179.0, Top = this.layout.Row, Right = 199.0, Bottom = this.layout.Row + this.layout.RowHeight }, difference.ToString(System.String.Empty), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                                this.document.WriteText(new ReportCell2() { Left = 179.0, Top = this.layout.Row, Right = 199.0, Bottom = this.layout.Row + this.layout.RowHeight }, difference.ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Right);
                                 rowCount++;
                                 query.Skip();
                             } // While
@@ -504,13 +504,13 @@ namespace Reports
                                 this.document.NewPage();
                             } // If
 
-                            this.document.WriteText(new ReportCell2() { Left = 1.0, Top = this.layout.Row, Right = 74.0, Bottom = this.layout.Row + this.layout.RowHeight }, subKey + " " + this.localizer.Translate("ÖSSZES"), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Left);
-                            this.document.WriteText(new ReportCell2() { Left = 74.0, Top = this.layout.Row, Right = 95.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 0].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                            this.document.WriteText(new ReportCell2() { Left = 95.0, Top = this.layout.Row, Right = 116.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 1].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                            this.document.WriteText(new ReportCell2() { Left = 116.0, Top = this.layout.Row, Right = 137.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 2].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                            this.document.WriteText(new ReportCell2() { Left = 137.0, Top = this.layout.Row, Right = 158.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 3].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                            this.document.WriteText(new ReportCell2() { Left = 158.0, Top = this.layout.Row, Right = 179.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 4].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                            this.document.WriteText(new ReportCell2() { Left = 179.0, Top = this.layout.Row, Right = 199.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 5].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                            this.document.WriteText(new ReportCell2() { Left = 1.0, Top = this.layout.Row, Right = 74.0, Bottom = this.layout.Row + this.layout.RowHeight }, subKey + StringTable.Get(-371548964) + this.localizer.Translate(StringTable.Get(-371535972)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Left);
+                            this.document.WriteText(new ReportCell2() { Left = 74.0, Top = this.layout.Row, Right = 95.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 0].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                            this.document.WriteText(new ReportCell2() { Left = 95.0, Top = this.layout.Row, Right = 116.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 1].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                            this.document.WriteText(new ReportCell2() { Left = 116.0, Top = this.layout.Row, Right = 137.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 2].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                            this.document.WriteText(new ReportCell2() { Left = 137.0, Top = this.layout.Row, Right = 158.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 3].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                            this.document.WriteText(new ReportCell2() { Left = 158.0, Top = this.layout.Row, Right = 179.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 4].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                            this.document.WriteText(new ReportCell2() { Left = 179.0, Top = this.layout.Row, Right = 199.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[1, 5].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
 
                             for (int i = 0; i < 6; i++)
                             {
@@ -525,13 +525,14 @@ namespace Reports
                         } // If
                         this.document.WriteText(new ReportCell2() { Left = 1.0, Top = this.layout.Row, Right = 18.0, Bottom = this.layout.Row + this.layout.RowHeight }, groupKey, this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Left);
                         this.document.WriteText(new ReportCell2() { Left = 19.0, Top = this.layout.Row, Right = 74.0, Bottom = this.layout.Row + this.layout.RowHeight }, groupName, this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Left);
-                        this.document.WriteText(new ReportCell2() { Left = 74.0, Top = this.layout.Row, Right = 95.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 0].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                        this.document.WriteText(new ReportCell2() { Left = 95.0, Top = this.layout.Row, Right = 116.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 1].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                        this.document.WriteText(new ReportCell2() { Left = 116.0, Top = this.layout.Row, Right = 137.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 2].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                        this.document.WriteText(new ReportCell2() { Left = 137.0, Top = this.layout.Row, Right = 158.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 3].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                        this.document.WriteText(new ReportCell2() { Left = 158.0, Top = this.layout.Row, Right = 179.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 4].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
-                        this.document.WriteText(new ReportCell2() { Left = 179.0, Top = this.layout.Row, Right = 199.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 5].ToString(System.String.Empty), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                        this.document.WriteText(new ReportCell2() { Left = 74.0, Top = this.layout.Row, Right = 95.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 0].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                        this.document.WriteText(new ReportCell2() { Left = 95.0, Top = this.layout.Row, Right = 116.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 1].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                        this.document.WriteText(new ReportCell2() { Left = 116.0, Top = this.layout.Row, Right = 137.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 2].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                        this.document.WriteText(new ReportCell2() { Left = 137.0, Top = this.layout.Row, Right = 158.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 3].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                        this.document.WriteText(new ReportCell2() { Left = 158.0, Top = this.layout.Row, Right = 179.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 4].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
+                        this.document.WriteText(new ReportCell2() { Left = 179.0, Top = this.layout.Row, Right = 199.0, Bottom = this.layout.Row + this.layout.RowHeight }, totals[0, 5].ToString(StringTable.Get(-371549110)), this.boldStyle, System.Windows.Media.Color.FromRgb(0, 0, 255), TextAlignment.Right);
                     } // While
+                    Mouse.OverrideCursor = null;
                     this.document.EndPage();
                     this.document.FinishDocument();
                     this.document.Save();
@@ -547,51 +548,51 @@ namespace Reports
                     {
                         new QueryParameter()
                         {
-                            Name = "WbHely",
+                            Name = StringTable.Get(-371542214),
                             Value = sourceCode
                         },
                         new QueryParameter()
                         {
-                            Name = "Folyamat",
+                            Name = StringTable.Get(-371541306),
                             Value = firstFrom
                         },
                         new QueryParameter()
                         {
-                            Name = "Folyamat",
+                            Name = StringTable.Get(-371541306),
                             Value = firstTo
                         },
                         new QueryParameter()
                         {
-                            Name = "Stra",
+                            Name = StringTable.Get(-371541374),
                             Value = secondFrom
                         },
                         new QueryParameter()
                         {
-                            Name = "Stra",
+                            Name = StringTable.Get(-371541374),
                             Value = secondTo
                         }
                     }, true);
                         if (htmlQuery.Status)
                         {
-                            String fileName = this.formatter.SafeFileName(this.reportName) + "_" + this.formatter.SafeFileName(this.localizer.Translate("Forgalmi_VonalkodStat"))
-                                 + "_" + firstFrom + "_" + firstTo + ".html";
+                            String fileName = this.formatter.SafeFileName(this.reportName) + StringTable.Get(-371545522) + this.formatter.SafeFileName(this.localizer.Translate("EszkozErtek_Cim"))
+                                 + StringTable.Get(-371545522) + firstFrom + StringTable.Get(-371545522) + firstTo + ".html";
                             fileName = System.IO.Path.Combine(folder, fileName);
-                            String[] headers =  {this.localizer.Translate("Stra"), this.localizer.Translate("Folyam azonosító"),
-                                        this.localizer.Translate("SortiMozgo"), this.localizer.Translate("Folyam azonosító"),
-                                        this.localizer.Translate("Kibol"), this.localizer.Translate("Eletszakadt"),
-                                        this.localizer.Translate("Rossz"), this.localizer.Translate("AJTONYITAS"),
-                                        this.localizer.Translate("Eletszakadt"), this.localizer.Translate("Rossz")};
+                            String[] headers =  {this.localizer.Translate(StringTable.Get(-371541374)), this.localizer.Translate(StringTable.Get(-371530512)),
+                                        this.localizer.Translate(StringTable.Get(-371530623)), this.localizer.Translate(StringTable.Get(-371530512)),
+                                        this.localizer.Translate(StringTable.Get(-371543988)), this.localizer.Translate(StringTable.Get(-371543070)),
+                                        this.localizer.Translate(StringTable.Get(-371543627)), this.localizer.Translate(StringTable.Get(-371544002)),
+                                        this.localizer.Translate(StringTable.Get(-371543084)), this.localizer.Translate(StringTable.Get(-371543667))};
 
-                            String[] fields = { "Stra", "ExitF", "Folyamat", "FolyamID",
-                                        "VDb", "Mozgottdb", "RossDb", "KVWDb",
-                                        "ELSZ", "TBEVEG"};
-                            if (!htmlQuery.SaveToHTML(fileName, this.localizer.Translate("Forgalmi_VonalkodStat"), headers, fields, fields.Length, null))
+                            String[] fields = { StringTable.Get(-371541374), StringTable.Get(-371549400), StringTable.Get(-371541306), StringTable.Get(-371543885),
+                                        StringTable.Get(-371543988), StringTable.Get(-371543070), "SZAMVITELI_NETTO", StringTable.Get(-371544002),
+                                        StringTable.Get(-371543084), "ADOZASI_NETTO"};
+                            if (!htmlQuery.SaveToHTML(fileName, this.localizer.Translate("EszkozErtek_Cim"), headers, fields, fields.Length, null))
                             {
-                                MessageDialog.Show(this, this.localizer.Translate("Hiba"), System.String.Format(this.localizer.Translate("Sikertelen mentés, fájl megnyitva? : {0}"), fileName), MessageKind.Error);
+                                MessageDialog.Show(this, this.localizer.Translate(StringTable.Get(-371548216)), System.String.Format(this.localizer.Translate(StringTable.Get(-371586957)), fileName), MessageKind.Error);
                             }
-                            else if (MessageDialog.Ask(this, this.localizer.Translate("Kérdés"), System.String.Format(this.localizer.Translate("Sikeres mentés, megnyitjuk a mappát? : {0}"), fileName), MessageKind.Question))
+                            else if (MessageDialog.Ask(this, this.localizer.Translate(StringTable.Get(-371549691)), System.String.Format(this.localizer.Translate(StringTable.Get(-371550730)), fileName), MessageKind.Question))
                             {
-                                Process.Start(fileName);
+                                Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
                             } // If
                         } // If
                     } // If
@@ -600,7 +601,8 @@ namespace Reports
             } // Try
             catch (System.Exception ex)
             {
-                MessageDialog.Show(this, this.localizer.Translate("Hiba"), ex.Message, MessageKind.Error);
+                Mouse.OverrideCursor = null;
+                MessageDialog.Show(this, this.localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             } // Catch
             return false;
         } // Function
@@ -608,7 +610,7 @@ namespace Reports
         private void WritePageHeader()
         {
             this.layout.PageNumber += 1;
-            this.layout.PageInfo = this.layout.PageNumber.ToString() + "." + this.localizer.Translate("oldalak hossza");
+            this.layout.PageInfo = this.layout.PageNumber.ToString() + StringTable.Get(-371552548) + this.localizer.Translate(StringTable.Get(-371548228));
             this.document.WriteHeader(this.layout);
         } // Sub
     } // Class
