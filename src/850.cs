@@ -95,10 +95,10 @@ namespace Reports
                 cul = StatusBar,
                 cum = Button111
             };
-            document.cun.Add(document.cur("VJ101_01", string.Empty, localizer.dme("VJ101_01"), "##.##", 40, 0, "0.00", new ActionHandler(document.cvb), Label4, Input5, null, null));
-            document.cun.Add(document.cur("V108_01", string.Empty, localizer.dme("V108_01"), "##.##", 25, 0, "@", new ActionHandler(document.cuz), Label6, Input7, null, null));
-            document.cun.Add(document.cur("V108_03", string.Empty, localizer.dme("V108_03"), "##.##", 25, 0, "@", new ActionHandler(document.cuz), Label8, Input9, null, null));
-            document.cun.Add(document.cur("VUP_02", string.Empty, localizer.dme("VUP_02"), "##.##", 10, 0, "-0.::0", new ActionHandler(document.cus), Label10, Input11, new List<KeyBinding>
+            document.cun.Add(document.cur(StringTable.Get(-371549098), string.Empty, localizer.dme(StringTable.Get(-371549098)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(document.cvb), Label4, Input5, null, null));
+            document.cun.Add(document.cur(StringTable.Get(-371549070), string.Empty, localizer.dme(StringTable.Get(-371549070)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label6, Input7, null, null));
+            document.cun.Add(document.cur(StringTable.Get(-371549084), string.Empty, localizer.dme(StringTable.Get(-371549084)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label8, Input9, null, null));
+            document.cun.Add(document.cur(StringTable.Get(-371549056), string.Empty, localizer.dme(StringTable.Get(-371549056)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cus), Label10, Input11, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -106,7 +106,7 @@ namespace Reports
                     cms = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.cun.Add(document.cur("V105_02", string.Empty, localizer.dme("V105_02"), "##.##", 10, 0, "-0.::0", new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
+            document.cun.Add(document.cur(StringTable.Get(-371557088), string.Empty, localizer.dme(StringTable.Get(-371557088)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -114,7 +114,7 @@ namespace Reports
                     cms = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.cun.Add(document.cur("VB110_02", string.Empty, localizer.dme("VB110_02"), "##.##", 10, 0, "-0.::0", new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
+            document.cun.Add(document.cur(StringTable.Get(-371549538), string.Empty, localizer.dme(StringTable.Get(-371549538)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -122,10 +122,10 @@ namespace Reports
                     cms = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.cun.Add(document.cur("VB200_01", string.Empty, localizer.dme("VB200_01"), "0.00", 14, 2, "0.00000", new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
+            document.cun.Add(document.cur(StringTable.Get(-371461261), string.Empty, localizer.dme(StringTable.Get(-371461279)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
             for (int i = 1; i <= 5; i++)
             {
-                document.cun.Add(document.cur(fieldRows[row].ocr() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].ocr()), "##.##", 8, 0, "-0::0", new ActionHandler(ValidateItemCode), null, fieldRows[row].cmf(), new List<KeyBinding>
+                document.cun.Add(document.cur(fieldRows[row].ocr() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row].cmf(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -138,7 +138,7 @@ namespace Reports
                         cms = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
-                document.cun.Add(document.cur(fieldRows[row].oct() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].oct()), "##.##", 5, 0, "#.00;;", new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
+                document.cun.Add(document.cur(fieldRows[row].oct() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -146,8 +146,8 @@ namespace Reports
                         cms = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
-                document.cun.Add(((FormController)document).cur(fieldRows[row].ocv() + "_" + formatter.blj(i, 2), 0.0, localizer.dme(fieldRows[row].ocv()), "0.00", 14, 2, "0.00000", new ActionHandler(document.cuz), null, fieldRows[row].cmi(), null, null));
-                document.cun.Add(document.cur(fieldRows[row].ocx() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].ocx()), "##.##", 8, 0, "0.00;;", new ActionHandler(document.cuz), null, fieldRows[row].cmj(), new List<KeyBinding>
+                document.cun.Add(((FormController)document).cur(fieldRows[row].ocv() + StringTable.Get(-371548163) + formatter.blj(i, 2), 0.0, localizer.dme(fieldRows[row].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row].cmi(), null, null));
+                document.cun.Add(document.cur(fieldRows[row].ocx() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row].cmj(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -155,7 +155,7 @@ namespace Reports
                         cms = new IsValidCheck(LookupAccountForCurrentField)
                     }
                 }, null));
-                document.cun.Add(document.cur(fieldRows[row + 5].ocr() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].ocr()), "##.##", 8, 0, "-0::0", new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
+                document.cun.Add(document.cur(fieldRows[row + 5].ocr() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -168,7 +168,7 @@ namespace Reports
                         cms = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
-                document.cun.Add(document.cur(fieldRows[row + 5].oct() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].oct()), "##.##", 5, 0, "#.00;;", new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
+                document.cun.Add(document.cur(fieldRows[row + 5].oct() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -176,8 +176,8 @@ namespace Reports
                         cms = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
-                document.cun.Add(((FormController)document).cur(fieldRows[row + 5].ocv() + "_" + formatter.blj(i, 2), 0.0, localizer.dme(fieldRows[row + 5].ocv()), "0.00", 14, 2, "0.00000", new ActionHandler(document.cuz), null, fieldRows[row + 5].cmi(), null, null));
-                document.cun.Add(document.cur(fieldRows[row + 5].ocx() + "_" + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].ocx()), "##.##", 8, 0, "0.00;;", new ActionHandler(document.cuz), null, fieldRows[row + 5].cmj(), new List<KeyBinding>
+                document.cun.Add(((FormController)document).cur(fieldRows[row + 5].ocv() + StringTable.Get(-371549568) + formatter.blj(i, 2), 0.0, localizer.dme(fieldRows[row + 5].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmi(), null, null));
+                document.cun.Add(document.cur(fieldRows[row + 5].ocx() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmj(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -194,8 +194,8 @@ namespace Reports
         {
             if (fieldRows[0].cmi().Text == string.Empty && fieldRows[5].cmi().Text == string.Empty)
             {
-                fieldRows[0].cmi().Text = document.odv("VB200_01");
-                fieldRows[5].cmi().Text = document.odv("VB200_01");
+                fieldRows[0].cmi().Text = document.odv(StringTable.Get(-371461261));
+                fieldRows[5].cmi().Text = document.odv(StringTable.Get(-371461261));
             }
             return true;
         }
@@ -207,13 +207,13 @@ namespace Reports
             row1.cmg(Button31);
             row1.cmh(Button35);
             row1.cmf(Input28);
-            row1.cmf("##.##");
+            row1.cmf(StringTable.Get(-371549026));
             row1.cmg(Input30);
-            row1.cmg("#.00;;");
+            row1.cmg(StringTable.Get(-371551648));
             row1.cmh(Input32);
             row1.cmi(Input33);
-            row1.cmh("0.00");
-            row1.cmi("0.00000");
+            row1.cmh(StringTable.Get(-371557069));
+            row1.cmi(StringTable.Get(-371549159));
             row1.cmj(Input34);
             fieldRows.Add(row1);
             FieldRow row2 = new FieldRow();
@@ -221,13 +221,13 @@ namespace Reports
             row2.cmg(Button47);
             row2.cmh(Button51);
             row2.cmf(Input44);
-            row2.cmf("##.##");
+            row2.cmf(StringTable.Get(-371549026));
             row2.cmg(Input46);
-            row2.cmg("#.00;;");
+            row2.cmg(StringTable.Get(-371551648));
             row2.cmh(Input48);
             row2.cmi(Input49);
-            row2.cmh("0.00");
-            row2.cmi("0.00000");
+            row2.cmh(StringTable.Get(-371557069));
+            row2.cmi(StringTable.Get(-371549159));
             row2.cmj(Input50);
             fieldRows.Add(row2);
             FieldRow row3 = new FieldRow();
@@ -235,13 +235,13 @@ namespace Reports
             row3.cmg(Button63);
             row3.cmh(Button67);
             row3.cmf(Input60);
-            row3.cmf("##.##");
+            row3.cmf(StringTable.Get(-371549026));
             row3.cmg(Input62);
-            row3.cmg("#.00;;");
+            row3.cmg(StringTable.Get(-371551648));
             row3.cmh(Input64);
             row3.cmi(Input65);
-            row3.cmh("0.00");
-            row3.cmi("0.00000");
+            row3.cmh(StringTable.Get(-371557069));
+            row3.cmi(StringTable.Get(-371549159));
             row3.cmj(Input66);
             fieldRows.Add(row3);
             FieldRow row4 = new FieldRow();
@@ -249,13 +249,13 @@ namespace Reports
             row4.cmg(Button79);
             row4.cmh(Button83);
             row4.cmf(Input76);
-            row4.cmf("##.##");
+            row4.cmf(StringTable.Get(-371549026));
             row4.cmg(Input78);
-            row4.cmg("#.00;;");
+            row4.cmg(StringTable.Get(-371551648));
             row4.cmh(Input80);
             row4.cmi(Input81);
-            row4.cmh("0.00");
-            row4.cmi("0.00000");
+            row4.cmh(StringTable.Get(-371557069));
+            row4.cmi(StringTable.Get(-371549159));
             row4.cmj(Input82);
             fieldRows.Add(row4);
             FieldRow row5 = new FieldRow();
@@ -263,13 +263,13 @@ namespace Reports
             row5.cmg(Button95);
             row5.cmh(Button99);
             row5.cmf(Input92);
-            row5.cmf("##.##");
+            row5.cmf(StringTable.Get(-371549026));
             row5.cmg(Input94);
-            row5.cmg("#.00;;");
+            row5.cmg(StringTable.Get(-371551648));
             row5.cmh(Input96);
             row5.cmi(Input97);
-            row5.cmh("0.00");
-            row5.cmi("0.00000");
+            row5.cmh(StringTable.Get(-371557069));
+            row5.cmi(StringTable.Get(-371549159));
             row5.cmj(Input98);
             fieldRows.Add(row5);
             FieldRow row6 = new FieldRow();
@@ -277,13 +277,13 @@ namespace Reports
             row6.cmg(Button39);
             row6.cmh(Button43);
             row6.cmf(Input36);
-            row6.cmf("##.##");
+            row6.cmf(StringTable.Get(-371549026));
             row6.cmg(Input38);
-            row6.cmg("#.00;;");
+            row6.cmg(StringTable.Get(-371551648));
             row6.cmh(Input40);
             row6.cmi(Input41);
-            row6.cmh("0.00");
-            row6.cmi("0.00000");
+            row6.cmh(StringTable.Get(-371557069));
+            row6.cmi(StringTable.Get(-371549159));
             row6.cmj(Input42);
             fieldRows.Add(row6);
             FieldRow row7 = new FieldRow();
@@ -291,13 +291,13 @@ namespace Reports
             row7.cmg(Button55);
             row7.cmh(Button59);
             row7.cmf(Input52);
-            row7.cmf("##.##");
+            row7.cmf(StringTable.Get(-371549026));
             row7.cmg(Input54);
-            row7.cmg("#.00;;");
+            row7.cmg(StringTable.Get(-371551648));
             row7.cmh(Input56);
             row7.cmi(Input57);
-            row7.cmh("0.00");
-            row7.cmi("0.00000");
+            row7.cmh(StringTable.Get(-371557069));
+            row7.cmi(StringTable.Get(-371549159));
             row7.cmj(Input58);
             fieldRows.Add(row7);
             FieldRow row8 = new FieldRow();
@@ -305,13 +305,13 @@ namespace Reports
             row8.cmg(Button71);
             row8.cmh(Button75);
             row8.cmf(Input68);
-            row8.cmf("##.##");
+            row8.cmf(StringTable.Get(-371549026));
             row8.cmg(Input70);
-            row8.cmg("#.00;;");
+            row8.cmg(StringTable.Get(-371551648));
             row8.cmh(Input72);
             row8.cmi(Input73);
-            row8.cmh("0.00");
-            row8.cmi("0.00000");
+            row8.cmh(StringTable.Get(-371557069));
+            row8.cmi(StringTable.Get(-371549159));
             row8.cmj(Input74);
             fieldRows.Add(row8);
             FieldRow row9 = new FieldRow();
@@ -319,13 +319,13 @@ namespace Reports
             row9.cmg(Button87);
             row9.cmh(Button91);
             row9.cmf(Input84);
-            row9.cmf("##.##");
+            row9.cmf(StringTable.Get(-371549026));
             row9.cmg(Input86);
-            row9.cmg("#.00;;");
+            row9.cmg(StringTable.Get(-371551648));
             row9.cmh(Input88);
             row9.cmi(Input89);
-            row9.cmh("0.00");
-            row9.cmi("0.00000");
+            row9.cmh(StringTable.Get(-371557069));
+            row9.cmi(StringTable.Get(-371549159));
             row9.cmj(Input90);
             fieldRows.Add(row9);
             FieldRow row10 = new FieldRow();
@@ -333,13 +333,13 @@ namespace Reports
             row10.cmg(Button103);
             row10.cmh(Button107);
             row10.cmf(Input100);
-            row10.cmf("##.##");
+            row10.cmf(StringTable.Get(-371549026));
             row10.cmg(Input102);
-            row10.cmg("#.00;;");
+            row10.cmg(StringTable.Get(-371551648));
             row10.cmh(Input104);
             row10.cmi(Input105);
-            row10.cmh("0.00");
-            row10.cmi("0.00000");
+            row10.cmh(StringTable.Get(-371557069));
+            row10.cmi(StringTable.Get(-371549159));
             row10.cmj(Input106);
             fieldRows.Add(row10);
         }
@@ -396,11 +396,11 @@ namespace Reports
 
         private void OpenAccountLookup(TextBox target)
         {
-            LookupDialog accountDialog = new LookupDialog("1010", new List<TextInputHolder>
+            LookupDialog accountDialog = new LookupDialog(StringTable.Get(-371541546), new List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "T001_02",
+                    Caption = StringTable.Get(-371541540),
                     InputBox = target
                 }
             }, DialogMode.Select)
@@ -412,11 +412,11 @@ namespace Reports
 
         private bool LookupAccountForCurrentField()
         {
-            LookupDialog accountDialog = new LookupDialog("1010", new List<TextInputHolder>
+            LookupDialog accountDialog = new LookupDialog(StringTable.Get(-371541546), new List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "T001_02",
+                    Caption = StringTable.Get(-371541540),
                     InputBox = document.cun[document.cuh].sr
                 }
             }, DialogMode.Select)
@@ -479,12 +479,12 @@ namespace Reports
 
         private void OpenItemLookup(TextBox target)
         {
-            string filter = string.Format("S.N_30;[A]=\"{0}\"", headerCode);
-            LookupDialog itemDialog = new LookupDialog("1020", new List<TextInputHolder>
+            string filter = string.Format(StringTable.Get(-371541437), headerCode);
+            LookupDialog itemDialog = new LookupDialog(StringTable.Get(-371488655), new List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "Batch_29",
+                    Caption = StringTable.Get(-371548411),
                     InputBox = target
                 }
             }, filter, DialogMode.Select)
@@ -496,12 +496,12 @@ namespace Reports
 
         private bool LookupItemForCurrentField()
         {
-            string filter = string.Format("S.N_30;[A]=\"{0}\"", headerCode);
-            LookupDialog itemDialog = new LookupDialog("1020", new List<TextInputHolder>
+            string filter = string.Format(StringTable.Get(-371541437), headerCode);
+            LookupDialog itemDialog = new LookupDialog(StringTable.Get(-371488655), new List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "Batch_29",
+                    Caption = StringTable.Get(-371548411),
                     InputBox = document.cun[document.cuh].sr
                 }
             }, filter, DialogMode.Select)
@@ -518,27 +518,27 @@ namespace Reports
             if (document.cun[document.cuh].sr.Text != string.Empty)
             {
                 string code = document.cun[document.cuh].sr.Text.Trim().PadRight(8, '0');
-                if (!code.Contains("*"))
+                if (!code.Contains(StringTable.Get(-371548964)))
                 {
-                    bool unrestricted = formatter.nxb(queries.SaveRecordFields("T001_02", null, null, null)) > 0;
+                    bool unrestricted = formatter.nxb(queries.SaveRecordFields(StringTable.Get(-371471800), null, null, null)) > 0;
                     bool allowed = true;
                     if (!unrestricted)
                     {
-                        string prefix = queries.SaveRecordFields("K0_27", null, null, null);
+                        string prefix = queries.SaveRecordFields(StringTable.Get(-371565530), null, null, null);
                         allowed = code.Substring(0, prefix.Length) != prefix;
                         if (allowed)
                         {
-                            prefix = queries.SaveRecordFields("K1_27", null, null, null);
+                            prefix = queries.SaveRecordFields(StringTable.Get(-371565495), null, null, null);
                             allowed = code.Substring(0, prefix.Length) != prefix;
                         }
                         if (allowed)
                         {
-                            prefix = queries.SaveRecordFields("K2_27", null, null, null);
+                            prefix = queries.SaveRecordFields(StringTable.Get(-371565562), null, null, null);
                             allowed = code.Substring(0, prefix.Length) != prefix;
                         }
                         if (allowed)
                         {
-                            prefix = queries.SaveRecordFields("K3_27", null, null, null);
+                            prefix = queries.SaveRecordFields(StringTable.Get(-371565546), null, null, null);
                             allowed = code.Substring(0, prefix.Length) != prefix;
                         }
                     }
@@ -549,26 +549,28 @@ namespace Reports
                         valid = myQuery.Status;
                         if (valid)
                         {
-                            valid = myQuery.FieldGet("T001_02") != "101";
+                            valid = myQuery.FieldGet(StringTable.Get(-371547357)) != StringTable.Get(-371555223);
                             if (!valid)
                             {
-                                StatusBar.gcd.Text = localizer.dme("ELS_05");
+                                StatusBar.gcd.Text = localizer.dme(StringTable.Get(-371467896));
                             }
                         }
                         else
                         {
-                            StatusBar.gcd.Text = string.Format(localizer.dme("RN_34"), code);
+                            StatusBar.gcd.Text = string.Format(localizer.dme(StringTable.Get(-371467930)), code);
                         }
                         myQuery.FreeQuery();
                     }
                     else
                     {
-                        StatusBar.gcd.Text = localizer.dme("RN_40");
+                        StatusBar.gcd.Text = localizer.dme(StringTable.Get(-371467948));
+                        valid = false;
                     }
                 }
                 else
                 {
-                    StatusBar.gcd.Text = localizer.dme("RN_41");
+                    StatusBar.gcd.Text = localizer.dme(StringTable.Get(-371467966));
+                    valid = false;
                 }
             }
             return valid;
@@ -626,16 +628,16 @@ namespace Reports
 
         private void OpenTaxLookup(TextBox codeBox, TextBox nameBox)
         {
-            LookupDialog taxDialog = new LookupDialog("1030", new List<TextInputHolder>
+            LookupDialog taxDialog = new LookupDialog(StringTable.Get(-371487965), new List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "SZKOD_50",
+                    Caption = StringTable.Get(-371572162),
                     InputBox = codeBox
                 },
                 new TextInputHolder()
                 {
-                    Caption = "NYAGDIJ_04",
+                    Caption = StringTable.Get(-371551662),
                     InputBox = nameBox
                 }
             }, DialogMode.Select)
@@ -647,11 +649,11 @@ namespace Reports
 
         private bool LookupTaxForCurrentField()
         {
-            LookupDialog taxDialog = new LookupDialog("1030", new List<TextInputHolder>
+            LookupDialog taxDialog = new LookupDialog(StringTable.Get(-371487965), new List<TextInputHolder>
             {
                 new TextInputHolder()
                 {
-                    Caption = "SZKOD_50",
+                    Caption = StringTable.Get(-371572162),
                     InputBox = document.cun[document.cuh].sr
                 }
             }, DialogMode.Select)
@@ -666,17 +668,17 @@ namespace Reports
         {
             int column = (document.cuh - 7) % 8 + 7;
             bool result = document.cur(document.cuh).Trim().Length == 0;
-            string separator = (column <= 8) ? "_" : "_";
+            string separator = (column <= 8) ? StringTable.Get(-371548163) : StringTable.Get(-371549568);
             if (!result)
             {
                 int index = 0;
                 List<QueryParameter> parameters = new List<QueryParameter>();
                 QueryParameter parameter = new QueryParameter();
-                parameter.asl("SZKOD_50");
+                parameter.asl(StringTable.Get(-371572162));
                 parameter.asm(string.Empty);
                 parameters.Add(parameter);
                 string taxName;
-                result = configStore.ccw((FormController)document, document.cun[document.cuh].Name, document.cus(document.cun[document.cuh].Name), 5, ExecutionMode.Validate, "138", parameters, "NYAGDIJ_04", out taxName);
+                result = configStore.ccw((FormController)document, document.cun[document.cuh].Name, document.cus(document.cun[document.cuh].Name), 5, ExecutionMode.Validate, StringTable.Get(-371479902), parameters, StringTable.Get(-371551662), out taxName);
                 for (int i = 0; i < fieldRows.Count; i++)
                 {
                     string fieldName = fieldRows[i].oct() + separator + formatter.blj(index + 1, 2);
@@ -696,18 +698,20 @@ namespace Reports
                                 break;
                             }
                         }
-                        double gross = document.odw("VB200_01");
-                        double net = gross / (myQuery.FieldGetDouble("KEDV_07") + 100.0) * 100.0;
+                        double gross = document.odw(StringTable.Get(-371461261));
+                        double net = gross / (myQuery.FieldGetDouble(StringTable.Get(-371588604)) + 100.0) * 100.0;
                         document.cur(fieldRows[i].ocv() + separator + formatter.blj(index + 1, 2), net, 2);
                         if (column <= 8)
                         {
-                            document.cun[document.cuh + 5].sr.Text = gross.ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
-                            document.cun[document.cuh + 9].sr.Text = (gross - net).ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
+                            document.cun[document.cuh + 5].sr.Text = gross.ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
+                            if (document.cuh + 9 < document.cun.Count)
+                                document.cun[document.cuh + 9].sr.Text = (gross - net).ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else
                         {
-                            document.cun[document.cuh - 3].sr.Text = gross.ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
-                            document.cun[document.cuh + 9].sr.Text = (gross - net).ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
+                            document.cun[document.cuh - 3].sr.Text = gross.ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
+                            if (document.cuh + 9 < document.cun.Count)
+                                document.cun[document.cuh + 9].sr.Text = (gross - net).ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
                         }
                         break;
                     }
@@ -760,11 +764,9 @@ namespace Reports
         private bool LoadTemplate()
         {
             Input109.Text = string.Empty;
-            string templateKey = "10i00_04";
+            string templateKey = StringTable.Get(-371472759);
             InputDialog templateDialog = new InputDialog(
-              this,
-              templateKey,
-              "10i00_02",
+              StringTable.Get(-371479968),
               new List<TextInputHolder>
               {
                 new TextInputHolder()
@@ -773,9 +775,9 @@ namespace Reports
                   InputBox = Input109
                 }
               },
-              string.Empty,
               DialogMode.Select);
             templateDialog.Owner = (Window)this;
+            templateDialog.ShowDialog();
             if (Input109.Text != string.Empty)
             {
                 foreach (FieldRow fieldRow in fieldRows)
@@ -786,21 +788,21 @@ namespace Reports
                     fieldRow.cmi().Text = string.Empty;
                     fieldRow.cmj().Text = string.Empty;
                 }
-                double gross = document.odw("VB200_01");
+                double gross = document.odw(StringTable.Get(-371461261));
                 Shared.MyQuery myQuery = queries.OpenByIdentifier(Input109.Text);
                 while (myQuery.Status)
                 {
-                    int slot = formatter.nxb(myQuery.FieldGet("TS_06")) - 1;
+                    int slot = formatter.nxb(myQuery.FieldGet(StringTable.Get(-371468172))) - 1;
                     if (slot < 5)
                     {
                         int offset;
-                        offset = !(myQuery.FieldGet("Key_07") == "_") ? 5 : 0;
-                        fieldRows[slot + offset].cmf().Text = myQuery.FieldGet("T001_02");
-                        fieldRows[slot + offset].cmg().Text = myQuery.FieldGet("MERT_05");
-                        fieldRows[slot + offset].cmh().Text = myQuery.FieldGet("MERT_05").Trim() == string.Empty ? string.Empty : myQuery.FieldGet("NYAGDIJ_04");
-                        fieldRows[slot + offset].cmj().Text = myQuery.FieldGet("SZKOD_50");
-                        double amount = gross * myQuery.FieldGetDouble("SZKOD_50") / 100.0;
-                        fieldRows[slot + offset].cmi().Text = amount.ToString("#.00000", System.Globalization.CultureInfo.InvariantCulture);
+                        offset = !(myQuery.FieldGet(StringTable.Get(-371468186)) == StringTable.Get(-371548163)) ? 5 : 0;
+                        fieldRows[slot + offset].cmf().Text = myQuery.FieldGet(StringTable.Get(-371468096));
+                        fieldRows[slot + offset].cmg().Text = myQuery.FieldGet(StringTable.Get(-371468110));
+                        fieldRows[slot + offset].cmh().Text = myQuery.FieldGet(StringTable.Get(-371468110)).Trim() == string.Empty ? string.Empty : queries.BuildSelectedFieldValue(StringTable.Get(-371479902), StringTable.Get(-371572162), myQuery.FieldGet(StringTable.Get(-371468110)), StringTable.Get(-371551662), null);
+                        fieldRows[slot + offset].cmj().Text = myQuery.FieldGet(StringTable.Get(-371468138));
+                        double amount = gross * myQuery.FieldGetDouble(StringTable.Get(-371468124)) / 100.0;
+                        fieldRows[slot + offset].cmi().Text = amount.ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     myQuery.Skip();
                 }
@@ -811,7 +813,7 @@ namespace Reports
         private bool InitializeHeader()
         {
             Input2.Text = headerCode;
-            Input3.Text = queries.BuildSelectedFieldValue("GK_14", "1001", headerCode, "_07", null);
+            Input3.Text = queries.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), headerCode, StringTable.Get(-371555588), null);
             return true;
         }
 
@@ -829,14 +831,14 @@ namespace Reports
                     string pairedItems;
                     if (index < 5)
                     {
-                        sideKey = "_";
+                        sideKey = StringTable.Get(-371548163);
                         targetItems = firstItems;
                         pairedItems = string.Empty;
                         for (int i = 5; i < 10; i++)
                         {
                             if (fieldRows[i].cmf().Text != string.Empty)
                             {
-                                pairedItems = pairedItems + fieldRows[i].cmf().Text + ";";
+                                pairedItems = pairedItems + fieldRows[i].cmf().Text + StringTable.Get(-371549532);
                             }
                         }
                         if (pairedItems.Length > 0)
@@ -846,14 +848,14 @@ namespace Reports
                     }
                     else
                     {
-                        sideKey = "_";
+                        sideKey = StringTable.Get(-371549568);
                         targetItems = secondItems;
                         pairedItems = string.Empty;
                         for (int j = 0; j < 5; j++)
                         {
                             if (fieldRows[j].cmf().Text != string.Empty)
                             {
-                                pairedItems = pairedItems + fieldRows[j].cmf().Text + ";";
+                                pairedItems = pairedItems + fieldRows[j].cmf().Text + StringTable.Get(-371549532);
                             }
                         }
                         if (pairedItems.Length > 0)
@@ -865,13 +867,13 @@ namespace Reports
                     queries.TryGetFieldWithTransaction(headerCode, current.cmf().Text, out itemName, null);
                     QueryOptions transaction = connection.BeginTransaction();
                     string number;
-                    number = queries.NextNumberCode("SX_42", transaction);
+                    number = queries.NextNumberCode(StringTable.Get(-371556359), transaction);
                     connection.Commit(transaction);
                     ItemRow item = new ItemRow
                     {
                         T001_02 = current.cmf().Text,
                         l1lilliIililI = itemName,
-                        ii1i1i1IIlll = formatter.nxq(current.cmi().Text.Replace(";", string.Empty)),
+                        ii1i1i1IIlll = formatter.nxq(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty)),
                         I1iIil1Il1II = pairedItems,
                         l11iIIlIi1iI1 = Input7.Text,
                         l1IllliilI1li = Input9.Text,
@@ -887,12 +889,12 @@ namespace Reports
                     item.cwv(sideKey);
                     item.II11IliI1lI1 = Input11.Text;
                     item.l1I1il1I1lI1i = number;
-                    item.lIl11lilI1ll = "101";
+                    item.lIl11lilI1ll = StringTable.Get(-371557116);
                     item.IlIiI1IlI1lI = headerValue;
-                    item.l1lIiIillIii1 = formatter.nxq(current.cmi().Text.Replace(";", string.Empty));
+                    item.l1lIiIillIii1 = formatter.nxq(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty));
                     item.ii1Ilillli1l = 1.0;
-                    item.lIiIlili1l1i = "K3_27";
-                    item.ill1lIlIIlI1 = "00000000";
+                    item.lIiIlili1l1i = StringTable.Get(-371556368);
+                    item.ill1lIlIIlI1 = StringTable.Get(-371487431);
                     item.il1IIi11ll1l = Formatter.bku;
                     item.cwk(0);
                     item.cxb(string.Empty);

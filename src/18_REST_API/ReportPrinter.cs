@@ -165,7 +165,7 @@ public sealed class ReportPrinter {
             this.supplierTaxNumberNodes = this.invoice.bpc(this.supplierNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537462)));
             this.supplierTaxpayerIdNode = this.supplierTaxNumberNodes != null ? this.invoice.nzg(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537502))) : (TreeNode)null;
             this.supplierVatCodeNode = this.supplierTaxNumberNodes != null ? this.invoice.nzg(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537517))) : (TreeNode)null;
-            this.supplierCountyCodeNode = this.invoice.nzg(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537531)));
+            this.supplierCountyCodeNode = this.supplierTaxNumberNodes != null ? this.invoice.nzg(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537531))) : (TreeNode)null;
             this.supplierTaxNumber = (this.supplierTaxpayerIdNode != null ? this.supplierTaxpayerIdNode.GetDate() : string.Empty) + StringTable.Get(-371548739) + (this.supplierVatCodeNode != null ? this.supplierVatCodeNode.GetDate() : string.Empty) + StringTable.Get(-371548739) + (this.supplierCountyCodeNode != null ? this.supplierCountyCodeNode.GetDate() : string.Empty);
             this.supplierAccountNode = this.invoice.nzg(this.supplierNodes, StringTable.Get(-371537550));
             this.supplierAddressNodes = this.invoice.bpc(this.supplierNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537582)));

@@ -26,6 +26,7 @@ public static class ActionRegistry
         { "REPORTWINDOW9", (user, rights, first, second, id) => new Reports.ReportWindow9(user, rights, first, second, id) },
         { "REPORTWINDOW12", (user, rights, first, second, id) => new Reports.ReportWindow12(user, rights, first, second, id) },
         { "REPORTPREVIEWWINDOW", (user, rights, first, second, id) => new Reports.ReportPreviewWindow(user, rights, first, second, id) },
+        { "EXPORTWINDOW2", (user, rights, first, second, id) => new Reports.ExportWindow2(user, rights, first, second, id) },
         { "QUERYRESULTWINDOW", (user, rights, first, second, id) => new Reports.QueryResultWindow(user, rights, first, second, id) },
         { "REPORTWINDOW15", (user, rights, first, second, id) => new Reports.ReportWindow15(user, rights, first, second, id) },
     };

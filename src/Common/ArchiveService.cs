@@ -36,6 +36,12 @@ public static class ArchiveService
         }
     }
 
+    /// <summary>A mappa létrehozása (ha már van, nem hiba)</summary>
+    public static void CreateFolder(string p_Path)
+    {
+        Directory.CreateDirectory(p_Path);
+    }
+
     /// <summary>A fájl törlése (ha nincs, nem hiba)</summary>
     public static void DeleteFile(string p_Path)
     {

@@ -162,6 +162,7 @@ public class BufferedFile
 
     public static void ntx(string p_Message) { Write(p_Message); }
     public static void WriteLog(string p_Message) { Write(p_Message); }
+    public static void Log(string p_Message) { Write(p_Message); }
 
     /// <summary>Sor hozzáírása a hibanaplóhoz, időbélyeggel</summary>
     public static void Write(string p_Message)

@@ -36,6 +36,26 @@ public static class DialogHelper
     }
 
     public static bool apf(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
+    /// <summary>Dátum választása naptárból a dátummező dobozához (a doboz dátumától); a választott dátum szövege, üres, ha nem választottak</summary>
+    public static string EditText(System.Windows.Controls.TextBox p_Box)
+    {
+        Formatter formatter = new Formatter();
+        System.Windows.Controls.Calendar calendar = new System.Windows.Controls.Calendar();
+        System.DateTime date = formatter.nwr(p_Box.Text);
+        if (date != System.DateTime.MinValue)
+            calendar.DisplayDate = (calendar.SelectedDate = date).Value;
+        Window window = new Window { Content = calendar, SizeToContent = SizeToContent.WidthAndHeight, WindowStyle = WindowStyle.ToolWindow, Owner = Window.GetWindow(p_Box), WindowStartupLocation = WindowStartupLocation.CenterOwner };
+        string chosen = string.Empty;
+        calendar.SelectedDatesChanged += (sender, e) =>
+        {
+            if (calendar.SelectedDate.HasValue)
+                chosen = formatter.FormatDate(calendar.SelectedDate.Value);
+            window.Close();
+        };
+        window.ShowDialog();
+        return chosen;
+    }
+
     public static bool ShowMessage(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
     /// <summary>Kérdés: true, ha OK-val zárták</summary>
     public static bool Ask(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }

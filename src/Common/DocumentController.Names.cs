@@ -7,6 +7,8 @@ public sealed partial class DocumentController
 {
     public bool dlc(string p_Company, TextBox p_CodeBox, TextBox p_NameBox, bool p_MustMatch) { return VerifyCodeState(p_Company, p_CodeBox, p_NameBox, p_MustMatch); }
     public bool ValidateLinkedCode(string p_Company, TextBox p_CodeBox, TextBox p_NameBox, bool p_MustMatch) { return VerifyCodeState(p_Company, p_CodeBox, p_NameBox, p_MustMatch); }
+    public bool ValidateAccount(string p_Company, TextBox p_CodeBox, TextBox p_NameBox, bool p_MustMatch) { return VerifyCodeState(p_Company, p_CodeBox, p_NameBox, p_MustMatch); }
+    public bool LookupAccountName(string p_Company, TextBox p_CodeBox, TextBox p_NameBox, bool p_MustMatch) { return VerifyCodeState(p_Company, p_CodeBox, p_NameBox, p_MustMatch); }
     public bool ValidateAccountCode(string p_Company, TextBox p_CodeBox, TextBox p_NameBox, bool p_MustMatch) { return VerifyCodeState(p_Company, p_CodeBox, p_NameBox, p_MustMatch); }
     /// <summary>A cégkód ellenőrzése (a T103 cégei között); a cég neve a mező név-dobozába kerül</summary>
     public bool dld() { return RunReportProcedure(); }

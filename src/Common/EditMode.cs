@@ -9,15 +9,15 @@ public enum EditMode
     None = -1,
     /// <summary>Felvitel</summary>
     etpAdd = 0,
-    Insert = etpAdd, New = etpAdd, Add = etpAdd, add = etpAdd, Uj = etpAdd, UjFelvetel = etpAdd, UJ_REKORD = etpAdd,
+    Insert = etpAdd, Hozzaad = etpAdd, LOW = etpAdd, New = etpAdd, Add = etpAdd, add = etpAdd, Uj = etpAdd, UjFelvetel = etpAdd, UJ_REKORD = etpAdd,
 
     /// <summary>Módosítás</summary>
     etpModify = 1,
-    Modify = etpModify, Update = etpModify, Edit = etpModify, edit = etpModify, Modosit = etpModify, MO_REKORD = etpModify, Right = etpModify,
+    Modify = etpModify, HIGH = etpModify, Update = etpModify, Edit = etpModify, edit = etpModify, Modosit = etpModify, MO_REKORD = etpModify, Right = etpModify,
 
     /// <summary>Törlés (a mezők csak olvashatók)</summary>
     etpDelete = 2,
-    Delete = etpDelete, delete = etpDelete, Torol = etpDelete, RE_KORD = etpDelete, ReadOnly = etpDelete, List = etpDelete,
+    Delete = etpDelete, Tolt = etpDelete, delete = etpDelete, Torol = etpDelete, RE_KORD = etpDelete, ReadOnly = etpDelete, List = etpDelete,
 
     /// <summary>A lista saját művelete (F9): jóváhagyás, feldolgozás</summary>
     etpCall = 3,
@@ -25,7 +25,7 @@ public enum EditMode
 
     /// <summary>Kimutatás, nyomtatás</summary>
     etpPrint = 4,
-    Print = etpPrint, Report = etpPrint, IDF = etpPrint, Month = etpPrint, Szam = etpPrint, Query = etpPrint,
+    Print = etpPrint, Report = etpPrint, IDF = etpPrint, Month = etpPrint, Szam = etpPrint, Query = etpPrint, Export = etpPrint,
 
     /// <summary>Bejelentkezés a szerverre</summary>
     etpGetServer = 5

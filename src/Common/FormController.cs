@@ -87,6 +87,12 @@ public class FormController
     public Reports.StatusPanel StatusControl { get { return cul; } set { cul = value; } }
     public Button CloseControl { get { return cum; } set { cum = value; } }
     public Button CancelButton { get { return cum; } set { cum = value; } }
+    public Button CloseButton { get { return cum; } set { cum = value; } }
+    public Button OkButton { get { return cum; } set { cum = value; } }
+    public Button ExtraButton { get { return cum; } set { cum = value; } }
+    public string DefaultText { get { return ctx; } set { ctx = value; } }
+    public IsReadyCheck ReadyHandler { get { return cuk; } set { cuk = value; } }
+    public IsEnabledCheck ExportAction { get { return cuj; } set { cuj = value; } }
     public int ActiveField { get { return cuh; } set { cuh = value; } }
 
     /// <summary>A mező sorszáma a neve alapján (-1, ha nincs)</summary>
@@ -97,6 +103,7 @@ public class FormController
 
     public int IndexOf(string p_Name) { return odz(p_Name); }
     public int FindField(string p_Name) { return odz(p_Name); }
+    public int IndexOfField(string p_Name) { return odz(p_Name); }
 
     ViewItem Find(string p_Name)
     {
@@ -208,6 +215,8 @@ public class FormController
     public void Load() { cur(); }
     public void Setup() { cur(); }
     public void lfInitialize() { cur(); }
+    public void BindFields() { cur(); }
+    public void FinishFields() { cur(); }
     public void BuildCursorList() { cur(); }
 
     /// <summary>Billentyű egy mezőn: a mező billentyűje futtatja a parancsát, az Enter ellenőriz és továbblép</summary>
@@ -378,6 +387,13 @@ public class FormController
     /// <summary>Sorszám: csupa számjegy, balról nullákkal a mező hosszára (így is írják)</summary>
     public bool ValidateChoice() { return cuu(); }
     public bool ValidateLookupCode() { return cuz(); }
+    public bool ValidateAny() { return cuz(); }
+    public bool ValidateCurrent() { return cuz(); }
+    public bool CheckValues() { return cuz(); }
+    public bool ValidateFields() { return cut(); }
+    public bool ValidateLookup() { return cuz(); }
+    public bool ValidateOptionalText() { return cut(); }
+    public bool OpenTextEditor() { return odt(); }
     /// <summary>Szabad szöveges mező (név, cím): ellenőrzés a típusa szerint, üresen is jó</summary>
     public bool cva() { return cuz(); }
     public bool NoValidation() { return cuz(); }
@@ -396,6 +412,9 @@ public class FormController
                         key.cmu.IsEnabled = p_Enabled;
         }
     }
+
+    public void Activate(bool p_Enabled) { SetEditable(p_Enabled); }
+    public void SetFieldsEnabled(bool p_Enabled) { SetEditable(p_Enabled); }
 
     /// <summary>A mezők beviteli dobozainak ürítése a következő felvitelhez (a név-dobozok maradnak, az állapotsor törlődik)</summary>
     public void ClearFields()
@@ -466,18 +485,9 @@ public class FormController
         ViewItem item = cuh >= 0 && cuh < Items.Count ? Items[cuh] : null;
         if (item == null || item.ValueBox == null)
             return true;
-        Calendar calendar = new Calendar();
-        DateTime date = formatter.nwr(item.ValueBox.Text);
-        if (date != DateTime.MinValue)
-            calendar.DisplayDate = (calendar.SelectedDate = date).Value;
-        Window window = new Window { Content = calendar, SizeToContent = SizeToContent.WidthAndHeight, WindowStyle = WindowStyle.ToolWindow, Owner = cug, WindowStartupLocation = WindowStartupLocation.CenterOwner, Title = item.GetCaption() };
-        calendar.SelectedDatesChanged += (sender, e) =>
-        {
-            if (calendar.SelectedDate.HasValue)
-                item.ValueBox.Text = formatter.FormatDate(calendar.SelectedDate.Value);
-            window.Close();
-        };
-        window.ShowDialog();
+        string date = DialogHelper.EditText(item.ValueBox);
+        if (date != string.Empty)
+            item.ValueBox.Text = date;
         return true;
     }
 
@@ -504,6 +514,8 @@ public class FormController
     public string GetFieldValue(string p_Name) { return cus(p_Name); }
     public string GetValue(string p_Name) { return cus(p_Name); }
     public string FieldValue(string p_Name) { return cus(p_Name); }
+    public string FieldText(string p_Name) { return cus(p_Name); }
+    public string GetFieldString(string p_Name) { return cus(p_Name); }
 
     /// <summary>A mező értéke számként</summary>
     public double odw(string p_Name)
@@ -513,6 +525,7 @@ public class FormController
 
     public double GetNumber(string p_Name) { return odw(p_Name); }
     public double GetDouble(string p_Name) { return odw(p_Name); }
+    public double GetFieldDouble(string p_Name) { return odw(p_Name); }
 
     /// <summary>A mező értéke dátumként (hibás szövegre DateTime.MinValue)</summary>
     public DateTime odx(string p_Name)
@@ -534,6 +547,8 @@ public class FormController
 
     public void SetFieldValue(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
     public void SetNumber(string p_Name, double p_Value, int p_Decimals) { SetValue(p_Name, p_Value, p_Decimals); }
+    public void SetFieldValue(string p_Name, double p_Value, int p_Decimals) { SetValue(p_Name, p_Value, p_Decimals); }
+    public void SetFieldText(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
     public void cur(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
     public void cur(string p_Name, double p_Value, int p_Decimals) { SetValue(p_Name, p_Value, p_Decimals); }
 
@@ -550,6 +565,8 @@ public class FormController
     }
 
     /// <summary>A sorszámú mező szövege</summary>
+    public string cur(int p_Index) { return GetText(p_Index); }
+
     public string GetText(int p_Index)
     {
         return p_Index < 0 || p_Index >= Items.Count ? string.Empty : cus(Items[p_Index].Name);

@@ -20,6 +20,16 @@ public class Formatter
     public const int DebitInvoice = bkq, DebitSide = bkt, BaseValue = bku, CreditInvoice = bkz, CreditSide = blc;
     /// <summary>A szállítói (S) tétel oldala a követel, a vevői a tartozik</summary>
     public const int PrimarySide = CreditSide, SecondarySide = DebitSide;
+    /// <summary>Tételfajta: számlát kiegyenlítő (8) vagy közönséges (5) tétel</summary>
+    public const int ActiveMark = bkx, InactiveMark = bku;
+    /// <summary>Bizonylatfajták a kiegyenlítő ablakban</summary>
+    public const int OutgoingInvoice = bkr, InventoryCount = bks, GoodsReceipt = bla, Correction = blb;
+    /// <summary>A vevő (V) és a szállító (S) számlájának tételfajtája</summary>
+    public const int DomesticKind = bkq, ForeignKind = bkz, PrimaryLedger = bkq, SecondaryLedger = bkz;
+    /// <summary>A vevő és a szállító kiegyenlítése (ugyanaz, mint a kimenő számla és a beérkezés)</summary>
+    public const int SalesInvoice = bkr, PurchaseInvoice = bla;
+    /// <summary>Kiegyenlítés tételfajtája: árfolyamkülönbözet (15), illetve még nincs megadva (0)</summary>
+    public const int ExchangeDifference = ble, EmptyNumber = 0;
     /// <summary>Igaz jelző (ParseFlag eredménye)</summary>
     public const bool TrueValue = true;
 
@@ -142,6 +152,14 @@ public class Formatter
     public int GetYear(string p_Text) { return nxb(p_Text); }
     public int ToInt32(string p_Text) { return nxb(p_Text); }
     public double ParseDouble(string p_Text) { return ParseNumber(p_Text); }
+    public double nxh(string p_Text) { return ParseNumber(p_Text); }
+    public double ParseInvariant(string p_Text) { return ParseNumber(p_Text); }
+
+    /// <summary>A program képei közül a megadott nevű (ablak ikonja)</summary>
+    public System.Windows.Media.ImageSource nww(string p_Name)
+    {
+        return System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/Fokonyv;component/Images/" + p_Name, UriKind.Absolute));
+    }
     public double nxc(string p_Text) { return ParseNumber(p_Text); }
     public double nxq(string p_Text) { return ParseNumber(p_Text); }
     public double ToNumber(string p_Text) { return ParseNumber(p_Text); }
@@ -181,6 +199,7 @@ public class Formatter
     public string FormatDbDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatIsoDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string ToQueryDate(DateTime p_Date) { return FormatDate(p_Date); }
+    public string DateToString(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatSqlDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string ToSqlDate(DateTime p_Date) { return FormatDate(p_Date); }
     /// <summary>Dátum a fájlnévben (éééé-hh-nn)</summary>
@@ -198,6 +217,12 @@ public class Formatter
     public string DateStamp(DateTime p_Time) { return blj(p_Time); }
     public string FormatValue(DateTime p_Time) { return blj(p_Time); }
     public string FileDate(DateTime p_Time) { return blj(p_Time); }
+
+    /// <summary>A dátum szövege tömören (ééééhhnn), pl. fájlnévben</summary>
+    public string ToCompactDate(string p_Date)
+    {
+        return nwr(p_Date).ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+    }
 
     /// <summary>Az adószám, bankszámlaszám csak a betűivel és számjegyeivel (kötőjelek, szóközök nélkül)</summary>
     public string StripSeparators(string p_Text)
@@ -289,6 +314,8 @@ public class Formatter
     public string blj(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
     public string blj(int p_Value, int p_Length) { return PadNumber(p_Value, p_Length); }
     public string RoundToString(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
+    public string FormatPlain(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
+    public double RoundTo(double p_Value, int p_Decimals) { return Math.Round(p_Value, p_Decimals, MidpointRounding.AwayFromZero); }
 
     /// <summary>Szám a magyar írásmóddal (ezres tagolás, tizedesvessző), a képernyőre</summary>
     public string FormatDisplay(double p_Value, int p_Decimals) { return p_Value.ToString("N" + p_Decimals, hungarian); }

@@ -10,6 +10,7 @@ global using ExecutionMode = ValidationMode;
 global using MatchMode = DefaultPosition;
 global using LookupDialog = Reports.InputDialog;
 global using ItemRegistry = InvoiceController;
+global using RecordItem = ItemRow;
 global using RecordValidator = FieldLookupHelper;
 global using Editors;
 global using DialogField = Fokonyv.TextInputHolder;

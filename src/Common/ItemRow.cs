@@ -67,8 +67,8 @@ public class ItemRow
     public void cwv(string p_Side) { side = p_Side; }
 
     /// <summary>
-    /// A sor állapota: az EditMode számértéke szerinti mentési művelet (0: felvitel, 1: módosítás,
-    /// 2: törlés); a 3-as állapotú sor kimarad az összesítésből.
+    /// A sor állapota, a mentési művelet: 0: felvitel, 1: módosítás, 3: törlésre jelölt (kimarad az összesítésből,
+    /// mentéskor törlődik), 2: a törlési jel visszavonva (a sor nem változik).
     /// </summary>
     public int oed() { return state; }
     public void cwk(int p_State) { state = p_State; }
@@ -89,4 +89,57 @@ public class ItemRow
 
     /// <summary>Kísérő összeg (a hívók csak alaphelyzetbe állítják)</summary>
     public void cwn(double p_Amount) { extraAmount = p_Amount; }
+
+    // A tételszerkesztő (RecordEditWindow16) ugyanezeket a mezőket RecordItem néven, olvasható nevekkel írja.
+    /// <summary>A főkönyvi számla neve</summary>
+    public string CodeName { get => l1lilliIililI; set => l1lilliIililI = value; }
+    /// <summary>Összeg forintban</summary>
+    public double Price { get => ii1i1i1IIlll; set => ii1i1i1IIlll = value; }
+    /// <summary>Ellenszámla (több is, vesszővel elválasztva)</summary>
+    public string Tags { get => I1iIil1Il1II; set => I1iIil1Il1II = value; }
+    /// <summary>Bizonylatszám (T001_11)</summary>
+    public string Notes { get => l11iIIlIi1iI1; set => l11iIIlIi1iI1 = value; }
+    /// <summary>Hivatkozás (T001_13): a kiegyenlített számla száma</summary>
+    public string OwnerCode { get => l1IllliilI1li; set => l1IllliilI1li = value; }
+    /// <summary>Szöveg (T001_12)</summary>
+    public string Location { get => iilIIiiiliIl; set => iilIIiiiliIl = value; }
+    /// <summary>Áfakód (T001_20)</summary>
+    public string ContactCode { get => IiIIIiIi11lI; set => IiIIIiIi11lI = value; }
+    /// <summary>Az áfakód kulcsa (T001_14)</summary>
+    public double ContactValue { get => IllliIiiilli; set => IllliIiiilli = value; }
+    /// <summary>Fizetési határidő (T001_23)</summary>
+    public string Reference { get => l11ii11Il1iI1; set => l11ii11Il1iI1 = value; }
+    /// <summary>Számla kelte (T001_24)</summary>
+    public string Comment { get => li1lll1i1IIl; set => li1lll1i1IIl = value; }
+    /// <summary>Költséghely (T001_16)</summary>
+    public string GroupCode { get => Illi1lIi11i1; set => Illi1lIi11i1 = value; }
+    /// <summary>Projektkód (T001_17)</summary>
+    public string CategoryCode { get => lIi1iIlIIIII; set => lIi1iIlIIIII = value; }
+    /// <summary>Munkaszám (T001_18)</summary>
+    public string SubcategoryCode { get => l1li1iill1Il; set => l1li1iill1Il = value; }
+    /// <summary>Devizanem (T001_25)</summary>
+    public string AltName { get => IlIiI1IlI1lI; set => IlIiI1IlI1lI = value; }
+    /// <summary>Összeg devizában</summary>
+    public double Quantity { get => l1lIiIillIii1; set => l1lIiIillIii1 = value; }
+    /// <summary>Árfolyam (T001_28)</summary>
+    public double UnitFactor { get => ii1Ilillli1l; set => ii1Ilillli1l = value; }
+    /// <summary>Bizonylattípus (T001_04)</summary>
+    public string Kind { get => lIiIlili1l1i; set => lIiIlili1l1i = value; }
+    /// <summary>Kapcsolt tétel (T001_29)</summary>
+    public string SourceTag { get => ill1lIlIIlI1; set => ill1lIlIIlI1 = value; }
+    /// <summary>Teljesítés dátuma (T001_09)</summary>
+    public string Remarks { get => II11IliI1lI1; set => II11IliI1lI1 = value; }
+    /// <summary>Sorszám (T001_05)</summary>
+    public string SequenceCode { get => l1I1il1I1lI1i; set => l1I1il1I1lI1i = value; }
+    /// <summary>Tétel fajtája (T001_34)</summary>
+    public int ActiveFlag { get => il1IIi11ll1l; set => il1IIi11ll1l = value; }
+
+    /// <summary>A tétel kiegyenlítés (a hivatkozott számlát egyenlíti ki): a fajtája Formatter.bkx</summary>
+    public bool IsActive() { return il1IIi11ll1l == Formatter.bkx; }
+    /// <summary>Kiegyenlítő tétel (Formatter.bkx) vagy alaptétel (Formatter.bku)</summary>
+    public void SetActive(bool p_Active) { il1IIi11ll1l = p_Active ? Formatter.bkx : Formatter.bku; }
+
+    public string GetListType() { return cwv(); }
+    public void SetListType(string p_Side) { cwv(p_Side); }
+    public void SetState(int p_State) { cwk(p_State); }
 }

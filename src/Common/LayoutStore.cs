@@ -27,6 +27,21 @@ public static class LayoutStore
         }
     }
 
+    /// <summary>Az ablak mentett helyzete és mérete; p_Maximized: teljes képernyőn nyílik</summary>
+    public static void Restore(System.Windows.Window p_Window, string p_Path, bool p_Maximized)
+    {
+        int left = 0, top = 0, width = 0, height = 0;
+        cbn(p_Path, ref left, ref top, ref width, ref height);
+        p_Window.Left = left;
+        p_Window.Top = top;
+        p_Window.Width = width;
+        p_Window.Height = height;
+        if (p_Maximized)
+            p_Window.WindowState = System.Windows.WindowState.Maximized;
+    }
+
+    public static void Save(string p_Path, int p_Left, int p_Top, int p_Width, int p_Height) { cbn(p_Path, p_Left, p_Top, p_Width, p_Height); }
+
     /// <summary>A helyzet és méret mentése</summary>
     public static void cbn(string p_Path, int p_Left, int p_Top, int p_Width, int p_Height)
     {

@@ -29,6 +29,7 @@ public static class ListRegistry
         { "ReportWindow9.OpenReport", r => Reports.ReportWindow9.OpenReport(r) },
         { "ReportWindow12.ShowFromRequest", r => Reports.ReportWindow12.ShowFromRequest(r) },
         { "ReportPreviewWindow.ShowForRequest", r => Reports.ReportPreviewWindow.ShowForRequest(r) },
+        { "ExportWindow2.ShowFromRequest", r => Reports.ExportWindow2.ShowFromRequest(r) },
         { "QueryResultWindow.Launch", r => Reports.QueryResultWindow.Launch(r) },
         { "ReportWindow15.ShowForRecord", r => Reports.ReportWindow15.ShowForRecord(r) },
     };

@@ -31,4 +31,5 @@ public class Localizer
 
     public string dme(string p_Key) { return Translate(p_Key); }
     public string Text(string p_Key) { return Translate(p_Key); }
+    public string GetString(string p_Key) { return Translate(p_Key); }
 }

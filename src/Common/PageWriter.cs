@@ -38,6 +38,8 @@ public class PageWriter
     /// <summary>Az utoljára rajzolt fejléc (a lapszámok betűje ebből)</summary>
     ReportLayout layout;
     bool numbered, saved;
+    /// <summary>Lapszámok a lapok alján (alapértelmezés szerint igen)</summary>
+    bool numbering = true;
     /// <summary>A lapok száma (a mentett dokumentum már nem kérdezhető)</summary>
     int pages;
     /// <summary>A nyomtatvány fejlécének címe és mezői (Add), és a fejléc alja (mm)</summary>
@@ -232,7 +234,7 @@ public class PageWriter
     public void NumberPages()
     {
         ClosePage();
-        if (numbered)
+        if (numbered || !numbering)
             return;
         numbered = true;
         double bottom = PageHeightMm - 2d * margin;
@@ -306,6 +308,9 @@ public class PageWriter
     public void PrintText(CellBox p_Cell, string p_Text, TextStyle p_Style, Color p_Color, TextAlignment p_Alignment) { WriteText(p_Cell, p_Text, p_Style, p_Color, p_Alignment); }
     public void Add(CellBox p_Cell, string p_Text, TextStyle p_Style, Color p_Color, TextAlignment p_Alignment) { WriteText(p_Cell, p_Text, p_Style, p_Color, p_Alignment); }
     public void dac(double p_Left, double p_Top, double p_Right, double p_Bottom, Color p_Color, double p_Width) { DrawBox(p_Left, p_Top, p_Right, p_Bottom, p_Color, p_Width); }
+    public void dab(double p_Left, double p_Top, double p_Right, double p_Bottom, Color p_Color, double p_Width) { DrawBox(p_Left, p_Top, p_Right, p_Bottom, p_Color, p_Width); }
+    /// <summary>A hívó maga írja a lapszámot a lapjaira: akkor az író nem számoz</summary>
+    public void dab(bool p_OwnNumbers) { numbering = !p_OwnNumbers; }
     public void DrawRectangle(double p_Left, double p_Top, double p_Right, double p_Bottom, Color p_Color, double p_Width) { DrawBox(p_Left, p_Top, p_Right, p_Bottom, p_Color, p_Width); }
     public void dab(ReportLayout p_Layout) { DrawHeader(p_Layout); }
     public void DrawPageHeader(ReportLayout p_Layout) { DrawHeader(p_Layout); }

@@ -242,6 +242,16 @@ public partial class ReportRequest
     }
 
     public void Refresh() { ofr(); }
+
+    /// <summary>A lista beállítása név szerint: a FELTETEL a sorok szűrése (a lista újratöltődik)</summary>
+    public void SetValue(string p_Name, string p_Value)
+    {
+        if (p_Name == StringTable.Get(-371512239))
+        {
+            Condition = p_Value;
+            ofr();
+        }
+    }
     public void Reload() { ofr(); }
     public void RefreshMain() { ofr(); }
 
@@ -469,6 +479,7 @@ public partial class ReportRequest
     public bool Changed { get { return ddr; } set { ddr = value; } }
     public bool Succeeded { get { return ddr; } set { ddr = value; } }
     public bool LastCommit { get { return ddr; } set { ddr = value; } }
+    public bool Committed { get { return ddr; } set { ddr = value; } }
     public ReportRequest Parent { get { return dca; } }
     public ReportRequest Source { get { return dca; } }
     public ReportRequest SelectedRow { get { return dca; } }
@@ -490,6 +501,7 @@ public partial class ReportRequest
     public string Dk { get { return ded; } }
     public string GetField(string p_Column) { return dfd(p_Column); }
     public string FieldValue(string p_Column) { return dfd(p_Column); }
+    public string GetParameter(string p_Column) { return dfd(p_Column); }
     public string Get(string p_Column) { return dfd(p_Column); }
     public string Caption() { return dfg(); }
 }

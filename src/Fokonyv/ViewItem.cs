@@ -20,6 +20,8 @@ public sealed class ViewItem
     /// <summary>A beviteli doboz (ValueBox)</summary>
     public System.Windows.Controls.TextBox Editor { get { return ValueBox; } }
     public System.Windows.Controls.TextBox Box { get { return ValueBox; } }
+    public System.Windows.Controls.TextBox sr { get { return ValueBox; } }
+    public ActionHandler Validator { get { return Host; } set { Host = value; } }
 
     private string startValue = string.Empty;
 

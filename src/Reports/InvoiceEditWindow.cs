@@ -397,7 +397,7 @@ namespace Reports {
             rec2.t016_08 = this.formatter.ParseNumber(this.daysBox.Text);
             rec2.t016_09 = this.groupBox.Text;
             rec2.t016_10 = this.formatter.ParseNumber(this.amountBox.Text);
-            rec2.t016_13 = (this.controller.Mode == EditMode.Insert) ? this.formatter.FormatNumber(
+            rec2.t016_13 = (this.controller.Mode == EditMode.Insert) ? this.formatter.PadNumber(
               this.invoiceController.NextSequenceNumber(this.codeBox.Text, this.nameBox.Text, this.numberBox.Text, transaction), 6) : this.loadedRate;
             rec2.t016_14 = (this.controller.Mode == EditMode.Insert) ? Formatter.EmptyNumber : this.currentRecord.FieldGetDouble(StringTable.Get(-371523810)); // actual_exchange_rate
             listQ2.Add(rec2);

@@ -391,7 +391,7 @@ namespace Reports
                 }
             }
 
-            invoiceController.ClearRecordIcons(record.t136_records);
+            invoiceController.ColorInvoiceLines(record.t136_records);
             CollectionViewSource.GetDefaultView(targetList.ItemsSource).Refresh();
             Close();
         }

@@ -20,21 +20,30 @@ public sealed class InvoiceController
     private readonly QueryService queries = new QueryService();
     private readonly Formatter formatter = new Formatter();
     private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-    public static readonly List<ImageSource> StatusIcons = new List<ImageSource>();
-    private Color errorColor = Color.FromRgb(255, 174, 201);
+    // Az ikonok és a hibaszín az első használatukkor készülnek (nem a konstruktorban, nem mezőben): így a vezérlő
+    // WPF nélkül is létrehozható, és a WPF-et nem érintő műveletei (könyvelés, átlagár, árfolyam) a tesztekben is futnak.
+    private static List<ImageSource> statusIcons;
+    public static List<ImageSource> StatusIcons
+    {
+        get
+        {
+            if (statusIcons == null)
+                statusIcons = new List<ImageSource>
+                {
+                    LoadIconFromResource(StringTable.Get(-371563926)),
+                    LoadIconFromResource(StringTable.Get(-371563943)),
+                    LoadIconFromResource(StringTable.Get(-371563957)),
+                    LoadIconFromResource(StringTable.Get(-371563976)),
+                    LoadIconFromResource(StringTable.Get(-371563991))
+                };
+            return statusIcons;
+        }
+    }
+    private Color errorColor => Color.FromRgb(255, 174, 201);
 
     public InvoiceController()
     {
         amountDecimals = formatter.nxb(queries.SaveRecordFields(StringTable.Get(-371563907), null, null, null)) > 0 ? 0 : 2;
-
-        if (StatusIcons.Count == 0)
-        {
-            StatusIcons.Add(LoadIconFromResource(StringTable.Get(-371563926)));
-            StatusIcons.Add(LoadIconFromResource(StringTable.Get(-371563943)));
-            StatusIcons.Add(LoadIconFromResource(StringTable.Get(-371563957)));
-            StatusIcons.Add(LoadIconFromResource(StringTable.Get(-371563976)));
-            StatusIcons.Add(LoadIconFromResource(StringTable.Get(-371563991)));
-        }
     }
 
     private static QueryParameter NewParameter(string name, string value)
@@ -326,7 +335,7 @@ public sealed class InvoiceController
                     break;
             }
             if (ok)
-                ok = queries.ExecuteUpdateWithCode(documentTypeNode.GetDate(), sequence, options);
+                ok = queries.ExecuteUpdateWithCode(StringTable.Get(-371556359), sequence - 1, options);
         }
         return ok;
     }
@@ -336,7 +345,7 @@ public sealed class InvoiceController
         return true;
     }
 
-    public ImageSource LoadIconFromResource(string name)
+    public static ImageSource LoadIconFromResource(string name)
     {
         Stream stream = Application.GetResourceStream(new Uri(string.Format(StringTable.Get(-371556834), name))).Stream;
         System.Drawing.Icon icon = new System.Drawing.Icon(stream);
@@ -475,7 +484,7 @@ public sealed class InvoiceController
                             {
                                 ok = formatter.nxm(formatter.nwr(item.II11IliI1lI1));
                                 if (!ok)
-                                    errors += string.Format(localizer.dme(StringTable.Get(-371557989)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.l11iIIlIi1iI1);
+                                    errors += string.Format(localizer.dme(StringTable.Get(-371557989)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.II11IliI1lI1);
                             }
                         }
                         else
@@ -528,7 +537,7 @@ public sealed class InvoiceController
 
     private bool PersistItemList(string company, string journal, DateTime date, ref string documentNumber, string documentType, ObservableCollection<ItemRow> items, EditMode mode, QueryOptions options)
     {
-        bool ok = false;
+        bool ok = true;
         bool hasLinked = false;
         bool isCustomer = false;
         string keyCondition = StringTable.Get(-371558176);
@@ -597,7 +606,7 @@ public sealed class InvoiceController
                                                             NewParameter(StringTable.Get(-371551618), documentNumber), NewParameter(StringTable.Get(-371557122), item.ill1lIlIIlI1),
                                                             NewParameter(StringTable.Get(-371557102), item.l1I1il1I1lI1i)
                                                         }, options) >= 0;
-                else if (item.oed() == 2)
+                else if (item.oed() == 3)
                     ok = query.Delete(StringTable.Get(-371556821), keyCondition, new List<QueryParameter>() {
                                                         NewParameter(StringTable.Get(-371548998), company), NewParameter(StringTable.Get(-371551604), documentType),
                                                         NewParameter(StringTable.Get(-371551618), documentNumber), NewParameter(StringTable.Get(-371557122), item.ill1lIlIIlI1),
@@ -905,26 +914,17 @@ public sealed class InvoiceController
                 }
             }
 
-            if (connection.GetDatabaseType() == StringTable.Get(-371565134))
-                ok = connection.Execute(updateQuery,
-                  new List<QueryParameter>
-                  {
-                      NewParameter(StringTable.Get(-371558437), formatter.bli(total, 2)),
-                      NewParameter(StringTable.Get(-371558451), headerCurrency == baseCurrency ? formatter.bli(total, 2) : formatter.bli(foreignTotal, 2)),
-                      NewParameter(StringTable.Get(-371524298), company),
-                      NewParameter(StringTable.Get(-371546905), documentType),
-                      NewParameter(StringTable.Get(-371523756), documentNumber)
-                  }, options) >= 0;
-            else
-                ok = connection.Execute(updateQuery,
-                  new List<QueryParameter>
-                  {
-                      NewParameter(StringTable.Get(-371558437), formatter.bli(total, 2).Replace(StringTable.Get(-371552548), CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator)),
-                      NewParameter(StringTable.Get(-371558451), headerCurrency == baseCurrency ? formatter.bli(total, 2).Replace(StringTable.Get(-371552548), CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator) : formatter.bli(foreignTotal, 2).Replace(StringTable.Get(-371552548), CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator)),
-                      NewParameter(StringTable.Get(-371524298), company),
-                      NewParameter(StringTable.Get(-371546905), documentType),
-                      NewParameter(StringTable.Get(-371523756), documentNumber)
-                  }, options) >= 0;
+            // Az összegek minden motoron tizedesponttal mennek (a helyi tizedesvesszős szöveget az SQLite szövegként
+            // tárolná a szám oszlopban, és visszaolvasva a vessző ezres elválasztónak számítana)
+            ok = connection.Execute(updateQuery,
+              new List<QueryParameter>
+              {
+                  NewParameter(StringTable.Get(-371558437), formatter.bli(total, 2)),
+                  NewParameter(StringTable.Get(-371558451), headerCurrency == baseCurrency ? formatter.bli(total, 2) : formatter.bli(foreignTotal, 2)),
+                  NewParameter(StringTable.Get(-371524298), company),
+                  NewParameter(StringTable.Get(-371546905), documentType),
+                  NewParameter(StringTable.Get(-371523756), documentNumber)
+              }, options) >= 0;
         }
 
         lines.FreeQuery();
@@ -938,7 +938,8 @@ public sealed class InvoiceController
         if (formatter.nxm(date))
         {
             RemoteClient client = new RemoteClient();
-            client.bqy(StringTable.Get(-371563887), StringTable.Get(-371563913));
+            // A szolgáltatás címe a beállítások között (PARAMETEREK): ezen a gépen a stubs/RateService címe
+            client.bqy(queries.SaveRecordFields(StringTable.Get(-371563887), null, null, null), StringTable.Get(-371563913));
             string response = await client.bqz(currency, formatter.blm(date));
 
             if (response != string.Empty)
@@ -1165,14 +1166,14 @@ public sealed class InvoiceController
         query.FieldPut(StringTable.Get(-371546891), record.t171_03);
         query.FieldPut(StringTable.Get(-371546803), record.t171_04);
         query.FieldPut(StringTable.Get(-371546914), record.t171_05.Replace('.', '-'));
-        query.FieldPut(StringTable.Get(-371546944), record.t171_06 == null ? string.Empty : record.t171_06.Replace('.', '-'));
-        query.FieldPut(StringTable.Get(-371546958), record.t171_07 == null ? string.Empty : record.t171_07.Replace('.', '-'));
+        query.FieldPut(StringTable.Get(-371546944), record.t171_06 == null ? string.Empty : record.t171_06.Replace('.', '-'), true);
+        query.FieldPut(StringTable.Get(-371546958), record.t171_07 == null ? string.Empty : record.t171_07.Replace('.', '-'), true);
         query.FieldPut(StringTable.Get(-371523656), record.t171_08);
         query.FieldPut(StringTable.Get(-371558797), StringTable.Get(-371548322));
         query.FieldPut(StringTable.Get(-371587775), record.t171_10, 6, false);
         query.FieldPut(StringTable.Get(-371523670), record.t171_12_huf_netto + record.t171_12_huf_afa, amountDecimals, false);
         query.FieldPut(StringTable.Get(-371523684), record.t171_12_dev_netto + record.t171_12_dev_afa, 2, false);
-        query.FieldPut(StringTable.Get(-371558437), record.t171_16 == StringTable.Get(-371546903) ? record.t171_12_huf_netto + record.t171_12_huf_afa : 0.0, 2, false);
+        query.FieldPut(StringTable.Get(-371558437), record.t171_16 == StringTable.Get(-371546903) ? record.t171_12_huf_netto + record.t171_12_huf_afa : 0.0, amountDecimals, false);
         query.FieldPut(StringTable.Get(-371558451), record.t171_16 == StringTable.Get(-371546903) ? record.t171_12_dev_netto + record.t171_12_dev_afa : 0.0, 2, false);
         query.FieldPut(StringTable.Get(-371558811), string.Empty);
         query.FieldPut(StringTable.Get(-371564707), record.t171_16);
@@ -1242,6 +1243,8 @@ public sealed class InvoiceController
                     record.brush = new SolidColorBrush(errorColor);
                     errors += string.Format(localizer.dme(StringTable.Get(-371559975)), record.t171_17, record.t171_04Desc);
                 }
+                if (allValid)
+                    allValid = ok;
 
                 double debitTotal, creditTotal;
                 debitTotal = creditTotal = 0;
@@ -1338,7 +1341,7 @@ public sealed class InvoiceController
                     {
                         line.Error = true;
                         line.brush = new SolidColorBrush(errorColor);
-                        errors += string.Format(localizer.dme(StringTable.Get(-371558077)), line.t136_08, line.t136_08Desc);
+                        errors += string.Format(localizer.dme(StringTable.Get(-371558077)), company, line.t136_08);
                     }
 
                     if (allValid)
@@ -1486,6 +1489,22 @@ public sealed class InvoiceController
 
     public string CalculateAverageCost(Window owner, ListView listView, ObservableCollection<ResultItem> results, string company, string account, double openingQuantity, double openingPrice)
     {
+        string result = CalculateAverageCost(results, company, account, openingQuantity, openingPrice, (title, text, kind) => MessageDialog.apf(owner, title, text, kind));
+        if ((object)listView != null)
+        {
+            listView.ItemsSource = results;
+            CollectionViewSource.GetDefaultView(listView.ItemsSource).Refresh();
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Az átlagár-számítás ablak nélkül: a készletszámla tárgyévi tételein végigmenve a mozgásonkénti készletérték,
+    /// mennyiség és átlagár (results, ha nem null), az eredmény az átlagár szövegként (6 tizedes); az üzeneteket
+    /// (cím, szöveg, fajta) a report kapja.
+    /// </summary>
+    public string CalculateAverageCost(ObservableCollection<ResultItem> results, string company, string account, double openingQuantity, double openingPrice, Action<string, string, MessageKind> report)
+    {
         Shared.MyQuery query;
         double quantity;
         double value;
@@ -1541,7 +1560,7 @@ public sealed class InvoiceController
                     }
                     if (quantity < 0)
                     {
-                        MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371559717)), query.FieldGet(StringTable.Get(-371551166)), query.FieldGet(StringTable.Get(-371586877)), formatter.bll(query.FieldGetDate(StringTable.Get(-371586863))), formatter.blj(query.FieldGetDouble(StringTable.Get(-371586805)), 2)), MessageKind.Error);
+                        report(localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371559717)), query.FieldGet(StringTable.Get(-371551166)), query.FieldGet(StringTable.Get(-371586877)), formatter.bll(query.FieldGetDate(StringTable.Get(-371586863))), formatter.blj(query.FieldGetDouble(StringTable.Get(-371586805)), 2)), MessageKind.Error);
                         break;
                     }
                     if (quantity == 0)
@@ -1576,7 +1595,7 @@ public sealed class InvoiceController
             if (formatter.bli(quantity, 4).Trim() == StringTable.Get(-371547519))
             {
                 result = formatter.blj(previousPrice, 6);
-                MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371523883)), localizer.dme(StringTable.Get(-371559755)), MessageKind.Information);
+                report(localizer.dme(StringTable.Get(-371523883)), localizer.dme(StringTable.Get(-371559755)), MessageKind.Information);
             }
             else
             {
@@ -1593,11 +1612,6 @@ public sealed class InvoiceController
             result = formatter.blj(openingPrice, 6);
         }
         query.FreeQuery();
-        if ((object)listView != null)
-        {
-            listView.ItemsSource = results;
-            CollectionViewSource.GetDefaultView(listView.ItemsSource).Refresh();
-        }
         return result;
     }
 
@@ -1643,7 +1657,7 @@ public sealed class InvoiceController
             string baseCurrency = queries.ReadFieldByKey(firstCompany, null);
             index = 1;
             debitTotal = creditTotal = 0;
-            while (!failed && index < lines.Length && lines[index] != StringTable.Get(-371487343) && lines[index] != StringTable.Get(-371487373) && lines[index] != StringTable.Get(-371487383) && lines[index] != StringTable.Get(-371487423))
+            while (!failed && index < lines.Length && lines[index].Length > 0 && lines[index] != StringTable.Get(-371487343) && lines[index] != StringTable.Get(-371487373) && lines[index] != StringTable.Get(-371487383) && lines[index] != StringTable.Get(-371487423))
             {
                 ++lineCount;
                 line = lines[index];

@@ -417,7 +417,7 @@ namespace Reports
                         {
                             new QueryParameter{Name=StringTable.Get(-371524298),Value=text }
                             ,new QueryParameter{Name=StringTable.Get(-371546905),Value=text2 }
-                            ,new QueryParameter{Name=StringTable.Get(-371586877),Value=text3 }
+                            ,new QueryParameter{Name=StringTable.Get(-371546891),Value=text3 }
                         }, true);
                     this.LoadDocument(text, text2, q2.FieldGet(StringTable.Get(-371523756)));
                     this.connection.FreeQuery(q2);
@@ -1267,7 +1267,7 @@ namespace Reports
         {
             string tev = StringTable.Get(-371517742);
 
-            string tfilter = StringTable.Get(-371517883);
+            string tfilter = StringTable.Get(-371487534);
 
             string t166_01 = this.queryService.ReadFieldByKey(docNumber, null);
 
@@ -1295,7 +1295,7 @@ namespace Reports
             }
             MyQuery q = this.connection.AddQuery(string.Format(tev, t306_12), new List<QueryParameter>
             {
-                new QueryParameter{Name=StringTable.Get(-371546905),Value=docNumber },new QueryParameter{Name=StringTable.Get(-371546905),Value=docDate },new QueryParameter{Name=StringTable.Get(-371523756),Value=docRecord }
+                new QueryParameter{Name=StringTable.Get(-371524298),Value=docNumber },new QueryParameter{Name=StringTable.Get(-371546905),Value=docDate },new QueryParameter{Name=StringTable.Get(-371523756),Value=docRecord }
             }, true);
             if (this.controller.Mode == EditMode.Modify)
             {

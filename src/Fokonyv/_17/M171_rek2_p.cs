@@ -7,6 +7,7 @@ namespace Reports
     using System.Windows.Controls;
     using System.Windows.Data;
     using System.Windows.Input;
+    using KeyBinding = global::KeyBinding;
 
     public sealed partial class RecordEditWindow15 : BaseWindow
     {

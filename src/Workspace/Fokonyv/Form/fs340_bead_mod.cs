@@ -390,7 +390,7 @@ namespace Reports
             string filter = openOnly ? string.Format(yearFilter, StringTable.Get(-371486893), formatter.FormatSqlDate(yearStart), StringTable.Get(-371486885)) : string.Empty;
             List<QueryParameter> parameters = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.SetName(StringTable.Get(-371546905));
+            parameter.SetName(StringTable.Get(-371524298));
             parameter.SetValue(partner);
             parameters.Add(parameter);
             parameter = new QueryParameter();
@@ -2539,7 +2539,7 @@ namespace Reports
                         openItem.t016_10 = formatter.ToDouble(RateBox.Text);
                         openItem.t016_11 = amountValue > 0d & negate ? amountValue * -1d : amountValue;
                         openItem.t016_12 = ProductCodeBox.Text;
-                        openItem.t016_13 = formatter.FormatNumber(sequence, 6);
+                        openItem.t016_13 = formatter.PadNumber(sequence, 6);
                         openItem.t016_14 = documentType == StringTable.Get(-371540775) ? Formatter.PrimaryLedger : Formatter.SecondaryLedger;
                         record.t016_record.Add(openItem);
                     }
@@ -2553,7 +2553,7 @@ namespace Reports
                     invoice.t171_modify = true;
                     invoiceController.BuildFilterText(invoice);
                     invoiceController.MarkRecordState(invoice, StringTable.Get(-371550237), transaction);
-                    invoiceController.ClearRecordIcons(invoice.t136_records);
+                    invoiceController.ColorInvoiceLines(invoice.t136_records);
                     if (headerList != null && headerList.ItemsSource != null)
                     {
                         ((CollectionView)CollectionViewSource.GetDefaultView(headerList.ItemsSource)).Refresh();

@@ -1,0 +1,144 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Reports
+{
+    /// <summary>
+    /// Költséghely felvitele, módosítása, törlése (KOLTSEGHELYEK): a költséghelyek listájából (a lista sora és
+    /// üzemmódja szerint), vagy egy könyvelő ablak költséghely mezőjéről (F2: új költséghely, amely mentés után
+    /// a mezőbe és a név-dobozába kerül). A kód a számlaszámokhoz hasonlóan 8 jegyű, jobbról nullákkal kiegészítve.
+    /// </summary>
+    public sealed partial class GroupDetailDialog : BaseWindow
+    {
+        private FormController controller;
+        private readonly ReportRequest request;
+        private readonly TextBox targetCodeBox;
+        private readonly TextBox targetNameBox;
+        private readonly ConfigStore configStore = new ConfigStore();
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly QueryService queryService = new QueryService();
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+
+        /// <summary>A költséghelyek listájából (a lista jeleníti meg)</summary>
+        public GroupDetailDialog(ReportRequest p_Request)
+        {
+            request = p_Request;
+            if (request != null)
+                Owner = request.OwnerWindow;
+            InitializeComponent();
+            InitializeForm();
+        }
+
+        /// <summary>Új költséghely egy könyvelő ablak mezőjéről; mentés után a kód és a név a két dobozba kerül</summary>
+        public GroupDetailDialog(Window p_Owner, TextBox p_CodeBox, TextBox p_NameBox)
+        {
+            Owner = p_Owner;
+            targetCodeBox = p_CodeBox;
+            targetNameBox = p_NameBox;
+            InitializeComponent();
+            InitializeForm();
+            Show();
+        }
+
+        private void InitializeForm()
+        {
+            EditMode mode = request != null ? request.Mode : EditMode.Insert;
+            string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
+            Title = (request != null ? request.GetTitle() : localizer.Translate("Cim_Koltseghely")) + StringTable.Get(-371551719) + modeTitles[(int)mode];
+
+            controller = new FormController
+            {
+                ctx = StringTable.Get(-371541554),
+                cug = this,
+                cuk = new IsReadyCheck(PrepareFields),
+                cup = mode,
+                cuj = new IsEnabledCheck(SaveRecord),
+                cul = StatusBox,
+                cum = CloseButton
+            };
+            string code = StringTable.Get(-371540449);
+            string name = StringTable.Get(-371541579);
+            controller.cun.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 8, 0, string.Empty, new ActionHandler(ValidateCode), LabelCode, CodeBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(ShowCodeLookup), cmu = HelpButton } }));
+            controller.cun.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), LabelName, NameBox));
+            controller.cur();
+        }
+
+        /// <summary>F1 a kódon: a meglévő költséghelyek listája</summary>
+        private bool ShowCodeLookup()
+        {
+            LookupDialog dialog = new LookupDialog(StringTable.Get(-371540439), new List<TextInputHolder> { new TextInputHolder { Caption = StringTable.Get(-371540449), InputBox = CodeBox } }, DialogMode.Select);
+            dialog.Owner = this;
+            dialog.ShowDialog();
+            return true;
+        }
+
+        /// <summary>A kód kötelező, csupa számjegy, jobbról nullákkal 8 jegyre; felvitelkor még nem létezhet</summary>
+        private bool ValidateCode()
+        {
+            string code = StringTable.Get(-371540449);
+            return controller.cvb() && controller.cuv() && configStore.ccw(controller, code, controller.cus(code), 8, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+        }
+
+        /// <summary>Módosításnál a kód, törlésnél minden mező csak olvasható</summary>
+        private bool PrepareFields()
+        {
+            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            {
+                CodeBox.IsEnabled = HelpButton.IsEnabled = false;
+                if (controller.cup == EditMode.Delete)
+                    NameBox.IsEnabled = false;
+            }
+            return true;
+        }
+
+        /// <summary>Mentés a KOLTSEGHELYEK táblába; törölni csak a könyvelési tételekben (T136_23) nem használt kódot lehet</summary>
+        private bool SaveRecord()
+        {
+            string code = StringTable.Get(-371540449);
+            string keyFilter = code + " = @" + code;
+            List<QueryParameter> keys = new List<QueryParameter> { new QueryParameter { Name = code, Value = CodeBox.Text } };
+            Shared.MyQuery query = queryService.OpenByGroupKey(CodeBox.Text);
+            QueryOptions transaction = connection.BeginTransaction();
+            int result;
+            if (controller.cup == EditMode.Delete)
+                result = queryService.VerifyFieldUniqueByValue(transaction, StringTable.Get(-371540201), CodeBox.Text) ? query.Delete(controller.ctx, keyFilter, keys, transaction) : -1;
+            else
+            {
+                query.FieldPut(StringTable.Get(-371541579), NameBox.Text);
+                if (controller.cup == EditMode.Insert)
+                {
+                    query.FieldPut(code, CodeBox.Text);
+                    query.FieldPut(StringTable.Get(-371541592), StringTable.Get(-371548964));
+                    result = query.Insert(controller.ctx, transaction);
+                }
+                else
+                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
+            }
+            query.FreeQuery();
+
+            if (result < 0)
+            {
+                connection.Rollback(transaction);
+                return false;
+            }
+            if (request != null)
+            {
+                request.Saved = connection.Commit(transaction);
+                if (request.Saved)
+                    request.Refresh();
+                return request.Saved;
+            }
+            bool saved = connection.Commit(transaction);
+            if (saved)
+            {
+                if (targetCodeBox != null)
+                    targetCodeBox.Text = CodeBox.Text;
+                if (targetNameBox != null)
+                    targetNameBox.Text = NameBox.Text;
+            }
+            return saved;
+        }
+    }
+}

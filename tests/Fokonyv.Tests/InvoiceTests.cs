@@ -1,0 +1,552 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Threading.Tasks;
+using Reports;
+using RateService;
+using Shared;
+using Xunit;
+
+namespace Fokonyv.Tests
+{
+    /// <summary>
+    /// A számlák könyvelése az InvoiceController-rel, ahogy az ablakok hívják: a számla feje (T171) és tételei (T136)
+    /// egy tranzakcióban, áfakódonként egy tétellel; a vegyes könyvelés (T001); a devizás számla árfolyama a
+    /// helyettesítő árfolyam-szolgáltatástól (stubs/RateService); az átlagár; és a félúton elakadt könyvelés.
+    /// </summary>
+    public class InvoiceTests : IDisposable
+    {
+        const string Supplier = "45400000", Cost = "52100000", Vat = "46600000", Stock = "26100000";
+
+        readonly List<Action> restore = new List<Action>();
+
+        /// <summary>
+        /// Az adatbázis, a szállítói számlák (S) számlálójának visszaállításával a teszt végén: a számlák számai a tesztek
+        /// cégeinél maradnak, a közös számláló pedig ott áll, ahol a többi teszt várja
+        /// </summary>
+        MyConnect Open(string engine)
+        {
+            MyConnect connection = TestDatabase.Open(engine);
+            string counter = Counter(connection, "S").ToString(System.Globalization.CultureInfo.InvariantCulture);
+            restore.Add(() => connection.Execute("UPDATE BIZONYLATTIPUSOK SET BIZONYLATTIPUSOK_02 = @BIZONYLATTIPUSOK_02 WHERE BIZONYLATTIPUSOK_01 = @BIZONYLATTIPUSOK_01",
+                Parameters("BIZONYLATTIPUSOK_02", counter, "BIZONYLATTIPUSOK_01", "S"), null));
+            return connection;
+        }
+
+        public void Dispose()
+        {
+            foreach (Action action in restore)
+                action();
+        }
+
+        static List<QueryParameter> Parameters(params string[] namesAndValues)
+        {
+            var parameters = new List<QueryParameter>();
+            for (int i = 0; i < namesAndValues.Length; i += 2)
+                parameters.Add(new QueryParameter { Name = namesAndValues[i], Value = namesAndValues[i + 1] });
+            return parameters;
+        }
+
+        /// <summary>Az első sor egy mezője számként</summary>
+        static double Number(MyConnect connection, string sql, params string[] namesAndValues)
+        {
+            MyQuery query = connection.AddQuery(sql, Parameters(namesAndValues), true);
+            Assert.True(query.Status, connection.LastError + "\n" + sql);
+            double value = query.FieldGetDouble(query.FieldName(0));
+            query.FreeQuery();
+            return value;
+        }
+
+        static double Counter(MyConnect connection, string key)
+        {
+            return Number(connection, "SELECT BIZONYLATTIPUSOK_02 FROM BIZONYLATTIPUSOK WHERE BIZONYLATTIPUSOK_01 = @BIZONYLATTIPUSOK_01", "BIZONYLATTIPUSOK_01", key);
+        }
+
+        static string Setting(MyConnect connection, string key, string value)
+        {
+            MyQuery query = connection.AddQuery("SELECT PARAMETEREK_03 FROM PARAMETEREK WHERE PARAMETEREK_01 = @PARAMETEREK_01", Parameters("PARAMETEREK_01", key), true);
+            string old = query.FieldGet("PARAMETEREK_03");
+            query.FreeQuery();
+            Assert.True(connection.Execute("UPDATE PARAMETEREK SET PARAMETEREK_03 = @PARAMETEREK_03 WHERE PARAMETEREK_01 = @PARAMETEREK_01",
+                Parameters("PARAMETEREK_03", value, "PARAMETEREK_01", key), null) == 1, connection.LastError);
+            return old;
+        }
+
+        static void Company(MyConnect connection, string company)
+        {
+            connection.Execute("DELETE FROM T103 WHERE T103_01 = @T103_01", Parameters("T103_01", company), null);
+            TestDatabase.Insert(connection, "T103", "T103_01", company, "T103_02", "Számla Teszt Kft.", "T103_03", "HUF");
+        }
+
+        /// <summary>Egy szállítói számla feje, ahogy a számlaablak kitölti</summary>
+        static t171_rec Invoice(string company, string currency, double rate)
+        {
+            return new t171_rec
+            {
+                t171_01 = "S", t171_03 = "SZ-" + company, t171_04 = "P0001", t171_05 = "2026-03-02", t171_06 = "2026-03-01", t171_07 = "2026-03-16",
+                t171_08 = currency, t171_10 = rate, t171_15 = string.Empty, t171_16 = string.Empty, t171_17 = company, t171_18 = "SZ-" + company,
+                t171_21 = string.Empty, t171_22 = "N", t171_29 = string.Empty, t171_30 = string.Empty,
+                t136_04 = new DateTime(2026, 3, 2), t136_06 = string.Empty, t136_13 = "SZN"
+            };
+        }
+
+        /// <summary>Egy áfakód nettó, áfa és bruttó összege forintban és devizában (2 tizedesre)</summary>
+        static double[] Amounts(double netForeign, double rate, double vatRate)
+        {
+            double netHuf = Math.Round(netForeign * rate, 2, MidpointRounding.AwayFromZero);
+            double vatHuf = Math.Round(netHuf * vatRate / 100d, 2, MidpointRounding.AwayFromZero);
+            double vatForeign = Math.Round(netForeign * vatRate / 100d, 2, MidpointRounding.AwayFromZero);
+            return new[] { netHuf, vatHuf, netHuf + vatHuf, netForeign, vatForeign, netForeign + vatForeign };
+        }
+
+        /// <summary>
+        /// Egy áfakód tétele a szállítói számlán, ahogy a számlatétel ablak (EntryWindow) könyveli: ráfordítás (nettó, az
+        /// áfakóddal és kulcsával), levonható áfa (az áfakód és az áfa alapja a 41-es, 42-es mezőben), szállító (bruttó)
+        /// </summary>
+        static bool PostEntry(InvoiceController controller, QueryService queries, t171_rec record, string vatCode, double netForeign, QueryOptions transaction)
+        {
+            double vatRate = queries.GetAmountTotal(vatCode, transaction);
+            double[] a = Amounts(netForeign, record.t171_10, vatRate);
+            int entry = controller.NextSequenceNumber(record.t171_17, record.t171_01, record.t171_02, transaction);
+            record.t136_records.Clear();
+            controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.CreditInvoice, 1, "T", Cost, Supplier, a[0], 0d, a[3], 0d, record.t171_08, record.t171_10, record.t171_10, vatCode, vatRate, string.Empty, 0d, "N", entry, string.Empty, string.Empty, string.Empty, "db", record.t171_03, string.Empty, false, transaction, false);
+            controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.CreditInvoice, 2, "T", Vat, Supplier, a[1], 0d, a[4], 0d, record.t171_08, record.t171_10, record.t171_10, string.Empty.PadLeft(5, ' '), 0d, vatCode, a[0], "N", entry, string.Empty, string.Empty, string.Empty, "db", record.t171_03, string.Empty, false, transaction, false);
+            controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.CreditInvoice, 3, "K", Supplier, Cost + "," + Vat, 0d, a[2], 0d, a[5], record.t171_08, record.t171_10, record.t171_10, string.Empty, 0d, string.Empty, 0d, "N", entry, string.Empty, string.Empty, string.Empty, "db", record.t171_03, string.Empty, false, transaction, false);
+            return controller.SaveInvoiceRecord(record, EditMode.New, false, false, transaction);
+        }
+
+        /// <summary>A számla feje és áfakódonként egy tétele egy tranzakcióban; hibánál visszagörgetve</summary>
+        static bool PostInvoice(MyConnect connection, t171_rec record, Dictionary<string, double> netByVatCode)
+        {
+            var controller = new InvoiceController();
+            var queries = new QueryService();
+            QueryOptions transaction = connection.BeginTransaction();
+            foreach (KeyValuePair<string, double> net in netByVatCode)
+            {
+                double[] a = Amounts(net.Value, record.t171_10, queries.GetAmountTotal(net.Key, transaction));
+                record.t171_12_huf_netto += a[0];
+                record.t171_12_huf_afa += a[1];
+                record.t171_12_dev_netto += a[3];
+                record.t171_12_dev_afa += a[4];
+            }
+            bool ok = controller.InsertInvoiceHeader(record, connection.AddQuery("SELECT * FROM T171 WHERE 1 = 0", new List<QueryParameter>(), true, transaction), transaction);
+            foreach (KeyValuePair<string, double> net in netByVatCode)
+                ok = ok && PostEntry(controller, queries, record, net.Key, net.Value, transaction);
+            if (ok)
+                Assert.True(connection.Commit(transaction), connection.LastError);
+            else
+                connection.Rollback(transaction);
+            return ok;
+        }
+
+        static MyQuery Lines(MyConnect connection, t171_rec record, string condition, params string[] namesAndValues)
+        {
+            var parameters = Parameters("T136_22", record.t171_17, "T136_01", record.t171_01, "T136_02", record.t171_02);
+            parameters.AddRange(Parameters(namesAndValues));
+            MyQuery query = connection.AddQuery("SELECT * FROM T136 WHERE T136_22 = @T136_22 AND T136_01 = @T136_01 AND T136_02 = @T136_02" + condition + " ORDER BY T136_03, T136_21", parameters, true);
+            Assert.True(query.Status, connection.LastError);
+            return query;
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void InvoiceWithSeveralVatCodesPostsBalancedLinesWithTheirVat(string engine)
+        {
+            MyConnect connection = Open(engine);
+            Company(connection, "361");
+            var nets = new Dictionary<string, double> { { "27", 10000d }, { "18", 4999.99d }, { "5", 1234.56d }, { "AAM", 800d } };
+            t171_rec record = Invoice("361", "HUF", 1d);
+
+            Assert.True(PostInvoice(connection, record, nets), connection.LastError);
+
+            // Minden tétel (T136_03) és az egész számla: tartozik = követel, forintban és devizában
+            MyQuery totals = connection.AddQuery("SELECT T136_03, SUM(T136_10) AS T, SUM(T136_26) AS K, SUM(T136_28) AS TD, SUM(T136_29) AS KD, COUNT(*) AS N FROM T136 WHERE T136_22 = @T136_22 AND T136_01 = @T136_01 AND T136_02 = @T136_02 GROUP BY T136_03 ORDER BY T136_03",
+                Parameters("T136_22", "361", "T136_01", "S", "T136_02", record.t171_02), true);
+            int entries = 0;
+            for (; totals.Status; totals.Skip(), entries++)
+            {
+                Assert.Equal(3, (int)totals.FieldGetDouble("N"));
+                Assert.Equal(totals.FieldGetDouble("T"), totals.FieldGetDouble("K"), 2);
+                Assert.Equal(totals.FieldGetDouble("TD"), totals.FieldGetDouble("KD"), 2);
+            }
+            Assert.Equal(nets.Count, entries);
+
+            // Áfakódonként: a ráfordítás sora a kódot és a kulcsot, az áfa sora a kódot és az alapot viszi, az áfa a kulcs szerinti
+            double gross = 0;
+            foreach (KeyValuePair<string, double> net in nets)
+            {
+                double rate = TestDatabase.Service(engine).GetAmountTotal(net.Key, null);
+                double[] a = Amounts(net.Value, 1d, rate);
+                gross += a[2];
+                MyQuery costLine = Lines(connection, record, " AND T136_08 = @T136_08 AND T136_11 = @T136_11", "T136_08", Cost, "T136_11", net.Key);
+                Assert.Equal(net.Value, costLine.FieldGetDouble("T136_10"), 2);
+                Assert.Equal(rate, costLine.FieldGetDouble("T136_12"), 2);
+                Assert.Equal("T", costLine.FieldGet("T136_07"));
+                MyQuery vatLine = Lines(connection, record, " AND T136_08 = @T136_08 AND T136_41 = @T136_41", "T136_08", Vat, "T136_41", net.Key);
+                Assert.Equal(a[1], vatLine.FieldGetDouble("T136_10"), 2);
+                Assert.Equal(net.Value, vatLine.FieldGetDouble("T136_42"), 2);
+                Assert.Equal(costLine.FieldGet("T136_03"), vatLine.FieldGet("T136_03"));
+                MyQuery supplierLine = Lines(connection, record, " AND T136_08 = @T136_08 AND T136_03 = @T136_03", "T136_08", Supplier, "T136_03", costLine.FieldGet("T136_03"));
+                Assert.Equal(a[2], supplierLine.FieldGetDouble("T136_26"), 2);
+                Assert.Equal("K", supplierLine.FieldGet("T136_07"));
+            }
+
+            // A fej: bruttó forintban és devizában, nincs kiegyenlítve (nyitott számla)
+            Assert.Equal(gross, Number(connection, "SELECT T171_11 FROM T171 WHERE T171_17 = @T171_17 AND T171_01 = @T171_01 AND T171_02 = @T171_02", "T171_17", "361", "T171_01", "S", "T171_02", record.t171_02), 2);
+            Assert.Equal(gross, Number(connection, "SELECT T171_12 FROM T171 WHERE T171_17 = @T171_17 AND T171_01 = @T171_01 AND T171_02 = @T171_02", "T171_17", "361", "T171_01", "S", "T171_02", record.t171_02), 2);
+            Assert.Equal(gross, Number(connection, "SELECT SUM(T136_26) FROM T136 WHERE T136_22 = @T136_22 AND T136_01 = @T136_01 AND T136_02 = @T136_02", "T136_22", "361", "T136_01", "S", "T136_02", record.t171_02), 2);
+            Assert.Equal(0d, Number(connection, "SELECT T171_13 FROM T171 WHERE T171_17 = @T171_17 AND T171_01 = @T171_01 AND T171_02 = @T171_02", "T171_17", "361", "T171_01", "S", "T171_02", record.t171_02));
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void WholeForintRoundingRoundsTheGrossAndThePaidAmountAlike(string engine)
+        {
+            MyConnect connection = Open(engine);
+            Company(connection, "362");
+            string saved = Setting(connection, "FORINT_EGESZRE", "1");
+            try
+            {
+                // 1000,40 + 27 % = 1270,51 Ft: egész forintra 1271; a rögzítéskor kiegyenlített (S) számla kifizetett összege ugyanannyi
+                t171_rec record = Invoice("362", "HUF", 1d);
+                record.t171_16 = "S";
+                record.t171_07 = null; // nincs fizetési határidő: a fejbe NULL kerül
+                Assert.True(PostInvoice(connection, record, new Dictionary<string, double> { { "27", 1000.40d } }), connection.LastError);
+                string header = "SELECT * FROM T171 WHERE T171_17 = @T171_17 AND T171_01 = @T171_01 AND T171_02 = @T171_02";
+                MyQuery query = connection.AddQuery(header, Parameters("T171_17", "362", "T171_01", "S", "T171_02", record.t171_02), true);
+                Assert.True(query.Status, connection.LastError);
+                Assert.Equal(1271d, query.FieldGetDouble("T171_11"));
+                Assert.Equal(1271d, query.FieldGetDouble("T171_13"));
+                Assert.Equal(1270.51d, query.FieldGetDouble("T171_12"), 2);
+                Assert.Equal(1270.51d, query.FieldGetDouble("T171_14"), 2);
+                Assert.Equal(string.Empty, query.FieldGet("T171_07"));
+                query.FreeQuery();
+                // A nyitott számlák feltétele (ShowInfoDialog) nem találja
+                Assert.Equal(0d, Number(connection, "SELECT COUNT(*) FROM T171 WHERE T171_17 = @T171_17 AND T171_08 = 'HUF' AND COALESCE(T171_11, 0) <> COALESCE(T171_13, 0)", "T171_17", "362"));
+            }
+            finally
+            {
+                Setting(connection, "FORINT_EGESZRE", saved);
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public async Task ForeignCurrencyInvoiceUsesTheRateOfTheRateService(string engine)
+        {
+            MyConnect connection = Open(engine);
+            Company(connection, "363");
+            string rates = Path.Combine(Path.GetTempPath(), "fokonyv_rates_" + Environment.ProcessId + ".csv");
+            File.WriteAllText(rates, "# devizanem;dátum;árfolyam\nEUR;2026-02-27;394,50\nEUR;2026-03-02;395.12\nUSD;2026-03-02;365,00\n");
+            using (RateServer server = new RateServer(rates, RateServer.FreePort()).Start())
+            {
+                string saved = Setting(connection, "ARFOLYAM_SZOLGALTATAS", server.Address);
+                try
+                {
+                    var controller = new InvoiceController();
+                    string rateText = await controller.GetExchangeRateAsync("EUR", new DateTime(2026, 3, 2));
+                    Assert.Equal("395.12", rateText);
+                    // Hétvégén az előtte utolsó jegyzett nap árfolyama; ismeretlen devizára és érvénytelen dátumra nincs
+                    Assert.Equal("394.50", await controller.GetExchangeRateAsync("EUR", new DateTime(2026, 3, 1)));
+                    Assert.Equal(string.Empty, await controller.GetExchangeRateAsync("JPY", new DateTime(2026, 3, 2)));
+                    Assert.Equal(string.Empty, await controller.GetExchangeRateAsync("EUR", DateTime.MinValue));
+
+                    // A számla a kapott árfolyammal (ahogy az ablak a szövegdobozból számmá alakítja)
+                    double rate = new Formatter().ToDouble(rateText);
+                    t171_rec record = Invoice("363", "EUR", rate);
+                    Assert.True(PostInvoice(connection, record, new Dictionary<string, double> { { "27", 100d }, { "5", 40d } }), connection.LastError);
+
+                    Assert.Equal(395.12d, Number(connection, "SELECT T171_10 FROM T171 WHERE T171_17 = @T171_17 AND T171_01 = @T171_01 AND T171_02 = @T171_02", "T171_17", "363", "T171_01", "S", "T171_02", record.t171_02), 6);
+                    Assert.Equal(169d, Number(connection, "SELECT T171_12 FROM T171 WHERE T171_17 = @T171_17 AND T171_01 = @T171_01 AND T171_02 = @T171_02", "T171_17", "363", "T171_01", "S", "T171_02", record.t171_02), 2);
+                    MyQuery lines = Lines(connection, record, string.Empty);
+                    int count = 0;
+                    double debit = 0, credit = 0;
+                    for (; lines.Status; lines.Skip(), count++)
+                    {
+                        Assert.Equal("EUR", lines.FieldGet("T136_27"));
+                        Assert.Equal(395.12d, lines.FieldGetDouble("T136_30"), 6);
+                        debit += lines.FieldGetDouble("T136_10");
+                        credit += lines.FieldGetDouble("T136_26");
+                    }
+                    Assert.Equal(6, count);
+                    Assert.Equal(debit, credit, 2);
+                    // 100 EUR nettó = 39 512 Ft, áfája 10 668,24 Ft; 40 EUR = 15 804,80 Ft, áfája 790,24 Ft
+                    Assert.Equal(39512d + 10668.24d + 15804.80d + 790.24d, credit, 2);
+                    MyQuery costLine = Lines(connection, record, " AND T136_08 = @T136_08 AND T136_11 = @T136_11", "T136_08", Cost, "T136_11", "27");
+                    Assert.Equal(39512d, costLine.FieldGetDouble("T136_10"), 2);
+                    Assert.Equal(100d, costLine.FieldGetDouble("T136_28"), 2);
+                }
+                finally
+                {
+                    Setting(connection, "ARFOLYAM_SZOLGALTATAS", saved);
+                    File.Delete(rates);
+                }
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void SettlementRowsSetThePaidAmountOfTheInvoice(string engine)
+        {
+            MyConnect connection = Open(engine);
+            Company(connection, "367");
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            // A program magyar környezetben fut (tizedesvessző): a kiegyenlített összeg ettől függetlenül számként kerül a fejbe
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("hu-HU");
+            try
+            {
+                // A számlatétel ablak a rögzítéskor kiegyenlített számlához egy kiegyenlítési sort (T016) is ad a tétellel
+                t171_rec record = Invoice("367", "HUF", 1d);
+                record.t171_16 = "S";
+                record.t016_record = new List<t016_rec>
+                {
+                    new t016_rec
+                    {
+                        t016_01 = "S", t016_02 = string.Empty, t016_03 = string.Empty, t016_04 = "SZ-367", t016_05 = "S", t016_06 = new DateTime(2026, 3, 2),
+                        t016_07 = 1270.51d, t016_08 = 0d, t016_09 = "HUF", t016_10 = 1d, t016_11 = 1270.51d, t016_12 = "367", t016_13 = "000001", t016_14 = Formatter.PrimarySide
+                    }
+                };
+                Assert.True(PostInvoice(connection, record, new Dictionary<string, double> { { "27", 1000.40d } }), connection.LastError);
+                Assert.Equal(record.t171_02, new QueryService().BuildSelectedFieldValue("T016", "T016_12", "367", "T016_02", null));
+                string header = "SELECT * FROM T171 WHERE T171_17 = @T171_17 AND T171_01 = @T171_01 AND T171_02 = @T171_02";
+                MyQuery query = connection.AddQuery(header, Parameters("T171_17", "367", "T171_01", "S", "T171_02", record.t171_02), true);
+                Assert.True(query.Status, connection.LastError);
+                Assert.Equal(1270.51d, query.FieldGetDouble("T171_11"), 2);
+                Assert.Equal(1270.51d, query.FieldGetDouble("T171_13"), 2);
+                Assert.Equal(1270.51d, query.FieldGetDouble("T171_14"), 2);
+                query.FreeQuery();
+                Assert.Equal(0d, Number(connection, "SELECT COUNT(*) FROM T171 WHERE T171_17 = @T171_17 AND COALESCE(T171_11, 0) <> COALESCE(T171_13, 0)", "T171_17", "367"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>Egy készletmozgás (a készletszámla és az ellenszámla tétele), ahogy a készletmozgás ablak könyveli</summary>
+        static void Movement(InvoiceController controller, t171_rec record, string account, string product, int day, int entry, bool receipt, double quantity, double price, QueryOptions transaction)
+        {
+            record.t136_04 = new DateTime(2026, 4, day);
+            double amount = Math.Round(quantity * price, 2);
+            if (receipt)
+            {
+                controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.bkr, 1, "T", account, Supplier, amount, 0d, quantity, 0d, product, 1d, price, string.Empty, 0d, string.Empty, 0d, "N", entry, string.Empty, string.Empty, string.Empty, "db", "BEV-" + entry, string.Empty, false, transaction, false);
+                controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.bkq, 3, "K", Supplier, account, 0d, amount, 0d, amount, "HUF", 1d, 1d, string.Empty, 0d, string.Empty, 0d, "N", entry, string.Empty, string.Empty, string.Empty, "db", "BEV-" + entry, string.Empty, false, transaction, false);
+            }
+            else
+            {
+                controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.bkq, 1, "T", "81400000", account, amount, 0d, amount, 0d, "HUF", 1d, 1d, string.Empty, 0d, string.Empty, 0d, "N", entry, string.Empty, string.Empty, string.Empty, "db", "KIA-" + entry, string.Empty, false, transaction, false);
+                controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.bks, 3, "K", account, "81400000", 0d, amount, 0d, quantity, product, 1d, price, string.Empty, 0d, string.Empty, 0d, "N", entry, string.Empty, string.Empty, string.Empty, "db", "KIA-" + entry, string.Empty, false, transaction, false);
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void AverageCostFollowsReceiptsAndIssues(string engine)
+        {
+            MyConnect connection = Open(engine);
+            Company(connection, "364");
+            var controller = new InvoiceController();
+            t171_rec record = Invoice("364", "HUF", 1d);
+            record.t171_01 = "L";
+            record.t171_02 = new QueryService().NextNumberCode("L", null);
+            QueryOptions transaction = connection.BeginTransaction();
+            // 10 db 100-ért, 10 db 130-ért (átlag 115), 5 db ki, 5 db 155-ért (átlag 125), 8 db ki: marad 12 db 125-ön
+            Movement(controller, record, Stock, "A01", 1, 1, true, 10, 100, transaction);
+            Movement(controller, record, Stock, "A01", 2, 2, true, 10, 130, transaction);
+            Movement(controller, record, Stock, "A01", 3, 3, false, 5, 115, transaction);
+            Movement(controller, record, Stock, "A01", 4, 4, true, 5, 155, transaction);
+            Movement(controller, record, Stock, "A01", 5, 5, false, 8, 125, transaction);
+            // Másik számla: 2 db 50-ért, 3 db ki (a készlet negatívba fordulna); harmadik: 4 db 80-ért, 4 db ki (elfogy)
+            Movement(controller, record, "26200000", "B01", 1, 6, true, 2, 50, transaction);
+            Movement(controller, record, "26200000", "B01", 2, 7, false, 3, 50, transaction);
+            Movement(controller, record, "26300000", "C01", 1, 8, true, 4, 80, transaction);
+            Movement(controller, record, "26300000", "C01", 2, 9, false, 4, 80, transaction);
+            Assert.True(controller.SaveInvoiceRecord(record, EditMode.New, false, true, transaction), connection.LastError);
+            Assert.True(connection.Commit(transaction), connection.LastError);
+
+            var messages = new List<MessageKind>();
+            var rows = new ObservableCollection<ResultItem>();
+            Assert.Equal("125.000000", controller.CalculateAverageCost(rows, "364", Stock, 0d, 0d, (title, text, kind) => messages.Add(kind)));
+            Assert.Empty(messages);
+            Assert.Equal(5, rows.Count);
+            double[][] expected = { new[] { 1000d, 10d, 100d }, new[] { 2300d, 20d, 115d }, new[] { 1725d, 15d, 115d }, new[] { 2500d, 20d, 125d }, new[] { 1500d, 12d, 125d } };
+            for (int i = 0; i < expected.Length; i++)
+            {
+                Assert.Equal(expected[i][0], rows[i].l1lilliIililI, 6);
+                Assert.Equal(expected[i][1], rows[i].ii1i1i1IIlll, 6);
+                Assert.Equal(expected[i][2], rows[i].I1iIil1Il1II, 6);
+            }
+            Assert.Equal(expected.Length, rows.Count);
+
+            // Nyitó készlettel (10 db 90-en): 3200 Ft / 30 db a két beszerzés után, 5 db ki, 5 db 155-ért be; az utolsó kiadás
+            // nem változtat az átlagon
+            Assert.Equal(Math.Round((3200d - 5 * 3200d / 30 + 775d) / 30, 6).ToString("F6", System.Globalization.CultureInfo.InvariantCulture),
+                controller.CalculateAverageCost(null, "364", Stock, 10d, 90d, (title, text, kind) => messages.Add(kind)));
+            Assert.Empty(messages);
+
+            // Negatívba forduló készlet: hibaüzenet; elfogyó készlet: tájékoztatás, az utolsó átlagár marad
+            controller.CalculateAverageCost(null, "364", "26200000", 0d, 0d, (title, text, kind) => messages.Add(kind));
+            Assert.Equal(new[] { MessageKind.Error }, messages);
+            messages.Clear();
+            Assert.Equal("80.000000", controller.CalculateAverageCost(null, "364", "26300000", 0d, 0d, (title, text, kind) => messages.Add(kind)));
+            Assert.Equal(new[] { MessageKind.Information }, messages);
+            // Mozgás nélküli számla: a nyitó ár
+            Assert.Equal("90.000000", controller.CalculateAverageCost(null, "364", "26900000", 5d, 90d, (title, text, kind) => messages.Add(kind)));
+        }
+
+        /// <summary>Egy vegyes könyvelési tétel sor (T001), ahogy a vegyes könyvelés ablaka felveszi</summary>
+        static ItemRow Item(string side, string account, double amount, string sequence)
+        {
+            var item = new ItemRow
+            {
+                T001_02 = account, ii1i1i1IIlll = amount, I1iIil1Il1II = side == "T" ? Supplier : Cost, l11iIIlIi1iI1 = "VK-1", l1IllliilI1li = string.Empty,
+                iilIIiiiliIl = "Vegyes tétel", IiIIIiIi11lI = string.Empty, l11ii11Il1iI1 = string.Empty, li1lll1i1IIl = string.Empty,
+                Illi1lIi11i1 = string.Empty, lIi1iIlIIIII = string.Empty, l1li1iill1Il = string.Empty, IlIiI1IlI1lI = "HUF", l1lIiIillIii1 = amount,
+                ii1Ilillli1l = 1d, lIiIlili1l1i = "VK", ill1lIlIIlI1 = "000000", il1IIi11ll1l = Formatter.bku, II11IliI1lI1 = "2026-03-02", l1I1il1I1lI1i = sequence
+            };
+            item.cwv(side);
+            item.cwk(0);
+            return item;
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void PostingThatFailsHalfWayLeavesNothingBehind(string engine)
+        {
+            MyConnect connection = Open(engine);
+            Company(connection, "365");
+            var controller = new InvoiceController();
+            double invoices = Counter(connection, "S"), items = Counter(connection, "KT"), documents = Counter(connection, "VK");
+
+            // Számla: a fej és az első tétel sorai már bent vannak, amikor a tétel egy sora a kulcsa miatt nem írható
+            t171_rec record = Invoice("365", "HUF", 1d);
+            record.t171_12_huf_netto = 1000d;
+            record.t171_12_huf_afa = 270d;
+            QueryOptions transaction = connection.BeginTransaction();
+            Assert.True(controller.InsertInvoiceHeader(record, connection.AddQuery("SELECT * FROM T171 WHERE 1 = 0", new List<QueryParameter>(), true, transaction), transaction), connection.LastError);
+            controller.BuildInvoiceLine(record, "S", record.t171_02, record.t136_04, Formatter.CreditInvoice, 1, "T", Cost, Supplier, 1000d, 0d, 1000d, 0d, "HUF", 1d, 1d, "27", 27d, string.Empty, 0d, "N", 1, string.Empty, string.Empty, string.Empty, "db", "SZ-365", string.Empty, false, transaction, false);
+            controller.BuildInvoiceLine(record, "S", record.t171_02, record.t136_04, Formatter.CreditInvoice, 2, "T", Vat, Supplier, 270d, 0d, 270d, 0d, "HUF", 1d, 1d, "     ", 0d, "27", 1000d, "N", 1, string.Empty, string.Empty, string.Empty, "db", "SZ-365", string.Empty, false, transaction, false);
+            controller.BuildInvoiceLine(record, "S", record.t171_02, record.t136_04, Formatter.CreditInvoice, 2, "K", Supplier, Cost, 0d, 1270d, 0d, 1270d, "HUF", 1d, 1d, string.Empty, 0d, string.Empty, 0d, "N", 1, string.Empty, string.Empty, string.Empty, "db", "SZ-365", string.Empty, false, transaction, false);
+            Assert.False(controller.SaveInvoiceRecord(record, EditMode.New, false, false, transaction));
+            Assert.True(connection.Rollback(transaction), connection.LastError);
+            Assert.Equal(0d, Number(connection, "SELECT COUNT(*) FROM T171 WHERE T171_17 = @T171_17", "T171_17", "365"));
+            Assert.Equal(0d, Number(connection, "SELECT COUNT(*) FROM T136 WHERE T136_22 = @T136_22", "T136_22", "365"));
+            Assert.Equal(invoices, Counter(connection, "S"));
+            Assert.Equal(items, Counter(connection, "KT"));
+
+            // Vegyes könyvelés: a tartozik oldal sorai már bent vannak, amikor a követel oldal egy sora ütközik; a
+            // vezérlő a saját tranzakcióját görgeti vissza
+            var debit = new ObservableCollection<ItemRow> { Item("T", Cost, 600d, "0000001"), Item("T", Vat, 400d, "0000002") };
+            var credit = new ObservableCollection<ItemRow> { Item("K", Supplier, 1000d, "0000002") };
+            Assert.False(controller.PersistItems("365", "VKN", new DateTime(2026, 3, 2), string.Empty, debit, credit, EditMode.New, "VK"));
+            Assert.Equal(0d, Number(connection, "SELECT COUNT(*) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "365"));
+            Assert.Equal(documents, Counter(connection, "VK"));
+
+            // Ugyanez ütközés nélkül: a bizonylat tartozik és követel oldala egyezik
+            credit[0].l1I1il1I1lI1i = "0000003";
+            Assert.True(controller.PersistItems("365", "VKN", new DateTime(2026, 3, 2), string.Empty, debit, credit, EditMode.New, "VK"), connection.LastError);
+            Assert.Equal(3d, Number(connection, "SELECT COUNT(*) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "365"));
+            Assert.Equal(1000d, Number(connection, "SELECT SUM(T001_06) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "365"), 2);
+            Assert.Equal(1000d, Number(connection, "SELECT SUM(T001_07) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "365"), 2);
+            Assert.Equal(documents + 1, Counter(connection, "VK"));
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void MixedPostingSettlesTheLinkedInvoiceAndDeletesMarkedRows(string engine)
+        {
+            MyConnect connection = Open(engine);
+            Company(connection, "368");
+            connection.Execute("DELETE FROM PARTNEREK WHERE PARTNEREK_01 = '368'", new List<QueryParameter>(), null);
+            TestDatabase.Insert(connection, "PARTNEREK", "PARTNEREK_01", "368", "PARTNEREK_02", "P0001", "PARTNEREK_03", "Szállító Kft.", "PARTNEREK_06", Supplier);
+            var controller = new InvoiceController();
+            t171_rec record = Invoice("368", "HUF", 1d);
+            record.t171_12_huf_netto = record.t171_12_dev_netto = 1000d;
+            record.t171_12_huf_afa = record.t171_12_dev_afa = 270d;
+            QueryOptions transaction = connection.BeginTransaction();
+            Assert.True(controller.InsertInvoiceHeader(record, connection.AddQuery("SELECT * FROM T171 WHERE 1 = 0", new List<QueryParameter>(), true, transaction), transaction), connection.LastError);
+            Assert.True(connection.Commit(transaction), connection.LastError);
+            Assert.True(controller.HasMatchingEntry(record, "0", null), connection.LastError);
+            string paid = "SELECT COALESCE(T171_13, 0) FROM T171 WHERE T171_17 = @T171_17", rows = "SELECT COUNT(*) FROM T001 WHERE T001_01 = @T001_01";
+
+            // A szállító kifizetése: a kapcsolt (a számla számával csoportosított) sor kiegyenlíti a számlát
+            var debit = new ObservableCollection<ItemRow> { Item("T", Supplier, 1270d, "0000001") };
+            debit[0].il1IIi11ll1l = Formatter.bkx;
+            debit[0].l1IllliilI1li = record.t171_03;
+            var credit = new ObservableCollection<ItemRow> { Item("K", "38400000", 1270d, "0000002") };
+            Assert.True(controller.PersistItems("368", "BAN", new DateTime(2026, 3, 5), string.Empty, debit, credit, EditMode.New, "VK"), connection.LastError);
+            Assert.Equal(1270d, Number(connection, paid, "T171_17", "368"), 2);
+            Assert.Equal(1d, Number(connection, "SELECT COUNT(*) FROM T016 WHERE T016_12 = @T016_12", "T016_12", "368"));
+            string document = new QueryService().BuildSelectedFieldValue("T001", "T001_01", "368", "T001_03", null);
+
+            // Módosítás: a változatlan tartozik oldal nem hiba, a törlésre jelölt követel sor törlődik
+            foreach (ItemRow item in debit)
+                item.cwl(0);
+            credit[0].cwl(0);
+            credit[0].cwk(3);
+            Assert.True(controller.PersistItems("368", "BAN", new DateTime(2026, 3, 5), document, debit, credit, EditMode.Modify, "VK"), connection.LastError);
+            Assert.Equal(1d, Number(connection, rows, "T001_01", "368"));
+
+            // A bizonylat törlése: a kiegyenlítés is törlődik, a számla újra nyitott
+            Assert.True(controller.PersistItems("368", "BAN", new DateTime(2026, 3, 5), document, debit, credit, EditMode.Delete, "VK"), connection.LastError);
+            Assert.Equal(0d, Number(connection, rows, "T001_01", "368"));
+            Assert.Equal(0d, Number(connection, "SELECT COUNT(*) FROM T016 WHERE T016_12 = @T016_12", "T016_12", "368"));
+            Assert.Equal(0d, Number(connection, paid, "T171_17", "368"));
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void MixedPostingFromADraftIsBalancedAndNumbersItsItems(string engine)
+        {
+            MyConnect connection = Open(engine);
+            Company(connection, "366");
+            double items = Counter(connection, "KT"), assets = Counter(connection, "TE");
+
+            // A könyvelési adatcsere fája, ahogy az értékcsökkenés feladása (PaymentEntryWindow) építi
+            var draft = new InvoiceDraft();
+            draft.Create("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+            var group = draft.AddNode(draft.AddNode(null, new TreeNode("Fokonyv")), new TreeNode("konyveles"));
+            draft.AddNode(group, new TreeNode("ceg", "366"));
+            var batch = draft.AddNode(group, new TreeNode("bizonylat"));
+            draft.AddNode(batch, new TreeNode("bizonylattipus", "TE"));
+            draft.AddNode(batch, new TreeNode("naplo", "ECS"));
+            draft.AddNode(batch, new TreeNode("deviza", "HUF"));
+            draft.AddNode(batch, new TreeNode("arfolyam", "1"));
+            draft.AddNode(batch, new TreeNode("konyvelesi_arfolyam", "1"));
+            draft.AddNode(batch, new TreeNode("rekordtipus", "5"));
+            var entries = draft.AddNode(batch, new TreeNode("tetelek"));
+            foreach (string[] e in new[] { new[] { "57100000", "T", "1500.50", "0" }, new[] { "11900000", "K", "0", "1500.50" }, new[] { "57200000", "T", "99.50", "0" }, new[] { "12900000", "K", "0", "99.50" } })
+            {
+                var entry = draft.AddNode(entries, new TreeNode("tetel"));
+                draft.AddNode(entry, new TreeNode("szamla", e[0]));
+                draft.AddNode(entry, new TreeNode("datum", "2026-03-31"));
+                draft.AddNode(entry, new TreeNode("rogzitve", "2026-03-31"));
+                draft.AddNode(entry, new TreeNode("hivatkozas", "ECS-03"));
+                draft.AddNode(entry, new TreeNode("bizonylatszam", "ECS"));
+                draft.AddNode(entry, new TreeNode("ellenszamla", e[1] == "T" ? "11900000" : "57100000"));
+                draft.AddNode(entry, new TreeNode("oldal", e[1]));
+                draft.AddNode(entry, new TreeNode("tartozik", e[2]));
+                draft.AddNode(entry, new TreeNode("kovetel", e[3]));
+                draft.AddNode(entry, new TreeNode("afaosszeg", "0"));
+                draft.AddNode(entry, new TreeNode("afakod", string.Empty));
+                draft.AddNode(entry, new TreeNode("csoport", string.Empty));
+                draft.AddNode(entry, new TreeNode("kapcsolt_tetel", "000000"));
+            }
+
+            QueryOptions transaction = connection.BeginTransaction();
+            Assert.True(new InvoiceController().SaveInvoice(draft, false, transaction), connection.LastError);
+            Assert.True(connection.Commit(transaction), connection.LastError);
+
+            Assert.Equal(4d, Number(connection, "SELECT COUNT(*) FROM T001 WHERE T001_01 = @T001_01 AND T001_04 = @T001_04", "T001_01", "366", "T001_04", "TE"));
+            Assert.Equal(1600d, Number(connection, "SELECT SUM(T001_06) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "366"), 2);
+            Assert.Equal(1600d, Number(connection, "SELECT SUM(T001_07) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "366"), 2);
+            // A tételek sorszámai a KT számlálóból, egymás után; a számláló az utolsó kiadott számon áll, a TE számláló nem változik
+            Assert.Equal(items + 1, Number(connection, "SELECT MIN(T001_05) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "366"));
+            Assert.Equal(items + 4, Number(connection, "SELECT MAX(T001_05) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "366"));
+            Assert.Equal(items + 4, Counter(connection, "KT"));
+            Assert.Equal(assets, Counter(connection, "TE"));
+        }
+    }
+}
