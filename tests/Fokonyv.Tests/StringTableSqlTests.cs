@@ -68,6 +68,9 @@ namespace Fokonyv.Tests
             { -371488306, new object[] { StringTable.Get(-371487079) } },
             { -371488350, new object[] { StringTable.Get(-371487079) } },
             { -371558268, new object[] { StringTable.Get(-371531540) } },
+            { -371482237, new object[] { StringTable.Get(-371555223) } },
+            { -371475069, new object[] { StringTable.Get(-371555223) } },
+            { -371478283, new object[] { "2026" } },
         };
 
         /// <summary>Az SQL eleje és a feltétel, amelyet a hívói hozzáfűznek (a feltételt a Update / Delete is kapja)</summary>
@@ -134,6 +137,9 @@ namespace Fokonyv.Tests
             QueryOptions transaction = connection.BeginTransaction();
             try
             {
+                // a partnerátvétel átmeneti táblája: a DatabaseCopyWindow hozza létre a kapcsolat idejére
+                if (sql.Contains("PARTNEREK_ATMENETI"))
+                    connection.Execute(StringTable.Get(engine == TestDatabase.Sqlite ? -371474841 : -371474436), new List<QueryParameter>(), transaction);
                 if (sql.TrimStart().StartsWith("SELECT", StringComparison.OrdinalIgnoreCase))
                     connection.AddQuery(sql, parameters, true, transaction).FreeQuery();
                 else
