@@ -29,6 +29,16 @@ public static class ActionRegistry
         { "EXPORTWINDOW2", (user, rights, first, second, id) => new Reports.ExportWindow2(user, rights, first, second, id) },
         { "QUERYRESULTWINDOW", (user, rights, first, second, id) => new Reports.QueryResultWindow(user, rights, first, second, id) },
         { "REPORTWINDOW15", (user, rights, first, second, id) => new Reports.ReportWindow15(user, rights, first, second, id) },
+        { "REPORTWINDOW19", (user, rights, first, second, id) => new Reports.ReportWindow19(user, rights, first, second, id) },
+        { "EXPORTWINDOW", (user, rights, first, second, id) => new Reports.ExportWindow(user, rights, first, second, id) },
+        { "REPORTWINDOW8", (user, rights, first, second, id) => new Reports.ReportWindow8(user, rights, first, second, id) },
+        { "SETUPWINDOW", (user, rights, first, second, id) => new Reports.SetupWindow(user, rights, first, second, id) },
+        { "DATABASECOPYWINDOW", (user, rights, first, second, id) => new Reports.DatabaseCopyWindow(user, rights, first, second, id) },
+        { "TABLECOPYWINDOW", (user, rights, first, second, id) => new Reports.TableCopyWindow(user, rights, first, second, id) },
+        { "SETTLEMENTWINDOW", (user, rights, first, second, id) => new Reports.SettlementWindow(user, rights, first, second, id) },
+        { "SETTINGSWINDOW", (user, rights, first, second, id) => new Reports.SettingsWindow(user, rights, first, second, id) },
+        { "QUERYWINDOW", (user, rights, first, second, id) => new Reports.QueryWindow(user, rights, first, second, id) },
+        { "INFOWINDOW", (user, rights, first, second, id) => new Reports.InfoWindow(user, rights, first, second, id) },
     };
 
     /// <summary>Az akció eljárása (null, ha nincs ilyen akció)</summary>

@@ -42,6 +42,8 @@ public static class ArchiveService
         Directory.CreateDirectory(p_Path);
     }
 
+    public static void EnsureFolder(string p_Path) { CreateFolder(p_Path); }
+
     /// <summary>A fájl törlése (ha nincs, nem hiba)</summary>
     public static void DeleteFile(string p_Path)
     {

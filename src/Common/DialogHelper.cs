@@ -36,6 +36,26 @@ public static class DialogHelper
     }
 
     public static bool apf(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
+    public static string apg(Window p_Owner, string p_Folder) { return apf(p_Owner, p_Folder); }
+
+    /// <summary>Fájl választása megnyitásra a megadott mappától; a választott fájl, üres, ha nem választottak</summary>
+    public static string SelectFile(Window p_Owner, string p_Folder)
+    {
+        Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog { InitialDirectory = p_Folder };
+        return dialog.ShowDialog(p_Owner) == true ? dialog.FileName : string.Empty;
+    }
+
+    public static string BrowseFile(Window p_Owner, string p_Folder) { return SelectFile(p_Owner, p_Folder); }
+
+    /// <summary>Fájlnév választása mentésre (a cím az ablak címe); a választott fájl, üres, ha nem választottak</summary>
+    public static string AskSavePath(Window p_Owner, string p_Title)
+    {
+        Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog { Title = p_Title };
+        return dialog.ShowDialog(p_Owner) == true ? dialog.FileName : string.Empty;
+    }
+
+    public static void SetText(System.Windows.Controls.RichTextBox p_Box, string p_Text, string p_Format) { Reports.MessageDialog.apf(p_Box, p_Text, p_Format); }
+    public static string GetText(System.Windows.Controls.RichTextBox p_Box) { return Reports.MessageDialog.apf(p_Box); }
     /// <summary>Dátum választása naptárból a dátummező dobozához (a doboz dátumától); a választott dátum szövege, üres, ha nem választottak</summary>
     public static string EditText(System.Windows.Controls.TextBox p_Box)
     {

@@ -21,5 +21,11 @@ public sealed partial class DocumentController
     public bool dlm() { return CloseRecord(); }
     /// <summary>F1 a „számláig” mezőn: választás a cég számlatükréből</summary>
     public bool dln() { return ArchiveRecord(); }
+    /// <summary>Főkönyvi számlaszám: csupa számjegy, jobbról nullákkal a mező hosszára</summary>
+    public bool ValidateLongCode() { return cuv(); }
+    /// <summary>Partnerkód: csupa számjegy, balról nullákkal a mező hosszára</summary>
+    public bool ValidateShortCode() { return cuu(); }
+    public Reports.StatusPanel StatusArea { get { return cul; } set { cul = value; } }
+    public Button ExitButton { get { return cum; } set { cum = value; } }
     public bool ShowMessageDialog(string p_Company, TextBox p_CodeBox, TextBox p_NameBox, bool p_MustMatch) { return VerifyCodeState(p_Company, p_CodeBox, p_NameBox, p_MustMatch); }
 }

@@ -25,7 +25,7 @@ public enum EditMode
 
     /// <summary>Kimutatás, nyomtatás</summary>
     etpPrint = 4,
-    Print = etpPrint, Report = etpPrint, IDF = etpPrint, Month = etpPrint, Szam = etpPrint, Query = etpPrint, Export = etpPrint,
+    Print = etpPrint, Report = etpPrint, IDF = etpPrint, Month = etpPrint, Szam = etpPrint, Query = etpPrint, Export = etpPrint, DbFilterCancel = etpPrint,
 
     /// <summary>Bejelentkezés a szerverre</summary>
     etpGetServer = 5

@@ -1,5 +1,7 @@
+global using FieldValue = FieldValue2;
+
 /// <summary>
-/// Egy lekérdezett mező neve, értéke és sorszáma.
+/// Egy lekérdezett mező neve, értéke és sorszáma (a hívók egy része FieldValue néven írja).
 /// </summary>
 public class FieldValue2
 {
@@ -15,4 +17,8 @@ public class FieldValue2
     public string djo() { return field; }
     public string djp() { return value; }
     public int ogq() { return index; }
+
+    public void chx(string p_Field) { SetField(p_Field); }
+    public void chy(string p_Value) { SetValue(p_Value); }
+    public string chy() { return djp(); }
 }

@@ -22,6 +22,8 @@ public class Formatter
     public const int PrimarySide = CreditSide, SecondarySide = DebitSide;
     /// <summary>Tételfajta: számlát kiegyenlítő (8) vagy közönséges (5) tétel</summary>
     public const int ActiveMark = bkx, InactiveMark = bku;
+    /// <summary>A tétel fajtája a könyvelt tételekben (T001_34), mint az InvoiceController könyvelésénél</summary>
+    public const int CurrentUserId = bku;
     /// <summary>Bizonylatfajták a kiegyenlítő ablakban</summary>
     public const int OutgoingInvoice = bkr, InventoryCount = bks, GoodsReceipt = bla, Correction = blb;
     /// <summary>A vevő (V) és a szállító (S) számlájának tételfajtája</summary>
@@ -113,6 +115,18 @@ public class Formatter
         }
     }
 
+    public static string Decrypt(string p_Text) { return nwz(p_Text); }
+
+    /// <summary>A jelszó titkosítva (base64), ahogy a felhasználók táblája tárolja; az nwz fejti vissza</summary>
+    public static string Encrypt(string p_Text)
+    {
+        using (var aes = System.Security.Cryptography.Aes.Create())
+        {
+            aes.Key = cipherKey;
+            return Convert.ToBase64String(aes.EncryptCbc(System.Text.Encoding.UTF8.GetBytes(p_Text ?? string.Empty), new byte[16]));
+        }
+    }
+
     /// <summary>Megnyitott ablak felvétele az ablaklistába</summary>
     public static void bli(string p_ID, string p_Desc, System.Windows.Window p_Window)
     {
@@ -162,6 +176,14 @@ public class Formatter
     }
     public double nxc(string p_Text) { return ParseNumber(p_Text); }
     public double nxq(string p_Text) { return ParseNumber(p_Text); }
+    public double nxq(object p_Value) { return ParseNumber(Convert.ToString(p_Value, CultureInfo.InvariantCulture)); }
+    /// <summary>Egész szám szövegként (pl. az évszám)</summary>
+    public string bli(int p_Value) { return p_Value.ToString(CultureInfo.InvariantCulture); }
+    public int ParseYear(string p_Text) { return nxb(p_Text); }
+    /// <summary>Dátum az adatbázis formájában (éééé-hh-nn) a szövegből (éééé-hh-nn, éééé.hh.nn., ééééhhnn)</summary>
+    public string Clean(string p_Text) { return FormatDate(nwr(p_Text)); }
+    /// <summary>Időpont az adatbázis formájában (éééé-hh-nn óó:pp:mm), a FieldPutDateTime-nak</summary>
+    public string ToDate(DateTime p_Time) { return nxn(p_Time); }
     public double ToNumber(string p_Text) { return ParseNumber(p_Text); }
 
     /// <summary>I/N jelző: igaz, ha I</summary>
@@ -313,6 +335,8 @@ public class Formatter
     public string bli(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
     public string blj(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
     public string blj(int p_Value, int p_Length) { return PadNumber(p_Value, p_Length); }
+    public string ToText(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
+    public string ToPaddedText(double p_Value, int p_Length) { return PadNumber(p_Value, p_Length); }
     public string RoundToString(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
     public string FormatPlain(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
     public double RoundTo(double p_Value, int p_Decimals) { return Math.Round(p_Value, p_Decimals, MidpointRounding.AwayFromZero); }

@@ -9,6 +9,7 @@ namespace Reports
     {
         /// <summary>A megjegyzés szövege</summary>
         public readonly RichTextBox fbg = new RichTextBox { MinHeight = 60 };
+        public RichTextBox Editor { get { return fbg; } }
 
         public InfoPanelControl()
         {

@@ -16,6 +16,12 @@ public class InvoiceExporter
         entityCode = p_EntityCode ?? string.Empty;
     }
 
+    /// <summary>A szöveg (UTF-8) SHA-512 kivonata nagybetűs hexadecimális szövegként (128 karakter)</summary>
+    public string ComputeSha512Hex(string p_Text)
+    {
+        return System.Convert.ToHexString(System.Security.Cryptography.SHA512.HashData(System.Text.Encoding.UTF8.GetBytes(p_Text ?? string.Empty)));
+    }
+
     /// <summary>A számla adatelemeinek (a gyökérelem névterének) előtagja a beolvasott XML-ben; üres: nincs előtag</summary>
     public string summaryElementPath { get; private set; } = string.Empty;
 

@@ -32,6 +32,11 @@ public static class ListRegistry
         { "ExportWindow2.ShowFromRequest", r => Reports.ExportWindow2.ShowFromRequest(r) },
         { "QueryResultWindow.Launch", r => Reports.QueryResultWindow.Launch(r) },
         { "ReportWindow15.ShowForRecord", r => Reports.ReportWindow15.ShowForRecord(r) },
+        { "QueryWindow.SaveRecord", r => Reports.QueryWindow.SaveRecord(r) },
+        { "QueryWindow.ShowPreview", r => Reports.QueryWindow.ShowPreview(r) },
+        { "ReportWindow8.OpenFromRequest", r => Reports.ReportWindow8.OpenFromRequest(r) },
+        { "InfoWindow.OpenModal", r => Reports.InfoWindow.OpenModal(r) },
+        { "ExportDialog.Display", r => Reports.ExportDialog.Display(r) },
     };
 
     static readonly Dictionary<string, Shared.ColorFunc> colors = new Dictionary<string, Shared.ColorFunc>(StringComparer.OrdinalIgnoreCase)
@@ -40,10 +45,12 @@ public static class ListRegistry
 
     static readonly Dictionary<string, Shared.ImageFunc> images = new Dictionary<string, Shared.ImageFunc>(StringComparer.OrdinalIgnoreCase)
     {
+        { "QueryWindow.ReadColumnValue", (d, r) => Reports.QueryWindow.ReadColumnValue(d, r) },
     };
 
     static readonly Dictionary<string, Shared.SelectionChanged> selections = new Dictionary<string, Shared.SelectionChanged>(StringComparer.OrdinalIgnoreCase)
     {
+        { "ReportWindow19.RenderCharts", r => Reports.ReportWindow19.RenderCharts(r) },
     };
 
     static T Find<T>(Dictionary<string, T> p_Table, string p_Name) where T : class

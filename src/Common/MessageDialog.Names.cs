@@ -18,6 +18,8 @@ namespace Reports
         public static bool ShowMessage(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return DialogHelper.Show(p_Owner, p_Title, p_Message, p_Kind); }
         public static bool Confirm(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return DialogHelper.Show(p_Owner, p_Title, p_Message, p_Kind); }
         public static bool apf(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return DialogHelper.Show(p_Owner, p_Title, p_Message, p_Kind); }
+        public static string Browse(Window p_Owner, string p_Folder) { return DialogHelper.apf(p_Owner, p_Folder); }
+        public static string apf(Window p_Owner, DialogKind p_Place) { return DialogHelper.Show(p_Owner, p_Place); }
 
         /// <summary>A szöveg betöltése a formázott szövegdobozba a megadott formátumban (pl. RTF)</summary>
         public static void apf(RichTextBox p_Box, string p_Text, string p_Format)

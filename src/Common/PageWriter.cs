@@ -284,6 +284,11 @@ public class PageWriter
     /// <summary>A lapok száma</summary>
     public int PageCount() { return pages; }
 
+    /// <summary>A kimenet mappája, címe és teljes útja (az e-mail küldő ablak mellékletéhez)</summary>
+    public string GetFolder() { return Path.GetDirectoryName(path); }
+    public string GetTitle() { return title; }
+    public string GetPath() { return path; }
+
     /// <summary>A mentett fájl megnyitása (vagy nyomtatása) a hozzá rendelt programmal</summary>
     public void Show(bool p_Print)
     {

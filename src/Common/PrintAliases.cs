@@ -7,3 +7,4 @@ global using PageOrientation2 = FontUnit;
 global using PageMargin = PageSetting;
 global using SortOrder = ShowMode;
 global using ReportDocument = PageWriter;
+global using SourceDocument = PageWriter;

@@ -73,6 +73,14 @@ public partial class ReportRequest
     public Shared.SelectionChanged Loader;
     /// <summary>További szűrés (WHERE feltétel), pl. a keresőablak szűrője</summary>
     public string Condition = string.Empty;
+    /// <summary>A kiválasztott sor kulcsmezőinek neve: ezek értéke kerül a szerkesztő ablaknak (dce)</summary>
+    public List<string> dcf = new List<string>();
+    /// <summary>A szerkesztő ablaknak átadott kulcsmezők a kiválasztott sor értékével</summary>
+    public List<FieldValue2> dce = new List<FieldValue2>();
+    /// <summary>A lista ablakának grafikonjai (a lista függvényei rajzolnak rájuk)</summary>
+    public object dci, dcj, dck, dcl;
+    /// <summary>A lista függvényeinek átadott további objektum (nincs: null)</summary>
+    public object dcm;
 
     /// <summary>
     /// A lista az adatbázisból: a definíciója, és ha nem gyermek lista, a sorai
@@ -211,6 +219,15 @@ public partial class ReportRequest
     public string GetValue(string p_Column) { return dfd(p_Column); }
     public string GetFieldValue(string p_Column) { return dfd(p_Column); }
 
+    /// <summary>Egy sor adott sorszámú oszlopának értéke szövegként (üres, ha nincs ilyen oszlop)</summary>
+    public string dfd(System.Data.IDataRecord p_Record, int p_Index)
+    {
+        return p_Record == null || p_Index < 0 || p_Index >= p_Record.FieldCount ? string.Empty : Shared.MyQuery.AsText(p_Record.GetValue(p_Index));
+    }
+
+    /// <summary>A listák sorképei (a kép sorszámát a neve alapján ColumnIndexer.obh adja)</summary>
+    public List<ListImage> dej { get { return ColumnIndexer.Images; } }
+
     /// <summary>A kiválasztott sor sorszáma (-1: nincs); változásakor a gyermek listák újratöltenek</summary>
     public int dcx
     {
@@ -271,6 +288,9 @@ public partial class ReportRequest
     }
 
     public void dfd(List<ReportRequest> p_Children) { SetChildren(p_Children); }
+    public void dfd(ReportRequest p_Parent) { SetParent(p_Parent); }
+    public void AddBrotherCB(ReportRequest p_Parent) { SetParent(p_Parent); }
+    public void AddBrotherCB(List<ReportRequest> p_Children) { SetChildren(p_Children); }
 
     /// <summary>
     /// Egy billentyű a lista definíciója szerint: beállítja az üzemmódot, és futtatja a függvényét
@@ -477,6 +497,7 @@ public partial class ReportRequest
     public EditMode Mode { get { return dbw; } set { dbw = value; } }
     public bool Saved { get { return ddr; } set { ddr = value; } }
     public bool Changed { get { return ddr; } set { ddr = value; } }
+    public bool IsChanged { get { return ddr; } set { ddr = value; } }
     public bool Succeeded { get { return ddr; } set { ddr = value; } }
     public bool LastCommit { get { return ddr; } set { ddr = value; } }
     public bool Committed { get { return ddr; } set { ddr = value; } }
@@ -487,6 +508,7 @@ public partial class ReportRequest
     public string Argument { get { return ddz; } }
     public string CallerCode { get { return ddz; } }
     public string Code { get { return ddz; } }
+    public string InitialValue { get { return ddz; } }
     public string Parameter { get { return ddz; } }
     public string Table { get { return ddz; } }
     public string ID { get { return ddz; } }

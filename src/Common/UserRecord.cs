@@ -26,6 +26,13 @@ public class UserRecord
     public void SetFormat(string p_Value) { format = p_Value; }
 
     public bool GetCheckRights() { return checkRights; }
+    public string GetUserId() { return key; }
+    public string GetDisplayName() { return code; }
+    public string GetPassword() { return password; }
+    public string GetExportFolder() { return email; }
+    public string GetHomeFolder() { return printer; }
+    public string GetDatabase() { return folder; }
+    public string GetDataFolder() { return format; }
     /// <summary>A titkosított jelszó</summary>
     public string alw() { return password; }
 }

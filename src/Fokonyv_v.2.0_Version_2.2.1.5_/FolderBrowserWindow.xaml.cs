@@ -18,7 +18,7 @@ namespace Reports
 
             if (par != string.Empty)
             {
-                if (par == "DRIVE")
+                if (par == StringTable.Get(-371473507))
                 {
                     sMappa = IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
                 }

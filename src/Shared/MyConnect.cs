@@ -199,6 +199,61 @@ namespace Shared
             }
         }
 
+        /// <summary>
+        /// Új, üres adatbázis: fájl típusnál a megadott SQLite fájl (nem lehet már meglévő), szerver típusnál
+        /// CREATE DATABASE ezen a kapcsolaton (utf8mb4, magyar rendezés). Hamis és LastError, ha nem sikerült.
+        /// </summary>
+        public bool CreateDatabase(string p_Database)
+        {
+            try
+            {
+                if (IsFile)
+                {
+                    if (System.IO.File.Exists(p_Database))
+                        return SetStatus(false, p_Database + ": a fájl már létezik");
+                    var builder = new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder { DataSource = p_Database, Mode = Microsoft.Data.Sqlite.SqliteOpenMode.ReadWriteCreate, Pooling = false };
+                    using (var file = new Microsoft.Data.Sqlite.SqliteConnection(builder.ToString()))
+                    {
+                        file.Open();
+                        using (DbCommand command = file.CreateCommand())
+                        {
+                            // az új fájlba is kerüljön SQLite fejléc (különben 0 bájtos marad)
+                            command.CommandText = "PRAGMA user_version = 0";
+                            command.ExecuteNonQuery();
+                        }
+                    }
+                    return SetStatus(true, string.Empty);
+                }
+                return Execute("CREATE DATABASE `" + p_Database.Replace("`", string.Empty) + "` CHARACTER SET utf8mb4 COLLATE utf8mb4_hungarian_ci", new List<QueryParameter>(), null) >= 0;
+            }
+            catch (Exception ex)
+            {
+                return SetStatus(false, ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// A tábla (nézet) létrehozása a leírása szerint, ha még nincs ilyen nevű (a két motor ugyanazt a szöveget futtatja)
+        /// </summary>
+        internal bool CreateTable(TableDefinition p_Table, QueryOptions p_Transaction)
+        {
+            string command;
+            if (p_Table.Query != null)
+            {
+                command = "CREATE VIEW IF NOT EXISTS " + p_Table.Table + " AS " + p_Table.Query;
+            }
+            else
+            {
+                var lines = new List<string>();
+                foreach (KeyValuePair<string, string> column in p_Table.Columns)
+                    lines.Add("    " + column.Key + " " + column.Value);
+                if (p_Table.PrimaryKey.Count > 0)
+                    lines.Add("    PRIMARY KEY (" + string.Join(", ", p_Table.PrimaryKey) + ")");
+                command = "CREATE TABLE IF NOT EXISTS " + p_Table.Table + " (\n" + string.Join(",\n", lines) + "\n)";
+            }
+            return Execute(command, new List<QueryParameter>(), p_Transaction) >= 0;
+        }
+
         public DbTransaction BeginTransaction()
         {
             try

@@ -13,6 +13,7 @@ namespace Shared
     {
         private readonly MyConnect connect;
         private readonly List<string> names = new List<string>();
+        private readonly List<string> types = new List<string>();
         private readonly List<object[]> rows = new List<object[]>();
         private readonly List<KeyValuePair<string, object>> putFields = new List<KeyValuePair<string, object>>();
         private int position;
@@ -31,6 +32,7 @@ namespace Shared
         internal bool Open(string p_Query, List<QueryParameter> p_Params, QueryOptions p_Transaction)
         {
             names.Clear();
+            types.Clear();
             rows.Clear();
             position = 0;
             try
@@ -39,7 +41,10 @@ namespace Shared
                 using (DbDataReader reader = command.ExecuteReader())
                 {
                     for (int i = 0; i < reader.FieldCount; i++)
+                    {
                         names.Add(reader.GetName(i));
+                        types.Add(TypeName(reader, i));
+                    }
                     while (reader.Read())
                     {
                         object[] row = new object[reader.FieldCount];
@@ -67,6 +72,7 @@ namespace Shared
         {
             rows.Clear();
             names.Clear();
+            types.Clear();
             putFields.Clear();
             position = 0;
         }
@@ -109,6 +115,29 @@ namespace Shared
         public string FieldName(int p_Index)
         {
             return names[p_Index];
+        }
+
+        /// <summary>A mező sorszáma a neve alapján (kis- és nagybetű nem számít); -1, ha nincs ilyen mező</summary>
+        public int FieldPos(string p_Name)
+        {
+            return names.FindIndex(n => string.Equals(n, p_Name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// A mező adattípusának neve nagybetűvel, hossz és tizedesjegyek nélkül, ahogy a motor adja
+        /// (MariaDB: VARCHAR, DECIMAL, INT, DATE ...; SQLite: a séma szerinti VARCHAR, DECIMAL, INTEGER, DATE ...)
+        /// </summary>
+        public string GetType(int p_Index)
+        {
+            return types[p_Index];
+        }
+
+        /// <summary>Az oszlop típusának neve a motortól, nagybetűvel, a zárójeles hossz nélkül</summary>
+        static string TypeName(DbDataReader p_Reader, int p_Index)
+        {
+            string name = (p_Reader.GetDataTypeName(p_Index) ?? string.Empty).Trim();
+            int bracket = name.IndexOf('(');
+            return (bracket < 0 ? name : name.Substring(0, bracket).Trim()).ToUpperInvariant();
         }
 
         private object Value(string p_Name)
@@ -200,6 +229,36 @@ namespace Shared
         public void FieldPut(string p_Name, string p_Value, int p_Decimals, bool p_NullIfZero)
         {
             FieldPut(p_Name, new Formatter().ParseNumber(p_Value), p_Decimals, p_NullIfZero);
+        }
+
+        /// <summary>
+        /// Szöveg a lekérdezés adott sorszámú mezőjébe (másoláshoz: a forrás FieldGet(sorszám) szövege). Üres szöveg
+        /// a nem szöveges (szám, dátum) oszlopba NULL-ként kerül, ahogy a forrásban NULL volt.
+        /// </summary>
+        public void FieldPut(int p_Index, string p_Value)
+        {
+            Put(names[p_Index], string.IsNullOrEmpty(p_Value) && !IsText(types[p_Index]) ? null : p_Value);
+        }
+
+        /// <summary>Érték a lekérdezés adott sorszámú mezőjébe; a szöveg úgy, mint a FieldPut(int, string)-nél</summary>
+        public void FieldPut(int p_Index, object p_Value)
+        {
+            if (p_Value is string || p_Value == null)
+                FieldPut(p_Index, (string)p_Value);
+            else
+                Put(names[p_Index], p_Value is DBNull ? null : p_Value);
+        }
+
+        /// <summary>Szám a lekérdezés adott sorszámú mezőjébe, adott számú tizedesjeggyel</summary>
+        public void FieldPut(int p_Index, double p_Value, int p_Decimals, bool p_NullIfZero)
+        {
+            FieldPut(names[p_Index], p_Value, p_Decimals, p_NullIfZero);
+        }
+
+        /// <summary>Szöveges-e az adattípus (ismeretlen, üres név: szövegnek veszi)</summary>
+        static bool IsText(string p_Type)
+        {
+            return p_Type.Length == 0 || p_Type.Contains("CHAR") || p_Type.Contains("TEXT") || p_Type.Contains("CLOB");
         }
 
         /// <summary>Időpont a mezőbe</summary>

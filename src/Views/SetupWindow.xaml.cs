@@ -218,7 +218,7 @@ namespace Reports
                 string locDescription;
                 object locFolder = StringTable.Get(-371476643);
 
-                locShell = (ShellHost)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringTable.Get(-371476657))));
+                locShell = new ShellHost();
                 locTargetLink = (string)((IShortcutCollection)locShell).Items.Item(ref locFolder) + StringTable.Get(-371476718) + p_name + StringTable.Get(-371476739);
 
                 IWshShortcut locWshShortcut = (IWshShortcut)((IShortcutCollection)locShell).GetItem(locTargetLink);// Windows Script Host objektuma
@@ -476,7 +476,7 @@ namespace Reports
                                         )
                                         {
                                             locValue = locSelectRecord.FieldGet(index);
-                                            locInsertRecord.FieldPut(index, formatter.nxq(locValue), 0, false);
+                                            locInsertRecord.FieldPut(index, formatter.nxq(locValue), 6, false);
                                         }
                                         else if (locValueType == StringTable.Get(-371481450)
                                                  || locValueType == StringTable.Get(-371481466)

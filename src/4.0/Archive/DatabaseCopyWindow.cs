@@ -1086,7 +1086,7 @@ namespace Reports
                                         itemInsert.FieldPut(StringTable.Get(-371586943), itemRead.FieldGetDouble(StringTable.Get(-371586943)), 2, false);
                                         itemInsert.FieldPut(StringTable.Get(-371563531), itemRead.FieldGetDouble(StringTable.Get(-371563531)), 0, false);
                                         itemInsert.FieldPut(StringTable.Get(-371586791), itemRead.FieldGetDouble(StringTable.Get(-371586791)), 2, false);
-                                        itemInsert.FieldPut(StringTable.Get(-371586793), itemRead.FieldGetDouble(StringTable.Get(-371586791)), 2, false);
+                                        itemInsert.FieldPut(StringTable.Get(-371586793), itemRead.FieldGetDouble(StringTable.Get(-371586793)), 2, false);
                                         itemInsert.FieldPut(StringTable.Get(-371586805), itemRead.FieldGetDouble(StringTable.Get(-371586805)), 2, false);
                                         itemInsert.FieldPut(StringTable.Get(-371586819), itemRead.FieldGetDouble(StringTable.Get(-371586819)), 6, false);
                                         itemInsert.FieldPut(StringTable.Get(-371560390), itemRead.FieldGetDouble(StringTable.Get(-371560390)), 6, false);

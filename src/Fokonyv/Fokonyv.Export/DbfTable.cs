@@ -30,6 +30,9 @@ public sealed class DbfTable
     private byte[] _headerBuffer = new byte[32];
     private byte[] _fieldBuffer = new byte[32];
 
+    /// <summary>A tábla kódlapja: a magyar Windows kódlapja (1250), az eredeti program Encoding.Default-ja; egy betű egy bájt</summary>
+    private static class Encoding { public static readonly System.Text.Encoding Default = CodePagesEncodingProvider.Instance.GetEncoding(1250); }
+
     /// <summary>
     /// Initializes a new instance of the DbfTable class for the specified file.
     /// </summary>
@@ -45,6 +48,7 @@ public sealed class DbfTable
         _memoFileName = fileName.ToLower().Replace(StringTable.Get(-371507688), StringTable.Get(-371507697));
         _dbfFile = new BufferedFile(_fileName, 512);
         _memoFile = new BufferedFile(_memoFileName, 512);
+        _memoFile.SetEncoding(Encoding.Default);
         _memoText = string.Empty;
         _atEnd = true;
         _atStart = true;
