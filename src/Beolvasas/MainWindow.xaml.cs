@@ -535,7 +535,7 @@ namespace Reports
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 };
             }
-            else if (context.dbw == EditMode.Add || context.dbw == EditMode.Modify)
+            else if (context.dbw == EditMode.Modify || context.dbw == EditMode.Delete)
             {
                 if (context.dfd(StringTable.Get(-371533578)) != string.Empty)
                 {
@@ -647,15 +647,15 @@ namespace Reports
                 reportContext.deh.cpa = string.Empty;
                 reportContext.deh.cpe = new RefreshHandler(NoRefresh);
             }
-            if (reportContext.dfd(EditMode.Print) < 0)
+            if (reportContext.dfd(EditMode.Insert) < 0)
             {
                 InsertButton.IsEnabled = false;
             }
-            if (reportContext.dfd(EditMode.Add) < 0)
+            if (reportContext.dfd(EditMode.Modify) < 0)
             {
                 ReturnButton.IsEnabled = false;
             }
-            if (reportContext.dfd(EditMode.Modify) < 0)
+            if (reportContext.dfd(EditMode.Delete) < 0)
             {
                 DeleteButton.IsEnabled = false;
             }

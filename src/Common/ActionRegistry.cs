@@ -39,6 +39,20 @@ public static class ActionRegistry
         { "SETTINGSWINDOW", (user, rights, first, second, id) => new Reports.SettingsWindow(user, rights, first, second, id) },
         { "QUERYWINDOW", (user, rights, first, second, id) => new Reports.QueryWindow(user, rights, first, second, id) },
         { "INFOWINDOW", (user, rights, first, second, id) => new Reports.InfoWindow(user, rights, first, second, id) },
+        { "RECORDLISTWINDOW", (user, rights, first, second, id) => new Reports.RecordListWindow(user, rights, first, second, id) },
+        { "INTERESTREPORTWINDOW", (user, rights, first, second, id) => new Reports.InterestReportWindow(user, rights, first, second, id) },
+        { "CONFIGURATIONWINDOW", (user, rights, first, second, id) => new Reports.ConfigurationWindow(user, rights, first, second, id) },
+        { "PREVIEWWINDOW", (user, rights, first, second, id) => new Reports.PreviewWindow(user, rights, first, second, id) },
+        { "ACTIONWINDOW", (user, rights, first, second, id) => new Reports.ActionWindow(user, rights, first, second, id) },
+        { "SHORTCUTWINDOW", (user, rights, first, second, id) => new Reports.ShortcutWindow(user, rights, first, second, id) },
+        { "SHORTCUTWINDOW2", (user, rights, first, second, id) => new Reports.ShortcutWindow2(user, rights, first, second, id) },
+        { "RESULTWINDOW", (user, rights, first, second, id) => new Reports.ResultWindow(user, rights, first, second, id) },
+        { "RESULTWINDOW2", (user, rights, first, second, id) => new Reports.ResultWindow2(user, rights, first, second, id) },
+        { "LAUNCHERWINDOW", (user, rights, first, second, id) => new Reports.LauncherWindow(user, rights, first, second, id) },
+        { "REPORTWINDOW6", (user, rights, first, second, id) => new Reports.ReportWindow6(user, rights, first, second, id) },
+        { "VIEWERWINDOW", (user, rights, first, second, id) => new Reports.ViewerWindow(user, rights, first, second, id) },
+        { "QUERYDIALOG", (user, rights, first, second, id) => new Reports.QueryDialog(user, rights, first, second, id) },
+        { "SETTINGSWINDOW2", (user, rights, first, second, id) => new Reports.SettingsWindow2(user, rights, first, second, id) },
     };
 
     /// <summary>Az akció eljárása (null, ha nincs ilyen akció)</summary>

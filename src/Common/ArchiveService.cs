@@ -17,6 +17,9 @@ public static class ArchiveService
         return Directory.Exists(p_Path);
     }
 
+    public static bool FileExists(string p_Path) { return bdi(p_Path); }
+    public static bool DirectoryExists(string p_Path) { return bdh(p_Path); }
+
     /// <summary>Írható-e a fájl: létrehozható, vagy a meglévő felülírható (nem csak olvasható, más nem tartja nyitva)</summary>
     public static bool CanWrite(string p_Path)
     {

@@ -23,4 +23,6 @@ public class ConnectionDescriptor
         }
         return string.Empty;
     }
+
+    public string GetValue(string p_Name) { return vz(p_Name); }
 }

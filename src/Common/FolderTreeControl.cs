@@ -27,27 +27,22 @@ namespace Reports
 
         public ListBox Mengyitas { get { return FolderTree; } }
         public TextBlock cxgTmp { get { return StatusText; } }
+        public ListBox folderTree { get { return FolderTree; } }
+        public TextBlock pathBox { get { return StatusText; } }
 
         /// <summary>A mappa alkönyvtárainak betöltése</summary>
         public void LoadPath(string p_Path)
         {
             path = p_Path;
             FolderTree.Items.Clear();
-            StatusText.Text = string.Empty;
-            try
-            {
-                if (GetParentPath(path) != string.Empty)
-                    FolderTree.Items.Add(StringTable.Get(-371679290));
-                foreach (string directory in Directory.GetDirectories(path))
-                    FolderTree.Items.Add(Path.GetFileName(directory));
-            }
-            catch (Exception ex)
-            {
-                StatusText.Text = ex.Message;
-            }
+            string error;
+            foreach (string item in FolderList.Read(path, out error))
+                FolderTree.Items.Add(item);
+            StatusText.Text = error;
         }
 
         public void MengyitasFrissit(string p_Path) { LoadPath(p_Path); }
+        public void LoadFolder(string p_Path) { LoadPath(p_Path); }
 
         /// <summary>A kijelölt mappa teljes útvonala; a szülőmappa sora ".."-ként jön vissza, üres, ha nincs kijelölés</summary>
         public string GetSelectedPath()
@@ -63,8 +58,7 @@ namespace Reports
         /// <summary>A mappa szülőmappája; a meghajtó gyökerénél üres</summary>
         public string GetParentPath(string p_Path)
         {
-            DirectoryInfo parent = p_Path == string.Empty ? null : new DirectoryInfo(p_Path).Parent;
-            return parent == null ? string.Empty : parent.FullName;
+            return FolderList.Parent(p_Path);
         }
 
         public string MegyFelMappa(string p_Path) { return GetParentPath(p_Path); }

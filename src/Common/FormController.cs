@@ -9,7 +9,7 @@ using System.Windows.Input;
 /// a mező ellenőrzése elhagyásakor és mentés előtt, a mezők billentyűi (F1 ...), az állapotsor és a mentés
 /// az elfogadó gombra. A hívók ugyanazt a tagot több néven írják: a második nevek az elsőre mutatnak.
 /// </summary>
-public class FormController
+public partial class FormController
 {
     public List<ViewItem> Items = new List<ViewItem>();
 

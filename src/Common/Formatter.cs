@@ -8,7 +8,7 @@ using System.Linq;
 /// A program globális értékei (név -> érték), a megnyitott ablakok listája,
 /// és a formázó / átalakító segédfüggvények.
 /// </summary>
-public class Formatter
+public partial class Formatter
 {
     static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
     static readonly List<ActivityEntry> windows = new List<ActivityEntry>();

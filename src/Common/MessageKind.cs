@@ -7,5 +7,5 @@ public enum MessageKind
     Warning,
     Error,
     Question,
-    Info = Information, Ok = Information, Elkeszult = Information, Hiba = Error, AppQError = Error, H_Hiba = Error, Stop = Warning
+    Info = Information, Ok = Information, Elkeszult = Information, Hiba = Error, AppQError = Error, H_Hiba = Error, Stop = Warning, OkCancel = Question
 }

@@ -8,35 +8,12 @@ namespace Reports
     using System.Windows.Input;
     using System.Windows.Markup;
 
-    public sealed class ShortcutPanel2 : UserControl, IComponentConnector
+    public sealed partial class ShortcutPanel2 : UserControl
     {
         private CalculationContext firstContext;
         private CalculationContext secondContext;
         private CalculationContext thirdContext;
         private Window ownerWindow;
-        internal RecordNavigator FirstSource;
-        internal RecordNavigator SecondSource;
-        internal RecordNavigator ThirdSource;
-        internal Button InsertButton;
-        internal Button ReturnButton;
-        internal Button DeleteButton;
-        internal Button F9Button;
-        internal ContextMenu ContextMenu;
-        internal MenuItem menuItemOne;
-        internal MenuItem menuItemTwo;
-        internal MenuItem menuItemThree;
-        internal MenuItem menuItemFour;
-        internal MenuItem menuItemFive;
-        internal MenuItem menuItemSix;
-        internal MenuItem menuItemSeven;
-        internal MenuItem menuItemEight;
-        internal MenuItem menuItemNine;
-        internal MenuItem menuItemTen;
-        internal MenuItem menuItemEleven;
-        internal MenuItem menuItemTwelve;
-        internal Button F3Button;
-        internal Button EscapeButton;
-        private bool contentLoaded;
 
         public ShortcutPanel2()
         {
@@ -187,113 +164,6 @@ namespace Reports
         private void OnMenuItemTwelveClick(object sender, RoutedEventArgs e)
         {
             new ExportWindow2(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (contentLoaded)
-            {
-                return;
-            }
-            contentLoaded = true;
-            Uri resourceLocator = new Uri(StringTable.Get(-371515295), UriKind.Relative);
-            Application.LoadComponent(this, resourceLocator);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        internal Delegate CreateEventDelegate(Type delegateType, string handler)
-        {
-            return Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0"), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.FirstSource = (RecordNavigator)target;
-                    return;
-                case 2:
-                    this.SecondSource = (RecordNavigator)target;
-                    return;
-                case 3:
-                    this.ThirdSource = (RecordNavigator)target;
-                    return;
-                case 4:
-                    this.InsertButton = (Button)target;
-                    return;
-                case 5:
-                    this.ReturnButton = (Button)target;
-                    return;
-                case 6:
-                    this.DeleteButton = (Button)target;
-                    return;
-                case 7:
-                    this.F9Button = (Button)target;
-                    return;
-                case 8:
-                    this.ContextMenu = (System.Windows.Controls.ContextMenu)target;
-                    return;
-                case 9:
-                    this.menuItemOne = (MenuItem)target;
-                    this.menuItemOne.Click += new RoutedEventHandler(OnMenuItemOneClick);
-                    return;
-                case 10:
-                    this.menuItemTwo = (MenuItem)target;
-                    this.menuItemTwo.Click += new RoutedEventHandler(OnMenuItemTwoClick);
-                    return;
-                case 11:
-                    this.menuItemThree = (MenuItem)target;
-                    this.menuItemThree.Click += new RoutedEventHandler(OnMenuItemThreeClick);
-                    return;
-                case 12:
-                    this.menuItemFour = (MenuItem)target;
-                    this.menuItemFour.Click += new RoutedEventHandler(OnMenuItemFourClick);
-                    return;
-                case 13:
-                    this.menuItemFive = (MenuItem)target;
-                    this.menuItemFive.Click += new RoutedEventHandler(OnMenuItemFiveClick);
-                    return;
-                case 14:
-                    this.menuItemSix = (MenuItem)target;
-                    this.menuItemSix.Click += new RoutedEventHandler(OnMenuItemSixClick);
-                    return;
-                case 15:
-                    this.menuItemSeven = (MenuItem)target;
-                    this.menuItemSeven.Click += new RoutedEventHandler(OnMenuItemSevenClick);
-                    return;
-                case 16:
-                    this.menuItemEight = (MenuItem)target;
-                    this.menuItemEight.Click += new RoutedEventHandler(OnMenuItemEightClick);
-                    return;
-                case 17:
-                    this.menuItemNine = (MenuItem)target;
-                    this.menuItemNine.Click += new RoutedEventHandler(OnMenuItemNineClick);
-                    return;
-                case 18:
-                    this.menuItemTen = (MenuItem)target;
-                    this.menuItemTen.Click += new RoutedEventHandler(OnMenuItemTenClick);
-                    return;
-                case 19:
-                    this.menuItemEleven = (MenuItem)target;
-                    this.menuItemEleven.Click += new RoutedEventHandler(OnMenuItemElevenClick);
-                    return;
-                case 20:
-                    this.menuItemTwelve = (MenuItem)target;
-                    this.menuItemTwelve.Click += new RoutedEventHandler(OnMenuItemTwelveClick);
-                    return;
-                case 21:
-                    this.F3Button = (Button)target;
-                    return;
-                case 22:
-                    this.EscapeButton = (Button)target;
-                    return;
-                default:
-                    this.contentLoaded = true;
-                    return;
-            }
         }
     }
 }

@@ -6,5 +6,17 @@ namespace Reports {
 			Preview.lyy(this, s, a);
 			Show();
 		}
+
+		/// <summary>
+		/// Egy lista kiválasztott cégére (ShortcutPanel4): a panel a lista felhasználójával és jogaival, a cégek
+		/// listájában a cég kódjára állva
+		/// </summary>
+		public PreviewWindow(System.Windows.Window owner, string companyCode, CalculationContext context) {
+			Owner = owner;
+			InitializeComponent();
+			Preview.lyy(this, context.UserCode, context.ddy);
+			Preview.SelectCompany(companyCode);
+			Show();
+		}
 	}
 }

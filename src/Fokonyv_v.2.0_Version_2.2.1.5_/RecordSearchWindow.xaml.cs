@@ -251,7 +251,7 @@ namespace Reports
 
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
-            dm.dbz.kco(0);
+            dm.dbz.kco(dm.dcx);
         }
     }
 }

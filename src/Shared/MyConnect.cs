@@ -7,7 +7,7 @@ namespace Shared
     /// <summary>
     /// Adatbázis kapcsolat. A szerver típus MariaDB (MySqlConnector), a fájl típus (.mdf helyett) SQLite fájl.
     /// </summary>
-    public class MyConnect
+    public partial class MyConnect
     {
         private readonly string databaseType;
         private readonly string serverAddress;

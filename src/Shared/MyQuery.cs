@@ -9,7 +9,7 @@ namespace Shared
     /// Egy lekérdezés eredménye a memóriában, soronként bejárva, és a kiírandó (put) mezők listája
     /// az Insert / Update parancsokhoz.
     /// </summary>
-    public class MyQuery
+    public partial class MyQuery
     {
         private readonly MyConnect connect;
         private readonly List<string> names = new List<string>();

@@ -26,6 +26,7 @@ namespace Fokonyv.Tests
             TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", "081", "SZAMLATUKOR_02", "45400000", "SZAMLATUKOR_03", "Szállítók");
             TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", "081", "SZAMLATUKOR_02", "38400000", "SZAMLATUKOR_03", "Pénztár");
             TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", "082", "SZAMLATUKOR_02", "11100000", "SZAMLATUKOR_03", "Gépek");
+            connection.Execute("DELETE FROM LISTAK WHERE LISTAK_02 IN ('B', 'K') AND LISTAK_01 IN ('V_CEGEK', 'V_SZAMLATUKOR')", new List<QueryParameter>(), null);
             Definition(connection, "V_CEGEK", "B", 1, "Return", string.Empty, (int)EditMode.etpModify, string.Empty);
             Definition(connection, "V_CEGEK", "B", 2, "F9", string.Empty, (int)EditMode.etpCall, "Nincs.Ilyen");
             Definition(connection, "V_SZAMLATUKOR", "K", 1, "SZAMLATUKOR_01", company, 0, string.Empty);
@@ -62,6 +63,28 @@ namespace Fokonyv.Tests
             finally
             {
                 connection.Execute("DELETE FROM LISTAK WHERE LISTAK_02 IN ('B', 'K') AND LISTAK_01 IN ('V_CEGEK', 'V_SZAMLATUKOR')", new List<QueryParameter>(), null);
+            }
+        }
+
+        [Fact]
+        public void EveryMenuRowAndListDefinitionNamesARegisteredFunction()
+        {
+            // a szállított seed.sql sorai (a többi teszt a közös adatbázisba saját sorokat is ír)
+            string seed = System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Database", "seed.sql"));
+            // a menüsor parancsa: AKCIO(első,második), ahogy a MenuBuilder.RunMenuAction bontja
+            var menus = System.Text.RegularExpressions.Regex.Matches(seed, @"INSERT INTO MENU \(.*\) VALUES \((\d+), '(?:[^']|'')*', '\d+', '\d+', '([^'(]*)");
+            Assert.NotEmpty(menus);
+            foreach (System.Text.RegularExpressions.Match menu in menus)
+                if (menu.Groups[2].Value.Trim().Length > 0)
+                    Assert.True(ActionRegistry.nyi(menu.Groups[2].Value.Trim().ToUpper()) != null, menu.Groups[1].Value + ": " + menu.Groups[2].Value);
+            // a lista billentyűinek (B) és szín-, kép-, sorváltás függvényeinek (F) neve
+            var lists = System.Text.RegularExpressions.Regex.Matches(seed, @"INSERT INTO LISTAK \(.*\) VALUES \('([^']*)', '([BF])', \d+, '([^']*)', '(?:[^']|'')*', -?\d+, '([^']*)'\);");
+            Assert.NotEmpty(lists);
+            foreach (System.Text.RegularExpressions.Match list in lists)
+            {
+                string name = list.Groups[2].Value == "B" ? list.Groups[4].Value : list.Groups[3].Value;
+                bool registered = ListRegistry.Function(name) != null || ListRegistry.Color(name) != null || ListRegistry.Image(name) != null || ListRegistry.Selection(name) != null;
+                Assert.True(registered || list.Groups[2].Value == "B" && name.Length == 0, list.Groups[1].Value + ": " + name);
             }
         }
     }

@@ -22,7 +22,7 @@ namespace Reports
 
         public void ConfigureNavigators(Window owner, string tableName, string rights)
         {
-            MyConnect r = (MyConnect)Application.Current.Resources["MClaa"];
+            MyConnect r = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
             this.tableName = tableName;
             this.rights = rights;
             this.ownerWindow = owner;
@@ -33,53 +33,53 @@ namespace Reports
             List<ShortcutEntry> primaryShortcuts = new List<ShortcutEntry>();
 
             if (rights[0] == 'I')
-                primaryShortcuts.Add(new ShortcutEntry() { Text = "Új tétel", Key = Key.Insert });
+                primaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371538986), Key = Key.Insert });
 
             if (rights[1] == 'I')
-                primaryShortcuts.Add(new ShortcutEntry() { Text = "Tallózás/Rögzítés", Key = Key.Return });
+                primaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371470666), Key = Key.Return });
 
             if (rights[2] == 'I')
-                primaryShortcuts.Add(new ShortcutEntry() { Text = "Törlés", Key = Key.Delete });
+                primaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371470660), Key = Key.Delete });
 
             if (rights[3] == 'I')
-                primaryShortcuts.Add(new ShortcutEntry() { Text = "Zárolás/Feloldás", Key = Key.F9 });
+                primaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371470686), Key = Key.F9 });
 
-            primaryShortcuts.Add(new ShortcutEntry() { Text = "Keresés", Key = Key.F3 });
+            primaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371582528), Key = Key.F3 });
 
-            primaryShortcuts.Add(new ShortcutEntry() { Text = "Kilépés", Key = Key.Escape });
+            primaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371479082), Key = Key.Escape });
 
-            this.primaryContext = new CalculationContext(owner, r, tableName, rights, "Számla", this.primaryGrid, false, primaryShortcuts);
+            this.primaryContext = new CalculationContext(owner, r, tableName, rights, StringTable.Get(-371582708), this.primaryGrid, false, primaryShortcuts);
             List<ShortcutEntry> secondaryShortcuts = new List<ShortcutEntry>();
 
             if (rights[0] == 'I')
             {
-                secondaryShortcuts.Add(new ShortcutEntry() { Text = "Új tétel", Button = this.insertButton, Key = Key.Insert });
+                secondaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371538986), Button = this.insertButton, Key = Key.Insert });
             }
 
             if (rights[1] == 'I')
             {
-                secondaryShortcuts.Add(new ShortcutEntry() { Text = "Tallózás/Rögzítés", Button = this.returnButton, Key = Key.Return });
+                secondaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371470666), Button = this.returnButton, Key = Key.Return });
             }
 
             if (rights[2] == 'I')
             {
-                secondaryShortcuts.Add(new ShortcutEntry() { Text = "Törlés", Button = this.deleteButton, Key = Key.Delete });
+                secondaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371470660), Button = this.deleteButton, Key = Key.Delete });
             }
 
             if (rights[3] == 'I')
             {
-                secondaryShortcuts.Add(new ShortcutEntry() { Text = "Zárolás/Feloldás", Button = this.f9Button, Key = Key.F9 });
+                secondaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371470686), Button = this.f9Button, Key = Key.F9 });
             }
 
-            secondaryShortcuts.Add(new ShortcutEntry() { Text = "Keresés", Button = this.f3Button, Key = Key.F3 });
-            secondaryShortcuts.Add(new ShortcutEntry() { Text = "Kilépés", Button = this.escapeButton, Key = Key.Escape });
+            secondaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371582528), Button = this.f3Button, Key = Key.F3 });
+            secondaryShortcuts.Add(new ShortcutEntry() { Text = StringTable.Get(-371479082), Button = this.escapeButton, Key = Key.Escape });
 
             this.insertButton.IsEnabled = rights[0] == 'I';
             this.returnButton.IsEnabled = rights[1] == 'I';
             this.deleteButton.IsEnabled = rights[2] == 'I';
             this.f9Button.IsEnabled = rights[3] == 'I';
 
-            this.secondaryContext = new CalculationContext(owner, r, tableName, rights, "Tételek", this.secondaryGrid, true, secondaryShortcuts) { LockButton = this.f9Button };
+            this.secondaryContext = new CalculationContext(owner, r, tableName, rights, StringTable.Get(-371477462), this.secondaryGrid, true, secondaryShortcuts) { LockButton = this.f9Button };
 
             if (this.secondaryContext.Source != null)
             {
@@ -97,7 +97,7 @@ namespace Reports
 
         private void OnGroupEditorClick(object sender, RoutedEventArgs e)
         {
-            string s = (string)this.primaryContext.GetValue("Tallozashoz");
+            string s = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             this.primaryContext.BrowseValue = s;
             GroupEditorWindow editor = new GroupEditorWindow(this.primaryContext) { Owner = this.primaryContext.OwnerWindow };
@@ -106,41 +106,41 @@ namespace Reports
 
         private void OnReportWindow7Click(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new ReportWindow7(this.ownerWindow, p);
         }
 
         private void OnReportWindowClick(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new ReportWindow(this.ownerWindow, p);
         }
 
         private void OnReportWindow9Click(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new ReportWindow9(this.ownerWindow, p);
         }
 
         private void OnReportWindow10Click(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new ReportWindow10(this.ownerWindow, p);
         }
         private void OnQueryDialogClick(object sender, RoutedEventArgs e)
         {
-            string x = (string)Application.Current.Resources["lll1iIli11ii"];
+            string x = (string)Formatter.nwo(StringTable.Get(-371586104));
 
-            _ = new QueryDialog(this.ownerWindow, x, "Anyagok", "E_KULCS");
+            _ = new QueryDialog(this.ownerWindow, x, StringTable.Get(-371586115), StringTable.Get(-371465168));
         }
 
         private void OnReportWindow20Click(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new ReportWindow20(this.ownerWindow, p);
         }
@@ -148,35 +148,35 @@ namespace Reports
 
         private void OnReportWindow21Click(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new ReportWindow21(this.ownerWindow, p);
         }
 
         private void OnReportWindow2Click(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new ReportWindow2(this.ownerWindow, p);
         }
 
         private void OnDeleteWindowClick(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new DeleteWindow(this.ownerWindow, p);
         }
 
         private void OnReportWindow15Click(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new ReportWindow15(this.ownerWindow, p);
         }
 
         private void OnExportWindow2Click(object sender, RoutedEventArgs e)
         {
-            string p = (string)this.primaryContext.GetValue("Tallozashoz");
+            string p = (string)this.primaryContext.GetValue(StringTable.Get(-371555396));
 
             new ExportWindow2(this.ownerWindow, p);
         }

@@ -18,82 +18,82 @@ namespace Reports {
             this.owner = owner;
             MyConnect connection =
                 (MyConnect)Formatter.GetValue(
-                    "II1519479");
+                    StringTable.Get(-371555370));
             List<ShortcutEntry> firstShortcuts =
                 new List<ShortcutEntry>();
             if (permissions[0] == 'I')
                 firstShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1503095",
+                        Text = StringTable.Get(-371538986),
                         Key = Key.Insert
                     });
             if (permissions[1] == 'I')
                 firstShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1434775",
+                        Text = StringTable.Get(-371470666),
                         Key = Key.Enter
                     });
             if (permissions[2] == 'I')
                 firstShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1434769",
+                        Text = StringTable.Get(-371470660),
                         Key = Key.Delete
                     });
             if (permissions[3] == 'I')
                 firstShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1434795",
+                        Text = StringTable.Get(-371470686),
                         Key = Key.F9
                     });
             firstShortcuts.Add(
                 new ShortcutEntry() {
-                    Text = "II1546637",
+                    Text = StringTable.Get(-371582528),
                     Key = Key.F3
                 });
             firstShortcuts.Add(
                 new ShortcutEntry() {
-                    Text = "II1443191",
+                    Text = StringTable.Get(-371479082),
                     Key = Key.Escape
                 });
             firstContext =
                 new CalculationContext(
                     owner, connection, source,
-                    permissions, "II1479059",
+                    permissions, StringTable.Get(-371514950),
                     firstPanel, false, firstShortcuts);
             List<ShortcutEntry> secondShortcuts =
                 new List<ShortcutEntry>();
             if (permissions[0] == 'I')
                 secondShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1503095",
+                        Text = StringTable.Get(-371538986),
                         Key = Key.Insert
                     });
             if (permissions[1] == 'I')
                 secondShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1434775",
+                        Text = StringTable.Get(-371470666),
                         Key = Key.Enter
                     });
             if (permissions[2] == 'I')
                 secondShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1434769",
+                        Text = StringTable.Get(-371470660),
                         Key = Key.Delete
                     });
             if (permissions[3] == 'I')
                 secondShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1434795",
+                        Text = StringTable.Get(-371470686),
                         Key = Key.F9
                     });
             secondShortcuts.Add(
                 new ShortcutEntry() {
-                    Text = "II1546637",
+                    Text = StringTable.Get(-371582528),
                     Key = Key.F3
                 });
             secondShortcuts.Add(
                 new ShortcutEntry() {
-                    Text = "II1443191",
+                    Text = StringTable.Get(-371479082),
                     Key = Key.Escape
                 });
             secondContext =
@@ -102,7 +102,7 @@ namespace Reports {
                     connection,
                     source,
                     permissions,
-                    "II1479591",
+                    StringTable.Get(-371582708),
                     secondPanel,
                     true,
                     secondShortcuts);
@@ -111,40 +111,40 @@ namespace Reports {
             if (permissions[0] == 'I')
                 thirdShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1503095",
+                        Text = StringTable.Get(-371538986),
                         Button = insertButton,
                         Key = Key.Insert
                     });
             if (permissions[1] == 'I')
                 thirdShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1434775",
+                        Text = StringTable.Get(-371470666),
                         Button = returnButton,
                         Key = Key.Enter
                     });
             if (permissions[2] == 'I')
                 thirdShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1434769",
+                        Text = StringTable.Get(-371470660),
                         Button = deleteButton,
                         Key = Key.Delete
                     });
             if (permissions[3] == 'I')
                 thirdShortcuts.Add(
                     new ShortcutEntry() {
-                        Text = "II1434795",
+                        Text = StringTable.Get(-371470686),
                         Button = f9Button,
                         Key = Key.F9
                     });
             thirdShortcuts.Add(
                 new ShortcutEntry() {
-                    Text = "II1546637",
+                    Text = StringTable.Get(-371582528),
                     Button = findNextButton,
                     Key = Key.F3
                 });
             thirdShortcuts.Add(
                 new ShortcutEntry() {
-                    Text = "II1443191",
+                    Text = StringTable.Get(-371479082),
                     Button = cancelButton,
                     Key = Key.Escape
                 });
@@ -162,7 +162,7 @@ namespace Reports {
                     connection,
                     source,
                     permissions,
-                    "II1547195",
+                    StringTable.Get(-371477438),
                     thirdPanel,
                     true,
                     thirdShortcuts)
@@ -196,7 +196,7 @@ namespace Reports {
                 SelectedValue =
                     firstContext.
                     GetValue(
-                        "II1492479");
+                        StringTable.Get(-371555574));
             new GroupEditorWindow(
                 firstContext)
             {
@@ -211,7 +211,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
         private void OnReportWindowClick(
             object sender,
@@ -220,7 +220,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
         private void OnReportWindow9Click(
             object sender,
@@ -229,7 +229,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
         private void OnReportWindow10Click(
             object sender,
@@ -238,7 +238,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
         private void OnQueryDialogClick(
             object sender,
@@ -247,9 +247,9 @@ namespace Reports {
                 owner,
                 (string)
                 Formatter.GetValue(
-                    "II1578887"),
-                "II1716641",
-                "II1451801");
+                    StringTable.Get(-371586104)),
+                StringTable.Get(-371586115),
+                StringTable.Get(-371465168));
         }
         private void OnReportWindow20Click(
             object sender,
@@ -258,7 +258,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
         private void OnReportWindow21Click(
             object sender,
@@ -267,7 +267,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
         private void OnReportWindow2Click(
             object sender,
@@ -276,7 +276,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
         private void OnDeleteWindowClick(
             object sender,
@@ -285,7 +285,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
         private void OnReportWindow15Click(
             object sender,
@@ -294,7 +294,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
         private void OnExportWindowClick(
             object sender,
@@ -303,7 +303,7 @@ namespace Reports {
                 owner,
                 firstContext.
                 GetValue(
-                    "II1492479"));
+                    StringTable.Get(-371555574)));
         }
     }
 }

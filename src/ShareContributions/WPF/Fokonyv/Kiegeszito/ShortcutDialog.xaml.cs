@@ -7,22 +7,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 namespace Reports {
-    public sealed class ShortcutDialog: UserControl, System.Windows.Markup.IComponentConnector {
+    public sealed partial class ShortcutDialog: UserControl {
         private CalculationContext primaryContext;
         private CalculationContext secondaryContext;
         private Window ownerWindow;
-        internal RecordNavigator PrimaryGrid;
-        internal RecordNavigator SecondaryGrid;
-        internal Button InsertKeyButton;
-        internal Button ReturnKeyButton;
-        internal Button DeleteKeyButton;
-        internal Button F3KeyButton;
-        internal Button F9KeyButton;
-        internal Button ViewButton;
-        internal Button AddButton;
-        internal Button EditButton;
-        internal Button PrintButton;
-        internal Button EscapeKeyButton;
         public ShortcutDialog() {
             InitializeComponent();
         }
@@ -35,7 +23,7 @@ namespace Reports {
             {
                 keyBindings.Add(new ShortcutEntry()
                 {
-                    Text = "DSGvUOkTIvatJMfN",
+                    Text = StringTable.Get(-371538986),
                     Key = Key.Insert
                 });
             }
@@ -43,7 +31,7 @@ namespace Reports {
             {
                 keyBindings.Add(new ShortcutEntry()
                 {
-                    Text = "lTefZktLbpCLV",
+                    Text = StringTable.Get(-371470666),
                     Key = Key.Return
                 });
             }
@@ -51,7 +39,7 @@ namespace Reports {
             {
                 keyBindings.Add(new ShortcutEntry()
                 {
-                    Text = "HkEYKSoGYYTbqIm",
+                    Text = StringTable.Get(-371470660),
                     Key = Key.Delete
                 });
             }
@@ -59,27 +47,27 @@ namespace Reports {
             {
                 keyBindings.Add(new ShortcutEntry()
                 {
-                    Text = "qledcKWImIYZqUA",
+                    Text = StringTable.Get(-371470686),
                     Key = Key.F9
                 });
             }
             keyBindings.Add(new ShortcutEntry()
             {
-                Text = "ehGYzxIEmexTXAQ",
+                Text = StringTable.Get(-371582528),
                 Key = Key.F3
             });
             keyBindings.Add(new ShortcutEntry()
             {
-                Text = "BXRLoZAqvVmP",
+                Text = StringTable.Get(-371479082),
                 Key = Key.Escape
             });
-            primaryContext = new CalculationContext(owner, connection, source, rights, "FZMKqBPtCyDciXNr", PrimaryGrid, false, keyBindings);
+            primaryContext = new CalculationContext(owner, connection, source, rights, StringTable.Get(-371514950), PrimaryGrid, false, keyBindings);
             List<ShortcutEntry> buttonBindings = new List<ShortcutEntry>();
             if (rights[0] == 'I')
             {
                 buttonBindings.Add(new ShortcutEntry()
                 {
-                    Text = "DSGvUOkTIvatJMfN",
+                    Text = StringTable.Get(-371538986),
                     Button = InsertKeyButton,
                     Key = Key.Insert
                 });
@@ -88,7 +76,7 @@ namespace Reports {
             {
                 buttonBindings.Add(new ShortcutEntry()
                 {
-                    Text = "lTefZktLbpCLV",
+                    Text = StringTable.Get(-371470666),
                     Button = ReturnKeyButton,
                     Key = Key.Return
                 });
@@ -97,7 +85,7 @@ namespace Reports {
             {
                 buttonBindings.Add(new ShortcutEntry()
                 {
-                    Text = "HkEYKSoGYYTbqIm",
+                    Text = StringTable.Get(-371470660),
                     Button = DeleteKeyButton,
                     Key = Key.Delete
                 });
@@ -106,20 +94,20 @@ namespace Reports {
             {
                 buttonBindings.Add(new ShortcutEntry()
                 {
-                    Text = "qledcKWImIYZqUA",
+                    Text = StringTable.Get(-371470686),
                     Button = F9KeyButton,
                     Key = Key.F9
                 });
             }
             buttonBindings.Add(new ShortcutEntry()
             {
-                Text = "ehGYzxIEmexTXAQ",
+                Text = StringTable.Get(-371582528),
                 Button = F3KeyButton,
                 Key = Key.F3
             });
             buttonBindings.Add(new ShortcutEntry()
             {
-                Text = "BXRLoZAqvVmP",
+                Text = StringTable.Get(-371479082),
                 Button = EscapeKeyButton,
                 Key = Key.Escape
             });
@@ -130,7 +118,7 @@ namespace Reports {
             EditButton.IsEnabled = rights[0] == 'I';
             F9KeyButton.IsEnabled = rights[3] == 'I';
             ViewButton.IsEnabled = rights[3] == 'I';
-            secondaryContext = new CalculationContext(owner, connection, source, rights, "YtwwJduqqXNhquDc", SecondaryGrid, true, buttonBindings)
+            secondaryContext = new CalculationContext(owner, connection, source, rights, StringTable.Get(-371564895), SecondaryGrid, true, buttonBindings)
             {
                 ActionButton = F9KeyButton
             };
@@ -145,97 +133,27 @@ namespace Reports {
         }
         private void OnViewClick(object sender, RoutedEventArgs e)
         {
-            ReportWindow16 reportWindow = new ReportWindow16(ownerWindow, primaryContext.GetFieldValue("lGOADUvIjmDWh"));
+            ReportWindow16 reportWindow = new ReportWindow16(ownerWindow, primaryContext.GetFieldValue(StringTable.Get(-371555574)));
         }
         private void OnAddClick(object sender, RoutedEventArgs e)
         {
-            RecordListWindow recordListWindow = new RecordListWindow(ownerWindow, (string)Formatter.GetValue("bxyMoQtLaX"), "tCtOUaeYzNTa", "HpszrwuMzPZ", string.Empty, -1);
+            RecordListWindow recordListWindow = new RecordListWindow(ownerWindow, (string)Formatter.GetValue(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371458222), string.Empty, -1);
         }
         private void OnEditClick(object sender, RoutedEventArgs e)
         {
-            RecordListWindow recordListWindow = new RecordListWindow(ownerWindow, (string)Formatter.GetValue("bxyMoQtLaX"), "tCtOUaeYzNTa", "Cwcpoui", string.Empty, -1);
+            RecordListWindow recordListWindow = new RecordListWindow(ownerWindow, (string)Formatter.GetValue(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371488732), string.Empty, -1);
         }
         private void OnPrintClick(object sender, RoutedEventArgs e)
         {
-            if (primaryContext.GetFieldValue("wprQMWqeQZwkZaPx") != string.Empty)
+            if (primaryContext.GetFieldValue(StringTable.Get(-371555588)) != string.Empty)
             {
-                Localizer localizer = new Localizer((string)Formatter.GetValue("UNslUndzAzP"));
-                if (DialogHelper.Confirm(ownerWindow, localizer.Translate("LhwiNwtbPLxGiB"), primaryContext.GetFieldValue("wprQMWqeQZwkZaPx"), MessageKind.Question))
+                Localizer localizer = new Localizer((string)Formatter.GetValue(StringTable.Get(-371555386)));
+                if (DialogHelper.Confirm(ownerWindow, localizer.Translate(StringTable.Get(-371489227)), primaryContext.GetFieldValue(StringTable.Get(-371555588)), MessageKind.Question))
                 {
                     QueryService queryService = new QueryService();
-                    queryService.ApplyImportBatch(secondaryContext, primaryContext.GetFieldValue("lGOADUvIjmDWh"));
+                    queryService.ApplyImportBatch(secondaryContext, primaryContext.GetFieldValue(StringTable.Get(-371555574)));
                 }
             }
         }
-
-        [DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (contentLoaded) {
-                return;
-            }
-            contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(StringTable.Get(-371514600), System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate CreateEventDelegate(System.Type delegateType, string handler)
-        {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        [DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-                this.PrimaryGrid = ((RecordNavigator)(target));
-                return;
-            case 2:
-                this.SecondaryGrid = ((RecordNavigator)(target));
-                return;
-            case 3:
-                this.InsertKeyButton = ((System.Windows.Controls.Button)(target));
-                return;
-            case 4:
-                this.ReturnKeyButton = ((System.Windows.Controls.Button)(target));
-                return;
-            case 5:
-                this.DeleteKeyButton = ((System.Windows.Controls.Button)(target));
-                return;
-            case 6:
-                this.F3KeyButton = ((System.Windows.Controls.Button)(target));
-                return;
-            case 7:
-                this.F9KeyButton = ((System.Windows.Controls.Button)(target));
-                return;
-            case 8:
-                this.ViewButton = ((System.Windows.Controls.Button)(target));
-                this.ViewButton.Click += new System.Windows.RoutedEventHandler(this.OnViewClick);
-                return;
-            case 9:
-                this.AddButton = ((System.Windows.Controls.Button)(target));
-                this.AddButton.Click += new System.Windows.RoutedEventHandler(this.OnAddClick);
-                return;
-            case 10:
-                this.EditButton = ((System.Windows.Controls.Button)(target));
-                this.EditButton.Click += new System.Windows.RoutedEventHandler(this.OnEditClick);
-                return;
-            case 11:
-                this.PrintButton = ((System.Windows.Controls.Button)(target));
-                this.PrintButton.Click += new System.Windows.RoutedEventHandler(this.OnPrintClick);
-                return;
-            case 12:
-                this.EscapeKeyButton = ((System.Windows.Controls.Button)(target));
-                return;
-            }
-            this.contentLoaded = true;
-        }
-
-        private bool contentLoaded;
     }
 }

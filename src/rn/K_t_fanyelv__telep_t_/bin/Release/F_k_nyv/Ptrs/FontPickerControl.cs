@@ -18,7 +18,7 @@ namespace Reports
 		}
 		public string GetSelectedFontName()
 		{
-			return this.fonts.ElementAt(this.FontList.SelectedIndex).Source;
+			return this.FontList.SelectedIndex < 0 ? string.Empty : this.fonts.ElementAt(this.FontList.SelectedIndex).Source;
 		}
 	}
 }

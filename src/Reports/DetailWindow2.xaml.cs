@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+
+namespace Reports
+{
+    /// <summary>
+    /// Menüpont felvitele, módosítása, törlése (MENU) a menüpontok listájából, a lista kiválasztott sora és üzemmódja
+    /// szerint: azonosító (szám, felvitelkor a következő), felirat, a szülő menü kódja (8 jegy, főmenünél 00000000), a
+    /// sorszám a menün belül (2 jegy), a parancs (AKCIO(első,második); üres: almenü), az ikon és az eszköztár ikonja.
+    /// A parancs akciója a menüparancsok között (ActionRegistry) kell legyen.
+    /// </summary>
+    public sealed partial class DetailWindow2 : BaseWindow
+    {
+        private FormController controller;
+        private readonly ReportRequest request;
+        private readonly ConfigStore configStore = new ConfigStore();
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+
+        /// <summary>A menüpontok listájából (a hívó jeleníti meg)</summary>
+        public DetailWindow2(ReportRequest p_Request)
+        {
+            request = p_Request;
+            if (request != null)
+                Owner = request.OwnerWindow;
+            InitializeComponent();
+            InitializeForm();
+        }
+
+        private void InitializeForm()
+        {
+            EditMode mode = request != null ? request.Mode : EditMode.Insert;
+            string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
+            Title = (request != null ? request.GetTitle() : localizer.Translate("Cim_Menupont")) + StringTable.Get(-371551719) + modeTitles[(int)mode];
+            bool insert = mode == EditMode.Insert;
+
+            controller = new FormController
+            {
+                ctx = StringTable.Get(-371476887),
+                cug = this,
+                cuk = new IsReadyCheck(PrepareFields),
+                cup = mode,
+                cuj = new IsEnabledCheck(SaveRecord),
+                cul = StatusBox,
+                cum = SaveButton
+            };
+            string id = StringTable.Get(-371561666), caption = StringTable.Get(-371561695), code = StringTable.Get(-371512333), group = StringTable.Get(-371513485);
+            string command = StringTable.Get(-371512364), icon = StringTable.Get(-371509429), toolbarIcon = StringTable.Get(-371509471);
+            string text = StringTable.Get(-371555410);
+            controller.cun.Add(controller.cur(id, insert ? NextId() : request.GetValue(id), localizer.Translate(id), StringTable.Get(-371548330), 9, 0, string.Empty, new ActionHandler(ValidateId), IdLabel, IdBox));
+            controller.cun.Add(controller.cur(caption, insert ? string.Empty : request.GetValue(caption), localizer.Translate(caption), text, 60, 0, string.Empty, new ActionHandler(controller.cvb), CaptionLabel, CaptionBox));
+            controller.cun.Add(controller.cur(code, request.GetValue(code), localizer.Translate(code), text, 8, 0, string.Empty, new ActionHandler(ValidateDigits), CodeLabel, CodeBox));
+            controller.cun.Add(controller.cur(group, insert ? string.Empty : request.GetValue(group), localizer.Translate(group), text, 2, 0, string.Empty, new ActionHandler(ValidateDigits), GroupLabel, GroupBox));
+            controller.cun.Add(controller.cur(command, insert ? string.Empty : request.GetValue(command), localizer.Translate(command), text, 100, 0, string.Empty, new ActionHandler(ValidateCommand), CommandLabel, CommandBox));
+            controller.cun.Add(controller.cur(icon, insert ? string.Empty : request.GetValue(icon), localizer.Translate(icon), text, 100, 0, string.Empty, new ActionHandler(controller.cva), IconLabel, IconBox));
+            controller.cun.Add(controller.cur(toolbarIcon, insert ? string.Empty : request.GetValue(toolbarIcon), localizer.Translate(toolbarIcon), text, 100, 0, string.Empty, new ActionHandler(controller.cva), ToolbarIconLabel, ToolbarIconBox));
+            controller.cur();
+        }
+
+        /// <summary>Az új menüpont azonosítója: a legnagyobb eddiginél eggyel több</summary>
+        private string NextId()
+        {
+            Shared.MyQuery query = connection.AddQuery("SELECT MAX(MENU_01) AS MAXERTEK FROM MENU", new List<QueryParameter>(), true);
+            long last;
+            long.TryParse(query.FieldGet("MAXERTEK"), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out last);
+            query.FreeQuery();
+            return (last + 1).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Az azonosító kötelező szám; felvitelkor még nem létezhet</summary>
+        private bool ValidateId()
+        {
+            string id = StringTable.Get(-371561666);
+            return controller.cvb() && configStore.ccw(controller, id, controller.cus(id), 9, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = id, Value = string.Empty } });
+        }
+
+        /// <summary>Kötelező, csupa számjegy, balról nullákkal a mező hosszára</summary>
+        private bool ValidateDigits()
+        {
+            return controller.cvb() && controller.cuu();
+        }
+
+        /// <summary>A parancs üres (almenü), vagy a menüparancsok között álló akció, zárójelben a paramétereivel</summary>
+        private bool ValidateCommand()
+        {
+            string command = controller.cus(StringTable.Get(-371512364));
+            if (command.Length == 0)
+                return true;
+            int bracket = command.IndexOf('(');
+            string action = bracket < 0 ? command : command.Substring(0, bracket);
+            if (ActionRegistry.nyi(action.Trim()) == null)
+            {
+                controller.ShowStatus(localizer.Translate("Hiba_NincsIlyenKod") + action);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>Módosításnál az azonosító, törlésnél minden mező csak olvasható</summary>
+        private bool PrepareFields()
+        {
+            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            {
+                IdBox.IsEnabled = false;
+                if (controller.cup == EditMode.Delete)
+                    controller.SetEditable(false);
+            }
+            return true;
+        }
+
+        /// <summary>Mentés a MENU táblába; törléskor a menüpont jogai (MENUJOGOK) is törlődnek</summary>
+        private bool SaveRecord()
+        {
+            string id = StringTable.Get(-371561666);
+            string keyFilter = id + " = @" + id;
+            List<QueryParameter> keys = new List<QueryParameter> { new QueryParameter { Name = id, Value = controller.cus(id) } };
+            QueryOptions transaction = connection.BeginTransaction();
+            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
+            int result;
+            if (controller.cup == EditMode.Delete)
+            {
+                result = connection.Execute("DELETE FROM MENUJOGOK WHERE MENUJOGOK_03 = @MENUJOGOK_03", new List<QueryParameter> { new QueryParameter { Name = "MENUJOGOK_03", Value = controller.cus(id) } }, transaction);
+                if (result >= 0)
+                    result = query.Delete(controller.ctx, keyFilter, keys, transaction);
+            }
+            else
+            {
+                query.FieldPut(StringTable.Get(-371561695), controller.odv(StringTable.Get(-371561695)));
+                query.FieldPut(StringTable.Get(-371512333), controller.cus(StringTable.Get(-371512333)));
+                query.FieldPut(StringTable.Get(-371513485), controller.cus(StringTable.Get(-371513485)));
+                query.FieldPut(StringTable.Get(-371512364), controller.cus(StringTable.Get(-371512364)));
+                query.FieldPut(StringTable.Get(-371509429), controller.cus(StringTable.Get(-371509429)));
+                query.FieldPut(StringTable.Get(-371509471), controller.cus(StringTable.Get(-371509471)));
+                if (controller.cup == EditMode.Insert)
+                {
+                    query.FieldPut(id, controller.odw(id), 0, false);
+                    result = query.Insert(controller.ctx, transaction);
+                }
+                else
+                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
+            }
+            query.FreeQuery();
+            if (result < 0)
+            {
+                connection.Rollback(transaction);
+                return false;
+            }
+            request.Saved = connection.Commit(transaction);
+            if (request.Saved)
+                request.Refresh();
+            return request.Saved;
+        }
+    }
+}

@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using System.Windows.Input;
+
+namespace Reports
+{
+    /// <summary>
+    /// Helyszín (a tárgyi eszközök elhelyezése) felvitele, módosítása, törlése (HELYSZINEK) a helyszínek listájából,
+    /// a lista kiválasztott sora és üzemmódja szerint. A kód legfeljebb 10 karakter, felvitelkor még nem létezhet.
+    /// </summary>
+    public sealed partial class FilterWindow : BaseWindow
+    {
+        private FormController controller;
+        private readonly ReportRequest request;
+        private readonly ConfigStore configStore = new ConfigStore();
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+
+        /// <summary>A helyszínek listájából (a hívó jeleníti meg)</summary>
+        public FilterWindow(ReportRequest p_Request)
+        {
+            request = p_Request;
+            if (request != null)
+                Owner = request.OwnerWindow;
+            InitializeComponent();
+            InitializeForm();
+        }
+
+        private void InitializeForm()
+        {
+            EditMode mode = request != null ? request.Mode : EditMode.Insert;
+            string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
+            Title = (request != null ? request.GetTitle() : localizer.Translate("Cim_Helyszin")) + StringTable.Get(-371551719) + modeTitles[(int)mode];
+
+            controller = new FormController
+            {
+                ctx = StringTable.Get(-371480012),
+                cug = this,
+                cuk = new IsReadyCheck(PrepareFields),
+                cup = mode,
+                cuj = new IsEnabledCheck(SaveRecord),
+                cul = StatusBox,
+                cum = SaveButton
+            };
+            string code = StringTable.Get(-371463027);
+            string name = StringTable.Get(-371463041);
+            controller.cun.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(ShowCodeLookup), cmu = CodeButton } }));
+            controller.cun.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), NameLabel, NameBox));
+            controller.cur();
+        }
+
+        /// <summary>F1 a kódon: a meglévő helyszínek listája</summary>
+        private bool ShowCodeLookup()
+        {
+            new LookupDialog(StringTable.Get(-371463071), new List<TextInputHolder> { new TextInputHolder { Caption = StringTable.Get(-371463027), InputBox = CodeBox } }, DialogMode.Select) { Owner = this }.ShowDialog();
+            return true;
+        }
+
+        /// <summary>A kód kötelező; felvitelkor még nem létezhet</summary>
+        private bool ValidateCode()
+        {
+            string code = StringTable.Get(-371463027);
+            return controller.cvb() && configStore.ccw(controller, code, controller.cus(code), 10, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+        }
+
+        /// <summary>Módosításnál a kód, törlésnél minden mező csak olvasható</summary>
+        private bool PrepareFields()
+        {
+            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            {
+                CodeBox.IsEnabled = CodeButton.IsEnabled = false;
+                if (controller.cup == EditMode.Delete)
+                    NameBox.IsEnabled = false;
+            }
+            return true;
+        }
+
+        /// <summary>Mentés a HELYSZINEK táblába</summary>
+        private bool SaveRecord()
+        {
+            string code = StringTable.Get(-371463027);
+            string keyFilter = code + " = @" + code;
+            List<QueryParameter> keys = new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.cus(code) } };
+            QueryOptions transaction = connection.BeginTransaction();
+            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
+            int result;
+            if (controller.cup == EditMode.Delete)
+                result = query.Delete(controller.ctx, keyFilter, keys, transaction);
+            else
+            {
+                query.FieldPut(StringTable.Get(-371463041), controller.odv(StringTable.Get(-371463041)));
+                if (controller.cup == EditMode.Insert)
+                {
+                    query.FieldPut(code, controller.cus(code));
+                    result = query.Insert(controller.ctx, transaction);
+                }
+                else
+                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
+            }
+            query.FreeQuery();
+            if (result < 0)
+            {
+                connection.Rollback(transaction);
+                return false;
+            }
+            request.Saved = connection.Commit(transaction);
+            if (request.Saved)
+                request.Refresh();
+            return request.Saved;
+        }
+    }
+}

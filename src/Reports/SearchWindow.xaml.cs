@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+
+namespace Reports
+{
+    /// <summary>
+    /// Programbeállítás felvitele, módosítása, törlése (PARAMETEREK) a beállítások listájából, a lista kiválasztott
+    /// sora és üzemmódja szerint: a beállítás neve (nagybetűs, felvitelkor még nem létezhet), fajtája (egy betű,
+    /// alapértelmezés C), értéke és leírása.
+    /// </summary>
+    public sealed partial class SearchWindow : BaseWindow
+    {
+        private FormController controller;
+        private readonly ReportRequest request;
+        private readonly ConfigStore configStore = new ConfigStore();
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+
+        /// <summary>A beállítások listájából (a hívó jeleníti meg)</summary>
+        public SearchWindow(ReportRequest p_Request)
+        {
+            request = p_Request;
+            if (request != null)
+                Owner = request.OwnerWindow;
+            InitializeComponent();
+            InitializeForm();
+        }
+
+        private void InitializeForm()
+        {
+            EditMode mode = request != null ? request.Mode : EditMode.Insert;
+            string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
+            Title = (request != null ? request.GetTitle() : localizer.Translate("Cim_Beallitas")) + StringTable.Get(-371551719) + modeTitles[(int)mode];
+            bool insert = mode == EditMode.Insert;
+
+            controller = new FormController
+            {
+                ctx = StringTable.Get(-371563448),
+                cug = this,
+                cuk = new IsReadyCheck(PrepareFields),
+                cup = mode,
+                cuj = new IsEnabledCheck(SaveRecord),
+                cul = StatusBox,
+                cum = SaveButton
+            };
+            string key = StringTable.Get(-371563225), type = StringTable.Get(-371563340), value = StringTable.Get(-371563242), description = StringTable.Get(-371563381);
+            string text = StringTable.Get(-371555410);
+            controller.cun.Add(controller.cur(key, insert ? string.Empty : request.GetValue(key), localizer.Translate(key), text, 50, 0, string.Empty, new ActionHandler(ValidateKey), KeyLabel, KeyBox));
+            controller.cun.Add(controller.cur(type, insert ? text : request.GetValue(type), localizer.Translate(type), text, 1, 0, string.Empty, new ActionHandler(controller.cva), TypeLabel, TypeBox));
+            controller.cun.Add(controller.cur(value, insert ? string.Empty : request.GetValue(value), localizer.Translate(value), text, 4000, 0, string.Empty, new ActionHandler(controller.cva), ValueLabel, ValueBox));
+            controller.cun.Add(controller.cur(description, insert ? string.Empty : request.GetValue(description), localizer.Translate(description), text, 250, 0, string.Empty, new ActionHandler(controller.cva), DescriptionLabel, DescriptionBox));
+            controller.cur();
+        }
+
+        /// <summary>A név kötelező, nagybetűs; felvitelkor még nem létezhet</summary>
+        private bool ValidateKey()
+        {
+            string key = StringTable.Get(-371563225);
+            return controller.cvb() && configStore.ccw(controller, key, controller.cus(key).ToUpperInvariant(), 50, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = key, Value = string.Empty } });
+        }
+
+        /// <summary>Módosításnál a név, törlésnél minden mező csak olvasható</summary>
+        private bool PrepareFields()
+        {
+            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            {
+                KeyBox.IsEnabled = false;
+                if (controller.cup == EditMode.Delete)
+                    controller.SetEditable(false);
+            }
+            return true;
+        }
+
+        /// <summary>Mentés a PARAMETEREK táblába</summary>
+        private bool SaveRecord()
+        {
+            string key = StringTable.Get(-371563225);
+            string keyFilter = key + " = @" + key;
+            List<QueryParameter> keys = new List<QueryParameter> { new QueryParameter { Name = key, Value = controller.cus(key) } };
+            QueryOptions transaction = connection.BeginTransaction();
+            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
+            int result;
+            if (controller.cup == EditMode.Delete)
+                result = query.Delete(controller.ctx, keyFilter, keys, transaction);
+            else
+            {
+                query.FieldPut(StringTable.Get(-371563340), controller.cus(StringTable.Get(-371563340)));
+                query.FieldPut(StringTable.Get(-371563242), controller.odv(StringTable.Get(-371563242)));
+                query.FieldPut(StringTable.Get(-371563381), controller.odv(StringTable.Get(-371563381)));
+                if (controller.cup == EditMode.Insert)
+                {
+                    query.FieldPut(key, controller.cus(key));
+                    result = query.Insert(controller.ctx, transaction);
+                }
+                else
+                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
+            }
+            query.FreeQuery();
+            if (result < 0)
+            {
+                connection.Rollback(transaction);
+                return false;
+            }
+            request.Saved = connection.Commit(transaction);
+            if (request.Saved)
+                request.Refresh();
+            return request.Saved;
+        }
+    }
+}
