@@ -13,7 +13,8 @@ namespace Fokonyv.Tests
     /// <summary>
     /// A számlák könyvelése az InvoiceController-rel, ahogy az ablakok hívják: a számla feje (T171) és tételei (T136)
     /// egy tranzakcióban, áfakódonként egy tétellel; a vegyes könyvelés (T001); a devizás számla árfolyama a
-    /// helyettesítő árfolyam-szolgáltatástól (stubs/RateService); az átlagár; és a félúton elakadt könyvelés.
+    /// helyettesítő árfolyam-szolgáltatástól (stubs/RateService); az átlagár; a félúton elakadt könyvelés; egy tétel
+    /// módosítása és törlése; és a számla adatainak (NAV XML) sorai, ahogy a számla nyomtatása olvassa (InvoiceExporter).
     /// </summary>
     public class InvoiceTests : IDisposable
     {
@@ -106,14 +107,19 @@ namespace Fokonyv.Tests
         /// </summary>
         static bool PostEntry(InvoiceController controller, QueryService queries, t171_rec record, string vatCode, double netForeign, QueryOptions transaction)
         {
+            BuildEntry(controller, queries, record, vatCode, netForeign, controller.NextSequenceNumber(record.t171_17, record.t171_01, record.t171_02, transaction), transaction);
+            return controller.SaveInvoiceRecord(record, EditMode.New, false, false, transaction);
+        }
+
+        /// <summary>Egy áfakód tételének sorai a megadott tételszámmal (a felvitel új számot kér, a módosítás és a törlés a tételét adja)</summary>
+        static void BuildEntry(InvoiceController controller, QueryService queries, t171_rec record, string vatCode, double netForeign, int entry, QueryOptions transaction)
+        {
             double vatRate = queries.GetAmountTotal(vatCode, transaction);
             double[] a = Amounts(netForeign, record.t171_10, vatRate);
-            int entry = controller.NextSequenceNumber(record.t171_17, record.t171_01, record.t171_02, transaction);
             record.t136_records.Clear();
             controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.CreditInvoice, 1, "T", Cost, Supplier, a[0], 0d, a[3], 0d, record.t171_08, record.t171_10, record.t171_10, vatCode, vatRate, string.Empty, 0d, "N", entry, string.Empty, string.Empty, string.Empty, "db", record.t171_03, string.Empty, false, transaction, false);
             controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.CreditInvoice, 2, "T", Vat, Supplier, a[1], 0d, a[4], 0d, record.t171_08, record.t171_10, record.t171_10, string.Empty.PadLeft(5, ' '), 0d, vatCode, a[0], "N", entry, string.Empty, string.Empty, string.Empty, "db", record.t171_03, string.Empty, false, transaction, false);
             controller.BuildInvoiceLine(record, record.t171_01, record.t171_02, record.t136_04, Formatter.CreditInvoice, 3, "K", Supplier, Cost + "," + Vat, 0d, a[2], 0d, a[5], record.t171_08, record.t171_10, record.t171_10, string.Empty, 0d, string.Empty, 0d, "N", entry, string.Empty, string.Empty, string.Empty, "db", record.t171_03, string.Empty, false, transaction, false);
-            return controller.SaveInvoiceRecord(record, EditMode.New, false, false, transaction);
         }
 
         /// <summary>A számla feje és áfakódonként egy tétele egy tranzakcióban; hibánál visszagörgetve</summary>
@@ -455,6 +461,52 @@ namespace Fokonyv.Tests
 
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void ModifyingOrDeletingAnEntryReplacesOnlyItsLinesInOneTransaction(string engine)
+        {
+            MyConnect connection = Open(engine);
+            Company(connection, "369");
+            var controller = new InvoiceController();
+            var queries = new QueryService();
+            t171_rec record = Invoice("369", "HUF", 1d);
+            Assert.True(PostInvoice(connection, record, new Dictionary<string, double> { { "27", 1000d }, { "5", 2000d } }), connection.LastError);
+            string lines = "SELECT COUNT(*) FROM T136 WHERE T136_22 = @T136_22 AND T136_03 = @T136_03";
+            string cost = "SELECT T136_10 FROM T136 WHERE T136_22 = @T136_22 AND T136_03 = @T136_03 AND T136_21 = 1";
+            string number = "SELECT COUNT(*) FROM T171 WHERE T171_17 = @T171_17 AND T171_03 = @T171_03";
+
+            // Módosítás, ahogy a számlatétel ablakok mentik (a tétel sorai újra a tétel számával; új számlaszámnál a fej és a
+            // sorok száma is): ha a tétel egy sora nem írható, a visszagörgetés után a régi sorok és a régi szám maradnak
+            record.t171_03 = "SZ-369-M";
+            QueryOptions transaction = connection.BeginTransaction();
+            BuildEntry(controller, queries, record, "27", 1500d, 1, transaction);
+            record.t136_records.Add(record.t136_records[2]);
+            Assert.False(controller.SaveInvoiceRecord(record, EditMode.Modify, true, false, transaction));
+            Assert.True(connection.Rollback(transaction), connection.LastError);
+            Assert.Equal(3d, Number(connection, lines, "T136_22", "369", "T136_03", "000001"));
+            Assert.Equal(1000d, Number(connection, cost, "T136_22", "369", "T136_03", "000001"), 2);
+            Assert.Equal(1d, Number(connection, number, "T171_17", "369", "T171_03", "SZ-369"));
+
+            // Hiba nélkül: a tétel sorai kicserélődnek, a másik tétel marad; a fej és minden sor az új számot viseli
+            transaction = connection.BeginTransaction();
+            BuildEntry(controller, queries, record, "27", 1500d, 1, transaction);
+            Assert.True(controller.SaveInvoiceRecord(record, EditMode.Modify, true, false, transaction), connection.LastError);
+            Assert.True(connection.Commit(transaction), connection.LastError);
+            Assert.Equal(3d, Number(connection, lines, "T136_22", "369", "T136_03", "000001"));
+            Assert.Equal(1500d, Number(connection, cost, "T136_22", "369", "T136_03", "000001"), 2);
+            Assert.Equal(2000d, Number(connection, cost, "T136_22", "369", "T136_03", "000002"), 2);
+            Assert.Equal(1d, Number(connection, number, "T171_17", "369", "T171_03", "SZ-369-M"));
+            Assert.Equal(0d, Number(connection, "SELECT COUNT(*) FROM T136 WHERE T136_22 = @T136_22 AND T136_14 <> @T136_14", "T136_22", "369", "T136_14", "SZ-369-M"));
+
+            // Törlés: csak a tétel sorai törlődnek
+            transaction = connection.BeginTransaction();
+            BuildEntry(controller, queries, record, "5", 2000d, 2, transaction);
+            Assert.True(controller.SaveInvoiceRecord(record, EditMode.Delete, false, false, transaction), connection.LastError);
+            Assert.True(connection.Commit(transaction), connection.LastError);
+            Assert.Equal(0d, Number(connection, lines, "T136_22", "369", "T136_03", "000002"));
+            Assert.Equal(3d, Number(connection, lines, "T136_22", "369", "T136_03", "000001"));
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
         public void MixedPostingSettlesTheLinkedInvoiceAndDeletesMarkedRows(string engine)
         {
             MyConnect connection = Open(engine);
@@ -547,6 +599,60 @@ namespace Fokonyv.Tests
             Assert.Equal(items + 4, Number(connection, "SELECT MAX(T001_05) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "366"));
             Assert.Equal(items + 4, Counter(connection, "KT"));
             Assert.Equal(assets, Counter(connection, "TE"));
+        }
+
+        /// <summary>A számla adatai (NAV Online Számla XML) a számlasorokkal: 12 %-os sor megadott áfával, 27 %-os sor áfa
+        /// nélkül, egyszerűsített (áfatartalmú) sor és adómentes sor; a sorok közti más elemet a beolvasás átlépi</summary>
+        const string InvoiceData = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><data:InvoiceData xmlns:data=\"http://schemas.nav.gov.hu/OSA/3.0/data\" xmlns:base=\"http://schemas.nav.gov.hu/OSA/3.0/base\">"
+            + "<data:invoiceNumber>SZ-370</data:invoiceNumber><data:invoiceIssueDate>2026-03-02</data:invoiceIssueDate><data:invoiceMain><data:invoice>"
+            + "<data:invoiceHead><data:supplierInfo><data:supplierTaxNumber><base:taxpayerId>12345678</base:taxpayerId></data:supplierTaxNumber></data:supplierInfo></data:invoiceHead>"
+            + "<data:invoiceLines><data:mergedItemIndicator>false</data:mergedItemIndicator>"
+            + "<data:line><data:lineNumber>1</data:lineNumber><data:lineAmountsNormal><data:lineNetAmountData><data:lineNetAmount>10000.00</data:lineNetAmount></data:lineNetAmountData>"
+            + "<data:lineVatRate><data:vatPercentage>0.12</data:vatPercentage></data:lineVatRate><data:lineVatData><data:lineVatAmount>1200.00</data:lineVatAmount></data:lineVatData></data:lineAmountsNormal></data:line>"
+            + "<data:line><data:lineNumber>2</data:lineNumber><data:lineAmountsNormal><data:lineNetAmountData><data:lineNetAmount>1234.56</data:lineNetAmount></data:lineNetAmountData>"
+            + "<data:lineVatRate><data:vatPercentage>0.27</data:vatPercentage></data:lineVatRate></data:lineAmountsNormal></data:line>"
+            + "<data:line><data:lineNumber>3</data:lineNumber><data:lineAmountsSimplified><data:lineVatRate><data:vatContent>0.1071</data:vatContent></data:lineVatRate>"
+            + "<data:lineGrossAmountSimplified>1120.00</data:lineGrossAmountSimplified></data:lineAmountsSimplified></data:line>"
+            + "<data:line><data:lineNumber>4</data:lineNumber><data:lineAmountsNormal><data:lineNetAmountData><data:lineNetAmount>500</data:lineNetAmount></data:lineNetAmountData>"
+            + "<data:lineVatRate><data:vatExemption><data:case>AAM</data:case></data:vatExemption></data:lineVatRate></data:lineAmountsNormal></data:line>"
+            + "</data:invoiceLines></data:invoice></data:invoiceMain></data:InvoiceData>";
+
+        /// <summary>A számla sorai könyvelési blokkokként, ahogy a számla nyomtatása (ReportPrinter.PrintReport) olvassa</summary>
+        static string[] Blocks(string xml, string accountColumn, out bool allFound)
+        {
+            var invoice = new InvoiceDraft();
+            Assert.True(invoice.nzc(xml));
+            var exporter = new InvoiceExporter("370");
+            exporter.LoadXmlPaths(invoice.bpc());
+            List<TreeNode> data = invoice.bpc(null, exporter.FormatQueryKey(exporter.summaryElementPath, "InvoiceData"));
+            var blocks = new List<BodyBlock>();
+            allFound = false;
+            Assert.True(exporter.bhp(invoice, invoice.bpc(data, exporter.FormatQueryKey(exporter.summaryElementPath, "invoiceLines")), blocks, ref allFound, accountColumn));
+            return blocks.ConvertAll(b => FormattableString.Invariant($"{b.LineNumber}|{b.NetAmount}|{b.VatRate}|{b.VatAmount}|{b.VatAccount}")).ToArray();
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void InvoiceDataLinesReadBackWithTheirAmountsAndVatAccounts(string engine)
+        {
+            MyConnect connection = Open(engine);
+            TestDatabase.Insert(connection, "AFAKODOK", "AFAKODOK_01", "T12", "AFAKODOK_02", "Teszt 12 %", "AFAKODOK_03", 12, "AFAKODOK_04", "46612000", "AFAKODOK_05", "46712000");
+            try
+            {
+                // Szállítói számla (S): a levonható áfa számlája (AFAKODOK_04); a 27 %-os kódnak nincs áfaszámlája
+                bool allFound;
+                string[] supplier = Blocks(InvoiceData, "AFAKODOK_04", out allFound);
+                Assert.Equal(new[] { "1|10000|12|1200|46612000", "2|1234.56|27|333.33|", "3|1000|12|120|46612000", "4|500|0|0|" }, supplier);
+                Assert.False(allFound);
+                // Vevői számla: a fizetendő áfa számlája (AFAKODOK_05)
+                Assert.Equal("1|10000|12|1200|46712000", Blocks(InvoiceData, "AFAKODOK_05", out allFound)[0]);
+                // Előtag nélküli (alapértelmezett névterű) adatelemekkel ugyanaz
+                Assert.Equal(supplier, Blocks(InvoiceData.Replace("data:", string.Empty).Replace("xmlns:data=", "xmlns="), "AFAKODOK_04", out allFound));
+            }
+            finally
+            {
+                connection.Execute("DELETE FROM AFAKODOK WHERE AFAKODOK_01 = 'T12'", new List<QueryParameter>(), null);
+            }
         }
     }
 }
