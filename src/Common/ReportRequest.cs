@@ -192,9 +192,6 @@ public partial class ReportRequest
         position = rows.Count == 0 ? -1 : Math.Max(0, Math.Min(position, rows.Count - 1));
     }
 
-    /// <summary>A lista neve (a nézet)</summary>
-    public string GetListName() { return listName; }
-
     /// <summary>A sorok száma</summary>
     public int GetCount() { return rows.Count; }
 
