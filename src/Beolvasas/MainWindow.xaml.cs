@@ -293,7 +293,7 @@ namespace Reports
                     _ = choice.ShowDialog();
                     if ((string)choice.Tag == StringTable.Get(-371551224))
                     {
-                        _ = new EntryWindow(context, context.dcz, Formatter.bkq, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371540775), string.Empty, StringTable.Get(-371487633), EditMode.Print, true)
+                        _ = new EntryWindow(context, context.dcz, Formatter.bkq, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371540775), string.Empty, StringTable.Get(-371487633), EditMode.Insert, true)
                         {
                             Owner = context.dcz
                         };
@@ -321,7 +321,7 @@ namespace Reports
                     }
                     else if ((string)choice.Tag == StringTable.Get(-371560691))
                     {
-                        _ = new EntryWindow(context, context.dcz, Formatter.bkz, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371546903), string.Empty, StringTable.Get(-371487633), EditMode.Print, true)
+                        _ = new EntryWindow(context, context.dcz, Formatter.bkz, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371546903), string.Empty, StringTable.Get(-371487633), EditMode.Insert, true)
                         {
                             Owner = context.dcz
                         };

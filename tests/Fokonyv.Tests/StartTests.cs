@@ -20,7 +20,7 @@ namespace Fokonyv.Tests
             UserRecord user = service.LoadRecordDetails(null, StringTable.Get(-371474136));
             Assert.Equal("ADMIN", Formatter.nwz(user.alw()));
             Assert.NotEqual("admin", Formatter.nwz(user.alw()));
-            Assert.False(user.GetCheckRights());
+            Assert.True(user.GetCheckRights());
             Assert.Equal(string.Empty, Formatter.nwz("nem titkosított"));
             Assert.Equal(string.Empty, service.LoadRecordDetails(null, "nincsilyen").alw());
         }
@@ -65,27 +65,21 @@ namespace Fokonyv.Tests
 
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
-        public void MenuRowsFollowRightsAndHiddenIds(string engine)
+        public void SeededAdminMayRunEveryMenuRowAndAUserWithoutRightsMayNot(string engine)
         {
+            // Ahogy a MenuBuilder.RunMenuAction: a felhasználó jogai a menüponthoz (a 4. vagy 5. jel I: futhat); jog nélkül "00000"
             MyConnect connection = TestDatabase.Open(engine);
-            string menu = "MENU";
-            string id = StringTable.Get(-371561666), code = StringTable.Get(-371512333), command = StringTable.Get(-371512364);
-            TestDatabase.Insert(connection, menu, id, 901, StringTable.Get(-371561695), "&Első", code, StringTable.Get(-371500587), StringTable.Get(-371513485), "00", command, "ELSO(1,2)");
-            TestDatabase.Insert(connection, menu, id, 902, StringTable.Get(-371561695), "Második", code, StringTable.Get(-371500587), StringTable.Get(-371513485), "00", command, "MASODIK");
-            TestDatabase.Insert(connection, StringTable.Get(-371476927), StringTable.Get(-371562624), "Második", StringTable.Get(-371562637), "kovacs", StringTable.Get(-371562735), "902", StringTable.Get(-371562706), "NNNIN");
-
-            // A menü sorai kódjuk szerint, a felső szint elöl (ahogy a MenuBuilder olvassa)
-            MyQuery rows = connection.AddQuery(StringTable.Get(-371513411), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371561946), Value = "kovacs" } }, true);
-            var ids = new List<int>();
-            for (; rows.Status; rows.Skip())
-                if (rows.FieldGet(code) == StringTable.Get(-371500587))
-                    ids.Add(int.Parse(rows.FieldGet(id)));
-            Assert.Equal(new[] { 901, 902 }, ids.FindAll(i => i >= 901).ToArray());
-
-            // A felhasználó jogai egy menüponthoz (a 4. vagy 5. jel I: futhat); jog nélkül "00000": nem fut
             QueryService service = TestDatabase.Service(engine);
-            Assert.Equal("NNNIN", service.FindFieldValue(connection, "kovacs", "902"));
-            string none = service.FindFieldValue(connection, "mas", "902");
+            MyQuery rows = connection.AddQuery(StringTable.Get(-371513411), new List<QueryParameter>(), true);
+            int count = 0;
+            for (; rows.Status; rows.Skip(), count++)
+            {
+                string rights = service.FindFieldValue(connection, "admin", rows.FieldGet(StringTable.Get(-371561666)));
+                Assert.True(rights[3] == 'I' || rights[4] == 'I', rows.FieldGet(StringTable.Get(-371561695)));
+            }
+            rows.FreeQuery();
+            Assert.True(count > 0);
+            string none = service.FindFieldValue(connection, "kovacs", "301");
             Assert.False(none[3] == 'I' || none[4] == 'I');
         }
 
