@@ -21,7 +21,8 @@ public partial class ReportRequest
     readonly bool detail;
     readonly long markKey = DateTime.Now.Ticks;
     string title = string.Empty;
-    string linkColumn = string.Empty, parentColumn = string.Empty, orderColumn = string.Empty;
+    string orderColumn = string.Empty;
+    readonly List<string[]> links = new List<string[]>();
     int pageSize;
     readonly List<string[]> columns = new List<string[]>();
     readonly Dictionary<string, CommandTarget> keys = new Dictionary<string, CommandTarget>(StringComparer.OrdinalIgnoreCase);
@@ -151,7 +152,7 @@ public partial class ReportRequest
                     image = ListRegistry.Image(name) ?? image;
                     Loader = ListRegistry.Selection(name) ?? Loader;
                     break;
-                case "K": linkColumn = name; parentColumn = caption.Length > 0 ? caption : name; break;
+                case "K": links.Add(new[] { name, caption.Length > 0 ? caption : name }); break;
                 case "R": orderColumn = name; break;
                 case "L": pageSize = number; break;
                 case "J": ddw = name; break;
@@ -165,10 +166,10 @@ public partial class ReportRequest
     {
         var conditions = new List<string>();
         var parameters = new List<QueryParameter>();
-        if (linkColumn.Length > 0 && dca != null)
+        foreach (string[] link in dca != null ? links : new List<string[]>())
         {
-            conditions.Add(linkColumn + " = @" + linkColumn);
-            parameters.Add(new QueryParameter { Name = linkColumn, Value = dca == null ? string.Empty : dca.dfd(parentColumn) });
+            conditions.Add(link[0] + " = @" + link[0]);
+            parameters.Add(new QueryParameter { Name = link[0], Value = dca.dfd(link[1]) });
         }
         if (Condition.Length > 0)
             conditions.Add("(" + Condition + ")");

@@ -92,10 +92,10 @@ public partial class ReportRequest
         dev = p_Extra ?? string.Empty;
         var conditions = new List<string>();
         var parameters = new List<QueryParameter>();
-        if (linkColumn.Length > 0 && dca != null)
+        foreach (string[] link in dca != null ? links : new List<string[]>())
         {
-            conditions.Add(linkColumn + " = @" + linkColumn);
-            parameters.Add(new QueryParameter { Name = linkColumn, Value = dca.dfd(parentColumn) });
+            conditions.Add(link[0] + " = @" + link[0]);
+            parameters.Add(new QueryParameter { Name = link[0], Value = dca.dfd(link[1]) });
         }
         if (Condition.Length > 0)
             conditions.Add("(" + Condition + ")");

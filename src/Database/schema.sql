@@ -356,7 +356,7 @@ CREATE TABLE KONYVELESMOD (
 
 -- Listák definíciói (a lista neve egy nézet vagy tábla): fajta C cím, O oszlop (felirat, szélesség),
 -- B billentyű (Insert, Return, Delete, F9, F3, Escape: üzemmód, függvény), F színező / kép / sorváltás függvény,
--- K a szülő listához kötő oszlop (és a szülő oszlopa), R rendezés, L lapméret, J kijelölő oszlop
+-- K a szülő listához kötő oszlop (és a szülő oszlopa; több K sor: a szülő sorát mindegyik oszlop köti), R rendezés, L lapméret, J kijelölő oszlop
 CREATE TABLE LISTAK (
     LISTAK_01 VARCHAR(60),
     LISTAK_02 VARCHAR(1),

@@ -6,7 +6,7 @@ namespace Fokonyv.Tests
 {
     /// <summary>
     /// A listák szabályai WPF nélkül: a definíció (LISTAK), a kiválasztott sor értékei, a billentyűk üzemmódja,
-    /// és a gyermek lista, amely a szülő sorának kulcsára szűr.
+    /// és a gyermek lista, amely a szülő sorának minden kötő oszlopára szűr.
     /// </summary>
     public class ListTests
     {
@@ -17,19 +17,15 @@ namespace Fokonyv.Tests
 
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
-        public void ListReadsItsDefinitionRowsKeysAndChildRows(string engine)
+        public void ListReadsItsDefinitionRowsAndKeys(string engine)
         {
             MyConnect connection = TestDatabase.Open(engine);
             string company = StringTable.Get(-371555574);
             TestDatabase.Insert(connection, StringTable.Get(-371555577), company, "081", StringTable.Get(-371555588), "Első Kft.");
             TestDatabase.Insert(connection, StringTable.Get(-371555577), company, "082", StringTable.Get(-371555588), "Második Kft.");
-            TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", "081", "SZAMLATUKOR_02", "45400000", "SZAMLATUKOR_03", "Szállítók");
-            TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", "081", "SZAMLATUKOR_02", "38400000", "SZAMLATUKOR_03", "Pénztár");
-            TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", "082", "SZAMLATUKOR_02", "11100000", "SZAMLATUKOR_03", "Gépek");
-            connection.Execute("DELETE FROM LISTAK WHERE LISTAK_02 IN ('B', 'K') AND LISTAK_01 IN ('V_CEGEK', 'V_SZAMLATUKOR')", new List<QueryParameter>(), null);
+            connection.Execute("DELETE FROM LISTAK WHERE LISTAK_02 = 'B' AND LISTAK_01 = 'V_CEGEK'", new List<QueryParameter>(), null);
             Definition(connection, "V_CEGEK", "B", 1, "Return", string.Empty, (int)EditMode.etpModify, string.Empty);
             Definition(connection, "V_CEGEK", "B", 2, "F9", string.Empty, (int)EditMode.etpCall, "Nincs.Ilyen");
-            Definition(connection, "V_SZAMLATUKOR", "K", 1, "SZAMLATUKOR_01", company, 0, string.Empty);
             try
             {
                 var companies = new ReportRequest(connection, "admin", "IIIII", "V_CEGEK", false);
@@ -40,16 +36,7 @@ namespace Fokonyv.Tests
                 Assert.Equal("081", companies.dfd(company));
                 Assert.Equal("Első Kft.", companies.GetValue(StringTable.Get(-371555588)));
 
-                // A gyermek lista a szülő nélkül üres, a szülő sorára szűr, és a szülő sorával együtt vált
-                var accounts = new ReportRequest(connection, "admin", "IIIII", "V_SZAMLATUKOR", true);
-                Assert.Equal(0, accounts.GetCount());
-                accounts.SetParent(companies);
-                Assert.Equal(2, accounts.GetCount());
-                Assert.Equal("38400000", accounts.dfd("SZAMLATUKOR_02"));
-                companies.dcx = 1;
-                Assert.Equal(1, accounts.GetCount());
-                Assert.Equal("Gépek", accounts.dfd("SZAMLATUKOR_03"));
-                Assert.Equal(string.Empty, accounts.dfd("NINCS_ILYEN_OSZLOP"));
+                Assert.Equal(string.Empty, companies.dfd("NINCS_ILYEN_OSZLOP"));
 
                 // A billentyű a definíciója szerinti üzemmódot állítja; a definíció nélküli billentyű semmit
                 companies.RunKey("Return");
@@ -62,7 +49,38 @@ namespace Fokonyv.Tests
             }
             finally
             {
-                connection.Execute("DELETE FROM LISTAK WHERE LISTAK_02 IN ('B', 'K') AND LISTAK_01 IN ('V_CEGEK', 'V_SZAMLATUKOR')", new List<QueryParameter>(), null);
+                connection.Execute("DELETE FROM LISTAK WHERE LISTAK_02 = 'B' AND LISTAK_01 = 'V_CEGEK'", new List<QueryParameter>(), null);
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void ChildListShowsOnlyTheRowsOfItsParentsCompany(string engine)
+        {
+            MyConnect connection = TestDatabase.Open(engine);
+            foreach (string company in new[] { "191", "192" })
+            {
+                TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", company, "SZAMLATUKOR_02", "31100000", "SZAMLATUKOR_03", "Vevők");
+                TestDatabase.Insert(connection, "T001", "T001_01", company, "T001_02", "31100000", "T001_03", "0000001", "T001_04", "S", "T001_05", "1", "T001_06", "100", "T001_07", "0", "T001_08", "2026-03-01", "T001_33", "1", "T001_34", "3");
+            }
+            try
+            {
+                // A számlák forgalma és alatta a számla tételei, ahogy a SessionPanel köti őket: a tételek a szülő sorának
+                // cégére és számlájára szűrnek, és hozzák a tétel állapotát és fajtáját (ConfigurationWindow.RunMenuAction)
+                var accounts = new ReportRequest(connection, "admin", "IIIII", "V_SZAMLAFORGALOM", false);
+                var items = new ReportRequest(connection, "admin", "IIIII", "V_SZAMLATETELEK", true);
+                accounts.SetChildren(new List<ReportRequest> { items });
+                items.SetParent(accounts);
+                Assert.True(accounts.Locate("SZAMLATUKOR_01", "192"));
+                Assert.Equal(1, items.GetCount());
+                Assert.Equal("192", items.dfd("T001_01"));
+                Assert.Equal("1", items.dfd("T001_33"));
+                Assert.Equal("3", items.dfd("T001_34"));
+            }
+            finally
+            {
+                connection.Execute("DELETE FROM T001 WHERE T001_01 IN ('191', '192')", new List<QueryParameter>(), null);
+                connection.Execute("DELETE FROM SZAMLATUKOR WHERE SZAMLATUKOR_01 IN ('191', '192')", new List<QueryParameter>(), null);
             }
         }
 
