@@ -343,6 +343,8 @@ public partial class Formatter
 
     /// <summary>Szám a magyar írásmóddal (ezres tagolás, tizedesvessző), a képernyőre</summary>
     public string FormatDisplay(double p_Value, int p_Decimals) { return p_Value.ToString("N" + p_Decimals, hungarian); }
+    /// <summary>Egész szám (sorszám) kódként: balról nullákkal a hosszára kiegészítve</summary>
+    public string FormatDisplay(int p_Value, int p_Length) { return PadNumber(p_Value, p_Length); }
     public double ToDouble(string p_Text) { return ParseNumber(p_Text); }
 
     /// <summary>Egész szám balról nullákkal kiegészítve</summary>

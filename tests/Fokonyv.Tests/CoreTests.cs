@@ -46,6 +46,8 @@ namespace Fokonyv.Tests
             Assert.Equal("1234.50", formatter.FormatValue(1234.499, 2));
             Assert.Equal("384", formatter.FormatValue("38400000"));
             Assert.Equal("000042", formatter.PadNumber(42, 6));
+            // Egész sorszám és hossz: a kód nullákkal kiegészítve (az árfolyam-különbözet tételének sorszáma)
+            Assert.Equal("000007", formatter.FormatDisplay(7, 6));
             Assert.Equal("március", formatter.FormatValue(3));
         }
     }
