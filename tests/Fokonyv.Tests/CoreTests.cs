@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -11,18 +12,23 @@ namespace Fokonyv.Tests
     /// </summary>
     public class CoreTests
     {
-        [Fact]
-        public void EveryKeyOfTheBuildHasItsText()
+        /// <summary>A buildben lévő fájlok: a src alatti .cs fájlok, kivéve a projekt "még nincs a buildben" listáját</summary>
+        internal static IEnumerable<string> BuildFiles()
         {
-            // A buildben lévő fájlok: a src alatti .cs fájlok, kivéve a projekt "még nincs a buildben" listáját
             string root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "src", "Fokonyv.csproj")))
                 root = Path.GetDirectoryName(root);
             string src = Path.Combine(root, "src");
             var removed = Regex.Matches(File.ReadAllText(Path.Combine(src, "Fokonyv.csproj")), "Compile Remove=\"([^\"]+)\"")
                 .Select(m => Path.GetFullPath(Path.Combine(src, m.Groups[1].Value.Replace('\\', Path.DirectorySeparatorChar)))).ToHashSet();
-            var missing = Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories)
-                .Where(f => !removed.Contains(Path.GetFullPath(f)) && !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar))
+            return Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories)
+                .Where(f => !removed.Contains(Path.GetFullPath(f)) && !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar));
+        }
+
+        [Fact]
+        public void EveryKeyOfTheBuildHasItsText()
+        {
+            var missing = BuildFiles()
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"StringTable\.Get\(\s*(-?\d+)\s*\)").Select(m => int.Parse(m.Groups[1].Value)))
                 .Distinct().Where(k => { try { StringTable.Get(k); return false; } catch (System.Collections.Generic.KeyNotFoundException) { return true; } });
             Assert.Empty(missing);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -150,6 +151,95 @@ namespace Fokonyv.Tests
             {
                 connection.Rollback(transaction);
             }
+        }
+
+        /// <summary>A hívók lépései: paraméterlista, paraméter és neve, hozzáadás, SQL szöveg változóban, hívás</summary>
+        static readonly Regex step = new Regex(
+            @"(?<list>\w+)\s*=\s*new\s+(?:System\.Collections\.Generic\.)?List<QueryParameter>\s*\(\s*\)\s*;|(?<clear>\w+)\.Clear\(\s*\)"
+            + @"|(?<param>\w+)\s*=\s*new\s+QueryParameter\b(?:\s*\(\s*\))?(?:\s*\{\s*Name\s*=\s*StringTable\.Get\((?<init>-?\d+)\))?"
+            + @"|(?<named>\w+)(?:\[(?<index>\d+)\])?\.(?:asl|SetName)\(\s*(?:StringTable\.Get\((?<name>-?\d+)\)\s*\))?"
+            + @"|(?<to>\w+)\.Add\(\s*(?<item>\w+)\s*\)\s*;|(?<sql>\w+)\s*=\s*StringTable\.Get\((?<text>-?\d+)\)\s*;"
+            + @"|\.(?:AddQuery|Execute|Update|Delete)\((?<args>[^;]*)|(?<other>\w+)\s*=(?!=)");
+
+        /// <summary>A helyben felsorolt paraméterek nevei (new QueryParameter { Name = ... }, segédfüggvény (név, érték), változó; más: null)</summary>
+        static List<string> InlineNames(string items, Dictionary<string, string> names)
+        {
+            var result = new List<string>();
+            int depth = 0, start = 0;
+            for (int i = 0; i <= items.Length; i++)
+            {
+                if (i < items.Length && items[i] != ',')
+                    depth += "({".IndexOf(items[i]) >= 0 ? 1 : ")}".IndexOf(items[i]) >= 0 ? -1 : 0;
+                else if (depth == 0)
+                {
+                    string item = items.Substring(start, i - start).Trim();
+                    Match key = Regex.Match(item, @"^(?:new\s+QueryParameter\s*(?:\(\s*\))?\s*\{\s*Name\s*=\s*|\w+\(\s*)StringTable\.Get\((-?\d+)\)");
+                    if (item.Length > 0)
+                        result.Add(key.Success ? StringTable.Get(int.Parse(key.Groups[1].Value)) : names.GetValueOrDefault(item));
+                    start = i + 1;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Ahol a hívó a szövegtábla SQL szövegét egy paraméterlistával adja át, a program kötése (MyConnect.CreateCommand)
+        /// minden @nevet a hívó egy paraméteréhez köt, és nem köt egy paramétert kétszer, miközben egy másikat kihagy.
+        /// </summary>
+        [Fact]
+        public void CallersPassTheParameterNamesOfTheirSqlTexts()
+        {
+            MyConnect connection = TestDatabase.Open(TestDatabase.Sqlite);
+            var failures = new List<string>();
+            foreach (string file in CoreTests.BuildFiles())
+            {
+                var lists = new Dictionary<string, List<string>>();
+                var names = new Dictionary<string, string>();
+                var sqls = new Dictionary<string, int>();
+                string source = File.ReadAllText(file);
+                foreach (Match m in step.Matches(source))
+                {
+                    Func<string, string> text = group => m.Groups[group].Success ? StringTable.Get(int.Parse(m.Groups[group].Value)) : null;
+                    if (m.Groups["list"].Success)
+                        lists[m.Groups["list"].Value] = new List<string>();
+                    else if (m.Groups["clear"].Success && lists.ContainsKey(m.Groups["clear"].Value))
+                        lists[m.Groups["clear"].Value].Clear();
+                    else if (m.Groups["param"].Success)
+                        names[m.Groups["param"].Value] = text("init");
+                    else if (m.Groups["index"].Success && lists.GetValueOrDefault(m.Groups["named"].Value)?.Count > int.Parse(m.Groups["index"].Value))
+                        lists[m.Groups["named"].Value][int.Parse(m.Groups["index"].Value)] = text("name");
+                    else if (m.Groups["named"].Success)
+                        names[m.Groups["named"].Value] = text("name");
+                    else if (m.Groups["to"].Success && lists.ContainsKey(m.Groups["to"].Value))
+                        lists[m.Groups["to"].Value].Add(names.GetValueOrDefault(m.Groups["item"].Value));
+                    else if (m.Groups["sql"].Success)
+                        sqls[m.Groups["sql"].Value] = int.Parse(m.Groups["text"].Value);
+                    else if (m.Groups["other"].Success)
+                        sqls.Remove(m.Groups["other"].Value);
+                    else if (m.Groups["args"].Success)
+                    {
+                        // Az SQL: az első argumentum, amelynek szövege paramétert köt; a lista: változó vagy helyben felsorolt paraméterek
+                        string args = m.Groups["args"].Value;
+                        string sql = Regex.Matches(args, @"StringTable\.Get\((-?\d+)\)|\w+")
+                            .Select(t => t.Groups[1].Success ? int.Parse(t.Groups[1].Value) : sqls.GetValueOrDefault(t.Value))
+                            .Where(key => key != 0).Select(key => StringTable.Get(key)).FirstOrDefault(t => Regex.IsMatch(t, @"@\w|\?"));
+                        Match inline = Regex.Match(args, @"List<QueryParameter>\s*(?:\(\s*\))?\s*\{(?<items>(?:[^{}]|\{[^{}]*\})*)\}");
+                        List<string> passed = inline.Success
+                            ? InlineNames(inline.Groups["items"].Value, names)
+                            : Regex.Matches(args, @"\w+").Select(t => t.Value).Where(lists.ContainsKey).Select(t => lists[t]).FirstOrDefault();
+                        if (sql == null || sql.Contains("@{") || passed == null || passed.Count == 0 || passed.Contains(null))
+                            continue;
+                        var parameters = passed.Select((name, i) => new QueryParameter { Name = name, Value = "v" + i }).ToList();
+                        using (DbCommand command = connection.CreateCommand(Regex.Replace(sql, @"\{\d+\}", string.Empty), parameters, null))
+                        {
+                            var used = command.Parameters.Cast<DbParameter>().Select(p => (string)p.Value).ToList();
+                            if (Regex.IsMatch(command.CommandText, @"@(?!p\d)\w") || used.Count > used.Distinct().Count() && used.Distinct().Count() < parameters.Count)
+                                failures.Add(Path.GetFileName(file) + ":" + (source.Take(m.Index).Count(c => c == '\n') + 1) + ": " + sql + " <- " + string.Join(", ", passed));
+                        }
+                    }
+                }
+            }
+            Assert.True(failures.Count == 0, string.Join("\n", failures));
         }
     }
 }
