@@ -301,7 +301,7 @@ namespace Shared
         }
 
         /// <summary>
-        /// Új sor a kiírandó mezőkkel; az érintett sorok száma, hibánál -1
+        /// Új sor a kiírandó mezőkkel; az érintett sorok száma, hibánál -1. Utána a Status a sikert mutatja.
         /// </summary>
         public int Insert(string p_Table, QueryOptions p_Transaction)
         {
@@ -315,13 +315,12 @@ namespace Shared
                 parameters.Add(new QueryParameter { Name = "f" + parameters.Count, Value = field.Value });
             }
             int result = connect.Execute("INSERT INTO " + p_Table + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")", parameters, p_Transaction);
-            if (result < 0)
-                forced = false;
+            forced = result >= 0;
             return result;
         }
 
         /// <summary>
-        /// A feltételnek megfelelő sorok kiírandó mezőinek módosítása
+        /// A feltételnek megfelelő sorok kiírandó mezőinek módosítása; utána a Status a sikert mutatja
         /// </summary>
         public int Update(string p_Table, string p_Condition, List<QueryParameter> p_Params, QueryOptions p_Transaction)
         {
@@ -333,7 +332,9 @@ namespace Shared
                 parameters.Add(new QueryParameter { Name = "f" + parameters.Count, Value = field.Value });
             }
             parameters.AddRange(p_Params);
-            return connect.Execute("UPDATE " + p_Table + " SET " + string.Join(", ", sets) + " WHERE " + p_Condition, parameters, p_Transaction);
+            int result = connect.Execute("UPDATE " + p_Table + " SET " + string.Join(", ", sets) + " WHERE " + p_Condition, parameters, p_Transaction);
+            forced = result >= 0;
+            return result;
         }
 
         /// <summary>

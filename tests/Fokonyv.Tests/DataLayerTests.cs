@@ -116,6 +116,23 @@ namespace Fokonyv.Tests
 
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void StatusAfterAWriteTellsWhetherItSucceeded(string engine)
+        {
+            // Az új felhasználó mentése a beszúrás után a Status szerint írja a menüjogait
+            MyConnect connection = TestDatabase.Open(engine);
+            MyQuery query = connection.AddQuery("SELECT * FROM " + Table + " WHERE 1 = 0", new List<QueryParameter>(), true);
+            query.FieldPut(Key, "ST_" + engine);
+            query.FieldPut(Value, "a");
+            Assert.Equal(1, query.Insert(Table, null));
+            Assert.True(query.Status);
+            Assert.Equal(-1, query.Insert(Table, null));
+            Assert.False(query.Status);
+            Assert.Equal(1, query.Update(Table, Key + " = @" + Key, Parameter(Key, "ST_" + engine), null));
+            Assert.True(query.Status);
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
         public void TypedReadsAndWrites(string engine)
         {
             // Dátum, szám és egész oszlopok írása és olvasása (könyvelési tétel)
