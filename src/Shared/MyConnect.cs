@@ -408,6 +408,8 @@ namespace Shared
             if (p_Value is DateTime)
             {
                 DateTime date = (DateTime)p_Value;
+                if (date == DateTime.MinValue)
+                    return DBNull.Value;
                 return date.TimeOfDay == TimeSpan.Zero ? date.ToString("yyyy-MM-dd") : date.ToString("yyyy-MM-dd HH:mm:ss");
             }
             return p_Value;

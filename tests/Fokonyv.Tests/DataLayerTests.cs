@@ -133,6 +133,23 @@ namespace Fokonyv.Tests
 
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void EmptyDateIsWrittenAsNull(string engine)
+        {
+            // Üres dátumként a program DateTime.MinValue-t ír: a másolt tárgyi eszköznek így nincs kivezetési dátuma
+            MyConnect connection = TestDatabase.Open(engine);
+            MyQuery query = connection.AddQuery("SELECT * FROM FOLYOSZAMLAK WHERE 1 = 0", new List<QueryParameter>(), true);
+            query.FieldPut(StringTable.Get(-371542214), "N" + engine.Substring(0, 1));
+            query.FieldPut(StringTable.Get(-371541306), "1");
+            query.FieldPut(StringTable.Get(-371543296), System.DateTime.MinValue);
+            Assert.True(query.Insert(StringTable.Get(-371564787), null) == 1, connection.LastError);
+
+            query = connection.AddQuery("SELECT * FROM FOLYOSZAMLAK WHERE FOLYOSZAMLAK_01 = @FOLYOSZAMLAK_01 AND FOLYOSZAMLAK_17 IS NULL", Parameter(StringTable.Get(-371542214), "N" + engine.Substring(0, 1)), true);
+            Assert.True(query.Status, connection.LastError);
+            query.FreeQuery();
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
         public void TypedReadsAndWrites(string engine)
         {
             // Dátum, szám és egész oszlopok írása és olvasása (könyvelési tétel)
