@@ -265,7 +265,7 @@ CREATE TABLE FOLYOSZAMLA_TETELEK (
     PRIMARY KEY (FOLYOSZAMLA_TETELEK_01, FOLYOSZAMLA_TETELEK_02, FOLYOSZAMLA_TETELEK_03)
 );
 
--- Gyakoriságok (kód, megnevezés, a gyakoriság hónapokban)
+-- Gyakoriságok (kód, megnevezés, évente hányszor: havi 12, negyedéves 4, éves 1)
 CREATE TABLE GYAKORISAGOK (
     GYAKORISAGOK_01 VARCHAR(2),
     GYAKORISAGOK_02 VARCHAR(40),
