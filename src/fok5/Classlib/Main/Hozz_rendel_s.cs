@@ -170,9 +170,9 @@ namespace Reports
             if (query.FieldGet(StringTable.Get(-371543828)).Trim()!=string.Empty)
               invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556489), query.FieldGet(StringTable.Get(-371543828))));
             if (query.FieldGet(StringTable.Get(-371543400)).Trim() != string.Empty)
-              invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556508), query.FieldGet(StringTable.Get(-371587533))));
+              invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556508), query.FieldGet(StringTable.Get(-371543400))));
             if (query.FieldGet(StringTable.Get(-371481689)).Trim() != string.Empty)
-              invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556526), query.FieldGet(StringTable.Get(-371543800))));
+              invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556526), query.FieldGet(StringTable.Get(-371481689))));
           }
           invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556530), query.FieldGet(StringTable.Get(-371543842))));
           invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556548), StringTable.Get(-371548163)));
@@ -198,9 +198,9 @@ namespace Reports
             if (query.FieldGet(StringTable.Get(-371543828)).Trim() != string.Empty)
               invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556489), query.FieldGet(StringTable.Get(-371543828))));
             if (query.FieldGet(StringTable.Get(-371543400)).Trim() != string.Empty)
-              invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556508), query.FieldGet(StringTable.Get(-371587533))));
+              invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556508), query.FieldGet(StringTable.Get(-371543400))));
             if (query.FieldGet(StringTable.Get(-371481689)).Trim() != string.Empty)
-              invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556526), query.FieldGet(StringTable.Get(-371543800))));
+              invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556526), query.FieldGet(StringTable.Get(-371481689))));
           }
           invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556530), query.FieldGet(StringTable.Get(-371543828))));
           invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556548), StringTable.Get(-371549568)));
