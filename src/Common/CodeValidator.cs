@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Controls;
 
 /// <summary>
@@ -12,8 +13,9 @@ public enum ValidationMode
     Lookup = mdcDefault, Kod = mdcDefault, NotExists = mdcDefault, MustNotExist = mdcDefault, Unique = mdcDefault, mdcOwnName = mdcDefault,
     Extended = mdcDefault, Strict = mdcDefault, Success = mdcDefault, Validate = mdcDefault,
     /// <summary>Számkód: balról nullákkal a hosszára kiegészítve</summary>
-    LeadingZeros = 1,
-    Integer = LeadingZeros,
+    Integer = 1,
+    /// <summary>Csupa számjegyből álló kód balról nullákkal a hosszára kiegészítve; más kód (pl. felhasználónév) úgy, ahogy beírták</summary>
+    LeadingZeros = 3,
     /// <summary>Üresen is elfogadható</summary>
     Optional = 2
 }
@@ -44,7 +46,7 @@ public class CodeValidator
         string code = (p_Text ?? string.Empty).Trim();
         if (code.Length == 0)
             return p_Mode == ValidationMode.Optional || Fail(p_Form, localizer.Translate("Hiba_Kotelezo"));
-        if (p_Mode == ValidationMode.LeadingZeros)
+        if (p_Mode == ValidationMode.Integer || p_Mode == ValidationMode.LeadingZeros && code.All(char.IsDigit))
         {
             foreach (char c in code)
                 if (!char.IsDigit(c))

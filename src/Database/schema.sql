@@ -391,7 +391,8 @@ CREATE TABLE MENU (
     PRIMARY KEY (MENU_01)
 );
 
--- Menü jogosultságok
+-- Menü jogosultságok: a menüpont kulcsa (a MENU_03 kód záró nullái nélkül + MENU_04, 10 jegyre nullákkal), a felhasználó neve,
+-- a menüpont azonosítója (MENU_01) és a jogok öt I/N jele
 CREATE TABLE MENUJOGOK (
     MENUJOGOK_01 VARCHAR(100),
     MENUJOGOK_02 VARCHAR(20),

@@ -35,6 +35,10 @@ namespace Fokonyv.Tests
             Assert.False(validator.ccw(form, "KOD", "0071", 3, ValidationMode.LeadingZeros, StringTable.Get(-371555577), CompanyCode()));
             Assert.False(validator.ccw(form, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
             Assert.Equal(string.Empty, name);
+            // A menüjogok felhasználója: a nem számkód úgy marad, ahogy beírták; az egész számkód csak számjegy lehet
+            var user = new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371561946), Value = string.Empty } };
+            Assert.True(validator.ccw(form, "KOD", "admin", 8, ValidationMode.LeadingZeros, StringTable.Get(-371476899), user));
+            Assert.False(validator.ccw(form, "KOD", "admin", 8, ValidationMode.Integer, StringTable.Get(-371476899), user));
             // Üres kód csak a nem kötelező mezőben jó
             Assert.False(validator.ccw(form, "KOD", " ", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
             Assert.True(validator.ccw(form, "KOD", string.Empty, 3, ValidationMode.Optional, StringTable.Get(-371555577), CompanyCode()));
