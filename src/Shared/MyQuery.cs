@@ -281,9 +281,11 @@ namespace Shared
             return index < 0 ? string.Empty : AsText(putFields[index].Value);
         }
 
+        /// <summary>A mezőbe tett üres szöveg helyett NULL (a kitöltött, nem kötelező mező értéke marad)</summary>
         public void SetNull(string p_Name)
         {
-            Put(p_Name, null);
+            if (putFields.Exists(f => string.Equals(f.Key, p_Name, StringComparison.OrdinalIgnoreCase) && string.Empty.Equals(f.Value)))
+                Put(p_Name, null);
         }
 
         /// <summary>Időpont (éééé-hh-nn óó:pp:mm szöveg) a mezőbe</summary>

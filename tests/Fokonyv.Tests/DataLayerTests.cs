@@ -133,7 +133,7 @@ namespace Fokonyv.Tests
 
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
-        public void EmptyDateIsWrittenAsNull(string engine)
+        public void EmptyDateAndEmptyOptionalFieldAreWrittenAsNull(string engine)
         {
             // Üres dátumként a program DateTime.MinValue-t ír: a másolt tárgyi eszköznek így nincs kivezetési dátuma
             MyConnect connection = TestDatabase.Open(engine);
@@ -141,9 +141,14 @@ namespace Fokonyv.Tests
             query.FieldPut(StringTable.Get(-371542214), "N" + engine.Substring(0, 1));
             query.FieldPut(StringTable.Get(-371541306), "1");
             query.FieldPut(StringTable.Get(-371543296), System.DateTime.MinValue);
+            // Ahogy a tárgyi eszköz mentése a nem kötelező mezőket: az üres NULL lesz, a kitöltött megmarad
+            query.FieldPut(StringTable.Get(-371543400), "P1");
+            query.FieldPut(StringTable.Get(-371481689), string.Empty);
+            query.SetNull(StringTable.Get(-371543400));
+            query.SetNull(StringTable.Get(-371481689));
             Assert.True(query.Insert(StringTable.Get(-371564787), null) == 1, connection.LastError);
 
-            query = connection.AddQuery("SELECT * FROM FOLYOSZAMLAK WHERE FOLYOSZAMLAK_01 = @FOLYOSZAMLAK_01 AND FOLYOSZAMLAK_17 IS NULL", Parameter(StringTable.Get(-371542214), "N" + engine.Substring(0, 1)), true);
+            query = connection.AddQuery("SELECT * FROM FOLYOSZAMLAK WHERE FOLYOSZAMLAK_01 = @FOLYOSZAMLAK_01 AND FOLYOSZAMLAK_17 IS NULL AND FOLYOSZAMLAK_10 = 'P1' AND FOLYOSZAMLAK_11 IS NULL", Parameter(StringTable.Get(-371542214), "N" + engine.Substring(0, 1)), true);
             Assert.True(query.Status, connection.LastError);
             query.FreeQuery();
         }
