@@ -224,6 +224,8 @@ public partial class Formatter
     public string DateToString(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatSqlDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string ToSqlDate(DateTime p_Date) { return FormatDate(p_Date); }
+    /// <summary>Dátum az adatcsere fájlban és a kimutatás fejlécében (éééé-hh-nn)</summary>
+    public string FormatDateTime(DateTime p_Date) { return FormatDate(p_Date); }
     /// <summary>Dátum a fájlnévben (éééé-hh-nn)</summary>
     public string bln(DateTime p_Date) { return FormatDate(p_Date); }
 
@@ -235,7 +237,6 @@ public partial class Formatter
 
     public string FormatTimestamp(DateTime p_Time) { return blj(p_Time); }
     public string ToTimeStamp(DateTime p_Time) { return blj(p_Time); }
-    public string FormatDateTime(DateTime p_Time) { return blj(p_Time); }
     public string DateStamp(DateTime p_Time) { return blj(p_Time); }
     public string FormatValue(DateTime p_Time) { return blj(p_Time); }
     public string FileDate(DateTime p_Time) { return blj(p_Time); }

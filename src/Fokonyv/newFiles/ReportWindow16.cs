@@ -180,7 +180,7 @@ namespace Reports
 						fromValue.Replace(StringTable.Get(-371552548), string.Empty),
 						StringTable.Get(-371548739),
 						toValue.Replace(StringTable.Get(-371552548), string.Empty),
-						((string)this.optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763)) ? (StringTable.Get(-371548739) + this.formatter.FormatDateTime(DateTime.Now)) : string.Empty,
+						((string)this.optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763)) ? (StringTable.Get(-371548739) + this.formatter.FormatTimestamp(DateTime.Now)) : string.Empty,
 						StringTable.Get(-371552548),
 						((string)this.optionsPanel.PrimaryCombo.SelectedValue).ToLower()
 					}));
