@@ -9,7 +9,8 @@ public class BufferedFile
     readonly string path;
     readonly int bufferSize;
     FileStream stream;
-    System.Text.Encoding encoding = System.Text.Encoding.Default;
+    /// <summary>A szövegírás kódlapja: a magyar Windows kódlapja (1250), az eredeti program Encoding.Default-ja</summary>
+    System.Text.Encoding encoding = System.Text.CodePagesEncodingProvider.Instance.GetEncoding(1250);
 
     public BufferedFile(string p_Path, int p_BufferSize)
     {

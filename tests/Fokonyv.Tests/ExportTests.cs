@@ -7,7 +7,8 @@ using Xunit;
 namespace Fokonyv.Tests
 {
     /// <summary>
-    /// A lista exportjának részei WPF nélkül: a lista oszlopai adattípussal és a cellák szövege.
+    /// A lista exportjának részei WPF nélkül: a lista oszlopai adattípussal és a cellák szövege; az exportok szövegfájljainak
+    /// kódlapja (BufferedFile).
     /// </summary>
     public class ExportTests
     {
@@ -34,6 +35,28 @@ namespace Fokonyv.Tests
             finally
             {
                 connection.Execute("DELETE FROM ARFOLYAMOK WHERE ARFOLYAMOK_01 = 'EUR' AND ARFOLYAMOK_02 = 'MNB'", new List<QueryParameter>(), null);
+            }
+        }
+
+        /// <summary>A szövegfájlok (a 65-ös áfabevallás lapjai, a kimutatások exportja) a magyar Windows kódlapján (1250), ahogy az eredeti program írta</summary>
+        [Fact]
+        public void TextFilesAreWrittenInTheHungarianWindowsCodePage()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "fokonyv-" + Guid.NewGuid().ToString("N") + ".imp");
+            string text = "Árvíztűrő tükörfúrógép";
+            var file = new BufferedFile(path, 512);
+            Assert.True(file.Open(FileMode.Create));
+            Assert.True(file.Write(text, 0, text.Length));
+            file.Close();
+            try
+            {
+                byte[] data = File.ReadAllBytes(path);
+                Assert.Equal(text.Length, data.Length);
+                Assert.Equal(text, System.Text.CodePagesEncodingProvider.Instance.GetEncoding(1250).GetString(data));
+            }
+            finally
+            {
+                File.Delete(path);
             }
         }
     }

@@ -1004,7 +1004,7 @@ public sealed class ReportBuilder {
                     if( opened ) {
                         sheetNodes = null;
 
-                        file.SetEncoding(System.Text.Encoding.Default);
+                        file.SetEncoding(System.Text.CodePagesEncodingProvider.Instance.GetEncoding(1250));
 
                         sql =
                             string.Format(
