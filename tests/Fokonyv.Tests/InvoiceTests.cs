@@ -330,6 +330,30 @@ namespace Fokonyv.Tests
             }
         }
 
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void SettlementRowOfANewEntryIsFoundAgainOnModify(string engine)
+        {
+            MyConnect connection = Open(engine);
+            var controller = new InvoiceController();
+            QueryOptions transaction = connection.BeginTransaction();
+            t016_rec Row(double amount, string line) => new t016_rec
+            {
+                t016_01 = "S", t016_02 = "0000370", t016_03 = string.Empty, t016_04 = "SZ-370", t016_05 = "S", t016_06 = new DateTime(2026, 3, 2),
+                t016_07 = amount, t016_08 = 0d, t016_09 = "HUF", t016_10 = 1d, t016_11 = amount, t016_12 = "370", t016_13 = line, t016_14 = Formatter.PrimarySide
+            };
+            // A tétel ablak (TransactionEntryWindow) felvitelkor a tétel új számát írja a kiegyenlítési sorba; a módosítás a
+            // tétel T136_03-ával ("000001") törli a régi sort, mielőtt az újat beírja
+            string line = new Formatter().PadNumber(controller.NextSequenceNumber("370", "S", "0000370", transaction), 6);
+            Assert.True(controller.PersistTaxRows(new List<t016_rec> { Row(1000d, line) }, EditMode.New, transaction), connection.LastError);
+            Assert.True(controller.PersistTaxRows(new List<t016_rec> { Row(1500d, "000001") }, EditMode.Modify, transaction), connection.LastError);
+            MyQuery rows = connection.AddQuery("SELECT COUNT(*) AS N, SUM(T016_07) AS OSSZEG FROM T016 WHERE T016_12 = @T016_12", Parameters("T016_12", "370"), true, transaction);
+            Assert.Equal(1d, rows.FieldGetDouble("N"));
+            Assert.Equal(1500d, rows.FieldGetDouble("OSSZEG"), 2);
+            rows.FreeQuery();
+            Assert.True(connection.Rollback(transaction), connection.LastError);
+        }
+
         /// <summary>Egy készletmozgás (a készletszámla és az ellenszámla tétele), ahogy a készletmozgás ablak könyveli</summary>
         static void Movement(InvoiceController controller, t171_rec record, string account, string product, int day, int entry, bool receipt, double quantity, double price, QueryOptions transaction)
         {

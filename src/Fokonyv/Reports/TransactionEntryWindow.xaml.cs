@@ -1848,7 +1848,7 @@ namespace Reports
                 if (this.editMode == EditMode.New)
                 {
                     int value = this.invoiceController.NextSequenceNumber(t171_Rec.t171_17, t171_Rec.t171_01, t171_Rec.t171_02, trans);
-                    this.lineNumber = this.formatter.FormatNumber((double)value, 6);
+                    this.lineNumber = this.formatter.PadNumber(value, 6);
                 }
                 string debitText = this.textCreditAccount.Text;
                 if (this.textPaymentAccount.Text != string.Empty && this.textPaymentSide.Text == this.localizer.Translate(StringTable.Get(-371519468)))
