@@ -320,8 +320,8 @@ namespace Reports
                 if (this.codeBox.Text == string.Empty) { code = this.queryService.NextNumberCode(kind, transaction); }
                 mq1.FieldPut(StringTable.Get(-371523756), code);
                 mq1.FieldPut(StringTable.Get(-371546891), this.descriptionBox.Text); mq1.FieldPut(StringTable.Get(-371546803), this.searchBox.Text);
-                mq1.FieldPut(StringTable.Get(-371546914), this.formatter.ToDbDate(opened)); mq1.FieldPut(StringTable.Get(-371546944), this.formatter.ToDbDate(reviewed));
-                mq1.FieldPut(StringTable.Get(-371546958), this.formatter.ToDbDate(closed)); mq1.FieldPut(StringTable.Get(-371523656), this.stateBox.Text);
+                mq1.FieldPut(StringTable.Get(-371546914), this.formatter.ToDbDate(opened)); mq1.FieldPut(StringTable.Get(-371546944), reviewed == DateTime.MinValue ? null : this.formatter.ToDbDate(reviewed), true);
+                mq1.FieldPut(StringTable.Get(-371546958), closed == DateTime.MinValue ? null : this.formatter.ToDbDate(closed), true); mq1.FieldPut(StringTable.Get(-371523656), this.stateBox.Text);
                 mq1.FieldPut(StringTable.Get(-371558797), StringTable.Get(-371548322)); mq1.FieldPut(StringTable.Get(-371587775), percent, 6, false);
                 mq1.FieldPut(StringTable.Get(-371523670), amount, 2, false); mq1.FieldPut(StringTable.Get(-371523684), balance, 2, false);
                 mq1.FieldPut(StringTable.Get(-371558437), total, 2, false); mq1.FieldPut(StringTable.Get(-371558451), paid, 2, false);
