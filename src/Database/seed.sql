@@ -27,6 +27,10 @@ INSERT INTO DEVIZANEMEK (DEVIZANEMEK_01, DEVIZANEMEK_02) VALUES ('HUF', 'Magyar 
 INSERT INTO DEVIZANEMEK (DEVIZANEMEK_01, DEVIZANEMEK_02) VALUES ('EUR', 'Euró');
 INSERT INTO DEVIZANEMEK (DEVIZANEMEK_01, DEVIZANEMEK_02) VALUES ('USD', 'Amerikai dollár');
 
+-- A számlák kiegyenlítési módjai (T171_16): F az új számla alapértéke (később, folyószámlán kiegyenlítendő), S a rögzítéskor kiegyenlített számla
+INSERT INTO TULAJDONOSOK (TULAJDONOSOK_01, TULAJDONOSOK_02, TULAJDONOSOK_03) VALUES ('F', 'Folyószámla (későbbi kiegyenlítés)', 'TRANSFER');
+INSERT INTO TULAJDONOSOK (TULAJDONOSOK_01, TULAJDONOSOK_02, TULAJDONOSOK_03) VALUES ('S', 'Kiegyenlítve a rögzítéskor', 'CASH');
+
 -- Cégadatok és menü beállítások (NÉV=ÉRTÉK;...), a főablak helyzetének visszaállítása, háttérkép
 INSERT INTO PARAMETEREK (PARAMETEREK_01, PARAMETEREK_02, PARAMETEREK_03, PARAMETEREK_04) VALUES ('CEGADATOK', 'C', 'NEV=Minta Kft.;REJTETT_MENUK=;KONYVELES=1;TARGYIESZKOZ=1;PENZTAR=1;PENZTARKONYV=1', 'Cégadatok és menü beállítások');
 INSERT INTO PARAMETEREK (PARAMETEREK_01, PARAMETEREK_02, PARAMETEREK_03, PARAMETEREK_04) VALUES ('ABLAK_MERET', 'C', '1', 'A főablak helyzetének visszaállítása');
