@@ -134,6 +134,23 @@ public class ItemRow
     /// <summary>Tétel fajtája (T001_34)</summary>
     public int ActiveFlag { get => il1IIi11ll1l; set => il1IIi11ll1l = value; }
 
+    // A vegyes könyvelés ablakának (DetailWindow) oszlopai és rendezésük (InvoiceController.SortListViewOnHeaderClick)
+    // ugyanezeket a mezőket az oszlopuk nevén olvassák.
+    public string T001_02Desc => l1lilliIililI;
+    public double TETEL_OSSZEG => ii1i1i1IIlll;
+    public string T001_15 => I1iIil1Il1II;
+    public string T001_11 => l11iIIlIi1iI1;
+    public string T001_13 => l1IllliilI1li;
+    public string T001_12 => iilIIiiiliIl;
+    public string T001_20 => IiIIIiIi11lI;
+    public double T001_14 => IllliIiiilli;
+    public string T001_23 => l11ii11Il1iI1;
+    public string T001_24 => li1lll1i1IIl;
+    public string T001_16 => Illi1lIi11i1;
+    public string T001_17 => lIi1iIlIIIII;
+    public string T001_18 => l1li1iill1Il;
+    public string T001_09 => II11IliI1lI1;
+
     /// <summary>A tétel kiegyenlítés (a hivatkozott számlát egyenlíti ki): a fajtája Formatter.bkx</summary>
     public bool IsActive() { return il1IIi11ll1l == Formatter.bkx; }
     /// <summary>Kiegyenlítő tétel (Formatter.bkx) vagy alaptétel (Formatter.bku)</summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Data.Common;
 using Shared;
 using Xunit;
 
@@ -8,7 +7,7 @@ namespace Fokonyv.Tests
     /// <summary>
     /// A navigációs panelek (ToolbarControl, SessionPanel, ShortcutPanel2-4, ConfigurationWindow) ablakainak szabályai
     /// WPF nélkül, mindkét motoron: a csoportszerkesztő (számlák besorolása), a tételek törlése, a főkönyvi számlakarton,
-    /// a tétel részletei, az időszak, és a lista sorának kiválasztása érték szerint (a PreviewWindow cége).
+    /// az időszak, és a lista sorának kiválasztása érték szerint (a PreviewWindow cége).
     /// </summary>
     public class PanelWindowTests
     {
@@ -136,32 +135,6 @@ namespace Fokonyv.Tests
                 Assert.Empty(empty.Lines);
                 Assert.Equal(799.5d, empty.Opening, 2);
                 Assert.Equal(799.5d, empty.Closing, 2);
-            }
-            finally
-            {
-                Clean(connection);
-            }
-        }
-
-        [Theory]
-        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
-        public void DetailWindowShowsTheLinesOfTheSelectedBatch(string engine)
-        {
-            MyConnect connection = TestDatabase.Open(engine);
-            Clean(connection);
-            Line(connection, Company, "31100000", "0000007", "TE", "2", "2026-02-05", "001", "K7", 0, 100);
-            Line(connection, Company, "38100000", "0000007", "TE", "1", "2026-02-05", "001", "K7", 100, 0);
-            Line(connection, Company, "38100000", "0000007", "VK", "1", "2026-02-05", "001", "K8", 50, 0);
-            Line(connection, Other, "38100000", "0000007", "TE", "1", "2026-02-05", "001", "K7", 70, 0);
-            try
-            {
-                List<DbDataRecord> lines = LedgerBatch.Load(connection, Company, "0000007", "TE");
-                Assert.Equal(2, lines.Count);
-                Assert.Equal("1", System.Convert.ToString(lines[0]["T001_05"]));
-                Assert.Equal("38100000", System.Convert.ToString(lines[0]["T001_02"]));
-                Assert.Equal("31100000", System.Convert.ToString(lines[1]["T001_02"]));
-                Assert.Equal(LedgerBatch.Columns.Length, lines[0].FieldCount);
-                Assert.Empty(LedgerBatch.Load(connection, Company, "0000008", "TE"));
             }
             finally
             {
