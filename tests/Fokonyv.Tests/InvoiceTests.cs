@@ -473,14 +473,33 @@ namespace Fokonyv.Tests
             Assert.False(controller.PersistItems("365", "VKN", new DateTime(2026, 3, 2), string.Empty, debit, credit, EditMode.New, "VK"));
             Assert.Equal(0d, Number(connection, "SELECT COUNT(*) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "365"));
             Assert.Equal(documents, Counter(connection, "VK"));
+        }
 
-            // Ugyanez ütközés nélkül: a bizonylat tartozik és követel oldala egyezik
-            credit[0].l1I1il1I1lI1i = "0000003";
-            Assert.True(controller.PersistItems("365", "VKN", new DateTime(2026, 3, 2), string.Empty, debit, credit, EditMode.New, "VK"), connection.LastError);
-            Assert.Equal(3d, Number(connection, "SELECT COUNT(*) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "365"));
-            Assert.Equal(1000d, Number(connection, "SELECT SUM(T001_06) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "365"), 2);
-            Assert.Equal(1000d, Number(connection, "SELECT SUM(T001_07) FROM T001 WHERE T001_01 = @T001_01", "T001_01", "365"), 2);
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void NewMixedEntryReadsBackAsTheEntryWindowLoadsIt(string engine)
+        {
+            MyConnect connection = Open(engine);
+            double documents = Counter(connection, "VK");
+
+            // A vegyes könyvelés ablaka (DetailWindow) felvitelben menti: két tartozik és egy követel sor, üres bizonylatszámmal
+            var debit = new ObservableCollection<ItemRow> { Item("T", Cost, 600d, "0000001"), Item("T", Vat, 400d, "0000002") };
+            var credit = new ObservableCollection<ItemRow> { Item("K", Supplier, 1000d, "0000003") };
+            Assert.True(new InvoiceController().PersistItems("371", "VKN", new DateTime(2026, 3, 2), string.Empty, debit, credit, EditMode.New, "VK"), connection.LastError);
             Assert.Equal(documents + 1, Counter(connection, "VK"));
+
+            // Újra megnyitva a LoadItemsFromQuery lekérdezése adja vissza a sorokat: oldal, számla, összeg, dátum, napló
+            var queries = new QueryService();
+            MyQuery query = queries.OpenByTripleValues("371", queries.BuildSelectedFieldValue("T001", "T001_01", "371", "T001_03", null), "VK");
+            var lines = new List<string>();
+            while (query.Status)
+            {
+                lines.Add(string.Join(" ", query.FieldGet("T001_19"), query.FieldGet("T001_02"), query.FieldGetDouble("T001_06") + query.FieldGetDouble("T001_07"),
+                    query.FieldGetDate("T001_08").ToString("yyyy-MM-dd"), query.FieldGet("T001_10")));
+                query.Skip();
+            }
+            query.FreeQuery();
+            Assert.Equal(new[] { "T 52100000 600 2026-03-02 VKN", "T 46600000 400 2026-03-02 VKN", "K 45400000 1000 2026-03-02 VKN" }, lines);
         }
 
         [Theory]
