@@ -53,6 +53,8 @@ public static class ActionRegistry
         { "VIEWERWINDOW", (user, rights, first, second, id) => new Reports.ViewerWindow(user, rights, first, second, id) },
         { "QUERYDIALOG", (user, rights, first, second, id) => new Reports.QueryDialog(user, rights, first, second, id) },
         { "SETTINGSWINDOW2", (user, rights, first, second, id) => new Reports.SettingsWindow2(user, rights, first, second, id) },
+        { "MAILSENDERWINDOW", (user, rights, first, second, id) => Reports.MailSenderWindow.SendReport() },
+        { "IMPORTCSVROWS", (user, rights, first, second, id) => InvoiceController.ImportLedgerFile() },
     };
 
     /// <summary>Az akció eljárása (null, ha nincs ilyen akció)</summary>

@@ -1927,6 +1927,30 @@ public sealed class InvoiceController
         return isValidFile;
     }
 
+    /// <summary>
+    /// A menü eljárása: a főkönyvi tételek fájljának választása (a dokumentumok mappájától), beolvasása, és az átvétel
+    /// (ImportCsvRows), utána a fájl az archívumba kerül; üres választásra semmi.
+    /// </summary>
+    public static void ImportLedgerFile()
+    {
+        Window owner = Application.Current.MainWindow;
+        InvoiceController controller = new InvoiceController();
+        string path = DialogHelper.SelectFile(owner, controller.queries.SaveRecordFields(StringTable.Get(-371679715)));
+        if (path == string.Empty)
+            return;
+        string content;
+        try
+        {
+            content = File.ReadAllText(path);
+        }
+        catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+        {
+            MessageDialog.apf(owner, controller.localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+            return;
+        }
+        controller.ImportCsvRows(owner, content, path, true);
+    }
+
     public string FindLookupValue(int index, string key, List<FieldValue2> values)
     {
         string result = string.Empty;

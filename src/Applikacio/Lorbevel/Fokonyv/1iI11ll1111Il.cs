@@ -13,6 +13,13 @@ namespace Reports {
 			document = source;
 			LoadAttachment();
 		}
+		// A menü eljárása: egy írott kimutatás (PDF) választása a kimutatások mappájából, és a küldés ablaka vele; üres választásra nincs ablak
+		public static void SendReport() {
+			string path = DialogHelper.SelectFile(System.Windows.Application.Current.MainWindow, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371400401)));
+			if (path != string.Empty) {
+				new MailSenderWindow(new SourceDocument(System.IO.Path.GetFileNameWithoutExtension(path), ReportKind.Default, FontUnit.Default, null, PageSetting.Default, ShowMode.Document, 0d, System.IO.Path.GetDirectoryName(path), System.IO.Path.GetFileName(path))) { Owner = System.Windows.Application.Current.MainWindow }.Show();
+			}
+		}
 		private void LoadAttachment() {
 			try {
 				attachmentPath = document.GetFolder() + StringTable.Get(-371499483) + document.GetTitle() + StringTable.Get(-371536987);
