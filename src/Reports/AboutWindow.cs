@@ -12,12 +12,12 @@ namespace Reports
         public AboutWindow(string p_Topic, bool p_Topmost)
         {
             Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
-            Title = "Súgó";
+            Title = localizer.Translate(StringTable.Get(-371400524));
             Topmost = p_Topmost;
             Width = 520;
             Height = 400;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            Button close = new Button { Content = "OK", MinWidth = 80, Margin = new Thickness(6), HorizontalAlignment = HorizontalAlignment.Right, IsCancel = true };
+            Button close = new Button { Content = localizer.Translate(StringTable.Get(-371400525)), MinWidth = 80, Margin = new Thickness(6), HorizontalAlignment = HorizontalAlignment.Right, IsCancel = true };
             close.Click += (sender, e) => Close();
             DockPanel panel = new DockPanel();
             DockPanel.SetDock(close, Dock.Bottom);

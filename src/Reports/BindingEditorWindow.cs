@@ -31,7 +31,7 @@ namespace Reports
             AddKey(keys, buttons, rights.Length > 1 && rights[1] == 'I', StringTable.Get(-371470666), Key.Return);
             AddKey(keys, buttons, rights.Length > 2 && rights[2] == 'I', StringTable.Get(-371470660), Key.Delete);
             AddKey(keys, buttons, true, StringTable.Get(-371582528), Key.F3);
-            Button close = new Button { Content = "Bezárás", MinWidth = 70, Margin = new Thickness(2) };
+            Button close = new Button { Content = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))).Translate(StringTable.Get(-371400507)), MinWidth = 70, Margin = new Thickness(2) };
             close.Click += (sender, e) => Close();
             buttons.Children.Add(close);
 
@@ -64,7 +64,7 @@ namespace Reports
         /// <summary>Esc: bezárás, ha a lista definíciója nem ad rá függvényt</summary>
         void OnKey(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Escape && !list.HasKey("Escape"))
+            if (e.Key == Key.Escape && !list.HasKey(StringTable.Get(-371400527)))
             {
                 e.Handled = true;
                 Close();

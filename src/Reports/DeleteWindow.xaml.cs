@@ -19,11 +19,11 @@ namespace Reports
             company = companyCode ?? string.Empty;
             InitializeComponent();
             string name = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), company, StringTable.Get(-371555588), null);
-            Title = "Könyvelési tételek törlése" + StringTable.Get(-371551719) + company + " " + name;
-            CompanyText.Text = company + " " + name;
+            Title = localizer.Translate(StringTable.Get(-371400509)) + StringTable.Get(-371551719) + company + StringTable.Get(-371548964) + name;
+            CompanyText.Text = company + StringTable.Get(-371548964) + name;
             string year = queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
-            FromBox.Text = year + "-01-01";
-            ToBox.Text = year + "-12-31";
+            FromBox.Text = year + StringTable.Get(-371487681);
+            ToBox.Text = year + StringTable.Get(-371484900);
             Show();
         }
 
@@ -32,11 +32,11 @@ namespace Reports
         {
             if (!LedgerPeriod.IsValid(FromBox.Text.Trim(), ToBox.Text.Trim()))
             {
-                StatusText.Text = localizer.Translate("Hiba_Datum");
+                StatusText.Text = localizer.Translate(StringTable.Get(-371400510));
                 return -1;
             }
             int count = LedgerDeletion.Count(connection, company, FromBox.Text.Trim(), ToBox.Text.Trim(), JournalBox.Text.Trim());
-            StatusText.Text = count < 0 ? connection.LastError : count + " tétel";
+            StatusText.Text = count < 0 ? connection.LastError : string.Format(localizer.Translate(StringTable.Get(-371400511)), count);
             return count;
         }
 
@@ -52,13 +52,13 @@ namespace Reports
                 return;
             if (count == 0)
             {
-                StatusText.Text = localizer.Translate("Hiba_NincsTetel");
+                StatusText.Text = localizer.Translate(StringTable.Get(-371541195));
                 return;
             }
-            if (!DialogHelper.Show(this, Title, count + " könyvelési tétel végleg törlődik. Folytatja?", MessageKind.Question))
+            if (!DialogHelper.Show(this, Title, string.Format(localizer.Translate(StringTable.Get(-371400512)), count), MessageKind.Question))
                 return;
             int deleted = LedgerDeletion.Delete(connection, company, FromBox.Text.Trim(), ToBox.Text.Trim(), JournalBox.Text.Trim());
-            StatusText.Text = deleted < 0 ? "A törlés nem sikerült, a változások visszavonva" : deleted + " tétel törölve";
+            StatusText.Text = deleted < 0 ? localizer.Translate(StringTable.Get(-371400513)) : string.Format(localizer.Translate(StringTable.Get(-371400514)), deleted);
         }
 
         private void OnCloseClick(object sender, RoutedEventArgs e)

@@ -14,6 +14,7 @@ namespace Reports
         private readonly string company;
         private readonly List<AccountGroupRow> rows;
         private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
         public GroupEditorWindow(ReportRequest p_Request)
         {
@@ -21,13 +22,13 @@ namespace Reports
             company = request.ddz;
             InitializeComponent();
             string name = new QueryService().BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), company, StringTable.Get(-371555588), null);
-            Title = "Számlák csoportjai" + StringTable.Get(-371551719) + company + " " + name;
+            Title = localizer.Translate(StringTable.Get(-371400515)) + StringTable.Get(-371551719) + company + StringTable.Get(-371548964) + name;
             KindColumn.ItemsSource = AccountGroups.Kinds();
             SaveButton.IsEnabled = request.ddy.Length > 1 && request.ddy[1] == 'I';
             AccountGrid.IsReadOnly = !SaveButton.IsEnabled;
             rows = AccountGroups.Load(connection, company);
             AccountGrid.ItemsSource = rows;
-            StatusText.Text = rows.Count == 0 ? "A cégnek nincsenek főkönyvi számlái" : string.Empty;
+            StatusText.Text = rows.Count == 0 ? localizer.Translate(StringTable.Get(-371400516)) : string.Empty;
         }
 
         /// <summary>A megváltozott csoportok mentése, majd a lista újratöltése</summary>
@@ -39,10 +40,10 @@ namespace Reports
             request.Saved = saved >= 0;
             if (saved < 0)
             {
-                StatusText.Text = "A mentés nem sikerült, a változások visszavonva";
+                StatusText.Text = localizer.Translate(StringTable.Get(-371400517));
                 return;
             }
-            StatusText.Text = saved + " számla csoportja mentve";
+            StatusText.Text = string.Format(localizer.Translate(StringTable.Get(-371400518)), saved);
         }
 
         private void OnCloseClick(object sender, RoutedEventArgs e)

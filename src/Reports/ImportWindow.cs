@@ -14,22 +14,24 @@ namespace Reports
     public class ImportWindow : BaseWindow
     {
         readonly string rights;
+        readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         readonly TextBox pathBox = new TextBox { IsReadOnly = true, Margin = new Thickness(6) };
         readonly ListView rowList = new ListView { Margin = new Thickness(6, 0, 6, 0) };
-        readonly Button importButton = new Button { Content = "Átvétel", MinWidth = 80, Margin = new Thickness(6), HorizontalAlignment = HorizontalAlignment.Right, IsEnabled = false };
+        readonly Button importButton = new Button { MinWidth = 80, Margin = new Thickness(6), HorizontalAlignment = HorizontalAlignment.Right, IsEnabled = false };
         List<string[]> rows = new List<string[]>();
 
         public ImportWindow(string p_User, string p_Rights, string p_First, string p_Second, int p_Menu)
         {
             rights = p_Rights ?? string.Empty;
-            Title = "Beállítások átvétele fájlból";
+            Title = localizer.Translate(StringTable.Get(-371400522));
+            importButton.Content = localizer.Translate(StringTable.Get(-371400521));
             Width = 720;
             Height = 480;
             Button browse = new Button { Content = "...", MinWidth = 30, Margin = new Thickness(0, 6, 6, 6) };
             browse.Click += (sender, e) => Browse();
             importButton.Click += (sender, e) => Import();
             GridView view = new GridView();
-            string[] headers = { "Név", "Típus", "Érték", "Leírás" };
+            string[] headers = { localizer.Translate(StringTable.Get(-371563225)), localizer.Translate(StringTable.Get(-371571962)), localizer.Translate(StringTable.Get(-371563242)), localizer.Translate(StringTable.Get(-371563381)) };
             for (int i = 0; i < headers.Length; i++)
                 view.Columns.Add(new GridViewColumn { Header = headers[i], DisplayMemberBinding = new Binding("[" + i + "]") });
             rowList.View = view;
@@ -75,7 +77,7 @@ namespace Reports
                 DialogHelper.Show(this, Title, connection.LastError, MessageKind.Error);
             else
             {
-                DialogHelper.Show(this, Title, count + " beállítás átvéve.", MessageKind.Information);
+                DialogHelper.Show(this, Title, string.Format(localizer.Translate(StringTable.Get(-371400523)), count), MessageKind.Information);
                 Close();
             }
         }

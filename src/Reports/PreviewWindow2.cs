@@ -19,7 +19,7 @@ namespace Reports
             QueryService queries = new QueryService();
             Owner = Application.Current.MainWindow;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            Title = "Előnézet";
+            Title = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))).Translate(StringTable.Get(-371400526));
             Width = 800;
             Height = 500;
             StackPanel texts = new StackPanel { Margin = new Thickness(24) };

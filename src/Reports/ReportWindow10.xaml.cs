@@ -22,15 +22,15 @@ namespace Reports
             company = companyCode ?? string.Empty;
             InitializeComponent();
             string name = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), company, StringTable.Get(-371555588), null);
-            Title = "Főkönyvi számlakarton" + StringTable.Get(-371551719) + company + " " + name;
-            CompanyText.Text = company + " " + name;
+            Title = localizer.Translate(StringTable.Get(-371400519)) + StringTable.Get(-371551719) + company + StringTable.Get(-371548964) + name;
+            CompanyText.Text = company + StringTable.Get(-371548964) + name;
             List<AccountGroupRow> accounts = AccountGroups.Load(connection, company);
             AccountCombo.ItemsSource = accounts;
             if (accounts.Count > 0)
                 AccountCombo.SelectedIndex = 0;
             string year = queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
-            FromBox.Text = year + "-01-01";
-            ToBox.Text = year + "-12-31";
+            FromBox.Text = year + StringTable.Get(-371487681);
+            ToBox.Text = year + StringTable.Get(-371484900);
             Show();
         }
 
@@ -40,20 +40,17 @@ namespace Reports
             AccountGroupRow account = AccountCombo.SelectedItem as AccountGroupRow;
             if (account == null)
             {
-                TotalsText.Text = localizer.Translate("Hiba_FokonyviSzamlaNincs").Replace("{0}", string.Empty);
+                TotalsText.Text = string.Format(localizer.Translate(StringTable.Get(-371467930)), string.Empty);
                 return;
             }
             if (!LedgerPeriod.IsValid(FromBox.Text.Trim(), ToBox.Text.Trim()))
             {
-                TotalsText.Text = localizer.Translate("Hiba_Datum");
+                TotalsText.Text = localizer.Translate(StringTable.Get(-371400510));
                 return;
             }
             AccountSheet sheet = AccountSheet.Build(connection, company, account.Account, FromBox.Text.Trim(), ToBox.Text.Trim());
             LineGrid.ItemsSource = sheet.Lines;
-            TotalsText.Text = "Nyitó egyenleg: " + sheet.Opening.ToString("N2", hungarian)
-                + "   Tartozik: " + sheet.TotalDebit.ToString("N2", hungarian)
-                + "   Követel: " + sheet.TotalCredit.ToString("N2", hungarian)
-                + "   Záró egyenleg: " + sheet.Closing.ToString("N2", hungarian);
+            TotalsText.Text = string.Format(hungarian, localizer.Translate(StringTable.Get(-371400520)), sheet.Opening, sheet.TotalDebit, sheet.TotalCredit, sheet.Closing);
         }
 
         private void OnCloseClick(object sender, RoutedEventArgs e)

@@ -16,7 +16,8 @@ namespace Reports
             Owner = p_Owner;
             CashDeskSummary summary = CashDeskSummary.Read(p_Company, p_CashDesk);
             Formatter formatter = new Formatter();
-            Title = "Pénztár egyeztetése - " + summary.Company + " / " + summary.CashDesk + " " + summary.Name;
+            Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+            Title = string.Format(localizer.Translate(StringTable.Get(-371400501)), summary.Company, summary.CashDesk, summary.Name);
             SizeToContent = SizeToContent.WidthAndHeight;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
@@ -25,14 +26,14 @@ namespace Reports
             grid.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition { Width = new GridLength(160) });
             string[,] lines =
             {
-                { "Pénztár", summary.CashDesk + " " + summary.Name },
-                { "Főkönyvi számla", summary.Account },
-                { "Nyitó egyenleg", formatter.FormatDisplay(summary.Opening, 2) },
-                { "Bevételek (" + summary.Documents + " bizonylat)", formatter.FormatDisplay(summary.Receipts, 2) },
-                { "Kiadások", formatter.FormatDisplay(summary.Payments, 2) },
-                { "Záró egyenleg a bizonylatok szerint", formatter.FormatDisplay(summary.Closing, 2) },
-                { "A főkönyvi számla egyenlege", formatter.FormatDisplay(summary.LedgerBalance, 2) },
-                { "Eltérés", formatter.FormatDisplay(summary.Difference, 2) }
+                { localizer.Translate(StringTable.Get(-371461919)), summary.CashDesk + StringTable.Get(-371548964) + summary.Name },
+                { localizer.Translate(StringTable.Get(-371488726)), summary.Account },
+                { localizer.Translate(StringTable.Get(-371581280)), formatter.FormatDisplay(summary.Opening, 2) },
+                { string.Format(localizer.Translate(StringTable.Get(-371400502)), summary.Documents), formatter.FormatDisplay(summary.Receipts, 2) },
+                { localizer.Translate(StringTable.Get(-371400503)), formatter.FormatDisplay(summary.Payments, 2) },
+                { localizer.Translate(StringTable.Get(-371400504)), formatter.FormatDisplay(summary.Closing, 2) },
+                { localizer.Translate(StringTable.Get(-371400505)), formatter.FormatDisplay(summary.LedgerBalance, 2) },
+                { localizer.Translate(StringTable.Get(-371400506)), formatter.FormatDisplay(summary.Difference, 2) }
             };
             for (int i = 0; i < lines.GetLength(0); i++)
             {
@@ -51,7 +52,7 @@ namespace Reports
                 grid.Children.Add(label);
                 grid.Children.Add(value);
             }
-            Button close = new Button { Content = "Bezárás", MinWidth = 80, Margin = new Thickness(0, 10, 0, 0), HorizontalAlignment = HorizontalAlignment.Right, IsCancel = true, IsDefault = true };
+            Button close = new Button { Content = localizer.Translate(StringTable.Get(-371400507)), MinWidth = 80, Margin = new Thickness(0, 10, 0, 0), HorizontalAlignment = HorizontalAlignment.Right, IsCancel = true, IsDefault = true };
             close.Click += (sender, e) => Close();
             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             Grid.SetRow(close, lines.GetLength(0));

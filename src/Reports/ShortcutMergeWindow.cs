@@ -17,18 +17,19 @@ namespace Reports
             Owner = p_Owner;
             CashDeskSummary summary = CashDeskSummary.Read(p_Company, p_CashDesk);
             Formatter formatter = new Formatter();
-            Title = "Pénztár havi összesítése - " + summary.Company + " / " + summary.CashDesk + " " + summary.Name;
+            Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+            Title = string.Format(localizer.Translate(StringTable.Get(-371400508)), summary.Company, summary.CashDesk, summary.Name);
             Width = 560;
             Height = 460;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-            var rows = new List<string[]> { new[] { "Nyitó egyenleg", string.Empty, string.Empty, formatter.FormatDisplay(summary.Opening, 2) } };
+            var rows = new List<string[]> { new[] { localizer.Translate(StringTable.Get(-371581280)), string.Empty, string.Empty, formatter.FormatDisplay(summary.Opening, 2) } };
             foreach (CashDeskSummary.Month month in summary.Months)
                 rows.Add(new[] { month.Name, formatter.FormatDisplay(month.Receipts, 2), formatter.FormatDisplay(month.Payments, 2), formatter.FormatDisplay(month.Closing, 2) });
-            rows.Add(new[] { "Összesen", formatter.FormatDisplay(summary.Receipts, 2), formatter.FormatDisplay(summary.Payments, 2), formatter.FormatDisplay(summary.Closing, 2) });
+            rows.Add(new[] { localizer.Translate(StringTable.Get(-371581263)), formatter.FormatDisplay(summary.Receipts, 2), formatter.FormatDisplay(summary.Payments, 2), formatter.FormatDisplay(summary.Closing, 2) });
 
             DataGrid grid = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, CanUserAddRows = false, HeadersVisibility = DataGridHeadersVisibility.Column, Margin = new Thickness(6) };
-            string[] headers = { "Hónap", "Bevétel", "Kiadás", "Egyenleg" };
+            string[] headers = { localizer.Translate(StringTable.Get(-371512377)), localizer.Translate(StringTable.Get(-371562014)), localizer.Translate(StringTable.Get(-371562029)), localizer.Translate(StringTable.Get(-371581151)) };
             for (int i = 0; i < headers.Length; i++)
             {
                 Style right = new Style(typeof(TextBlock));
@@ -37,7 +38,7 @@ namespace Reports
             }
             grid.ItemsSource = rows;
 
-            Button close = new Button { Content = "Bezárás", MinWidth = 80, Margin = new Thickness(6), HorizontalAlignment = HorizontalAlignment.Right, IsCancel = true };
+            Button close = new Button { Content = localizer.Translate(StringTable.Get(-371400507)), MinWidth = 80, Margin = new Thickness(6), HorizontalAlignment = HorizontalAlignment.Right, IsCancel = true };
             close.Click += (sender, e) => Close();
             DockPanel panel = new DockPanel();
             DockPanel.SetDock(close, Dock.Bottom);
