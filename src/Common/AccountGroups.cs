@@ -27,17 +27,18 @@ public static class AccountGroups
     /// <summary>A csoportok: kód (Item) és megnevezés (Desc), a szerkesztő választólistája</summary>
     public static List<ListItem> Kinds()
     {
+        Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         return new List<ListItem>
         {
-            new ListItem { Item = StringTable.Get(-371546903), Desc = "Vevő" },
-            new ListItem { Item = StringTable.Get(-371489001), Desc = "Szállító" },
-            new ListItem { Item = StringTable.Get(-371489263), Desc = "Pénztár" },
-            new ListItem { Item = StringTable.Get(-371485589), Desc = "Bank" },
-            new ListItem { Item = StringTable.Get(-371485616), Desc = "Előzetesen felszámított áfa" },
-            new ListItem { Item = StringTable.Get(-371485607), Desc = "Fizetendő áfa" },
-            new ListItem { Item = StringTable.Get(-371485618), Desc = "Árbevétel" },
-            new ListItem { Item = StringTable.Get(-371485641), Desc = "Költség, ráfordítás" },
-            new ListItem { Item = StringTable.Get(-371581038), Desc = "Nincs besorolva" }
+            new ListItem { Item = StringTable.Get(-371546903), Desc = localizer.Translate(StringTable.Get(-371400548)) },
+            new ListItem { Item = StringTable.Get(-371489001), Desc = localizer.Translate(StringTable.Get(-371400549)) },
+            new ListItem { Item = StringTable.Get(-371489263), Desc = localizer.Translate(StringTable.Get(-371461919)) },
+            new ListItem { Item = StringTable.Get(-371485589), Desc = localizer.Translate(StringTable.Get(-371400550)) },
+            new ListItem { Item = StringTable.Get(-371485616), Desc = localizer.Translate(StringTable.Get(-371400551)) },
+            new ListItem { Item = StringTable.Get(-371485607), Desc = localizer.Translate(StringTable.Get(-371400552)) },
+            new ListItem { Item = StringTable.Get(-371485618), Desc = localizer.Translate(StringTable.Get(-371400553)) },
+            new ListItem { Item = StringTable.Get(-371485641), Desc = localizer.Translate(StringTable.Get(-371400554)) },
+            new ListItem { Item = StringTable.Get(-371581038), Desc = localizer.Translate(StringTable.Get(-371400555)) }
         };
     }
 

@@ -33,7 +33,7 @@ public class ExplorerModel
             string code = row.Length > 0 ? (row[0] ?? string.Empty).Trim() : string.Empty;
             string name = row.Length > 1 ? (row[1] ?? string.Empty).Trim() : string.Empty;
             if (code.Length > 0)
-                root.Items.Add(new TreeItem { Key = code, Text = name.Length > 0 ? code + " - " + name : code });
+                root.Items.Add(new TreeItem { Key = code, Text = name.Length > 0 ? code + StringTable.Get(-371551719) + name : code });
         }
         return root;
     }
@@ -65,10 +65,10 @@ public class ExplorerModel
         var lines = new List<string>();
         if (p_Item == null)
             return lines;
-        lines.Add("Tárgyév: " + (p_Year ?? string.Empty));
+        lines.Add(string.Format(new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))).Translate(StringTable.Get(-371400547)), p_Year ?? string.Empty));
         if (p_Context != null && p_Context.dcx >= 0 && p_Context.dfd(StringTable.Get(-371555574)) == p_Item.GetKey())
             foreach (ListColumn column in p_Context.Columns)
-                lines.Add(column.Header + ": " + p_Context.dfd(column.Field));
+                lines.Add(column.Header + StringTable.Get(-371548970) + p_Context.dfd(column.Field));
         else
             lines.Add(p_Item.Text);
         return lines;

@@ -50,8 +50,9 @@ public static class LedgerDeletion
             p_Connection.Rollback(transaction);
             return -1;
         }
-        p_Connection.Log("Könyvelési tételek törlése: " + p_Company + " " + p_From + " - " + p_To
-            + (string.IsNullOrEmpty(p_Journal) ? string.Empty : " " + p_Journal) + ", " + deleted + " tétel", transaction);
+        Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+        p_Connection.Log(string.Format(localizer.Translate(StringTable.Get(-371400546)), p_Company, p_From, p_To,
+            string.IsNullOrEmpty(p_Journal) ? string.Empty : StringTable.Get(-371548964) + p_Journal, deleted), transaction);
         return p_Connection.Commit(transaction) ? deleted : -1;
     }
 }

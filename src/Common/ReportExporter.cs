@@ -28,13 +28,15 @@ public class ReportExporter
     /// <summary>Az utolsó küldés eredménye szövegesen</summary>
     public string LastMessage()
     {
-        return lastCode < errors.Length ? errors[lastCode] : "MAPI hiba: " + lastCode;
+        Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+        return lastCode < errors.Length ? localizer.Translate(errors[lastCode]) : string.Format(localizer.Translate(StringTable.Get(-371400545)), lastCode);
     }
 
-    static readonly string[] errors = { "Rendben", "A felhasználó megszakította", "Általános MAPI hiba", "Sikertelen bejelentkezés",
-        "Megtelt a lemez", "Kevés a memória", "Hozzáférés megtagadva", "", "Túl sok munkamenet", "Túl sok fájl", "Túl sok címzett",
-        "A melléklet nem található", "A melléklet nem nyitható meg", "A melléklet nem írható", "Ismeretlen címzett",
-        "Hibás címzett", "", "", "", "", "", "", "", "", "", "Érvénytelen üzenet", "Túl hosszú szöveg" };
+    static readonly string[] errors = { StringTable.Get(-371400528), StringTable.Get(-371400529), StringTable.Get(-371400530), StringTable.Get(-371400531),
+        StringTable.Get(-371400532), StringTable.Get(-371400533), StringTable.Get(-371400534), string.Empty, StringTable.Get(-371400535),
+        StringTable.Get(-371400536), StringTable.Get(-371400537), StringTable.Get(-371400538), StringTable.Get(-371400539), StringTable.Get(-371400540),
+        StringTable.Get(-371400541), StringTable.Get(-371400542), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
+        string.Empty, string.Empty, string.Empty, StringTable.Get(-371400543), StringTable.Get(-371400544) };
 
     const int MapiLogonUi = 0x1, MapiDialog = 0x8, MapiTo = 1;
 

@@ -210,7 +210,7 @@ namespace Shared
                 if (IsFile)
                 {
                     if (System.IO.File.Exists(p_Database))
-                        return SetStatus(false, p_Database + ": a fájl már létezik");
+                        return SetStatus(false, string.Format(new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))).Translate(StringTable.Get(-371400556)), p_Database));
                     var builder = new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder { DataSource = p_Database, Mode = Microsoft.Data.Sqlite.SqliteOpenMode.ReadWriteCreate, Pooling = false };
                     using (var file = new Microsoft.Data.Sqlite.SqliteConnection(builder.ToString()))
                     {
@@ -328,7 +328,7 @@ namespace Shared
         internal DbCommand CreateCommand(string p_Command, List<QueryParameter> p_Params, QueryOptions p_Transaction)
         {
             if (connection == null)
-                throw new InvalidOperationException("Nincs kapcsolat az adatbázissal");
+                throw new InvalidOperationException(new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))).Translate(StringTable.Get(-371400557)));
             if (Reconnect && connection.State != System.Data.ConnectionState.Open)
                 connection.Open();
             DbCommand command = connection.CreateCommand();
