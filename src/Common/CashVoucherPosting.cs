@@ -159,7 +159,7 @@ public static class CashVoucherPosting
         voucher.FreeQuery();
         if (!found)
         {
-            p_Error = "Hiba_BizonylatNincs";
+            p_Error = StringTable.Get(-371400564);
             return false;
         }
         Shared.MyQuery desk = p_Connection.AddQuery("SELECT * FROM KODLISTA WHERE KODLISTA_01 = @KODLISTA_01 AND KODLISTA_02 = @KODLISTA_02",
@@ -169,7 +169,7 @@ public static class CashVoucherPosting
         desk.FreeQuery();
         if (cashAccount.Length == 0)
         {
-            p_Error = "Hiba_PenztarSzamlaNincs";
+            p_Error = StringTable.Get(-371400565);
             return false;
         }
         QueryService queryService = new QueryService();
@@ -180,7 +180,7 @@ public static class CashVoucherPosting
         foreach (VoucherLine line in lines)
             if (line.Account.Length == 0 || line.VatAmount != 0d && line.VatAccount.Length == 0)
             {
-                p_Error = "Hiba_SzamlaUres";
+                p_Error = StringTable.Get(-371488577);
                 return false;
             }
 
@@ -236,7 +236,7 @@ public static class CashVoucherPosting
             success = p_Connection.Execute("UPDATE NYOMTATVANYSOR SET NYOMTATVANYSOR_05 = @NYOMTATVANYSOR_05 WHERE NYOMTATVANYSOR_01 = @NYOMTATVANYSOR_01 AND NYOMTATVANYSOR_02 = @NYOMTATVANYSOR_02 AND NYOMTATVANYSOR_03 = @NYOMTATVANYSOR_03",
                 Parameters("NYOMTATVANYSOR_05", StringTable.Get(-371548322), "NYOMTATVANYSOR_01", p_Company, "NYOMTATVANYSOR_02", p_Desk, "NYOMTATVANYSOR_03", p_Serial), p_Transaction) >= 0;
         if (!success)
-            p_Error = "Hiba_KonyvelesMentes";
+            p_Error = StringTable.Get(-371513157);
         return success;
     }
 
@@ -276,7 +276,7 @@ public static class CashVoucherPosting
             return Post(p_Connection, p_Company, p_Desk, serial, p_Linked, p_Transaction, out p_Error);
         bool success = Unpost(p_Connection, p_Company, p_Number, p_Transaction);
         if (!success)
-            p_Error = "Hiba_KonyvelesMentes";
+            p_Error = StringTable.Get(-371513157);
         return success;
     }
 }

@@ -45,16 +45,16 @@ public class CodeValidator
         Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         string code = (p_Text ?? string.Empty).Trim();
         if (code.Length == 0)
-            return p_Mode == ValidationMode.Optional || Fail(p_Form, localizer.Translate("Hiba_Kotelezo"));
+            return p_Mode == ValidationMode.Optional || Fail(p_Form, localizer.Translate(StringTable.Get(-371400559)));
         if (p_Mode == ValidationMode.Integer || p_Mode == ValidationMode.LeadingZeros && code.All(char.IsDigit))
         {
             foreach (char c in code)
                 if (!char.IsDigit(c))
-                    return Fail(p_Form, localizer.Translate("Hiba_Szam") + ": " + code);
+                    return Fail(p_Form, localizer.Translate(StringTable.Get(-371400560)) + StringTable.Get(-371548970) + code);
             code = code.PadLeft(p_Length, '0');
         }
         if (code.Length > p_Length)
-            return Fail(p_Form, string.Format(localizer.Translate("Hiba_KodHossz"), p_Length) + ": " + code);
+            return Fail(p_Form, string.Format(localizer.Translate(StringTable.Get(-371400561)), p_Length) + StringTable.Get(-371548970) + code);
 
         var parameters = new List<QueryParameter>();
         var conditions = new List<string>();
@@ -81,9 +81,9 @@ public class CodeValidator
             p_Form.SetValue(p_Field, code);
         bool ownTable = p_Form != null && p_Form.ctx == p_Table && p_Form.cup == EditMode.etpAdd;
         if (ownTable && exists)
-            return Fail(p_Form, localizer.Translate("Hiba_KodVan") + ": " + code);
+            return Fail(p_Form, localizer.Translate(StringTable.Get(-371400562)) + StringTable.Get(-371548970) + code);
         if (!ownTable && !exists)
-            return Fail(p_Form, localizer.Translate("Hiba_KodNincs") + ": " + code);
+            return Fail(p_Form, localizer.Translate(StringTable.Get(-371400563)) + StringTable.Get(-371548970) + code);
         if (p_Form != null)
             p_Form.ShowStatus(string.Empty);
         return true;

@@ -198,7 +198,7 @@ public partial class FormController
         }
         if (cum != null)
         {
-            cum.Content = localizer.Translate("Mod_" + (int)cup);
+            cum.Content = localizer.Translate(StringTable.Get(-371400558) + (int)cup);
             cum.IsDefault = true;
             cum.Click += (sender, e) => Accept();
         }
@@ -333,7 +333,7 @@ public partial class FormController
     /// <summary>Ellenőrzés: az éppen ellenőrzött mező nem üres, és értéke a típusának megfelelő</summary>
     public bool cvb()
     {
-        return CurrentText().Length == 0 ? Fail("Hiba_Kotelezo") : cuz();
+        return CurrentText().Length == 0 ? Fail(StringTable.Get(-371400559)) : cuz();
     }
 
     /// <summary>Ellenőrzés a mező típusa szerint: szám (N) vagy dátum (D) legyen, ha ki van töltve</summary>
@@ -347,7 +347,7 @@ public partial class FormController
         {
             double number;
             if (!double.TryParse(text.Replace(" ", string.Empty).Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
-                return Fail("Hiba_Szam");
+                return Fail(StringTable.Get(-371400560));
         }
         else if (type == StringTable.Get(-371555547))
             return cut();
@@ -357,7 +357,7 @@ public partial class FormController
     /// <summary>Ellenőrzés: az éppen ellenőrzött mező érvényes dátum (éééé-hh-nn)</summary>
     public bool cus()
     {
-        return formatter.nwr(CurrentText()) == DateTime.MinValue ? Fail("Hiba_Datum") : Normalize(formatter.FormatDate(formatter.nwr(CurrentText())));
+        return formatter.nwr(CurrentText()) == DateTime.MinValue ? Fail(StringTable.Get(-371400510)) : Normalize(formatter.FormatDate(formatter.nwr(CurrentText())));
     }
 
     /// <summary>Ellenőrzés: az éppen ellenőrzött mező üres vagy érvényes dátum</summary>
@@ -381,7 +381,7 @@ public partial class FormController
             && int.TryParse(text.Substring(0, 4), System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out year)
             && int.TryParse(text.Substring(5, 2), System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out month)
             && year >= 2000 && year <= 2200 && month >= 1 && month <= 12;
-        return valid ? Normalize(text.Substring(0, 4) + StringTable.Get(-371552548) + text.Substring(5, 2)) : Fail("Hiba_Honap");
+        return valid ? Normalize(text.Substring(0, 4) + StringTable.Get(-371552548) + text.Substring(5, 2)) : Fail(StringTable.Get(-371458941));
     }
 
     /// <summary>Sorszám: csupa számjegy, balról nullákkal a mező hosszára (így is írják)</summary>
@@ -435,10 +435,10 @@ public partial class FormController
             foreach (string prefix in text.Split(','))
             {
                 if (prefix.Length == 0 || prefix.Length > 8)
-                    return Fail("Hiba_Szam");
+                    return Fail(StringTable.Get(-371400560));
                 foreach (char c in prefix)
                     if (!char.IsDigit(c))
-                        return Fail("Hiba_Szam");
+                        return Fail(StringTable.Get(-371400560));
             }
         return Normalize(text);
     }
@@ -448,7 +448,7 @@ public partial class FormController
         string text = CurrentText();
         foreach (char c in text)
             if (!char.IsDigit(c))
-                return Fail("Hiba_Szam");
+                return Fail(StringTable.Get(-371400560));
         int width = Items[cuh].GetWidth();
         return Normalize(p_Left ? text.PadLeft(width, '0') : text.PadRight(width, '0'));
     }

@@ -113,10 +113,10 @@ public sealed class ReportExporter2
         }
         if (Write(path) < 0)
         {
-            DialogHelper.Show(p_Owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate("Hiba_FajlLetrehozas"), path), MessageKind.Error);
+            DialogHelper.Show(p_Owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371569685)), path), MessageKind.Error);
             return false;
         }
-        if (p_Open || DialogHelper.Confirm(p_Owner, localizer.Translate(StringTable.Get(-371523883)), string.Format(localizer.Translate("Export_KeszMegnyitja"), path), MessageKind.Question))
+        if (p_Open || DialogHelper.Confirm(p_Owner, localizer.Translate(StringTable.Get(-371523883)), string.Format(localizer.Translate(StringTable.Get(-371550730)), path), MessageKind.Question))
             Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
         return true;
     }

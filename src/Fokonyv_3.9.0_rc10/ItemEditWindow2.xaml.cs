@@ -311,7 +311,7 @@ namespace Editors
             }
             else
             {
-                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate("Hiba_EgyenlegNincs"), MessageKind.Error);
+                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371400579)), MessageKind.Error);
             }
             
             myQuery.FreeQuery();

@@ -30,7 +30,7 @@ namespace Reports
         {
             EditMode mode = request != null ? request.Mode : EditMode.Insert;
             string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            Title = (request != null ? request.GetTitle() : localizer.Translate("Cim_Menupont")) + StringTable.Get(-371551719) + modeTitles[(int)mode];
+            Title = (request != null ? request.GetTitle() : localizer.Translate(StringTable.Get(-371400570))) + StringTable.Get(-371551719) + modeTitles[(int)mode];
             bool insert = mode == EditMode.Insert;
 
             controller = new FormController
@@ -89,7 +89,7 @@ namespace Reports
             string action = bracket < 0 ? command : command.Substring(0, bracket);
             if (ActionRegistry.nyi(action.Trim()) == null)
             {
-                controller.ShowStatus(localizer.Translate("Hiba_NincsIlyenKod") + action);
+                controller.ShowStatus(localizer.Translate(StringTable.Get(-371539121)) + action);
                 return false;
             }
             return true;

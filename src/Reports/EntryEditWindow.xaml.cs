@@ -57,7 +57,7 @@ namespace Reports
         private void InitializeForm()
         {
             string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            Title = localizer.Translate("Cim_Penztarbizonylat") + StringTable.Get(-371551719) + modeTitles[(int)mode];
+            Title = localizer.Translate(StringTable.Get(-371400566)) + StringTable.Get(-371551719) + modeTitles[(int)mode];
 
             string company = RowValue("NYOMTATVANYSOR_01");
             if (company.Length == 0 && request != null && request.Parent != null)
@@ -77,20 +77,20 @@ namespace Reports
                 cum = SaveButton
             };
             string text = StringTable.Get(-371555410), number = StringTable.Get(-371548330), date = StringTable.Get(-371555547);
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_01", company, localizer.Translate("NYOMTATVANYSOR_01"), text, 3, 0, string.Empty, new ActionHandler(ValidateCompany), CompanyLabel, CompanyBox, Keys(ShowCompanyLookup, CompanyButton), CompanyNameBox));
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_02", RowValue("NYOMTATVANYSOR_02"), localizer.Translate("NYOMTATVANYSOR_02"), text, 3, 0, string.Empty, new ActionHandler(ValidateDesk), DeskLabel, DeskBox, Keys(ShowDeskLookup, DeskButton), DeskNameBox));
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_03", selected ? RowValue("NYOMTATVANYSOR_03") : string.Empty, localizer.Translate("NYOMTATVANYSOR_03"), text, 6, 0, string.Empty, new ActionHandler(ValidateSerial), SerialLabel, SerialBox, Keys(ShowVoucherLookup, SerialButton)));
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_04", RowValue("NYOMTATVANYSOR_04").Length > 0 ? RowValue("NYOMTATVANYSOR_04") : StringTable.Get(-371539228), localizer.Translate("NYOMTATVANYSOR_04"), text, 2, 0, string.Empty, new ActionHandler(ValidateDirection), DirectionLabel, DirectionBox));
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_07", selected ? VoucherAddress(company, RowValue("NYOMTATVANYSOR_02"), RowValue("NYOMTATVANYSOR_03")) : string.Empty, localizer.Translate("NYOMTATVANYSOR_07"), text, 100, 0, string.Empty, new ActionHandler(controller.cva), AddressLabel, AddressBox));
+            controller.cun.Add(controller.cur("NYOMTATVANYSOR_01", company, localizer.Translate(StringTable.Get(-371532421)), text, 3, 0, string.Empty, new ActionHandler(ValidateCompany), CompanyLabel, CompanyBox, Keys(ShowCompanyLookup, CompanyButton), CompanyNameBox));
+            controller.cun.Add(controller.cur("NYOMTATVANYSOR_02", RowValue("NYOMTATVANYSOR_02"), localizer.Translate(StringTable.Get(-371538980)), text, 3, 0, string.Empty, new ActionHandler(ValidateDesk), DeskLabel, DeskBox, Keys(ShowDeskLookup, DeskButton), DeskNameBox));
+            controller.cun.Add(controller.cur("NYOMTATVANYSOR_03", selected ? RowValue("NYOMTATVANYSOR_03") : string.Empty, localizer.Translate(StringTable.Get(-371539011)), text, 6, 0, string.Empty, new ActionHandler(ValidateSerial), SerialLabel, SerialBox, Keys(ShowVoucherLookup, SerialButton)));
+            controller.cun.Add(controller.cur("NYOMTATVANYSOR_04", RowValue("NYOMTATVANYSOR_04").Length > 0 ? RowValue("NYOMTATVANYSOR_04") : StringTable.Get(-371539228), localizer.Translate(StringTable.Get(-371532435)), text, 2, 0, string.Empty, new ActionHandler(ValidateDirection), DirectionLabel, DirectionBox));
+            controller.cun.Add(controller.cur("NYOMTATVANYSOR_07", selected ? VoucherAddress(company, RowValue("NYOMTATVANYSOR_02"), RowValue("NYOMTATVANYSOR_03")) : string.Empty, localizer.Translate(StringTable.Get(-371532697)), text, 100, 0, string.Empty, new ActionHandler(controller.cva), AddressLabel, AddressBox));
 
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate("BIZONYLATTETELEK_25"), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_07", string.Empty, localizer.Translate("BIZONYLATTETELEK_07"), text, 40, 0, string.Empty, new ActionHandler(ValidateLineRequired), TextLabel, LineTextBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_24", string.Empty, localizer.Translate("BIZONYLATTETELEK_24"), text, 30, 0, string.Empty, new ActionHandler(controller.cva), PartnerLabel, PartnerBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_08", string.Empty, localizer.Translate("BIZONYLATTETELEK_08"), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(ValidateLineRequired), AmountLabel, AmountBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_09", string.Empty, localizer.Translate("BIZONYLATTETELEK_09"), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton), AccountNameBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_06", string.Empty, localizer.Translate("BIZONYLATTETELEK_06"), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_10", string.Empty, localizer.Translate("BIZONYLATTETELEK_10"), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(controller.cuz), VatAmountLabel, VatAmountBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_11", string.Empty, localizer.Translate("BIZONYLATTETELEK_11"), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
+            controller.cun.Add(controller.cur("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate(StringTable.Get(-371532695)), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }));
+            controller.cun.Add(controller.cur("BIZONYLATTETELEK_07", string.Empty, localizer.Translate(StringTable.Get(-371531800)), text, 40, 0, string.Empty, new ActionHandler(ValidateLineRequired), TextLabel, LineTextBox));
+            controller.cun.Add(controller.cur("BIZONYLATTETELEK_24", string.Empty, localizer.Translate(StringTable.Get(-371461247)), text, 30, 0, string.Empty, new ActionHandler(controller.cva), PartnerLabel, PartnerBox));
+            controller.cun.Add(controller.cur("BIZONYLATTETELEK_08", string.Empty, localizer.Translate(StringTable.Get(-371532798)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(ValidateLineRequired), AmountLabel, AmountBox));
+            controller.cun.Add(controller.cur("BIZONYLATTETELEK_09", string.Empty, localizer.Translate(StringTable.Get(-371461281)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton), AccountNameBox));
+            controller.cun.Add(controller.cur("BIZONYLATTETELEK_06", string.Empty, localizer.Translate(StringTable.Get(-371564901)), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
+            controller.cun.Add(controller.cur("BIZONYLATTETELEK_10", string.Empty, localizer.Translate(StringTable.Get(-371531802)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(controller.cuz), VatAmountLabel, VatAmountBox));
+            controller.cun.Add(controller.cur("BIZONYLATTETELEK_11", string.Empty, localizer.Translate(StringTable.Get(-371461325)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
             controller.cur();
         }
 
@@ -162,7 +162,7 @@ namespace Reports
             string direction = controller.cus("NYOMTATVANYSOR_04").ToUpperInvariant();
             if (direction != StringTable.Get(-371539228) && direction != StringTable.Get(-371532449))
             {
-                controller.ShowStatus(localizer.Translate("Hiba_BeKi"));
+                controller.ShowStatus(localizer.Translate(StringTable.Get(-371400567)));
                 return false;
             }
             controller.SetValue("NYOMTATVANYSOR_04", direction);
@@ -239,7 +239,7 @@ namespace Reports
         {
             QueryOptions transaction = connection.BeginTransaction();
             string serial = controller.cus("NYOMTATVANYSOR_03");
-            string error = "Hiba_BizonylatMentes";
+            string error = StringTable.Get(-371400568);
             bool success;
             if (mode == EditMode.Delete)
                 success = DeleteVoucher(serial, transaction);
@@ -354,7 +354,7 @@ namespace Reports
         {
             Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             string company = p_Vouchers == null ? string.Empty : p_Vouchers.GetValue("NYOMTATVANYSOR_01");
-            string error = "Hiba_BizonylatNincs";
+            string error = StringTable.Get(-371400564);
             bool success = company.Length > 0;
             if (success)
             {
@@ -373,7 +373,7 @@ namespace Reports
             }
             p_Vouchers.Saved = true;
             p_Vouchers.Refresh();
-            DialogHelper.Show(p_Owner, localizer.Translate("Cim_Penztarbizonylat"), localizer.Translate("Info_BizonylatKonyvelve"), MessageKind.Information);
+            DialogHelper.Show(p_Owner, localizer.Translate(StringTable.Get(-371400566)), localizer.Translate(StringTable.Get(-371400569)), MessageKind.Information);
         }
     }
 }

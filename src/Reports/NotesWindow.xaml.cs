@@ -34,7 +34,7 @@ namespace Reports
         {
             EditMode mode = request != null ? request.Mode : EditMode.Insert;
             string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            Title = (request != null ? request.GetTitle() : localizer.Translate("Cim_Arfolyam")) + StringTable.Get(-371551719) + modeTitles[(int)mode];
+            Title = (request != null ? request.GetTitle() : localizer.Translate(StringTable.Get(-371400573))) + StringTable.Get(-371551719) + modeTitles[(int)mode];
             bool insert = mode == EditMode.Insert;
 
             controller = new FormController
@@ -106,7 +106,7 @@ namespace Reports
             bool exists = query.Status;
             query.FreeQuery();
             if (exists)
-                controller.ShowStatus(localizer.Translate("Hiba_KodVan"));
+                controller.ShowStatus(localizer.Translate(StringTable.Get(-371400562)));
             return !exists;
         }
 

@@ -37,7 +37,7 @@ namespace Reports
         {
             EditMode mode = request != null ? request.Mode : EditMode.Insert;
             string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            Title = (request != null ? request.GetTitle() : localizer.Translate("Cim_Ceg")) + StringTable.Get(-371551719) + modeTitles[(int)mode];
+            Title = (request != null ? request.GetTitle() : localizer.Translate(StringTable.Get(-371400575))) + StringTable.Get(-371551719) + modeTitles[(int)mode];
 
             controller = new FormController
             {
@@ -118,7 +118,7 @@ namespace Reports
                 return false;
             if (controller.odx(StringTable.Get(-371487973)) < controller.odx(StringTable.Get(-371487959)))
             {
-                controller.ShowStatus(localizer.Translate("Hiba_Datum"));
+                controller.ShowStatus(localizer.Translate(StringTable.Get(-371400510)));
                 return false;
             }
             return true;
@@ -176,7 +176,7 @@ namespace Reports
             {
                 if (IsUsed(controller.cus(code), transaction))
                 {
-                    controller.ShowStatus(localizer.Translate("Hiba_CegHasznalt"));
+                    controller.ShowStatus(localizer.Translate(StringTable.Get(-371400576)));
                     result = -1;
                 }
                 else

@@ -32,7 +32,7 @@ namespace Reports
         {
             EditMode mode = request != null ? request.Mode : EditMode.Insert;
             string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            Title = (request != null ? request.GetTitle() : localizer.Translate("Cim_Mintaszamla")) + StringTable.Get(-371551719) + modeTitles[(int)mode];
+            Title = (request != null ? request.GetTitle() : localizer.Translate(StringTable.Get(-371400577))) + StringTable.Get(-371551719) + modeTitles[(int)mode];
 
             controller = new FormController
             {
@@ -104,7 +104,7 @@ namespace Reports
             VatAccountNameBox.Text = queryService.BuildSelectedFieldValue(controller.ctx, StringTable.Get(-371571746), controller.cus(vatAccount), StringTable.Get(-371588557), null);
             if (VatAccountNameBox.Text.Length == 0)
             {
-                controller.ShowStatus(localizer.Translate("Hiba_KodNincs") + ": " + controller.cus(vatAccount));
+                controller.ShowStatus(localizer.Translate(StringTable.Get(-371400563)) + StringTable.Get(-371548970) + controller.cus(vatAccount));
                 return false;
             }
             return true;

@@ -29,7 +29,7 @@ namespace Reports
         {
             EditMode mode = request != null ? request.Mode : EditMode.Insert;
             string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            Title = (request != null ? request.GetTitle() : localizer.Translate("Cim_Beallitas")) + StringTable.Get(-371551719) + modeTitles[(int)mode];
+            Title = (request != null ? request.GetTitle() : localizer.Translate(StringTable.Get(-371400578))) + StringTable.Get(-371551719) + modeTitles[(int)mode];
             bool insert = mode == EditMode.Insert;
 
             controller = new FormController

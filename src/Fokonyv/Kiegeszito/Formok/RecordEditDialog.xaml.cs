@@ -81,7 +81,7 @@ namespace Reports {
             }
             else
             {
-                this.StatusPanelControl.MessageBlock.Text = this.localizer.Translate("Hiba_Kotelezo");
+                this.StatusPanelControl.MessageBlock.Text = this.localizer.Translate(StringTable.Get(-371400559));
             }
             return isValid;
         }

@@ -297,9 +297,9 @@ namespace Reports
                     double[,] totals = new double[2, 6];
                     int rowCount = 0;
 
-                    this.document = new ReportDocument(this, this.localizer.Translate("EszkozErtek_Cim"), PageOrientation.Portrait, PageOrientation2.Normal, new Action(WritePageHeader), PageMargin.Default,
+                    this.document = new ReportDocument(this, this.localizer.Translate(StringTable.Get(-371400580)), PageOrientation.Portrait, PageOrientation2.Normal, new Action(WritePageHeader), PageMargin.Default,
                         (String)this.optionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending,
-                        this.layout.PageWidth, folder, this.formatter.SafeFileName(this.reportName) + StringTable.Get(-371545522) + this.formatter.SafeFileName(this.localizer.Translate("EszkozErtek_Cim")) + StringTable.Get(-371545522) + firstFrom + StringTable.Get(-371545522) + firstTo +
+                        this.layout.PageWidth, folder, this.formatter.SafeFileName(this.reportName) + StringTable.Get(-371545522) + this.formatter.SafeFileName(this.localizer.Translate(StringTable.Get(-371400580))) + StringTable.Get(-371545522) + firstFrom + StringTable.Get(-371545522) + firstTo +
                         ((String)this.optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371545522) + this.formatter.FileDate(DateTime.Now) : System.String.Empty)
                                         + StringTable.Get(-371552548) + ((String)this.optionsPanel.PrimaryCombo.SelectedValue).ToLower());
 
@@ -346,7 +346,7 @@ namespace Reports
 
                     this.layout.Row = 999;
                     this.layout.PageNumber = 0;
-                    this.layout.Title = this.localizer.Translate("EszkozErtek_Cim");
+                    this.layout.Title = this.localizer.Translate(StringTable.Get(-371400580));
                     this.layout.SubTitle = this.headerText;
                     this.layout.Caption = this.reportName;
                     this.layout.Extra = string.Empty;
@@ -574,7 +574,7 @@ namespace Reports
                     }, true);
                         if (htmlQuery.Status)
                         {
-                            String fileName = this.formatter.SafeFileName(this.reportName) + StringTable.Get(-371545522) + this.formatter.SafeFileName(this.localizer.Translate("EszkozErtek_Cim"))
+                            String fileName = this.formatter.SafeFileName(this.reportName) + StringTable.Get(-371545522) + this.formatter.SafeFileName(this.localizer.Translate(StringTable.Get(-371400580)))
                                  + StringTable.Get(-371545522) + firstFrom + StringTable.Get(-371545522) + firstTo + ".html";
                             fileName = System.IO.Path.Combine(folder, fileName);
                             String[] headers =  {this.localizer.Translate(StringTable.Get(-371541374)), this.localizer.Translate(StringTable.Get(-371530512)),
@@ -586,7 +586,7 @@ namespace Reports
                             String[] fields = { StringTable.Get(-371541374), StringTable.Get(-371549400), StringTable.Get(-371541306), StringTable.Get(-371543885),
                                         StringTable.Get(-371543988), StringTable.Get(-371543070), "SZAMVITELI_NETTO", StringTable.Get(-371544002),
                                         StringTable.Get(-371543084), "ADOZASI_NETTO"};
-                            if (!htmlQuery.SaveToHTML(fileName, this.localizer.Translate("EszkozErtek_Cim"), headers, fields, fields.Length, null))
+                            if (!htmlQuery.SaveToHTML(fileName, this.localizer.Translate(StringTable.Get(-371400580)), headers, fields, fields.Length, null))
                             {
                                 MessageDialog.Show(this, this.localizer.Translate(StringTable.Get(-371548216)), System.String.Format(this.localizer.Translate(StringTable.Get(-371586957)), fileName), MessageKind.Error);
                             }
