@@ -146,9 +146,11 @@ namespace Fokonyv.Tests
             query.FieldPut(StringTable.Get(-371481689), string.Empty);
             query.SetNull(StringTable.Get(-371543400));
             query.SetNull(StringTable.Get(-371481689));
+            // Ahogy az adatátvétel (DatabaseCopyWindow) sorszám szerint másol: a forrás NULL számának üres szövege NULL lesz
+            query.FieldPut(query.FieldPos("FOLYOSZAMLAK_19"), string.Empty);
             Assert.True(query.Insert(StringTable.Get(-371564787), null) == 1, connection.LastError);
 
-            query = connection.AddQuery("SELECT * FROM FOLYOSZAMLAK WHERE FOLYOSZAMLAK_01 = @FOLYOSZAMLAK_01 AND FOLYOSZAMLAK_17 IS NULL AND FOLYOSZAMLAK_10 = 'P1' AND FOLYOSZAMLAK_11 IS NULL", Parameter(StringTable.Get(-371542214), "N" + engine.Substring(0, 1)), true);
+            query = connection.AddQuery("SELECT * FROM FOLYOSZAMLAK WHERE FOLYOSZAMLAK_01 = @FOLYOSZAMLAK_01 AND FOLYOSZAMLAK_17 IS NULL AND FOLYOSZAMLAK_10 = 'P1' AND FOLYOSZAMLAK_11 IS NULL AND FOLYOSZAMLAK_19 IS NULL", Parameter(StringTable.Get(-371542214), "N" + engine.Substring(0, 1)), true);
             Assert.True(query.Status, connection.LastError);
             query.FreeQuery();
         }

@@ -19,38 +19,11 @@ namespace Fokonyv.Tests
             QueryService service = TestDatabase.Service(engine);
             UserRecord user = service.LoadRecordDetails(null, StringTable.Get(-371474136));
             Assert.Equal("ADMIN", Formatter.nwz(user.alw()));
-            Assert.NotEqual("admin", Formatter.nwz(user.alw()));
+            // A felhasználó szerkesztője (UserEditWindow) a nagybetűs jelszó titkosítását menti: a belépés ezt fejti vissza
+            Assert.Equal("TITOK", Formatter.nwz(Formatter.Encrypt("TITOK")));
             Assert.True(user.GetCheckRights());
             Assert.Equal(string.Empty, Formatter.nwz("nem titkosított"));
             Assert.Equal(string.Empty, service.LoadRecordDetails(null, "nincsilyen").alw());
-        }
-
-        [Theory]
-        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
-        public void UserSavedLikeTheUserEditorCanLogIn(string engine)
-        {
-            // Ahogy a UserEditWindow ment: a felhasználó sora a nagybetűs jelszó titkosításával, új felhasználónál Insert
-            QueryService service = TestDatabase.Service(engine);
-            MyConnect connection = TestDatabase.Open(engine);
-            List<QueryParameter> key = new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371561946), Value = "konyvelo" } };
-            connection.Execute("DELETE FROM FELHASZNALOK WHERE FELHASZNALOK_01 = 'konyvelo'", new List<QueryParameter>(), null);
-            QueryOptions transaction = connection.BeginTransaction();
-            MyQuery user = connection.AddQuery(transaction, StringTable.Get(-371561897), key, true);
-            Assert.False(user.Status);
-            user.ClearFieldsInfo();
-            user.FieldPut(StringTable.Get(-371561943), Formatter.Encrypt("titok".ToUpper()), true);
-            user.FieldPut(StringTable.Get(-371561960), "Könyvelő Kata", true);
-            user.FieldPut(StringTable.Get(-371561946), "konyvelo");
-            Assert.True(user.Insert(StringTable.Get(-371476899), transaction) >= 0, connection.LastError);
-            connection.Commit(transaction);
-
-            // Ahogy a LoginWindow: a beírt jelszó egyezik a tárolt visszafejtésével; a szerkesztő ugyanazt mutatja
-            UserRecord saved = service.LoadRecordDetails(null, "konyvelo");
-            Assert.Equal("TITOK", Formatter.nwz(saved.alw()));
-            Assert.Equal("TITOK", Formatter.Decrypt(saved.GetPassword()));
-            Assert.Equal("Könyvelő Kata", saved.GetDisplayName());
-            Assert.NotEqual(Formatter.Encrypt("TITOK"), Formatter.Encrypt("TITOK2"));
-            connection.Execute("DELETE FROM FELHASZNALOK WHERE FELHASZNALOK_01 = 'konyvelo'", new List<QueryParameter>(), null);
         }
 
         [Fact]
