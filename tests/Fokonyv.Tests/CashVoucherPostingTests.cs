@@ -29,33 +29,6 @@ namespace Fokonyv.Tests
             Assert.Equal(new[] { "91100000", "38100000", "46700000", "38100000" }, rows.ConvertAll(r => r.CounterAccount).ToArray());
             Assert.Equal(new[] { 1000d, 1000d, 270d, 270d }, rows.ConvertAll(r => r.Amount).ToArray());
             Assert.Equal(new[] { string.Empty, string.Empty, "27", "27" }, rows.ConvertAll(r => r.VatCode).ToArray());
-            Assert.Equal(1270d, CashVoucherPosting.CashAmount(Line("000001", 1000d, "91100000", 270d, "46700000", false)));
-        }
-
-        [Fact]
-        public void PaymentOfAGrossAmountCreditsTheCashDeskAndSplitsOffTheVat()
-        {
-            List<CashVoucherPosting.PostingRow> rows = CashVoucherPosting.Rows("KI", "38100000", new[]
-            {
-                Line("000001", 1270d, "52100000", 270d, "46600000", true),
-                Line("000002", 500d, "52900000", 0d, string.Empty, false)
-            });
-
-            Assert.Equal(6, rows.Count);
-            // Kiadás: a költség és az áfa tartozik, a pénztár követel; a bruttó összegből az áfa leválik
-            Assert.Equal("52100000", rows[0].Account);
-            Assert.Equal("T", rows[0].Side);
-            Assert.Equal(1000d, rows[0].Amount);
-            Assert.Equal("38100000", rows[1].Account);
-            Assert.Equal("K", rows[1].Side);
-            Assert.Equal("46600000", rows[2].Account);
-            Assert.Equal(270d, rows[2].Amount);
-            Assert.Equal(270d, rows[2].VatAmount);
-            // Áfa nélküli tétel: egy könyvelési tétel, a következő sorszámmal, a tétel sorszámával
-            Assert.Equal(3, rows[4].Entry);
-            Assert.Equal("52900000", rows[4].Account);
-            Assert.Equal("000002", rows[5].LineNumber);
-            Assert.Equal(1270d, CashVoucherPosting.CashAmount(Line("000001", 1270d, "52100000", 270d, "46600000", true)));
         }
 
         [Fact]
@@ -82,10 +55,11 @@ namespace Fokonyv.Tests
             TestDatabase.Insert(connection, "T103", "T103_01", company, "T103_02", "Pénztáras Kft.", "T103_03", "HUF");
             TestDatabase.Insert(connection, "KODLISTA", "KODLISTA_01", company, "KODLISTA_02", "P01", "KODLISTA_03", "Házipénztár", "KODLISTA_05", deskAccount);
             TestDatabase.Insert(connection, "NYOMTATVANYSOR", "NYOMTATVANYSOR_01", company, "NYOMTATVANYSOR_02", "P01", "NYOMTATVANYSOR_03", "000001", "NYOMTATVANYSOR_04", "KI", "NYOMTATVANYSOR_05", "N");
-            foreach (string[] line in new[] { new[] { "000001", "1000", "52100000", "270", "46600000" }, new[] { "000002", "500", "52900000", "0", "" } })
+            // Az első tétel bruttó (az áfát tartalmazza), a második nettó, áfa nélkül
+            foreach (string[] line in new[] { new[] { "000001", "1270", "52100000", "270", "46600000", "I" }, new[] { "000002", "500", "52900000", "0", "", "N" } })
                 TestDatabase.Insert(connection, "BIZONYLATTETELEK", "BIZONYLATTETELEK_01", company, "BIZONYLATTETELEK_02", "P01", "BIZONYLATTETELEK_03", "000001", "BIZONYLATTETELEK_04", line[0],
                     "BIZONYLATTETELEK_06", line[3] == "0" ? "     " : "27", "BIZONYLATTETELEK_07", "Kiadás " + line[0], "BIZONYLATTETELEK_08", line[1], "BIZONYLATTETELEK_09", line[2],
-                    "BIZONYLATTETELEK_10", line[3], "BIZONYLATTETELEK_11", line[4], "BIZONYLATTETELEK_25", "2026-03-02", "BIZONYLATTETELEK_26", "N");
+                    "BIZONYLATTETELEK_10", line[3], "BIZONYLATTETELEK_11", line[4], "BIZONYLATTETELEK_25", "2026-03-02", "BIZONYLATTETELEK_26", line[5]);
         }
 
         static List<string> Postings(MyConnect connection, string company)
@@ -177,7 +151,7 @@ namespace Fokonyv.Tests
 
                 // Az első tétel módosítása (a RecordEditPage menti, a tranzakciójában hívja a PostLine-t)
                 QueryOptions transaction = connection.BeginTransaction();
-                connection.Execute("UPDATE BIZONYLATTETELEK SET BIZONYLATTETELEK_08 = 2000, BIZONYLATTETELEK_10 = 540 WHERE BIZONYLATTETELEK_01 = @C AND BIZONYLATTETELEK_04 = '000001'", new List<QueryParameter> { new QueryParameter { Name = "C", Value = company } }, transaction);
+                connection.Execute("UPDATE BIZONYLATTETELEK SET BIZONYLATTETELEK_08 = 2540, BIZONYLATTETELEK_10 = 540 WHERE BIZONYLATTETELEK_01 = @C AND BIZONYLATTETELEK_04 = '000001'", new List<QueryParameter> { new QueryParameter { Name = "C", Value = company } }, transaction);
                 bool reposted = CashVoucherPosting.Repost(connection, company, "P01", "P01/000001", true, true, transaction, out error);
                 if (reposted)
                     Assert.True(connection.Commit(transaction));

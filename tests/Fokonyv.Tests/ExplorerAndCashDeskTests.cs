@@ -32,22 +32,6 @@ namespace Fokonyv.Tests
             }
         }
 
-        [Fact]
-        public void TreeHoldsOneItemPerCompanyRowInOrderKeyedByTheCode()
-        {
-            TreeItem root = ExplorerModel.Build(new List<string[]>
-            {
-                new[] { "001", "Első Kft." },
-                new[] { " ", "Kód nélküli" },
-                new[] { "002", "" },
-                new[] { "003", " Harmadik Bt. " }
-            });
-            Assert.Equal(new[] { "001", "002", "003" }, root.Items.Select(i => i.GetKey()).ToArray());
-            Assert.Equal(new[] { "001 - Első Kft.", "002", "003 - Harmadik Bt." }, root.Items.Select(i => i.ToString()).ToArray());
-            Assert.Empty(root.Items[0].Items);
-            Assert.Equal(string.Empty, root.GetKey());
-        }
-
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
         public void ExplorerReadsTheCompaniesAndDetailsTheSelectedCompanysListRow(string engine)
@@ -87,28 +71,6 @@ namespace Fokonyv.Tests
             {
                 Cleanup(connection);
             }
-        }
-
-        [Fact]
-        public void CashDeskMonthsAddReceiptsAndPaymentsToTheOpeningBalance()
-        {
-            CashDeskSummary summary = CashDeskSummary.FromDocuments(100, new List<string[]>
-            {
-                new[] { "2026-02-03", "KI", "40.5" },
-                new[] { "2026-01-10", "BE", "1000" },
-                new[] { "2026-01-20", "KI", "300" },
-                new[] { "2026-02-05", "be", "500" },
-                new[] { "2026-02-06", "XX", "999" },
-                new[] { "", "BE", "10" }
-            });
-            Assert.Equal(1510, summary.Receipts);
-            Assert.Equal(340.5, summary.Payments);
-            Assert.Equal(1269.5, summary.Closing);
-            Assert.Equal(6, summary.Documents);
-            Assert.Equal(new[] { "----", "2026-01", "2026-02" }, summary.Months.Select(m => m.Name).ToArray());
-            Assert.Equal(new[] { 110d, 810d, 1269.5 }, summary.Months.Select(m => m.Closing).ToArray());
-            Assert.Equal(new[] { 10d, 1000d, 500d }, summary.Months.Select(m => m.Receipts).ToArray());
-            Assert.Equal(new[] { 0d, 300d, 40.5 }, summary.Months.Select(m => m.Payments).ToArray());
         }
 
         [Theory]

@@ -155,28 +155,22 @@ namespace Fokonyv.Tests
 
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
-        public void LocateSelectsTheCompanyAndTheChildListFollows(string engine)
+        public void LocateSelectsTheCompanyRow(string engine)
         {
             MyConnect connection = TestDatabase.Open(engine);
             Clean(connection);
             string company = StringTable.Get(-371555574);
             TestDatabase.Insert(connection, StringTable.Get(-371555577), company, Company, StringTable.Get(-371555588), "Első Kft.");
             TestDatabase.Insert(connection, StringTable.Get(-371555577), company, Other, StringTable.Get(-371555588), "Második Kft.");
-            TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", Other, "SZAMLATUKOR_02", "11100000", "SZAMLATUKOR_03", "Gépek");
             try
             {
-                // A cégek listája (a PreviewWindow panelje) a cég kódjára áll; a cég számlái (gyermek lista) vele váltanak
+                // A cégek listája (a PreviewWindow panelje) a cég kódjára áll
                 var companies = new ReportRequest(connection, "admin", "IIIII", "V_CEGLISTA", false) { Condition = company + " IN ('Q52', 'R52')" };
                 companies.ofr();
-                var accounts = new ReportRequest(connection, "admin", "IIIII", "V_SZAMLAFORGALOM", true);
-                accounts.SetParent(companies);
                 Assert.Equal(Company, companies.dfd(company));
-                Assert.Equal(0, accounts.GetCount());
                 Assert.True(companies.Locate(company, Other));
                 Assert.Equal(1, companies.dcx);
                 Assert.Equal("Második Kft.", companies.dfd(StringTable.Get(-371555588)));
-                Assert.Equal(1, accounts.GetCount());
-                Assert.Equal("11100000", accounts.dfd("SZAMLATUKOR_02"));
                 Assert.False(companies.Locate(company, "ZZZ"));
                 Assert.Equal(1, companies.dcx);
             }

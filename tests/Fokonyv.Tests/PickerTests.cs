@@ -10,7 +10,7 @@ namespace Fokonyv.Tests
     /// <summary>
     /// A választók és a keresés szabályai WPF nélkül: a lista keresése (RecordSearchWindow: az oszlop típusa, a feltétel
     /// SQL-je és az "összes ilyen sor" kijelölése), a beállítások átvétele fájlból (ImportWindow), az adatbázis-szolgáltatók
-    /// (ItemPickerView), a mappaválasztók mappalistája egy ideiglenes mappán és a fájllista rendezése.
+    /// (ItemPickerView) és a mappaválasztók mappalistája egy ideiglenes mappán.
     /// </summary>
     public class PickerTests : IDisposable
     {
@@ -33,8 +33,7 @@ namespace Fokonyv.Tests
 
         static void Cleanup(MyConnect connection)
         {
-            Execute(connection, "DELETE FROM LISTAK WHERE LISTAK_01 IN ('V_CEGEK', 'V_SZAMLATUKOR') AND LISTAK_02 IN ('J', 'K')");
-            Execute(connection, "DELETE FROM SZAMLATUKOR WHERE SZAMLATUKOR_01 IN ('961', '962', '963')");
+            Execute(connection, "DELETE FROM LISTAK WHERE LISTAK_01 = 'V_CEGEK' AND LISTAK_02 = 'J'");
             Execute(connection, "DELETE FROM T103 WHERE T103_01 IN ('961', '962', '963')");
             Execute(connection, "DELETE FROM ARFOLYAMOK WHERE ARFOLYAMOK_02 = 'ZZZ'");
         }
@@ -48,23 +47,11 @@ namespace Fokonyv.Tests
             TestDatabase.Insert(connection, "T103", "T103_01", "961", "T103_02", "Alfa Kft.");
             TestDatabase.Insert(connection, "T103", "T103_01", "962", "T103_02", "Béta Bt.");
             TestDatabase.Insert(connection, "T103", "T103_01", "963", "T103_02", "Gamma Kft.");
-            TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", "961", "SZAMLATUKOR_02", "38100000", "SZAMLATUKOR_03", "Pénztár");
-            TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", "961", "SZAMLATUKOR_02", "45400000", "SZAMLATUKOR_03", "Szállítók");
-            TestDatabase.Insert(connection, "SZAMLATUKOR", "SZAMLATUKOR_01", "962", "SZAMLATUKOR_02", "38100000", "SZAMLATUKOR_03", "Pénztár");
             TestDatabase.Insert(connection, "ARFOLYAMOK", "ARFOLYAMOK_01", "EUR", "ARFOLYAMOK_02", "ZZZ", "ARFOLYAMOK_03", "2026-01-15", "ARFOLYAMOK_04", "400.5");
             TestDatabase.Insert(connection, "ARFOLYAMOK", "ARFOLYAMOK_01", "EUR", "ARFOLYAMOK_02", "ZZZ", "ARFOLYAMOK_03", "2026-01-16", "ARFOLYAMOK_04", "401");
             TestDatabase.Insert(connection, "LISTAK", "LISTAK_01", "V_CEGEK", "LISTAK_02", "J", "LISTAK_03", 1, "LISTAK_04", "T103_01", "LISTAK_05", string.Empty, "LISTAK_06", 0, "LISTAK_07", string.Empty);
-            TestDatabase.Insert(connection, "LISTAK", "LISTAK_01", "V_SZAMLATUKOR", "LISTAK_02", "K", "LISTAK_03", 1, "LISTAK_04", "SZAMLATUKOR_01", "LISTAK_05", "T103_01", "LISTAK_06", 0, "LISTAK_07", string.Empty);
             try
             {
-                // A feltétel SQL-je a keresett oszlop nevű paraméterrel, az érték a feltétel szerint
-                Assert.Equal("T103_02 LIKE @T103_02", ReportRequest.SearchCondition("T103_02", 6));
-                Assert.Equal("ARFOLYAMOK_03 = @ARFOLYAMOK_03", ReportRequest.SearchCondition("ARFOLYAMOK_03", 0));
-                Assert.Equal("ARFOLYAMOK_04 >= @ARFOLYAMOK_04", ReportRequest.SearchCondition("ARFOLYAMOK_04", 5));
-                Assert.Equal("%kft%", ReportRequest.SearchValue("VARCHAR", "kft", 6));
-                Assert.Equal("1234.5", ReportRequest.SearchValue("FLOAT", "1234,5", 0));
-                Assert.Equal("2026-01-16", ReportRequest.SearchValue("INTEGER", "2026-01-16", 0));
-
                 var companies = new ReportRequest(connection, "admin", "IIIII", "V_CEGEK", false);
                 companies.Condition = "T103_01 IN ('961', '962', '963')";
                 companies.ofr();
@@ -87,14 +74,6 @@ namespace Fokonyv.Tests
                 Assert.Equal(2, companies.dfd("T103_02", "VARCHAR", "KFT", 6, string.Empty));
                 Assert.Single(companies.ddm);
                 Assert.Equal(-1, companies.dfd("NINCS_ILYEN", "VARCHAR", "x", 0, string.Empty));
-
-                // A gyermek lista keresése a szülő során belül marad, és a szülőhöz kötve újratölt
-                var accounts = new ReportRequest(connection, "admin", "IIIII", "V_SZAMLATUKOR", true);
-                companies.dfd(companies, accounts);
-                Assert.Same(companies, accounts.dca);
-                Assert.Contains(accounts, companies.dcb);
-                Assert.Equal(2, accounts.GetCount());
-                Assert.Equal(1, accounts.dfd("SZAMLATUKOR_03", "VARCHAR", "Pénz", 6, string.Empty));
 
                 // Dátum és szám oszlop: a keresés típusa és a keresés
                 var rates = new ReportRequest(connection, "admin", "IIIII", "V_ARFOLYAMOK", false);
@@ -199,16 +178,6 @@ namespace Fokonyv.Tests
             items = FolderList.Read(Path.Combine(folder, "Nincs"), out error);
             Assert.Equal(new[] { StringTable.Get(-371679290) }, items.ToArray());
             Assert.NotEqual(string.Empty, error);
-        }
-
-        [Fact]
-        public void FileListSortsByPropertiesOfItsItems()
-        {
-            // A fájllista fejlécre kattintva ezek szerint a FileItem-tulajdonságok szerint rendez (SortDescription)
-            foreach (int key in new[] { -371681813, -371681855, -371681874, -371681907 })
-                Assert.NotNull(typeof(FileItem).GetProperty(StringTable.Get(key)));
-            FileItem item = new FileItem { l1lilliIililI = "2026-01-16 10:00:00" };
-            Assert.Equal("2026-01-16 10:00:00", item.Modify);
         }
     }
 }

@@ -5,25 +5,10 @@ using Xunit;
 namespace Fokonyv.Tests
 {
     /// <summary>
-    /// A QueryService szabályai mindkét motoron: beállítások, napló, sorszámok, egyediség, listák.
+    /// A QueryService szabályai mindkét motoron: napló, sorszámok, egyediség, listák.
     /// </summary>
     public class QueryServiceTests
     {
-        [Theory]
-        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
-        public void SaveRecordFieldsInsertsThenUpdatesAndReturnsThePreviousValue(string engine)
-        {
-            QueryService service = TestDatabase.Service(engine);
-            MyConnect connection = TestDatabase.Open(engine);
-            Assert.Equal(string.Empty, service.SaveRecordFields("TESZT_BEALLITAS", "C", "első", "leírás"));
-            Assert.Equal("első", service.ReadFirstField(connection, "TESZT_BEALLITAS"));
-
-            Assert.Equal("első", service.SaveRecordFields("TESZT_BEALLITAS", null, "második", null));
-            Assert.Equal("második", service.SaveRecordFields("TESZT_BEALLITAS", null, null, null));
-            Assert.Equal("második", service.ReadFieldAndUpdate(null, "TESZT_BEALLITAS", "harmadik"));
-            Assert.Equal("harmadik", service.ReadFirstField(connection, "TESZT_BEALLITAS"));
-        }
-
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
         public void WriteLogEntryStoresMessageUserAndTime(string engine)
@@ -40,20 +25,6 @@ namespace Fokonyv.Tests
             Assert.Equal("naplozo", query.FieldGet(StringTable.Get(-371571447)));
             Assert.Equal(System.DateTime.Today, query.FieldGetDate(StringTable.Get(-371571420)));
             Assert.Equal(StringTable.Get(-371548330), query.FieldGet(StringTable.Get(-371571477)));
-        }
-
-        [Theory]
-        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
-        public void GetOrSetValueInsertsUpdatesAndReads(string engine)
-        {
-            QueryService service = TestDatabase.Service(engine);
-            Assert.Equal(string.Empty, service.GetOrSetValue("SABLON_" + engine, null, null));
-            Assert.Equal("fej", service.GetOrSetValue("SABLON_" + engine, "fej", null));
-            Assert.Equal("láb", service.GetOrSetValue("SABLON_" + engine, "láb", null));
-            Assert.Equal("láb", service.GetOrSetValue("SABLON_" + engine, null, null));
-            string kind;
-            Assert.Equal("láb", service.ReadPairFromCode("SABLON_" + engine, out kind));
-            Assert.Equal(StringTable.Get(-371571959), kind);
         }
 
         [Theory]

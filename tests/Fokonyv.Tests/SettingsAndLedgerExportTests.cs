@@ -10,7 +10,7 @@ namespace Fokonyv.Tests
     /// <summary>
     /// A folyószámla tételek DBF exportja (ReportExporter2, ReportWindow8) ékezetes szöveggel, DbfTable-lel visszaolvasva;
     /// a program és a felhasználó beállításai (QueryService.ReadOrWriteSetting, UserSetting), ahogy a beállító ablakok és
-    /// az évzárás ablak (SettlementWindow) írják és olvassák; a lista kapcsolatai és függvényei (ReportRequest, ListRegistry).
+    /// az évzárás ablak (SettlementWindow) írják és olvassák.
     /// </summary>
     public class SettingsAndLedgerExportTests : IDisposable
     {
@@ -199,7 +199,9 @@ namespace Fokonyv.Tests
             // Az InfoWindow írása: az eredmény a korábbi érték, utána az új olvasható mindkét úton
             Assert.Equal("Évvégi zárás előtt: leltár, áfa-egyeztetés", service.ReadOrWriteSetting(key, "Kész.", null));
             Assert.Equal("Kész.", service.ReadFieldAndUpdate(null, key, null));
-            Assert.Equal("Kész.", service.SaveRecordFields(key, null, null, null));
+            // A választó ablak (ItemPickerDialog) a SaveRecordFields-szel írja át: az eredmény a korábbi érték
+            Assert.Equal("Kész.", service.SaveRecordFields(key, "C", "2", null));
+            Assert.Equal("2", service.SaveRecordFields(key, null, null, null));
         }
 
         [Theory]
