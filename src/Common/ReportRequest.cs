@@ -161,18 +161,24 @@ public partial class ReportRequest
         query.FreeQuery();
     }
 
+    /// <summary>A lista feltételei: gyermek listánál a szülő kiválasztott sorának minden kötő oszlopa, és a lista szűrője</summary>
+    void AddFilters(List<string> p_Conditions, List<QueryParameter> p_Parameters)
+    {
+        foreach (string[] link in dca != null ? links : new List<string[]>())
+        {
+            p_Conditions.Add(link[0] + " = @" + link[0]);
+            p_Parameters.Add(new QueryParameter { Name = link[0], Value = dca.dfd(link[1]) });
+        }
+        if (Condition.Length > 0)
+            p_Conditions.Add("(" + Condition + ")");
+    }
+
     /// <summary>A lista sorai az adatbázisból (gyermek listánál a szülő kiválasztott sorára szűrve)</summary>
     void Load()
     {
         var conditions = new List<string>();
         var parameters = new List<QueryParameter>();
-        foreach (string[] link in dca != null ? links : new List<string[]>())
-        {
-            conditions.Add(link[0] + " = @" + link[0]);
-            parameters.Add(new QueryParameter { Name = link[0], Value = dca.dfd(link[1]) });
-        }
-        if (Condition.Length > 0)
-            conditions.Add("(" + Condition + ")");
+        AddFilters(conditions, parameters);
         string order = orderColumn;
         string paging = string.Empty;
         if (deh != null)

@@ -92,13 +92,7 @@ public partial class ReportRequest
         dev = p_Extra ?? string.Empty;
         var conditions = new List<string>();
         var parameters = new List<QueryParameter>();
-        foreach (string[] link in dca != null ? links : new List<string[]>())
-        {
-            conditions.Add(link[0] + " = @" + link[0]);
-            parameters.Add(new QueryParameter { Name = link[0], Value = dca.dfd(link[1]) });
-        }
-        if (Condition.Length > 0)
-            conditions.Add("(" + Condition + ")");
+        AddFilters(conditions, parameters);
         conditions.Add(search);
         parameters.Add(new QueryParameter { Name = p_Column, Value = SearchValue(p_Type, p_Value, p_Operator) });
         if (dev.Length > 0)
