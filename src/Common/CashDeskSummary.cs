@@ -75,14 +75,6 @@ public sealed class CashDeskSummary
         return summary;
     }
 
-    /// <summary>Egy pénztár a nyitó egyenlegével és a bizonylataival (kelte, BE / KI, összeg), adatbázis nélkül</summary>
-    public static CashDeskSummary FromDocuments(double p_Opening, IEnumerable<string[]> p_Documents)
-    {
-        CashDeskSummary summary = new CashDeskSummary { Opening = p_Opening };
-        summary.Add(p_Documents);
-        return summary;
-    }
-
     /// <summary>A bizonylatok (kelte éééé-hh-nn, BE / KI, összeg) hozzáadása havonta, a kelte sorrendjében; kelte nélkül a "----" hónapba</summary>
     void Add(IEnumerable<string[]> p_Documents)
     {

@@ -74,12 +74,6 @@ public static class CashVoucherPosting
         return (last + 1).ToString(CultureInfo.InvariantCulture).PadLeft(p_Width, '0');
     }
 
-    /// <summary>A tétel pénztárban mozgó összege: a nettó összeghez az áfa, ha az összeg nem bruttó</summary>
-    public static double CashAmount(VoucherLine p_Line)
-    {
-        return Math.Round(p_Line.Amount + (p_Line.Gross ? 0d : p_Line.VatAmount), 2, MidpointRounding.AwayFromZero);
-    }
-
     /// <summary>
     /// A könyvelési tételek a bizonylat tételeiből: tételenként a nettó rész (bruttó összegnél az áfa nélkül) a tétel
     /// számlájára, az áfa (ha van) az áfa számlájára, a pénztár számlájával szemben; bevételnél (BE) a pénztár a

@@ -128,10 +128,4 @@ public static class ListRegistry
     public static Shared.ImageFunc Image(string p_Name) { return Find(images, p_Name); }
     /// <summary>A kiválasztott sor változásakor futó függvény (null, ha nincs ilyen)</summary>
     public static Shared.SelectionChanged Selection(string p_Name) { return Find(selections, p_Name); }
-
-    /// <summary>Van-e ilyen nevű függvény valamelyik fajtából</summary>
-    public static bool Contains(string p_Name)
-    {
-        return Function(p_Name) != null || Color(p_Name) != null || Image(p_Name) != null || Selection(p_Name) != null;
-    }
 }

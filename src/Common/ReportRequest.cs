@@ -199,9 +199,6 @@ public partial class ReportRequest
         position = rows.Count == 0 ? -1 : Math.Max(0, Math.Min(position, rows.Count - 1));
     }
 
-    /// <summary>A sorok száma</summary>
-    public int GetCount() { return rows.Count; }
-
     /// <summary>A lista címe</summary>
     public string dfg() { return title; }
 

@@ -32,7 +32,6 @@ namespace Fokonyv.Tests
                 companies.Condition = company + " IN ('081', '082')";
                 companies.ofr();
                 Assert.Equal("Cégek", companies.dfg());
-                Assert.Equal(2, companies.GetCount());
                 Assert.Equal("081", companies.dfd(company));
                 Assert.Equal("Első Kft.", companies.GetValue(StringTable.Get(-371555588)));
 
@@ -72,8 +71,8 @@ namespace Fokonyv.Tests
                 accounts.SetChildren(new List<ReportRequest> { items });
                 items.SetParent(accounts);
                 Assert.True(accounts.Locate("SZAMLATUKOR_01", "192"));
-                Assert.Equal(1, items.GetCount());
                 Assert.Equal("192", items.dfd("T001_01"));
+                Assert.False(items.Locate("T001_01", "191"));
                 Assert.Equal("1", items.dfd("T001_33"));
                 Assert.Equal("3", items.dfd("T001_34"));
             }

@@ -55,7 +55,6 @@ namespace Fokonyv.Tests
                 var companies = new ReportRequest(connection, "admin", "IIIII", "V_CEGEK", false);
                 companies.Condition = "T103_01 IN ('961', '962', '963')";
                 companies.ofr();
-                Assert.Equal(3, companies.GetCount());
                 Assert.Equal(0, companies.dfd());
                 Assert.Equal("VARCHAR", companies.dfe("T103_02"));
                 Assert.Equal(1, companies.ofw("T103_02"));
