@@ -207,18 +207,14 @@ namespace Reports
                 if (!DialogHelper.Confirm(this, localizer.Translate(StringTable.Get(-371489227)), localizer.Translate(StringTable.Get(-371400301)), MessageKind.Question))
                     return false;
             }
-            else if (!invoiceController.ValidateItems(company, debitItems, creditItems, debitCountBox, debitTotalBox, creditCountBox, creditTotalBox, ref errors))
+            else if (!invoiceController.ValidateItems(company, debitItems, creditItems, debitCountBox, debitTotalBox, creditCountBox, creditTotalBox, ref errors) || errors != string.Empty)
             {
                 DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), errors, MessageKind.Error);
                 return false;
             }
             saved = invoiceController.PersistItems(company, controller.GetFieldValue(StringTable.Get(-371555837)), controller.GetFieldDate(StringTable.Get(-371548683)), documentNumber, debitItems, creditItems, editMode, documentType);
             if (saved)
-            {
-                invoiceController.ResetItemStates(debitItems);
-                invoiceController.ResetItemStates(creditItems);
                 request.Refresh();
-            }
             else
                 DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371513157)), MessageKind.Error);
             return saved;

@@ -518,7 +518,7 @@ public sealed class InvoiceController
                 ok = connection.Execute(StringTable.Get(-371558095), new List<QueryParameter>()
                 {
                     NewParameter(StringTable.Get(-371525725), company),
-                    NewParameter(StringTable.Get(-371525681), StringTable.Get(-371556368)),
+                    NewParameter(StringTable.Get(-371525681), documentType),
                     NewParameter(StringTable.Get(-371525711), documentNumber)
                 }, transaction) >= 0;
         }
@@ -584,7 +584,7 @@ public sealed class InvoiceController
                 query.FieldPut(StringTable.Get(-371549574), item.cwv() == StringTable.Get(-371548163) ? item.l1lIiIillIii1 : 0, 2, false);
                 query.FieldPut(StringTable.Get(-371549588), item.cwv() == StringTable.Get(-371549568) ? item.l1lIiIillIii1 : 0, 2, false);
                 query.FieldPut(StringTable.Get(-371557108), item.ii1Ilillli1l, 6, false);
-                query.FieldPut(StringTable.Get(-371551604), item.lIiIlili1l1i);
+                query.FieldPut(StringTable.Get(-371551604), documentType);
                 query.FieldPut(StringTable.Get(-371557122), item.ill1lIlIIlI1);
                 query.FieldPutDateTime(StringTable.Get(-371557495), formatter.nxn(DateTime.Now));
                 query.FieldPut(StringTable.Get(-371556737), Environment.MachineName);

@@ -473,6 +473,44 @@ namespace Fokonyv.Tests
 
         [Theory]
         [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void TeDocumentTakesItsNewLinesAndIsDeletedWithoutTheVkDocumentOfItsNumber(string engine)
+        {
+            MyConnect connection = TestDatabase.Open(engine);
+            Company(connection, "372");
+            connection.Execute("DELETE FROM T001 WHERE T001_01 = '372'", new List<QueryParameter>(), null);
+            var controller = new InvoiceController();
+            var date = new DateTime(2026, 3, 6);
+            string rows = "SELECT COUNT(*) FROM T001 WHERE T001_01 = @T001_01 AND T001_04 = @T001_04";
+
+            // Egy VK és egy TE bizonylat ugyanazzal a számmal; a sorok fajtája VK, ahogy a sorablakok felveszik
+            Assert.True(controller.PersistItems("372", "VKN", date, string.Empty, new ObservableCollection<ItemRow> { Item("T", Cost, 500d, "0000001") },
+                new ObservableCollection<ItemRow> { Item("K", Supplier, 500d, "0000002") }, EditMode.New, "VK"), connection.LastError);
+            string document = new QueryService().BuildSelectedFieldValue("T001", "T001_01", "372", "T001_03", null);
+            var debit = new ObservableCollection<ItemRow> { Item("T", Cost, 800d, "0000001") };
+            var credit = new ObservableCollection<ItemRow> { Item("K", Supplier, 800d, "0000002") };
+            Assert.True(controller.PersistItems("372", "VKN", date, document, debit, credit, EditMode.New, "TE"), connection.LastError);
+
+            // Módosítás: a TE bizonylat új sorai (a sorablak áfa nélküli kódjával) a TE bizonylatba kerülnek
+            debit[0].cwl(0);
+            credit[0].cwl(0);
+            debit.Add(Item("T", Vat, 100d, "0000003"));
+            credit.Add(Item("K", Supplier, 100d, "0000004"));
+            debit[1].IiIIIiIi11lI = "00000";
+            MyQuery vat = new QueryService().bev(debit[1].IiIIIiIi11lI);
+            Assert.True(vat.Status);
+            vat.FreeQuery();
+            Assert.True(controller.PersistItems("372", "VKN", date, document, debit, credit, EditMode.Modify, "TE"), connection.LastError);
+            Assert.Equal(4d, Number(connection, rows, "T001_01", "372", "T001_04", "TE"));
+            Assert.Equal(2d, Number(connection, rows, "T001_01", "372", "T001_04", "VK"));
+
+            // A TE bizonylat törlése a VK bizonylatot meghagyja
+            Assert.True(controller.PersistItems("372", "VKN", date, document, debit, credit, EditMode.Delete, "TE"), connection.LastError);
+            Assert.Equal(0d, Number(connection, rows, "T001_01", "372", "T001_04", "TE"));
+            Assert.Equal(2d, Number(connection, rows, "T001_01", "372", "T001_04", "VK"));
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
         public void MixedPostingFromADraftIsBalancedAndNumbersItsItems(string engine)
         {
             MyConnect connection = TestDatabase.Open(engine);

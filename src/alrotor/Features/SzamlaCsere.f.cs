@@ -1127,7 +1127,7 @@ namespace Reports
 
                 item.ActiveFlag = activeCheckBox.IsChecked == true ? Formatter.ActiveMark : Formatter.InactiveMark;
 
-                item.SetState((int)editMode);
+                item.SetState(item.oee() == -1 ? (int)EditMode.Insert : (int)editMode);
                 item.Icon = editMode == EditMode.Insert ? ItemRegistry.StatusIcons[1] : ItemRegistry.StatusIcons[2];
 
                 registry.UpdateItemText(item);
