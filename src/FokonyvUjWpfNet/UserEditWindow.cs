@@ -70,6 +70,10 @@ namespace Reports
             string    sql = StringTable.Get(-371514336);
             string    sql2 = StringTable.Get(-371513411);
             List<QueryParameter> prms1 = new List<QueryParameter>();
+            QueryParameter userParam = new QueryParameter();
+            userParam.SetName(StringTable.Get(-371562637));
+            userParam.SetValue(_userId);
+            prms1.Add(userParam);
             Shared.MyQuery qry = _sv.AddQuery(sql, prms1, true);
             if (!qry.Status)
             {

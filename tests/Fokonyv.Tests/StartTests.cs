@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Shared;
 using Xunit;
 
@@ -54,6 +55,28 @@ namespace Fokonyv.Tests
             Assert.True(count > 0);
             string none = service.FindFieldValue(connection, "kovacs", "301");
             Assert.False(none[3] == 'I' || none[4] == 'I');
+        }
+
+        [Theory]
+        [MemberData(nameof(TestDatabase.Engines), MemberType = typeof(TestDatabase))]
+        public void UserEditorListsEveryMenuOnceWithTheEditedUsersRights(string engine)
+        {
+            // Ahogy a UserEditWindow: a menük a szerkesztett felhasználó jogaival; az új felhasználónak minden menü, jog nélkül
+            MyConnect connection = TestDatabase.Open(engine);
+            Func<string, List<string>> rights = user =>
+            {
+                MyQuery query = connection.AddQuery(StringTable.Get(-371514336), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371562637), Value = user } }, true);
+                var result = new List<string>();
+                for (; query.Status; query.Skip())
+                    result.Add(query.FieldGet(StringTable.Get(-371562706)));
+                query.FreeQuery();
+                return result;
+            };
+            MyQuery menus = connection.AddQuery("SELECT COUNT(*) AS DB FROM MENU", new List<QueryParameter>(), true);
+            int count = (int)menus.FieldGetDouble("DB");
+            menus.FreeQuery();
+            Assert.Equal(Enumerable.Repeat(string.Empty, count), rights("kovacs"));
+            Assert.Equal(Enumerable.Repeat("IIIII", count), rights("admin"));
         }
 
         [Fact]
