@@ -10,7 +10,8 @@ public class BufferedFile
     readonly int bufferSize;
     FileStream stream;
     /// <summary>A szövegírás kódlapja: a magyar Windows kódlapja (1250), az eredeti program Encoding.Default-ja</summary>
-    System.Text.Encoding encoding = System.Text.CodePagesEncodingProvider.Instance.GetEncoding(1250);
+    public static readonly System.Text.Encoding TextEncoding = System.Text.CodePagesEncodingProvider.Instance.GetEncoding(1250);
+    System.Text.Encoding encoding = TextEncoding;
 
     public BufferedFile(string p_Path, int p_BufferSize)
     {

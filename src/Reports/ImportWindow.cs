@@ -56,7 +56,7 @@ namespace Reports
                 return;
             try
             {
-                rows = SettingsImport.Read(File.ReadAllText(path));
+                rows = SettingsImport.Read(File.ReadAllText(path, BufferedFile.TextEncoding));
             }
             catch (System.Exception ex) when (ex is IOException || ex is System.UnauthorizedAccessException)
             {

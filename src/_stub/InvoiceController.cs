@@ -1941,7 +1941,7 @@ public sealed class InvoiceController
         string content;
         try
         {
-            content = File.ReadAllText(path);
+            content = File.ReadAllText(path, BufferedFile.TextEncoding);
         }
         catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
         {
