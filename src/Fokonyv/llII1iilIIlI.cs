@@ -199,6 +199,7 @@ namespace Reports
             QueryOptions kh = connection.BeginTransaction();
             mp.ClearFieldsInfo();
             queryService.CopyRecordFields(controller, mp);
+            mp.SetNull(StringTable.Get(-371465900));
             mp.FieldPut(StringTable.Get(-371465704), ActiveCheckBox.IsChecked == x ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
             if (controller.Mode == EditMode.New)
             {
