@@ -54,7 +54,7 @@ public static class ActionRegistry
         { "QUERYDIALOG", (user, rights, first, second, id) => new Reports.QueryDialog(user, rights, first, second, id) },
         { "SETTINGSWINDOW2", (user, rights, first, second, id) => new Reports.SettingsWindow2(user, rights, first, second, id) },
         { "MAILSENDERWINDOW", (user, rights, first, second, id) => Reports.MailSenderWindow.SendReport() },
-        { "IMPORTCSVROWS", (user, rights, first, second, id) => InvoiceController.ImportLedgerFile() },
+        { "IMPORTCSVROWS", (user, rights, first, second, id) => InvoiceController.ImportLedgerFile(rights) },
     };
 
     /// <summary>Az akció eljárása (null, ha nincs ilyen akció)</summary>

@@ -38,10 +38,11 @@ public static partial class DialogHelper
     public static bool apf(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
     public static string apg(Window p_Owner, string p_Folder) { return apf(p_Owner, p_Folder); }
 
-    /// <summary>Fájl választása megnyitásra a megadott mappától (FolderPickerWindow2); a választott fájl teljes útja, üres, ha nem választottak</summary>
-    public static string SelectFile(Window p_Owner, string p_Folder)
+    /// <summary>Fájl választása megnyitásra a megadott mappától (FolderPickerWindow2), a megadott szűrővel (minta és neve) vagy minden fájlból;
+    /// a választott fájl teljes útja, üres, ha nem választottak</summary>
+    public static string SelectFile(Window p_Owner, string p_Folder, string p_Mask = "", string p_MaskName = "")
     {
-        Reports.FolderPickerWindow2 picker = new Reports.FolderPickerWindow2(p_Folder, string.Empty, string.Empty, true);
+        Reports.FolderPickerWindow2 picker = new Reports.FolderPickerWindow2(p_Folder, p_Mask, p_MaskName, true);
         if (p_Owner != null && p_Owner.IsLoaded)
             picker.Owner = p_Owner;
         picker.ShowDialog();

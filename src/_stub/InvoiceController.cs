@@ -1924,15 +1924,20 @@ public sealed class InvoiceController
                 MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371487516)), MessageKind.Error);
             isValidFile = !failed;
         }
+        else
+            MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371400582)), MessageKind.Error);
         return isValidFile;
     }
 
     /// <summary>
     /// A menü eljárása: a főkönyvi tételek fájljának választása (a dokumentumok mappájától), beolvasása, és az átvétel
-    /// (ImportCsvRows), utána a fájl az archívumba kerül; üres választásra semmi.
+    /// (ImportCsvRows), utána a fájl az archívumba kerül; üres választásra, és ha a menüpont jogai (mint a beállítások
+    /// átvételénél) sem felvitelt, sem módosítást nem engednek, semmi.
     /// </summary>
-    public static void ImportLedgerFile()
+    public static void ImportLedgerFile(string p_Rights)
     {
+        if (!(p_Rights.Length > 1 && (p_Rights[0] == 'I' || p_Rights[1] == 'I')))
+            return;
         Window owner = Application.Current.MainWindow;
         InvoiceController controller = new InvoiceController();
         string path = DialogHelper.SelectFile(owner, controller.queries.SaveRecordFields(StringTable.Get(-371679715)));

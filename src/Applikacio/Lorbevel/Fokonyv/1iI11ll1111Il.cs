@@ -15,7 +15,7 @@ namespace Reports {
 		}
 		// A menü eljárása: egy írott kimutatás (PDF) választása a kimutatások mappájából, és a küldés ablaka vele; üres választásra nincs ablak
 		public static void SendReport() {
-			string path = DialogHelper.SelectFile(System.Windows.Application.Current.MainWindow, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371400401)));
+			string path = DialogHelper.SelectFile(System.Windows.Application.Current.MainWindow, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371400401)), StringTable.Get(-371400581), new Localizer((string)Formatter.GetShared(StringTable.Get(-371555386))).Translate(StringTable.Get(-371567842)));
 			if (path != string.Empty) {
 				new MailSenderWindow(new SourceDocument(System.IO.Path.GetFileNameWithoutExtension(path), ReportKind.Default, FontUnit.Default, null, PageSetting.Default, ShowMode.Document, 0d, System.IO.Path.GetDirectoryName(path), System.IO.Path.GetFileName(path))) { Owner = System.Windows.Application.Current.MainWindow }.Show();
 			}
