@@ -580,4 +580,38 @@ public partial class FormController
 
     /// <summary>Az éppen szerkesztett mező ellenőrzése a típusa szerint</summary>
     public bool ApplyCurrent() { return cuz(); }
+
+    /// <summary>
+    /// A lista sorának mentése a táblába (ctx) egy tranzakcióban, az üzemmód szerint: törlésnél előbb a p_BeforeDelete (ha
+    /// van; negatív eredményre nincs törlés), majd törlés a kulcs szerint; különben a p_Put írja a mezőket, és felvitel vagy
+    /// módosítás a kulcs szerint. Hibánál visszagörgetés; sikernél a lista (p_Request) frissül.
+    /// </summary>
+    public bool SaveListRecord(ReportRequest p_Request, string p_KeyFilter, List<QueryParameter> p_Keys, Action<Shared.MyQuery> p_Put, Func<QueryOptions, int> p_BeforeDelete = null)
+    {
+        Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        QueryOptions transaction = connection.BeginTransaction();
+        Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
+        int result;
+        if (cup == EditMode.Delete)
+        {
+            result = p_BeforeDelete != null ? p_BeforeDelete(transaction) : 0;
+            if (result >= 0)
+                result = query.Delete(ctx, p_KeyFilter, p_Keys, transaction);
+        }
+        else
+        {
+            p_Put(query);
+            result = cup == EditMode.Insert ? query.Insert(ctx, transaction) : query.Update(ctx, p_KeyFilter, p_Keys, transaction);
+        }
+        query.FreeQuery();
+        if (result < 0)
+        {
+            connection.Rollback(transaction);
+            return false;
+        }
+        p_Request.Saved = connection.Commit(transaction);
+        if (p_Request.Saved)
+            p_Request.Refresh();
+        return p_Request.Saved;
+    }
 }

@@ -111,18 +111,7 @@ namespace Reports
         private bool SaveRecord()
         {
             string id = StringTable.Get(-371561666);
-            string keyFilter = id + " = @" + id;
-            List<QueryParameter> keys = new List<QueryParameter> { new QueryParameter { Name = id, Value = controller.cus(id) } };
-            QueryOptions transaction = connection.BeginTransaction();
-            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
-            int result;
-            if (controller.cup == EditMode.Delete)
-            {
-                result = connection.Execute("DELETE FROM MENUJOGOK WHERE MENUJOGOK_03 = @MENUJOGOK_03", new List<QueryParameter> { new QueryParameter { Name = "MENUJOGOK_03", Value = controller.cus(id) } }, transaction);
-                if (result >= 0)
-                    result = query.Delete(controller.ctx, keyFilter, keys, transaction);
-            }
-            else
+            return controller.SaveListRecord(request, id + " = @" + id, new List<QueryParameter> { new QueryParameter { Name = id, Value = controller.cus(id) } }, query =>
             {
                 query.FieldPut(StringTable.Get(-371561695), controller.odv(StringTable.Get(-371561695)));
                 query.FieldPut(StringTable.Get(-371512333), controller.cus(StringTable.Get(-371512333)));
@@ -131,23 +120,8 @@ namespace Reports
                 query.FieldPut(StringTable.Get(-371509429), controller.cus(StringTable.Get(-371509429)));
                 query.FieldPut(StringTable.Get(-371509471), controller.cus(StringTable.Get(-371509471)));
                 if (controller.cup == EditMode.Insert)
-                {
                     query.FieldPut(id, controller.odw(id), 0, false);
-                    result = query.Insert(controller.ctx, transaction);
-                }
-                else
-                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
-            }
-            query.FreeQuery();
-            if (result < 0)
-            {
-                connection.Rollback(transaction);
-                return false;
-            }
-            request.Saved = connection.Commit(transaction);
-            if (request.Saved)
-                request.Refresh();
-            return request.Saved;
+            }, transaction => connection.Execute("DELETE FROM MENUJOGOK WHERE MENUJOGOK_03 = @MENUJOGOK_03", new List<QueryParameter> { new QueryParameter { Name = "MENUJOGOK_03", Value = controller.cus(id) } }, transaction));
         }
     }
 }

@@ -12,7 +12,6 @@ namespace Reports
         private FormController controller;
         private readonly ReportRequest request;
         private readonly ConfigStore configStore = new ConfigStore();
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
         /// <summary>A helyszínek listájából (a hívó jeleníti meg)</summary>
@@ -78,34 +77,12 @@ namespace Reports
         private bool SaveRecord()
         {
             string code = StringTable.Get(-371463027);
-            string keyFilter = code + " = @" + code;
-            List<QueryParameter> keys = new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.cus(code) } };
-            QueryOptions transaction = connection.BeginTransaction();
-            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
-            int result;
-            if (controller.cup == EditMode.Delete)
-                result = query.Delete(controller.ctx, keyFilter, keys, transaction);
-            else
+            return controller.SaveListRecord(request, code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.cus(code) } }, query =>
             {
                 query.FieldPut(StringTable.Get(-371463041), controller.odv(StringTable.Get(-371463041)));
                 if (controller.cup == EditMode.Insert)
-                {
                     query.FieldPut(code, controller.cus(code));
-                    result = query.Insert(controller.ctx, transaction);
-                }
-                else
-                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
-            }
-            query.FreeQuery();
-            if (result < 0)
-            {
-                connection.Rollback(transaction);
-                return false;
-            }
-            request.Saved = connection.Commit(transaction);
-            if (request.Saved)
-                request.Refresh();
-            return request.Saved;
+            });
         }
     }
 }

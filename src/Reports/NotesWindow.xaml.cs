@@ -127,12 +127,7 @@ namespace Reports
         /// <summary>Mentés az ARFOLYAMOK táblába</summary>
         private bool SaveRecord()
         {
-            QueryOptions transaction = connection.BeginTransaction();
-            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
-            int result;
-            if (controller.cup == EditMode.Delete)
-                result = query.Delete(controller.ctx, KeyFilter(), KeyParameters(), transaction);
-            else
+            return controller.SaveListRecord(request, KeyFilter(), KeyParameters(), query =>
             {
                 query.FieldPut(StringTable.Get(-371463378), controller.odw(StringTable.Get(-371463378)), 6, false);
                 if (controller.cup == EditMode.Insert)
@@ -140,21 +135,8 @@ namespace Reports
                     query.FieldPut(StringTable.Get(-371463336), controller.cus(StringTable.Get(-371463336)));
                     query.FieldPut(StringTable.Get(-371463350), controller.cus(StringTable.Get(-371463350)));
                     query.FieldPutDate(StringTable.Get(-371463364), controller.odx(StringTable.Get(-371463364)));
-                    result = query.Insert(controller.ctx, transaction);
                 }
-                else
-                    result = query.Update(controller.ctx, KeyFilter(), KeyParameters(), transaction);
-            }
-            query.FreeQuery();
-            if (result < 0)
-            {
-                connection.Rollback(transaction);
-                return false;
-            }
-            request.Saved = connection.Commit(transaction);
-            if (request.Saved)
-                request.Refresh();
-            return request.Saved;
+            });
         }
     }
 }

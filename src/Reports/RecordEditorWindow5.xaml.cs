@@ -167,22 +167,7 @@ namespace Reports
         private bool SaveRecord()
         {
             string code = StringTable.Get(-371555574);
-            string keyFilter = code + " = @" + code;
-            List<QueryParameter> keys = new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.cus(code) } };
-            QueryOptions transaction = connection.BeginTransaction();
-            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
-            int result;
-            if (controller.cup == EditMode.Delete)
-            {
-                if (IsUsed(controller.cus(code), transaction))
-                {
-                    controller.ShowStatus(localizer.Translate(StringTable.Get(-371400576)));
-                    result = -1;
-                }
-                else
-                    result = query.Delete(controller.ctx, keyFilter, keys, transaction);
-            }
-            else
+            return controller.SaveListRecord(request, code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.cus(code) } }, query =>
             {
                 foreach (int key in textFields)
                     query.FieldPut(StringTable.Get(key), controller.odv(StringTable.Get(key)));
@@ -194,21 +179,14 @@ namespace Reports
                 {
                     query.FieldPut(code, controller.cus(code));
                     query.FieldPut(StringTable.Get(-371539219), StringTable.Get(-371548330));
-                    result = query.Insert(controller.ctx, transaction);
                 }
-                else
-                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
-            }
-            query.FreeQuery();
-            if (result < 0)
+            }, transaction =>
             {
-                connection.Rollback(transaction);
-                return false;
-            }
-            request.Saved = connection.Commit(transaction);
-            if (request.Saved)
-                request.Refresh();
-            return request.Saved;
+                if (!IsUsed(controller.cus(code), transaction))
+                    return 0;
+                controller.ShowStatus(localizer.Translate(StringTable.Get(-371400576)));
+                return -1;
+            });
         }
     }
 }

@@ -138,37 +138,15 @@ namespace Reports
         private bool SaveRecord()
         {
             string account = StringTable.Get(-371571746);
-            string keyFilter = account + " = @" + account;
-            List<QueryParameter> keys = new List<QueryParameter> { new QueryParameter { Name = account, Value = controller.cus(account) } };
-            QueryOptions transaction = connection.BeginTransaction();
-            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
-            int result;
-            if (controller.cup == EditMode.Delete)
-                result = query.Delete(controller.ctx, keyFilter, keys, transaction);
-            else
+            return controller.SaveListRecord(request, account + " = @" + account, new List<QueryParameter> { new QueryParameter { Name = account, Value = controller.cus(account) } }, query =>
             {
                 query.FieldPut(StringTable.Get(-371564944), controller.cus(StringTable.Get(-371564944)));
                 query.FieldPut(StringTable.Get(-371588557), controller.odv(StringTable.Get(-371588557)));
                 query.FieldPut(StringTable.Get(-371458909), controller.cus(StringTable.Get(-371458909)), true);
                 query.FieldPut(StringTable.Get(-371458100), controller.cus(StringTable.Get(-371458100)), true);
                 if (controller.cup == EditMode.Insert)
-                {
                     query.FieldPut(account, controller.cus(account));
-                    result = query.Insert(controller.ctx, transaction);
-                }
-                else
-                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
-            }
-            query.FreeQuery();
-            if (result < 0)
-            {
-                connection.Rollback(transaction);
-                return false;
-            }
-            request.Saved = connection.Commit(transaction);
-            if (request.Saved)
-                request.Refresh();
-            return request.Saved;
+            });
         }
     }
 }

@@ -12,7 +12,6 @@ namespace Reports
         private FormController controller;
         private readonly ReportRequest request;
         private readonly ConfigStore configStore = new ConfigStore();
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
         /// <summary>A beállítások listájából (a hívó jeleníti meg)</summary>
@@ -74,36 +73,14 @@ namespace Reports
         private bool SaveRecord()
         {
             string key = StringTable.Get(-371563225);
-            string keyFilter = key + " = @" + key;
-            List<QueryParameter> keys = new List<QueryParameter> { new QueryParameter { Name = key, Value = controller.cus(key) } };
-            QueryOptions transaction = connection.BeginTransaction();
-            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
-            int result;
-            if (controller.cup == EditMode.Delete)
-                result = query.Delete(controller.ctx, keyFilter, keys, transaction);
-            else
+            return controller.SaveListRecord(request, key + " = @" + key, new List<QueryParameter> { new QueryParameter { Name = key, Value = controller.cus(key) } }, query =>
             {
                 query.FieldPut(StringTable.Get(-371563340), controller.cus(StringTable.Get(-371563340)));
                 query.FieldPut(StringTable.Get(-371563242), controller.odv(StringTable.Get(-371563242)));
                 query.FieldPut(StringTable.Get(-371563381), controller.odv(StringTable.Get(-371563381)));
                 if (controller.cup == EditMode.Insert)
-                {
                     query.FieldPut(key, controller.cus(key));
-                    result = query.Insert(controller.ctx, transaction);
-                }
-                else
-                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
-            }
-            query.FreeQuery();
-            if (result < 0)
-            {
-                connection.Rollback(transaction);
-                return false;
-            }
-            request.Saved = connection.Commit(transaction);
-            if (request.Saved)
-                request.Refresh();
-            return request.Saved;
+            });
         }
     }
 }
