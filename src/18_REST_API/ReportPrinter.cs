@@ -306,7 +306,7 @@ public sealed class ReportPrinter {
               this.summaryNodes = this.invoice.bpc(this.invoiceNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537286)));
               string description = string.Empty;
               string unitName = string.Empty;
-              foreach (TreeNode lineNode in this.lineNodes)
+              foreach (TreeNode lineNode in this.lineNodes ?? new List<TreeNode>())
               {
                 if (lineNode.GetName() == StringTable.Get(-371537321))
                 {
@@ -388,7 +388,7 @@ public sealed class ReportPrinter {
                             TreeNode contentNode = this.invoice.nzg(rateNodes, StringTable.Get(-371538674));
                             if (contentNode != null)
                             {
-                              vatRate = !(contentNode.GetDate() == StringTable.Get(-371538689)) ? (!(contentNode.GetDate() == StringTable.Get(-371538720)) ? (!(contentNode.GetDate() == StringTable.Get(-371538731)) ? System.Math.Round(this.formatter.nxc(contentNode.GetDate()) / (1.0 - this.formatter.nxc(contentNode.GetDate())), 2, MidpointRounding.AwayFromZero) : 5.0) : 18.0) : 27.0;
+                              vatRate = !(contentNode.GetDate() == StringTable.Get(-371538689)) ? (!(contentNode.GetDate() == StringTable.Get(-371538720)) ? (!(contentNode.GetDate() == StringTable.Get(-371538731)) ? System.Math.Round(this.formatter.nxc(contentNode.GetDate()) / (1.0 - this.formatter.nxc(contentNode.GetDate())), 2, MidpointRounding.AwayFromZero) * 100.0 : 5.0) : 18.0) : 27.0;
                             }
                             else
                               vatRate = 0.0;
