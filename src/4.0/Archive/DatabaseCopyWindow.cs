@@ -1112,6 +1112,8 @@ namespace Reports
                 {
                     mainConnection.Rollback(transaction);
 
+                    success = false;
+
                     DialogHelper.ShowMessage(owner, localizer.Translate(StringTable.Get(-371523883)), string.Format(localizer.Translate(StringTable.Get(-371477229)), item.ID, item.Desc), MessageKind.Information);
 
                     transaction = mainConnection.BeginTransaction();
