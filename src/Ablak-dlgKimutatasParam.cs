@@ -504,6 +504,11 @@ namespace Reports
 
                                 foreach (var detail in details)
                                 {
+                                    if (reportLayout.Row > reportLayout.cnq() - reportLayout.cnr() * 2)
+                                    {
+                                        document.ofg();
+                                    }
+
                                     var detailAmounts = GetAmounts(detail);
                                     DrawCell(1d, 18d, detail.ctd(), normalStyle, TextAlignment.Left);
                                     DrawCell(19d, 62d, detail.cte(), normalStyle, TextAlignment.Left);
