@@ -181,8 +181,14 @@ public sealed partial class RecordEditWindow8 : BaseWindow, System.Windows.Marku
             }
             else
             {
-                nameTarget.Text = nameBox.Text;
-                descriptionTarget.Text = descriptionBox.Text;
+                if (nameTarget != null)
+                {
+                    nameTarget.Text = nameBox.Text;
+                }
+                if (descriptionTarget != null)
+                {
+                    descriptionTarget.Text = descriptionBox.Text;
+                }
                 connection.Commit(transaction);
             }
         }
