@@ -47,7 +47,7 @@ namespace Reports {
 					string body = string.Empty;
 					int port = 0;
 					int.TryParse(queryService.SaveRecordFields(StringTable.Get(-371686277), null, null, null), out port);
-					System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient();
+					using System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient();
 					client.Host = queryService.SaveRecordFields(StringTable.Get(-371686292), null, null, null);
 					client.Port = port;
 					client.EnableSsl = queryService.SaveRecordFields(StringTable.Get(-371686319), null, null, null) == StringTable.Get(-371489358);
@@ -55,8 +55,8 @@ namespace Reports {
 					client.UseDefaultCredentials = false;
 					client.DeliveryFormat = System.Net.Mail.SmtpDeliveryFormat.International;
 					client.Credentials = new System.Net.NetworkCredential(from.Address, password);
-					System.Net.Mail.Attachment attachment = new System.Net.Mail.Attachment(attachmentPath);
-					System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage(from, to);
+					using System.Net.Mail.Attachment attachment = new System.Net.Mail.Attachment(attachmentPath);
+					using System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage(from, to);
 					message.Subject = subject;
 					message.Body = body;
 					message.Attachments.Add(attachment);
