@@ -214,6 +214,7 @@ namespace Reports
                 if (defaultCurrency != this.stateBox.Text)
                 {
                     this.amountBox.IsReadOnly = true; this.percentBox.IsReadOnly = false; this.percentBox.IsTabStop = true;
+                    this.percentBox.IsEnabled = true; this.calculateButton.IsEnabled = true;
                     this.balanceBox.IsEnabled = true; this.percentBox.Focus();
                     this.controller.ActiveField = this.controller.FindField(StringTable.Get(-371523684));
                 }
@@ -221,6 +222,7 @@ namespace Reports
                 {
                     this.percentBox.Text = this.formatter.FormatNumber(1, 6);
                     this.controller.SetNumber(StringTable.Get(-371523684), this.controller.GetDouble(StringTable.Get(-371523670)), 2);
+                    this.amountBox.IsEnabled = true; this.calculateButton.IsEnabled = false;
                     this.amountBox.IsReadOnly = false; this.amountBox.Focus();
                     this.percentBox.IsReadOnly = true; this.percentBox.IsTabStop = false; this.balanceBox.IsEnabled = false;
                 }
@@ -258,6 +260,11 @@ namespace Reports
             this.kinds = this.queryService.BuildOptionalList(true);
             this.kindComboBox.ItemsSource = this.kinds;
             this.keyNoteBox.Text = this.queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), this.keyBox.Text, StringTable.Get(-371555588), null);
+            if (this.controller.Mode != EditMode.Add && this.record == null)
+            {
+                this.controller.SetEditable(false); this.saveButton.IsEnabled = false;
+                return true;
+            }
             if (this.controller.Mode != EditMode.Add)
             {
                 this.kindComboBox.SelectedIndex = this.formatter.FindIndex(this.record.FieldGet(StringTable.Get(-371546905)), this.kinds, MatchMode.Exact);
