@@ -98,9 +98,10 @@ namespace Reports
             else r = query.Delete(controller.TableName, ali, str, trans);
             if (r >= 0)
             {
+                var committed = connection.Commit(trans);
                 if (context != null)
                 {
-                    context.Changed = connection.Commit(trans);
+                    context.Changed = committed;
                     if (context.Changed)
                     {
                         context.Reload();
