@@ -57,6 +57,11 @@ namespace Reports
                         break;
                     }
                 }
+                if (driveComboBox.SelectedIndex < 0)
+                {
+                    // Alapértelmezetten kiválasztjuk az első meghajtót, mert nem sikerült az útvonalat kategorizálni
+                    driveComboBox.SelectedIndex = 0;
+                }
             }
             else
             {
