@@ -69,6 +69,8 @@ public sealed class DbfTable
             return false;
         }
 
+        _dbfFile.ald(0L, SeekOrigin.Begin);
+        _fields.Clear();
         _dbfFile.ald(out _headerBuffer, 0, 32);
         DbfField field;
         GCHandle handle = GCHandle.Alloc(_headerBuffer, GCHandleType.Pinned);
@@ -869,7 +871,7 @@ public sealed class DbfTable
 
                         if (result)
                         {
-                            _dbfFile.ald(0L, SeekOrigin.End);
+                            _dbfFile.ald((long)(_header.RecordSize * (_header.RecordNumbers - 1) + _header.Offset), SeekOrigin.Begin);
                             _dbfFile.ald(Encoding.Default.GetBytes(_emptyRecord), 0, (int)_header.RecordSize);
                             _dbfFile.ald((long)(_header.RecordSize * _header.RecordNumbers + _header.Offset), SeekOrigin.Begin);
                             _recordIndex = _header.RecordNumbers;
