@@ -1200,17 +1200,9 @@ public sealed class ReportBuilder {
                             }
 
                             closing.FreeQuery();
-
-                            if( summaryRow == 1 ) {
-                                summaryPage--;
-                            }
-
-                            if( detailRow == 1 ) {
-                                detailPage--;
-                            }
                         }
                         else {
-                            summaryPage = 0;
+                            summaryPage = detailPage = summaryRow = detailRow = 1;
                         }
 
                         items.FreeQuery();
@@ -1389,6 +1381,14 @@ public sealed class ReportBuilder {
                         }
 
                         leftovers.FreeQuery();
+
+                        if( summaryRow == 1 ) {
+                            summaryPage--;
+                        }
+
+                        if( detailRow == 1 ) {
+                            detailPage--;
+                        }
 
                         if( draft == null ) {
                             WriteFile(
@@ -1696,6 +1696,14 @@ public sealed class ReportBuilder {
 
                                 connection.FreeQuery(leftovers);
 
+                                if( summaryRow == 1 ) {
+                                    summaryPage--;
+                                }
+
+                                if( detailRow == 1 ) {
+                                    detailPage--;
+                                }
+
                                 if( groupLines.Count > 0 ) {
                                     if( draft == null ) {
                                         WriteFile(
@@ -1751,6 +1759,8 @@ public sealed class ReportBuilder {
                 }
             }
         }
+
+        System.Windows.Input.Mouse.OverrideCursor = null;
 
         company.FreeQuery();
         return success;
@@ -1935,9 +1945,14 @@ public sealed class ReportBuilder {
                     line =
                         string.Format(
                             StringTable.Get(-371569980),
-                            company.FieldGet
+                            partner.FieldGet
                                 (
-                                    StringTable.Get(-371585680)
+                                    StringTable.Get(-371546847)
+                                ).Replace(
+                                    StringTable.Get(
+                                        -371548739
+                                    ),
+                                    string.Empty
                                 ).Length > 8
                             ?   partner.FieldGet
                                     (
@@ -1989,6 +2004,11 @@ public sealed class ReportBuilder {
                             partner.FieldGet
                                 (
                                     StringTable.Get(-371546847)
+                                ).Replace(
+                                    StringTable.Get(
+                                        -371548739
+                                    ),
+                                    string.Empty
                                 ).Length > 8
                             ?   partner.FieldGet
                                     (
