@@ -395,7 +395,10 @@ internal sealed class FallbackKeyDerivation : DeriveBytes
         }
         if (result == null)
         {
-            derivation = new ManagedKeyDerivation(password, salt, iterations);
+            if (!(derivation is ManagedKeyDerivation))
+            {
+                derivation = new ManagedKeyDerivation(password, salt, iterations);
+            }
             result = derivation.GetBytes(count);
         }
         return result;
