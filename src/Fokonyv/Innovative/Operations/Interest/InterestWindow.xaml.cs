@@ -187,6 +187,8 @@ namespace Reports {
             bool insertEditor = true;
             for (int i = 0; i < payData.Count && updateP.Status && insertS.Status && insertEditor; i++) {
                string ord1 = string.Empty, ord2 = string.Empty;
+               payedSum = 0;
+               pendingSum = 0;
                InterestRecord current = payData[i];
                // Összeg a jelenlegi fizetésből (Kifizetett / Függőben) 
                bool insPay    = this.CalculateShare(runStart, current.StartDate, current.Frequency, current.PaidType, current.PaidStart, current.PaidDate, current.PaidTotal, current.PaidPrevious,
@@ -301,6 +303,9 @@ namespace Reports {
                   } else if (monthIs % monthFreq == 0) {
                      long monthPay  = (long)(pd_today - pd_start).TotalDays,
                           datePDPay = (long)(pd_date - pd_start).TotalDays;
+                     if (datePDPay == 0) {
+                        datePDPay = 1;
+                     }
                      if (pd_today > pd_date) {
                         monthPay -= (long)(pd_today - pd_date).TotalDays;
                         out_giveBack = StringTable.Get(-371577682);
@@ -369,6 +374,9 @@ namespace Reports {
                   } else if (monthIs % monthFreq == 0) {
                      long monthPay   = (long)(pd_today - pd_start).TotalDays - datePayed,
                           datePDPay2 = (long)(pd_date - pd_start).TotalDays - datePDPay;
+                     if (datePDPay2 == 0) {
+                        datePDPay2 = 1;
+                     }
                      if (pd_today > pd_date) {
                         monthPay -= (long)(pd_today - pd_date).TotalDays - datePayed;
                         out_giveBack = StringTable.Get(-371577682);
