@@ -125,6 +125,11 @@ namespace Reports
                             string.Empty);
 
                         tmpRes = dataConnection.Connect(UserTextBox.Text, PasswordBox.Password, approectk, appro);
+                        if (!tmpRes)
+                        {
+                            serverConnection.Disconnect();
+                            return tmpRes;
+                        }
                     }
                     Formatter.bli(StringTable.Get(-371480579), dataConnection);
 
