@@ -297,7 +297,7 @@ public sealed partial class DataEntryWindow : BaseWindow
 
             for (row = first; row < last; row++)
             {
-                if (form.CurrentIndex + 8 < form.Fields.Count && rows[row].CodeField + side + formatter.PadNumber(position + 1, 2) == form.Fields[8 * pair + column].Name)
+                if (rows[row].CodeField + side + formatter.PadNumber(position + 1, 2) == form.Fields[8 * pair + column].Name)
                 {
                     rows[row].DescriptionBox.Text = description;
 
@@ -315,16 +315,22 @@ public sealed partial class DataEntryWindow : BaseWindow
                     {
                         form.Fields[form.CurrentIndex + 4 + 1].Box.Text = StringTable.Get(-371461654);
 
-                        form.Fields[form.CurrentIndex + 8 + 1].Box.Text
-                            = formatter.FormatNumber(100d - formatter.ToDouble(rows[row].AmountBox.Text), 4);
+                        if (form.CurrentIndex + 8 < form.Fields.Count)
+                        {
+                            form.Fields[form.CurrentIndex + 8 + 1].Box.Text
+                                = formatter.FormatNumber(100d - formatter.ToDouble(rows[row].AmountBox.Text), 4);
+                        }
 
                         break;
                     }
 
                     form.Fields[form.CurrentIndex - 4 + 1].Box.Text = StringTable.Get(-371461654);
 
-                    form.Fields[form.CurrentIndex + 8 + 1].Box.Text
-                        = formatter.FormatNumber(100d - formatter.ToDouble(rows[row].AmountBox.Text), 4);
+                    if (form.CurrentIndex + 8 < form.Fields.Count)
+                    {
+                        form.Fields[form.CurrentIndex + 8 + 1].Box.Text
+                            = formatter.FormatNumber(100d - formatter.ToDouble(rows[row].AmountBox.Text), 4);
+                    }
 
                     break;
                 }
