@@ -629,7 +629,9 @@ namespace Reports
       string fileName = Path.Combine(folder, formatter.ToFileName(record.FieldGet(StringTable.Get(-371555588))) + StringTable.Get(-371548739) + formatter.ToCompactDate(controller.FieldValue(StringTable.Get(-371485509))) + StringTable.Get(-371548739) + formatter.ToCompactDate(controller.FieldValue(StringTable.Get(-371485578))) + StringTable.Get(-371489664));
 
       ArchiveService.CreateFolder(folder);
-      if (document.Save(fileName, true))
+      bool saved = document.Save(fileName, true);
+      Mouse.OverrideCursor = null;
+      if (saved)
         MessageDialog.Show(this, localizer.Translate(StringTable.Get(-371485946)), string.Format(localizer.Translate(StringTable.Get(-371485942)), fileName), MessageKind.Info);
       else
         MessageDialog.Show(this, localizer.Translate(StringTable.Get(-371485946)), string.Format(localizer.Translate(StringTable.Get(-371485978))), MessageKind.Warning);
