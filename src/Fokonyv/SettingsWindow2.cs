@@ -273,6 +273,10 @@ namespace Reports
 		{
 			MyConnect database = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
 			string text = (string)FolderCombo.SelectedValue;
+			if (text == null)
+			{
+				return;
+			}
 			text = text.Substring(text.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 			DbTransaction transaction = database.BeginTransaction();
 			queries.ReadFieldAndUpdate(transaction, StringTable.Get(-371499502), UploadPathBox.Text);
