@@ -249,9 +249,10 @@ namespace Reports
             }
             if (x >= 0)
             {
+                var committed = connection.Commit(kh);
                 if (request != null)
                 {
-                    request.Saved = connection.Commit(kh);
+                    request.Saved = committed;
                     if (request.Saved == true)
                     {
                         request.Refresh();
