@@ -69,7 +69,7 @@ namespace Reports
 
 		public static string OpenReport(CalculationContext request)
 		{
-			new ReportWindow16((!ReferenceEquals(request, null)) ? request.ParentWindow : null, (!ReferenceEquals(request, null) && !ReferenceEquals(request.Record, null)) ? request.Record.GetValue(StringTable.Get(-371555574)) : request.Argument);
+			new ReportWindow16((!ReferenceEquals(request, null)) ? request.ParentWindow : null, (!ReferenceEquals(request, null) && !ReferenceEquals(request.Record, null)) ? request.Record.GetValue(StringTable.Get(-371555574)) : ((!ReferenceEquals(request, null)) ? request.Argument : null));
 			return string.Empty;
 		}
 
