@@ -223,6 +223,13 @@ namespace Reports
             string format = StringTable.Get(-371550286);
             while (query.Status)
             {
+                if (layout.Row + layout.RowHeight > layout.PageHeight)
+                {
+                    document.NewPage();
+                    document.DrawHeader();
+                    document.DrawColumnTitles();
+                    layout.Row = 52;
+                }
                 string code = query.FieldGet(StringTable.Get(-371540827));
                 string name = query.FieldGet(StringTable.Get(-371540853));
                 string prefix = StringTable.Get(-371540867);
