@@ -135,7 +135,9 @@ namespace Reports
             }
 
             // Csak szülő elérési út kell
-            path = path.Substring(0, path.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
+            int sepIndex = path.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+            if (sepIndex >= 0)
+                path = path.Substring(0, sepIndex);
 
             _dtbs = _queries.ListSubdirectories(path);
             folderComboBox.ItemsSource = _dtbs;
