@@ -440,7 +440,7 @@ namespace Reports {
 					this.ProjectNameTextBox.Text = string.Empty;
 				}
 				db.FreeQuery();
-				result = flag;
+				result = true;
 			} else {
 				this.ProjectNameTextBox.Text = string.Empty;
 				result = flag;
