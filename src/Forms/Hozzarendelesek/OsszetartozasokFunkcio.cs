@@ -425,7 +425,7 @@ public sealed partial class DocumentController : FormController
 
         amountBox.IsEnabled = field1.IsEnabled = button1.IsEnabled = field2.IsEnabled = button2.IsEnabled = field3.IsEnabled = button3.IsEnabled = field4.IsEnabled = button4.IsEnabled = false;
         amountBox.Text = field1.Text = field2.Text = field3.Text = field4.Text = String.Empty;
-        nameBox.Text = String.Empty;
+        if (nameBox != null) nameBox.Text = String.Empty;
         amountBox.Text = 0.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture);
       }
       _record.FreeQuery();
@@ -433,7 +433,7 @@ public sealed partial class DocumentController : FormController
     else
     {
       codeBox.Text = String.Empty.PadLeft(5, ' ');
-      nameBox.Text = String.Empty;
+      if (nameBox != null) nameBox.Text = String.Empty;
       amountBox.Text = 0.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture);
 
       amountBox.IsEnabled = field1.IsEnabled = button1.IsEnabled = field2.IsEnabled = button2.IsEnabled = field3.IsEnabled = button3.IsEnabled = field4.IsEnabled = button4.IsEnabled = false;
