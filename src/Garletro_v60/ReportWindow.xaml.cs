@@ -513,6 +513,8 @@ namespace Reports {
                 query.FreeQuery();
             } catch (Exception ex) {
                 MessageDialog.apf(this, localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+            } finally {
+                System.Windows.Input.Mouse.OverrideCursor = null;
             }
 
             return false;
