@@ -255,7 +255,7 @@ internal sealed class MenuBuilder
     {
         ++level;
         int index;
-        for (index = 0; entries[index].Code.CompareTo(code) != 0; ++index)
+        for (index = 0; index < entries.Count && entries[index].Code.CompareTo(code) != 0; ++index)
         {
         }
         for (int index1 = index; index1 < entries.Count && entries[index1].Code.CompareTo(code) == 0; ++index1)
