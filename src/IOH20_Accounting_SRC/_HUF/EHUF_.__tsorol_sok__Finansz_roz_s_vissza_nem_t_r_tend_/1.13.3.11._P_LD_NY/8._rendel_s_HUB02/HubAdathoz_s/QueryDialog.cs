@@ -225,6 +225,7 @@ public sealed partial class QueryDialog : BaseWindow
                     else
                     {
                         myConn.Rollback(associated);
+                        DialogHelper.Show(P.OwnerWindow, conT.Translate(StringTable.Get(-371548216)), conT.Translate(StringTable.Get(-371400513)), MessageKind.Error);
                     }
                 }
                 catch
