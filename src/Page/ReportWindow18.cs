@@ -412,6 +412,9 @@ namespace Reports
             catch (Exception err) {
                 DialogHelper.ShowMessage(this, myLang.Translate(StringTable.Get(-371548216)), err.Message, MessageKind.Error);
             }
+            finally {
+                Mouse.OverrideCursor = null;
+            }
             return false;
         }
         #endregion
