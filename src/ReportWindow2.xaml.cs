@@ -321,6 +321,10 @@ namespace Reports
             {
                 MessageDialog.Show(this, loc.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
+            finally
+            {
+                System.Windows.Input.Mouse.OverrideCursor = null;
+            }
 
             return false;
         }
