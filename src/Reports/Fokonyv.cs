@@ -331,6 +331,8 @@ namespace Reports {
                         double amountTotal = 0;
                         double balanceTotal = 0;
                         while ((query.Status && (group == query.FieldGet(StringTable.Get(-371542214))))) {
+                            amountTotal = 0;
+                            balanceTotal = 0;
                             this.layout.Row = (this.layout.Row + this.layout.cnr());
                             if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
                                 this.writer.ofg();
