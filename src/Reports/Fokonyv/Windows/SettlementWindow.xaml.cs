@@ -591,8 +591,6 @@ namespace Reports
 
                     if (result == false)
                         break;
-
-                    item.Checked = false;
                 }
             }
 
@@ -603,6 +601,9 @@ namespace Reports
                 F.ExecuteUpdateWithCode(StringTable.Get(-371556368), GC.ToInt(batchNumber) - 1, tranz_id);
                 F.ExecuteUpdateWithCode(StringTable.Get(-371556359), GC.ToInt(docNumber) - 1, tranz_id);
                 _myConn.Commit(tranz_id);
+
+                foreach (LedgerRow item in StackJv)
+                    item.Checked = false;
 
                 DialogHelper.Show(this, Lng.Translate(StringTable.Get(-371523883)), Lng.Translate(StringTable.Get(-371480193)), MessageKind.Information);
             }
