@@ -364,17 +364,24 @@ namespace Reports
                 }
             }
 
+            int insertIndex = 0;
+            for (int i = 0; i < record.t136_records.Count; i++)
+            {
+                if (record.t136_records[i].t136_03 == groupCode)
+                    insertIndex = i + 1;
+            }
+
             if (groupCount < record.t136_records.Count)
             {
                 if (record.t171_12_dev_brutto > 0.0)
                 {
-                    record.t136_records.Insert(groupCount, t136_records[1]);
-                    record.t136_records.Insert(groupCount, t136_records[0]);
+                    record.t136_records.Insert(insertIndex, t136_records[1]);
+                    record.t136_records.Insert(insertIndex, t136_records[0]);
                 }
                 else
                 {
-                    record.t136_records.Insert(groupCount, t136_records[0]);
-                    record.t136_records.Insert(groupCount, t136_records[1]);
+                    record.t136_records.Insert(insertIndex, t136_records[0]);
+                    record.t136_records.Insert(insertIndex, t136_records[1]);
                 }
             }
             else
