@@ -342,6 +342,10 @@ namespace Reports
             {
                DialogHelper.ShowMessage(this, _localizer.Translate(StringTable.Get(-371548216)), e.Message, MessageKind.Error);
             }
+            finally
+            {
+                Mouse.OverrideCursor = null;
+            }
             return false;
         }
 
