@@ -520,6 +520,10 @@ namespace Reports
 			{
 				MessageDialog.Show(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.AppQError);
 			}
+			finally
+			{
+				Mouse.OverrideCursor = null;
+			}
 			return false;
 		}
 
