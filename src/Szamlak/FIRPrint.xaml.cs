@@ -385,7 +385,7 @@ namespace Reports
                                             balance += entries.FieldGetDouble(amountKey);
                                             balance2 += entries.FieldGetDouble(amount2Key);
                                         }
-                                        else if (entries.FieldGet(sideKey) == markerCode)
+                                        else if (entries.FieldGet(sideKey) == markerCode && entries.FieldGet(counterKey)[0] == '8')
                                         {
                                             balance += entries.FieldGetDouble(amountKey);
                                             balance2 += entries.FieldGetDouble(amount2Key);
@@ -443,6 +443,10 @@ namespace Reports
             catch (Exception ex)
             {
                 DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+            }
+            finally
+            {
+                Mouse.OverrideCursor = null;
             }
             return false;
         }
