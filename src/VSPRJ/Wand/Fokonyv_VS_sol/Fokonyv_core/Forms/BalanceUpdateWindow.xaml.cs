@@ -44,7 +44,7 @@ namespace Editors
 				ctx = StringTable.Get(-371561756),
 				cug = this,
 				cuk = LoadForm,
-				cup = context.dbw,
+				cup = (context == null) ? EditMode.New : context.dbw,
 				cuj = SaveBalances,
 				cul = itemSelector,
 				cum = saveButton
