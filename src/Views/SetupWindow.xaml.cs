@@ -269,9 +269,9 @@ namespace Reports
 
             if (locSelectedItem.Item == StringTable.Get(-371480318))
             {
-                locMdfFileName = string.Format(StringTable.Get(-371476791), locDatabase);
+                locMdfFileName = Path.Combine(outputPathBox.Text, string.Format(StringTable.Get(-371476791), locDatabase));
 
-                string locMdfPath = Path.Combine(outputPathBox.Text, locMdfFileName);
+                string locMdfPath = locMdfFileName;
 
                 if (!ArchiveService.bdi(locMdfPath))
                 {
@@ -617,7 +617,7 @@ namespace Reports
                             string locExportTargetPathTemp = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
                             string locExportStatus;
 
-                            locExportStatus = CreateShortcut(locExportTargetPathTemp, Path.Combine(locExportTargetPathTemp, StringTable.Get(-371478325)), locDatabase, locSelectedItem.Item, locSelectedItem.Item == StringTable.Get(-371480318) ? locMdfFileName : databaseNameBox.Text);
+                            locExportStatus = CreateShortcut(locExportTargetPathTemp, Path.Combine(locExportTargetPathTemp, StringTable.Get(-371478325)), locDatabase, locSelectedItem.Item, locSelectedItem.Item == StringTable.Get(-371480318) ? StringTable.Get(-371400583) + locMdfFileName + StringTable.Get(-371400583) : databaseNameBox.Text);
 
                             locNewDatabase.Log(string.Format(localizer.dme(StringTable.Get(-371478343)), locExportStatus), locFundamentalDeletion);
 
