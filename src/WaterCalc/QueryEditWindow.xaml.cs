@@ -168,6 +168,7 @@ namespace Editors {
 			if(count >= 0) {
 				if (context != null) {
 					context.ddr = connect.Commit(transaction);
+					result = context.ddr;
 
 					if(context.ddr) {
 						if(context.dfd(StringTable.Get(-371571837)) == tableCode) {
@@ -175,16 +176,17 @@ namespace Editors {
 						}
 					}
 				} else {
-					connect.Commit(transaction);
-					if (codeTarget != null) {
-						codeTarget.Text = codeBox.Text;
-					}
+					if (connect.Commit(transaction)) {
+						if (codeTarget != null) {
+							codeTarget.Text = codeBox.Text;
+						}
 
-					if (titleTarget != null) {
-						titleTarget.Text = titleBox.Text;
-					}
+						if (titleTarget != null) {
+							titleTarget.Text = titleBox.Text;
+						}
 
-					result = true;
+						result = true;
+					}
 				}
 
 			} else {
@@ -197,7 +199,7 @@ namespace Editors {
 				Close();
 			}
 
-			return count >= 0;
+			return result;
 		}
 
 		private bool PrepareControls() {
