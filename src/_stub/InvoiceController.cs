@@ -434,6 +434,7 @@ public sealed class InvoiceController
     private bool ValidateItemList(string company, ObservableCollection<ItemRow> items, ref string errors)
     {
         bool ok = true;
+        bool allOk = true;
         string found;
         foreach (ItemRow item in items)
         {
@@ -498,8 +499,10 @@ public sealed class InvoiceController
             }
             else
                 errors += string.Format(localizer.dme(StringTable.Get(-371558077)), company, item.T001_02);
+            if (!ok)
+                allOk = false;
         }
-        return ok;
+        return allOk;
     }
 
     public bool PersistItems(string company, string journal, DateTime date, string documentNumber, ObservableCollection<ItemRow> debitItems, ObservableCollection<ItemRow> creditItems, EditMode mode, string documentType)
@@ -618,7 +621,7 @@ public sealed class InvoiceController
             }
         }
 
-        if (hasLinked)
+        if (hasLinked && ok)
         {
             List<ItemRow> sortedItems = new List<ItemRow>();
             foreach (ItemRow item in items)
@@ -629,7 +632,7 @@ public sealed class InvoiceController
                 int index = 0;
                 EditMode state = (EditMode)sortedItems[index].oed();
                 ItemRow current = sortedItems[index];
-                while (index < sortedItems.Count && current != null)
+                while (index < sortedItems.Count && current != null && ok)
                 {
                     string groupKey = current.l1IllliilI1li;
                     string documentRef = current.l11iIIlIi1iI1;
@@ -737,7 +740,7 @@ public sealed class InvoiceController
                         NewParameter(StringTable.Get(-371557528), rows[0].t016_13)
                     }, options) >= 0;
             }
-            if (mode != EditMode.Delete)
+            if (mode != EditMode.Delete && ok)
             {
                 query = connection.AddQuery(insertQuery, new List<QueryParameter>(), true, options);
                 foreach (Shared.t016_rec row in rows)
@@ -844,7 +847,7 @@ public sealed class InvoiceController
                     NewParameter(StringTable.Get(-371546891), groupKey),
                     NewParameter(StringTable.Get(-371523840), groupKey)
                 }, true, options);
-                if (lookup.Status)
+                if (lookup.Status && ok)
                 {
                     ok = connection.Execute(updateQuery, new List<QueryParameter>()
                     {
@@ -1379,7 +1382,7 @@ public sealed class InvoiceController
                     NewParameter(StringTable.Get(-371525711), record.t171_02)
                 }, options) >= 0;
             string entryNumber = string.Empty;
-            if (!keepEntryNumbers)
+            if (!keepEntryNumbers && ok)
             {
                 if (formatter.nxb(record.t136_records[0].t136_03) != 0)
                 {
@@ -1690,7 +1693,7 @@ public sealed class InvoiceController
                                         bookingDate = formatter.nwr(SafeSubstring(line, 13, 10));
                                         valueDate = formatter.nwr(SafeSubstring(line, 24, 10));
                                         failed = bookingDate.Year != formatter.nxb(year) || !formatter.nxm(bookingDate) || !formatter.nxm(valueDate);
-                                        if (line.Length > 145)
+                                        if (line.Length > 145 && !failed)
                                         {
                                             dueDate = formatter.nwr(SafeSubstring(line, 135, 10));
                                             failed = !formatter.nxm(dueDate);

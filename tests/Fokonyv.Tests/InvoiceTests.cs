@@ -451,6 +451,12 @@ namespace Fokonyv.Tests
             debit[0].il1IIi11ll1l = Formatter.bkx;
             debit[0].l1IllliilI1li = record.t171_03;
             var credit = new ObservableCollection<ItemRow> { Item("K", "38400000", 1270d, "0000002") };
+
+            // Egy sor nem írható (a sorszáma ütközik): a bizonylat és a kapcsolt sor kiegyenlítése sem marad bent
+            var failing = new ObservableCollection<ItemRow> { debit[0], Item("T", Cost, 0d, "0000001") };
+            Assert.False(controller.PersistItems("368", "BAN", new DateTime(2026, 3, 5), string.Empty, failing, credit, EditMode.New, "VK"));
+            Assert.Equal(0d, Number(connection, rows, "T001_01", "368"));
+            Assert.Equal(0d, Number(connection, paid, "T171_17", "368"));
             Assert.True(controller.PersistItems("368", "BAN", new DateTime(2026, 3, 5), string.Empty, debit, credit, EditMode.New, "VK"), connection.LastError);
             Assert.Equal(1270d, Number(connection, paid, "T171_17", "368"), 2);
             Assert.Equal(1d, Number(connection, "SELECT COUNT(*) FROM T016 WHERE T016_12 = @T016_12", "T016_12", "368"));
