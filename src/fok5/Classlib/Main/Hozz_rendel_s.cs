@@ -165,7 +165,7 @@ namespace Reports
           invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556448),query.FieldGet(StringTable.Get(-371543730))));
           invoiceDraft.AddNode(entry,new TreeNode(StringTable.Get(-371556452),query.FieldGet(StringTable.Get(-371543814))));
 
-          if (query.FieldGet(StringTable.Get(-371543828)).Substring(0, 1) == StringTable.Get(-371560691))
+          if (query.FieldGet(StringTable.Get(-371543828)).Length > 0 && query.FieldGet(StringTable.Get(-371543828)).Substring(0, 1) == StringTable.Get(-371560691))
           {
             if (query.FieldGet(StringTable.Get(-371543828)).Trim()!=string.Empty)
               invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556489), query.FieldGet(StringTable.Get(-371543828))));
@@ -193,7 +193,7 @@ namespace Reports
           invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556448), query.FieldGet(StringTable.Get(-371543730))));
           invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556452), query.FieldGet(StringTable.Get(-371543814))));
 
-          if (query.FieldGet(StringTable.Get(-371543842)).Substring(0, 1) == StringTable.Get(-371560691))
+          if (query.FieldGet(StringTable.Get(-371543842)).Length > 0 && query.FieldGet(StringTable.Get(-371543842)).Substring(0, 1) == StringTable.Get(-371560691))
           {
             if (query.FieldGet(StringTable.Get(-371543828)).Trim() != string.Empty)
               invoiceDraft.AddNode(entry, new TreeNode(StringTable.Get(-371556489), query.FieldGet(StringTable.Get(-371543828))));
