@@ -38,7 +38,10 @@ public sealed partial class QueryService
 		}
 		catch (System.Exception ex)
 		{
-			connection.Rollback(activeTransaction);
+			if (transaction == null)
+			{
+				connection.Rollback(activeTransaction);
+			}
 			BufferedFile.Write(ex.Message + StringTable.Get(-371571506));
 		}
 	}
@@ -2901,8 +2904,6 @@ public sealed partial class QueryService
 				}
 				if (flag)
 				{
-					flag = connection.Commit(transaction);
-					transaction = connection.BeginTransaction();
 					foreach (ImportRow current2 in rows)
 					{
 						Shared.MyConnect myConnect3 = connection;
