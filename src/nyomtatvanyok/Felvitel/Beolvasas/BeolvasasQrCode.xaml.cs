@@ -246,7 +246,7 @@ namespace Reports
                                             }
                                             itemQuery.FieldPut(StringTable.Get(-371466968), StringTable.Get(-371489001));
                                             itemQuery.FieldPut(StringTable.Get(-371527089), code);
-                                            success = itemQuery.Insert(StringTable.Get(-371564777), transaction) >= 0;
+                                            success &= itemQuery.Insert(StringTable.Get(-371564777), transaction) >= 0;
                                             itemCode = formatter.blj(formatter.nxb(itemCode) + 1, 5);
                                             itemTable.MoveBy(1);
                                         }
@@ -271,7 +271,7 @@ namespace Reports
                                             accountQuery.FieldPut(StringTable.Get(-371547357), accountTable.GetFieldValue(kindIndex) == StringTable.Get(-371466999) ? StringTable.Get(-371555223) : StringTable.Get(-371548964));
                                             accountQuery.FieldPut(StringTable.Get(-371549400), accountTable.GetFieldValue(1).Length > 100 ? accountTable.GetFieldValue(1).Substring(0, 100) : accountTable.GetFieldValue(1));
                                             accountQuery.FieldPut(StringTable.Get(-371566128), StringTable.Get(-371581038));
-                                            success = accountQuery.Insert(StringTable.Get(-371561712), transaction) >= 0;
+                                            success &= accountQuery.Insert(StringTable.Get(-371561712), transaction) >= 0;
                                             accountTable.MoveBy(1);
                                         }
                                         accountTable.Close();
