@@ -91,7 +91,7 @@ namespace Reports {
             LoadFields();
         }
         private void LoadFields() {
-            if(editMode == EditMode.Update) {
+            if(editMode == EditMode.Update || editMode == EditMode.Delete) {
                 currentCode = initialCode;
                 recordQuery = queryService.OpenByCodeAndLabel(currentCode, recordId);
                 if(recordQuery.Status) {
