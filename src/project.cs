@@ -139,7 +139,7 @@ namespace Reports
                 mainBars.Orientation = ScottPlot.Orientation.Vertical;
                 mainBars.ShowValuesAboveBars = true;
                 mainBars.FillColor = System.Drawing.Color.FromArgb(242, 198, 115);
-                mainPlot.Plot.YTicks(labels);
+                mainPlot.Plot.XTicks(labels);
                 mainPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 mainPlot.Plot.Style(ScottPlot.Style.Monospace);
                 mainPlot.Plot.SetAxisLimits(0, default, default, default, default, default);
@@ -162,7 +162,7 @@ namespace Reports
                 monthBars.Orientation = ScottPlot.Orientation.Vertical;
                 monthBars.ShowValuesAboveBars = true;
                 monthBars.FillColor = System.Drawing.Color.FromArgb(242, 198, 115);
-                monthPlot.Plot.YTicks(labels);
+                monthPlot.Plot.XTicks(labels);
                 monthPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 monthPlot.Plot.Style(ScottPlot.Style.Monospace);
                 monthPlot.Plot.SetAxisLimits(0, default, default, default, default, default);
@@ -215,7 +215,7 @@ namespace Reports
                 categoryBars.Orientation = ScottPlot.Orientation.Vertical;
                 categoryBars.ShowValuesAboveBars = true;
                 categoryBars.FillColor = System.Drawing.Color.FromArgb(0, 128, 255);
-                categoryPlot.Plot.YTicks(labels);
+                categoryPlot.Plot.XTicks(labels);
                 categoryPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 categoryPlot.Plot.Style(ScottPlot.Style.Monospace);
                 categoryPlot.Plot.SetAxisLimits(0, default, default, default, default, default);
@@ -268,7 +268,7 @@ namespace Reports
                 trendBars.Orientation = ScottPlot.Orientation.Vertical;
                 trendBars.ShowValuesAboveBars = true;
                 trendBars.FillColor = System.Drawing.Color.FromArgb(34, 177, 76);
-                trendPlot.Plot.YTicks(labels);
+                trendPlot.Plot.XTicks(labels);
                 trendPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 trendPlot.Plot.Style(ScottPlot.Style.Monospace);
                 trendPlot.Plot.SetAxisLimits(0, default, default, default, default, default);

@@ -50,7 +50,7 @@ namespace ScottPlot
         }
 
         /// <summary>Az oszlopok feliratai</summary>
-        public void YTicks(string[] labels)
+        public void XTicks(string[] labels)
         {
             TickLabels = labels;
         }
