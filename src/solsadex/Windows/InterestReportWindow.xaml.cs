@@ -297,6 +297,7 @@ namespace Reports
                             CreateParameter(StringTable.Get(-371523742), sq1.FieldGet(StringTable.Get(-371523756))),
                             CreateParameter(StringTable.Get(-371523770), GLOBAL_formatter.blm(GLOBAL_asOfDate))}, true);
                             Shared.MyQuery sqRates;
+                            DateTime dtRestStart = dtDATE2;
                             if (sq2.Status)
                             {
                                 DateTime date1kulson = new DateTime(1, 1, 1);
@@ -327,16 +328,16 @@ namespace Reports
                                                         {
                                                             if (DATE_TO >= dtDate1 && DATE_TO >= GLOBAL_asOfDate)
                                                             {
-                                                                retVal = CountDays(date1_1, GLOBAL_asOfDate, date1kulson, intNR);
-                                                                date1kulson = GLOBAL_asOfDate;
+                                                                retVal = CountDays(date1_1, dtDate1, date1kulson, intNR);
+                                                                date1kulson = dtDate1;
                                                                 date1kulson = date1kulson.AddDays(1d);
                                                             }
                                                             else if (DATE_TO >= dtDate1)
                                                             {
                                                                 if (DATE_TO < GLOBAL_asOfDate)
                                                                 {
-                                                                    retVal = CountDays(date1_1, DATE_TO, date1kulson, intNR);
-                                                                    date1kulson = DATE_TO;
+                                                                    retVal = CountDays(date1_1, dtDate1, date1kulson, intNR);
+                                                                    date1kulson = dtDate1;
                                                                     date1kulson = date1kulson.AddDays(1d);
                                                                 }
                                                                 else
@@ -362,8 +363,8 @@ namespace Reports
                                                     {
                                                         if (DATE_TO >= dtDate1 && DATE_TO >= GLOBAL_asOfDate)
                                                         {
-                                                            retVal = CountDays(date1_1, GLOBAL_asOfDate, dtDate1, intNR);
-                                                            date1kulson = GLOBAL_asOfDate;
+                                                            retVal = CountDays(date1_1, dtDate1, dtDATE2, intNR);
+                                                            date1kulson = dtDate1;
                                                             date1kulson = date1kulson.AddDays(1d);
                                                         }
                                                         else if (DATE_TO >= dtDate1)
@@ -426,24 +427,25 @@ namespace Reports
                                     {
                                         dbJAVITOTT -= sq2.FieldGetDouble(StringTable.Get(-371523796));
                                     }
-                                    date1kulson = movementDate;
+                                    dtRestStart = movementDate > dtRestStart ? movementDate : dtRestStart;
+                                    date1kulson = dtRestStart;
                                     sq2.Skip();
                                 }
                             }
-                            else
+                            if (dbJAVITOTT != 0d)
                             {
                                 sqRates = GLOBAL_connect.AddQuery(ratesSql, new List<QueryParameter>() {
                                 CreateParameter(StringTable.Get(-371587789), GLOBAL_formatter.blm(dtDATE2))}, true);
                                 if (sqRates.Status)
                                 {
                                     int intNR = 0;
-                                    DateTime dtStart = dtDATE2;
+                                    DateTime dtStart = dtRestStart;
                                     while (sqRates.Status)
                                     {
                                         DateTime DATE_FROM = sqRates.FieldGetDate(StringTable.Get(-371587803));
                                         DateTime DATE_TO = sqRates.FieldGetDate(StringTable.Get(-371587789));
                                         double rate = sqRates.FieldGetDouble(StringTable.Get(-371587817));
-                                        if (DATE_FROM <= dtStart && GLOBAL_asOfDate > DATE_FROM)
+                                        if (DATE_FROM <= dtStart && DATE_TO >= dtStart && GLOBAL_asOfDate > DATE_FROM)
                                         {
                                             long retVal;
                                             if (DATE_TO >= dtStart && DATE_TO >= GLOBAL_asOfDate)
