@@ -206,10 +206,10 @@ namespace Reports
 				string level = (string)levelCombo.SelectedValue;
 				string fontName = queryService.SaveRecordFields(StringTable.Get(-371547194), null, null, null);
 
-				string[] codeFrom = codesInput.Text.Split(',');
-				string[] excludeFrom = excludeInput.Text.Split(',');
-				string[] codeTo = codesInput.Text.Split(',');
-				string[] excludeTo = excludeInput.Text.Split(',');
+				string[] codeFrom = codesInput.Text.Split(',', StringSplitOptions.RemoveEmptyEntries);
+				string[] excludeFrom = excludeInput.Text.Split(',', StringSplitOptions.RemoveEmptyEntries);
+				string[] codeTo = codesInput.Text.Split(',', StringSplitOptions.RemoveEmptyEntries);
+				string[] excludeTo = excludeInput.Text.Split(',', StringSplitOptions.RemoveEmptyEntries);
 				int lineCount = 0;
 				for (int index = 0; index < codeFrom.Length; ++index)
 				{
@@ -467,16 +467,16 @@ namespace Reports
 						layout.Row += layout.GetLineHeight() * 2;
 						WriteAmountLine(pageWriter, layout, boldStyle, localizer.Translate(StringTable.Get(-371547457)), string.Empty, grandDebit, grandCredit, true, exportWriter, linePrefixes[1], lineEnd, textCellFormat, numberCellFormat, emptyCell, true);
 					}
+					pageWriter.FinishPage();
+					pageWriter.Finish();
+					pageWriter.Save();
+					if (pageWriter.GetPageCount() > 0)
+					{
+						pageWriter.Display(false);
+					}
+					Mouse.OverrideCursor = Cursors.Arrow;
 				}
 				mainResult.FreeQuery();
-				pageWriter.FinishPage();
-				pageWriter.Finish();
-				pageWriter.Save();
-				if (pageWriter.GetPageCount() > 0)
-				{
-					pageWriter.Display(false);
-				}
-				Mouse.OverrideCursor = Cursors.Arrow;
 				if (exportWriter != null)
 				{
 					string exportFileName = exportWriter.GetFileName();
