@@ -750,6 +750,10 @@ namespace Reports
             {
                 DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
+            finally
+            {
+                Mouse.OverrideCursor = null;
+            }
 
             return false;
         }

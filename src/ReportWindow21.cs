@@ -553,6 +553,10 @@ namespace Reports
             {
                 DialogHelper.ShowMessage(this, this.localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
+            finally
+            {
+                Mouse.OverrideCursor = null;
+            }
             return false;
         }
         private void WriteSubtotals

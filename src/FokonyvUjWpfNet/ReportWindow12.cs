@@ -187,6 +187,10 @@ namespace Reports
             {
                 MessageDialog.ShowMessage(this, _tr.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
+            finally
+            {
+                Mouse.OverrideCursor = null;
+            }
             return false;
         }
 

@@ -429,6 +429,9 @@ namespace Reports {
             catch (System.Exception ex) {
                 DialogHelper.apf(this, this.localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
+            finally {
+                System.Windows.Input.Mouse.OverrideCursor = null;
+            }
             return false;
         }
         

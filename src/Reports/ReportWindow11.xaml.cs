@@ -409,6 +409,7 @@ namespace Reports {
                 }
                 query.FreeQuery();
             } catch (Exception ex) {
+                Mouse.OverrideCursor = Cursors.Arrow;
                 DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             return false;

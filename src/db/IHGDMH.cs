@@ -306,6 +306,10 @@ namespace Reports
                     this.localizer.dme(StringTable.Get(-371541195)),
                     MessageKind.Error);
             }
+            finally
+            {
+                System.Windows.Input.Mouse.OverrideCursor = null;
+            }
             return false;
         }
 

@@ -491,6 +491,7 @@ namespace Reports
 			}
 			catch (Exception ex)
 			{
+				Mouse.OverrideCursor = Cursors.Arrow;
 				DialogHelper.ShowMessage(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
 			}
 

@@ -671,6 +671,10 @@ namespace Reports
 				BufferedFile.WriteLog(ex.Message);
 				DialogHelper.Show(this, this.localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
 			}
+			finally
+			{
+				Mouse.OverrideCursor = null;
+			}
 			return false;
 		}
 

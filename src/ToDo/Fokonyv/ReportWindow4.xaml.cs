@@ -250,6 +250,10 @@ namespace Reports
             {
                 DialogHelper.apf(this, _DesLoc.dme(StringTable.Get(-371548216)), i_AnyEx.Message, MessageKind.Warning);
             }
+            finally
+            {
+                Mouse.OverrideCursor = null;
+            }
             return false;
         }
 

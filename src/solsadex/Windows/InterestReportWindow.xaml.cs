@@ -509,6 +509,7 @@ namespace Reports
             }
             catch (Exception ex)
             {
+                Mouse.OverrideCursor = Cursors.Arrow;
                 DialogHelper.apf(this, GLOBAL_localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             return false;
