@@ -223,8 +223,9 @@ namespace Reports
 				rogzit = lekerdezes.Delete(host.ctx, feltetel, parm, tranzakcio) >= 0;
 			}
 			if (rogzit) {
+				bool veglegesitve = connect.Commit(tranzakcio);
 				if (popup != null) {
-					popup.ddr = connect.Commit(tranzakcio);
+					popup.ddr = veglegesitve;
 					if (popup.ddr) {
 						popup.ofr();
 					}

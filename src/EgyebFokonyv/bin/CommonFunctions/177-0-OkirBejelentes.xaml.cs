@@ -127,9 +127,10 @@ namespace Reports
 
             if (res >= 0)
             {
+                bool committed = _connection.Commit(transaction);
                 if (_caller != null)
                 {
-                    _caller.ddr = _connection.Commit(transaction);
+                    _caller.ddr = committed;
                     if (_caller.ddr)
                     {
                         _caller.ofr();
