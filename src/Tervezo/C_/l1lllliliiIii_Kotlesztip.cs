@@ -153,8 +153,8 @@ namespace Reports
                 }
                 else
                 {
-                    ownerKeyBox.Text = keyBox.Text; // Visszajelzés
-                    ownerNameBox.Text = valueBox.Text;
+                    if (ownerKeyBox != null) ownerKeyBox.Text = keyBox.Text; // Visszajelzés
+                    if (ownerNameBox != null) ownerNameBox.Text = valueBox.Text;
                     connection.Commit(transaction);
                 }                
             } else

@@ -179,8 +179,14 @@ namespace Reports
 				}
 				else
 				{
-					this.codeTarget.Text = this.CodeTextBox.Text;
-					this.nameTarget.Text = this.NameTextBox.Text;
+					if (this.codeTarget != null)
+					{
+						this.codeTarget.Text = this.CodeTextBox.Text;
+					}
+					if (this.nameTarget != null)
+					{
+						this.nameTarget.Text = this.NameTextBox.Text;
+					}
 					this.connection.Commit(transaction);
 				}
 			}
