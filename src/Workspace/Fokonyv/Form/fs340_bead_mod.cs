@@ -2567,7 +2567,14 @@ namespace Reports
                 else
                 {
                     success = invoiceController.SaveInvoiceRecord(record, controller.Mode, originalNumber != QuantityBox.Text, false, transaction);
-                    request.Committed = connection.Commit(transaction);
+                    if (success)
+                    {
+                        request.Committed = connection.Commit(transaction);
+                    }
+                    else
+                    {
+                        connection.Rollback(transaction);
+                    }
                     if (request.Committed)
                     {
                         request.Refresh();
