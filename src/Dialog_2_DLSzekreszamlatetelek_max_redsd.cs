@@ -243,7 +243,8 @@ namespace Reports
 					}
 				else
 					{
-					this.connection.Commit(transaction);
+					if (!this.connection.Commit(transaction))
+						return false;
 
 					if (this.targetCodeBox != null)
 						this.targetCodeBox.Text = this.NameBox.Text;

@@ -139,7 +139,7 @@ namespace Reports {
 					context.ddr = connection.Commit(transaction);
 					if(context.ddr && context.dfd(StringTable.Get(-371565473)) == currentCode) { context.ofr(); }
 				} else {
-					connection.Commit(transaction);
+					if(!connection.Commit(transaction)) return false;
 					if(sequenceTargetBox != null) sequenceTargetBox.Text = SecondBox.Text;
 					if(valueTargetBox != null) valueTargetBox.Text = ThirdBox.Text;
 					by = true;

@@ -172,7 +172,10 @@ namespace Reports
                 }
                 else
                 {
-                    connection.Commit(transaction);
+                    if (!connection.Commit(transaction))
+                    {
+                        return false;
+                    }
 
                     if (targetFirstBox != null)
                     {

@@ -350,7 +350,9 @@ namespace Reports {
                         request.ofr();
                     }
                 } else {
-                    connection.Commit(transaction);
+                    if(!connection.Commit(transaction)) {
+                        return false;
+                    }
                     if(targetCodeBox != null) {
                         targetCodeBox.Text = recordId;
                     }

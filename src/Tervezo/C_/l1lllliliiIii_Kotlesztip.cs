@@ -153,9 +153,9 @@ namespace Reports
                 }
                 else
                 {
+                    if (!connection.Commit(transaction)) return false;
                     if (ownerKeyBox != null) ownerKeyBox.Text = keyBox.Text; // Visszajelzés
                     if (ownerNameBox != null) ownerNameBox.Text = valueBox.Text;
-                    connection.Commit(transaction);
                 }                
             } else
             {

@@ -181,6 +181,10 @@ public sealed partial class RecordEditWindow8 : BaseWindow, System.Windows.Marku
             }
             else
             {
+                if (!connection.Commit(transaction))
+                {
+                    return false;
+                }
                 if (nameTarget != null)
                 {
                     nameTarget.Text = nameBox.Text;
@@ -189,7 +193,6 @@ public sealed partial class RecordEditWindow8 : BaseWindow, System.Windows.Marku
                 {
                     descriptionTarget.Text = descriptionBox.Text;
                 }
-                connection.Commit(transaction);
             }
         }
         else

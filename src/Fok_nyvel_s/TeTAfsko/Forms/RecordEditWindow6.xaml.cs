@@ -338,7 +338,10 @@ namespace Reports
                 }
                 else
                 {
-                    connection.Commit(transaction);
+                    if (!connection.Commit(transaction))
+                    {
+                        return false;
+                    }
                     if (targetIdBox != null)
                     {
                         targetIdBox.Text = SequenceBox.Text;

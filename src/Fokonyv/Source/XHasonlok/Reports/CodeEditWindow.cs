@@ -185,7 +185,10 @@ namespace Reports
                 }
                 else
                 {
-                    mi_Ms.Commit(loNkSfh);
+                    if (!mi_Ms.Commit(loNkSfh))
+                    {
+                        return false;
+                    }
                     if (mi_Ft != null)
                     {
                         mi_Ft.Text = CodeBox.Text;

@@ -287,7 +287,10 @@ namespace Editors
 				}
 				else
 				{
-					connection.Commit(transaction);
+					if (!connection.Commit(transaction))
+					{
+						return false;
+					}
 					if (numberTarget != null)
 					{
 						numberTarget.Text = numberBox.Text;

@@ -179,6 +179,10 @@ namespace Reports
 				}
 				else
 				{
+					if (!this.connection.Commit(transaction))
+					{
+						return false;
+					}
 					if (this.codeTarget != null)
 					{
 						this.codeTarget.Text = this.CodeTextBox.Text;
@@ -187,7 +191,6 @@ namespace Reports
 					{
 						this.nameTarget.Text = this.NameTextBox.Text;
 					}
-					this.connection.Commit(transaction);
 				}
 			}
 			else
