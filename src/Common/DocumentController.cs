@@ -211,7 +211,7 @@ public sealed partial class DocumentController : FormController
     nameBox.Text = _nev;
     if (!_valasz)
     {
-      cul.gcd.Text = _localizer.dme(StringTable.Get(-371488665)) + numberBox.Text;
+      cul.gcd.Text = _localizer.Translate(StringTable.Get(-371488665)) + numberBox.Text;
       return _valasz;
     }
     cul.gcd.Text = String.Empty;
@@ -225,7 +225,7 @@ public sealed partial class DocumentController : FormController
     nameBox.Text = _nev;
     if (!_valasz)
     {
-      cul.gcd.Text = _localizer.dme(StringTable.Get(-371488740)) + numberBox.Text;
+      cul.gcd.Text = _localizer.Translate(StringTable.Get(-371488740)) + numberBox.Text;
       return _valasz;
     }
     cul.gcd.Text = String.Empty;
@@ -247,12 +247,12 @@ public sealed partial class DocumentController : FormController
         _valasz = _record.FieldGet(StringTable.Get(-371547357)) != StringTable.Get(-371555223);
 
       if (!_valasz)
-        cul.gcd.Text = _localizer.dme(mustMatch ? StringTable.Get(-371487752) : StringTable.Get(-371488759)) + _record.FieldGet(StringTable.Get(-371548411)) + StringTable.Get(-371548964) + _record.FieldGet(StringTable.Get(-371549400));
+        cul.gcd.Text = _localizer.Translate(mustMatch ? StringTable.Get(-371487752) : StringTable.Get(-371488759)) + _record.FieldGet(StringTable.Get(-371548411)) + StringTable.Get(-371548964) + _record.FieldGet(StringTable.Get(-371549400));
     }
     else
     {
       if (nameBox != null) nameBox.Text = String.Empty;
-      cul.gcd.Text = _localizer.dme(StringTable.Get(-371488574)) + codeBox.Text;
+      cul.gcd.Text = _localizer.Translate(StringTable.Get(-371488574)) + codeBox.Text;
     }
     _record.FreeQuery();
     return _valasz;
@@ -421,7 +421,7 @@ public sealed partial class DocumentController : FormController
       }
       else
       {
-        cul.gcd.Text = _localizer.dme(StringTable.Get(-371539121)) + codeBox.Text;
+        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
 
         amountBox.IsEnabled = field1.IsEnabled = button1.IsEnabled = field2.IsEnabled = button2.IsEnabled = field3.IsEnabled = button3.IsEnabled = field4.IsEnabled = button4.IsEnabled = false;
         amountBox.Text = field1.Text = field2.Text = field3.Text = field4.Text = String.Empty;
@@ -456,7 +456,7 @@ public sealed partial class DocumentController : FormController
       }
       else
       {
-        cul.gcd.Text = _localizer.dme(StringTable.Get(-371539121)) + codeBox.Text;
+        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
       }
       _record.FreeQuery();
     }
@@ -526,7 +526,7 @@ public sealed partial class DocumentController : FormController
       }
       else
       {
-        cul.gcd.Text = _localizer.dme(StringTable.Get(-371539121)) + codeBox.Text;
+        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
       }
     }
     return _valasz;
@@ -547,7 +547,7 @@ public sealed partial class DocumentController : FormController
       }
       else
       {
-        cul.gcd.Text = _localizer.dme(StringTable.Get(-371539121)) + codeBox.Text;
+        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
         if (nameBox != null) nameBox.Text = String.Empty;
       }
     }
@@ -569,7 +569,7 @@ public sealed partial class DocumentController : FormController
       }
       else
       {
-        cul.gcd.Text = _localizer.dme(StringTable.Get(-371539121)) + codeBox.Text;
+        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
         if (nameBox != null) nameBox.Text = String.Empty;
       }
     }
@@ -621,7 +621,7 @@ public sealed partial class DocumentController : FormController
     if (page != null)
     {
       _valasz = _query.TryGetFieldByName(page.ValueBox.Text, cun[cuh].ValueBox.Text, out string nev);
-      if (!_valasz) cul.gcd.Text = String.Format(_localizer.dme(StringTable.Get(-371539121)) + StringTable.Get(-371539140), cun[cuh].TitleBlock.Text.ToLower(), cun[cuh].ValueBox.Text);
+      if (!_valasz) cul.gcd.Text = String.Format(_localizer.Translate(StringTable.Get(-371539121)) + StringTable.Get(-371539140), cun[cuh].TitleBlock.Text.ToLower(), cun[cuh].ValueBox.Text);
 
       cun[cuh].HintBox.Text = nev;
     }
@@ -693,7 +693,7 @@ public sealed partial class DocumentController : FormController
         DateTime _datum = _formatter.nwr(cun[cuh].ValueBox.Text);
         _valasz = _datum >= _record.FieldGetDate(StringTable.Get(-371487959)) && _datum <= _record.FieldGetDate(StringTable.Get(-371487973));
         if (!_valasz)
-          cul.gcd.Text = String.Format(_localizer.dme(StringTable.Get(-371487987)), _formatter.bll(_datum), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487959))), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487973))));
+          cul.gcd.Text = String.Format(_localizer.Translate(StringTable.Get(-371487987)), _formatter.bll(_datum), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487959))), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487973))));
       }
       _record.FreeQuery();
     }

@@ -63,23 +63,23 @@ public sealed class InvoiceController
             CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(listView.ItemsSource);
             ascending = !ascending;
             view.SortDescriptions.Clear();
-            if (header == headerLocalizer.dme(StringTable.Get(-371546891)))
+            if (header == headerLocalizer.Translate(StringTable.Get(-371546891)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371564008), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-            else if (header == headerLocalizer.dme(StringTable.Get(-371546803)))
+            else if (header == headerLocalizer.Translate(StringTable.Get(-371546803)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371564022), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-            else if (header == headerLocalizer.dme(StringTable.Get(-371546847)))
+            else if (header == headerLocalizer.Translate(StringTable.Get(-371546847)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371556872), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-            else if (header == headerLocalizer.dme(StringTable.Get(-371546914)))
+            else if (header == headerLocalizer.Translate(StringTable.Get(-371546914)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371556886), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-            else if (header == headerLocalizer.dme(StringTable.Get(-371546944)))
+            else if (header == headerLocalizer.Translate(StringTable.Get(-371546944)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371556900), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-            else if (header == headerLocalizer.dme(StringTable.Get(-371546958)))
+            else if (header == headerLocalizer.Translate(StringTable.Get(-371546958)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371556914), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-            else if (header == headerLocalizer.dme(StringTable.Get(-371523656)))
+            else if (header == headerLocalizer.Translate(StringTable.Get(-371523656)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371556944), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-            else if (header == headerLocalizer.dme(StringTable.Get(-371556958)))
+            else if (header == headerLocalizer.Translate(StringTable.Get(-371556958)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371556973), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-            else if (header == headerLocalizer.dme(StringTable.Get(-371556981)))
+            else if (header == headerLocalizer.Translate(StringTable.Get(-371556981)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371556998), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
         }
         catch
@@ -99,7 +99,7 @@ public sealed class InvoiceController
     public void BuildFilterText(Shared.t171_rec record)
     {
         record.Filter = record.t171_03 + StringTable.Get(-371544408) +
-                        (record.t171_04Desc == null ? localizer.dme(StringTable.Get(-371537761)) + StringTable.Get(-371544408) : record.t171_04Desc + StringTable.Get(-371544408)) +
+                        (record.t171_04Desc == null ? localizer.Translate(StringTable.Get(-371537761)) + StringTable.Get(-371544408) : record.t171_04Desc + StringTable.Get(-371544408)) +
                         record.t111_09 + StringTable.Get(-371544408) +
                         record.t171_05 + StringTable.Get(-371544408) +
                         record.t171_06 + StringTable.Get(-371544408) +
@@ -127,33 +127,33 @@ public sealed class InvoiceController
         CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(listView.ItemsSource);
         ascending = !ascending;
         view.SortDescriptions.Clear();
-        if (header == headerLocalizer.dme(StringTable.Get(-371549026)))
+        if (header == headerLocalizer.Translate(StringTable.Get(-371549026)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549026), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371557036)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371557036)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371557052), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371557069)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371557069)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371557069), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371549133)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371549133)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549133), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371549070)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371549070)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549070), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371549084)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371549084)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549084), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371549098)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371549098)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549098), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371551648)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371551648)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371551648), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371549096)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371549096)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549096), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371557088)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371557088)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549538), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371549147)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371549147)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549147), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371549161)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371549161)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549161), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371549159)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371549159)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549159), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
-        else if (header == headerLocalizer.dme(StringTable.Get(-371549056)))
+        else if (header == headerLocalizer.Translate(StringTable.Get(-371549056)))
             view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371549056), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
     }
 
@@ -425,7 +425,7 @@ public sealed class InvoiceController
             UpdateTotals(debitItems, creditItems, debitCountBox, debitTotalBox, creditCountBox, creditTotalBox, ref debitTotal, ref creditTotal);
             ok = debitTotal.ToString(StringTable.Get(-371549110)) == creditTotal.ToString(StringTable.Get(-371549110));
             if (!ok)
-                errors += string.Format(localizer.dme(StringTable.Get(-371557915)), debitTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), creditTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture),
+                errors += string.Format(localizer.Translate(StringTable.Get(-371557915)), debitTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), creditTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture),
                     (debitTotal - creditTotal).ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture));
         }
         return ok;
@@ -456,7 +456,7 @@ public sealed class InvoiceController
                                 ok = vatQuery.Status;
                                 vatQuery.FreeQuery();
                                 if (!ok)
-                                    errors += string.Format(localizer.dme(StringTable.Get(-371557933)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.IiIIIiIi11lI);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557933)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.IiIIIiIi11lI);
                             }
                             if (item.Illi1lIi11i1 != string.Empty & ok)
                             {
@@ -464,14 +464,14 @@ public sealed class InvoiceController
 
                                 ok = found != string.Empty;
                                 if (!ok)
-                                    errors += string.Format(localizer.dme(StringTable.Get(-371557951)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.Illi1lIi11i1);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557951)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.Illi1lIi11i1);
                             }
                             if (item.lIi1iIlIIIII != string.Empty & ok)
                             {
                                 found = queries.BuildSelectedFieldValue(StringTable.Get(-371541606), StringTable.Get(-371541532), item.lIi1iIlIIIII, StringTable.Get(-371541631), null);
                                 ok = found != string.Empty;
                                 if (!ok)
-                                    errors += string.Format(localizer.dme(StringTable.Get(-371557953)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.lIi1iIlIIIII);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557953)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.lIi1iIlIIIII);
                             }
                             if (item.l1li1iill1Il != string.Empty & ok)
                             {
@@ -479,26 +479,26 @@ public sealed class InvoiceController
 
                                 ok = found != string.Empty;
                                 if (!ok)
-                                    errors += string.Format(localizer.dme(StringTable.Get(-371557971)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.l1li1iill1Il);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557971)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.l1li1iill1Il);
                             }
                             if (ok)
                             {
                                 ok = formatter.nxm(formatter.nwr(item.II11IliI1lI1));
                                 if (!ok)
-                                    errors += string.Format(localizer.dme(StringTable.Get(-371557989)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.II11IliI1lI1);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557989)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.II11IliI1lI1);
                             }
                         }
                         else
-                            errors += string.Format(localizer.dme(StringTable.Get(-371558007)), company, item.T001_02);
+                            errors += string.Format(localizer.Translate(StringTable.Get(-371558007)), company, item.T001_02);
                     }
                     else
-                        errors += string.Format(localizer.dme(StringTable.Get(-371558041)), company, item.T001_02);
+                        errors += string.Format(localizer.Translate(StringTable.Get(-371558041)), company, item.T001_02);
                 }
                 else
-                    errors += string.Format(localizer.dme(StringTable.Get(-371558059)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture));
+                    errors += string.Format(localizer.Translate(StringTable.Get(-371558059)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture));
             }
             else
-                errors += string.Format(localizer.dme(StringTable.Get(-371558077)), company, item.T001_02);
+                errors += string.Format(localizer.Translate(StringTable.Get(-371558077)), company, item.T001_02);
             if (!ok)
                 allOk = false;
         }
@@ -1221,30 +1221,30 @@ public sealed class InvoiceController
                                 ok = typeQuery.Status;
                                 typeQuery.FreeQuery();
                                 if (!ok)
-                                    errors += string.Format(localizer.dme(StringTable.Get(-371558895)), record.t171_16, record.t171_16Desc);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371558895)), record.t171_16, record.t171_16Desc);
                             }
                             else
                             {
                                 record.brush = new SolidColorBrush(errorColor);
-                                errors += string.Format(localizer.dme(StringTable.Get(-371558897)), record.t171_07);
+                                errors += string.Format(localizer.Translate(StringTable.Get(-371558897)), record.t171_07);
                             }
                         }
                         else
                         {
                             record.brush = new SolidColorBrush(errorColor);
-                            errors += string.Format(localizer.dme(StringTable.Get(-371559939)), record.t171_06);
+                            errors += string.Format(localizer.Translate(StringTable.Get(-371559939)), record.t171_06);
                         }
                     }
                     else
                     {
                         record.brush = new SolidColorBrush(errorColor);
-                        errors += string.Format(localizer.dme(StringTable.Get(-371559957)), record.t171_05);
+                        errors += string.Format(localizer.Translate(StringTable.Get(-371559957)), record.t171_05);
                     }
                 }
                 else
                 {
                     record.brush = new SolidColorBrush(errorColor);
-                    errors += string.Format(localizer.dme(StringTable.Get(-371559975)), record.t171_17, record.t171_04Desc);
+                    errors += string.Format(localizer.Translate(StringTable.Get(-371559975)), record.t171_17, record.t171_04Desc);
                 }
                 if (allValid)
                     allValid = ok;
@@ -1274,7 +1274,7 @@ public sealed class InvoiceController
                                     {
                                         line.Error = true;
                                         line.brush = new SolidColorBrush(errorColor);
-                                        errors += string.Format(localizer.dme(StringTable.Get(-371557933)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), line.t136_11);
+                                        errors += string.Format(localizer.Translate(StringTable.Get(-371557933)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), line.t136_11);
                                     }
                                 }
 
@@ -1285,7 +1285,7 @@ public sealed class InvoiceController
                                     {
                                         line.Error = true;
                                         line.brush = new SolidColorBrush(errorColor);
-                                        errors += string.Format(localizer.dme(StringTable.Get(-371557951)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), line.t136_23);
+                                        errors += string.Format(localizer.Translate(StringTable.Get(-371557951)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), line.t136_23);
                                     }
                                 }
 
@@ -1296,7 +1296,7 @@ public sealed class InvoiceController
                                     {
                                         line.Error = true;
                                         line.brush = new SolidColorBrush(errorColor);
-                                        errors += string.Format(localizer.dme(StringTable.Get(-371557953)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), line.t136_24);
+                                        errors += string.Format(localizer.Translate(StringTable.Get(-371557953)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), line.t136_24);
                                     }
                                 }
 
@@ -1307,7 +1307,7 @@ public sealed class InvoiceController
                                     {
                                         line.Error = true;
                                         line.brush = new SolidColorBrush(errorColor);
-                                        errors += string.Format(localizer.dme(StringTable.Get(-371557971)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), line.t136_25);
+                                        errors += string.Format(localizer.Translate(StringTable.Get(-371557971)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), line.t136_25);
                                     }
                                 }
 
@@ -1318,7 +1318,7 @@ public sealed class InvoiceController
                                     {
                                         line.Error = true;
                                         line.brush = new SolidColorBrush(errorColor);
-                                        errors += string.Format(localizer.dme(StringTable.Get(-371557989)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), formatter.bll(line.t136_05));
+                                        errors += string.Format(localizer.Translate(StringTable.Get(-371557989)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), formatter.bll(line.t136_05));
                                     }
                                     else
                                         line.Error = false;
@@ -1330,21 +1330,21 @@ public sealed class InvoiceController
                             {
                                 line.Error = true;
                                 line.brush = new SolidColorBrush(errorColor);
-                                errors += string.Format(localizer.dme(StringTable.Get(-371560009)), company, line.t136_08);
+                                errors += string.Format(localizer.Translate(StringTable.Get(-371560009)), company, line.t136_08);
                             }
                         }
                         else
                         {
                             line.Error = true;
                             line.brush = new SolidColorBrush(errorColor);
-                            errors += string.Format(localizer.dme(StringTable.Get(-371558041)), company, line.t136_08);
+                            errors += string.Format(localizer.Translate(StringTable.Get(-371558041)), company, line.t136_08);
                         }
                     }
                     else
                     {
                         line.Error = true;
                         line.brush = new SolidColorBrush(errorColor);
-                        errors += string.Format(localizer.dme(StringTable.Get(-371558077)), company, line.t136_08);
+                        errors += string.Format(localizer.Translate(StringTable.Get(-371558077)), company, line.t136_08);
                     }
 
                     if (allValid)
@@ -1356,7 +1356,7 @@ public sealed class InvoiceController
                     if (!ok)
                     {
                         record.brush = new SolidColorBrush(errorColor);
-                        errors += string.Format(localizer.dme(StringTable.Get(-371557915)), debitTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), creditTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), (debitTotal - creditTotal).ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture));
+                        errors += string.Format(localizer.Translate(StringTable.Get(-371557915)), debitTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), creditTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), (debitTotal - creditTotal).ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture));
                     }
 
                     if (allValid)
@@ -1563,7 +1563,7 @@ public sealed class InvoiceController
                     }
                     if (quantity < 0)
                     {
-                        report(localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371559717)), query.FieldGet(StringTable.Get(-371551166)), query.FieldGet(StringTable.Get(-371586877)), formatter.bll(query.FieldGetDate(StringTable.Get(-371586863))), formatter.blj(query.FieldGetDouble(StringTable.Get(-371586805)), 2)), MessageKind.Error);
+                        report(localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559717)), query.FieldGet(StringTable.Get(-371551166)), query.FieldGet(StringTable.Get(-371586877)), formatter.bll(query.FieldGetDate(StringTable.Get(-371586863))), formatter.blj(query.FieldGetDouble(StringTable.Get(-371586805)), 2)), MessageKind.Error);
                         break;
                     }
                     if (quantity == 0)
@@ -1598,7 +1598,7 @@ public sealed class InvoiceController
             if (formatter.bli(quantity, 4).Trim() == StringTable.Get(-371547519))
             {
                 result = formatter.blj(previousPrice, 6);
-                report(localizer.dme(StringTable.Get(-371523883)), localizer.dme(StringTable.Get(-371559755)), MessageKind.Information);
+                report(localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371559755)), MessageKind.Information);
             }
             else
             {
@@ -1714,14 +1714,14 @@ public sealed class InvoiceController
                                                         creditTotal += formatter.nxc(creditText);
                                                     }
                                                     else
-                                                        MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371559885)), vatCode, lineCount + 1), MessageKind.Error);
+                                                        MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559885)), vatCode, lineCount + 1), MessageKind.Error);
                                                     connection.FreeQuery(vatQuery);
                                                 }
                                                 else
-                                                    MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371559903)), formatter.bll(performanceDate), lineCount + 1), MessageKind.Error);
+                                                    MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559903)), formatter.bll(performanceDate), lineCount + 1), MessageKind.Error);
                                             }
                                             else
-                                                MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371559905)), formatter.bll(dueDate), lineCount + 1), MessageKind.Error);
+                                                MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559905)), formatter.bll(dueDate), lineCount + 1), MessageKind.Error);
                                         }
                                         else if (!failed)
                                         {
@@ -1755,10 +1755,10 @@ public sealed class InvoiceController
                                                         creditTotal += formatter.nxc(creditText);
                                                     }
                                                     else
-                                                        MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371559923)), partnerCode, lineCount + 1), MessageKind.Error);
+                                                        MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559923)), partnerCode, lineCount + 1), MessageKind.Error);
                                                 }
                                                 else
-                                                    MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371487237)), linkCode, lineCount + 1), MessageKind.Error);
+                                                    MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371487237)), linkCode, lineCount + 1), MessageKind.Error);
                                             }
                                             else if (!failed)
                                             {
@@ -1769,7 +1769,7 @@ public sealed class InvoiceController
                                             }
                                         }
                                         else
-                                            MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371487255)), formatter.bll(bookingDate), formatter.bll(valueDate), lineCount + 1), MessageKind.Error);
+                                            MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371487255)), formatter.bll(bookingDate), formatter.bll(valueDate), lineCount + 1), MessageKind.Error);
                                         found = true;
                                     }
                                     else
@@ -1782,20 +1782,20 @@ public sealed class InvoiceController
                                 }
                             }
                             else
-                                MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371487289)), company, journal), MessageKind.Error);
+                                MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371487289)), company, journal), MessageKind.Error);
                             connection.FreeQuery(journalQuery);
                         }
                         else
-                            MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371487307)), MessageKind.Error);
+                            MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371487307)), MessageKind.Error);
                     }
                     else
-                        MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371487325)), company), MessageKind.Error);
+                        MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371487325)), company), MessageKind.Error);
                     companyQuery.FreeQuery();
                     ++index;
                 }
                 else
                 {
-                    MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371487307)), MessageKind.Error);
+                    MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371487307)), MessageKind.Error);
                     failed = true;
                 }
             }
@@ -1907,28 +1907,28 @@ public sealed class InvoiceController
                         connection.Commit(transaction);
                         if (archive)
                             failed = !ArchiveService.bdj(archivePath);
-                        MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371523883)), string.Format(localizer.dme(StringTable.Get(-371487446)), lineCount), MessageKind.Information);
+                        MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371523883)), string.Format(localizer.Translate(StringTable.Get(-371487446)), lineCount), MessageKind.Information);
                     }
                     else
                     {
                         connection.Rollback(transaction);
-                        MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371487464)), MessageKind.Error);
+                        MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371487464)), MessageKind.Error);
                     }
                     connection.FreeQuery(query);
                 }
                 catch (Exception ex)
                 {
-                    BufferedFile.ntx(localizer.dme(StringTable.Get(-371487498)) + StringTable.Get(-371549186) + ex.Message);
+                    BufferedFile.ntx(localizer.Translate(StringTable.Get(-371487498)) + StringTable.Get(-371549186) + ex.Message);
                     query?.FreeQuery();
                     connection.Rollback(transaction);
                 }
             }
             else
-                MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371487516)), MessageKind.Error);
+                MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371487516)), MessageKind.Error);
             isValidFile = !failed;
         }
         else
-            MessageDialog.apf(owner, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371400582)), MessageKind.Error);
+            MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371400582)), MessageKind.Error);
         return isValidFile;
     }
 
@@ -1953,7 +1953,7 @@ public sealed class InvoiceController
         }
         catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
         {
-            MessageDialog.apf(owner, controller.localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+            MessageDialog.apf(owner, controller.localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             return;
         }
         controller.ImportCsvRows(owner, content, path, true);

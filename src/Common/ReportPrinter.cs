@@ -184,7 +184,7 @@ public sealed class ReportPrinter {
               this.supplierAddressPart3 = this.supplierAddressPart3.Trim();
             }
             this.customerNameNode = this.invoice.nzg(this.customerNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537760)));
-            this.customerName = this.customerNameNode == null ? this.localizer.dme(StringTable.Get(-371537761)) : this.customerNameNode.GetDate();
+            this.customerName = this.customerNameNode == null ? this.localizer.Translate(StringTable.Get(-371537761)) : this.customerNameNode.GetDate();
             this.customerVatDataNodes = this.invoice.bpc(this.customerNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537782)));
             if (this.customerVatDataNodes != null) {
               this.customerTaxNumberNodes = this.invoice.bpc(this.customerVatDataNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537820)));
@@ -232,7 +232,7 @@ public sealed class ReportPrinter {
               string directoryName = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
               string fileName = string.Format(StringTable.Get(-371536918), (object)this.formatter.blo(this.entityName));
               string outputPath = Path.Combine(directoryName, fileName);
-              this.document = new ReportDocument(owner, this.localizer.dme(StringTable.Get(-371536961)), PageOrientation.Portrait, PageOrientation2.Portrait, (Action)(() => this.DrawPageHeader()), PageMargin.Normal, SortOrder.None, this.layout.cnp(), outputPath, this.formatter.blo(this.entityName) + StringTable.Get(-371548739) + this.formatter.blo(this.localizer.dme(StringTable.Get(-371536961))) + StringTable.Get(-371548739) + this.formatter.blo(this.invoiceNumberNode.GetDate()) + StringTable.Get(-371536987));
+              this.document = new ReportDocument(owner, this.localizer.Translate(StringTable.Get(-371536961)), PageOrientation.Portrait, PageOrientation2.Portrait, (Action)(() => this.DrawPageHeader()), PageMargin.Normal, SortOrder.None, this.layout.cnp(), outputPath, this.formatter.blo(this.entityName) + StringTable.Get(-371548739) + this.formatter.blo(this.localizer.Translate(StringTable.Get(-371536961))) + StringTable.Get(-371548739) + this.formatter.blo(this.invoiceNumberNode.GetDate()) + StringTable.Get(-371536987));
               this.document.dab(true);
               this.document.dab((double)this.layout.cnr());
               string fontName = this.queryService.SaveRecordFields(StringTable.Get(-371536984), (string)null, (string)null, (string)null);
@@ -300,7 +300,7 @@ public sealed class ReportPrinter {
               this.currencyNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537039)));
               this.exchangeRateNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537044)));
               this.paymentMethodNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537061)));
-              this.paymentMethodText = this.paymentMethodNode == null ? this.localizer.dme(StringTable.Get(-371537217)) : (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537097)) ? (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537109)) ? (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537141)) ? (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537169)) ? this.localizer.dme(StringTable.Get(-371537202)) : this.localizer.dme(StringTable.Get(-371537199))) : this.localizer.dme(StringTable.Get(-371537154))) : this.localizer.dme(StringTable.Get(-371537126))) : this.localizer.dme(StringTable.Get(-371537094)));
+              this.paymentMethodText = this.paymentMethodNode == null ? this.localizer.Translate(StringTable.Get(-371537217)) : (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537097)) ? (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537109)) ? (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537141)) ? (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537169)) ? this.localizer.Translate(StringTable.Get(-371537202)) : this.localizer.Translate(StringTable.Get(-371537199))) : this.localizer.Translate(StringTable.Get(-371537154))) : this.localizer.Translate(StringTable.Get(-371537126))) : this.localizer.Translate(StringTable.Get(-371537094)));
               this.paymentDateNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537238)));
               this.appearanceNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537256)));
               this.summaryNodes = this.invoice.bpc(this.invoiceNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537286)));
@@ -433,11 +433,11 @@ public sealed class ReportPrinter {
                   this.layout.Row += this.layout.cnr();
                   if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
                     this.document.ofg();
-                  this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), this.localizer.dme(StringTable.Get(-371538831)), this.smallStyle, Colors.Black, TextAlignment.Left);
-                  this.document.dab(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), this.localizer.dme(StringTable.Get(-371538833)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.localizer.dme(StringTable.Get(-371538849)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.localizer.dme(StringTable.Get(-371538865)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), this.localizer.dme(StringTable.Get(-371538895)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538831)), this.smallStyle, Colors.Black, TextAlignment.Left);
+                  this.document.dab(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538833)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538849)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538865)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538895)), this.smallStyle, Colors.Black, TextAlignment.Right);
                   this.layout.Row += this.layout.cnr();
                   if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
                     this.document.ofg();
@@ -482,7 +482,7 @@ public sealed class ReportPrinter {
                             else if (this.invoice.nzg(rateNodes, StringTable.Get(-371537998)) != null)
                             {
                               rateCode = StringTable.Get(-371538027);
-                              rateLabel = this.localizer.dme(StringTable.Get(-371538022));
+                              rateLabel = this.localizer.Translate(StringTable.Get(-371538022));
                             }
                             else
                             {
@@ -490,7 +490,7 @@ public sealed class ReportPrinter {
                               if (caseNode != null)
                               {
                                 rateCode = caseNode.GetDate();
-                                rateLabel = !(rateCode == StringTable.Get(-371538065)) ? (!(rateCode == StringTable.Get(-371538104)) ? (!(rateCode == StringTable.Get(-371538153)) ? (!(rateCode == StringTable.Get(-371538186)) ? string.Empty : this.localizer.dme(StringTable.Get(-371538183))) : this.localizer.dme(StringTable.Get(-371538151))) : this.localizer.dme(StringTable.Get(-371538138))) : this.localizer.dme(StringTable.Get(-371538085));
+                                rateLabel = !(rateCode == StringTable.Get(-371538065)) ? (!(rateCode == StringTable.Get(-371538104)) ? (!(rateCode == StringTable.Get(-371538153)) ? (!(rateCode == StringTable.Get(-371538186)) ? string.Empty : this.localizer.Translate(StringTable.Get(-371538183))) : this.localizer.Translate(StringTable.Get(-371538151))) : this.localizer.Translate(StringTable.Get(-371538138))) : this.localizer.Translate(StringTable.Get(-371538085));
                               }
                               else
                               {
@@ -500,9 +500,9 @@ public sealed class ReportPrinter {
                                   TreeNode marginCodeNode = this.invoice.nzg(marginNodes, StringTable.Get(-371537938));
                                   rateCode = marginCodeNode.GetDate();
                                   if (rateCode == StringTable.Get(-371538226))
-                                    rateLabel = this.localizer.dme(StringTable.Get(-371538245));
+                                    rateLabel = this.localizer.Translate(StringTable.Get(-371538245));
                                   else if (rateCode == StringTable.Get(-371538264))
-                                    rateLabel = this.localizer.dme(StringTable.Get(-371538304));
+                                    rateLabel = this.localizer.Translate(StringTable.Get(-371538304));
                                 }
                                 else
                                 {
@@ -510,7 +510,7 @@ public sealed class ReportPrinter {
                                   if (noVatNode != null)
                                   {
                                     rateCode = noVatNode.GetDate();
-                                    rateLabel = this.localizer.dme(StringTable.Get(-371538321));
+                                    rateLabel = this.localizer.Translate(StringTable.Get(-371538321));
                                   }
                                   else
                                   {
@@ -554,7 +554,7 @@ public sealed class ReportPrinter {
                         this.layout.Row += this.layout.cnr();
                         if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
                           this.document.ofg();
-                        this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.dme(StringTable.Get(-371539694)), (object)this.currencyNode.GetDate()), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+                        this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)this.currencyNode.GetDate()), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
                         if (summaryNet != 0.0)
                           this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), summaryNet.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                         if (summaryVat != 0.0)
@@ -566,7 +566,7 @@ public sealed class ReportPrinter {
                           this.layout.Row += this.layout.cnr();
                           if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
                             this.document.ofg();
-                          this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.dme(StringTable.Get(-371539722)), (object)this.currencyNode.GetDate(), (object)this.exchangeRateNode.GetDate(), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+                          this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539722)), (object)this.currencyNode.GetDate(), (object)this.exchangeRateNode.GetDate(), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
                           double netInHomeCurrency = summaryNet * this.formatter.nxc(this.exchangeRateNode.GetDate());
                           double vatInHomeCurrency = summaryVat * this.formatter.nxc(this.exchangeRateNode.GetDate());
                           double grossInHomeCurrency = netInHomeCurrency + vatInHomeCurrency;
@@ -575,7 +575,7 @@ public sealed class ReportPrinter {
                             this.layout.Row += this.layout.cnr();
                             if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
                               this.document.ofg();
-                            this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.dme(StringTable.Get(-371539694)), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+                            this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
                             this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), netInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                             this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), vatInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                             this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), grossInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
@@ -597,7 +597,7 @@ public sealed class ReportPrinter {
       }
     }
     catch (Exception ex) {
-      MessageDialog.apf(owner, this.localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+      MessageDialog.apf(owner, this.localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
     }
     return success;
   }
@@ -616,39 +616,39 @@ public sealed class ReportPrinter {
     this.document.dab(147.0, 46.0, 195.0, 56.0, Colors.Black, 1);
     this.document.dac(0.0, 62.0, (double) this.layout.cnp(), 62.0, Colors.Black, 1);
     this.document.dac(0.0, 260.0, (double) this.layout.cnp(), 260.0, Colors.Black, 1);
-    this.document.dab(CreateCell(0.0, 0.0, 100.0, 10.0), this.localizer.dme(StringTable.Get(-371536961)), this.titleStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(110.0, 0.0, (double) this.layout.cnp(), (double) this.layout.cnr()), string.Format(this.localizer.dme(StringTable.Get(-371539720)), (object)this.invoiceNumberNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(0.0, 0.0, 100.0, 10.0), this.localizer.Translate(StringTable.Get(-371536961)), this.titleStyle, Colors.Black, TextAlignment.Left);
+    this.document.dab(CreateCell(110.0, 0.0, (double) this.layout.cnp(), (double) this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539720)), (object)this.invoiceNumberNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
     if (this.modifiedInvoiceNode != null)
-      this.document.dab(CreateCell(110.0, 5.0, (double) this.layout.cnp(), (double) (5 + this.layout.cnr())), string.Format(this.localizer.dme(StringTable.Get(-371539733)), (object)this.modifiedInvoiceNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.dme(StringTable.Get(-371539770)), this.footerStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(0.0, 260.0, (double) this.layout.cnp(), 265.0), string.Format(this.localizer.dme(StringTable.Get(-371539768)), (object)this.layout.cns()), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.dme(StringTable.Get(-371539784)), this.footerStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(1.0, 12.0, 98.0, 17.0), this.localizer.dme(StringTable.Get(-371539800)), this.boldStyle, Colors.Black, TextAlignment.Left);
+      this.document.dab(CreateCell(110.0, 5.0, (double) this.layout.cnp(), (double) (5 + this.layout.cnr())), string.Format(this.localizer.Translate(StringTable.Get(-371539733)), (object)this.modifiedInvoiceNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.Translate(StringTable.Get(-371539770)), this.footerStyle, Colors.Black, TextAlignment.Left);
+    this.document.dab(CreateCell(0.0, 260.0, (double) this.layout.cnp(), 265.0), string.Format(this.localizer.Translate(StringTable.Get(-371539768)), (object)this.layout.cns()), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.Translate(StringTable.Get(-371539784)), this.footerStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(1.0, 12.0, 98.0, 17.0), this.localizer.Translate(StringTable.Get(-371539800)), this.boldStyle, Colors.Black, TextAlignment.Left);
     this.document.dab(CreateCell(1.0, 19.0, 98.0, 24.0), this.supplierNameNode.GetDate(), this.boldStyle, Colors.Black, TextAlignment.Left);
     this.document.dab(CreateCell(1.0, 26.0, 98.0, 31.0), this.supplierAddressPart1 + StringTable.Get(-371548964) + this.supplierAddressPart2 + StringTable.Get(-371548964) + this.supplierAddressPart3, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(1.0, 31.0, 98.0, 36.0), this.localizer.dme(StringTable.Get(-371539816)) + this.supplierTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(1.0, 36.0, 98.0, 41.0), this.localizer.dme(StringTable.Get(-371539850)) + (this.supplierAccountNode != null ? this.supplierAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(99.0, 12.0, (double) (this.layout.cnp() - 1), 17.0), this.localizer.dme(StringTable.Get(-371539857)), this.boldStyle, Colors.Black, TextAlignment.Left);
+    this.document.dab(CreateCell(1.0, 31.0, 98.0, 36.0), this.localizer.Translate(StringTable.Get(-371539816)) + this.supplierTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.dab(CreateCell(1.0, 36.0, 98.0, 41.0), this.localizer.Translate(StringTable.Get(-371539850)) + (this.supplierAccountNode != null ? this.supplierAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.dab(CreateCell(99.0, 12.0, (double) (this.layout.cnp() - 1), 17.0), this.localizer.Translate(StringTable.Get(-371539857)), this.boldStyle, Colors.Black, TextAlignment.Left);
     this.document.dab(CreateCell(99.0, 19.0, (double) (this.layout.cnp() - 1), 24.0), this.customerName, this.boldStyle, Colors.Black, TextAlignment.Left);
     this.document.dab(CreateCell(99.0, 26.0, (double) (this.layout.cnp() - 1), 31.0), this.customerAddressPart1 + StringTable.Get(-371548964) + this.customerAddressPart2 + StringTable.Get(-371548964) + this.customerAddressPart3, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(99.0, 31.0, (double) (this.layout.cnp() - 1), 36.0), this.localizer.dme(StringTable.Get(-371539816)) + this.customerTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(99.0, 36.0, (double) (this.layout.cnp() - 1), 41.0), this.localizer.dme(StringTable.Get(-371539850)) + (this.customerAccountNode != null ? this.customerAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(1.0, 47.0, 48.0, 51.0), this.localizer.dme(StringTable.Get(-371539874)), this.boldStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(50.0, 47.0, 97.0, 51.0), this.localizer.dme(StringTable.Get(-371539903)), this.boldStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(99.0, 47.0, 146.0, 51.0), this.localizer.dme(StringTable.Get(-371539920)), this.boldStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(148.0, 47.0, 194.0, 51.0), this.localizer.dme(StringTable.Get(-371539933)), this.boldStyle, Colors.Black, TextAlignment.Center);
+    this.document.dab(CreateCell(99.0, 31.0, (double) (this.layout.cnp() - 1), 36.0), this.localizer.Translate(StringTable.Get(-371539816)) + this.customerTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.dab(CreateCell(99.0, 36.0, (double) (this.layout.cnp() - 1), 41.0), this.localizer.Translate(StringTable.Get(-371539850)) + (this.customerAccountNode != null ? this.customerAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.dab(CreateCell(1.0, 47.0, 48.0, 51.0), this.localizer.Translate(StringTable.Get(-371539874)), this.boldStyle, Colors.Black, TextAlignment.Center);
+    this.document.dab(CreateCell(50.0, 47.0, 97.0, 51.0), this.localizer.Translate(StringTable.Get(-371539903)), this.boldStyle, Colors.Black, TextAlignment.Center);
+    this.document.dab(CreateCell(99.0, 47.0, 146.0, 51.0), this.localizer.Translate(StringTable.Get(-371539920)), this.boldStyle, Colors.Black, TextAlignment.Center);
+    this.document.dab(CreateCell(148.0, 47.0, 194.0, 51.0), this.localizer.Translate(StringTable.Get(-371539933)), this.boldStyle, Colors.Black, TextAlignment.Center);
     this.document.dab(CreateCell(1.0, 51.0, 48.0, 56.0), this.paymentMethodText, this.normalStyle, Colors.Black, TextAlignment.Center);
     this.document.dab(CreateCell(50.0, 51.0, 97.0, 56.0), this.issueDateNode.GetDate(), this.normalStyle, Colors.Black, TextAlignment.Center);
     this.document.dab(CreateCell(99.0, 51.0, 146.0, 56.0), this.deliveryDateNode != null ? this.deliveryDateNode.GetDate() : string.Empty, this.normalStyle, Colors.Black, TextAlignment.Center);
     this.document.dab(CreateCell(148.0, 51.0, 194.0, 56.0), this.paymentDateNode != null ? this.paymentDateNode.GetDate() : string.Empty, this.normalStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(1.0, 57.0, 80.0, 61.0), this.localizer.dme(StringTable.Get(-371539950)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(81.0, 57.0, 99.0, 61.0), this.localizer.dme(StringTable.Get(-371539965)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(100.0, 57.0, 109.0, 61.0), this.localizer.dme(StringTable.Get(-371538957)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(110.0, 57.0, 128.0, 61.0), this.localizer.dme(StringTable.Get(-371538972)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(129.0, 57.0, 137.0, 61.0), this.localizer.dme(StringTable.Get(-371538833)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(138.0, 57.0, 155.0, 61.0), this.localizer.dme(StringTable.Get(-371538849)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(156.0, 57.0, 173.0, 61.0), this.localizer.dme(StringTable.Get(-371538865)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(174.0, 57.0, 194.0, 61.0), this.localizer.dme(StringTable.Get(-371538895)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(1.0, 57.0, 80.0, 61.0), this.localizer.Translate(StringTable.Get(-371539950)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+    this.document.dab(CreateCell(81.0, 57.0, 99.0, 61.0), this.localizer.Translate(StringTable.Get(-371539965)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(100.0, 57.0, 109.0, 61.0), this.localizer.Translate(StringTable.Get(-371538957)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+    this.document.dab(CreateCell(110.0, 57.0, 128.0, 61.0), this.localizer.Translate(StringTable.Get(-371538972)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(129.0, 57.0, 137.0, 61.0), this.localizer.Translate(StringTable.Get(-371538833)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(138.0, 57.0, 155.0, 61.0), this.localizer.Translate(StringTable.Get(-371538849)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(156.0, 57.0, 173.0, 61.0), this.localizer.Translate(StringTable.Get(-371538865)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.dab(CreateCell(174.0, 57.0, 194.0, 61.0), this.localizer.Translate(StringTable.Get(-371538895)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
     this.layout.cnr(4);
     this.layout.Row = 63;
   }

@@ -38,7 +38,7 @@ namespace Editors
 
 		private void InitializeForm()
 		{
-			Title = localizer.dme(StringTable.Get(-371465964));
+			Title = localizer.Translate(StringTable.Get(-371465964));
 			controller = new FormController
 			{
 				ctx = StringTable.Get(-371561756),
@@ -58,7 +58,7 @@ namespace Editors
 					cmu = helpButton
 				}
 			}, null));
-			controller.cun.Add(controller.cur(StringTable.Get(-371465977), queryService.SaveRecordFields(StringTable.Get(-371465977), null, null, null), localizer.dme(StringTable.Get(-371465976)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), controller.cuz, countLabel, databaseBox, null, null));
+			controller.cun.Add(controller.cur(StringTable.Get(-371465977), queryService.SaveRecordFields(StringTable.Get(-371465977), null, null, null), localizer.Translate(StringTable.Get(-371465976)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), controller.cuz, countLabel, databaseBox, null, null));
 			controller.cur();
 		}
 
@@ -261,7 +261,7 @@ namespace Editors
 							}
 							else
 							{
-								DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371465583)), MessageKind.Error);
+								DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465583)), MessageKind.Error);
 							}
 							myConnect.Disconnect();
 						}
@@ -283,24 +283,24 @@ namespace Editors
 						{
 							context.ddr = connection.Commit(transaction);
 							context.ofr();
-							DialogHelper.apf(this, localizer.dme(StringTable.Get(-371523883)), localizer.dme(StringTable.Get(-371465585)), MessageKind.Information);
+							DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371465585)), MessageKind.Information);
 						}
 						else
 						{
 							connection.Rollback(transaction);
-							DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371465603)), MessageKind.Error);
+							DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465603)), MessageKind.Error);
 						}
 					}
 					else
 					{
-						DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371465801)), MessageKind.Error);
+						DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465801)), MessageKind.Error);
 					}
 				}
 				myQuery2.FreeQuery();
 			}
 			else
 			{
-				DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371465621)), MessageKind.Error);
+				DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465621)), MessageKind.Error);
 			}
 			myQuery.FreeQuery();
 			return false;

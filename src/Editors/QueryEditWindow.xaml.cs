@@ -54,14 +54,14 @@ namespace Editors {
 
 			String[] s;
 			s = new[] {
-				localizer.dme(StringTable.Get(-371466609)),
-				localizer.dme(StringTable.Get(-371466640)),
-				localizer.dme(StringTable.Get(-371466651))
+				localizer.Translate(StringTable.Get(-371466609)),
+				localizer.Translate(StringTable.Get(-371466640)),
+				localizer.Translate(StringTable.Get(-371466651))
 			};
 
 			this.Title = context != null
 				? context.dfg() + StringTable.Get(-371551719) + s[(int)context.dbw]
-				: localizer.dme(StringTable.Get(-371459627)) + StringTable.Get(-371551719) + s[0];
+				: localizer.Translate(StringTable.Get(-371459627)) + StringTable.Get(-371551719) + s[0];
 
 			controller = new FormController() {
 				ctx = StringTable.Get(-371561801),
@@ -118,7 +118,7 @@ namespace Editors {
 			bool b = !z.Status;
 
 			if (z.Status) {
-				statusPanel.gcd.Text = localizer.dme(StringTable.Get(-371459666)) + codeBox.Text;
+				statusPanel.gcd.Text = localizer.Translate(StringTable.Get(-371459666)) + codeBox.Text;
 			} else {
 				statusPanel.gcd.Text = string.Empty;
 			}

@@ -105,11 +105,11 @@ namespace Editors
 			}
 			string[] modeNames = new string[3]
 			{
-				localizer.dme(StringTable.Get(-371466609)),
-				localizer.dme(StringTable.Get(-371466640)),
-				localizer.dme(StringTable.Get(-371466651))
+				localizer.Translate(StringTable.Get(-371466609)),
+				localizer.Translate(StringTable.Get(-371466640)),
+				localizer.Translate(StringTable.Get(-371466651))
 			};
-			Title = ((context != null) ? (context.dfg() + StringTable.Get(-371551719) + modeNames[(int)context.dbw]) : (localizer.dme(StringTable.Get(-371584706)) + StringTable.Get(-371551719) + modeNames[0]));
+			Title = ((context != null) ? (context.dfg() + StringTable.Get(-371551719) + modeNames[(int)context.dbw]) : (localizer.Translate(StringTable.Get(-371584706)) + StringTable.Get(-371551719) + modeNames[0]));
 			controller = new FormController
 			{
 				ctx = StringTable.Get(-371561712),
@@ -174,7 +174,7 @@ namespace Editors
 			bool isFree = !queryService.TryGetFieldWithTransaction(codeBox.Text, numberBox.Text, out string existingValue, null);
 			if (!isFree)
 			{
-				itemSelector.gcd.Text = localizer.dme(StringTable.Get(-371468249)) + numberBox.Text;
+				itemSelector.gcd.Text = localizer.Translate(StringTable.Get(-371468249)) + numberBox.Text;
 				return isFree;
 			}
 			itemSelector.gcd.Text = string.Empty;

@@ -40,7 +40,7 @@ namespace Reports
         private void InitializeForm() // Inicializálás után fusson le
         {
             // Az ablak megnyitási módjához igazítom a feliratot
-            string[] tit = { _localizer.dme(StringTable.Get(-371466609)), _localizer.dme(StringTable.Get(-371466640)), _localizer.dme(StringTable.Get(-371466651)) };
+            string[] tit = { _localizer.Translate(StringTable.Get(-371466609)), _localizer.Translate(StringTable.Get(-371466640)), _localizer.Translate(StringTable.Get(-371466651)) };
             Title = _caller.dfg() + StringTable.Get(-371551719) + tit[(int)_caller.dbw];
 
             /// Az űrlap focusmanager létrehozása

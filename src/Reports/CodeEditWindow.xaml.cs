@@ -52,8 +52,8 @@ namespace Reports
         // A változók előkészítése az űrlap használatához
         private void PrepareForm()
         {
-            string[] loEft = { mi_Ult.dme(StringTable.Get(-371466609)), mi_Ult.dme(StringTable.Get(-371466640)), mi_Ult.dme(StringTable.Get(-371466651)) };
-            Title = mi_Uw != null ? mi_Uw.dfg() + StringTable.Get(-371551719) + loEft[(int)mi_Uw.dbw] : mi_Ult.dme(StringTable.Get(-371522085)) + StringTable.Get(-371551719) + loEft[0];
+            string[] loEft = { mi_Ult.Translate(StringTable.Get(-371466609)), mi_Ult.Translate(StringTable.Get(-371466640)), mi_Ult.Translate(StringTable.Get(-371466651)) };
+            Title = mi_Uw != null ? mi_Uw.dfg() + StringTable.Get(-371551719) + loEft[(int)mi_Uw.dbw] : mi_Ult.Translate(StringTable.Get(-371522085)) + StringTable.Get(-371551719) + loEft[0];
             mi_Tu = new FormController()
             {
                 ctx = StringTable.Get(-371479974),

@@ -49,7 +49,7 @@ namespace Reports
                 initialLevel = context.dca.dfd(StringTable.Get(-371547411));
             }
 
-            string[] tmpStr = { localizer.dme(StringTable.Get(-371466609)), localizer.dme(StringTable.Get(-371466640)), localizer.dme(StringTable.Get(-371466651)) };
+            string[] tmpStr = { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
             Title = context.dfg() + StringTable.Get(-371551719) + tmpStr[(int)context.dbw];
 
             controller = new FormController()
@@ -141,7 +141,7 @@ namespace Reports
             bool tmpRes = queryService.TryGetFieldWithTransaction(CodeTextBox.Text, LevelTextBox.Text, out tmpReg, null);
             if (!tmpRes)
             {
-                StatusView.gcd.Text = localizer.dme(StringTable.Get(-371488574)) + LevelTextBox.Text;
+                StatusView.gcd.Text = localizer.Translate(StringTable.Get(-371488574)) + LevelTextBox.Text;
                 return tmpRes;
             }
             LevelDescriptionBox.Text = tmpReg;

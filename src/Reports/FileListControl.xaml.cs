@@ -127,16 +127,16 @@ namespace Reports
 
             view.SortDescriptions.Clear();
             // Név
-            if (header == localizer.dme(StringTable.Get(-371681796)))
+            if (header == localizer.Translate(StringTable.Get(-371681796)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371681813), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
             // Méret
-            else if (header == localizer.dme(StringTable.Get(-371681826)))
+            else if (header == localizer.Translate(StringTable.Get(-371681826)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371681855), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
             // Létrehozás
-            else if (header == localizer.dme(StringTable.Get(-371681868)))
+            else if (header == localizer.Translate(StringTable.Get(-371681868)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371681874), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
             // Módosítás
-            else if (header == localizer.dme(StringTable.Get(-371681901)))
+            else if (header == localizer.Translate(StringTable.Get(-371681901)))
                 view.SortDescriptions.Add(new SortDescription(StringTable.Get(-371681907), ascending ? ListSortDirection.Ascending : ListSortDirection.Descending));
         }
     }

@@ -110,13 +110,13 @@ namespace Reports
                 cum = printButton
             };
 
-            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371555396), GLOBAL_startCode, GLOBAL_localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(GLOBAL_binding.RunReportProcedure), titleLabel, searchBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = searchButton, cms = new CommandHandler(GLOBAL_binding.ShowDetailsDialog) } }, fromDateBox));
-            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371531269), StringTable.Get(-371531305), GLOBAL_localizer.dme(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, toDateBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = toDateButton, cms = new CommandHandler(GLOBAL_binding.ShowNotice) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371531335), StringTable.Get(-371531369), GLOBAL_localizer.dme(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, accountBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = accountButton, cms = new CommandHandler(GLOBAL_binding.ShowWarning) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526026), date1, GLOBAL_localizer.dme(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, rateBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526046), date2, GLOBAL_localizer.dme(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, asOfBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371587046), DateTime.Now, GLOBAL_localizer.dme(StringTable.Get(-371587072)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), asOfLabel, asOfDateBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371586062), GLOBAL_query.SaveRecordFields(StringTable.Get(-371586055), null, null, null), GLOBAL_localizer.dme(StringTable.Get(-371586071)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(GLOBAL_binding.cvb), noteLabel, noteBox, (List<KeyBinding>)null, (TextBox)null));
+            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371555396), GLOBAL_startCode, GLOBAL_localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(GLOBAL_binding.RunReportProcedure), titleLabel, searchBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = searchButton, cms = new CommandHandler(GLOBAL_binding.ShowDetailsDialog) } }, fromDateBox));
+            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371531269), StringTable.Get(-371531305), GLOBAL_localizer.Translate(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, toDateBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = toDateButton, cms = new CommandHandler(GLOBAL_binding.ShowNotice) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371531335), StringTable.Get(-371531369), GLOBAL_localizer.Translate(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, accountBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = accountButton, cms = new CommandHandler(GLOBAL_binding.ShowWarning) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526026), date1, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, rateBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526046), date2, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, asOfBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371587046), DateTime.Now, GLOBAL_localizer.Translate(StringTable.Get(-371587072)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), asOfLabel, asOfDateBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371586062), GLOBAL_query.SaveRecordFields(StringTable.Get(-371586055), null, null, null), GLOBAL_localizer.Translate(StringTable.Get(-371586071)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(GLOBAL_binding.cvb), noteLabel, noteBox, (List<KeyBinding>)null, (TextBox)null));
 
             GLOBAL_binding.cur();
         }
@@ -207,7 +207,7 @@ namespace Reports
             try
             {
                 GLOBAL_selectedName = fromDateBox.Text;
-                String outputPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), String.Format(StringTable.Get(-371532021) + GLOBAL_formatter.blo(GLOBAL_localizer.dme(StringTable.Get(-371586149))), (object)GLOBAL_formatter.blo(GLOBAL_selectedName)));
+                String outputPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), String.Format(StringTable.Get(-371532021) + GLOBAL_formatter.blo(GLOBAL_localizer.Translate(StringTable.Get(-371586149))), (object)GLOBAL_formatter.blo(GLOBAL_selectedName)));
                 GLOBAL_printDate = DateTime.Now;
                 string entriesSql = StringTable.Get(-371586175);
                 string movementsSql = StringTable.Get(-371586374);
@@ -236,7 +236,7 @@ namespace Reports
                     Mouse.OverrideCursor = Cursors.Wait;
 
                     String ezHufe = sqKerdes.FieldGet(StringTable.Get(-371549322));
-                    GLOBAL_class_MSPrint = new PageWriter(this, GLOBAL_localizer.dme(StringTable.Get(-371586149)), ReportKind.Table, FontUnit.Millimeter, new Action(PrintPageHeader), PageSetting.Default, ((String)sortCombo.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Alternate : ShowMode.Default), GLOBAL_table.cnp(), outputPath, GLOBAL_formatter.blo(GLOBAL_selectedName) + GLOBAL_formatter.blo(GLOBAL_localizer.dme(StringTable.Get(-371586149))) + GLOBAL_formatter.bln(GLOBAL_dateFrom) + StringTable.Get(-371548739) + GLOBAL_formatter.bln(GLOBAL_dateTo) + ((String)sortCombo.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + GLOBAL_formatter.blj(DateTime.Now) : String.Empty) + StringTable.Get(-371552548) + ((String)sortCombo.PrimaryCombo.SelectedValue).ToLower());
+                    GLOBAL_class_MSPrint = new PageWriter(this, GLOBAL_localizer.Translate(StringTable.Get(-371586149)), ReportKind.Table, FontUnit.Millimeter, new Action(PrintPageHeader), PageSetting.Default, ((String)sortCombo.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Alternate : ShowMode.Default), GLOBAL_table.cnp(), outputPath, GLOBAL_formatter.blo(GLOBAL_selectedName) + GLOBAL_formatter.blo(GLOBAL_localizer.Translate(StringTable.Get(-371586149))) + GLOBAL_formatter.bln(GLOBAL_dateFrom) + StringTable.Get(-371548739) + GLOBAL_formatter.bln(GLOBAL_dateTo) + ((String)sortCombo.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + GLOBAL_formatter.blj(DateTime.Now) : String.Empty) + StringTable.Get(-371552548) + ((String)sortCombo.PrimaryCombo.SelectedValue).ToLower());
 
                     GLOBAL_fontHeDejavu = CreateFont(fontName, true, 14);
                     GLOBAL_fontHeCalibri = CreateFont(fontName, false, 9);
@@ -244,7 +244,7 @@ namespace Reports
                     GLOBAL_fontHeBCalibri08 = CreateFont(fontName, false, 7);
 
                     GLOBAL_table.cns(0);
-                    GLOBAL_table.cnp(GLOBAL_localizer.dme(StringTable.Get(-371586149)));
+                    GLOBAL_table.cnp(GLOBAL_localizer.Translate(StringTable.Get(-371586149)));
                     GLOBAL_table.cnq(String.Empty);
                     GLOBAL_table.cnr(String.Empty);
                     GLOBAL_table.cns(String.Empty);
@@ -254,15 +254,15 @@ namespace Reports
                     GLOBAL_table.cng = GLOBAL_fontHeBCalibri08;
 
                     GLOBAL_table.cnp(new List<ColumnDefinition>());
-                    AddColumn(1d, 26d, GLOBAL_localizer.dme(StringTable.Get(-371587618)), TextAlignment.Left);
-                    AddColumn(26d, 51d, GLOBAL_localizer.dme(StringTable.Get(-371587647)), TextAlignment.Left);
-                    AddColumn(52d, 74d, GLOBAL_localizer.dme(StringTable.Get(-371587664)), TextAlignment.Left);
-                    AddColumn(75d, 92d, GLOBAL_localizer.dme(StringTable.Get(-371587677)), TextAlignment.Left);
-                    AddColumn(92d, 116d, GLOBAL_localizer.dme(StringTable.Get(-371587691)), TextAlignment.Right);
-                    AddColumn(116d, 136d, GLOBAL_localizer.dme(StringTable.Get(-371587710)), TextAlignment.Right);
-                    AddColumn(136d, 144d, GLOBAL_localizer.dme(StringTable.Get(-371587728)), TextAlignment.Right);
-                    AddColumn(144d, 168d, GLOBAL_localizer.dme(StringTable.Get(-371587742)), TextAlignment.Right);
-                    AddColumn(168d, 194d, String.Format(GLOBAL_localizer.dme(StringTable.Get(-371587758)), (object)ezHufe), TextAlignment.Right);
+                    AddColumn(1d, 26d, GLOBAL_localizer.Translate(StringTable.Get(-371587618)), TextAlignment.Left);
+                    AddColumn(26d, 51d, GLOBAL_localizer.Translate(StringTable.Get(-371587647)), TextAlignment.Left);
+                    AddColumn(52d, 74d, GLOBAL_localizer.Translate(StringTable.Get(-371587664)), TextAlignment.Left);
+                    AddColumn(75d, 92d, GLOBAL_localizer.Translate(StringTable.Get(-371587677)), TextAlignment.Left);
+                    AddColumn(92d, 116d, GLOBAL_localizer.Translate(StringTable.Get(-371587691)), TextAlignment.Right);
+                    AddColumn(116d, 136d, GLOBAL_localizer.Translate(StringTable.Get(-371587710)), TextAlignment.Right);
+                    AddColumn(136d, 144d, GLOBAL_localizer.Translate(StringTable.Get(-371587728)), TextAlignment.Right);
+                    AddColumn(144d, 168d, GLOBAL_localizer.Translate(StringTable.Get(-371587742)), TextAlignment.Right);
+                    AddColumn(168d, 194d, String.Format(GLOBAL_localizer.Translate(StringTable.Get(-371587758)), (object)ezHufe), TextAlignment.Right);
 
                     GLOBAL_table.cnt(0);
                     GLOBAL_table.cnp(new List<SummaryRow>());
@@ -490,7 +490,7 @@ namespace Reports
 
                         #endregion ACCOUNT_NUMBER SELECT
 
-                        PrintCell(1d, 51d, GLOBAL_localizer.dme(StringTable.Get(-371546986)) + StringTable.Get(-371549647), TextAlignment.Left);
+                        PrintCell(1d, 51d, GLOBAL_localizer.Translate(StringTable.Get(-371546986)) + StringTable.Get(-371549647), TextAlignment.Left);
                         PrintCell(168d, 194d, dbTMP_VALUE.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
                     }
                     Mouse.OverrideCursor = Cursors.Arrow;
@@ -504,13 +504,13 @@ namespace Reports
                 }
                 else
                 {
-                    DialogHelper.apf(this, GLOBAL_localizer.dme(StringTable.Get(-371548216)), GLOBAL_localizer.dme(StringTable.Get(-371523877)), MessageKind.Information);
+                    DialogHelper.apf(this, GLOBAL_localizer.Translate(StringTable.Get(-371548216)), GLOBAL_localizer.Translate(StringTable.Get(-371523877)), MessageKind.Information);
                 }
             }
             catch (Exception ex)
             {
                 Mouse.OverrideCursor = Cursors.Arrow;
-                DialogHelper.apf(this, GLOBAL_localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                DialogHelper.apf(this, GLOBAL_localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             return false;
         }
@@ -542,8 +542,8 @@ namespace Reports
             GLOBAL_table.odc().Clear();
             if (sqKerdes != null && sqKerdes.Status && sq1 != null && sq1.Status)
             {
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587815)) + StringTable.Get(-371549647), TextAlignment.Left, 1d, 96d, GLOBAL_fontHeBCalibri, false);
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587029)) + StringTable.Get(-371549647), TextAlignment.Left, 98d, 194d, GLOBAL_fontHeBCalibri, true);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587815)) + StringTable.Get(-371549647), TextAlignment.Left, 1d, 96d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587029)) + StringTable.Get(-371549647), TextAlignment.Left, 98d, 194d, GLOBAL_fontHeBCalibri, true);
 
                 AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371555588)), TextAlignment.Left, 1d, 96d, GLOBAL_fontHeCalibri, false);
                 AddHeaderCell(sq1.FieldGet(StringTable.Get(-371546817)), TextAlignment.Left, 98d, 194d, GLOBAL_fontHeCalibri, true);
@@ -551,21 +551,21 @@ namespace Reports
                 AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371540030)) + StringTable.Get(-371548964) + sqKerdes.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + sqKerdes.FieldGet(StringTable.Get(-371540058)), TextAlignment.Left, 1d, 96d, GLOBAL_fontHeCalibri, false);
                 AddHeaderCell(sq1.FieldGet(StringTable.Get(-371585769)) + StringTable.Get(-371548964) + sq1.FieldGet(StringTable.Get(-371585767)) + StringTable.Get(-371552553) + sq1.FieldGet(StringTable.Get(-371585781)), TextAlignment.Left, 98d, 194d, GLOBAL_fontHeCalibri, true);
 
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587831)), TextAlignment.Left, 1d, 24d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587831)), TextAlignment.Left, 1d, 24d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 30d, 32d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371527302)), TextAlignment.Left, 33d, 98d, GLOBAL_fontHeCalibri, false);
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587831)), TextAlignment.Left, 98d, 124d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587831)), TextAlignment.Left, 98d, 124d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 125d, 127d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(sq1.FieldGet(StringTable.Get(-371587845)), TextAlignment.Left, 128d, 194d, GLOBAL_fontHeCalibri, true);
 
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587859)), TextAlignment.Left, 1d, 30d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587859)), TextAlignment.Left, 1d, 30d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 30d, 32d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371585680)), TextAlignment.Left, 33d, 98d, GLOBAL_fontHeCalibri, false);
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587859)), TextAlignment.Left, 98d, 124d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587859)), TextAlignment.Left, 98d, 124d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 125d, 127d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(sq1.FieldGet(StringTable.Get(-371546847)), TextAlignment.Left, 128d, 194d, GLOBAL_fontHeCalibri, true);
 
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587873)), TextAlignment.Left, 1d, 30d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587873)), TextAlignment.Left, 1d, 30d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 30d, 32d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371585707)), TextAlignment.Left, 33d, 98d, GLOBAL_fontHeCalibri, true);
 
@@ -573,9 +573,9 @@ namespace Reports
                 GLOBAL_table.cnt(v3 + 1);
                 double v4 = GLOBAL_table.odg() + 2;
 
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587890)), TextAlignment.Left, 1d, 194d, GLOBAL_fontHeBCalibri, false);
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587910)), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeBCalibri, false);
-                AddHeaderCell(GLOBAL_localizer.dme(StringTable.Get(-371587928)), TextAlignment.Right, 1d, 194d, GLOBAL_fontHeBCalibri, true);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587890)), TextAlignment.Left, 1d, 194d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587910)), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeBCalibri, false);
+                AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587928)), TextAlignment.Right, 1d, 194d, GLOBAL_fontHeBCalibri, true);
 
                 AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_dateFrom), TextAlignment.Left, 1d, 194d, GLOBAL_fontHeCalibri, false);
                 AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_dateTo), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeCalibri, false);

@@ -45,19 +45,19 @@ namespace Reports
                 cum = closeButton,
             };
 
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371555574), ledgerRow.ValueOne, localizer.dme(StringTable.Get(-371555574)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), oni,
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371555574), ledgerRow.ValueOne, localizer.Translate(StringTable.Get(-371555574)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), oni,
                 titleLabel, searchBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { cmr = System.Windows.Input.Key.F1, cms = neq, cmu = searchButton } }, resultBox)
                 );
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548984), ledgerRow.ValueThree, localizer.dme(StringTable.Get(-371548984)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ner,
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548984), ledgerRow.ValueThree, localizer.Translate(StringTable.Get(-371548984)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ner,
                 resultLabel, startDateBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { cmr = System.Windows.Input.Key.F1, cms = nes, cmu = startDateButton } }, endDateBox
             ));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548378), ledgerRow.t002_02Start, localizer.dme(StringTable.Get(-371486036)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548378), ledgerRow.t002_02Start, localizer.Translate(StringTable.Get(-371486036)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
                 startDateLabel, startTimeBox, null, null
             ));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548446), ledgerRow.t002_02End, localizer.dme(StringTable.Get(-371486080)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548446), ledgerRow.t002_02End, localizer.Translate(StringTable.Get(-371486080)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
                 endTimeLabel, endTimeBox, null, null
             ));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371486106), ledgerRow.t002_02Ellenszamla, localizer.dme(StringTable.Get(-371486124)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), net,
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371486106), ledgerRow.t002_02Ellenszamla, localizer.Translate(StringTable.Get(-371486124)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), net,
                 invoiceNumberLabel, invoiceNumberBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { cmr = System.Windows.Input.Key.F1, cms = neu, cmu = invoiceNumberButton } }, null
             ));
             bindingHost.cur();

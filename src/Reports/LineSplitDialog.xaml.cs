@@ -58,14 +58,14 @@ namespace Reports
             if (kind == default(SplitCallback))
             {
                 percentBox.Text = queryService.SaveRecordFields(StringTable.Get(-371473332), null, null, null);
-                Title = localizer.dme(StringTable.Get(-371517163));
+                Title = localizer.Translate(StringTable.Get(-371517163));
                 Icon = formatter.nww(StringTable.Get(-371517169));
                 iconImage.Source = new BitmapImage(new Uri(StringTable.Get(-371517189), UriKind.Absolute));
             }
             else
             {
                 percentBox.Text = queryService.SaveRecordFields(StringTable.Get(-371517258), null, null, null);
-                Title = localizer.dme(StringTable.Get(-371517274));
+                Title = localizer.Translate(StringTable.Get(-371517274));
                 Icon = formatter.nww(StringTable.Get(-371517295));
                 iconImage.Source = new BitmapImage(new Uri(StringTable.Get(-371517310), UriKind.Absolute));
             }

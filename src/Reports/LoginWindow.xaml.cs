@@ -41,7 +41,7 @@ namespace Reports
                 cum = LoginButton
             };
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371474112), string.Empty, localizer.dme(StringTable.Get(-371474121)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(controller.cvb), UserLabel, UserTextBox));
+            controller.cun.Add(controller.cur(StringTable.Get(-371474112), string.Empty, localizer.Translate(StringTable.Get(-371474121)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(controller.cvb), UserLabel, UserTextBox));
             controller.cur();
         }
 
@@ -165,7 +165,7 @@ namespace Reports
                     {
                         serverName = UserTextBox.Text;
                         Formatter.bli(StringTable.Get(-371586104), (object)serverName);
-                        queryService.WriteLogEntry(localizer.dme(StringTable.Get(-371474298)), null);
+                        queryService.WriteLogEntry(localizer.Translate(StringTable.Get(-371474298)), null);
                         DialogResult = tmpRes;
                     }
                     else

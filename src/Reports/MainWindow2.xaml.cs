@@ -38,23 +38,23 @@ namespace Reports
                 loc.Click += new RoutedEventHandler(ActivateWindow_Click);
                 TrayImage.ContextMenu.Items.Add(loc);
             }
-            var arrange = new MenuItem { Header = localizer.dme(StringTable.Get(-371514854)) };
+            var arrange = new MenuItem { Header = localizer.Translate(StringTable.Get(-371514854)) };
             {
                 loctmpimg = new Image { Source = new BitmapImage(new Uri(StringTable.Get(-371507724), UriKind.Absolute)) };
                 arrange.Icon = loctmpimg;
-                item3 = new MenuItem { Header = localizer.dme(StringTable.Get(-371507773)) };
+                item3 = new MenuItem { Header = localizer.Translate(StringTable.Get(-371507773)) };
                 {
                     loctmpimg3 = new Image { Source = new BitmapImage(new Uri(StringTable.Get(-371507779), UriKind.Absolute)) };
                     item3.Icon = loctmpimg3;
                     item3.Click += new RoutedEventHandler(CascadeWindows_Click);
                     arrange.Items.Add(item3);
-                    item1 = new MenuItem { Header = localizer.dme(StringTable.Get(-371507849)) };
+                    item1 = new MenuItem { Header = localizer.Translate(StringTable.Get(-371507849)) };
                     {
                         loctmpimg2 = new Image { Source = new BitmapImage(new Uri(StringTable.Get(-371507870), UriKind.Absolute)) };
                         item1.Icon = loctmpimg2;
                         item1.Click += new RoutedEventHandler(TileWindows_Click);
                         arrange.Items.Add(item1);
-                        item2 = new MenuItem { Header = localizer.dme(StringTable.Get(-371507919)) };
+                        item2 = new MenuItem { Header = localizer.Translate(StringTable.Get(-371507919)) };
                         {
                             loctmpimg4 = new Image { Source = new BitmapImage(new Uri(StringTable.Get(-371507923), UriKind.Absolute)) };
                             item2.Icon = loctmpimg4;
@@ -162,7 +162,7 @@ namespace Reports
                 QueryService queries = new QueryService();
 
                 Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
-                this.Title = localizer.dme(StringTable.Get(-371539784)) + StringTable.Get(-371551719) + (string)Formatter.nwo(StringTable.Get(-371474256));
+                this.Title = localizer.Translate(StringTable.Get(-371539784)) + StringTable.Get(-371551719) + (string)Formatter.nwo(StringTable.Get(-371474256));
                 if (queries.SaveRecordFields(StringTable.Get(-371514774), null, null, null) == StringTable.Get(-371551224))
                 {
                     int left = 0; int top = 0; int width = 0; int height = 0;
@@ -197,7 +197,7 @@ namespace Reports
         {
             QueryService queries = new QueryService();
             Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
-            queries.WriteLogEntry(localizer.dme(StringTable.Get(-371507975)), (QueryOptions)null);
+            queries.WriteLogEntry(localizer.Translate(StringTable.Get(-371507975)), (QueryOptions)null);
             LayoutStore.cbn(string.Empty, (int)this.Left, (int)this.Top, (int)this.Width, (int)this.Height);
 
             Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370)); Shared.MyConnect secondConnection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371480579));
@@ -221,7 +221,7 @@ namespace Reports
             else if (e.Key == Key.Escape)
             {
                 Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
-                if (DialogHelper.nuc(this, localizer.dme(StringTable.Get(-371489227)), localizer.dme(StringTable.Get(-371508098)), MessageKind.Question))
+                if (DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371489227)), localizer.Translate(StringTable.Get(-371508098)), MessageKind.Question))
                     Environment.Exit(0);
             }
             if (command != string.Empty) MenuBuilder.RunMenuAction((string)Formatter.nwo(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.nwo(StringTable.Get(-371508114)), formatter.nxb(command), (bool)Formatter.nwo(StringTable.Get(-371484176)));

@@ -35,8 +35,8 @@ namespace Reports
 
         private void InitializeForm() // Inicializálás után történtek
         {
-            string[] tit = new string[] { _localizer.dme(StringTable.Get(-371466609)), _localizer.dme(StringTable.Get(-371466640)), _localizer.dme(StringTable.Get(-371466651)) };
-            Title = _caller != null ? _caller.dfg() + StringTable.Get(-371551719) + tit[(int)_caller.dbw] : _localizer.dme(StringTable.Get(-371458434)) + StringTable.Get(-371551719) + tit[0];
+            string[] tit = new string[] { _localizer.Translate(StringTable.Get(-371466609)), _localizer.Translate(StringTable.Get(-371466640)), _localizer.Translate(StringTable.Get(-371466651)) };
+            Title = _caller != null ? _caller.dfg() + StringTable.Get(-371551719) + tit[(int)_caller.dbw] : _localizer.Translate(StringTable.Get(-371458434)) + StringTable.Get(-371551719) + tit[0];
 
             /// Az űrlap focusmanager létrehozása
             _form = new FormController

@@ -95,10 +95,10 @@ namespace Reports
                 cul = StatusBar,
                 cum = Button111
             };
-            document.cun.Add(document.cur(StringTable.Get(-371549098), string.Empty, localizer.dme(StringTable.Get(-371549098)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(document.cvb), Label4, Input5, null, null));
-            document.cun.Add(document.cur(StringTable.Get(-371549070), string.Empty, localizer.dme(StringTable.Get(-371549070)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label6, Input7, null, null));
-            document.cun.Add(document.cur(StringTable.Get(-371549084), string.Empty, localizer.dme(StringTable.Get(-371549084)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label8, Input9, null, null));
-            document.cun.Add(document.cur(StringTable.Get(-371549056), string.Empty, localizer.dme(StringTable.Get(-371549056)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cus), Label10, Input11, new List<KeyBinding>
+            document.cun.Add(document.cur(StringTable.Get(-371549098), string.Empty, localizer.Translate(StringTable.Get(-371549098)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(document.cvb), Label4, Input5, null, null));
+            document.cun.Add(document.cur(StringTable.Get(-371549070), string.Empty, localizer.Translate(StringTable.Get(-371549070)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label6, Input7, null, null));
+            document.cun.Add(document.cur(StringTable.Get(-371549084), string.Empty, localizer.Translate(StringTable.Get(-371549084)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label8, Input9, null, null));
+            document.cun.Add(document.cur(StringTable.Get(-371549056), string.Empty, localizer.Translate(StringTable.Get(-371549056)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cus), Label10, Input11, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -106,7 +106,7 @@ namespace Reports
                     cms = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.cun.Add(document.cur(StringTable.Get(-371557088), string.Empty, localizer.dme(StringTable.Get(-371557088)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
+            document.cun.Add(document.cur(StringTable.Get(-371557088), string.Empty, localizer.Translate(StringTable.Get(-371557088)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -114,7 +114,7 @@ namespace Reports
                     cms = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.cun.Add(document.cur(StringTable.Get(-371549538), string.Empty, localizer.dme(StringTable.Get(-371549538)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
+            document.cun.Add(document.cur(StringTable.Get(-371549538), string.Empty, localizer.Translate(StringTable.Get(-371549538)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -122,10 +122,10 @@ namespace Reports
                     cms = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.cun.Add(document.cur(StringTable.Get(-371461261), string.Empty, localizer.dme(StringTable.Get(-371461279)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
+            document.cun.Add(document.cur(StringTable.Get(-371461261), string.Empty, localizer.Translate(StringTable.Get(-371461279)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
             for (int i = 1; i <= 5; i++)
             {
-                document.cun.Add(document.cur(fieldRows[row].ocr() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row].cmf(), new List<KeyBinding>
+                document.cun.Add(document.cur(fieldRows[row].ocr() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row].cmf(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -138,7 +138,7 @@ namespace Reports
                         cms = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
-                document.cun.Add(document.cur(fieldRows[row].oct() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
+                document.cun.Add(document.cur(fieldRows[row].oct() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -146,8 +146,8 @@ namespace Reports
                         cms = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
-                document.cun.Add(((FormController)document).cur(fieldRows[row].ocv() + StringTable.Get(-371548163) + formatter.blj(i, 2), 0.0, localizer.dme(fieldRows[row].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row].cmi(), null, null));
-                document.cun.Add(document.cur(fieldRows[row].ocx() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row].cmj(), new List<KeyBinding>
+                document.cun.Add(((FormController)document).cur(fieldRows[row].ocv() + StringTable.Get(-371548163) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row].cmi(), null, null));
+                document.cun.Add(document.cur(fieldRows[row].ocx() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row].cmj(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -155,7 +155,7 @@ namespace Reports
                         cms = new IsValidCheck(LookupAccountForCurrentField)
                     }
                 }, null));
-                document.cun.Add(document.cur(fieldRows[row + 5].ocr() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
+                document.cun.Add(document.cur(fieldRows[row + 5].ocr() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -168,7 +168,7 @@ namespace Reports
                         cms = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
-                document.cun.Add(document.cur(fieldRows[row + 5].oct() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
+                document.cun.Add(document.cur(fieldRows[row + 5].oct() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -176,8 +176,8 @@ namespace Reports
                         cms = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
-                document.cun.Add(((FormController)document).cur(fieldRows[row + 5].ocv() + StringTable.Get(-371549568) + formatter.blj(i, 2), 0.0, localizer.dme(fieldRows[row + 5].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmi(), null, null));
-                document.cun.Add(document.cur(fieldRows[row + 5].ocx() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.dme(fieldRows[row + 5].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmj(), new List<KeyBinding>
+                document.cun.Add(((FormController)document).cur(fieldRows[row + 5].ocv() + StringTable.Get(-371549568) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row + 5].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmi(), null, null));
+                document.cun.Add(document.cur(fieldRows[row + 5].ocx() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmj(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -552,24 +552,24 @@ namespace Reports
                             valid = myQuery.FieldGet(StringTable.Get(-371547357)) != StringTable.Get(-371555223);
                             if (!valid)
                             {
-                                StatusBar.gcd.Text = localizer.dme(StringTable.Get(-371467896));
+                                StatusBar.gcd.Text = localizer.Translate(StringTable.Get(-371467896));
                             }
                         }
                         else
                         {
-                            StatusBar.gcd.Text = string.Format(localizer.dme(StringTable.Get(-371467930)), code);
+                            StatusBar.gcd.Text = string.Format(localizer.Translate(StringTable.Get(-371467930)), code);
                         }
                         myQuery.FreeQuery();
                     }
                     else
                     {
-                        StatusBar.gcd.Text = localizer.dme(StringTable.Get(-371467948));
+                        StatusBar.gcd.Text = localizer.Translate(StringTable.Get(-371467948));
                         valid = false;
                     }
                 }
                 else
                 {
-                    StatusBar.gcd.Text = localizer.dme(StringTable.Get(-371467966));
+                    StatusBar.gcd.Text = localizer.Translate(StringTable.Get(-371467966));
                     valid = false;
                 }
             }

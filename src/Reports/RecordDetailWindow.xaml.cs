@@ -46,11 +46,11 @@ namespace Reports
 
 		private void InitializeForm()
 			{
-			string[] modeTitles = new string[] { this.localizer.dme(StringTable.Get(-371466609)), this.localizer.dme(StringTable.Get(-371466640)), this.localizer.dme(StringTable.Get(-371466651)) };
+			string[] modeTitles = new string[] { this.localizer.Translate(StringTable.Get(-371466609)), this.localizer.Translate(StringTable.Get(-371466640)), this.localizer.Translate(StringTable.Get(-371466651)) };
 			if (this.request != null)
 				this.Title = this.request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)this.request.dbw];
 			else
-				this.Title = this.localizer.dme(StringTable.Get(-371462805)) + StringTable.Get(-371551719) + modeTitles[0];
+				this.Title = this.localizer.Translate(StringTable.Get(-371462805)) + StringTable.Get(-371551719) + modeTitles[0];
 	
 			this.controller = new DocumentController(this)
 				{
@@ -68,11 +68,11 @@ namespace Reports
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371537427), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537427)), new ActionHandler(this.ValidateAmount), this.LabelAmount, this.AmountBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(this.LookupAmount), cmu = this.AmountHelpButton } }, this.AmountResultBox));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371537413), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537413)), new ActionHandler(this.ValidateRate), this.LabelRate, this.RateBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(this.LookupRate), cmu = this.RateHelpButton } }, this.RateResultBox));
 
-			this.LabelCategory.Text = this.localizer.dme(StringTable.Get(-371490702));
-			this.LabelUnit.Text = this.localizer.dme(StringTable.Get(-371485768));
-			this.FlagOneCheck.Content = this.localizer.dme(StringTable.Get(-371551676));
-			this.FlagTwoCheck.Content = this.localizer.dme(StringTable.Get(-371462818));
-			this.FlagThreeCheck.Content = this.localizer.dme(StringTable.Get(-371462848));
+			this.LabelCategory.Text = this.localizer.Translate(StringTable.Get(-371490702));
+			this.LabelUnit.Text = this.localizer.Translate(StringTable.Get(-371485768));
+			this.FlagOneCheck.Content = this.localizer.Translate(StringTable.Get(-371551676));
+			this.FlagTwoCheck.Content = this.localizer.Translate(StringTable.Get(-371462818));
+			this.FlagThreeCheck.Content = this.localizer.Translate(StringTable.Get(-371462848));
 
 			this.controller.cur();
 			}

@@ -42,14 +42,14 @@ namespace Reports
         {
             string[] modeTitles = new string[]
             {
-                localizer.dme(StringTable.Get(-371466609)),
-                localizer.dme(StringTable.Get(-371466640)),
-                localizer.dme(StringTable.Get(-371466651))
+                localizer.Translate(StringTable.Get(-371466609)),
+                localizer.Translate(StringTable.Get(-371466640)),
+                localizer.Translate(StringTable.Get(-371466651))
             };
 
             Title = context != null
                 ? context.dfg() + StringTable.Get(-371551719) + modeTitles[(int)context.dbw]
-                : localizer.dme(StringTable.Get(-371522200)) + StringTable.Get(-371551719) + modeTitles[0];
+                : localizer.Translate(StringTable.Get(-371522200)) + StringTable.Get(-371551719) + modeTitles[0];
 
             controller = new FormController
             {

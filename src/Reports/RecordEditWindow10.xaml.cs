@@ -55,8 +55,8 @@ namespace Reports
         private void Init()
         {
             // Ablak elemek
-            string[] statusz = { localizer.dme(StringTable.Get(-371466609)), localizer.dme(StringTable.Get(-371466640)), localizer.dme(StringTable.Get(-371466651)) };
-            this.Title = owningContext != null ? owningContext.dfg() + StringTable.Get(-371551719) + statusz[(int)owningContext.dbw] : localizer.dme(StringTable.Get(-371462552)) + StringTable.Get(-371551719) + statusz[0];
+            string[] statusz = { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
+            this.Title = owningContext != null ? owningContext.dfg() + StringTable.Get(-371551719) + statusz[(int)owningContext.dbw] : localizer.Translate(StringTable.Get(-371462552)) + StringTable.Get(-371551719) + statusz[0];
             form = new FormController
             {
                 ctx = StringTable.Get(-371479895), // Tábla név

@@ -42,8 +42,8 @@ namespace Reports
 
 		private void InitializeForm()
 			{
-			string[] modeTitles = new string[] { this.localizer.dme(StringTable.Get(-371466609)), this.localizer.dme(StringTable.Get(-371466640)), this.localizer.dme(StringTable.Get(-371466651)) };
-			this.Title = this.request != null ? this.request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)this.request.dbw] : this.localizer.dme(StringTable.Get(-371462694)) + StringTable.Get(-371551719) + modeTitles[0];
+			string[] modeTitles = new string[] { this.localizer.Translate(StringTable.Get(-371466609)), this.localizer.Translate(StringTable.Get(-371466640)), this.localizer.Translate(StringTable.Get(-371466651)) };
+			this.Title = this.request != null ? this.request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)this.request.dbw] : this.localizer.Translate(StringTable.Get(-371462694)) + StringTable.Get(-371551719) + modeTitles[0];
 
 			this.controller = new FormController
 				{

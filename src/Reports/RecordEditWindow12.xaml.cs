@@ -128,8 +128,8 @@ namespace Reports {
             } else if(request != null) {
                 currentCode = request.dfd(StringTable.Get(-371527089));
             }
-            string[] modeTitles = new string[] { localizer.dme(StringTable.Get(-371466609)), localizer.dme(StringTable.Get(-371466640)), localizer.dme(StringTable.Get(-371466651)) };
-            Title = request != null ? request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)request.dbw] : localizer.dme(StringTable.Get(-371462271)) + StringTable.Get(-371551719) + (editMode != EditMode.None ? modeTitles[(int)editMode] : modeTitles[0]);
+            string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
+            Title = request != null ? request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)request.dbw] : localizer.Translate(StringTable.Get(-371462271)) + StringTable.Get(-371551719) + (editMode != EditMode.None ? modeTitles[(int)editMode] : modeTitles[0]);
             controller = new FormController() { ctx = StringTable.Get(-371564777), cug = this, cuk = new IsReadyCheck(OnInitialize), cup = request != null ? request.dbw : editMode != EditMode.None ? editMode : EditMode.Insert, cuj = new IsEnabledCheck(Save), cul = detailsPanel, cum = saveButton };
             controller.cun.Add(controller.cur(StringTable.Get(-371527089), currentCode == string.Empty ? initialCode : currentCode, new ActionHandler(ValidateCode), codeLabel, codeBox, new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new IsValidCheck(PickCode), cmu = codeLookupButton } }));
             controller.cun.Add(controller.cur(StringTable.Get(-371546817), request != null ? request.dbw == EditMode.Insert ? descriptionValue : recordQuery.FieldGet(StringTable.Get(-371546817)) : descriptionValue, new ActionHandler(controller.cvb), descriptionLabel, descriptionBox));

@@ -39,9 +39,9 @@ namespace Reports {
 
 		private void SetupFields() {
 			string[] array = new string[] {
-				this.localizer.dme(StringTable.Get(-371466609)),
-				this.localizer.dme(StringTable.Get(-371466640)),
-				this.localizer.dme(StringTable.Get(-371466651))
+				this.localizer.Translate(StringTable.Get(-371466609)),
+				this.localizer.Translate(StringTable.Get(-371466640)),
+				this.localizer.Translate(StringTable.Get(-371466651))
 			};
 			base.Title = this.request.dfg() + StringTable.Get(-371551719) + array[(int)this.request.dbw];
 
@@ -146,43 +146,43 @@ namespace Reports {
 				cms = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371530156), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371530156)) : 0.0, this.localizer.dme(StringTable.Get(-371530156)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.ValidateAmount), AmountLabel, AmountTextBox, null, null));
+			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371530156), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371530156)) : 0.0, this.localizer.Translate(StringTable.Get(-371530156)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.ValidateAmount), AmountLabel, AmountTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543114), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543114))) : string.Empty, new ValidationHandler(this.controller.cus), PostDateLabel, PostDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				cmr = System.Windows.Input.Key.F1, 
 				cms = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371481773), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481773)) : 0.0, this.localizer.dme(StringTable.Get(-371481773)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateRate), RateLabel, RateTextBox, null, null));
+			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371481773), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481773)) : 0.0, this.localizer.Translate(StringTable.Get(-371481773)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateRate), RateLabel, RateTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543141), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543141))) : string.Empty, new ValidationHandler(this.controller.cus), ExpiryDateLabel, ExpiryDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				cmr = System.Windows.Input.Key.F1, 
 				cms = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371544036), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544036)) : 0.0, this.localizer.dme(StringTable.Get(-371544036)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), InterestLabel, InterestTextBox, null, null));
+			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371544036), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544036)) : 0.0, this.localizer.Translate(StringTable.Get(-371544036)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), InterestLabel, InterestTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543112), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543112))) : string.Empty, new ValidationHandler(this.controller.cus), MaturityLabel, MaturityTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				cmr = System.Windows.Input.Key.F1, 
 				cms = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371481787), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481787)) : 0.0, this.localizer.dme(StringTable.Get(-371481787)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateAccrualRate), AccrualRateLabel, AccrualRateTextBox, null, null));
+			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371481787), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481787)) : 0.0, this.localizer.Translate(StringTable.Get(-371481787)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateAccrualRate), AccrualRateLabel, AccrualRateTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543155), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543155))) : string.Empty, new ValidationHandler(this.controller.cus), AccrualDateLabel, AccrualDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				cmr = System.Windows.Input.Key.F1, 
 				cms = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371544050), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544050)) : 0.0, this.localizer.dme(StringTable.Get(-371544050)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), FeeLabel, FeeTextBox, null, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371459385), string.Empty, this.localizer.dme(StringTable.Get(-371543828)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateReference), ReferenceLabel, ReferenceTextBox, new List<KeyBinding> {
+			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371544050), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544050)) : 0.0, this.localizer.Translate(StringTable.Get(-371544050)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), FeeLabel, FeeTextBox, null, null));
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371459385), string.Empty, this.localizer.Translate(StringTable.Get(-371543828)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateReference), ReferenceLabel, ReferenceTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				cmr = System.Windows.Input.Key.F1, 
 				cms = new CommandHandler(this.LookupReference),
 				cmu = ReferenceLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371459401), string.Empty, this.localizer.dme(StringTable.Get(-371543842)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateAltReference), AltReferenceLabel, AltReferenceTextBox, new List<KeyBinding> {
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371459401), string.Empty, this.localizer.Translate(StringTable.Get(-371543842)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateAltReference), AltReferenceLabel, AltReferenceTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				cmr = System.Windows.Input.Key.F1, 
 				cms = new CommandHandler(this.LookupAltReference),

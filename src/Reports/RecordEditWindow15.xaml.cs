@@ -42,7 +42,7 @@ namespace Reports
 
         private void SetupFields()
         {
-            string str = this.localizer.dme(StringTable.Get(-371523043)) + StringTable.Get(-371551719) + this.localizer.dme(StringTable.Get(-371466640));
+            string str = this.localizer.Translate(StringTable.Get(-371523043)) + StringTable.Get(-371551719) + this.localizer.Translate(StringTable.Get(-371466640));
             base.Title = str;
 
             this.controller = new DocumentController(this)
@@ -56,36 +56,36 @@ namespace Reports
                 cum = this.okButton
             };
 
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546803), this.record.t171_04Desc, this.localizer.dme(StringTable.Get(-371546803)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), new ActionHandler(this.ValidateCode), this.nameLabel, this.nameBox, new List<KeyBinding> {
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546803), this.record.t171_04Desc, this.localizer.Translate(StringTable.Get(-371546803)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), new ActionHandler(this.ValidateCode), this.nameLabel, this.nameBox, new List<KeyBinding> {
                 new KeyBinding() { cmr = Key.F1, cmu = this.nameSearchButton, cms = new IsValidCheck(this.SearchName) },
                 new KeyBinding() { cmr = Key.F2, cmu = this.nameNewButton, cms = new IsValidCheck(this.NewName) },
                 new KeyBinding() { cmr = Key.F3, cmu = this.nameCheckButton, cms = new IsValidCheck(this.CheckName) }
             }, this.codeBox));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546891), this.record.t171_03, this.localizer.dme(StringTable.Get(-371546891)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.ValidateField03), this.field03Label, this.field03Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371523840), this.record.t171_18, this.localizer.dme(StringTable.Get(-371523840)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field18Label, this.field18Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371570604), this.record.t171_21, this.localizer.dme(StringTable.Get(-371570604)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field21Label, this.field21Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371564707), this.record.t171_16, this.localizer.dme(StringTable.Get(-371564707)), StringTable.Get(-371555410), 2, 0, StringTable.Get(-371468394), new ActionHandler(this.ValidateField16), this.field16Label, this.field16Box, new List<KeyBinding> {
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546891), this.record.t171_03, this.localizer.Translate(StringTable.Get(-371546891)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.ValidateField03), this.field03Label, this.field03Box, null, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371523840), this.record.t171_18, this.localizer.Translate(StringTable.Get(-371523840)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field18Label, this.field18Box, null, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371570604), this.record.t171_21, this.localizer.Translate(StringTable.Get(-371570604)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field21Label, this.field21Box, null, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371564707), this.record.t171_16, this.localizer.Translate(StringTable.Get(-371564707)), StringTable.Get(-371555410), 2, 0, StringTable.Get(-371468394), new ActionHandler(this.ValidateField16), this.field16Label, this.field16Box, new List<KeyBinding> {
                 new KeyBinding() { cmr = Key.F1, cmu = this.field16LookupButton, cms = new IsValidCheck(this.LookupField16) }
             }, this.field16DescBox));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546914), this.record.t171_05, this.localizer.dme(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField05), this.field05Label, this.field05Box, new List<KeyBinding> {
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546914), this.record.t171_05, this.localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField05), this.field05Label, this.field05Box, new List<KeyBinding> {
                 new KeyBinding() { cmr = Key.F1, cms = new IsValidCheck(this.controller.odt) }
             }, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546944), this.record.t171_06, this.localizer.dme(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField06), this.field06Label, this.field06Box, new List<KeyBinding> {
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546944), this.record.t171_06, this.localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField06), this.field06Label, this.field06Box, new List<KeyBinding> {
                 new KeyBinding() { cmr = Key.F1, cms = new IsValidCheck(this.controller.odt) }
             }, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546958), this.record.t171_07, this.localizer.dme(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField07), this.field07Label, this.field07Box, new List<KeyBinding> {
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546958), this.record.t171_07, this.localizer.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField07), this.field07Label, this.field07Box, new List<KeyBinding> {
                 new KeyBinding() { cmr = Key.F1, cms = new IsValidCheck(this.controller.odt) }
             }, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371523656), this.record.t171_08, this.localizer.dme(StringTable.Get(-371523656)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371467791), new ActionHandler(this.ValidateField08), this.field08Label, this.field08Box, new List<KeyBinding> {
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371523656), this.record.t171_08, this.localizer.Translate(StringTable.Get(-371523656)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371467791), new ActionHandler(this.ValidateField08), this.field08Label, this.field08Box, new List<KeyBinding> {
                 new KeyBinding() { cmr = Key.F1, cmu = this.field08LookupButton, cms = new IsValidCheck(this.LookupField08) }
             }, this.field08DescBox));
-            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371523670), this.record.t171_11, this.localizer.dme(StringTable.Get(-371523670)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField11), this.field11Label, this.field11Box, null, null));
-            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371587775), this.record.t171_10, this.localizer.dme(StringTable.Get(-371587775)), StringTable.Get(-371548330), 14, 6, StringTable.Get(-371467832), new ActionHandler(this.ValidateField10), this.field10Label, this.field10Box, new List<KeyBinding> {
+            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371523670), this.record.t171_11, this.localizer.Translate(StringTable.Get(-371523670)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField11), this.field11Label, this.field11Box, null, null));
+            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371587775), this.record.t171_10, this.localizer.Translate(StringTable.Get(-371587775)), StringTable.Get(-371548330), 14, 6, StringTable.Get(-371467832), new ActionHandler(this.ValidateField10), this.field10Label, this.field10Box, new List<KeyBinding> {
                 new KeyBinding() { cmr = Key.F1, cmu = this.field10RateButton, cmt = new AsyncCheck(this.FetchRateAsync) }
             }, null));
-            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371523684), this.record.t171_12, this.localizer.dme(StringTable.Get(-371523684)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField12), this.field12Label, this.field12Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371558865), this.record.t171_30, this.localizer.dme(StringTable.Get(-371558865)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(this.controller.cuz), this.field30Label, this.field30Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371549524), this.record.t171_29, this.localizer.dme(StringTable.Get(-371549524)), StringTable.Get(-371555410), 30, 0, StringTable.Get(-371461208), new ActionHandler(this.controller.cuz), this.field29Label, this.field29Box, null, null));
+            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371523684), this.record.t171_12, this.localizer.Translate(StringTable.Get(-371523684)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField12), this.field12Label, this.field12Box, null, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371558865), this.record.t171_30, this.localizer.Translate(StringTable.Get(-371558865)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(this.controller.cuz), this.field30Label, this.field30Box, null, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371549524), this.record.t171_29, this.localizer.Translate(StringTable.Get(-371549524)), StringTable.Get(-371555410), 30, 0, StringTable.Get(-371461208), new ActionHandler(this.controller.cuz), this.field29Label, this.field29Box, null, null));
             this.controller.cur();
         }
 
@@ -105,7 +105,7 @@ namespace Reports
             else
             {
                 this.statusBox.Text = string.Empty;
-                this.controller.cul.gcd.Text = this.localizer.dme(StringTable.Get(-371523072));
+                this.controller.cul.gcd.Text = this.localizer.Translate(StringTable.Get(-371523072));
             }
             query.FreeQuery();
             return status;
@@ -163,7 +163,7 @@ namespace Reports
                 Shared.MyQuery query = connect.AddQuery(queryString, pars, true);
                 if (query.Status)
                 {
-                    this.controller.cul.gcd.Text = this.localizer.dme(StringTable.Get(-371516031));
+                    this.controller.cul.gcd.Text = this.localizer.Translate(StringTable.Get(-371516031));
                 }
                 else
                 {
@@ -221,7 +221,7 @@ namespace Reports
                 int num = (int) (DateTime.Now - time).TotalDays;
                 if ((num > 365) || (num < -365))
                 {
-                    this.controller.cul.gcd.Text = string.Format(this.localizer.dme(StringTable.Get(-371516035)), num);
+                    this.controller.cul.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
                 }
             }
             return flag;
@@ -238,7 +238,7 @@ namespace Reports
                     int num = (int) (DateTime.Now - time).TotalDays;
                     if ((num > 365) || (num < -365))
                     {
-                        this.controller.cul.gcd.Text = string.Format(this.localizer.dme(StringTable.Get(-371516035)), num);
+                        this.controller.cul.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace Reports
                     int num = (int) (DateTime.Now - time).TotalDays;
                     if ((num > 365) || (num < -365))
                     {
-                        this.controller.cul.gcd.Text = string.Format(this.localizer.dme(StringTable.Get(-371516035)), num);
+                        this.controller.cul.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
                     }
                 }
             }

@@ -46,7 +46,7 @@ namespace Reports
 
         private void SetupForm()
         {
-            string[] tmpStr = { localizer.dme(StringTable.Get(-371466609)), localizer.dme(StringTable.Get(-371466640)), localizer.dme(StringTable.Get(-371466651)) };
+            string[] tmpStr = { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
             Title = context.dfg() + StringTable.Get(-371551719) + tmpStr[(int)context.dbw];
             binder = new BindingHost(this)
             {

@@ -68,7 +68,7 @@ namespace Reports
         // A változók előkészítése az űrlap használatához
         private void PrepareForm()
         {
-            string[] loEft = { mi_Ult.dme(StringTable.Get(-371466609)), mi_Ult.dme(StringTable.Get(-371466640)), mi_Ult.dme(StringTable.Get(-371466651)), mi_Ult.dme(StringTable.Get(-371460276)) };
+            string[] loEft = { mi_Ult.Translate(StringTable.Get(-371466609)), mi_Ult.Translate(StringTable.Get(-371466640)), mi_Ult.Translate(StringTable.Get(-371466651)), mi_Ult.Translate(StringTable.Get(-371460276)) };
             Title = mi_Ft.dfg() + StringTable.Get(-371551719) + loEft[(int)mi_Ft.dbw];
             EditMode loTwl = mi_Ft.dbw;
             mi_Tu = new BindingHost(this)
@@ -200,7 +200,7 @@ namespace Reports
                 ((FormController)mi_Tu).cur(
                     StringTable.Get(-371543802),
                     mi_Qoty == null ? 0 : mi_Qoty.FieldGetDouble(StringTable.Get(-371543802)),
-                    mi_Ult.dme(StringTable.Get(-371543802)),
+                    mi_Ult.Translate(StringTable.Get(-371543802)),
                     StringTable.Get(-371548330),
                     14,
                     2,
@@ -217,7 +217,7 @@ namespace Reports
                 ((FormController)mi_Tu).cur(
                     StringTable.Get(-371543800),
                     mi_Qoty == null ? 0 : mi_Qoty.FieldGetDouble(StringTable.Get(-371543800)),
-                    mi_Ult.dme(StringTable.Get(-371543800)),
+                    mi_Ult.Translate(StringTable.Get(-371543800)),
                     StringTable.Get(-371548330),
                     14,
                     2,

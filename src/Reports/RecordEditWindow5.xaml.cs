@@ -46,8 +46,8 @@ namespace Reports {
 				currentCode = context.dfd(StringTable.Get(-371565473));
 			}
 
-			var modeNames = new[] { localizer.dme(StringTable.Get(-371466609)), localizer.dme(StringTable.Get(-371466640)), localizer.dme(StringTable.Get(-371466651))};
-			Title = context != null ? context.dfg() + StringTable.Get(-371551719) + modeNames[(int)context.dbw] : localizer.dme(StringTable.Get(-371469257)) + StringTable.Get(-371551719) + modeNames[0];
+			var modeNames = new[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651))};
+			Title = context != null ? context.dfg() + StringTable.Get(-371551719) + modeNames[(int)context.dbw] : localizer.Translate(StringTable.Get(-371469257)) + StringTable.Get(-371551719) + modeNames[0];
 
 			formController = new FormController {
 				ctx = StringTable.Get(-371561721), cug = this, cuk = new InitializeCallback(PrepareFields),
@@ -85,7 +85,7 @@ namespace Reports {
 			SecondBox.Text = SecondBox.Text.PadLeft(3, '0');
 			bool by = !queryService.TryGetFieldValue(FirstBox.Text, SecondBox.Text, out _);
 			if(!by) {
-				StatusView.gcd.Text = localizer.dme(StringTable.Get(-371469254)) + SecondBox.Text;
+				StatusView.gcd.Text = localizer.Translate(StringTable.Get(-371469254)) + SecondBox.Text;
 			} else {
 				StatusView.gcd.Text = string.Empty;
 			}

@@ -34,12 +34,12 @@ namespace Reports
 
 		private void FelvitelModositasTorles()
 		{
-			string[] cim = { szotar.dme(StringTable.Get(-371466609)), szotar.dme(StringTable.Get(-371466640)), szotar.dme(StringTable.Get(-371466651)) };
+			string[] cim = { szotar.Translate(StringTable.Get(-371466609)), szotar.Translate(StringTable.Get(-371466640)), szotar.Translate(StringTable.Get(-371466651)) };
 			if (popup != null) {
 				Title = this.popup.dfg() + StringTable.Get(-371551719) + cim[(int)this.popup.dbw];
 			}
 			else {
-				Title = this.szotar.dme(StringTable.Get(-371513656)) + StringTable.Get(-371551719) + cim[0];
+				Title = this.szotar.Translate(StringTable.Get(-371513656)) + StringTable.Get(-371551719) + cim[0];
 			}
 			host = new BindingHost(this)
 			{
@@ -54,7 +54,7 @@ namespace Reports
 			host.cun.Add(host.cur(
 				StringTable.Get(-371562624),
 				this.kodstr,
-				szotar.dme(StringTable.Get(-371513672)),
+				szotar.Translate(StringTable.Get(-371513672)),
 				StringTable.Get(-371555410),
 				3,
 				0,
@@ -75,7 +75,7 @@ namespace Reports
 			host.cun.Add(host.cur(
 				StringTable.Get(-371562637),
 				this.cikkstr,
-				szotar.dme(StringTable.Get(-371562637)),
+				szotar.Translate(StringTable.Get(-371562637)),
 				StringTable.Get(-371555410),
 				8,
 				0,

@@ -663,7 +663,7 @@ namespace Reports
             {
                 F9Button.IsEnabled = false;
             }
-            Title = reportContext.dfg() + StringTable.Get(-371551719) + localizer.dme(StringTable.Get(-371512350));
+            Title = reportContext.dfg() + StringTable.Get(-371551719) + localizer.Translate(StringTable.Get(-371512350));
         }
 
         private static string NoRefresh(CalculationContext context) => string.Empty;

@@ -24,7 +24,7 @@ namespace Reports
             dm = form;
             dm.dbw = EditMode.TablaOszlop;
             l = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
-            Title = l.dme(StringTable.Get(-371685854)) + "::" + form.dfg() + "::" + form.dff();
+            Title = l.Translate(StringTable.Get(-371685854)) + "::" + form.dfg() + "::" + form.dff();
 
             iKeresMez = form.dfd();
 
@@ -41,17 +41,17 @@ namespace Reports
 
             if (sTipus == "INTEGER")
             {
-                hintLabel.Text = l.dme("5.1.30cM");
+                hintLabel.Text = l.Translate("5.1.30cM");
                 searchBox.MaxLength = 10;
             }
             else if (sTipus == "TEXT" || sTipus == "VARCHAR")
             {
-                hintLabel.Text = l.dme("3.1.57sM");
+                hintLabel.Text = l.Translate("3.1.57sM");
                 searchBox.MaxLength = 30;
             }
             else
             {
-                hintLabel.Text = l.dme("3.3.21lM");
+                hintLabel.Text = l.Translate("3.3.21lM");
                 searchBox.MaxLength = 10;
             }
         }
@@ -75,7 +75,7 @@ namespace Reports
                 {
                     if (!g.nxg(searchBox.Text))
                     {
-                        DialogHelper.apf(this, l.dme("5.1.7dN"), l.dme("dCM"), MessageKind.Information);
+                        DialogHelper.apf(this, l.Translate("5.1.7dN"), l.Translate("dCM"), MessageKind.Information);
                         return;
                     }
 

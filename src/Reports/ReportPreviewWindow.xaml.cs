@@ -90,23 +90,23 @@ namespace Reports
                 cul = summaryPanel,
                 cum = closeButton
             };
-            controller.cun.Add(controller.cur(StringTable.Get(-371555396), accountCode, otthon.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.LookupAndFill), labelAccount, accountCodeBox,
+            controller.cun.Add(controller.cur(StringTable.Get(-371555396), accountCode, otthon.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.LookupAndFill), labelAccount, accountCodeBox,
                         new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = accountSearchButton, cms = new IsValidCheck(controller.ShowDetailsDialog) } }, accountNameBox));
-            controller.cun.Add(controller.cur(StringTable.Get(-371531269), StringTable.Get(-371531305), otthon.dme(StringTable.Get(-371531301)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ActionHandler(controller.cuu), labelFirstCode, firstCodeBox,
+            controller.cun.Add(controller.cur(StringTable.Get(-371531269), StringTable.Get(-371531305), otthon.Translate(StringTable.Get(-371531301)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ActionHandler(controller.cuu), labelFirstCode, firstCodeBox,
                         new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = firstCodeButton, cms = new IsValidCheck(controller.ShowNotice) } }, null));
-            controller.cun.Add(controller.cur(StringTable.Get(-371531335), StringTable.Get(-371531369), otthon.dme(StringTable.Get(-371531301)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ActionHandler(controller.cuu), labelFirstCode, secondCodeBox,
+            controller.cun.Add(controller.cur(StringTable.Get(-371531335), StringTable.Get(-371531369), otthon.Translate(StringTable.Get(-371531301)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ActionHandler(controller.cuu), labelFirstCode, secondCodeBox,
                         new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = secondCodeButton, cms = new IsValidCheck(controller.ShowWarning) } }, null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371526026), d1, otthon.dme(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelFromDate, fromDateBox,
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371526026), d1, otthon.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelFromDate, fromDateBox,
                         new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }, null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371526046), d2, otthon.dme(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelFromDate, toDateBox,
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371526046), d2, otthon.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelFromDate, toDateBox,
                         new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }, null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371546958), d2, otthon.dme(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelToDate, reportDateBox,
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371546958), d2, otthon.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelToDate, reportDateBox,
                         new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }, null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371526064), DateTime.Now, otthon.dme(StringTable.Get(-371526074)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelPrintDate, printDateBox,
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371526064), DateTime.Now, otthon.Translate(StringTable.Get(-371526074)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelPrintDate, printDateBox,
                         new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }, null));
-            controller.cun.Add(controller.cur(StringTable.Get(-371526089), string.Empty, otthon.dme(StringTable.Get(-371526088)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.cuz), labelCustomerName, customerNameBox, null, null));
-            controller.cun.Add(controller.cur(StringTable.Get(-371526116), string.Empty, otthon.dme(StringTable.Get(-371526142)), StringTable.Get(-371555410), 20, 0, StringTable.Get(-371527184), new ActionHandler(controller.cuz), labelCustomerCode, customerCodeBox, null, null));
-            controller.cun.Add(controller.cur(StringTable.Get(-371527193), string.Empty, otthon.dme(StringTable.Get(-371527193)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.cva), labelCustomerAddress, customerAddressBox, null, null));
+            controller.cun.Add(controller.cur(StringTable.Get(-371526089), string.Empty, otthon.Translate(StringTable.Get(-371526088)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.cuz), labelCustomerName, customerNameBox, null, null));
+            controller.cun.Add(controller.cur(StringTable.Get(-371526116), string.Empty, otthon.Translate(StringTable.Get(-371526142)), StringTable.Get(-371555410), 20, 0, StringTable.Get(-371527184), new ActionHandler(controller.cuz), labelCustomerCode, customerCodeBox, null, null));
+            controller.cun.Add(controller.cur(StringTable.Get(-371527193), string.Empty, otthon.Translate(StringTable.Get(-371527193)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.cva), labelCustomerAddress, customerAddressBox, null, null));
             controller.cur();
         }
 
@@ -233,13 +233,13 @@ namespace Reports
                 layout.cnf = vegso;
                 layout.cng = fooldaltablazat;
                 layout.cnp(new List<ReportColumn>());
-                AddColumn(1d, 40d, otthon.dme(StringTable.Get(-371527136)), TextAlignment.Left);
-                AddColumn(40d, 65d, otthon.dme(StringTable.Get(-371527149)), TextAlignment.Left);
-                AddColumn(63d, 88d, otthon.dme(StringTable.Get(-371527163)), TextAlignment.Left);
-                AddColumn(90d, 115d, otthon.dme(StringTable.Get(-371585548)), TextAlignment.Left);
-                AddColumn(115d, 145d, otthon.dme(StringTable.Get(-371585561)), TextAlignment.Right);
-                AddColumn(145d, 175d, otthon.dme(StringTable.Get(-371585580)), TextAlignment.Right);
-                AddColumn(176d, 194d, otthon.dme(StringTable.Get(-371585596)), TextAlignment.Left);
+                AddColumn(1d, 40d, otthon.Translate(StringTable.Get(-371527136)), TextAlignment.Left);
+                AddColumn(40d, 65d, otthon.Translate(StringTable.Get(-371527149)), TextAlignment.Left);
+                AddColumn(63d, 88d, otthon.Translate(StringTable.Get(-371527163)), TextAlignment.Left);
+                AddColumn(90d, 115d, otthon.Translate(StringTable.Get(-371585548)), TextAlignment.Left);
+                AddColumn(115d, 145d, otthon.Translate(StringTable.Get(-371585561)), TextAlignment.Right);
+                AddColumn(145d, 175d, otthon.Translate(StringTable.Get(-371585580)), TextAlignment.Right);
+                AddColumn(176d, 194d, otthon.Translate(StringTable.Get(-371585596)), TextAlignment.Left);
                 layout.cnt(0);
                 layout.cnp(new List<ReportCell>());
                 paramok = new List<QueryParameter>();
@@ -341,7 +341,7 @@ namespace Reports
             if (layout.Row > layout.cnq() - layout.cnr() * 4)
                 varazsloszelvenye.ofg();
 
-            varazsloszelvenye.dab(Cell(1d, 40d), otthon.dme(StringTable.Get(-371546986)) + StringTable.Get(-371549647), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+            varazsloszelvenye.dab(Cell(1d, 40d), otthon.Translate(StringTable.Get(-371546986)) + StringTable.Get(-371549647), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
             varazsloszelvenye.dab(Cell(115d, 145d), Osszbrutto.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
             varazsloszelvenye.dab(Cell(145d, 175d), Osszbrutto_forintban.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
             varazsloszelvenye.dab(Cell(176d, 194d), azon, fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
@@ -350,7 +350,7 @@ namespace Reports
             if (layout.Row > layout.cnq() - layout.cnr() * 4)
                 varazsloszelvenye.ofg();
 
-            varazsloszelvenye.dab(Cell(1d, 40d), otthon.dme(StringTable.Get(-371585629)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+            varazsloszelvenye.dab(Cell(1d, 40d), otthon.Translate(StringTable.Get(-371585629)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
             varazsloszelvenye.dab(Cell(145d, 175d), remaining.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
             varazsloszelvenye.dab(Cell(176d, 194d), azon, fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
@@ -361,32 +361,32 @@ namespace Reports
         private void Oke()
         {
             layout.cns(layout.cns() + 1);
-            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + otthon.dme(StringTable.Get(-371548228)));
+            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + otthon.Translate(StringTable.Get(-371548228)));
             layout.cnt(0);
             layout.odc().Clear();
             if (innen != null && innen.Status && partnerQuery != null && partnerQuery.Status)
             {
-                AddHeaderLabel(otthon.dme(StringTable.Get(-371585647)));
+                AddHeaderLabel(otthon.Translate(StringTable.Get(-371585647)));
                 AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371555588)), 40d, (double)(layout.cnp() - 1));
                 AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371540030)) + StringTable.Get(-371548964) + partnerQuery.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + partnerQuery.FieldGet(StringTable.Get(-371540058)), 40d, (double)(layout.cnp() - 1));
-                AddHeaderLabel(otthon.dme(StringTable.Get(-371585650)));
+                AddHeaderLabel(otthon.Translate(StringTable.Get(-371585650)));
                 AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371585680)), 40d, (double)(layout.cnp() - 1));
-                AddHeaderLabel(otthon.dme(StringTable.Get(-371585694)));
+                AddHeaderLabel(otthon.Translate(StringTable.Get(-371585694)));
                 AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371585707)), 40d, (double)(layout.cnp() - 1));
-                AddHeaderLabel(otthon.dme(StringTable.Get(-371585721)));
+                AddHeaderLabel(otthon.Translate(StringTable.Get(-371585721)));
                 AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371539975)), 40d, (double)(layout.cnp() - 1));
-                AddHeaderLabel(otthon.dme(StringTable.Get(-371585738)));
+                AddHeaderLabel(otthon.Translate(StringTable.Get(-371585738)));
                 AddHeaderValue(formatter.bll(printDate), 40d, (double)(layout.cnp() / 2));
-                AddHeaderLabel(otthon.dme(StringTable.Get(-371526088)));
+                AddHeaderLabel(otthon.Translate(StringTable.Get(-371526088)));
                 AddHeaderValue(customerName, 40d, (double)(layout.cnp() - 1));
-                AddHeaderLabel(otthon.dme(StringTable.Get(-371526142)));
+                AddHeaderLabel(otthon.Translate(StringTable.Get(-371526142)));
                 AddHeaderValue(customerCode, 40d, (double)(layout.cnp() - 1));
-                AddHeaderLabel(otthon.dme(StringTable.Get(-371527193)));
+                AddHeaderLabel(otthon.Translate(StringTable.Get(-371527193)));
                 AddHeaderValue(customerAddress, 40d, (double)(layout.cnp() - 1));
 
                 layout.cnt(layout.odg() + 1);
 
-                AddHeaderLabel(otthon.dme(StringTable.Get(-371585735)));
+                AddHeaderLabel(otthon.Translate(StringTable.Get(-371585735)));
                 AddHeaderValue(innen.FieldGet(StringTable.Get(-371546817)), 40d, (double)(layout.cnp() - 1));
                 AddHeaderValue(innen.FieldGet(StringTable.Get(-371585769)) + StringTable.Get(-371548964) + innen.FieldGet(StringTable.Get(-371585767)) + StringTable.Get(-371552553) + innen.FieldGet(StringTable.Get(-371585781)), 40d, (double)(layout.cnp() - 1));
 

@@ -85,13 +85,13 @@ namespace Reports {
         #region Event handlers
 
         void SectionThreeCheck_Click(object sender, RoutedEventArgs e) {
-            queryService.SaveRecordFields(StringTable.Get(-371548301), StringTable.Get(-371548317), SectionThreeCheck.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330), localizer.dme(StringTable.Get(-371548301)));
+            queryService.SaveRecordFields(StringTable.Get(-371548301), StringTable.Get(-371548317), SectionThreeCheck.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330), localizer.Translate(StringTable.Get(-371548301)));
         }
         void SectionTwoCheck_Click(object sender, RoutedEventArgs e) {
-            queryService.SaveRecordFields(StringTable.Get(-371548346), StringTable.Get(-371548317), SectionTwoCheck.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330), localizer.dme(StringTable.Get(-371548346)));
+            queryService.SaveRecordFields(StringTable.Get(-371548346), StringTable.Get(-371548317), SectionTwoCheck.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330), localizer.Translate(StringTable.Get(-371548346)));
         }
         void SectionOneCheck_Click(object sender, RoutedEventArgs e) {
-            queryService.SaveRecordFields(StringTable.Get(-371548362), StringTable.Get(-371548317), SectionOneCheck.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330), localizer.dme(StringTable.Get(-371548362)));
+            queryService.SaveRecordFields(StringTable.Get(-371548362), StringTable.Get(-371548317), SectionOneCheck.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330), localizer.Translate(StringTable.Get(-371548362)));
         }
 
         #endregion
@@ -112,19 +112,19 @@ namespace Reports {
                 ctx = string.Empty, cug = this, cuk = new IsReadyCheck(LoadSettings), cup = EditMode.Report,
                 cuj = new IsEnabledCheck(PrintReport), cul = HeaderControl, cum = ExportButton
             };
-            controller.cun.Add(controller.cur(StringTable.Get(-371555396), defaultCode, localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.LookupAndFill), CodeLabel, CodeInput, new List<KeyBinding>() {
+            controller.cun.Add(controller.cur(StringTable.Get(-371555396), defaultCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.LookupAndFill), CodeLabel, CodeInput, new List<KeyBinding>() {
                 new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = CodeButton, cms = new IsValidCheck(controller.ShowDetailsDialog) } },
                 ResultInput));
-            controller.cun.Add(controller.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameFromInput, new List<KeyBinding>() {
+            controller.cun.Add(controller.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameFromInput, new List<KeyBinding>() {
                 new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = NameFromButton, cms = new IsValidCheck(controller.CloseRecord) } },
                 (TextBox)null));
-            controller.cun.Add(controller.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameToInput, new List<KeyBinding>() {
+            controller.cun.Add(controller.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameToInput, new List<KeyBinding>() {
                 new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = NameToButton, cms = new IsValidCheck(controller.ArchiveRecord) } },
                 (TextBox)null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555520), ldtFirstDay, localizer.dme(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), PeriodLabel, PeriodFromInput, new List<KeyBinding>() {
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555520), ldtFirstDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), PeriodLabel, PeriodFromInput, new List<KeyBinding>() {
                 new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new IsValidCheck(controller.odt) } },
                 (TextBox)null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555566), ldtLastDay, localizer.dme(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), PeriodLabel, PeriodToInput, new List<KeyBinding>() {
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555566), ldtLastDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), PeriodLabel, PeriodToInput, new List<KeyBinding>() {
                 new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new IsValidCheck(controller.odt) } },
                 (TextBox)null));
 
@@ -183,7 +183,7 @@ namespace Reports {
                     string numberFormat = StringTable.Get(-371549110);
                     string csvLine;
 
-                    document = new ReportDocument(this, localizer.dme(StringTable.Get(-371549963)), PageOrientation.Landscape, PageOrientation2.Landscape, new Action(StartNewPage), PageMargin.Narrow, (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, layout.cnp(), outputFolder, formatter.blo(resultText) + StringTable.Get(-371549982) + PeriodFromInput.Text.Replace('.', '-') + StringTable.Get(-371548739) + PeriodToInput.Text.Replace('.', '-') + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string)OptionsPanel.PrimaryCombo.SelectedValue).ToLower());
+                    document = new ReportDocument(this, localizer.Translate(StringTable.Get(-371549963)), PageOrientation.Landscape, PageOrientation2.Landscape, new Action(StartNewPage), PageMargin.Narrow, (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, layout.cnp(), outputFolder, formatter.blo(resultText) + StringTable.Get(-371549982) + PeriodFromInput.Text.Replace('.', '-') + StringTable.Get(-371548739) + PeriodToInput.Text.Replace('.', '-') + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string)OptionsPanel.PrimaryCombo.SelectedValue).ToLower());
 
                     // Fonts of the report
                     titleStyle = CreateStyle(fontName, 14, true);
@@ -193,7 +193,7 @@ namespace Reports {
 
                     layout.Row = 999;
                     layout.cns(0);
-                    layout.cnp(localizer.dme(StringTable.Get(-371549963)));
+                    layout.cnp(localizer.Translate(StringTable.Get(-371549963)));
                     layout.cnq(businessYear);
                     layout.cnr(resultText);
                     layout.cns(string.Empty);
@@ -204,26 +204,26 @@ namespace Reports {
 
                     // Heading area
                     layout.cnp(new List<ReportColumn>());
-                    AddColumn(1d, 12d, localizer.dme(StringTable.Get(-371549989)), TextAlignment.Left);
-                    AddColumn(13d, 24d, useSecondDate ? localizer.dme(StringTable.Get(-371550022)) : localizer.dme(StringTable.Get(-371550003)), TextAlignment.Left);
-                    AddColumn(25d, 55d, localizer.dme(StringTable.Get(-371550040)), TextAlignment.Left);
-                    AddColumn(55d, 70d, useShiftedDate ? localizer.dme(StringTable.Get(-371550070)) : localizer.dme(StringTable.Get(-371550054)), TextAlignment.Left);
-                    AddColumn(70d, 110d, localizer.dme(StringTable.Get(-371550085)), TextAlignment.Left);
-                    AddColumn(110d, 120d, localizer.dme(StringTable.Get(-371550102)), TextAlignment.Right);
-                    AddColumn(121d, 145d, localizer.dme(StringTable.Get(-371550116)), TextAlignment.Left);
-                    AddColumn(145d, 170d, localizer.dme(StringTable.Get(-371550132)), TextAlignment.Right);
-                    AddColumn(170d, 195d, localizer.dme(StringTable.Get(-371550160)), TextAlignment.Right);
-                    AddColumn(195d, 220d, localizer.dme(StringTable.Get(-371550172)), TextAlignment.Right);
-                    AddColumn(220d, 240d, localizer.dme(StringTable.Get(-371550186)), TextAlignment.Right);
-                    AddColumn(240d, 260d, localizer.dme(StringTable.Get(-371550181)), TextAlignment.Right);
-                    AddColumn(260d, 279d, localizer.dme(StringTable.Get(-371550172)), TextAlignment.Right);
-                    AddColumn(280d, 286d, localizer.dme(StringTable.Get(-371550196)), TextAlignment.Left);
+                    AddColumn(1d, 12d, localizer.Translate(StringTable.Get(-371549989)), TextAlignment.Left);
+                    AddColumn(13d, 24d, useSecondDate ? localizer.Translate(StringTable.Get(-371550022)) : localizer.Translate(StringTable.Get(-371550003)), TextAlignment.Left);
+                    AddColumn(25d, 55d, localizer.Translate(StringTable.Get(-371550040)), TextAlignment.Left);
+                    AddColumn(55d, 70d, useShiftedDate ? localizer.Translate(StringTable.Get(-371550070)) : localizer.Translate(StringTable.Get(-371550054)), TextAlignment.Left);
+                    AddColumn(70d, 110d, localizer.Translate(StringTable.Get(-371550085)), TextAlignment.Left);
+                    AddColumn(110d, 120d, localizer.Translate(StringTable.Get(-371550102)), TextAlignment.Right);
+                    AddColumn(121d, 145d, localizer.Translate(StringTable.Get(-371550116)), TextAlignment.Left);
+                    AddColumn(145d, 170d, localizer.Translate(StringTable.Get(-371550132)), TextAlignment.Right);
+                    AddColumn(170d, 195d, localizer.Translate(StringTable.Get(-371550160)), TextAlignment.Right);
+                    AddColumn(195d, 220d, localizer.Translate(StringTable.Get(-371550172)), TextAlignment.Right);
+                    AddColumn(220d, 240d, localizer.Translate(StringTable.Get(-371550186)), TextAlignment.Right);
+                    AddColumn(240d, 260d, localizer.Translate(StringTable.Get(-371550181)), TextAlignment.Right);
+                    AddColumn(260d, 279d, localizer.Translate(StringTable.Get(-371550172)), TextAlignment.Right);
+                    AddColumn(280d, 286d, localizer.Translate(StringTable.Get(-371550196)), TextAlignment.Left);
 
                     layout.cnt(0);
                     layout.cnp(new List<ReportCell>());
 
                     ReportCell periodCell = new ReportCell();
-                    periodCell.Desc = localizer.dme(StringTable.Get(-371555533)) + StringTable.Get(-371549186) + PeriodFromInput.Text + StringTable.Get(-371548739) + PeriodToInput.Text;
+                    periodCell.Desc = localizer.Translate(StringTable.Get(-371555533)) + StringTable.Get(-371549186) + PeriodFromInput.Text + StringTable.Get(-371548739) + PeriodToInput.Text;
                     periodCell.atg(TextAlignment.Center);
                     periodCell.Left = 1d;
                     periodCell.atg((double)(layout.cnp() - 1));
@@ -273,7 +273,7 @@ namespace Reports {
                             exportCsv = csvFile.ald(FileMode.Create);
                             if (exportCsv) {
                                 csvFile.ald(fileHeader, 0, fileHeader.Length);
-                                csvLine = string.Format(titleTemplate, resultText, localizer.dme(StringTable.Get(-371549963)), formatter.bll(DateTime.Now), string.Format(StringTable.Get(-371549382), localizer.dme(StringTable.Get(-371555396)), accountCode, accountName));
+                                csvLine = string.Format(titleTemplate, resultText, localizer.Translate(StringTable.Get(-371549963)), formatter.bll(DateTime.Now), string.Format(StringTable.Get(-371549382), localizer.Translate(StringTable.Get(-371555396)), accountCode, accountName));
                                 csvFile.ald(csvLine, 0, csvLine.Length);
                             } else {
                                 csvFile.ald();
@@ -303,15 +303,15 @@ namespace Reports {
                             CheckPageBottom();
 
                             layout.Row += layout.cnr();
-                            PrintCell(1d, 100d, string.Format(StringTable.Get(-371549414), localizer.dme(StringTable.Get(-371549450)), partner, partnerName), regularStyle, TextAlignment.Left);
+                            PrintCell(1d, 100d, string.Format(StringTable.Get(-371549414), localizer.Translate(StringTable.Get(-371549450)), partner, partnerName), regularStyle, TextAlignment.Left);
 
                             if (csvFile != null) {
-                                csvLine = string.Format(partnerTemplate, useSecondDate ? localizer.dme(StringTable.Get(-371549481)) : localizer.dme(StringTable.Get(-371549447)), partner, partnerName, formatter.bll(periodFrom), formatter.bll(periodTo));
+                                csvLine = string.Format(partnerTemplate, useSecondDate ? localizer.Translate(StringTable.Get(-371549481)) : localizer.Translate(StringTable.Get(-371549447)), partner, partnerName, formatter.bll(periodFrom), formatter.bll(periodTo));
                                 csvFile.ald(csvLine, 0, csvLine.Length);
                             }
 
                             layout.Row += layout.cnr();
-                            PrintCell(1d, 100d, string.Format(StringTable.Get(-371549502), localizer.dme(StringTable.Get(-371549514))), regularStyle, TextAlignment.Left);
+                            PrintCell(1d, 100d, string.Format(StringTable.Get(-371549502), localizer.Translate(StringTable.Get(-371549514))), regularStyle, TextAlignment.Left);
                             PrintCell(145d, 170d, debit.ToString(numberFormat), boldStyle, TextAlignment.Right);
                             PrintCell(170d, 195d, credit.ToString(numberFormat), boldStyle, TextAlignment.Right);
 
@@ -425,7 +425,7 @@ namespace Reports {
                             // Turnover of the period
                             CheckPageBottom();
                             layout.Row += layout.cnr();
-                            string turnoverCaption = localizer.dme(StringTable.Get(-371549632)) + StringTable.Get(-371549647);
+                            string turnoverCaption = localizer.Translate(StringTable.Get(-371549632)) + StringTable.Get(-371549647);
                             PrintCell(1d, 100d, turnoverCaption, boldStyle, TextAlignment.Left);
                             PrintCell(145d, 170d, periodDebit.ToString(numberFormat), boldStyle, TextAlignment.Right);
                             PrintCell(170d, 195d, periodCredit.ToString(numberFormat), boldStyle, TextAlignment.Right);
@@ -438,7 +438,7 @@ namespace Reports {
                             // Cumulated totals
                             CheckPageBottom();
                             layout.Row += layout.cnr();
-                            string totalCaption = localizer.dme(StringTable.Get(-371549658)) + StringTable.Get(-371549647);
+                            string totalCaption = localizer.Translate(StringTable.Get(-371549658)) + StringTable.Get(-371549647);
                             PrintCell(1d, 100d, totalCaption, boldStyle, TextAlignment.Left);
                             PrintCell(145d, 170d, debit.ToString(numberFormat), boldStyle, TextAlignment.Right);
                             PrintCell(170d, 195d, credit.ToString(numberFormat), boldStyle, TextAlignment.Right);
@@ -451,7 +451,7 @@ namespace Reports {
                             // Closing balance
                             CheckPageBottom();
                             layout.Row += layout.cnr();
-                            string balanceCaption = localizer.dme(StringTable.Get(-371550172)) + StringTable.Get(-371549647);
+                            string balanceCaption = localizer.Translate(StringTable.Get(-371550172)) + StringTable.Get(-371549647);
                             PrintCell(1d, 100d, balanceCaption, boldStyle, TextAlignment.Left);
 
                             balance = debit;
@@ -481,7 +481,7 @@ namespace Reports {
                             CheckPageBottom();
 
                             layout.Row += layout.cnr();
-                            PrintCell(1d, 100d, localizer.dme(StringTable.Get(-371549676)) + StringTable.Get(-371549647) + NameFromInput.Text + StringTable.Get(-371548739) + NameToInput.Text, boldStyle, TextAlignment.Left);
+                            PrintCell(1d, 100d, localizer.Translate(StringTable.Get(-371549676)) + StringTable.Get(-371549647) + NameFromInput.Text + StringTable.Get(-371548739) + NameToInput.Text, boldStyle, TextAlignment.Left);
                             PrintCell(145d, 170d, accountDebit.ToString(numberFormat), boldStyle, TextAlignment.Right);
                             PrintCell(170d, 195d, accountCredit.ToString(numberFormat), boldStyle, TextAlignment.Right);
                             layout.Row += layout.cnr();
@@ -504,7 +504,7 @@ namespace Reports {
                         string filePath = csvFile.ntz();
                         csvFile.ald();
 
-                        if (MessageDialog.nuc(this, localizer.dme(StringTable.Get(-371549691)), string.Format(localizer.dme(StringTable.Get(-371550730)), filePath), MessageKind.Question)) {
+                        if (MessageDialog.nuc(this, localizer.Translate(StringTable.Get(-371549691)), string.Format(localizer.Translate(StringTable.Get(-371550730)), filePath), MessageKind.Question)) {
                             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filePath) { UseShellExecute = true });
                         }
                     }
@@ -512,7 +512,7 @@ namespace Reports {
 
                 query.FreeQuery();
             } catch (Exception ex) {
-                MessageDialog.apf(this, localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                MessageDialog.apf(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             } finally {
                 System.Windows.Input.Mouse.OverrideCursor = null;
             }
@@ -523,7 +523,7 @@ namespace Reports {
         // Called by the document when a new page starts
         void StartNewPage() {
             layout.cns(layout.cns() + 1);
-            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + localizer.dme(StringTable.Get(-371548228)));
+            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
 
             document.dab(layout);
         }

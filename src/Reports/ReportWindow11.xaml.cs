@@ -75,22 +75,22 @@ namespace Reports {
                 cum = runButton
             };
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371555396), englishWord, localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
+            controller.cun.Add(controller.cur(StringTable.Get(-371555396), englishWord, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
                 new ValidationHandler(controller.LookupAndFill), yearLabel, yearBox,
                 new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = yearHelpButton, cms = new CommandHandler(controller.ShowDetailsDialog) } }, yearValueBox));
-            controller.cun.Add(controller.cur(StringTable.Get(-371555462), string.Empty, localizer.dme(StringTable.Get(-371555462)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
+            controller.cun.Add(controller.cur(StringTable.Get(-371555462), string.Empty, localizer.Translate(StringTable.Get(-371555462)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
                 new ValidationHandler(controller.CheckPageCode), startLabel, startBox,
                 new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = startHelpButton, cms = new CommandHandler(controller.AddEntryWithSecondary) } }, filterBox));
-            controller.cun.Add(controller.cur(StringTable.Get(-371585857), StringTable.Get(-371548398), localizer.dme(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425),
+            controller.cun.Add(controller.cur(StringTable.Get(-371585857), StringTable.Get(-371548398), localizer.Translate(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425),
                 new ValidationHandler(controller.cuv), filterLabel, filterNameBox,
                 new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = filterNameHelpButton, cms = new CommandHandler(controller.ReviewRecord) } }, (TextBox)null));
-            controller.cun.Add(controller.cur(StringTable.Get(-371585891), StringTable.Get(-371548464), localizer.dme(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425),
+            controller.cun.Add(controller.cur(StringTable.Get(-371585891), StringTable.Get(-371548464), localizer.Translate(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425),
                 new ValidationHandler(controller.cuv), filterLabel, filterValueBox,
                 new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cmu = filterValueHelpButton, cms = new CommandHandler(controller.ApproveRecord) } }, (TextBox)null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555520), yearStart, localizer.dme(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555520), yearStart, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
                 new ValidationHandler(controller.cus), rangeLabel, rangeStartBox,
                 new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(controller.odt) } }, (TextBox)null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555566), yearEnd, localizer.dme(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555566), yearEnd, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
                 new ValidationHandler(controller.cus), rangeLabel, rangeEndBox,
                 new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(controller.odt) } }, (TextBox)null));
             controller.cur();
@@ -140,7 +140,7 @@ namespace Reports {
             List<ColumnDefinition> columns = layout.odb();
             ColumnDefinition column = new ColumnDefinition() { Left = left };
             column.aiy(right);
-            column.Desc = localizer.dme(StringTable.Get(captionKey));
+            column.Desc = localizer.Translate(StringTable.Get(captionKey));
             column.aiy(alignment);
             column.aix = textStyle;
             columns.Add(column);
@@ -179,7 +179,7 @@ namespace Reports {
                 string balanceSql = StringTable.Get(-371548153);
                 string listSql = StringTable.Get(-371585051);
                 string movementSql = StringTable.Get(-371585264);
-                string reportTitle = localizer.dme(StringTable.Get(-371585447));
+                string reportTitle = localizer.Translate(StringTable.Get(-371585447));
                 string outputFolder = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
                     string.Format(StringTable.Get(-371532021) + formatter.blo(reportTitle), (object)formatter.blo(selectedName)));
                 string fontName = queryService.SaveRecordFields(StringTable.Get(-371585457), null, null, null);
@@ -229,9 +229,9 @@ namespace Reports {
                     layout.cnp(new List<SummaryRow>());
                     List<SummaryRow> summaryRows = layout.odc();
                     SummaryRow heading = new SummaryRow();
-                    heading.Desc = localizer.dme(StringTable.Get(-371548984)) + StringTable.Get(-371548970) + startBox.Text
+                    heading.Desc = localizer.Translate(StringTable.Get(-371548984)) + StringTable.Get(-371548970) + startBox.Text
                         + StringTable.Get(-371548964) + filterBox.Text + StringTable.Get(-371551719)
-                        + localizer.dme(StringTable.Get(-371555533)) + StringTable.Get(-371548970)
+                        + localizer.Translate(StringTable.Get(-371555533)) + StringTable.Get(-371548970)
                         + rangeStartBox.Text + StringTable.Get(-371548739) + rangeEndBox.Text;
                     heading.atg(TextAlignment.Center);
                     heading.Left = 1d;
@@ -309,7 +309,7 @@ namespace Reports {
                             accountName = accountName.Substring(0, 50);
                         }
                         string accountTitle = string.Format(StringTable.Get(-371586729), new object[] {
-                            account, accountName, localizer.dme(StringTable.Get(-371586683)), groupKey, localizer.dme(StringTable.Get(-371586763))
+                            account, accountName, localizer.Translate(StringTable.Get(-371586683)), groupKey, localizer.Translate(StringTable.Get(-371586763))
                         });
                         DrawCell(1d, 136d, accountTitle, boldStyle, TextAlignment.Left);
 
@@ -393,15 +393,15 @@ namespace Reports {
                             };
                             string[] captions = new string[captionKeys.Length];
                             for (int i = 0; i < captionKeys.Length; i++) {
-                                captions[i] = localizer.dme(StringTable.Get(captionKeys[i]));
+                                captions[i] = localizer.Translate(StringTable.Get(captionKeys[i]));
                             }
                             string[] fields = new string[fieldKeys.Length];
                             for (int i = 0; i < fieldKeys.Length; i++) {
                                 fields[i] = StringTable.Get(fieldKeys[i]);
                             }
                             if (!exportQuery.SaveToHTML(fileName, reportTitle, captions, fields, fields.Length, null)) {
-                                DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371586957)), (object)fileName), MessageKind.Error);
-                            } else if (DialogHelper.nuc(this, localizer.dme(StringTable.Get(-371549691)), string.Format(localizer.dme(StringTable.Get(-371586963)), (object)fileName), MessageKind.Question)) {
+                                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371586957)), (object)fileName), MessageKind.Error);
+                            } else if (DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371549691)), string.Format(localizer.Translate(StringTable.Get(-371586963)), (object)fileName), MessageKind.Question)) {
                                 Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
                             }
                         }
@@ -410,7 +410,7 @@ namespace Reports {
                 query.FreeQuery();
             } catch (Exception ex) {
                 Mouse.OverrideCursor = Cursors.Arrow;
-                DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             return false;
         }
@@ -419,7 +419,7 @@ namespace Reports {
             int page = layout.cns();
             layout.cns(page + 1);
             page = layout.cns();
-            layout.cnt(page.ToString() + StringTable.Get(-371552548) + localizer.dme(StringTable.Get(-371548228)));
+            layout.cnt(page.ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
             writer.dab(layout);
         }
     }

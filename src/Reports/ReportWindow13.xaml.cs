@@ -164,7 +164,7 @@ namespace Reports
                 cul = commandBar,
                 cum = runButton
             };
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371555396), initialCode, localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0,
+            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0,
                 StringTable.Get(-371555434), new ValidationHandler(bindingHost.dld), titleLabel, codeTextBox, new System.Collections.Generic.List<KeyBinding>
                 {
                     new KeyBinding
@@ -175,9 +175,9 @@ namespace Reports
                     }
                 }, nameTextBox));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371588772), businessYear + StringTable.Get(-371588792),
-                localizer.dme(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(bindingHost.cuw), dateLabel, startDateTextBox));
+                localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(bindingHost.cuw), dateLabel, startDateTextBox));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371588847), businessYear + StringTable.Get(-371588849),
-                localizer.dme(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(bindingHost.cuw), dateLabel, endDateTextBox));
+                localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(bindingHost.cuw), dateLabel, endDateTextBox));
             bindingHost.cur();
         }
 
@@ -380,10 +380,10 @@ namespace Reports
                     layout.cnf = totalStyle;
                     layout.cng = subtitleStyle;
                     layout.cnp(new System.Collections.Generic.List<ColumnDefinition>());
-                    AddColumn(1.0, 10.0, localizer.dme(StringTable.Get(-371588400)), TextAlignment.Left);
-                    AddColumn(11.0, 24.0, localizer.dme(StringTable.Get(-371588416)), TextAlignment.Left);
-                    AddColumn(25.0, 44.0, localizer.dme(StringTable.Get(-371588432)), TextAlignment.Left);
-                    AddColumn(45.0, 84.0, localizer.dme(StringTable.Get(-371588448)), TextAlignment.Left);
+                    AddColumn(1.0, 10.0, localizer.Translate(StringTable.Get(-371588400)), TextAlignment.Left);
+                    AddColumn(11.0, 24.0, localizer.Translate(StringTable.Get(-371588416)), TextAlignment.Left);
+                    AddColumn(25.0, 44.0, localizer.Translate(StringTable.Get(-371588432)), TextAlignment.Left);
+                    AddColumn(45.0, 84.0, localizer.Translate(StringTable.Get(-371588448)), TextAlignment.Left);
                     left = 85;
                     right = left + 13;
                     columnIndex = 0;
@@ -397,13 +397,13 @@ namespace Reports
 
                     if (showBalance)
                     {
-                        AddColumn(left, right, localizer.dme(StringTable.Get(-371581151)), TextAlignment.Right);
+                        AddColumn(left, right, localizer.Translate(StringTable.Get(-371581151)), TextAlignment.Right);
                     }
 
                     layout.cnt(0);
                     layout.cnp(new System.Collections.Generic.List<SummaryRow>());
                     subtitleRow = new SummaryRow();
-                    subtitleRow.Desc = localizer.dme(StringTable.Get(-371588802)) + StringTable.Get(-371548970) + startDateTextBox.Text + StringTable.Get(-371548739) + endDateTextBox.Text;
+                    subtitleRow.Desc = localizer.Translate(StringTable.Get(-371588802)) + StringTable.Get(-371548970) + startDateTextBox.Text + StringTable.Get(-371548739) + endDateTextBox.Text;
                     subtitleRow.atg(TextAlignment.Center);
                     subtitleRow.Left = 1.0;
                     double subtitleRight = layout.cnp() - 1;
@@ -639,7 +639,7 @@ namespace Reports
                         }
 
                         pageWriter.dac(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
-                        pageWriter.dab(CreateCell(1.0, 85.0), string.Format(localizer.dme(StringTable.Get(-371581247)), groupKey), totalStyle, Color.FromRgb(0, 0, 0),
+                        pageWriter.dab(CreateCell(1.0, 85.0), string.Format(localizer.Translate(StringTable.Get(-371581247)), groupKey), totalStyle, Color.FromRgb(0, 0, 0),
                             TextAlignment.Left);
                         groupTotals[debitTotalIndex] = 0.0;
                         groupTotals[creditTotalIndex] = 0.0;
@@ -670,7 +670,7 @@ namespace Reports
                         }
 
                         layout.Row += layout.cnr();
-                        pageWriter.dab(CreateCell(1.0, 85.0), string.Format(localizer.dme(StringTable.Get(-371581247)), startDate + StringTable.Get(-371548739) + groupKey), totalStyle,
+                        pageWriter.dab(CreateCell(1.0, 85.0), string.Format(localizer.Translate(StringTable.Get(-371581247)), startDate + StringTable.Get(-371548739) + groupKey), totalStyle,
                             Color.FromRgb(0, 0, 0), TextAlignment.Left);
                         columnData[1, debitTotalIndex] = 0.0;
                         columnData[1, creditTotalIndex] = 0.0;
@@ -703,7 +703,7 @@ namespace Reports
                         line = string.Format(StringTable.Get(-371581189), new object[]
                         {
                             string.Empty, string.Empty, string.Empty,
-                            localizer.dme(StringTable.Get(-371581263)),
+                            localizer.Translate(StringTable.Get(-371581263)),
                             formatter.bli(debitSum, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]),
                             formatter.bli(creditSum, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]), string.Empty
                         });
@@ -711,7 +711,7 @@ namespace Reports
                         line = string.Format(StringTable.Get(-371581189), new object[]
                         {
                             string.Empty, string.Empty, string.Empty,
-                            localizer.dme(StringTable.Get(-371581280)),
+                            localizer.Translate(StringTable.Get(-371581280)),
                             formatter.bli(openingBalance, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]), string.Empty,
                             string.Empty
                         });
@@ -719,7 +719,7 @@ namespace Reports
                         line = string.Format(StringTable.Get(-371581189), new object[]
                         {
                             string.Empty, string.Empty, string.Empty,
-                            localizer.dme(StringTable.Get(-371581296)), string.Empty,
+                            localizer.Translate(StringTable.Get(-371581296)), string.Empty,
                             formatter.bli(balance, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]), string.Empty
                         });
                         exportFile.ald(line, 0, line.Length);
@@ -738,8 +738,8 @@ namespace Reports
                         exportPath = exportFile.ntz();
                         exportFile.ald();
                         exportFile = null;
-                        if (DialogHelper.nuc(this, localizer.dme(StringTable.Get(-371549691)),
-                            string.Format(localizer.dme(StringTable.Get(-371581309)), exportPath), MessageKind.Question))
+                        if (DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371549691)),
+                            string.Format(localizer.Translate(StringTable.Get(-371581309)), exportPath), MessageKind.Question))
                         {
                             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(exportPath) { UseShellExecute = true });
                         }
@@ -748,7 +748,7 @@ namespace Reports
             }
             catch (Exception ex)
             {
-                DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             finally
             {
@@ -764,7 +764,7 @@ namespace Reports
             int left, right;
             int lastPosition = 0;
             layout.cns(layout.cns() + 1);
-            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + localizer.dme(StringTable.Get(-371548228)));
+            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
             pageWriter.dab(layout);
             columnData[1, debitTotalIndex] = 0.0;
             columnData[1, creditTotalIndex] = 0.0;
@@ -788,7 +788,7 @@ namespace Reports
                 balance -= columnData[1, creditTotalIndex];
             }
 
-            pageWriter.dab(CreateCell(1.0, layout.cnp() - 1), localizer.dme(StringTable.Get(-371581326)), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+            pageWriter.dab(CreateCell(1.0, layout.cnp() - 1), localizer.Translate(StringTable.Get(-371581326)), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Left);
             layout.Row += layout.cnr();
             for (columnIndex = 0; columnIndex < columnCount; columnIndex++)
             {

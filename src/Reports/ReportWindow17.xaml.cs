@@ -107,27 +107,27 @@ namespace Reports {
                     cuj = new SaveCallback(this.RunReport),
                     cul = this.statusPanel,
                     cum = this.runButton};
-            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371555396), this.initialCode, this.localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.binding.LookupAndFill), this.queryLabel, this.queryBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371555396), this.initialCode, this.localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.binding.LookupAndFill), this.queryLabel, this.queryBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 cmr = System.Windows.Input.Key.F1,
                                 cmu = this.queryButton,
                                 cms = new CommandHandler(this.binding.ShowDetailsDialog)}}), this.outputBox));
-            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541269), this.initialStartDate, this.localizer.dme(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.startBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541269), this.initialStartDate, this.localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.startBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 cmr = System.Windows.Input.Key.F1,
                                 cmu = this.startButton,
                                 cms = new CommandHandler(this.SelectStartDate)}}), null));
-            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541338), this.initialEndDate, this.localizer.dme(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.endBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541338), this.initialEndDate, this.localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.endBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 cmr = System.Windows.Input.Key.F1,
                                 cmu = this.endButton,
                                 cms = new CommandHandler(this.SelectEndDate)}}), null));
-            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541353), this.initialRangeStart, this.localizer.dme(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.minBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541353), this.initialRangeStart, this.localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.minBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 cmr = System.Windows.Input.Key.F1,
                                 cmu = this.minButton,
                                 cms = new CommandHandler(this.SelectRangeStart)}}), null));
-            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541388), this.initialRangeEnd, this.localizer.dme(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.maxBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.cun.Add(this.binding.cur(StringTable.Get(-371541388), this.initialRangeEnd, this.localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.maxBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 cmr = System.Windows.Input.Key.F1,
                                 cmu = this.maxButton,
@@ -227,7 +227,7 @@ namespace Reports {
                 Shared.MyQuery query = this.connection.AddQuery(string.Format(sql, ((object)(filters[System.Convert.ToInt32(withZeros)]))), parameters, true);
                 if (query.Status) {
                     System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
-                    this.writer = new PageWriter(this, this.localizer.dme(StringTable.Get(-371530008)), ReportKind.Portrait, FontUnit.Millimeter, this.WritePageHeader, PageSetting.A4, (((this.formatSelector.PrimaryCombo.SelectedValue as string) == StringTable.Get(-371548732)) ? ShowMode.Spreadsheet : ShowMode.Document), this.layout.cnp(), outputPath, (this.formatter.blo(this.accountName) + (StringTable.Get(-371548739) + (this.formatter.blo(this.localizer.dme(StringTable.Get(-371530008))) + (StringTable.Get(-371548739) + (startDate + (StringTable.Get(-371548739) + (endDate + (StringTable.Get(-371552548) + (this.formatSelector.PrimaryCombo.SelectedValue as string).ToLower())))))))));
+                    this.writer = new PageWriter(this, this.localizer.Translate(StringTable.Get(-371530008)), ReportKind.Portrait, FontUnit.Millimeter, this.WritePageHeader, PageSetting.A4, (((this.formatSelector.PrimaryCombo.SelectedValue as string) == StringTable.Get(-371548732)) ? ShowMode.Spreadsheet : ShowMode.Document), this.layout.cnp(), outputPath, (this.formatter.blo(this.accountName) + (StringTable.Get(-371548739) + (this.formatter.blo(this.localizer.Translate(StringTable.Get(-371530008))) + (StringTable.Get(-371548739) + (startDate + (StringTable.Get(-371548739) + (endDate + (StringTable.Get(-371552548) + (this.formatSelector.PrimaryCombo.SelectedValue as string).ToLower())))))))));
                     this.titleStyle = new TextStyle() {
                             Name = fontName,
                             ced = new System.Windows.Media.FontFamily(fontName)};
@@ -262,7 +262,7 @@ namespace Reports {
                     this.smallStyle.cee = this.writer.dab(fontName, false, false, false);
                     this.layout.Row = 999;
                     this.layout.cns(0);
-                    this.layout.cnp(this.localizer.dme(StringTable.Get(-371530008)));
+                    this.layout.cnp(this.localizer.Translate(StringTable.Get(-371530008)));
                     this.layout.cnq(this.headerText);
                     this.layout.cnr(this.accountName);
                     this.layout.cns(string.Empty);
@@ -273,50 +273,50 @@ namespace Reports {
                     this.layout.cnp(new System.Collections.Generic.List<ColumnDefinition>());
                     ColumnDefinition column = new ColumnDefinition() {Left = 1};
                     column.aiy(18d);
-                    column.Desc = this.localizer.dme(StringTable.Get(-371530018));
+                    column.Desc = this.localizer.Translate(StringTable.Get(-371530018));
                     column.aiy(System.Windows.TextAlignment.Left);
                     column.aix = this.normalStyle;
                     this.layout.odb().Add(column);
                     column = new ColumnDefinition() {Left = 19};
                     column.aiy(35d);
-                    column.Desc = this.localizer.dme(StringTable.Get(-371530038));
+                    column.Desc = this.localizer.Translate(StringTable.Get(-371530038));
                     column.aiy(System.Windows.TextAlignment.Left);
                     column.aix = this.normalStyle;
                     this.layout.odb().Add(column);
                     column = new ColumnDefinition() {Left = 35};
                     column.aiy(90d);
-                    column.Desc = this.localizer.dme(StringTable.Get(-371530073));
+                    column.Desc = this.localizer.Translate(StringTable.Get(-371530073));
                     column.aiy(System.Windows.TextAlignment.Left);
                     column.aix = this.normalStyle;
                     this.layout.odb().Add(column);
                     column = new ColumnDefinition() {Left = 90};
                     column.aiy(115d);
-                    column.Desc = this.localizer.dme(StringTable.Get(-371530090));
+                    column.Desc = this.localizer.Translate(StringTable.Get(-371530090));
                     column.aiy(System.Windows.TextAlignment.Right);
                     column.aix = this.normalStyle;
                     this.layout.odb().Add(column);
                     column = new ColumnDefinition() {Left = 116};
                     column.aiy(155d);
-                    column.Desc = this.localizer.dme(StringTable.Get(-371530087));
+                    column.Desc = this.localizer.Translate(StringTable.Get(-371530087));
                     column.aiy(System.Windows.TextAlignment.Left);
                     column.aix = this.normalStyle;
                     this.layout.odb().Add(column);
                     column = new ColumnDefinition() {Left = 156};
                     column.aiy(179d);
-                    column.Desc = this.localizer.dme(StringTable.Get(-371530124));
+                    column.Desc = this.localizer.Translate(StringTable.Get(-371530124));
                     column.aiy(System.Windows.TextAlignment.Right);
                     column.aix = this.normalStyle;
                     this.layout.odb().Add(column);
                     column = new ColumnDefinition() {Left = 179};
                     column.aiy(199d);
-                    column.Desc = this.localizer.dme(StringTable.Get(-371530140));
+                    column.Desc = this.localizer.Translate(StringTable.Get(-371530140));
                     column.aiy(System.Windows.TextAlignment.Right);
                     column.aix = this.normalStyle;
                     this.layout.odb().Add(column);
                     this.layout.cnt(0);
                     this.layout.cnp(new System.Collections.Generic.List<SummaryRow>());
                     SummaryRow criteria = new SummaryRow();
-                    criteria.Desc = (this.localizer.dme(StringTable.Get(-371541306)) + (StringTable.Get(-371548970) + (this.startBox.Text + (StringTable.Get(-371548739) + (this.endBox.Text + (StringTable.Get(-371551719) + (this.localizer.dme(StringTable.Get(-371541374)) + (StringTable.Get(-371548970) + (this.minBox.Text + (StringTable.Get(-371548739) + this.maxBox.Text))))))))));
+                    criteria.Desc = (this.localizer.Translate(StringTable.Get(-371541306)) + (StringTable.Get(-371548970) + (this.startBox.Text + (StringTable.Get(-371548739) + (this.endBox.Text + (StringTable.Get(-371551719) + (this.localizer.Translate(StringTable.Get(-371541374)) + (StringTable.Get(-371548970) + (this.minBox.Text + (StringTable.Get(-371548739) + this.maxBox.Text))))))))));
                     criteria.atg(System.Windows.TextAlignment.Center);
                     criteria.Left = 1;
                     criteria.atg(((double)((this.layout.cnp() - 1))));
@@ -390,7 +390,7 @@ namespace Reports {
                             cell = new CellBox() {Left = 1, Top = this.layout.Row};
                             cell.dbs(90d);
                             cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                            this.writer.dab(cell, (account + (StringTable.Get(-371548964) + (accountTitle + (StringTable.Get(-371548964) + this.localizer.dme(StringTable.Get(-371535972)))))), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
+                            this.writer.dab(cell, (account + (StringTable.Get(-371548964) + (accountTitle + (StringTable.Get(-371548964) + this.localizer.Translate(StringTable.Get(-371535972)))))), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
                             cell = new CellBox() {Left = 90, Top = this.layout.Row};
                             cell.dbs(115d);
                             cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
@@ -411,11 +411,11 @@ namespace Reports {
                         CellBox footer = new CellBox() {Left = 1, Top = this.layout.Row};
                         footer.dbs(30d);
                         footer.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                        this.writer.dab(footer, this.localizer.dme(StringTable.Get(-371530170)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                        this.writer.dab(footer, this.localizer.Translate(StringTable.Get(-371530170)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                         footer = new CellBox() {Left = 170, Top = this.layout.Row};
                         footer.dbs(199d);
                         footer.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                        this.writer.dab(footer, this.localizer.dme(StringTable.Get(-371530185)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
+                        this.writer.dab(footer, this.localizer.Translate(StringTable.Get(-371530185)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
                     }
                     this.writer.ofl();
                     this.writer.ofn();
@@ -427,7 +427,7 @@ namespace Reports {
                 query.FreeQuery();
             }
             catch (System.Exception ex) {
-                DialogHelper.apf(this, this.localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                DialogHelper.apf(this, this.localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             finally {
                 System.Windows.Input.Mouse.OverrideCursor = null;
@@ -437,7 +437,7 @@ namespace Reports {
         
         private void WritePageHeader() {
             this.layout.cns((this.layout.cns() + 1));
-            this.layout.cnt((this.layout.cns().ToString() + (StringTable.Get(-371552548) + this.localizer.dme(StringTable.Get(-371548228)))));
+            this.layout.cnt((this.layout.cns().ToString() + (StringTable.Get(-371552548) + this.localizer.Translate(StringTable.Get(-371548228)))));
             this.writer.dab(this.layout);
         }
     }

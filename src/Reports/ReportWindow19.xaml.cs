@@ -219,7 +219,7 @@ namespace Reports
                 categoryPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 categoryPlot.Plot.Style(ScottPlot.Style.Monospace);
                 categoryPlot.Plot.SetAxisLimits(0, default, default, default, default, default);
-                categoryPlot.Plot.Title((request.dfd(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (localizer.dme(StringTable.Get(-371466362)) + (StringTable.Get(-371551719) + request.ddz)))), true, default, default, null);
+                categoryPlot.Plot.Title((request.dfd(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (localizer.Translate(StringTable.Get(-371466362)) + (StringTable.Get(-371551719) + request.ddz)))), true, default, default, null);
                 categoryPlot.Plot.Style(System.Drawing.Color.FromArgb(237, 222, 191));
                 categoryPlot.Refresh(false);
 
@@ -272,7 +272,7 @@ namespace Reports
                 trendPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 trendPlot.Plot.Style(ScottPlot.Style.Monospace);
                 trendPlot.Plot.SetAxisLimits(0, default, default, default, default, default);
-                trendPlot.Plot.Title((request.dfd(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (localizer.dme(StringTable.Get(-371466550)) + (StringTable.Get(-371551719) + request.ddz)))), true, default, default, null);
+                trendPlot.Plot.Title((request.dfd(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (localizer.Translate(StringTable.Get(-371466550)) + (StringTable.Get(-371551719) + request.ddz)))), true, default, default, null);
                 trendPlot.Plot.Style(System.Drawing.Color.FromArgb(237, 222, 191));
                 trendPlot.Refresh(false);
             }

@@ -88,13 +88,13 @@ namespace Reports
                 cul = this.resultGrid,
                 cum = this.runButton
             };
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371555396), this.initialValue, this.localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.controller.dld), this.periodLabel, this.periodFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.periodFromButton, cms = new CommandHandler(this.controller.dlc) } }, this.outputPathBox));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), this.localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.controller.cuv), this.accountLabel, this.accountFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.accountFromButton, cms = new CommandHandler(this.controller.dlm) } }, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), this.localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.controller.cuv), this.accountLabel, this.accountToBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.accountToButton, cms = new CommandHandler(this.controller.dln) } }, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371534751), string.Empty, this.localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(this.controller.cuz), this.customerLabel, this.customerFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.customerFromButton, cms = new CommandHandler(this.LookupCustomerFrom) } }, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371534755), StringTable.Get(-371540413), this.localizer.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(this.controller.cuz), this.customerLabel, this.customerToBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.customerToButton, cms = new CommandHandler(this.LookupCustomerTo) } }, null));
-            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371555520), yearStart, this.localizer.dme(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(this.controller.cus), this.dateLabel, this.dateFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(this.controller.odt) } }, null));
-            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371555566), yearEnd, this.localizer.dme(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(this.controller.cus), this.dateLabel, this.dateToBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(this.controller.odt) } }, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371555396), this.initialValue, this.localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.controller.dld), this.periodLabel, this.periodFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.periodFromButton, cms = new CommandHandler(this.controller.dlc) } }, this.outputPathBox));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), this.localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.controller.cuv), this.accountLabel, this.accountFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.accountFromButton, cms = new CommandHandler(this.controller.dlm) } }, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), this.localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.controller.cuv), this.accountLabel, this.accountToBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.accountToButton, cms = new CommandHandler(this.controller.dln) } }, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371534751), string.Empty, this.localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(this.controller.cuz), this.customerLabel, this.customerFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.customerFromButton, cms = new CommandHandler(this.LookupCustomerFrom) } }, null));
+            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371534755), StringTable.Get(-371540413), this.localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(this.controller.cuz), this.customerLabel, this.customerToBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = this.customerToButton, cms = new CommandHandler(this.LookupCustomerTo) } }, null));
+            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371555520), yearStart, this.localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(this.controller.cus), this.dateLabel, this.dateFromBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(this.controller.odt) } }, null));
+            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371555566), yearEnd, this.localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(this.controller.cus), this.dateLabel, this.dateToBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(this.controller.odt) } }, null));
             this.controller.cur();
         }
 
@@ -183,7 +183,7 @@ namespace Reports
                 {
                     System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                     this.writer = new PageWriter(this,
-                    this.localizer.dme(StringTable.Get(-371534006)), ReportKind.Portre, FontUnit.Save,
+                    this.localizer.Translate(StringTable.Get(-371534006)), ReportKind.Portre, FontUnit.Save,
                     this.WriteHeader, PageSetting.Export, this.optionsPanel.PrimaryCombo.SelectedValue as string == StringTable.Get(-371548732) ? ShowMode.With_cell_border : ShowMode.No_border,
                     this.layout.cnp(), outputFolder, this.formatter.blo(this.outputName) + StringTable.Get(-371534019) +
                     this.dateFromBox.Text.Replace('.', '-') + StringTable.Get(-371548739) +
@@ -199,7 +199,7 @@ namespace Reports
                     this.smallStyle = new() { Name = fontName, ced = new(fontName) };
                     this.smallStyle.ceg(false); this.smallStyle.cef(false); this.smallStyle.ceh(false); this.smallStyle.Size = this.writer.dab(7); this.smallStyle.cee = this.writer.dab(fontName, false, false, false);
                     this.layout.Row = 999; this.layout.cns(0);
-                    this.layout.cnp(this.localizer.dme(StringTable.Get(-371534006)));
+                    this.layout.cnp(this.localizer.Translate(StringTable.Get(-371534006)));
                     this.layout.cnq(this.businessYear);
                     this.layout.cnr(this.outputName);
                     this.layout.cns(string.Empty);
@@ -207,17 +207,17 @@ namespace Reports
                     this.layout.cne = this.titleStyle; this.layout.cnf = this.boldStyle; this.layout.cng = this.smallStyle;
 
                     this.layout.cnp(new List<ColumnDefinition>());
-                    this.AddColumn(1, 20, this.localizer.dme(StringTable.Get(-371534059)), System.Windows.TextAlignment.Left);
-                    this.AddColumn(21, 40, this.localizer.dme(StringTable.Get(-371534073)), System.Windows.TextAlignment.Left);
-                    this.AddColumn(41, 85, this.localizer.dme(StringTable.Get(-371534090)), System.Windows.TextAlignment.Left);
-                    this.AddColumn(86, 135, this.localizer.dme(StringTable.Get(-371534106)), System.Windows.TextAlignment.Left);
-                    this.AddColumn(136, 234, this.localizer.dme(StringTable.Get(-371534104)), System.Windows.TextAlignment.Left);
-                    this.AddColumn(235, 260, this.localizer.dme(StringTable.Get(-371534115)), System.Windows.TextAlignment.Right);
-                    this.AddColumn(260, 284, this.localizer.dme(StringTable.Get(-371534143)), System.Windows.TextAlignment.Right);
+                    this.AddColumn(1, 20, this.localizer.Translate(StringTable.Get(-371534059)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(21, 40, this.localizer.Translate(StringTable.Get(-371534073)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(41, 85, this.localizer.Translate(StringTable.Get(-371534090)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(86, 135, this.localizer.Translate(StringTable.Get(-371534106)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(136, 234, this.localizer.Translate(StringTable.Get(-371534104)), System.Windows.TextAlignment.Left);
+                    this.AddColumn(235, 260, this.localizer.Translate(StringTable.Get(-371534115)), System.Windows.TextAlignment.Right);
+                    this.AddColumn(260, 284, this.localizer.Translate(StringTable.Get(-371534143)), System.Windows.TextAlignment.Right);
                     this.layout.cnt(0);
                     this.layout.cnp(new List<SummaryRow>());
                     summaryRow = new SummaryRow();
-                    summaryRow.Desc = string.Format(this.localizer.dme(StringTable.Get(-371534155)),
+                    summaryRow.Desc = string.Format(this.localizer.Translate(StringTable.Get(-371534155)),
                         this.accountFromBox.Text, this.accountToBox.Text, this.dateFromBox.Text, this.dateToBox.Text, this.customerFromBox.Text, this.customerToBox.Text);
                     summaryRow.atg(System.Windows.TextAlignment.Center);
                     summaryRow.Left = 1;
@@ -239,7 +239,7 @@ namespace Reports
                             if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.ofg(); }
                             this.layout.Row += this.layout.cnr();
                             this.DrawCell(1, 100,
-                            string.Format(StringTable.Get(-371534169), this.localizer.dme(StringTable.Get(-371534189)), partnerCode, partnerName), this.boldStyle, System.Windows.TextAlignment.Left);
+                            string.Format(StringTable.Get(-371534169), this.localizer.Translate(StringTable.Get(-371534189)), partnerCode, partnerName), this.boldStyle, System.Windows.TextAlignment.Left);
                             this.layout.Row += this.layout.cnr();
                             while (query.Status && groupKey == query.FieldGet(StringTable.Get(-371548998)) && partnerCode == query.FieldGet(StringTable.Get(-371549159)))
                             {
@@ -274,7 +274,7 @@ namespace Reports
                             this.layout.Row += this.layout.cnr() + this.layout.cnr();
                             if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.ofg(); }
                             this.DrawCell(1, 100,
-                            this.localizer.dme(StringTable.Get(-371534204)) + partnerName, this.boldStyle, System.Windows.TextAlignment.Left);
+                            this.localizer.Translate(StringTable.Get(-371534204)) + partnerName, this.boldStyle, System.Windows.TextAlignment.Left);
                             if (debitTotal != 0) { this.DrawCell(235, 260, debitTotal.ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.TextAlignment.Right); }
                             if (creditTotal != 0) { this.DrawCell(260, 284, creditTotal.ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.TextAlignment.Right); }
                             this.layout.Row += this.layout.cnr();
@@ -292,8 +292,8 @@ namespace Reports
                 {
                     DialogHelper.apf(
                     this,
-                    this.localizer.dme(StringTable.Get(-371548216)),
-                    this.localizer.dme(StringTable.Get(-371541195)),
+                    this.localizer.Translate(StringTable.Get(-371548216)),
+                    this.localizer.Translate(StringTable.Get(-371541195)),
                     MessageKind.Error);
                 }
                 query.FreeQuery();
@@ -302,8 +302,8 @@ namespace Reports
             {
                 DialogHelper.apf(
                     this,
-                    this.localizer.dme(StringTable.Get(-371548216)),
-                    this.localizer.dme(StringTable.Get(-371541195)),
+                    this.localizer.Translate(StringTable.Get(-371548216)),
+                    this.localizer.Translate(StringTable.Get(-371541195)),
                     MessageKind.Error);
             }
             finally
@@ -354,7 +354,7 @@ namespace Reports
         private void WriteHeader()
         {
             this.layout.cns(layout.cns() + 1);
-            this.layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + this.localizer.dme(StringTable.Get(-371548228)));
+            this.layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + this.localizer.Translate(StringTable.Get(-371548228)));
             writer.dab(this.layout);
         }
     }

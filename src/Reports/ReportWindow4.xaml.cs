@@ -101,9 +101,9 @@ namespace Reports
                 cum = ExportButton
             };
 
-            _Core.cun.Add(_Core.cur(StringTable.Get(-371555396), _Path, _DesLoc.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(_Core.RunReportProcedure), FirstLabel, FirstInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = FirstHelpButton, cms = new CommandHandler(_Core.ShowDetailsDialog) } }, FirstResult));
-            _Core.cun.Add(_Core.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), _DesLoc.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, SecondInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = SecondHelpButton, cms = new CommandHandler(_Core.CloseRecord) } }, null));
-            _Core.cun.Add(_Core.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), _DesLoc.dme(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, ThirdInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = ThirdHelpButton, cms = new CommandHandler(_Core.ArchiveRecord) } }, null));
+            _Core.cun.Add(_Core.cur(StringTable.Get(-371555396), _Path, _DesLoc.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(_Core.RunReportProcedure), FirstLabel, FirstInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = FirstHelpButton, cms = new CommandHandler(_Core.ShowDetailsDialog) } }, FirstResult));
+            _Core.cun.Add(_Core.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, SecondInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = SecondHelpButton, cms = new CommandHandler(_Core.CloseRecord) } }, null));
+            _Core.cun.Add(_Core.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, ThirdInput, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cmu = ThirdHelpButton, cms = new CommandHandler(_Core.ArchiveRecord) } }, null));
             _Core.cur();
         }
         #region Simple Part.
@@ -122,7 +122,7 @@ namespace Reports
             try
             {
                 _FileName = FirstResult.Text;
-                var i_FullName = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371532021) + _Functions.blo(_DesLoc.dme(StringTable.Get(-371584706))), _Functions.blo(_FileName)));
+                var i_FullName = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371532021) + _Functions.blo(_DesLoc.Translate(StringTable.Get(-371584706))), _Functions.blo(_FileName)));
                 _SnapShot = DateTime.Now;
                 var i_SubTitle = _Function.SaveRecordFields("SZAMLATUKOR_BETUTIPUS", null, null, null);
                 var i_Columns = new List<QueryParameter>();
@@ -144,7 +144,7 @@ namespace Reports
                 if (i_Query.Status)
                 {
                     Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
-                    _Report = new PageWriter(this, _DesLoc.dme(StringTable.Get(-371584706)), ReportKind.A4, FontUnit.Vertical, _Report_AddGridHeader_Simple, PageSetting.Free
+                    _Report = new PageWriter(this, _DesLoc.Translate(StringTable.Get(-371584706)), ReportKind.A4, FontUnit.Vertical, _Report_AddGridHeader_Simple, PageSetting.Free
                         , (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Yes : ShowMode.No, _Control.cnp(), i_FullName
                         , _Functions.blo(_FileName) + StringTable.Get(-371584731) + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text
                     + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + _Functions.blj(DateTime.Now) : string.Empty)
@@ -179,7 +179,7 @@ namespace Reports
                     _ReportGridRowFontL = i_RowFontL;
                     _Control.Row = 999;
                     _Control.cns(0);
-                    _Control.cnp(_DesLoc.dme(StringTable.Get(-371584706)));
+                    _Control.cnp(_DesLoc.Translate(StringTable.Get(-371584706)));
                     _Control.cnq(string.Empty);
                     _Control.cnr(_FileName);
                     _Control.cns(_Functions.bll(_SnapShot));
@@ -192,14 +192,14 @@ namespace Reports
                     var i_FirstColumns = _Control.odb();
                     var i_FirstColumn = new ColumnDefinition { Left = 1 };
                     i_FirstColumn.aiy(25);
-                    i_FirstColumn.Desc = _DesLoc.dme(StringTable.Get(-371548411));
+                    i_FirstColumn.Desc = _DesLoc.Translate(StringTable.Get(-371548411));
                     i_FirstColumn.aiy(TextAlignment.Left);
                     i_FirstColumn.aix = _ReportGridRowFont;
                     i_FirstColumns.Add(i_FirstColumn);
                     var i_SecondColumns = _Control.odb();
                     var i_SecondColumn = new ColumnDefinition { Left = 26 };
                     i_SecondColumn.aiy(194);
-                    i_SecondColumn.Desc = _DesLoc.dme(StringTable.Get(-371549400));
+                    i_SecondColumn.Desc = _DesLoc.Translate(StringTable.Get(-371549400));
                     i_SecondColumn.aiy(TextAlignment.Left);
                     i_SecondColumn.aix = _ReportGridRowFont;
                     i_SecondColumns.Add(i_SecondColumn);
@@ -208,7 +208,7 @@ namespace Reports
                     _Control.cnp(new List<SummaryRow>());
                     var i_Rows = _Control.odc();
                     var i_Row = new SummaryRow();
-                    i_Row.Desc = _DesLoc.dme(StringTable.Get(-371584706)) + StringTable.Get(-371551719) + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text;
+                    i_Row.Desc = _DesLoc.Translate(StringTable.Get(-371584706)) + StringTable.Get(-371551719) + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text;
                     i_Row.atg(TextAlignment.Center);
                     i_Row.Left = 1;
                     i_Row.atg((double)(_Control.cnp() - 1));
@@ -248,7 +248,7 @@ namespace Reports
             }
             catch (Exception i_AnyEx)
             {
-                DialogHelper.apf(this, _DesLoc.dme(StringTable.Get(-371548216)), i_AnyEx.Message, MessageKind.Warning);
+                DialogHelper.apf(this, _DesLoc.Translate(StringTable.Get(-371548216)), i_AnyEx.Message, MessageKind.Warning);
             }
             finally
             {
@@ -264,7 +264,7 @@ namespace Reports
         private void _Report_AddGridHeader_Simple()
         {
             _Control.cns(_Control.cns() + 1);
-            _Control.cnt(_Control.cns().ToString() + StringTable.Get(-371552548) + _DesLoc.dme(StringTable.Get(-371548228)));
+            _Control.cnt(_Control.cns().ToString() + StringTable.Get(-371552548) + _DesLoc.Translate(StringTable.Get(-371548228)));
             _Report.dab(_Control);
         }
 

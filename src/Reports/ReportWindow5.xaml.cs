@@ -108,7 +108,7 @@ namespace Reports
                 cul = statusBar,
                 cum = runButton
             };
-            controller.cun.Add(controller.cur(StringTable.Get(-371555396), initialCode, localizer.dme(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
+            controller.cun.Add(controller.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
                 new ValidationHandler(controller.dld), yearLabel, yearBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -119,7 +119,7 @@ namespace Reports
                     }
                 }, resultBox));
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371534248), StringTable.Get(-371541257), localizer.dme(StringTable.Get(-371541306)), StringTable.Get(-371555410),
+            controller.cun.Add(controller.cur(StringTable.Get(-371534248), StringTable.Get(-371541257), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
                 7, 0, StringTable.Get(-371541304), new ValidationHandler(controller.cuu), firstFilterLabel, firstFilterBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -129,7 +129,7 @@ namespace Reports
                         cms = new CommandHandler(LookupFirstFilter)
                     }
                 }, null));
-            controller.cun.Add(controller.cur(StringTable.Get(-371534284), StringTable.Get(-371541255), localizer.dme(StringTable.Get(-371541306)), StringTable.Get(-371555410),
+            controller.cun.Add(controller.cur(StringTable.Get(-371534284), StringTable.Get(-371541255), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
                 7, 0, StringTable.Get(-371541304), new ValidationHandler(controller.cuu), firstFilterLabel, secondFilterBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -139,7 +139,7 @@ namespace Reports
                         cms = new CommandHandler(LookupSecondFilter)
                     }
                 }, null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371534302), startOfYear, localizer.dme(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371534302), startOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
                 new ValidationHandler(controller.cus), startDateLabel, startDateBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -148,7 +148,7 @@ namespace Reports
                         cms = new CommandHandler(controller.odt)
                     }
                 }, null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371534306), endOfYear, localizer.dme(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371534306), endOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
                 new ValidationHandler(controller.cus), startDateLabel, endDateBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -224,7 +224,7 @@ namespace Reports
                 printTime = DateTime.Now;
                 companyName = resultBox.Text;
                 var outputFolder = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-                    string.Format(StringTable.Get(-371532021) + formatter.blo(localizer.dme(StringTable.Get(-371534324))), formatter.blo(companyName)));
+                    string.Format(StringTable.Get(-371532021) + formatter.blo(localizer.Translate(StringTable.Get(-371534324))), formatter.blo(companyName)));
                 var yearCode = yearBox.Text;
                 DateTime startDate = controller.odx(StringTable.Get(-371534302));
                 DateTime endDate = controller.odx(StringTable.Get(-371534306));
@@ -324,9 +324,9 @@ namespace Reports
                     var selectedGroup = (ListItem)yearCombo.SelectedItem;
                     var separator = StringTable.Get(-371548739);
 
-                    document = new PageWriter(this, localizer.dme(StringTable.Get(-371534324)), ReportKind.Normal, FontUnit.Millimeter, delegate { OnNewPage(); }, PageSetting.Landscape,
+                    document = new PageWriter(this, localizer.Translate(StringTable.Get(-371534324)), ReportKind.Normal, FontUnit.Millimeter, delegate { OnNewPage(); }, PageSetting.Landscape,
                         (string)formatOptions.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.File : ShowMode.Screen, reportLayout.cnp(), outputFolder,
-                        string.Concat(formatter.blo(companyName), separator, formatter.blo(localizer.dme(StringTable.Get(-371534324))), separator, fromAccount,
+                        string.Concat(formatter.blo(companyName), separator, formatter.blo(localizer.Translate(StringTable.Get(-371534324))), separator, fromAccount,
                         separator, toAccount, separator, formatter.bln(startDate), separator, formatter.bln(endDate),
                         (string)formatOptions.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? (separator + formatter.blj(DateTime.Now)) : string.Empty, StringTable.Get(-371552548), ((string)formatOptions.PrimaryCombo.SelectedValue).ToLower()));
 
@@ -337,7 +337,7 @@ namespace Reports
 
                     reportLayout.Row = 999;
                     reportLayout.cns(0);
-                    reportLayout.cnp(localizer.dme(StringTable.Get(-371534324)));
+                    reportLayout.cnp(localizer.Translate(StringTable.Get(-371534324)));
                     reportLayout.cnq(year);
                     reportLayout.cnr(companyName);
                     reportLayout.cns(string.Empty);
@@ -347,25 +347,25 @@ namespace Reports
                     reportLayout.cng = smallStyle;
 
                     reportLayout.cnp(new List<ColumnDefinition>());
-                    AddColumn(1d, 18d, showDetails ? localizer.dme(StringTable.Get(-371530492)) : localizer.dme(StringTable.Get(-371530477)), TextAlignment.Left);
-                    AddColumn(19d, 62d, localizer.dme(StringTable.Get(-371530512)), TextAlignment.Left);
-                    AddColumn(62d, 84d, localizer.dme(StringTable.Get(-371530525)), TextAlignment.Right);
-                    AddColumn(84d, 106d, localizer.dme(StringTable.Get(-371530542)), TextAlignment.Right);
-                    AddColumn(106d, 128d, localizer.dme(StringTable.Get(-371530556)), TextAlignment.Right);
-                    AddColumn(128d, 150d, localizer.dme(StringTable.Get(-371530572)), TextAlignment.Right);
-                    AddColumn(150d, 172d, localizer.dme(StringTable.Get(-371530585)), TextAlignment.Right);
-                    AddColumn(172d, 194d, localizer.dme(StringTable.Get(-371530542)), TextAlignment.Right);
-                    AddColumn(194d, 216d, localizer.dme(StringTable.Get(-371530556)), TextAlignment.Right);
-                    AddColumn(216d, 238d, localizer.dme(StringTable.Get(-371530572)), TextAlignment.Right);
-                    AddColumn(238d, 260d, localizer.dme(StringTable.Get(-371530601)), TextAlignment.Right);
-                    AddColumn(260d, 284d, localizer.dme(StringTable.Get(-371530572)), TextAlignment.Right);
+                    AddColumn(1d, 18d, showDetails ? localizer.Translate(StringTable.Get(-371530492)) : localizer.Translate(StringTable.Get(-371530477)), TextAlignment.Left);
+                    AddColumn(19d, 62d, localizer.Translate(StringTable.Get(-371530512)), TextAlignment.Left);
+                    AddColumn(62d, 84d, localizer.Translate(StringTable.Get(-371530525)), TextAlignment.Right);
+                    AddColumn(84d, 106d, localizer.Translate(StringTable.Get(-371530542)), TextAlignment.Right);
+                    AddColumn(106d, 128d, localizer.Translate(StringTable.Get(-371530556)), TextAlignment.Right);
+                    AddColumn(128d, 150d, localizer.Translate(StringTable.Get(-371530572)), TextAlignment.Right);
+                    AddColumn(150d, 172d, localizer.Translate(StringTable.Get(-371530585)), TextAlignment.Right);
+                    AddColumn(172d, 194d, localizer.Translate(StringTable.Get(-371530542)), TextAlignment.Right);
+                    AddColumn(194d, 216d, localizer.Translate(StringTable.Get(-371530556)), TextAlignment.Right);
+                    AddColumn(216d, 238d, localizer.Translate(StringTable.Get(-371530572)), TextAlignment.Right);
+                    AddColumn(238d, 260d, localizer.Translate(StringTable.Get(-371530601)), TextAlignment.Right);
+                    AddColumn(260d, 284d, localizer.Translate(StringTable.Get(-371530572)), TextAlignment.Right);
 
                     reportLayout.cnt(0);
                     reportLayout.cnp(new List<SummaryRow>());
                     var headerRows = reportLayout.odc();
                     var header = new SummaryRow();
-                    header.Desc = localizer.dme(StringTable.Get(-371530623)) + StringTable.Get(-371548970) + firstFilterBox.Text + separator + secondFilterBox.Text
-                        + StringTable.Get(-371551719) + localizer.dme(StringTable.Get(-371530630)) + StringTable.Get(-371548970) + startDateBox.Text
+                    header.Desc = localizer.Translate(StringTable.Get(-371530623)) + StringTable.Get(-371548970) + firstFilterBox.Text + separator + secondFilterBox.Text
+                        + StringTable.Get(-371551719) + localizer.Translate(StringTable.Get(-371530630)) + StringTable.Get(-371548970) + startDateBox.Text
                         + separator + endDateBox.Text + StringTable.Get(-371551719) + selectedGroup.Desc;
                     header.atg(TextAlignment.Center);
                     header.Left = 1d;
@@ -388,7 +388,7 @@ namespace Reports
                             footer = queryService.ReadPairFromCode(StringTable.Get(-371530676), out unused);
                             if (headerTemplate != string.Empty)
                             {
-                                var exportName = string.Concat(formatter.blo(companyName), separator, formatter.blo(localizer.dme(StringTable.Get(-371534324))), separator,
+                                var exportName = string.Concat(formatter.blo(companyName), separator, formatter.blo(localizer.Translate(StringTable.Get(-371534324))), separator,
                                     fromAccount, separator, toAccount, separator, formatter.bln(startDate), separator, formatter.bln(endDate),
                                     (string)formatOptions.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? (separator + formatter.blj(DateTime.Now)) : string.Empty,
                                     StringTable.Get(-371547332));
@@ -403,31 +403,31 @@ namespace Reports
 
                                     var headerLine = string.Format(headerTemplate, new object[]
                                     {
-                                        localizer.dme(StringTable.Get(-371534324)),
+                                        localizer.Translate(StringTable.Get(-371534324)),
                                         companyName,
-                                        localizer.dme(StringTable.Get(-371534324)),
+                                        localizer.Translate(StringTable.Get(-371534324)),
                                         year,
-                                        localizer.dme(StringTable.Get(-371530492)),
+                                        localizer.Translate(StringTable.Get(-371530492)),
                                         firstFilterBox.Text,
                                         secondFilterBox.Text,
-                                        localizer.dme(StringTable.Get(-371530630)),
+                                        localizer.Translate(StringTable.Get(-371530630)),
                                         formatter.bll(startDate),
                                         formatter.bll(endDate),
                                         selectedGroup.Desc,
-                                        showDetails ? localizer.dme(StringTable.Get(-371530492)) : localizer.dme(StringTable.Get(-371530477)),
-                                        localizer.dme(StringTable.Get(-371530512)),
-                                        localizer.dme(StringTable.Get(-371543296)),
-                                        localizer.dme(StringTable.Get(-371543337)),
-                                        localizer.dme(StringTable.Get(-371530525)),
-                                        localizer.dme(StringTable.Get(-371530542)),
-                                        localizer.dme(StringTable.Get(-371530556)),
-                                        localizer.dme(StringTable.Get(-371530572)),
-                                        localizer.dme(StringTable.Get(-371530585)),
-                                        localizer.dme(StringTable.Get(-371530542)),
-                                        localizer.dme(StringTable.Get(-371530556)),
-                                        localizer.dme(StringTable.Get(-371530572)),
-                                        localizer.dme(StringTable.Get(-371530601)),
-                                        localizer.dme(StringTable.Get(-371530572))
+                                        showDetails ? localizer.Translate(StringTable.Get(-371530492)) : localizer.Translate(StringTable.Get(-371530477)),
+                                        localizer.Translate(StringTable.Get(-371530512)),
+                                        localizer.Translate(StringTable.Get(-371543296)),
+                                        localizer.Translate(StringTable.Get(-371543337)),
+                                        localizer.Translate(StringTable.Get(-371530525)),
+                                        localizer.Translate(StringTable.Get(-371530542)),
+                                        localizer.Translate(StringTable.Get(-371530556)),
+                                        localizer.Translate(StringTable.Get(-371530572)),
+                                        localizer.Translate(StringTable.Get(-371530585)),
+                                        localizer.Translate(StringTable.Get(-371530542)),
+                                        localizer.Translate(StringTable.Get(-371530556)),
+                                        localizer.Translate(StringTable.Get(-371530572)),
+                                        localizer.Translate(StringTable.Get(-371530601)),
+                                        localizer.Translate(StringTable.Get(-371530572))
                                     });
                                     exportFile.ald(headerLine, 0, headerLine.Length);
                                 }
@@ -543,7 +543,7 @@ namespace Reports
                             document.ofg();
                         }
 
-                        groupName = groupName + StringTable.Get(-371548964) + localizer.dme(StringTable.Get(-371530690));
+                        groupName = groupName + StringTable.Get(-371548964) + localizer.Translate(StringTable.Get(-371530690));
 
                         DrawCell(1d, 62d, groupName, boldStyle, TextAlignment.Left);
                         DrawAmounts(groupTotals);
@@ -570,7 +570,7 @@ namespace Reports
                         document.ofg();
                     }
 
-                    var totalLabel = localizer.dme(StringTable.Get(-371546986)) + StringTable.Get(-371549186);
+                    var totalLabel = localizer.Translate(StringTable.Get(-371546986)) + StringTable.Get(-371549186);
                     DrawCell(1d, 62d, totalLabel, boldStyle, TextAlignment.Left);
                     DrawAmounts(totals);
 
@@ -597,7 +597,7 @@ namespace Reports
                         exportFile.ald();
                         exportFile = null;
 
-                        if (DialogHelper.nuc(this, localizer.dme(StringTable.Get(-371549691)), string.Format(localizer.dme(StringTable.Get(-371550730)), exportPath), MessageKind.Question))
+                        if (DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371549691)), string.Format(localizer.Translate(StringTable.Get(-371550730)), exportPath), MessageKind.Question))
                         {
                             Process.Start(new ProcessStartInfo(exportPath) { UseShellExecute = true });
                         }
@@ -610,7 +610,7 @@ namespace Reports
             catch (Exception exception)
             {
                 Mouse.OverrideCursor = Cursors.Arrow;
-                DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), exception.Message, MessageKind.Error);
+                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), exception.Message, MessageKind.Error);
             }
 
             return false;
@@ -620,7 +620,7 @@ namespace Reports
         {
             reportLayout.cns(reportLayout.cns() + 1);
 
-            reportLayout.cnt(reportLayout.cns().ToString() + StringTable.Get(-371552548) + localizer.dme(StringTable.Get(-371548228)));
+            reportLayout.cnt(reportLayout.cns().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
 
             document.dab(reportLayout);
         }

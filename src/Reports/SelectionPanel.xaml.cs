@@ -44,8 +44,8 @@ namespace Reports
             };
             if (localizer != null)
             {
-                list.Items.Add(new ListItem { Item = StringTable.Get(-371567832), Desc = localizer.dme(StringTable.Get(-371567842)) });
-                list.Items.Add(new ListItem { Item = StringTable.Get(-371548732), Desc = localizer.dme(StringTable.Get(-371567861)) });
+                list.Items.Add(new ListItem { Item = StringTable.Get(-371567832), Desc = localizer.Translate(StringTable.Get(-371567842)) });
+                list.Items.Add(new ListItem { Item = StringTable.Get(-371548732), Desc = localizer.Translate(StringTable.Get(-371567861)) });
             }
 
             return list;
@@ -66,8 +66,8 @@ namespace Reports
             };
             if (localizer != null)
             {
-                list.Items.Add(new ListItem { Item = StringTable.Get(-371548763), Desc = localizer.dme(StringTable.Get(-371681338)) });
-                list.Items.Add(new ListItem { Item = StringTable.Get(-371681325), Desc = localizer.dme(StringTable.Get(-371681358)) });
+                list.Items.Add(new ListItem { Item = StringTable.Get(-371548763), Desc = localizer.Translate(StringTable.Get(-371681338)) });
+                list.Items.Add(new ListItem { Item = StringTable.Get(-371681325), Desc = localizer.Translate(StringTable.Get(-371681358)) });
             }
 
             return list;

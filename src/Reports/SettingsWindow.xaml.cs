@@ -489,7 +489,7 @@ namespace Reports
             {
                 if (transaction != null)
                 { connection.Rollback(transaction); }
-                MessageDialog.apf(this, localizer.dme(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                MessageDialog.apf(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
         }
     }

@@ -135,12 +135,12 @@ namespace Reports
 			OptionBoxNine.Text = queries.SaveRecordFields(StringTable.Get(-371513906));
 			OptionBoxTen.Text = queries.SaveRecordFields(StringTable.Get(-371513980));
 			OptionBoxEleven.Text = queries.SaveRecordFields(StringTable.Get(-371514030));
-			OptionBoxNineteen.Text = localizer.dme(StringTable.Get(-371680811));
+			OptionBoxNineteen.Text = localizer.Translate(StringTable.Get(-371680811));
 			OptionBoxTwenty.Text = queries.SaveRecordFields(StringTable.Get(-371484305));
 			OptionBoxTwentyOne.Text = queries.SaveRecordFields(StringTable.Get(-371555379));
 			OptionBoxTwentyTwo.Text = queries.SaveRecordFields(StringTable.Get(-371482834));
 			DialogHelper.apf(this, NotesBox, StringTable.Get(-371680828), false);
-			base.Title = localizer.dme(StringTable.Get(-371680821));
+			base.Title = localizer.Translate(StringTable.Get(-371680821));
 		}
 
 		private void OnInfoClick(object sender, RoutedEventArgs e)
@@ -255,7 +255,7 @@ namespace Reports
 			string text = DialogHelper.apf(this);
 			if (text != string.Empty)
 			{
-				queries.SaveRecordFields(StringTable.Get(-371680865), StringTable.Get(-371548317), text, localizer.dme(StringTable.Get(-371680895)));
+				queries.SaveRecordFields(StringTable.Get(-371680865), StringTable.Get(-371548317), text, localizer.Translate(StringTable.Get(-371680895)));
 			}
 		}
 

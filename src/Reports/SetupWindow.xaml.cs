@@ -62,8 +62,8 @@ namespace Reports
             // adatbázis
             List<ListItem> locComboItems = new List<ListItem>
             {
-                new ListItem { Item = StringTable.Get(-371480318), Desc = localizer.dme(StringTable.Get(-371480329)) },
-                new ListItem { Item = StringTable.Get(-371565134), Desc = localizer.dme(StringTable.Get(-371480355)) },
+                new ListItem { Item = StringTable.Get(-371480318), Desc = localizer.Translate(StringTable.Get(-371480329)) },
+                new ListItem { Item = StringTable.Get(-371565134), Desc = localizer.Translate(StringTable.Get(-371480355)) },
             };
 
             // szöveges mezők
@@ -279,7 +279,7 @@ namespace Reports
                 }
                 else
                 {
-                    DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), string.Format(localizer.dme(StringTable.Get(-371476829)), locMdfPath), MessageKind.Error);
+                    DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371476829)), locMdfPath), MessageKind.Error);
                     locContinue = false;
                 }
 
@@ -289,7 +289,7 @@ namespace Reports
 
                     if (!locContinue)
                     {
-                        DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), connection.LastError, MessageKind.Error);
+                        DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), connection.LastError, MessageKind.Error);
                     }
                 }
             }
@@ -314,7 +314,7 @@ namespace Reports
                     else
                     {
                         connection.Rollback(locTransaction);
-                        DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), connection.LastError, MessageKind.Error);
+                        DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), connection.LastError, MessageKind.Error);
                     }
                 }
             }
@@ -619,18 +619,18 @@ namespace Reports
 
                             locExportStatus = CreateShortcut(locExportTargetPathTemp, Path.Combine(locExportTargetPathTemp, StringTable.Get(-371478325)), locDatabase, locSelectedItem.Item, locSelectedItem.Item == StringTable.Get(-371480318) ? StringTable.Get(-371400583) + locMdfFileName + StringTable.Get(-371400583) : databaseNameBox.Text);
 
-                            locNewDatabase.Log(string.Format(localizer.dme(StringTable.Get(-371478343)), locExportStatus), locFundamentalDeletion);
+                            locNewDatabase.Log(string.Format(localizer.Translate(StringTable.Get(-371478343)), locExportStatus), locFundamentalDeletion);
 
                             locNewDatabase.Commit(locFundamentalDeletion);
-                            DialogHelper.apf(this, localizer.dme(StringTable.Get(-371523883)), string.Format(localizer.dme(StringTable.Get(-371478343)), locExportStatus), MessageKind.Information);
+                            DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371523883)), string.Format(localizer.Translate(StringTable.Get(-371478343)), locExportStatus), MessageKind.Information);
                         }
                         else
                         {
                             locNewDatabase.Rollback(locFundamentalDeletion);
-                            DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371478379)), MessageKind.Error);
+                            DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371478379)), MessageKind.Error);
 
                             locFundamentalDeletion = locNewDatabase.BeginTransaction();
-                            locNewDatabase.Log(localizer.dme(StringTable.Get(-371478379)), locFundamentalDeletion);
+                            locNewDatabase.Log(localizer.Translate(StringTable.Get(-371478379)), locFundamentalDeletion);
                             locNewDatabase.Commit(locFundamentalDeletion);
                         }
                     }
@@ -638,19 +638,19 @@ namespace Reports
                     {
                         DbTransaction locLogTransaction;
 
-                        DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371478399)), MessageKind.Error);
+                        DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371478399)), MessageKind.Error);
 
                         locLogTransaction = locNewDatabase.BeginTransaction();
-                        locNewDatabase.Log(localizer.dme(StringTable.Get(-371478399)), locLogTransaction);
+                        locNewDatabase.Log(localizer.Translate(StringTable.Get(-371478399)), locLogTransaction);
                         locNewDatabase.Commit(locLogTransaction);
                     }
                 }
                 else
                 {
-                    DialogHelper.apf(this, localizer.dme(StringTable.Get(-371548216)), localizer.dme(StringTable.Get(-371478403)) + StringTable.Get(-371548739) + serverBox.Text + StringTable.Get(-371548739) + databaseNameBox.Text, MessageKind.Error);
+                    DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371478403)) + StringTable.Get(-371548739) + serverBox.Text + StringTable.Get(-371548739) + databaseNameBox.Text, MessageKind.Error);
 
                     DbTransaction locLogTransaction = locNewDatabase.BeginTransaction();
-                    locNewDatabase.Log(localizer.dme(StringTable.Get(-371478403)) + StringTable.Get(-371548739) + serverBox.Text + StringTable.Get(-371548739) + databaseNameBox.Text, locLogTransaction);
+                    locNewDatabase.Log(localizer.Translate(StringTable.Get(-371478403)) + StringTable.Get(-371548739) + serverBox.Text + StringTable.Get(-371548739) + databaseNameBox.Text, locLogTransaction);
                     locNewDatabase.Commit(locLogTransaction);
                 }
 

@@ -42,8 +42,8 @@ namespace Reports
             string databaseType = this.queryService.SaveRecordFields(StringTable.Get(-371480907), (string)null, (string)null, (string)null);
             List<ListItem> list = new List<ListItem>()
             {
-                new ListItem() { Item = StringTable.Get(-371480318), Desc = this.localizer.dme(StringTable.Get(-371480329)) },
-                new ListItem() { Item = StringTable.Get(-371565134), Desc = this.localizer.dme(StringTable.Get(-371480355)) }
+                new ListItem() { Item = StringTable.Get(-371480318), Desc = this.localizer.Translate(StringTable.Get(-371480329)) },
+                new ListItem() { Item = StringTable.Get(-371565134), Desc = this.localizer.Translate(StringTable.Get(-371480355)) }
             };
             this.ActionComboBox.ItemsSource = (IEnumerable)list;
             this.ActionComboBox.SelectedIndex = !(databaseType == StringTable.Get(-371480318)) ? 1 : 0;
@@ -159,13 +159,13 @@ namespace Reports
             {
                 myQuery?.FreeQuery();
                 myConnect?.Disconnect();
-                DialogHelper.apf((Window)this, this.localizer.dme(StringTable.Get(-371480503)), ex.Message, MessageKind.Error);
+                DialogHelper.apf((Window)this, this.localizer.Translate(StringTable.Get(-371480503)), ex.Message, MessageKind.Error);
             }
         }
 
         private void CopyButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!DialogHelper.nuc((Window)this, this.localizer.dme(StringTable.Get(-371523883)), this.localizer.dme(StringTable.Get(-371481022)), MessageKind.Question))
+            if (!DialogHelper.nuc((Window)this, this.localizer.Translate(StringTable.Get(-371523883)), this.localizer.Translate(StringTable.Get(-371481022)), MessageKind.Question))
                 return;
             this.CopyTables();
         }
@@ -187,12 +187,12 @@ namespace Reports
                     bool? isChecked = this.OverwriteCheckBox.IsChecked;
                     isSuccessful = this.CopyTable((Window)this, myConnect, table, isChecked.GetValueOrDefault() == true & isChecked.HasValue);
                     if (!isSuccessful)
-                        DialogHelper.apf((Window)this, this.localizer.dme(StringTable.Get(-371523883)), string.Format(this.localizer.dme(StringTable.Get(-371481027)), (object)table.Desc), MessageKind.Error);
+                        DialogHelper.apf((Window)this, this.localizer.Translate(StringTable.Get(-371523883)), string.Format(this.localizer.Translate(StringTable.Get(-371481027)), (object)table.Desc), MessageKind.Error);
                 }
                 Mouse.OverrideCursor = Cursors.Arrow;
                 if (copiedCount > 0 & isSuccessful)
                 {
-                    DialogHelper.apf((Window)this, this.localizer.dme(StringTable.Get(-371523883)), this.localizer.dme(StringTable.Get(-371481071)), MessageKind.Information);
+                    DialogHelper.apf((Window)this, this.localizer.Translate(StringTable.Get(-371523883)), this.localizer.Translate(StringTable.Get(-371481071)), MessageKind.Information);
                 }
             }
             myConnect?.Disconnect();
@@ -203,7 +203,7 @@ namespace Reports
             string clearHeadersSql = StringTable.Get(-371482123);
             string clearLinesSql = StringTable.Get(-371482152);
             DbTransaction transaction = this.connection.BeginTransaction();
-            this.connection.Log(string.Format(this.localizer.dme(StringTable.Get(-371482193)), (object)table.ID, (object)table.Desc), transaction);
+            this.connection.Log(string.Format(this.localizer.Translate(StringTable.Get(-371482193)), (object)table.ID, (object)table.Desc), transaction);
             List<QueryParameter> clearHeadersParameters = new List<QueryParameter>();
             QueryParameter clearHeadersKey = new QueryParameter();
             clearHeadersKey.asl(StringTable.Get(-371542214));
@@ -394,8 +394,8 @@ namespace Reports
                 else
                 {
                     this.connection.Rollback(transaction);
-                    DialogHelper.apf(owner, this.localizer.dme(StringTable.Get(-371523883)), string.Format(this.localizer.dme(StringTable.Get(-371481911)), (object)table.ID, (object)table.Desc), MessageKind.Information);
-                    this.connection.Log(string.Format(this.localizer.dme(StringTable.Get(-371481911)), (object)table.ID, (object)table.Desc));
+                    DialogHelper.apf(owner, this.localizer.Translate(StringTable.Get(-371523883)), string.Format(this.localizer.Translate(StringTable.Get(-371481911)), (object)table.ID, (object)table.Desc), MessageKind.Information);
+                    this.connection.Log(string.Format(this.localizer.Translate(StringTable.Get(-371481911)), (object)table.ID, (object)table.Desc));
                 }
                 this.connection.FreeQuery(headerTarget);
                 this.connection.FreeQuery(lineTarget);
@@ -404,8 +404,8 @@ namespace Reports
             else
             {
                 this.connection.Rollback(transaction);
-                DialogHelper.apf(owner, this.localizer.dme(StringTable.Get(-371523883)), string.Format(this.localizer.dme(StringTable.Get(-371481939)), (object)table.ID, (object)table.Desc), MessageKind.Information);
-                this.connection.Log(string.Format(this.localizer.dme(StringTable.Get(-371481939)), (object)table.ID, (object)table.Desc));
+                DialogHelper.apf(owner, this.localizer.Translate(StringTable.Get(-371523883)), string.Format(this.localizer.Translate(StringTable.Get(-371481939)), (object)table.ID, (object)table.Desc), MessageKind.Information);
+                this.connection.Log(string.Format(this.localizer.Translate(StringTable.Get(-371481939)), (object)table.ID, (object)table.Desc));
             }
             return isSuccessful;
         }
