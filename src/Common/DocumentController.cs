@@ -11,11 +11,11 @@ public sealed partial class DocumentController : FormController
 
   //###########################################################
   private BaseWindow _Ablak;
-  private readonly MyConnect _mycon = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+  private readonly MyConnect _mycon = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
   private QueryService _query = new QueryService();
   private ConfigStore _config = new ConfigStore();
   private Formatter _formatter = new Formatter();
-  private Localizer _localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+  private Localizer _localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
   /// <summary>
   /// konstruktor
@@ -307,7 +307,7 @@ public sealed partial class DocumentController : FormController
     string _szoveg;
     if (value != StringTable.Get(-371548398) && value != StringTable.Get(-371548464) && value != String.Empty)
     {
-      value = _formatter.bli(value);
+      value = _formatter.FormatValue(value);
       _szoveg = String.Format(StringTable.Get(-371487785), code, value.Length, value, extended ? StringTable.Get(-371487827) : String.Empty);
     }
     else

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 public sealed class FieldLookupHelper {
     private readonly Formatter formatter = new Formatter();
     private readonly QueryService queryService = new QueryService();
-    private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+    private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
     public FieldLookupHelper() {
     }
@@ -34,7 +34,7 @@ public sealed class FieldLookupHelper {
 
     public bool ShowEscapedInputDialog(global::System.Windows.Window owner, string title, global::System.Windows.Controls.TextBox codeBox, global::System.Windows.Controls.TextBox nameBox) {
         string message = string.Format(StringTable.Get(-371541437), title);
-        string invalid = this.formatter.bli(codeBox.Text);
+        string invalid = this.formatter.FormatValue(codeBox.Text);
         if (invalid != string.Empty) {
             message += string.Format(StringTable.Get(-371488599), invalid.Length, invalid.Replace('\'', ' '));
         }

@@ -49,8 +49,6 @@ public partial class Formatter
         lock (globals)
             return globals.TryGetValue(p_Name, out value) ? value : null;
     }
-
-    public static object nwo(string p_Name) { return GetGlobal(p_Name); }
     public static object GetSetting(string p_Name) { return GetGlobal(p_Name); }
     public static object GetResource(string p_Name) { return GetGlobal(p_Name); }
     public static object GetValue(string p_Name) { return GetGlobal(p_Name); }
@@ -150,9 +148,6 @@ public partial class Formatter
             p_Argument = p_Argument.Substring(1, p_Argument.Length - 2);
     }
 
-    /// <summary>Számlaszám a kiegészítő nullák nélkül (a számlatükör kereséséhez)</summary>
-    public string bli(string p_Account) { return FormatValue(p_Account); }
-
     /// <summary>Számjegy-e a karakter</summary>
     public bool bli(char p_Char) { return char.IsDigit(p_Char); }
 
@@ -166,7 +161,6 @@ public partial class Formatter
     public int GetYear(string p_Text) { return nxb(p_Text); }
     public int ToInt32(string p_Text) { return nxb(p_Text); }
     public double ParseDouble(string p_Text) { return ParseNumber(p_Text); }
-    public double nxh(string p_Text) { return ParseNumber(p_Text); }
     public double ParseInvariant(string p_Text) { return ParseNumber(p_Text); }
 
     /// <summary>A program képei közül a megadott nevű (ablak ikonja)</summary>
@@ -174,8 +168,6 @@ public partial class Formatter
     {
         return System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/Fokonyv;component/Images/" + p_Name, UriKind.Absolute));
     }
-    public double nxc(string p_Text) { return ParseNumber(p_Text); }
-    public double nxq(string p_Text) { return ParseNumber(p_Text); }
     public double nxq(object p_Value) { return ParseNumber(Convert.ToString(p_Value, CultureInfo.InvariantCulture)); }
     /// <summary>Egész szám szövegként (pl. az évszám)</summary>
     public string bli(int p_Value) { return p_Value.ToString(CultureInfo.InvariantCulture); }
@@ -215,8 +207,6 @@ public partial class Formatter
     {
         return p_Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
     }
-
-    public string blm(DateTime p_Date) { return FormatDate(p_Date); }
     public string ToDbDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatDbDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatIsoDate(DateTime p_Date) { return FormatDate(p_Date); }
@@ -226,8 +216,6 @@ public partial class Formatter
     public string ToSqlDate(DateTime p_Date) { return FormatDate(p_Date); }
     /// <summary>Dátum az adatcsere fájlban és a kimutatás fejlécében (éééé-hh-nn)</summary>
     public string FormatDateTime(DateTime p_Date) { return FormatDate(p_Date); }
-    /// <summary>Dátum a fájlnévben (éééé-hh-nn)</summary>
-    public string bln(DateTime p_Date) { return FormatDate(p_Date); }
 
     /// <summary>Időbélyeg a fájlnévben (ééééhhnnóóppmm)</summary>
     public string blj(DateTime p_Time)
@@ -252,14 +240,12 @@ public partial class Formatter
     {
         return new string((p_Text ?? string.Empty).Where(char.IsLetterOrDigit).ToArray());
     }
-
-    /// <summary>A szöveg fájlnévként: a fájlnévben nem állható karakterek helyett aláhúzás</summary>
-    public string blo(string p_Text) { return ToFileName(p_Text); }
     public string CleanFileName(string p_Text) { return ToFileName(p_Text); }
     public string Normalize(string p_Text) { return ToFileName(p_Text); }
     public string SafeFileName(string p_Text) { return ToFileName(p_Text); }
     public string ToSafeName(string p_Text) { return ToFileName(p_Text); }
 
+    /// <summary>A szöveg fájlnévként: a fájlnévben nem állható karakterek helyett aláhúzás</summary>
     public string ToFileName(string p_Text)
     {
         char[] invalid = Path.GetInvalidFileNameChars().Concat("\\/:*?\"<>|").ToArray();
@@ -321,6 +307,7 @@ public partial class Formatter
     /// <summary>Főkönyvi számlaszám a 8 jegyre kiegészítő nullák nélkül</summary>
     public string TrimCode(string p_Account) { return FormatValue(p_Account); }
 
+    /// <summary>Számlaszám a kiegészítő nullák nélkül (a számlatükör kereséséhez)</summary>
     public string FormatValue(string p_Account)
     {
         return (p_Account ?? string.Empty).Trim().TrimEnd('0');
@@ -333,8 +320,6 @@ public partial class Formatter
     }
 
     public string FormatNumber(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
-    public string bli(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
-    public string blj(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
     public string blj(int p_Value, int p_Length) { return PadNumber(p_Value, p_Length); }
     public string ToText(double p_Value, int p_Decimals) { return FormatValue(p_Value, p_Decimals); }
     public string ToPaddedText(double p_Value, int p_Length) { return PadNumber(p_Value, p_Length); }

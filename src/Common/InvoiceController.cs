@@ -16,10 +16,10 @@ using Reports;
 public sealed class InvoiceController
 {
     private int amountDecimals;
-    private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+    private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
     private readonly QueryService queries = new QueryService();
     private readonly Formatter formatter = new Formatter();
-    private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+    private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
     // Az ikonok és a hibaszín az első használatukkor készülnek (nem a konstruktorban, nem mezőben): így a vezérlő
     // WPF nélkül is létrehozható, és a WPF-et nem érintő műveletei (könyvelés, átlagár, árfolyam) a tesztekben is futnak.
     private static List<ImageSource> statusIcons;
@@ -58,7 +58,7 @@ public sealed class InvoiceController
     {
         try
         {
-            Localizer headerLocalizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            Localizer headerLocalizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             string header = ((GridViewColumnHeader)args.OriginalSource).Column.Header.ToString();
             CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(listView.ItemsSource);
             ascending = !ascending;
@@ -108,8 +108,8 @@ public sealed class InvoiceController
                         record.t171_29 + StringTable.Get(-371544408) +
                         record.t171_30 + StringTable.Get(-371544408) +
                         record.t171_16Desc + StringTable.Get(-371544408) +
-                        formatter.bli(record.t171_12_dev_netto, 2) + StringTable.Get(-371544408) +
-                        formatter.bli(record.t171_12_dev_afa, 2) + StringTable.Get(-371544408);
+                        formatter.FormatValue(record.t171_12_dev_netto, 2) + StringTable.Get(-371544408) +
+                        formatter.FormatValue(record.t171_12_dev_afa, 2) + StringTable.Get(-371544408);
     }
 
     public bool MatchesRecordFilter(object item, string filter)
@@ -122,7 +122,7 @@ public sealed class InvoiceController
 
     public void SortListViewOnHeaderClick(RoutedEventArgs args, ListView listView, ref bool ascending)
     {
-        Localizer headerLocalizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        Localizer headerLocalizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         string header = ((GridViewColumnHeader)args.OriginalSource).Column.Header.ToString();
         CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(listView.ItemsSource);
         ascending = !ascending;
@@ -247,11 +247,11 @@ public sealed class InvoiceController
 
     public void UpdateItemText(ItemRow item)
     {
-        item.cxc(item.T001_02 + StringTable.Get(-371544408) + item.l1lilliIililI + StringTable.Get(-371544408) + formatter.bli(item.ii1i1i1IIlll, 2) + StringTable.Get(-371544408) + formatter.bli(item.l1lIiIillIii1, 2)
+        item.cxc(item.T001_02 + StringTable.Get(-371544408) + item.l1lilliIililI + StringTable.Get(-371544408) + formatter.FormatValue(item.ii1i1i1IIlll, 2) + StringTable.Get(-371544408) + formatter.FormatValue(item.l1lIiIillIii1, 2)
                     + StringTable.Get(-371544408) + item.I1iIil1Il1II + StringTable.Get(-371544408) + item.l11iIIlIi1iI1 + StringTable.Get(-371544408) + item.l1IllliilI1li + StringTable.Get(-371544408)
-                    + item.iilIIiiiliIl + StringTable.Get(-371544408) + item.IiIIIiIi11lI + StringTable.Get(-371544408) + formatter.bli(item.IllliIiiilli, 2) + StringTable.Get(-371544408) + item.l11ii11Il1iI1
+                    + item.iilIIiiiliIl + StringTable.Get(-371544408) + item.IiIIIiIi11lI + StringTable.Get(-371544408) + formatter.FormatValue(item.IllliIiiilli, 2) + StringTable.Get(-371544408) + item.l11ii11Il1iI1
                     + StringTable.Get(-371544408) + item.li1lll1i1IIl + StringTable.Get(-371544408) + item.Illi1lIi11i1 + StringTable.Get(-371544408) + item.lIi1iIlIIIII + StringTable.Get(-371544408) + item.l1li1iill1Il
-                    + StringTable.Get(-371544408) + item.II11IliI1lI1 + StringTable.Get(-371544408) + item.IlIiI1IlI1lI + StringTable.Get(-371544408) + formatter.bli(item.ii1Ilillli1l, 6) +
+                    + StringTable.Get(-371544408) + item.II11IliI1lI1 + StringTable.Get(-371544408) + item.IlIiI1IlI1lI + StringTable.Get(-371544408) + formatter.FormatValue(item.ii1Ilillli1l, 6) +
                     StringTable.Get(-371544408) + item.ill1lIlIIlI1 + StringTable.Get(-371544408));
     }
 
@@ -282,7 +282,7 @@ public sealed class InvoiceController
             rateNode = draft.nzg(headerNodes, StringTable.Get(-371557318));
             bookRateNode = draft.nzg(headerNodes, StringTable.Get(-371557331));
             TreeNode statusNode = draft.nzg(headerNodes, StringTable.Get(-371557366));
-            string userName = (string)Formatter.nwo(StringTable.Get(-371586104));
+            string userName = (string)Formatter.GetGlobal(StringTable.Get(-371586104));
             string documentNumber = queries.NextNumberCode(StringTable.Get(-371556368), options);
             sequence = formatter.nxb(queries.NextNumberCode(StringTable.Get(-371556359), options));
             foreach (TreeNode itemNode in itemNodes)
@@ -291,8 +291,8 @@ public sealed class InvoiceController
                 query.ClearFieldsInfo();
                 query.FieldPut(StringTable.Get(-371548998), companyNode.GetDate());
                 query.FieldPut(StringTable.Get(-371549026), draft.nzg(children, StringTable.Get(-371556370)).GetDate());
-                query.FieldPut(StringTable.Get(-371548683), formatter.blm(formatter.nwr(draft.nzg(children, StringTable.Get(-371556385)).GetDate())));
-                query.FieldPut(StringTable.Get(-371549056), formatter.blm(formatter.nwr(draft.nzg(children, StringTable.Get(-371556425)).GetDate())));
+                query.FieldPut(StringTable.Get(-371548683), formatter.FormatDate(formatter.nwr(draft.nzg(children, StringTable.Get(-371556385)).GetDate())));
+                query.FieldPut(StringTable.Get(-371549056), formatter.FormatDate(formatter.nwr(draft.nzg(children, StringTable.Get(-371556425)).GetDate())));
                 query.FieldPut(StringTable.Get(-371555837), journalNode.GetDate());
                 query.FieldPut(StringTable.Get(-371549070), draft.nzg(children, StringTable.Get(-371556448)).GetDate());
                 query.FieldPut(StringTable.Get(-371549098), draft.nzg(children, StringTable.Get(-371556452)).GetDate());
@@ -365,7 +365,7 @@ public sealed class InvoiceController
                 count++;
             }
         }
-        debitCountBox.Text = formatter.bli(count, 0);
+        debitCountBox.Text = formatter.FormatValue(count, 0);
         debitTotalBox.Text = debitTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture);
 
         creditTotal = 0;
@@ -388,7 +388,7 @@ public sealed class InvoiceController
             debitTotalBox.Foreground = new SolidColorBrush(Colors.Black);
             creditTotalBox.Foreground = new SolidColorBrush(Colors.Black);
         }
-        creditCountBox.Text = formatter.bli(count, 0);
+        creditCountBox.Text = formatter.FormatValue(count, 0);
         creditTotalBox.Text = creditTotal.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture);
     }
 
@@ -577,7 +577,7 @@ public sealed class InvoiceController
                 query.FieldPut(StringTable.Get(-371557102), item.l1I1il1I1lI1i);
                 if (mode == EditMode.New)
                     query.FieldPutDateTime(StringTable.Get(-371556593), formatter.nxn(DateTime.Now));
-                query.FieldPut(StringTable.Get(-371556623), (string)Formatter.nwo(StringTable.Get(-371586104)));
+                query.FieldPut(StringTable.Get(-371556623), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
                 query.FieldPut(StringTable.Get(-371551648), item.IiIIIiIi11lI);
                 query.FieldPut(StringTable.Get(-371548187), item.cwv() == StringTable.Get(-371549568) ? item.ii1i1i1IIlll : 0, 2, false);
                 query.FieldPut(StringTable.Get(-371549084), item.l1IllliilI1li);
@@ -676,7 +676,7 @@ public sealed class InvoiceController
                                 NewParameter(StringTable.Get(-371523728), lookup.FieldGet(StringTable.Get(-371546905))),
                                 NewParameter(StringTable.Get(-371523742), lookup.FieldGet(StringTable.Get(-371523756))),
                                 NewParameter(StringTable.Get(-371557528), documentNumber),
-                                NewParameter(StringTable.Get(-371523810), formatter.bli(Formatter.bkx, 0))
+                                NewParameter(StringTable.Get(-371523810), formatter.FormatValue(Formatter.bkx, 0))
                             }, true, options);
                             if (!balance.Status && state == EditMode.Modify)
                                 state = EditMode.New;
@@ -772,8 +772,8 @@ public sealed class InvoiceController
 
     private int CompareItems(ItemRow first, ItemRow second)
     {
-        string firstKey = first.l1IllliilI1li.PadRight(25, ' ') + first.T001_02 + formatter.bli(first.oed(), 0) + first.IlIiI1IlI1lI + formatter.bli(first.ii1Ilillli1l, 6);
-        string secondKey = second.l1IllliilI1li.PadRight(25, ' ') + second.T001_02 + formatter.bli(second.oed(), 0) + second.IlIiI1IlI1lI + formatter.bli(second.ii1Ilillli1l, 6);
+        string firstKey = first.l1IllliilI1li.PadRight(25, ' ') + first.T001_02 + formatter.FormatValue(first.oed(), 0) + first.IlIiI1IlI1lI + formatter.FormatValue(first.ii1Ilillli1l, 6);
+        string secondKey = second.l1IllliilI1li.PadRight(25, ' ') + second.T001_02 + formatter.FormatValue(second.oed(), 0) + second.IlIiI1IlI1lI + formatter.FormatValue(second.ii1Ilillli1l, 6);
         return firstKey.CompareTo(secondKey);
     }
 
@@ -855,7 +855,7 @@ public sealed class InvoiceController
                         NewParameter(StringTable.Get(-371523728), lookup.FieldGet(StringTable.Get(-371546905))),
                         NewParameter(StringTable.Get(-371523742), lookup.FieldGet(StringTable.Get(-371523756))),
                         NewParameter(StringTable.Get(-371557528), documentNumber),
-                        NewParameter(StringTable.Get(-371523810), formatter.bli(Formatter.bkx, 0))
+                        NewParameter(StringTable.Get(-371523810), formatter.FormatValue(Formatter.bkx, 0))
                     }, options) >= 0;
                     if (ok)
                         ok = WriteBalanceEntries(lookup.FieldGet(StringTable.Get(-371524298)), lookup.FieldGet(StringTable.Get(-371546905)), lookup.FieldGet(StringTable.Get(-371523756)), options);
@@ -922,8 +922,8 @@ public sealed class InvoiceController
             ok = connection.Execute(updateQuery,
               new List<QueryParameter>
               {
-                  NewParameter(StringTable.Get(-371558437), formatter.bli(total, 2)),
-                  NewParameter(StringTable.Get(-371558451), headerCurrency == baseCurrency ? formatter.bli(total, 2) : formatter.bli(foreignTotal, 2)),
+                  NewParameter(StringTable.Get(-371558437), formatter.FormatValue(total, 2)),
+                  NewParameter(StringTable.Get(-371558451), headerCurrency == baseCurrency ? formatter.FormatValue(total, 2) : formatter.FormatValue(foreignTotal, 2)),
                   NewParameter(StringTable.Get(-371524298), company),
                   NewParameter(StringTable.Get(-371546905), documentType),
                   NewParameter(StringTable.Get(-371523756), documentNumber)
@@ -943,7 +943,7 @@ public sealed class InvoiceController
             RemoteClient client = new RemoteClient();
             // A szolgáltatás címe a beállítások között (PARAMETEREK): ezen a gépen a stubs/RateService címe
             client.bqy(queries.SaveRecordFields(StringTable.Get(-371563887), null, null, null), StringTable.Get(-371563913));
-            string response = await client.bqz(currency, formatter.blm(date));
+            string response = await client.bqz(currency, formatter.FormatDate(date));
 
             if (response != string.Empty)
             {
@@ -980,7 +980,7 @@ public sealed class InvoiceController
             line.t136_15 = note == null ? string.Empty : note;
             line.t136_16 = DateTime.Now;
             line.t136_17 = DateTime.Now;
-            line.t136_18 = (string)Formatter.nwo(StringTable.Get(-371586104));
+            line.t136_18 = (string)Formatter.GetGlobal(StringTable.Get(-371586104));
             line.t136_19 = Environment.MachineName;
             line.t136_20 = StringTable.Get(-371548330);
             line.t136_21 = lineNumber;
@@ -1027,7 +1027,7 @@ public sealed class InvoiceController
             line.t136_15 = note == null ? string.Empty : note;
             line.t136_16 = DateTime.Now;
             line.t136_17 = DateTime.Now;
-            line.t136_18 = (string)Formatter.nwo(StringTable.Get(-371586104));
+            line.t136_18 = (string)Formatter.GetGlobal(StringTable.Get(-371586104));
             line.t136_19 = Environment.MachineName;
             line.t136_20 = StringTable.Get(-371548330);
             line.t136_22 = record.t171_17;
@@ -1186,7 +1186,7 @@ public sealed class InvoiceController
         query.FieldPut(StringTable.Get(-371558825), record.t171_22);
         query.FieldPut(StringTable.Get(-371558823), DateTime.Now);
         query.FieldPut(StringTable.Get(-371558837), Environment.MachineName);
-        query.FieldPut(StringTable.Get(-371558851), (string)Formatter.nwo(StringTable.Get(-371586104)));
+        query.FieldPut(StringTable.Get(-371558851), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
         query.FieldPut(StringTable.Get(-371549524), record.t171_29);
         query.FieldPut(StringTable.Get(-371558865), record.t171_30);
         bool ok = query.Insert(StringTable.Get(-371564714), options) >= 0;
@@ -1439,8 +1439,8 @@ public sealed class InvoiceController
                         query.FieldPut(StringTable.Get(-371560350), line.t136_31, 0, false);
                         query.FieldPut(StringTable.Get(-371560364), queries.NextNumberCode(StringTable.Get(-371556359), options));
                         query.FieldPut(StringTable.Get(-371525739), line.t136_33);
-                        query.FieldPut(StringTable.Get(-371560378), formatter.blm(line.t136_34));
-                        query.FieldPut(StringTable.Get(-371551113), formatter.blm(line.t136_35));
+                        query.FieldPut(StringTable.Get(-371560378), formatter.FormatDate(line.t136_34));
+                        query.FieldPut(StringTable.Get(-371551113), formatter.FormatDate(line.t136_35));
                         query.FieldPut(StringTable.Get(-371560376), line.t136_36);
                         query.FieldPut(StringTable.Get(-371560390), line.t136_37, 6, false);
                         query.FieldPut(StringTable.Get(-371560404), line.t136_38, true);
@@ -1563,7 +1563,7 @@ public sealed class InvoiceController
                     }
                     if (quantity < 0)
                     {
-                        report(localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559717)), query.FieldGet(StringTable.Get(-371551166)), query.FieldGet(StringTable.Get(-371586877)), formatter.bll(query.FieldGetDate(StringTable.Get(-371586863))), formatter.blj(query.FieldGetDouble(StringTable.Get(-371586805)), 2)), MessageKind.Error);
+                        report(localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559717)), query.FieldGet(StringTable.Get(-371551166)), query.FieldGet(StringTable.Get(-371586877)), formatter.bll(query.FieldGetDate(StringTable.Get(-371586863))), formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586805)), 2)), MessageKind.Error);
                         break;
                     }
                     if (quantity == 0)
@@ -1595,9 +1595,9 @@ public sealed class InvoiceController
 
                 query.Skip();
             }
-            if (formatter.bli(quantity, 4).Trim() == StringTable.Get(-371547519))
+            if (formatter.FormatValue(quantity, 4).Trim() == StringTable.Get(-371547519))
             {
-                result = formatter.blj(previousPrice, 6);
+                result = formatter.FormatValue(previousPrice, 6);
                 report(localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371559755)), MessageKind.Information);
             }
             else
@@ -1607,12 +1607,12 @@ public sealed class InvoiceController
                     finalPrice /= quantity;
                 else
                     finalPrice = 0;
-                result = formatter.blj(finalPrice, 6);
+                result = formatter.FormatValue(finalPrice, 6);
             }
         }
         else
         {
-            result = formatter.blj(openingPrice, 6);
+            result = formatter.FormatValue(openingPrice, 6);
         }
         query.FreeQuery();
         return result;
@@ -1710,8 +1710,8 @@ public sealed class InvoiceController
                                                     {
                                                         debitText = SafeSubstring(line, 98, 12).Replace(',', '.');
                                                         creditText = SafeSubstring(line, 111, 12).Replace(',', '.');
-                                                        debitTotal += formatter.nxc(debitText);
-                                                        creditTotal += formatter.nxc(creditText);
+                                                        debitTotal += formatter.ParseNumber(debitText);
+                                                        creditTotal += formatter.ParseNumber(creditText);
                                                     }
                                                     else
                                                         MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559885)), vatCode, lineCount + 1), MessageKind.Error);
@@ -1751,8 +1751,8 @@ public sealed class InvoiceController
                                                     {
                                                         debitText = SafeSubstring(line, 90, 12).Replace(',', '.').Trim();
                                                         creditText = SafeSubstring(line, 103, 12).Replace(',', '.').Trim();
-                                                        debitTotal += formatter.nxc(debitText);
-                                                        creditTotal += formatter.nxc(creditText);
+                                                        debitTotal += formatter.ParseNumber(debitText);
+                                                        creditTotal += formatter.ParseNumber(creditText);
                                                     }
                                                     else
                                                         MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559923)), partnerCode, lineCount + 1), MessageKind.Error);
@@ -1764,8 +1764,8 @@ public sealed class InvoiceController
                                             {
                                                 debitText = SafeSubstring(line, 90, 12).Replace(',', '.').Trim();
                                                 creditText = SafeSubstring(line, 103, 12).Replace(',', '.').Trim();
-                                                debitTotal += formatter.nxc(debitText);
-                                                creditTotal += formatter.nxc(creditText);
+                                                debitTotal += formatter.ParseNumber(debitText);
+                                                creditTotal += formatter.ParseNumber(creditText);
                                             }
                                         }
                                         else
@@ -1832,12 +1832,12 @@ public sealed class InvoiceController
                         query.FieldPut(StringTable.Get(-371557102), sequence);
                         sequence = formatter.blj(formatter.nxb(sequence) + 1, 7);
                         query.FieldPutDateTime(StringTable.Get(-371556593), formatter.nxn(DateTime.Now));
-                        query.FieldPut(StringTable.Get(-371556623), (string)Formatter.nwo(StringTable.Get(-371586104)));
+                        query.FieldPut(StringTable.Get(-371556623), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
                         if (line.Length > 145)
                         {
                             query.FieldPut(StringTable.Get(-371549133), SafeSubstring(line, 81, 16).Trim());
-                            debitTotal = formatter.nxc(SafeSubstring(line, 98, 12).Replace(',', '.'));
-                            creditTotal = formatter.nxc(SafeSubstring(line, 111, 12).Replace(',', '.'));
+                            debitTotal = formatter.ParseNumber(SafeSubstring(line, 98, 12).Replace(',', '.'));
+                            creditTotal = formatter.ParseNumber(SafeSubstring(line, 111, 12).Replace(',', '.'));
                             if (debitTotal > 0 && creditTotal == 0)
                                 side = StringTable.Get(-371548163);
                             else
@@ -1863,8 +1863,8 @@ public sealed class InvoiceController
                         else
                         {
                             query.FieldPut(StringTable.Get(-371549133), SafeSubstring(line, 81, 8).Trim());
-                            debitTotal = formatter.nxc(SafeSubstring(line, 90, 12).Replace(',', '.'));
-                            creditTotal = formatter.nxc(SafeSubstring(line, 103, 12).Replace(',', '.'));
+                            debitTotal = formatter.ParseNumber(SafeSubstring(line, 90, 12).Replace(',', '.'));
+                            creditTotal = formatter.ParseNumber(SafeSubstring(line, 103, 12).Replace(',', '.'));
                             if (debitTotal > 0 && creditTotal == 0)
                                 side = StringTable.Get(-371548163);
                             else
@@ -2009,19 +2009,19 @@ public sealed class InvoiceController
                     else if (fieldName == StringTable.Get(-371586683))
                         result = line.t136_27;
                     else if (fieldName == StringTable.Get(-371586819))
-                        result = formatter.bli(line.t136_30, 6);
+                        result = formatter.FormatValue(line.t136_30, 6);
                     else if (fieldName == StringTable.Get(-371560390))
-                        result = formatter.bli(line.t136_37, 6);
+                        result = formatter.FormatValue(line.t136_37, 6);
                     else if (fieldName == StringTable.Get(-371585877))
                         result = line.t136_08;
                     else if (fieldName == StringTable.Get(-371586779))
-                        result = formatter.bli(line.t136_10, 2);
+                        result = formatter.FormatValue(line.t136_10, 2);
                     else if (fieldName == StringTable.Get(-371586791))
-                        result = formatter.bli(line.t136_26, 2);
+                        result = formatter.FormatValue(line.t136_26, 2);
                     else if (fieldName == StringTable.Get(-371586793))
-                        result = formatter.bli(line.t136_28, 2);
+                        result = formatter.FormatValue(line.t136_28, 2);
                     else if (fieldName == StringTable.Get(-371586805))
-                        result = formatter.bli(line.t136_29, 2);
+                        result = formatter.FormatValue(line.t136_29, 2);
                     else if (fieldName == StringTable.Get(-371586913))
                         result = line.t136_11;
                     else if (fieldName == StringTable.Get(-371540201))
@@ -2050,27 +2050,27 @@ public sealed class InvoiceController
             if (query.Status)
             {
                 if (fieldName == StringTable.Get(-371586793))
-                    result = formatter.blj(query.FieldGetDouble(StringTable.Get(-371586793)), 2);
+                    result = formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586793)), 2);
                 else if (fieldName == StringTable.Get(-371586805))
-                    result = formatter.blj(query.FieldGetDouble(StringTable.Get(-371586805)), 2);
+                    result = formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586805)), 2);
                 else if (fieldName == StringTable.Get(-371586779))
                 {
                     if (query.FieldGetDouble(StringTable.Get(-371586779)) == 0)
-                        result = formatter.blj(query.FieldGetDouble(StringTable.Get(-371586791)), 2);
+                        result = formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586791)), 2);
                     else
-                        result = formatter.blj(query.FieldGetDouble(StringTable.Get(-371586779)), 2);
+                        result = formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586779)), 2);
                 }
                 else if (fieldName == StringTable.Get(-371586791))
                 {
                     if (query.FieldGetDouble(StringTable.Get(-371586791)) == 0)
-                        result = formatter.blj(query.FieldGetDouble(StringTable.Get(-371586779)), 2);
+                        result = formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586779)), 2);
                     else
-                        result = formatter.blj(query.FieldGetDouble(StringTable.Get(-371586791)), 2);
+                        result = formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586791)), 2);
                 }
                 else if (fieldName == StringTable.Get(-371586819))
-                    result = formatter.blj(query.FieldGetDouble(StringTable.Get(-371586819)), 6);
+                    result = formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586819)), 6);
                 else if (fieldName == StringTable.Get(-371560390))
-                    result = formatter.blj(query.FieldGetDouble(StringTable.Get(-371560390)), 6);
+                    result = formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371560390)), 6);
                 else
                     result = query.FieldGet(fieldName);
             }
@@ -2122,7 +2122,7 @@ public sealed class InvoiceController
             sql = string.Format(StringTable.Get(-371487710), company, account, currency, codeBox.Text.Replace(StringTable.Get(-371553918), string.Empty)) + string.Format(
               StringTable.Get(-371486814), currency, codeBox.Text.Replace(StringTable.Get(-371553918), string.Empty));
             if (withDate)
-                sql += string.Format(dateFilter, StringTable.Get(-371486893), formatter.blm(yearStart), StringTable.Get(-371486885));
+                sql += string.Format(dateFilter, StringTable.Get(-371486893), formatter.FormatDate(yearStart), StringTable.Get(-371486885));
             new InputDialog(StringTable.Get(-371486909), new List<TextInputHolder> { new TextInputHolder
             {
                 Caption = StringTable.Get(-371546891),
@@ -2140,7 +2140,7 @@ public sealed class InvoiceController
         {
             sql = string.Format(StringTable.Get(-371486903), company, account, currency, currency);
             if (withDate)
-                sql += string.Format(dateFilter, StringTable.Get(-371486893), formatter.blm(yearStart), StringTable.Get(-371486885));
+                sql += string.Format(dateFilter, StringTable.Get(-371486893), formatter.FormatDate(yearStart), StringTable.Get(-371486885));
             new InputDialog(StringTable.Get(-371486909), new List<TextInputHolder> { new TextInputHolder
             {
                 Caption = StringTable.Get(-371546891),

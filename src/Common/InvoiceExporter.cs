@@ -89,15 +89,15 @@ public class InvoiceExporter
             List<TreeNode> simplified = p_Invoice.bpc(children, FormatQueryKey(summaryElementPath, StringTable.Get(-371538646)));
             if (normal != null)
             {
-                block.NetAmount = formatter.nxc(Text(p_Invoice, normal, -371538504));
-                block.VatRate = Math.Round(formatter.nxc(Text(p_Invoice, normal, -371538563)) * 100.0, 2);
-                block.VatAmount = Text(p_Invoice, normal, -371538617) != string.Empty ? formatter.nxc(Text(p_Invoice, normal, -371538617)) : Math.Round(block.NetAmount * block.VatRate / 100.0, 2);
+                block.NetAmount = formatter.ParseNumber(Text(p_Invoice, normal, -371538504));
+                block.VatRate = Math.Round(formatter.ParseNumber(Text(p_Invoice, normal, -371538563)) * 100.0, 2);
+                block.VatAmount = Text(p_Invoice, normal, -371538617) != string.Empty ? formatter.ParseNumber(Text(p_Invoice, normal, -371538617)) : Math.Round(block.NetAmount * block.VatRate / 100.0, 2);
             }
             else if (simplified != null)
             {
                 // Egyszerűsített számla: bruttó összeg és áfatartalom; a kulcs = tartalom / (1 - tartalom), egészre kerekítve
-                double content = formatter.nxc(Text(p_Invoice, simplified, -371538674));
-                double gross = formatter.nxc(Text(p_Invoice, simplified, -371538746));
+                double content = formatter.ParseNumber(Text(p_Invoice, simplified, -371538674));
+                double gross = formatter.ParseNumber(Text(p_Invoice, simplified, -371538746));
                 block.VatRate = content > 0.0 && content < 1.0 ? Math.Round(content / (1.0 - content) * 100.0, 0) : 0.0;
                 block.NetAmount = Math.Round(gross / (100.0 + block.VatRate) * 100.0, 2);
                 block.VatAmount = Math.Round(gross - block.NetAmount, 2);

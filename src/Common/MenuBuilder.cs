@@ -80,7 +80,7 @@ internal sealed class MenuBuilder
         try
         {
             string imageFolder = string.Empty;
-            MyConnect connection = (MyConnect) Formatter.nwo(StringTable.Get(-371555370));
+            MyConnect connection = (MyConnect) Formatter.GetGlobal(StringTable.Get(-371555370));
             string[] pictureFiles;
             string imageName;
             List<QueryParameter> parameters;
@@ -301,19 +301,19 @@ internal sealed class MenuBuilder
 
     public void OnMenuItemClick(object sender, EventArgs e)
     {
-        MenuBuilder.RunMenuAction((string) Formatter.nwo(StringTable.Get(-371586104)), ( List<MenuBuilder.MenuEntry>) Formatter.nwo(StringTable.Get(-371508114)),
-            (int) ((MenuItem) sender).Tag, (bool) Formatter.nwo(StringTable.Get(-371484176)));
+        MenuBuilder.RunMenuAction((string) Formatter.GetGlobal(StringTable.Get(-371586104)), ( List<MenuBuilder.MenuEntry>) Formatter.GetGlobal(StringTable.Get(-371508114)),
+            (int) ((MenuItem) sender).Tag, (bool) Formatter.GetGlobal(StringTable.Get(-371484176)));
     }
 
     public void OnToolbarButtonClick(object sender, EventArgs e)
     {
-        MenuBuilder.RunMenuAction((string) Formatter.nwo(StringTable.Get(-371586104)), ( List<MenuBuilder.MenuEntry>) Formatter.nwo(StringTable.Get(-371508114)),
-            (int) ((Button) sender).Tag, (bool) Formatter.nwo(StringTable.Get(-371484176)));
+        MenuBuilder.RunMenuAction((string) Formatter.GetGlobal(StringTable.Get(-371586104)), ( List<MenuBuilder.MenuEntry>) Formatter.GetGlobal(StringTable.Get(-371508114)),
+            (int) ((Button) sender).Tag, (bool) Formatter.GetGlobal(StringTable.Get(-371484176)));
     }
 
     public static void RunMenuAction(string userCode, List<MenuBuilder.MenuEntry> entries, int id, bool checkStatus)
     {
-        MyConnect connection = (MyConnect) Formatter.nwo(StringTable.Get(-371555370));
+        MyConnect connection = (MyConnect) Formatter.GetGlobal(StringTable.Get(-371555370));
         Formatter.bli(StringTable.Get(-371500606), (object) string.Empty);
         QueryService queryService = new QueryService();
         Formatter formatter = new Formatter();

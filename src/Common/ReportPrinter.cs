@@ -94,7 +94,7 @@ public sealed class ReportPrinter {
   private bool printDirectly;
 
   public ReportPrinter() {
-    this.localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+    this.localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
     this.formatter = new Formatter();
     this.queryService = new QueryService();
     this.layout = new ReportLayout() {
@@ -230,9 +230,9 @@ public sealed class ReportPrinter {
             if (success) {
               this.entityName = this.queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), entityCode, StringTable.Get(-371555588), (QueryOptions)null);
               string directoryName = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
-              string fileName = string.Format(StringTable.Get(-371536918), (object)this.formatter.blo(this.entityName));
+              string fileName = string.Format(StringTable.Get(-371536918), (object)this.formatter.ToFileName(this.entityName));
               string outputPath = Path.Combine(directoryName, fileName);
-              this.document = new ReportDocument(owner, this.localizer.Translate(StringTable.Get(-371536961)), PageOrientation.Portrait, PageOrientation2.Portrait, (Action)(() => this.DrawPageHeader()), PageMargin.Normal, SortOrder.None, this.layout.cnp(), outputPath, this.formatter.blo(this.entityName) + StringTable.Get(-371548739) + this.formatter.blo(this.localizer.Translate(StringTable.Get(-371536961))) + StringTable.Get(-371548739) + this.formatter.blo(this.invoiceNumberNode.GetDate()) + StringTable.Get(-371536987));
+              this.document = new ReportDocument(owner, this.localizer.Translate(StringTable.Get(-371536961)), PageOrientation.Portrait, PageOrientation2.Portrait, (Action)(() => this.DrawPageHeader()), PageMargin.Normal, SortOrder.None, this.layout.cnp(), outputPath, this.formatter.ToFileName(this.entityName) + StringTable.Get(-371548739) + this.formatter.ToFileName(this.localizer.Translate(StringTable.Get(-371536961))) + StringTable.Get(-371548739) + this.formatter.ToFileName(this.invoiceNumberNode.GetDate()) + StringTable.Get(-371536987));
               this.document.dab(true);
               this.document.dab((double)this.layout.cnr());
               string fontName = this.queryService.SaveRecordFields(StringTable.Get(-371536984), (string)null, (string)null, (string)null);
@@ -325,11 +325,11 @@ public sealed class ReportPrinter {
                       }
                       else if (child.GetName() == StringTable.Get(-371537374))
                       {
-                        quantity = this.formatter.nxc(child.GetDate());
+                        quantity = this.formatter.ParseNumber(child.GetDate());
                       }
                       else if (child.GetName() == StringTable.Get(-371537387))
                       {
-                        unitPrice = this.formatter.nxc(child.GetDate());
+                        unitPrice = this.formatter.ParseNumber(child.GetDate());
                       }
                       else if (child.GetName() == StringTable.Get(-371537403))
                       {
@@ -350,7 +350,7 @@ public sealed class ReportPrinter {
                             TreeNode netNode = this.invoice.nzg(netNodes, StringTable.Get(-371538504));
                             TreeNode netHomeNode = this.invoice.nzg(netNodes, StringTable.Get(-371538540));
                             if (netNode != null && netHomeNode != null)
-                              netAmount = this.formatter.nxc(netNode.GetDate());
+                              netAmount = this.formatter.ParseNumber(netNode.GetDate());
                             else
                               netAmount = 0.0;
                           }
@@ -359,7 +359,7 @@ public sealed class ReportPrinter {
                           {
                             TreeNode percentageNode = this.invoice.nzg(rateNodes, StringTable.Get(-371538563));
                             if (percentageNode != null)
-                              vatRate = this.formatter.nxc(percentageNode.GetDate()) * 100.0;
+                              vatRate = this.formatter.ParseNumber(percentageNode.GetDate()) * 100.0;
                             else
                               vatRate = 0.0;
                           }
@@ -369,7 +369,7 @@ public sealed class ReportPrinter {
                             TreeNode vatNode = this.invoice.nzg(vatNodes, StringTable.Get(-371538617));
                             TreeNode vatHomeNode = this.invoice.nzg(vatNodes, StringTable.Get(-371538637));
                             if (vatNode != null && vatHomeNode != null)
-                              vatAmount = this.formatter.nxc(vatNode.GetDate());
+                              vatAmount = this.formatter.ParseNumber(vatNode.GetDate());
                           }
                           else
                           {
@@ -388,7 +388,7 @@ public sealed class ReportPrinter {
                             TreeNode contentNode = this.invoice.nzg(rateNodes, StringTable.Get(-371538674));
                             if (contentNode != null)
                             {
-                              vatRate = !(contentNode.GetDate() == StringTable.Get(-371538689)) ? (!(contentNode.GetDate() == StringTable.Get(-371538720)) ? (!(contentNode.GetDate() == StringTable.Get(-371538731)) ? System.Math.Round(this.formatter.nxc(contentNode.GetDate()) / (1.0 - this.formatter.nxc(contentNode.GetDate())), 2, MidpointRounding.AwayFromZero) * 100.0 : 5.0) : 18.0) : 27.0;
+                              vatRate = !(contentNode.GetDate() == StringTable.Get(-371538689)) ? (!(contentNode.GetDate() == StringTable.Get(-371538720)) ? (!(contentNode.GetDate() == StringTable.Get(-371538731)) ? System.Math.Round(this.formatter.ParseNumber(contentNode.GetDate()) / (1.0 - this.formatter.ParseNumber(contentNode.GetDate())), 2, MidpointRounding.AwayFromZero) * 100.0 : 5.0) : 18.0) : 27.0;
                             }
                             else
                               vatRate = 0.0;
@@ -397,7 +397,7 @@ public sealed class ReportPrinter {
                           TreeNode grossHomeNode = this.invoice.nzg(simplifiedNodes, StringTable.Get(-371538778));
                           if (grossNode != null && grossHomeNode != null)
                           {
-                            netAmount = this.formatter.nxc(grossNode.GetDate()) / (100.0 + vatRate) * 100.0;
+                            netAmount = this.formatter.ParseNumber(grossNode.GetDate()) / (100.0 + vatRate) * 100.0;
                             vatAmount = netAmount * (vatRate / 100.0);
                           }
                           else
@@ -455,9 +455,9 @@ public sealed class ReportPrinter {
                         TreeNode percentageNode = this.invoice.nzg(rateNodes, StringTable.Get(-371538563));
                         if (percentageNode != null)
                         {
-                          summaryRate = this.formatter.nxc(percentageNode.GetDate()) * 100.0;
-                          rateCode = (this.formatter.nxc(percentageNode.GetDate()) * 100.0).ToString(StringTable.Get(-371550286));
-                          rateLabel = (this.formatter.nxc(percentageNode.GetDate()) * 100.0).ToString(StringTable.Get(-371550286)) + StringTable.Get(-371538933);
+                          summaryRate = this.formatter.ParseNumber(percentageNode.GetDate()) * 100.0;
+                          rateCode = (this.formatter.ParseNumber(percentageNode.GetDate()) * 100.0).ToString(StringTable.Get(-371550286));
+                          rateLabel = (this.formatter.ParseNumber(percentageNode.GetDate()) * 100.0).ToString(StringTable.Get(-371550286)) + StringTable.Get(-371538933);
                         }
                         else
                         {
@@ -534,18 +534,18 @@ public sealed class ReportPrinter {
                       if (summaryRate != 0.0)
                         this.document.dab(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), summaryRate.ToString(StringTable.Get(-371550286)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       if (rateNetNode != null)
-                        this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.formatter.nxc(rateNetNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.formatter.ParseNumber(rateNetNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       if (rateVatNode != null)
-                        this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.formatter.nxc(rateVatNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.formatter.ParseNumber(rateVatNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       if (rateNetNode != null && rateVatNode != null)
-                        this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (this.formatter.nxc(rateNetNode.GetDate()) + this.formatter.nxc(rateVatNode.GetDate())).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (this.formatter.ParseNumber(rateNetNode.GetDate()) + this.formatter.ParseNumber(rateVatNode.GetDate())).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       this.layout.Row += this.layout.cnr();
                     }
                     else if (summaryNode.GetName() == StringTable.Get(-371539596))
-                      summaryNet = this.formatter.nxc(summaryNode.GetDate());
+                      summaryNet = this.formatter.ParseNumber(summaryNode.GetDate());
                     else if (summaryNode.GetName() == StringTable.Get(-371539643))
                     {
-                      summaryVat = this.formatter.nxc(summaryNode.GetDate());
+                      summaryVat = this.formatter.ParseNumber(summaryNode.GetDate());
                     }
                     else if (summaryNode.GetName() == StringTable.Get(-371539652))
                     {
@@ -567,8 +567,8 @@ public sealed class ReportPrinter {
                           if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
                             this.document.ofg();
                           this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539722)), (object)this.currencyNode.GetDate(), (object)this.exchangeRateNode.GetDate(), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
-                          double netInHomeCurrency = summaryNet * this.formatter.nxc(this.exchangeRateNode.GetDate());
-                          double vatInHomeCurrency = summaryVat * this.formatter.nxc(this.exchangeRateNode.GetDate());
+                          double netInHomeCurrency = summaryNet * this.formatter.ParseNumber(this.exchangeRateNode.GetDate());
+                          double vatInHomeCurrency = summaryVat * this.formatter.ParseNumber(this.exchangeRateNode.GetDate());
                           double grossInHomeCurrency = netInHomeCurrency + vatInHomeCurrency;
                           if (grossInHomeCurrency != 0.0)
                           {

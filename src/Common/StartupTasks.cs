@@ -30,16 +30,16 @@ public sealed class StartupTasks
             Environment.Exit(0);
         }
 
-        string userCode = (string)Formatter.nwo(StringTable.Get(-371586104));
+        string userCode = (string)Formatter.GetGlobal(StringTable.Get(-371586104));
         UserRecord user = new QueryService().LoadRecordDetails(null, userCode);
         Formatter.bli(StringTable.Get(-371484176), user.GetCheckRights());
 
-        new MenuBuilder().BuildMenus(userCode, (Menu)Formatter.nwo(StringTable.Get(-371484336)), (ToolBar)Formatter.nwo(StringTable.Get(-371484349)));
-        ((Image)Formatter.nwo(StringTable.Get(-371484367))).Source = new BitmapImage(new Uri(StringTable.Get(-371507724), UriKind.Absolute));
-        ((TextBlock)Formatter.nwo(StringTable.Get(-371484244))).Text = userCode;
-        string background = (string)Formatter.nwo(StringTable.Get(-371484383));
+        new MenuBuilder().BuildMenus(userCode, (Menu)Formatter.GetGlobal(StringTable.Get(-371484336)), (ToolBar)Formatter.GetGlobal(StringTable.Get(-371484349)));
+        ((Image)Formatter.GetGlobal(StringTable.Get(-371484367))).Source = new BitmapImage(new Uri(StringTable.Get(-371507724), UriKind.Absolute));
+        ((TextBlock)Formatter.GetGlobal(StringTable.Get(-371484244))).Text = userCode;
+        string background = (string)Formatter.GetGlobal(StringTable.Get(-371484383));
         if (!string.IsNullOrEmpty(background))
-            ((Grid)((TextBlock)Formatter.nwo(StringTable.Get(-371484227))).Parent).Background = new System.Windows.Media.ImageBrush(new BitmapImage(new Uri(background, UriKind.Absolute)));
+            ((Grid)((TextBlock)Formatter.GetGlobal(StringTable.Get(-371484227))).Parent).Background = new System.Windows.Media.ImageBrush(new BitmapImage(new Uri(background, UriKind.Absolute)));
         return Task.CompletedTask;
     }
 
@@ -53,7 +53,7 @@ public sealed class StartupTasks
     public Task cjw(Window p_Window, string p_Setting)
     {
         int id = new Formatter().nxb(queryService.SaveRecordFields(p_Setting, null, null, null));
-        MenuBuilder.RunMenuAction((string)Formatter.nwo(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.nwo(StringTable.Get(-371508114)), id, (bool)Formatter.nwo(StringTable.Get(-371484176)));
+        MenuBuilder.RunMenuAction((string)Formatter.GetGlobal(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.GetGlobal(StringTable.Get(-371508114)), id, (bool)Formatter.GetGlobal(StringTable.Get(-371484176)));
         p_Window.Activate();
         return Task.CompletedTask;
     }

@@ -9,8 +9,8 @@ namespace Editors {
 	public sealed partial class QueryEditWindow : BaseWindow {
 
 		private readonly CalculationContext context;
-		private readonly Shared.MyConnect connect = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-		private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private readonly Shared.MyConnect connect = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+		private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 		private readonly QueryService queryService = new QueryService();
 		private readonly CodeValidator validator = new CodeValidator();
 

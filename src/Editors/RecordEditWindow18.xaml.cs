@@ -20,9 +20,9 @@ namespace Editors
 
 		private readonly CodeValidator codeValidator = new CodeValidator();
 		
-		private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+		private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
 
-		private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
 		private readonly QueryService queryService = new QueryService();
 
@@ -241,7 +241,7 @@ namespace Editors
 			myQuery.FieldPut(StringTable.Get(-371549400), (descriptionBox.Text.Length > 100) ? descriptionBox.Text.Substring(0, 100) : descriptionBox.Text);
 			myQuery.FieldPut(StringTable.Get(-371566128), type);
 			myQuery.FieldPutDateTime(StringTable.Get(-371470885), formatter.nxn(DateTime.Now));
-			myQuery.FieldPut(StringTable.Get(-371467298), (string)Formatter.nwo(StringTable.Get(-371586104)));
+			myQuery.FieldPut(StringTable.Get(-371467298), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
 			myQuery.FieldPut(StringTable.Get(-371467328), Environment.MachineName);
 			int result;
 			if (controller.cup == EditMode.New)

@@ -52,7 +52,7 @@ namespace Reports
             Show();
         }
 
-        Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
 
         private void BuildRequests()
         {

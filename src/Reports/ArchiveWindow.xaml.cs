@@ -17,8 +17,8 @@ namespace Reports
         private readonly Formatter _formatter = new Formatter();          // Az összetett adatkezelő eljárások tára
         private readonly CodeValidator _validator = new CodeValidator();      // Üzenetküldő osztály
 
-        private readonly MyConnect _connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));  // Kapcsolódás az adatbázishoz
-        private readonly Localizer _localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));                    // A szöveges változók kezeléséhez
+        private readonly MyConnect _connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));  // Kapcsolódás az adatbázishoz
+        private readonly Localizer _localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));                    // A szöveges változók kezeléséhez
         private readonly QueryService _queryService = new QueryService();       // A keresőgombok eseményeit kezelő osztály
 
         private List<ListItem> _firstItems = new List<ListItem>();      // A lekérdezett elemek listájához kellenek        

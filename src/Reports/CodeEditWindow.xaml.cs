@@ -16,8 +16,8 @@ namespace Reports
 
         // Internal variables
         private readonly CodeValidator mi_UwCe = new CodeValidator();
-        private readonly Shared.MyConnect mi_Ms = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-        private readonly Localizer mi_Ult = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Shared.MyConnect mi_Ms = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer mi_Ult = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private TextBox mi_Ft, mi_Ltq;
         #endregion
 

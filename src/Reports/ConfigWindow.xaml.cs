@@ -14,7 +14,7 @@ namespace Reports
     {
         // Az űrlapon kezelt adatok a logikai eljárásoknak
 
-        private readonly MyConnect _connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));  // Kapcsolódás az adatbázishoz
+        private readonly MyConnect _connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));  // Kapcsolódás az adatbázishoz
 
         public ConfigWindow()
         {

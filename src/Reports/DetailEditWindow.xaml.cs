@@ -16,8 +16,8 @@ namespace Reports
         private string initialCode = string.Empty, initialName = string.Empty, initialLevel = string.Empty;
         private readonly CodeValidator codeValidator = new CodeValidator();
         private readonly CalculationContext context;
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly QueryService queryService = new QueryService();
 
         /// <summary>

@@ -13,9 +13,9 @@ namespace Reports
         private string secondValue;
         private string thirdValue;
         private int numberValue;
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private readonly QueryService queryService = new QueryService();
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly Formatter formatter = new Formatter();
         private ObservableCollection<SelectableItem> items = new ObservableCollection<SelectableItem>();
 
@@ -206,8 +206,8 @@ namespace Reports
                             headerQuery.FieldPut(StringTable.Get(-371577498), StringTable.Get(-371562254));
                             headerQuery.FieldPut(StringTable.Get(-371481913), StringTable.Get(-371541257));
                             headerQuery.FieldPut(StringTable.Get(-371549322), StringTable.Get(-371539712));
-                            headerQuery.FieldPut(StringTable.Get(-371487959), formatter.blm(yearStart));
-                            headerQuery.FieldPut(StringTable.Get(-371487973), formatter.blm(yearEnd));
+                            headerQuery.FieldPut(StringTable.Get(-371487959), formatter.FormatDate(yearStart));
+                            headerQuery.FieldPut(StringTable.Get(-371487973), formatter.FormatDate(yearEnd));
                             headerQuery.FieldPut(StringTable.Get(-371539219), StringTable.Get(-371548330));
                             headerQuery.FieldPut(StringTable.Get(-371466942), StringTable.Get(-371548330));
                             if (headerQuery.FieldGetBuffer(StringTable.Get(-371483098)).Trim() != string.Empty)

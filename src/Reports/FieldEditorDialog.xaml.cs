@@ -21,11 +21,11 @@ namespace Reports
         private readonly Formatter formatter = new Formatter();
 
         // A kapcsolathoz szükséges objektum
-        private readonly MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly MyConnect connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
 
         // A műveletekhez szükséges osztály
         private readonly QueryService queryService = new QueryService();
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         #endregion
 
         #region Listaszerkezetek 
@@ -94,8 +94,8 @@ namespace Reports
 
         private bool CalculateField5()
         {
-            string result = invoiceController.CalculateAverageCost(this, ItemsList, items, Field1Box.Text, Field2Box.Text, formatter.nxh(Field3Box.Text), formatter.nxh(Field4Box.Text));
-            if (formatter.nxh(result) != 0d) Field5Box.Text = result;
+            string result = invoiceController.CalculateAverageCost(this, ItemsList, items, Field1Box.Text, Field2Box.Text, formatter.ParseNumber(Field3Box.Text), formatter.ParseNumber(Field4Box.Text));
+            if (formatter.ParseNumber(result) != 0d) Field5Box.Text = result;
             return true; 
         }
 
@@ -121,7 +121,7 @@ namespace Reports
         // Bezárás és visszatöltés a bevitt adatokból
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (formatter.nxh(Field5Box.Text) != 0d) Tag = Field5Box.Text;
+            if (formatter.ParseNumber(Field5Box.Text) != 0d) Tag = Field5Box.Text;
             Close();
         }
         #endregion

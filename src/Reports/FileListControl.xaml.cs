@@ -116,7 +116,7 @@ namespace Reports
         /// </summary>
         private void ColumnHeader_Click(object sender, RoutedEventArgs e)
         {
-            Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             // Ki lett-e választva valamelyik oszlop fejlécfelirata
             GridViewColumnHeader columnHeader = e.OriginalSource as GridViewColumnHeader;
             if (columnHeader == null || columnHeader.Column == null)

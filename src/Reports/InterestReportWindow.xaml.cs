@@ -57,13 +57,13 @@ namespace Reports
 
         private readonly Formatter GLOBAL_formatter = new Formatter();
         private readonly CodeValidator GLOBAL_codeValidator = new CodeValidator();
-        private readonly Shared.MyConnect GLOBAL_connect = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Shared.MyConnect GLOBAL_connect = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private string GLOBAL_bankAccount = String.Empty;
         private string GLOBAL_accountNumber = String.Empty;
         private string GLOBAL_accountName = String.Empty;
         private int GLOBAL_openingBalance;
         private BindingHost GLOBAL_binding;
-        private readonly Localizer GLOBAL_localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer GLOBAL_localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly QueryService GLOBAL_query = new QueryService();
         private string GLOBAL_yearText;
         private string GLOBAL_selectedName;
@@ -123,7 +123,7 @@ namespace Reports
 
         private void HelpButton_Click(object sender, RoutedEventArgs e)
         {
-            new RecordListWindow((Window)this, (String)Formatter.nwo(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371586143), StringTable.Get(-371586153), -1);
+            new RecordListWindow((Window)this, (String)Formatter.GetGlobal(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371586143), StringTable.Get(-371586153), -1);
         }
 
         #region QUERIES
@@ -207,7 +207,7 @@ namespace Reports
             try
             {
                 GLOBAL_selectedName = fromDateBox.Text;
-                String outputPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), String.Format(StringTable.Get(-371532021) + GLOBAL_formatter.blo(GLOBAL_localizer.Translate(StringTable.Get(-371586149))), (object)GLOBAL_formatter.blo(GLOBAL_selectedName)));
+                String outputPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), String.Format(StringTable.Get(-371532021) + GLOBAL_formatter.ToFileName(GLOBAL_localizer.Translate(StringTable.Get(-371586149))), (object)GLOBAL_formatter.ToFileName(GLOBAL_selectedName)));
                 GLOBAL_printDate = DateTime.Now;
                 string entriesSql = StringTable.Get(-371586175);
                 string movementsSql = StringTable.Get(-371586374);
@@ -228,15 +228,15 @@ namespace Reports
                 CreateParameter(StringTable.Get(-371524298), code),
                 CreateParameter(StringTable.Get(-371546803), dtDispDateKif),
                 CreateParameter(StringTable.Get(-371546803), dtDispDateNev),
-                CreateParameter(StringTable.Get(-371546914), GLOBAL_formatter.blm(GLOBAL_dateFrom)),
-                CreateParameter(StringTable.Get(-371546914), GLOBAL_formatter.blm(GLOBAL_dateTo))
+                CreateParameter(StringTable.Get(-371546914), GLOBAL_formatter.FormatDate(GLOBAL_dateFrom)),
+                CreateParameter(StringTable.Get(-371546914), GLOBAL_formatter.FormatDate(GLOBAL_dateTo))
                 }, true);
                 if (sq1.Status && sqKerdes.Status)
                 {
                     Mouse.OverrideCursor = Cursors.Wait;
 
                     String ezHufe = sqKerdes.FieldGet(StringTable.Get(-371549322));
-                    GLOBAL_class_MSPrint = new PageWriter(this, GLOBAL_localizer.Translate(StringTable.Get(-371586149)), ReportKind.Table, FontUnit.Millimeter, new Action(PrintPageHeader), PageSetting.Default, ((String)sortCombo.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Alternate : ShowMode.Default), GLOBAL_table.cnp(), outputPath, GLOBAL_formatter.blo(GLOBAL_selectedName) + GLOBAL_formatter.blo(GLOBAL_localizer.Translate(StringTable.Get(-371586149))) + GLOBAL_formatter.bln(GLOBAL_dateFrom) + StringTable.Get(-371548739) + GLOBAL_formatter.bln(GLOBAL_dateTo) + ((String)sortCombo.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + GLOBAL_formatter.blj(DateTime.Now) : String.Empty) + StringTable.Get(-371552548) + ((String)sortCombo.PrimaryCombo.SelectedValue).ToLower());
+                    GLOBAL_class_MSPrint = new PageWriter(this, GLOBAL_localizer.Translate(StringTable.Get(-371586149)), ReportKind.Table, FontUnit.Millimeter, new Action(PrintPageHeader), PageSetting.Default, ((String)sortCombo.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Alternate : ShowMode.Default), GLOBAL_table.cnp(), outputPath, GLOBAL_formatter.ToFileName(GLOBAL_selectedName) + GLOBAL_formatter.ToFileName(GLOBAL_localizer.Translate(StringTable.Get(-371586149))) + GLOBAL_formatter.FormatDate(GLOBAL_dateFrom) + StringTable.Get(-371548739) + GLOBAL_formatter.FormatDate(GLOBAL_dateTo) + ((String)sortCombo.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + GLOBAL_formatter.blj(DateTime.Now) : String.Empty) + StringTable.Get(-371552548) + ((String)sortCombo.PrimaryCombo.SelectedValue).ToLower());
 
                     GLOBAL_fontHeDejavu = CreateFont(fontName, true, 14);
                     GLOBAL_fontHeCalibri = CreateFont(fontName, false, 9);
@@ -295,7 +295,7 @@ namespace Reports
                             CreateParameter(StringTable.Get(-371523698), code),
                             CreateParameter(StringTable.Get(-371523728), sq1.FieldGet(StringTable.Get(-371546905))),
                             CreateParameter(StringTable.Get(-371523742), sq1.FieldGet(StringTable.Get(-371523756))),
-                            CreateParameter(StringTable.Get(-371523770), GLOBAL_formatter.blm(GLOBAL_asOfDate))}, true);
+                            CreateParameter(StringTable.Get(-371523770), GLOBAL_formatter.FormatDate(GLOBAL_asOfDate))}, true);
                             Shared.MyQuery sqRates;
                             DateTime dtRestStart = dtDATE2;
                             if (sq2.Status)
@@ -308,7 +308,7 @@ namespace Reports
                                     if (movementDate > dtDATE2)
                                     {
                                         sqRates = GLOBAL_connect.AddQuery(ratesSql, new List<QueryParameter>() {
-                                        CreateParameter(StringTable.Get(-371587789), GLOBAL_formatter.blm(dtDATE2))}, true);
+                                        CreateParameter(StringTable.Get(-371587789), GLOBAL_formatter.FormatDate(dtDATE2))}, true);
                                         if (sqRates.Status)
                                         {
                                             int intNR = 0;
@@ -435,7 +435,7 @@ namespace Reports
                             if (dbJAVITOTT != 0d)
                             {
                                 sqRates = GLOBAL_connect.AddQuery(ratesSql, new List<QueryParameter>() {
-                                CreateParameter(StringTable.Get(-371587789), GLOBAL_formatter.blm(dtDATE2))}, true);
+                                CreateParameter(StringTable.Get(-371587789), GLOBAL_formatter.FormatDate(dtDATE2))}, true);
                                 if (sqRates.Status)
                                 {
                                     int intNR = 0;

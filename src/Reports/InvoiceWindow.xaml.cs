@@ -11,10 +11,10 @@ namespace Reports
         private BindingHost bindingHost;
         private ListView listView;
 
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private readonly CodeValidator validator = new();
         private readonly QueryService queryService = new();
-        private readonly Localizer localizer = new((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
 
         public InvoiceWindow(Window owner, LedgerRow row, ListView list)

@@ -88,9 +88,9 @@ namespace Reports
                     netTarget.Text = netAmount.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture);
                 if (taxTarget != null)
                     taxTarget.Text = taxAmount.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture);
-                Tag = selected.ID + StringTable.Get(-371544408) + selected.Desc + StringTable.Get(-371544408) + formatter.bli(selected.Percent, 2) + StringTable.Get(-371544408) + formatter.bli(amount, 2) + StringTable.Get(-371544408) + formatter.bli(netAmount, 2) + StringTable.Get(-371544408) + formatter.bli(taxAmount, 2);
+                Tag = selected.ID + StringTable.Get(-371544408) + selected.Desc + StringTable.Get(-371544408) + formatter.FormatValue(selected.Percent, 2) + StringTable.Get(-371544408) + formatter.FormatValue(amount, 2) + StringTable.Get(-371544408) + formatter.FormatValue(netAmount, 2) + StringTable.Get(-371544408) + formatter.FormatValue(taxAmount, 2);
 
-                queryService.SaveRecordFields(StringTable.Get(-371462962), StringTable.Get(-371548317), formatter.bli(itemList.SelectedIndex, 0), null);
+                queryService.SaveRecordFields(StringTable.Get(-371462962), StringTable.Get(-371548317), formatter.FormatValue(itemList.SelectedIndex, 0), null);
 
                 Close();
             }

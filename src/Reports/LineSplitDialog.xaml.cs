@@ -9,7 +9,7 @@ namespace Reports
 {
     public sealed partial class LineSplitDialog : BaseWindow
     {
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly Formatter formatter = new Formatter();
         private readonly InvoiceController invoiceController = new InvoiceController();
         private readonly QueryService queryService = new QueryService();
@@ -36,7 +36,7 @@ namespace Reports
             this.kind = kind;
 
             descBox.Text = record.t171_04Desc;
-            grossBox.Text = formatter.blj(record.t171_12_dev_brutto, 2);
+            grossBox.Text = formatter.FormatValue(record.t171_12_dev_brutto, 2);
 
             groupCode = record.t136_records[lineIndex].t136_03;
 
@@ -54,7 +54,7 @@ namespace Reports
 
             nextCode++;
 
-            groupTotalBox.Text = formatter.blj(record.t171_12_dev_brutto < 0.0 ? serviceTotal * -1 : serviceTotal, 2);
+            groupTotalBox.Text = formatter.FormatValue(record.t171_12_dev_brutto < 0.0 ? serviceTotal * -1 : serviceTotal, 2);
             if (kind == default(SplitCallback))
             {
                 percentBox.Text = queryService.SaveRecordFields(StringTable.Get(-371473332), null, null, null);
@@ -75,7 +75,7 @@ namespace Reports
 
         private void OnSplitClick(object sender, RoutedEventArgs e)
         {
-            double valueOf_kedviOsztalek_Percent = formatter.nxh(percentBox.Text);
+            double valueOf_kedviOsztalek_Percent = formatter.ParseNumber(percentBox.Text);
             double splitAmount = 0;
 
             double keptTotal = 0.0;

@@ -14,7 +14,7 @@ namespace Reports
     {
         private static Shared.MyConnect serverConnection, dataConnection;
         private static string serverName = string.Empty;
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly string registryPath = StringTable.Get(-371484604);
         private QueryService queryService;
         private FormController controller;
@@ -99,9 +99,9 @@ namespace Reports
                     tempdt.ald();
                 }
 
-                serverConnection = new Shared.MyConnect((string)Formatter.nwo(StringTable.Get(-371474225)),
-                                           (string)Formatter.nwo(StringTable.Get(-371484211)),
-                                           (string)Formatter.nwo(StringTable.Get(-371474256)),
+                serverConnection = new Shared.MyConnect((string)Formatter.GetGlobal(StringTable.Get(-371474225)),
+                                           (string)Formatter.GetGlobal(StringTable.Get(-371484211)),
+                                           (string)Formatter.GetGlobal(StringTable.Get(-371474256)),
                                            UserTextBox.Text,      // Szerver neve
                                            PasswordBox.Password,
                                            string.Empty);
@@ -117,9 +117,9 @@ namespace Reports
                     else
                     {
                         dataConnection = new Shared.MyConnect(
-                            (string)Formatter.nwo(StringTable.Get(-371474225)),
-                            (string)Formatter.nwo(StringTable.Get(-371484211)),
-                            (string)Formatter.nwo(StringTable.Get(-371474256)),
+                            (string)Formatter.GetGlobal(StringTable.Get(-371474225)),
+                            (string)Formatter.GetGlobal(StringTable.Get(-371484211)),
+                            (string)Formatter.GetGlobal(StringTable.Get(-371474256)),
                             UserTextBox.Text,               // Szerver neve
                             PasswordBox.Password,
                             string.Empty);

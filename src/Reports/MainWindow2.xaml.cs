@@ -25,7 +25,7 @@ namespace Reports
 
         private void TrayImage_MouseRightButtonDown(object b, MouseButtonEventArgs e)
         {
-            Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             List<ActivityEntry> windows = Formatter.bli();
             TrayImage.ContextMenu = new ContextMenu();
             MenuItem loc, item1, item3, item2;
@@ -161,8 +161,8 @@ namespace Reports
 
                 QueryService queries = new QueryService();
 
-                Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
-                this.Title = localizer.Translate(StringTable.Get(-371539784)) + StringTable.Get(-371551719) + (string)Formatter.nwo(StringTable.Get(-371474256));
+                Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+                this.Title = localizer.Translate(StringTable.Get(-371539784)) + StringTable.Get(-371551719) + (string)Formatter.GetGlobal(StringTable.Get(-371474256));
                 if (queries.SaveRecordFields(StringTable.Get(-371514774), null, null, null) == StringTable.Get(-371551224))
                 {
                     int left = 0; int top = 0; int width = 0; int height = 0;
@@ -196,11 +196,11 @@ namespace Reports
         private void Window_Closing(object b, CancelEventArgs e)
         {
             QueryService queries = new QueryService();
-            Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             queries.WriteLogEntry(localizer.Translate(StringTable.Get(-371507975)), (QueryOptions)null);
             LayoutStore.cbn(string.Empty, (int)this.Left, (int)this.Top, (int)this.Width, (int)this.Height);
 
-            Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370)); Shared.MyConnect secondConnection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371480579));
+            Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370)); Shared.MyConnect secondConnection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371480579));
             if (connection != null) connection.Disconnect();
             if (secondConnection != null) secondConnection.Disconnect();
         }
@@ -220,11 +220,11 @@ namespace Reports
             else if (e.Key == Key.F8) command = queries.SaveRecordFields(StringTable.Get(-371508083), null, null, null);
             else if (e.Key == Key.Escape)
             {
-                Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+                Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
                 if (DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371489227)), localizer.Translate(StringTable.Get(-371508098)), MessageKind.Question))
                     Environment.Exit(0);
             }
-            if (command != string.Empty) MenuBuilder.RunMenuAction((string)Formatter.nwo(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.nwo(StringTable.Get(-371508114)), formatter.nxb(command), (bool)Formatter.nwo(StringTable.Get(-371484176)));
+            if (command != string.Empty) MenuBuilder.RunMenuAction((string)Formatter.GetGlobal(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.GetGlobal(StringTable.Get(-371508114)), formatter.nxb(command), (bool)Formatter.GetGlobal(StringTable.Get(-371484176)));
         }
     }
 }

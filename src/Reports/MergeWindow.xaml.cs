@@ -12,12 +12,12 @@ namespace Reports
     /// </summary>
     public sealed partial class MergeWindow : BaseWindow
     {
-        private readonly Localizer _localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));             // A szöveges változók kezeléséhez
+        private readonly Localizer _localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));             // A szöveges változók kezeléséhez
         private FormController _form;                      // Az ablak űrlap menedzser − FocusManager
         private readonly CalculationContext _caller;                 // Ki hívta meg az űrlapot
         private readonly CodeValidator _validator = new CodeValidator();      // Üzenetküldő osztály
 
-        private readonly MyConnect _connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));  // Kapcsolódás az adatbázishoz
+        private readonly MyConnect _connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));  // Kapcsolódás az adatbázishoz
         #region Inicializálás
         public MergeWindow(CalculationContext _Caller)
         {

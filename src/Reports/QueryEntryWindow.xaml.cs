@@ -21,7 +21,7 @@ namespace Reports
 
         private readonly Formatter formatter = new Formatter();
 
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
 
         private DocumentController document;
 
@@ -29,7 +29,7 @@ namespace Reports
 
         private EditMode editMode;
 
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
         private readonly QueryService queries = new QueryService();
 
@@ -873,7 +873,7 @@ namespace Reports
                     {
                         T001_02 = current.cmf().Text,
                         l1lilliIililI = itemName,
-                        ii1i1i1IIlll = formatter.nxq(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty)),
+                        ii1i1i1IIlll = formatter.ParseNumber(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty)),
                         I1iIil1Il1II = pairedItems,
                         l11iIIlIi1iI1 = Input7.Text,
                         l1IllliilI1li = Input9.Text,
@@ -891,7 +891,7 @@ namespace Reports
                     item.l1I1il1I1lI1i = number;
                     item.lIl11lilI1ll = StringTable.Get(-371557116);
                     item.IlIiI1IlI1lI = headerValue;
-                    item.l1lIiIillIii1 = formatter.nxq(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty));
+                    item.l1lIiIillIii1 = formatter.ParseNumber(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty));
                     item.ii1Ilillli1l = 1.0;
                     item.lIiIlili1l1i = StringTable.Get(-371556368);
                     item.ill1lIlIIlI1 = StringTable.Get(-371487431);

@@ -14,8 +14,8 @@ namespace Reports
         private int cs_q;
         private CalculationContext bc;
         private BaseWindow baseform;
-        private MyConnect db = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-        private readonly Localizer langdb = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private MyConnect db = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer langdb = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         public QueryWindow(string above, string below, string cs_a, string cs_b, int cs_q)
         {
             InitializeComponent();
@@ -39,7 +39,7 @@ namespace Reports
                 new ShortcutEntry { Text = StringTable.Get(-371582528), Button = null, Key = Key.F3},
                 new ShortcutEntry { Text = StringTable.Get(-371479082), Button = null, Key = Key.Escape}
             };
-            this.bc = new CalculationContext(this, db, (string)Formatter.nwo(StringTable.Get(-371586104)), below, cs_a, resultView, false, key2funcvals);
+            this.bc = new CalculationContext(this, db, (string)Formatter.GetGlobal(StringTable.Get(-371586104)), below, cs_a, resultView, false, key2funcvals);
             this.bc.dcf = new List<string>();
             this.bc.dcf.Add(StringTable.Get(-371561946));
             this.bc.dcm = null;
@@ -60,9 +60,9 @@ namespace Reports
         }
         public static string SaveRecord(CalculationContext bc)
         {
-            if ((bool)Formatter.nwo(StringTable.Get(-371484176)))
+            if ((bool)Formatter.GetGlobal(StringTable.Get(-371484176)))
             {
-                Localizer _langdb = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386))); ;
+                Localizer _langdb = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))); ;
                 string tablename = bc.dfd(StringTable.Get(-371561960));
                 if (DialogHelper.nuc(bc.dcz, _langdb.Translate(StringTable.Get(-371489227)), string.Format(_langdb.Translate(StringTable.Get(-371514158)), tablename), MessageKind.Question))
                 {
@@ -80,7 +80,7 @@ namespace Reports
                     kindParam.asl(StringTable.Get(-371561946));
                     kindParam.asm(KIND);
                     sqlParams.Add(kindParam);
-                    connect = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+                    connect = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
                     transaction = connect.BeginTransaction();
                     sql = true_sql;
                     i_rows = connect.Execute(sql, sqlParams, transaction);
@@ -110,7 +110,7 @@ namespace Reports
         }
         public static string ShowPreview(CalculationContext bc)
         {
-            if ((bool)Formatter.nwo(StringTable.Get(-371484176)))
+            if ((bool)Formatter.GetGlobal(StringTable.Get(-371484176)))
             {
                 // clear selection
                 bc.dce.Clear();

@@ -14,8 +14,8 @@ namespace Reports
 		private readonly ReportRequest request;
 		private readonly Formatter formatter = new Formatter();
 		private readonly ConfigStore configStore = new ConfigStore();
-		private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-		private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+		private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 		private readonly QueryService queryService = new QueryService();
 		private System.Collections.Generic.List<ListItem> categoryItems;
 		private System.Collections.Generic.List<ListItem> unitItems;

@@ -11,8 +11,8 @@ namespace Reports
         private TextBox targetFirstBox;
         private TextBox targetSecondBox;
         private readonly CodeValidator validator = new CodeValidator();
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
         public RecordEditWindow(CalculationContext context)
         {

@@ -20,8 +20,8 @@ namespace Reports
         // Saját
         private readonly Formatter formatter = new Formatter(); // Közös művelet osztály
         private readonly CodeValidator validator = new CodeValidator(); // Közös épités
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370)); // Adatbázis kapcsolat
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386))); // Segéd eljárások
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370)); // Adatbázis kapcsolat
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))); // Segéd eljárások
         private readonly QueryService queryService = new QueryService();
         private List<ListItem> items = new List<ListItem>();
 

@@ -15,9 +15,9 @@ namespace Reports {
         private TextBox targetNameBox;
         private readonly Formatter formatter = new Formatter();
         private readonly ConfigStore configStore = new ConfigStore();
-        private readonly MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly MyConnect connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private readonly FieldLookupHelper lookupHelper = new FieldLookupHelper();
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly QueryService queryService = new QueryService();
         private string currentCode = string.Empty;
         private EditMode editMode = EditMode.None;
@@ -313,7 +313,7 @@ namespace Reports {
             }
             query.FieldPut(StringTable.Get(-371462337), MessageDialog.apf(toolbarPanel.fbg), true);
             query.FieldPutDateTime(StringTable.Get(-371462424), formatter.nxn(DateTime.Now));
-            query.FieldPut(StringTable.Get(-371462438), (string)Formatter.nwo(StringTable.Get(-371586104)));
+            query.FieldPut(StringTable.Get(-371462438), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
             query.FieldPut(StringTable.Get(-371462452), Environment.MachineName);
             if(controller.cup == EditMode.Insert) {
                 result = query.Insert(controller.ctx, transaction);

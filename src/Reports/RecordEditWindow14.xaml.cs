@@ -9,8 +9,8 @@ namespace Reports {
 		private readonly CodeValidator codeValidator = new CodeValidator();
 		private readonly Formatter formatter = new Formatter();
 		private readonly RecordValidator recordValidator = new RecordValidator();
-		private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-		private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+		private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 		private readonly QueryService queryService = new QueryService();
 		private BindingHost controller;
 		private readonly CalculationContext request;
@@ -229,7 +229,7 @@ namespace Reports {
 		private bool ValidateAmount() {
 			double num = this.controller.odw(StringTable.Get(-371530156));
 			if (this.controller.cun[this.controller.cuh].sz() != this.controller.odv(StringTable.Get(-371530156)) && num != 0.0) {
-				double nsq = this.formatter.nxc(this.queryService.SaveRecordFields(StringTable.Get(-371473066), null, null, null));
+				double nsq = this.formatter.ParseNumber(this.queryService.SaveRecordFields(StringTable.Get(-371473066), null, null, null));
 				double val = Math.Round(num * nsq / 100.0, 0, MidpointRounding.AwayFromZero);
 				if (this.controller.odw(StringTable.Get(-371544036)) == 0.0) {
 					this.controller.cur(StringTable.Get(-371544036), val, 0);
@@ -699,14 +699,14 @@ namespace Reports {
 						query.FieldPut(StringTable.Get(-371543084), 0.0, 0, false);
 					}
 				} else {
-					query.FieldPut(StringTable.Get(-371543070), this.formatter.nxq(this.PrimaryAmountTextBox.Text.Replace(StringTable.Get(-371549532), string.Empty)), 2, false);
+					query.FieldPut(StringTable.Get(-371543070), this.formatter.ParseNumber(this.PrimaryAmountTextBox.Text.Replace(StringTable.Get(-371549532), string.Empty)), 2, false);
 				}
 				if (original != null) {
 					original.FreeQuery();
 				}
 				balance.FreeQuery();
-				query.FieldPut(StringTable.Get(-371543988), this.formatter.nxq(this.SecondaryAmountTextBox.Text.Replace(StringTable.Get(-371549532), string.Empty)), 2, false);
-				query.FieldPut(StringTable.Get(-371544002), this.formatter.nxq(this.TertiaryAmountTextBox.Text.Replace(StringTable.Get(-371549532), string.Empty)), 2, false);
+				query.FieldPut(StringTable.Get(-371543988), this.formatter.ParseNumber(this.SecondaryAmountTextBox.Text.Replace(StringTable.Get(-371549532), string.Empty)), 2, false);
+				query.FieldPut(StringTable.Get(-371544002), this.formatter.ParseNumber(this.TertiaryAmountTextBox.Text.Replace(StringTable.Get(-371549532), string.Empty)), 2, false);
 				query.FieldPut(StringTable.Get(-371543501), this.RemarksTextBox.Text, true);
 				if (this.controller.cup == EditMode.UJ_REKORD) {
 					query.FieldPut(StringTable.Get(-371481729), StringTable.Get(-371557116));
@@ -733,7 +733,7 @@ namespace Reports {
 						journal.FieldPut(StringTable.Get(-371587533), StringTable.Get(-371548330));
 						journal.FieldPut(StringTable.Get(-371543800), this.controller.odw(StringTable.Get(-371530156)), 2, false);
 						journal.FieldPut(StringTable.Get(-371481813), DateTime.Now);
-						journal.FieldPut(StringTable.Get(-371481827), (string)Formatter.nwo(StringTable.Get(-371586104)));
+						journal.FieldPut(StringTable.Get(-371481827), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
 						journal.FieldPut(StringTable.Get(-371481841), Environment.MachineName);
 						journal.FieldPut(StringTable.Get(-371543760), StringTable.Get(-371548330));
 						journal.FieldPut(StringTable.Get(-371568479), this.queryService.NextNumberCode(StringTable.Get(-371459254), transaction));

@@ -26,10 +26,10 @@ namespace Reports
         {
             this.configStore = new ConfigStore();
             this.formatter = new Formatter();
-            this.connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+            this.connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
             this.invoiceController = new InvoiceController();
             this.queryService = new QueryService();
-            this.localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            this.localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
             this.InitializeComponent();
             base.Owner = owner;
@@ -303,7 +303,7 @@ namespace Reports
                     this.controller.cuh = this.controller.odz(StringTable.Get(-371523684));
                     return flag2;
                 }
-                this.field10Box.Text = this.formatter.bli(1, 6);
+                this.field10Box.Text = this.formatter.FormatValue(1, 6);
                 this.controller.cur(StringTable.Get(-371523684), this.controller.odw(StringTable.Get(-371523670)), 2);
                 this.field11Box.IsReadOnly = false;
                 this.field11Box.Focus();
@@ -336,7 +336,7 @@ namespace Reports
             string str = this.queryService.ReadFieldByKey(this.record.t171_17, null);
             if (this.field08Box.Text == str)
             {
-                this.field10Box.Text = this.formatter.bli(1, 6);
+                this.field10Box.Text = this.formatter.FormatValue(1, 6);
                 this.controller.cur(StringTable.Get(-371523684), this.controller.odw(StringTable.Get(-371523670)), 2);
             }
             return true;

@@ -14,8 +14,8 @@ namespace Reports
         private BindingHost binder;
         private readonly CodeValidator codeValidator = new CodeValidator();
         private readonly Formatter formatter = new Formatter();
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly QueryService queryService = new QueryService();
         private readonly CalculationContext context;
         private readonly string initialKey = string.Empty;
@@ -126,8 +126,8 @@ namespace Reports
             List<QueryParameter> selapbe = new List<QueryParameter> {
                     new QueryParameter { Name = StringTable.Get(-371568558), Value = KeyTextBox.Text },
                     new QueryParameter { Name = StringTable.Get(-371568572), Value = CodeTextBox.Text },
-                    new QueryParameter { Name = StringTable.Get(-371458686), Value = formatter.blm(binder.odx(StringTable.Get(-371458686))) },
-                    new QueryParameter { Name = StringTable.Get(-371458700), Value = formatter.blm(binder.odx(StringTable.Get(-371458700))) }
+                    new QueryParameter { Name = StringTable.Get(-371458686), Value = formatter.FormatDate(binder.odx(StringTable.Get(-371458686))) },
+                    new QueryParameter { Name = StringTable.Get(-371458700), Value = formatter.FormatDate(binder.odx(StringTable.Get(-371458700))) }
                 };
             tmpQuery = connection.AddQuery(StringTable.Get(-371458772) + elapche, selapbe, true);
             tmpTud = connection.BeginTransaction();

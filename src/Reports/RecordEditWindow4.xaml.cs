@@ -22,8 +22,8 @@ namespace Reports
         // Internal variables
         private readonly CodeValidator mi_UwCe = new CodeValidator();
         private readonly Formatter mi_GwCe = new Formatter();
-        private readonly Shared.MyConnect mi_Ms = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-        private readonly Localizer mi_Ult = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Shared.MyConnect mi_Ms = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+        private readonly Localizer mi_Ult = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly QueryService mi_Cu = new QueryService();
         private readonly string mi_TkFtCe = string.Empty;
         #endregion
@@ -492,12 +492,12 @@ namespace Reports
                 loKfhlung.FieldPut(StringTable.Get(-371543788), PrimaryCheckBox.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
                 loKfhlung.FieldPut(StringTable.Get(-371587533), PostedCheckBox.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
                 loKfhlung.FieldPut(StringTable.Get(-371481813), DateTime.Now);
-                loKfhlung.FieldPut(StringTable.Get(-371481827), (string)Formatter.nwo(StringTable.Get(-371586104)));
+                loKfhlung.FieldPut(StringTable.Get(-371481827), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
                 loKfhlung.FieldPut(StringTable.Get(-371481841), System.Environment.MachineName);
                 loKfhlung.FieldPut(StringTable.Get(-371543760), ApprovedCheckBox.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
                 loKfhlung.FieldPut(StringTable.Get(-371568479), loCzm);
                 loKfhlung.FieldPutDateTime(StringTable.Get(-371481871), mi_GwCe.nxn(DateTime.Now));
-                loKfhlung.FieldPut(StringTable.Get(-371481885), (string)Formatter.nwo(StringTable.Get(-371586104)));
+                loKfhlung.FieldPut(StringTable.Get(-371481885), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
                 loKfhlung.FieldPut(StringTable.Get(-371481899), System.Environment.MachineName);
 
                 // Új rekord felvitele
@@ -589,7 +589,7 @@ namespace Reports
                             loKfhlung.FieldPut(StringTable.Get(-371543084), loFmux, 2, false);
                             loKfhlung.FieldPut(StringTable.Get(-371544002), loGlzmj, 2, false);
                             loKfhlung.FieldPutDateTime(StringTable.Get(-371481603), mi_GwCe.nxn(DateTime.Now));
-                            loKfhlung.FieldPut(StringTable.Get(-371481801), (string)Formatter.nwo(StringTable.Get(-371586104)));
+                            loKfhlung.FieldPut(StringTable.Get(-371481801), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
                             loKfhlung.FieldPut(StringTable.Get(-371481799), System.Environment.MachineName);
 
                             DateTime loArVt;

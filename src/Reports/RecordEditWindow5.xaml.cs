@@ -9,8 +9,8 @@ namespace Reports {
 		private FormController formController;
 		private Shared.MyQuery query;
 		readonly CodeValidator validator = new CodeValidator();
-		readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-		readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+		readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 		readonly QueryService queryService = new QueryService();
 		private string currentCode = string.Empty;
 		private string initialCode = string.Empty;

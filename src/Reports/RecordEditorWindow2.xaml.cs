@@ -13,9 +13,9 @@ namespace Reports
 
         private readonly CodeValidator codeValidator = new CodeValidator();
         private readonly Formatter formatter = new Formatter();
-        private readonly MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly MyConnect connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private readonly QueryService queryService = new QueryService();
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
         private List<ListItem> categories = new List<ListItem>();
         private List<ListItem> subcategories = new List<ListItem>();
@@ -206,12 +206,12 @@ namespace Reports
                     parameters.Add(new QueryParameter
                     {
                         Name = StringTable.Get(-371546914),
-                        Value = formatter.blm(firstFrom)
+                        Value = formatter.FormatDate(firstFrom)
                     });
                     parameters.Add(new QueryParameter
                     {
                         Name = StringTable.Get(-371546914),
-                        Value = formatter.blm(firstTo)
+                        Value = formatter.FormatDate(firstTo)
                     });
                 }
 
@@ -221,12 +221,12 @@ namespace Reports
                     parameters.Add(new QueryParameter
                     {
                         Name = StringTable.Get(-371546944),
-                        Value = formatter.blm(secondFrom)
+                        Value = formatter.FormatDate(secondFrom)
                     });
                     parameters.Add(new QueryParameter
                     {
                         Name = StringTable.Get(-371546944),
-                        Value = formatter.blm(secondTo)
+                        Value = formatter.FormatDate(secondTo)
                     });
                 }
 

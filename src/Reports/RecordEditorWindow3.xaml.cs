@@ -10,8 +10,8 @@ namespace Reports
 		private readonly CalculationContext popup;
 		private readonly CodeValidator osztalyid = new CodeValidator();
 		private readonly Formatter osztalycikkek = new Formatter();
-		private readonly Shared.MyConnect connect = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
-		private readonly Localizer szotar = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private readonly Shared.MyConnect connect = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
+		private readonly Localizer szotar = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 		private string kodstr = string.Empty;
 		private string cikkstr = string.Empty;
 		private string tulajstr = StringTable.Get(-371513660);

@@ -10,13 +10,13 @@ namespace Reports
     public sealed partial class RecordListWindow : BaseWindow
     {
         private readonly Formatter formatter = new Formatter();
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private string firstArgument;
         private string secondArgument;
         private string thirdArgument;
         private int number;
         private CalculationContext reportContext;
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
         public RecordListWindow(string first, string second, string third, string fourth, int value)
         {

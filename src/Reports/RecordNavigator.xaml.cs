@@ -55,7 +55,7 @@ namespace Reports
                 Shared.MyConnect connection;
                 bool success = false;
                 DbTransaction transaction;
-                connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+                connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
                 transaction = connection.BeginTransaction();
                 foreach (ps item in context.ddm)
                 {

@@ -23,7 +23,7 @@ namespace Reports
 
             dm = form;
             dm.dbw = EditMode.TablaOszlop;
-            l = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            l = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             Title = l.Translate(StringTable.Get(-371685854)) + "::" + form.dfg() + "::" + form.dff();
 
             iKeresMez = form.dfd();
@@ -79,7 +79,7 @@ namespace Reports
                         return;
                     }
 
-                    StrKeres = g.blm(g.nwr(searchBox.Text));
+                    StrKeres = g.FormatDate(g.nwr(searchBox.Text));
                 }
                 else if (sTipus == "TEXT" || sTipus == "VARCHAR")
                 {
@@ -88,7 +88,7 @@ namespace Reports
                 }
                 else
                 {
-                    Shared.MyConnect myConn = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+                    Shared.MyConnect myConn = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
                     System.Globalization.NumberFormatInfo numberFormat = System.Globalization.CultureInfo.CurrentCulture.NumberFormat;
                     if (myConn.GetDatabaseType() == "ACCESS")
                     {

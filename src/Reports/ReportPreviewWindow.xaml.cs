@@ -13,13 +13,13 @@ namespace Reports
     {
         private readonly Formatter formatter = new Formatter();
         private readonly ConfigStore configStore = new ConfigStore();
-        private readonly Shared.MyConnect myConnect = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Shared.MyConnect myConnect = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private string act_startdate = string.Empty;
         private string act_enddate = string.Empty;
         private string act_period = string.Empty;
         private int autostart = 0;
         private DocumentController controller;
-        private readonly Localizer otthon = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer otthon = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly QueryService liKonyvteca = new QueryService();
         private string businessYear;
         private DateTime printDate;
@@ -179,7 +179,7 @@ namespace Reports
             string account = accountCodeBox.Text;
             string accountName = accountNameBox.Text;
             string title = tip.Desc;
-            string outputPath = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371532021) + formatter.blo(title), formatter.blo(accountName)));
+            string outputPath = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371532021) + formatter.ToFileName(title), formatter.ToFileName(accountName)));
             string[] kindFilters = new string[] { StringTable.Get(-371527330), string.Empty };
             string accountQuery = StringTable.Get(-371527369);
             string detailTemplate = StringTable.Get(-371527500);
@@ -215,7 +215,7 @@ namespace Reports
                 varazsloszelvenye = new ReportDocument(this, title, PageOrientation.Portrait, PageOrientation2.Portrait, new Action(Oke), PageMargin.Normal,
                     (string)printOptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending,
                     layout.cnp(), outputPath,
-                    formatter.blo(accountName) + StringTable.Get(-371548739) + formatter.blo(tip.Desc) + StringTable.Get(-371548739) + formatter.bln(fromDate) + StringTable.Get(-371548739) + formatter.bln(toDate)
+                    formatter.ToFileName(accountName) + StringTable.Get(-371548739) + formatter.ToFileName(tip.Desc) + StringTable.Get(-371548739) + formatter.FormatDate(fromDate) + StringTable.Get(-371548739) + formatter.FormatDate(toDate)
                     + (((string)printOptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763)) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty)
                     + StringTable.Get(-371552548) + ((string)printOptionsPanel.PrimaryCombo.SelectedValue).ToLower());
 
@@ -253,10 +253,10 @@ namespace Reports
                     paramok.Add(Param(StringTable.Get(-371546905), partnerKind));
                     paramok.Add(Param(StringTable.Get(-371546803), innen.FieldGet(StringTable.Get(-371525667))));
                     paramok.Add(Param(StringTable.Get(-371546803), innen.FieldGet(StringTable.Get(-371525667))));
-                    paramok.Add(Param(StringTable.Get(-371546914), formatter.blm(fromDate)));
-                    paramok.Add(Param(StringTable.Get(-371546914), formatter.blm(toDate)));
+                    paramok.Add(Param(StringTable.Get(-371546914), formatter.FormatDate(fromDate)));
+                    paramok.Add(Param(StringTable.Get(-371546914), formatter.FormatDate(toDate)));
                     if (kind == 0)
-                        paramok.Add(Param(StringTable.Get(-371546958), formatter.blm(reportDate)));
+                        paramok.Add(Param(StringTable.Get(-371546958), formatter.FormatDate(reportDate)));
 
                     firstItems = myConnect.AddQuery(string.Format(detailTemplate, StringTable.Get(-371585610), partnerField, kindFilters[kind], firstTable), paramok, true);
                     secondItems = myConnect.AddQuery(string.Format(detailTemplate, StringTable.Get(-371585604), partnerField, kindFilters[kind], secondTable), paramok, true);
@@ -304,7 +304,7 @@ namespace Reports
                     Param(StringTable.Get(-371523698), account),
                     Param(StringTable.Get(-371523728), partnerKind),
                     Param(StringTable.Get(-371523742), rugot.FieldGet(StringTable.Get(-371523756))),
-                    Param(StringTable.Get(-371523770), formatter.blm(reportDate))
+                    Param(StringTable.Get(-371523770), formatter.FormatDate(reportDate))
                 }, true);
 
                 paid = 0;

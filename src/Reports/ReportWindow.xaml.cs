@@ -28,12 +28,12 @@ namespace Reports {
         public ReportWindow(string code, string mode, string target, string name, int value) {
             formatter = new Formatter();
             configStore = new ConfigStore();
-            connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+            connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
             initialCode = string.Empty;
             initialMode = string.Empty;
             initialTarget = string.Empty;
 
-            localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             queryService = new QueryService();
             ReportLayout pageLayout = new ReportLayout { Row = 999 };
             pageLayout.cnr(4);
@@ -58,12 +58,12 @@ namespace Reports {
         public ReportWindow(Window owner, string code) {
             formatter = new Formatter();
             configStore = new ConfigStore();
-            connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+            connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
             initialCode = string.Empty;
             initialMode = string.Empty;
             initialTarget = string.Empty;
 
-            localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             queryService = new QueryService();
             ReportLayout pageLayout = new ReportLayout { Row = 999 };
             pageLayout.cnr(4);
@@ -146,7 +146,7 @@ namespace Reports {
             try {
                 resultText = ResultInput.Text;
 
-                string outputFolder = Path.Combine(Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371548477), formatter.blo(resultText)));
+                string outputFolder = Path.Combine(Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371548477), formatter.ToFileName(resultText)));
 
                 reportTime = DateTime.Now;
 
@@ -169,7 +169,7 @@ namespace Reports {
                     CreateParameter(StringTable.Get(-371555396), CodeInput.Text),
                     CreateParameter(StringTable.Get(-371549026), NameFromInput.Text),
                     CreateParameter(StringTable.Get(-371549026), NameToInput.Text),
-                    CreateParameter(StringTable.Get(-371548683), formatter.blm(periodTo)),
+                    CreateParameter(StringTable.Get(-371548683), formatter.FormatDate(periodTo)),
                     CreateParameter(StringTable.Get(-371548683), businessYear)
                 }, true);
 
@@ -183,7 +183,7 @@ namespace Reports {
                     string numberFormat = StringTable.Get(-371549110);
                     string csvLine;
 
-                    document = new ReportDocument(this, localizer.Translate(StringTable.Get(-371549963)), PageOrientation.Landscape, PageOrientation2.Landscape, new Action(StartNewPage), PageMargin.Narrow, (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, layout.cnp(), outputFolder, formatter.blo(resultText) + StringTable.Get(-371549982) + PeriodFromInput.Text.Replace('.', '-') + StringTable.Get(-371548739) + PeriodToInput.Text.Replace('.', '-') + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string)OptionsPanel.PrimaryCombo.SelectedValue).ToLower());
+                    document = new ReportDocument(this, localizer.Translate(StringTable.Get(-371549963)), PageOrientation.Landscape, PageOrientation2.Landscape, new Action(StartNewPage), PageMargin.Narrow, (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, layout.cnp(), outputFolder, formatter.ToFileName(resultText) + StringTable.Get(-371549982) + PeriodFromInput.Text.Replace('.', '-') + StringTable.Get(-371548739) + PeriodToInput.Text.Replace('.', '-') + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string)OptionsPanel.PrimaryCombo.SelectedValue).ToLower());
 
                     // Fonts of the report
                     titleStyle = CreateStyle(fontName, 14, true);
@@ -267,7 +267,7 @@ namespace Reports {
                                 csvFile.ald();
                             }
 
-                            string fileName = string.Format(StringTable.Get(-371549334), formatter.blo(accountName), formatter.bln(periodFrom), formatter.bln(periodTo), StringTable.Get(-371549372));
+                            string fileName = string.Format(StringTable.Get(-371549334), formatter.ToFileName(accountName), formatter.FormatDate(periodFrom), formatter.FormatDate(periodTo), StringTable.Get(-371549372));
                             fileName = Path.Combine(outputFolder, fileName);
                             csvFile = new BufferedFile(fileName, 512);
                             exportCsv = csvFile.ald(FileMode.Create);
@@ -337,7 +337,7 @@ namespace Reports {
 
                                 string references = string.Empty;
                                 foreach (string referencePart in referenceParts) {
-                                    references = references + formatter.bli(referencePart) + StringTable.Get(-371549532);
+                                    references = references + formatter.FormatValue(referencePart) + StringTable.Get(-371549532);
                                 }
 
                                 // Strip the last added separator
@@ -565,7 +565,7 @@ namespace Reports {
         }
 
         string FormatAmount(double value) {
-            return formatter.bli(value, 2).Replace('.', ',');
+            return formatter.FormatValue(value, 2).Replace('.', ',');
         }
 
         static QueryParameter CreateParameter(string name, string value) {

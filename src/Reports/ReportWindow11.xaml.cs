@@ -11,12 +11,12 @@ namespace Reports {
     public sealed partial class ReportWindow11 : BaseWindow {
         readonly Formatter formatter = new Formatter();
         readonly CodeValidator validator = new CodeValidator();
-        readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         string windowName = string.Empty;
         string windowId = string.Empty;
         int turn = 0;
         BindingHost controller = null;
-        readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         readonly QueryService queryService = new QueryService();
         PageWriter writer = null;
         TextStyle titleStyle = null;
@@ -114,15 +114,15 @@ namespace Reports {
                 CreateParameter(StringTable.Get(-371555462), startCode),
                 CreateParameter(StringTable.Get(-371585877), filterName),
                 CreateParameter(StringTable.Get(-371585877), filterValue),
-                CreateParameter(StringTable.Get(-371555533), formatter.blm(startDate)),
-                CreateParameter(StringTable.Get(-371555533), formatter.blm(endDate))
+                CreateParameter(StringTable.Get(-371555533), formatter.FormatDate(startDate)),
+                CreateParameter(StringTable.Get(-371555533), formatter.FormatDate(endDate))
             };
         }
 
         string BuildFileBaseName(string reportTitle) {
-            return formatter.blo(selectedName) + formatter.blo(reportTitle)
+            return formatter.ToFileName(selectedName) + formatter.ToFileName(reportTitle)
                 + rangeStartBox.Text.Replace('.', '-') + StringTable.Get(-371548739) + rangeEndBox.Text.Replace('.', '-')
-                + formatter.blo(filterBox.Text)
+                + formatter.ToFileName(filterBox.Text)
                 + ((string)formatPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty);
         }
 
@@ -181,7 +181,7 @@ namespace Reports {
                 string movementSql = StringTable.Get(-371585264);
                 string reportTitle = localizer.Translate(StringTable.Get(-371585447));
                 string outputFolder = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-                    string.Format(StringTable.Get(-371532021) + formatter.blo(reportTitle), (object)formatter.blo(selectedName)));
+                    string.Format(StringTable.Get(-371532021) + formatter.ToFileName(reportTitle), (object)formatter.ToFileName(selectedName)));
                 string fontName = queryService.SaveRecordFields(StringTable.Get(-371585457), null, null, null);
                 layout.Row = 999;
                 layout.cns(0);
@@ -262,7 +262,7 @@ namespace Reports {
                         Shared.MyQuery detail = connection.AddQuery(openingSql, new List<QueryParameter>() {
                             CreateParameter(StringTable.Get(-371548998), yearCode),
                             CreateParameter(StringTable.Get(-371549026), account),
-                            CreateParameter(StringTable.Get(-371548683), formatter.blm(yearStart))
+                            CreateParameter(StringTable.Get(-371548683), formatter.FormatDate(yearStart))
                         }, true);
                         while (detail.Status) {
                             openingDebit += detail.FieldGetDouble(StringTable.Get(-371548163));
@@ -292,8 +292,8 @@ namespace Reports {
                             CreateParameter(StringTable.Get(-371525725), yearCode),
                             CreateParameter(StringTable.Get(-371555462), query.FieldGet(StringTable.Get(-371555462))),
                             CreateParameter(StringTable.Get(-371585877), account),
-                            CreateParameter(StringTable.Get(-371555533), formatter.blm(yearStart)),
-                            CreateParameter(StringTable.Get(-371555533), formatter.blm(dayBefore))
+                            CreateParameter(StringTable.Get(-371555533), formatter.FormatDate(yearStart)),
+                            CreateParameter(StringTable.Get(-371555533), formatter.FormatDate(dayBefore))
                         }, true);
                         if (movement.Status) {
                             openingDebit += movement.FieldGetDouble(StringTable.Get(-371548163));
@@ -346,7 +346,7 @@ namespace Reports {
 
                             string codes = string.Empty;
                             foreach (string code in query.FieldGet(StringTable.Get(-371586833)).Split(new char[] { ',' })) {
-                                codes = codes + formatter.bli(code) + StringTable.Get(-371549532);
+                                codes = codes + formatter.FormatValue(code) + StringTable.Get(-371549532);
                             }
                             if (codes.Length > 0) {
                                 codes = codes.Substring(0, codes.Length - 1);

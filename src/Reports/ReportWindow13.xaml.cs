@@ -15,7 +15,7 @@ namespace Reports
 
         private readonly CodeValidator codeValidator = new CodeValidator();
 
-        private readonly MyConnect connection = (MyConnect) Formatter.nwo(StringTable.Get(-371555370));
+        private readonly MyConnect connection = (MyConnect) Formatter.GetGlobal(StringTable.Get(-371555370));
 
         private string callerCode = string.Empty;
 
@@ -27,7 +27,7 @@ namespace Reports
 
         private BindingHost bindingHost;
 
-        private readonly Localizer localizer = new Localizer((string) Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string) Formatter.GetGlobal(StringTable.Get(-371555386)));
 
         private readonly QueryService queryService = new QueryService();
 
@@ -259,7 +259,7 @@ namespace Reports
                 startDate = startDateTextBox.Text;
                 endDate = endDateTextBox.Text;
                 exportFile = null;
-                outputFolder = Path.Combine(Path.GetDirectoryName(global::System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371532021) + formatter.blo(companyName), formatter.blo(selectedName)));
+                outputFolder = Path.Combine(Path.GetDirectoryName(global::System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371532021) + formatter.ToFileName(companyName), formatter.ToFileName(selectedName)));
                 printTime = DateTime.Now;
                 double nextAmount;
                 string exportPath;
@@ -288,7 +288,7 @@ namespace Reports
                     columnQuery = connection.AddQuery(columnsSql, new global::System.Collections.Generic.List<QueryParameter>(), true);
                     while (columnQuery.Status)
                     {
-                        columnData[0, columnCount] = formatter.nxc(columnQuery.FieldGet(StringTable.Get(-371580988)));
+                        columnData[0, columnCount] = formatter.ParseNumber(columnQuery.FieldGet(StringTable.Get(-371580988)));
                         columnData[1, columnCount] = 0.0;
                         columnData[2, columnCount] = ((!(columnQuery.FieldGet(StringTable.Get(-371581002)) == StringTable.Get(-371581000))) ? 0 : 1);
                         columnTitles[columnCount] = columnQuery.FieldGet(StringTable.Get(-371581024)).Trim();
@@ -312,7 +312,7 @@ namespace Reports
                     columnQuery.FreeQuery();
                     if (saveToFile)
                     {
-                        fileName = string.Format(StringTable.Get(-371581056), formatter.blo(selectedName), formatter.blo(companyName), startDate, endDate);
+                        fileName = string.Format(StringTable.Get(-371581056), formatter.ToFileName(selectedName), formatter.ToFileName(companyName), startDate, endDate);
                         fileName = Path.Combine(outputFolder, fileName);
                         exportFile = new BufferedFile(fileName, 512);
                         saveToFile = exportFile.ald(FileMode.Create);
@@ -328,7 +328,7 @@ namespace Reports
                         }
                     }
 
-                    pageWriter = new PageWriter(this, companyName, ReportKind.List, FontUnit.Millimeter, OnNewPage, PageSetting.Landscape, ((string) optionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732)) ? ShowMode.Alternative : ShowMode.Default, layout.cnp(), outputFolder, formatter.blo(selectedName) + StringTable.Get(-371548739) + formatter.blo(companyName) + StringTable.Get(-371548739) + startDate + StringTable.Get(-371548739) + endDate + (((string) optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763)) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string) optionsPanel.PrimaryCombo.SelectedValue).ToLower());
+                    pageWriter = new PageWriter(this, companyName, ReportKind.List, FontUnit.Millimeter, OnNewPage, PageSetting.Landscape, ((string) optionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732)) ? ShowMode.Alternative : ShowMode.Default, layout.cnp(), outputFolder, formatter.ToFileName(selectedName) + StringTable.Get(-371548739) + formatter.ToFileName(companyName) + StringTable.Get(-371548739) + startDate + StringTable.Get(-371548739) + endDate + (((string) optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763)) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string) optionsPanel.PrimaryCombo.SelectedValue).ToLower());
                     titleStyle = new TextStyle
                     {
                         Name = fontName,
@@ -531,11 +531,11 @@ namespace Reports
                                         entries.FieldGet(StringTable.Get(-371581462)), entries.FieldGet(StringTable.Get(-371581476)),
                                         (!(entries.FieldGet(StringTable.Get(-371581557)) == StringTable.Get(-371539228)))
                                             ? StringTable.Get(-371550229)
-                                            : formatter.bli(amount, 2),
+                                            : formatter.FormatValue(amount, 2),
                                         (!(entries.FieldGet(StringTable.Get(-371581557)) == StringTable.Get(-371532449)))
                                             ? StringTable.Get(-371550229)
-                                            : formatter.bli(amount, 2),
-                                        formatter.bli(balance, 2)
+                                            : formatter.FormatValue(amount, 2),
+                                        formatter.FormatValue(balance, 2)
                                     });
                                     exportFile.ald(line, 0, line.Length);
                                 }
@@ -601,11 +601,11 @@ namespace Reports
                                         entries.FieldGet(StringTable.Get(-371581462)), entries.FieldGet(StringTable.Get(-371581476)),
                                         (!(entries.FieldGet(StringTable.Get(-371581557)) == StringTable.Get(-371539228)))
                                             ? StringTable.Get(-371550229)
-                                            : formatter.bli(amount, 2),
+                                            : formatter.FormatValue(amount, 2),
                                         (!(entries.FieldGet(StringTable.Get(-371581557)) == StringTable.Get(-371532449)))
                                             ? StringTable.Get(-371550229)
-                                            : formatter.bli(amount, 2),
-                                        formatter.bli(balance, 2)
+                                            : formatter.FormatValue(amount, 2),
+                                        formatter.FormatValue(balance, 2)
                                     });
                                     exportFile.ald(line, 0, line.Length);
                                 }
@@ -704,15 +704,15 @@ namespace Reports
                         {
                             string.Empty, string.Empty, string.Empty,
                             localizer.Translate(StringTable.Get(-371581263)),
-                            formatter.bli(debitSum, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]),
-                            formatter.bli(creditSum, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]), string.Empty
+                            formatter.FormatValue(debitSum, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]),
+                            formatter.FormatValue(creditSum, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]), string.Empty
                         });
                         exportFile.ald(line, 0, line.Length);
                         line = string.Format(StringTable.Get(-371581189), new object[]
                         {
                             string.Empty, string.Empty, string.Empty,
                             localizer.Translate(StringTable.Get(-371581280)),
-                            formatter.bli(openingBalance, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]), string.Empty,
+                            formatter.FormatValue(openingBalance, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]), string.Empty,
                             string.Empty
                         });
                         exportFile.ald(line, 0, line.Length);
@@ -720,7 +720,7 @@ namespace Reports
                         {
                             string.Empty, string.Empty, string.Empty,
                             localizer.Translate(StringTable.Get(-371581296)), string.Empty,
-                            formatter.bli(balance, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]), string.Empty
+                            formatter.FormatValue(balance, 2).Replace('.', numberFormatInfo.CurrencyDecimalSeparator[0]), string.Empty
                         });
                         exportFile.ald(line, 0, line.Length);
                     }

@@ -13,10 +13,10 @@ namespace Reports
         //■Memóriaváltozók
         readonly Formatter formatter = new Formatter();
         readonly CodeValidator codeValidator = new CodeValidator();
-        readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         string startText = string.Empty;
         string endText = string.Empty;
-        readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         readonly QueryService queryService = new QueryService();
         string accountCode = string.Empty;
 

@@ -5,7 +5,7 @@ namespace Reports {
         
         private readonly CodeValidator codeValidator = new CodeValidator();
         
-        private readonly Shared.MyConnect connection = ((Shared.MyConnect)(Formatter.nwo(StringTable.Get(-371555370))));
+        private readonly Shared.MyConnect connection = ((Shared.MyConnect)(Formatter.GetGlobal(StringTable.Get(-371555370))));
         
         private string callerCode = string.Empty;
         
@@ -17,7 +17,7 @@ namespace Reports {
         
         private BindingHost binding;
 
-        private readonly Localizer localizer = new Localizer(((string)(Formatter.nwo(StringTable.Get(-371555386)))));
+        private readonly Localizer localizer = new Localizer(((string)(Formatter.GetGlobal(StringTable.Get(-371555386)))));
         
         private readonly QueryService queryService = new QueryService();
         
@@ -194,7 +194,7 @@ namespace Reports {
                 bool withZeros = (this.includeZeros.IsChecked == true);
                 bool netTotals = (this.useNetTotals.IsChecked == true);
                 this.accountName = this.outputBox.Text;
-                string outputPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371529746), this.formatter.blo(this.accountName)));
+                string outputPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371529746), this.formatter.ToFileName(this.accountName)));
                 this.printedAt = System.DateTime.Now;
                 string sql = StringTable.Get(-371529784);
                 string[] filters = new string[] {
@@ -227,7 +227,7 @@ namespace Reports {
                 Shared.MyQuery query = this.connection.AddQuery(string.Format(sql, ((object)(filters[System.Convert.ToInt32(withZeros)]))), parameters, true);
                 if (query.Status) {
                     System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
-                    this.writer = new PageWriter(this, this.localizer.Translate(StringTable.Get(-371530008)), ReportKind.Portrait, FontUnit.Millimeter, this.WritePageHeader, PageSetting.A4, (((this.formatSelector.PrimaryCombo.SelectedValue as string) == StringTable.Get(-371548732)) ? ShowMode.Spreadsheet : ShowMode.Document), this.layout.cnp(), outputPath, (this.formatter.blo(this.accountName) + (StringTable.Get(-371548739) + (this.formatter.blo(this.localizer.Translate(StringTable.Get(-371530008))) + (StringTable.Get(-371548739) + (startDate + (StringTable.Get(-371548739) + (endDate + (StringTable.Get(-371552548) + (this.formatSelector.PrimaryCombo.SelectedValue as string).ToLower())))))))));
+                    this.writer = new PageWriter(this, this.localizer.Translate(StringTable.Get(-371530008)), ReportKind.Portrait, FontUnit.Millimeter, this.WritePageHeader, PageSetting.A4, (((this.formatSelector.PrimaryCombo.SelectedValue as string) == StringTable.Get(-371548732)) ? ShowMode.Spreadsheet : ShowMode.Document), this.layout.cnp(), outputPath, (this.formatter.ToFileName(this.accountName) + (StringTable.Get(-371548739) + (this.formatter.ToFileName(this.localizer.Translate(StringTable.Get(-371530008))) + (StringTable.Get(-371548739) + (startDate + (StringTable.Get(-371548739) + (endDate + (StringTable.Get(-371552548) + (this.formatSelector.PrimaryCombo.SelectedValue as string).ToLower())))))))));
                     this.titleStyle = new TextStyle() {
                             Name = fontName,
                             ced = new System.Windows.Media.FontFamily(fontName)};

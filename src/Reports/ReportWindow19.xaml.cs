@@ -16,7 +16,7 @@ namespace Reports
         
         private ReportRequest monthRequest;
         
-        private readonly Shared.MyConnect connection = ((Shared.MyConnect)(Formatter.nwo(StringTable.Get(-371555370))));
+        private readonly Shared.MyConnect connection = ((Shared.MyConnect)(Formatter.GetGlobal(StringTable.Get(-371555370))));
         
         private readonly QueryService queryService = new QueryService();
         
@@ -121,8 +121,8 @@ namespace Reports
                 System.Collections.Generic.List<QueryParameter> parameters;
                 QueryParameter periodParameter;
                 QueryParameter valueParameter;
-                Localizer localizer = new Localizer(((string)(Formatter.nwo(StringTable.Get(-371555386)))));
-                Shared.MyConnect connection = ((Shared.MyConnect)(Formatter.nwo(StringTable.Get(-371555370))));
+                Localizer localizer = new Localizer(((string)(Formatter.GetGlobal(StringTable.Get(-371555386)))));
+                Shared.MyConnect connection = ((Shared.MyConnect)(Formatter.GetGlobal(StringTable.Get(-371555370))));
                 Formatter formatter = new Formatter();
 
                 ScottPlot.WpfPlot mainPlot = ((ScottPlot.WpfPlot)(request.dci));
@@ -132,7 +132,7 @@ namespace Reports
                 for (int i = 0; (i < request.dbz.Items.Count); i = (i + 1))
                 {
                     record = ((System.Data.IDataRecord)(request.dbz.Items[i]));
-                    values[i] = formatter.nxq(request.dfd(record, 2));
+                    values[i] = formatter.ParseNumber(request.dfd(record, 2));
                     labels[i] = record.GetString(1);
                 }
                 ScottPlot.Plottable.BarPlot mainBars = mainPlot.Plot.AddBar(values, null);
@@ -155,8 +155,8 @@ namespace Reports
                 for (int j = 0; (j < monthRequest.dbz.Items.Count); j = (j + 1))
                 {
                     record = ((System.Data.IDataRecord)(monthRequest.dbz.Items[j]));
-                    values[j] = formatter.nxq(monthRequest.dfd(record, 2));
-                    labels[j] = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(((int)(formatter.nxq(monthRequest.dfd(record, 1)))));
+                    values[j] = formatter.ParseNumber(monthRequest.dfd(record, 2));
+                    labels[j] = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(((int)(formatter.ParseNumber(monthRequest.dfd(record, 1)))));
                 }
                 ScottPlot.Plottable.BarPlot monthBars = monthPlot.Plot.AddBar(values, null);
                 monthBars.Orientation = ScottPlot.Orientation.Vertical;

@@ -16,8 +16,8 @@ namespace Reports
         private string callerText = string.Empty;
         private int callerMode;
         private BindingHost controller;
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
-        private readonly MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+        private readonly MyConnect connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private readonly CodeValidator codeValidator = new CodeValidator();
         private readonly QueryService queryService = new QueryService();
         private PageWriter writer;
@@ -153,7 +153,7 @@ namespace Reports
                 string outputFolder = System.IO.Path.Combine(
                 System.IO.Path.GetDirectoryName(System.Diagnostics.Process
                 .GetCurrentProcess().MainModule.FileName)
-                , string.Format(StringTable.Get(-371534773), this.formatter.blo(this.outputName)));
+                , string.Format(StringTable.Get(-371534773), this.formatter.ToFileName(this.outputName)));
                 this.createdAt = System.DateTime.Now;
                 Shared.MyQuery query;
                 string fontName;
@@ -176,8 +176,8 @@ namespace Reports
                     CreateParameter(StringTable.Get(-371549026), this.accountToBox.Text),
                     CreateParameter(StringTable.Get(-371549159), this.customerFromBox.Text),
                     CreateParameter(StringTable.Get(-371549159), this.customerToBox.Text),
-                    CreateParameter(StringTable.Get(-371548683), this.formatter.blm(dateFrom)),
-                    CreateParameter(StringTable.Get(-371548683), this.formatter.blm(dateTo)),
+                    CreateParameter(StringTable.Get(-371548683), this.formatter.FormatDate(dateFrom)),
+                    CreateParameter(StringTable.Get(-371548683), this.formatter.FormatDate(dateTo)),
                 }, true);
                 if (query.Status)
                 {
@@ -185,7 +185,7 @@ namespace Reports
                     this.writer = new PageWriter(this,
                     this.localizer.Translate(StringTable.Get(-371534006)), ReportKind.Portre, FontUnit.Save,
                     this.WriteHeader, PageSetting.Export, this.optionsPanel.PrimaryCombo.SelectedValue as string == StringTable.Get(-371548732) ? ShowMode.With_cell_border : ShowMode.No_border,
-                    this.layout.cnp(), outputFolder, this.formatter.blo(this.outputName) + StringTable.Get(-371534019) +
+                    this.layout.cnp(), outputFolder, this.formatter.ToFileName(this.outputName) + StringTable.Get(-371534019) +
                     this.dateFromBox.Text.Replace('.', '-') + StringTable.Get(-371548739) +
                     this.dateToBox.Text.Replace('.', '-') + (this.optionsPanel.SecondaryCombo.SelectedValue as string == StringTable.Get(-371548763) ? StringTable.Get(-371548739) +
                     this.formatter.blj(System.DateTime.Now) : string.Empty) +

@@ -18,7 +18,7 @@ namespace Reports
 
         private readonly Formatter _Functions = new Formatter();
         private readonly CodeValidator _Cryptography = new CodeValidator();
-        private readonly MyConnect _msSQL = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly MyConnect _msSQL = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
 
         private readonly string _News = string.Empty;
         private readonly string _User = string.Empty;
@@ -27,7 +27,7 @@ namespace Reports
 
         private BindingHost _Core;
 
-        private readonly Localizer _DesLoc = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer _DesLoc = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly QueryService _Function = new QueryService();
 
         private PageWriter _Report;
@@ -122,7 +122,7 @@ namespace Reports
             try
             {
                 _FileName = FirstResult.Text;
-                var i_FullName = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371532021) + _Functions.blo(_DesLoc.Translate(StringTable.Get(-371584706))), _Functions.blo(_FileName)));
+                var i_FullName = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), string.Format(StringTable.Get(-371532021) + _Functions.ToFileName(_DesLoc.Translate(StringTable.Get(-371584706))), _Functions.ToFileName(_FileName)));
                 _SnapShot = DateTime.Now;
                 var i_SubTitle = _Function.SaveRecordFields("SZAMLATUKOR_BETUTIPUS", null, null, null);
                 var i_Columns = new List<QueryParameter>();
@@ -146,7 +146,7 @@ namespace Reports
                     Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                     _Report = new PageWriter(this, _DesLoc.Translate(StringTable.Get(-371584706)), ReportKind.A4, FontUnit.Vertical, _Report_AddGridHeader_Simple, PageSetting.Free
                         , (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Yes : ShowMode.No, _Control.cnp(), i_FullName
-                        , _Functions.blo(_FileName) + StringTable.Get(-371584731) + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text
+                        , _Functions.ToFileName(_FileName) + StringTable.Get(-371584731) + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text
                     + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + _Functions.blj(DateTime.Now) : string.Empty)
                     + ((string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? StringTable.Get(-371584751) : StringTable.Get(-371536987)));
                     var i_FirstRowFont = new TextStyle { Name = i_SubTitle, ced = new System.Windows.Media.FontFamily(i_SubTitle) };

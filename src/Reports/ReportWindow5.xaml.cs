@@ -19,7 +19,7 @@ namespace Reports
         private readonly Formatter formatter = new Formatter();
         private readonly CodeValidator codeValidator = new CodeValidator();
 
-        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
 
         private string firstCode = string.Empty;
         private string secondCode = string.Empty;
@@ -27,7 +27,7 @@ namespace Reports
         private int mode;
 
         private BindingHost controller;
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
         private readonly QueryService queryService = new QueryService();
         private PageWriter document;
 
@@ -224,7 +224,7 @@ namespace Reports
                 printTime = DateTime.Now;
                 companyName = resultBox.Text;
                 var outputFolder = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-                    string.Format(StringTable.Get(-371532021) + formatter.blo(localizer.Translate(StringTable.Get(-371534324))), formatter.blo(companyName)));
+                    string.Format(StringTable.Get(-371532021) + formatter.ToFileName(localizer.Translate(StringTable.Get(-371534324))), formatter.ToFileName(companyName)));
                 var yearCode = yearBox.Text;
                 DateTime startDate = controller.odx(StringTable.Get(-371534302));
                 DateTime endDate = controller.odx(StringTable.Get(-371534306));
@@ -267,7 +267,7 @@ namespace Reports
                 var periodFilter = periodFilters[periodIndex];
 
                 var query = connection.AddQuery(string.Format(accountsSql, periodFilter),
-                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.blm(endDate))), true);
+                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.FormatDate(endDate))), true);
                 while (query.Status)
                 {
                     var name = query.FieldGet(StringTable.Get(-371549400));
@@ -283,11 +283,11 @@ namespace Reports
                 query.FreeQuery();
 
                 ApplyAmounts(string.Format(sumSql1, mainTable, periodFilter),
-                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.blm(startDate))),
+                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.FormatDate(startDate))),
                     accounts, (account, amount) => account.ctd(amount));
 
                 ApplyAmounts(string.Format(sumSql2, otherTable, periodFilter),
-                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.blm(startDate)), CreateParameter(dateKey, formatter.blm(endDate))),
+                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.FormatDate(startDate)), CreateParameter(dateKey, formatter.FormatDate(endDate))),
                     accounts, (account, amount) => account.cte(amount));
 
                 var yearQuery = ApplyAmounts(string.Format(sumSql3, mainTable, periodFilter),
@@ -299,11 +299,11 @@ namespace Reports
                     accounts, (account, amount) => account.ctf(amount));
 
                 ApplyAmounts(string.Format(sumSql5, mainTable, periodFilter),
-                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.blm(startDate))),
+                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.FormatDate(startDate))),
                     accounts, (account, amount) => account.cth(amount));
 
                 ApplyAmounts(string.Format(sumSql6, mainTable, periodFilter),
-                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(yearKey, formatter.blm(startDate)), CreateParameter(yearKey, formatter.blm(endDate))),
+                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(yearKey, formatter.FormatDate(startDate)), CreateParameter(yearKey, formatter.FormatDate(endDate))),
                     accounts, (account, amount) => account.cti(amount));
 
                 ApplyAmounts(string.Format(sumSql7, mainTable, periodFilter),
@@ -326,8 +326,8 @@ namespace Reports
 
                     document = new PageWriter(this, localizer.Translate(StringTable.Get(-371534324)), ReportKind.Normal, FontUnit.Millimeter, delegate { OnNewPage(); }, PageSetting.Landscape,
                         (string)formatOptions.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.File : ShowMode.Screen, reportLayout.cnp(), outputFolder,
-                        string.Concat(formatter.blo(companyName), separator, formatter.blo(localizer.Translate(StringTable.Get(-371534324))), separator, fromAccount,
-                        separator, toAccount, separator, formatter.bln(startDate), separator, formatter.bln(endDate),
+                        string.Concat(formatter.ToFileName(companyName), separator, formatter.ToFileName(localizer.Translate(StringTable.Get(-371534324))), separator, fromAccount,
+                        separator, toAccount, separator, formatter.FormatDate(startDate), separator, formatter.FormatDate(endDate),
                         (string)formatOptions.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? (separator + formatter.blj(DateTime.Now)) : string.Empty, StringTable.Get(-371552548), ((string)formatOptions.PrimaryCombo.SelectedValue).ToLower()));
 
                     titleStyle = CreateStyle(fontName, 14, true);
@@ -388,8 +388,8 @@ namespace Reports
                             footer = queryService.ReadPairFromCode(StringTable.Get(-371530676), out unused);
                             if (headerTemplate != string.Empty)
                             {
-                                var exportName = string.Concat(formatter.blo(companyName), separator, formatter.blo(localizer.Translate(StringTable.Get(-371534324))), separator,
-                                    fromAccount, separator, toAccount, separator, formatter.bln(startDate), separator, formatter.bln(endDate),
+                                var exportName = string.Concat(formatter.ToFileName(companyName), separator, formatter.ToFileName(localizer.Translate(StringTable.Get(-371534324))), separator,
+                                    fromAccount, separator, toAccount, separator, formatter.FormatDate(startDate), separator, formatter.FormatDate(endDate),
                                     (string)formatOptions.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? (separator + formatter.blj(DateTime.Now)) : string.Empty,
                                     StringTable.Get(-371547332));
 
@@ -460,7 +460,7 @@ namespace Reports
                                 details.Clear();
 
                                 query = connection.AddQuery(string.Format(detailSql1, mainTable, periodFilter),
-                                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(accountKey, accounts[index].ctd()), CreateParameter(dateKey, formatter.blm(startDate))), true);
+                                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(accountKey, accounts[index].ctd()), CreateParameter(dateKey, formatter.FormatDate(startDate))), true);
 
                                 while (query.Status)
                                 {
@@ -474,7 +474,7 @@ namespace Reports
                                 query.FreeQuery();
 
                                 ApplyDetailAmounts(string.Format(detailSql2, otherTable, periodFilter),
-                                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.blm(startDate)), CreateParameter(dateKey, formatter.blm(endDate)), CreateParameter(accountKey, accounts[index].ctd())),
+                                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.FormatDate(startDate)), CreateParameter(dateKey, formatter.FormatDate(endDate)), CreateParameter(accountKey, accounts[index].ctd())),
                                     details, (detail, amount) => detail.cte(amount));
 
                                 ApplyDetailAmounts(string.Format(detailSql3, mainTable, periodFilter),
@@ -486,11 +486,11 @@ namespace Reports
                                     details, (detail, amount) => detail.ctf(amount));
 
                                 ApplyDetailAmounts(string.Format(detailSql5, mainTable, periodFilter),
-                                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.blm(startDate)), CreateParameter(accountKey, accounts[index].ctd())),
+                                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(dateKey, formatter.FormatDate(startDate)), CreateParameter(accountKey, accounts[index].ctd())),
                                     details, (detail, amount) => detail.cth(amount));
 
                                 ApplyDetailAmounts(string.Format(detailSql6, mainTable, periodFilter),
-                                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(yearKey, formatter.blm(startDate)), CreateParameter(yearKey, formatter.blm(endDate)), CreateParameter(accountKey, accounts[index].ctd())),
+                                    CreateParameters(yearCode, fromAccount, toAccount, CreateParameter(yearKey, formatter.FormatDate(startDate)), CreateParameter(yearKey, formatter.FormatDate(endDate)), CreateParameter(accountKey, accounts[index].ctd())),
                                     details, (detail, amount) => detail.cti(amount));
 
                                 ApplyDetailAmounts(string.Format(detailSql7, mainTable, periodFilter),
@@ -790,7 +790,7 @@ namespace Reports
 
         private string FormatExportAmount(double amount)
         {
-            return formatter.bli(amount, 2).Replace('.', numberFormat.CurrencyDecimalSeparator[0]);
+            return formatter.FormatValue(amount, 2).Replace('.', numberFormat.CurrencyDecimalSeparator[0]);
         }
 
         private void WriteExportLine(BufferedFile file, string template, string first, string second, string third, string fourth, double[] amounts)

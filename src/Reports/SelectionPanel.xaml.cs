@@ -37,7 +37,7 @@ namespace Reports
         }
         public ItemList BuildPrimaryItems()
         {
-            Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             var list = new ItemList
             {
                 Items = new ObservableCollection<ListItem>()
@@ -59,7 +59,7 @@ namespace Reports
         }
         public ItemList BuildSecondaryItems()
         {
-            Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+            Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             var list = new ItemList
             {
                 Items = new ObservableCollection<ListItem>()

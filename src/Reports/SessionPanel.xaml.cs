@@ -22,7 +22,7 @@ namespace Reports
 
         public void ConfigureNavigators(Window owner, string tableName, string rights)
         {
-            MyConnect r = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+            MyConnect r = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
             this.tableName = tableName;
             this.rights = rights;
             this.ownerWindow = owner;
@@ -133,7 +133,7 @@ namespace Reports
         }
         private void OnQueryDialogClick(object sender, RoutedEventArgs e)
         {
-            string x = (string)Formatter.nwo(StringTable.Get(-371586104));
+            string x = (string)Formatter.GetGlobal(StringTable.Get(-371586104));
 
             _ = new QueryDialog(this.ownerWindow, x, StringTable.Get(-371586115), StringTable.Get(-371465168));
         }

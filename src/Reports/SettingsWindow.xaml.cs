@@ -9,10 +9,10 @@ namespace Reports
     public sealed partial class SettingsWindow : BaseWindow
     {
         DocumentController documentController;
-        readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+        readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
         Formatter formatter = new Formatter();
-        Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         QueryService queryService = new QueryService();
         string lookupFormat = StringTable.Get(-371541437);
         string baseValue = string.Empty;
@@ -197,7 +197,7 @@ namespace Reports
         void ShowLookupAndFormat(TextBox valueBox)
         {
             ShowLookup(valueBox);
-            valueBox.Text = formatter.bli(valueBox.Text);
+            valueBox.Text = formatter.FormatValue(valueBox.Text);
         }
 
         void ShowFieldDialog(int titleKey, int captionKey, int formatKey, TextBox valueBox)

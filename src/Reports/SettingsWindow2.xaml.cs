@@ -12,7 +12,7 @@ namespace Reports
 {
 	public sealed partial class SettingsWindow2 : BaseWindow
 	{
-		private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
+		private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
 
 		private ObservableCollection<ImageItem> images = new ObservableCollection<ImageItem>();
 
@@ -24,7 +24,7 @@ namespace Reports
 
 		private Formatter formatter = new Formatter();
 
-		private MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+		private MyConnect connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
 
 		private string recordCode;
 
@@ -36,7 +36,7 @@ namespace Reports
 
 		private QueryService queries = new QueryService();
 
-		private bool canEdit = (bool)Formatter.nwo(StringTable.Get(-371484176));
+		private bool canEdit = (bool)Formatter.GetGlobal(StringTable.Get(-371484176));
 
 		private InvoiceDraft invoiceDraft = new InvoiceDraft();
 
@@ -108,7 +108,7 @@ namespace Reports
 			PresetComboEight.SelectedIndex = indexes[7];
 			PresetComboNine.ItemsSource = presetItems;
 			PresetComboNine.SelectedIndex = indexes[8];
-			baseFolder = (string)Formatter.nwo(StringTable.Get(-371514317));
+			baseFolder = (string)Formatter.GetGlobal(StringTable.Get(-371514317));
 			if (baseFolder[baseFolder.Length - 1] == '\\')
 			{
 				baseFolder = baseFolder.Substring(0, baseFolder.Length - 1);
@@ -118,7 +118,7 @@ namespace Reports
 			FolderCombo.ItemsSource = folderItems;
 			if (folderItems.Count > 0)
 			{
-				UserRecord item = queries.LoadRecordDetails(null, (string)Formatter.nwo(StringTable.Get(-371586104)));
+				UserRecord item = queries.LoadRecordDetails(null, (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
 				FolderCombo.SelectedIndex = formatter.bli(item.amg(), folderItems);
 				ArchiveCheckBox.IsChecked = queries.SaveRecordFields(StringTable.Get(-371499468)) == StringTable.Get(-371551224);
 				UploadPathBox.Text = queries.SaveRecordFields(StringTable.Get(-371499502));
@@ -194,12 +194,12 @@ namespace Reports
 
 		private void OnRefreshClick(object sender, RoutedEventArgs e)
 		{
-			new QueryWindow((string)Formatter.nwo(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371680861), string.Empty, 0);
+			new QueryWindow((string)Formatter.GetGlobal(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371680861), string.Empty, 0);
 		}
 
 		private void OnImportClick(object sender, RoutedEventArgs e)
 		{
-			new ImportWindow((string)Formatter.nwo(StringTable.Get(-371586104)), StringTable.Get(-371586115), string.Empty, string.Empty, 0)
+			new ImportWindow((string)Formatter.GetGlobal(StringTable.Get(-371586104)), StringTable.Get(-371586115), string.Empty, string.Empty, 0)
 			{
 				Owner = System.Windows.Application.Current.MainWindow,
 				WindowStartupLocation = WindowStartupLocation.CenterOwner
@@ -208,7 +208,7 @@ namespace Reports
 
 		private void OnHelpClick(object sender, RoutedEventArgs e)
 		{
-			new RecordListWindow((string)Formatter.nwo(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371680855), string.Empty, 0);
+			new RecordListWindow((string)Formatter.GetGlobal(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371680855), string.Empty, 0);
 		}
 
 		private void OnSaveClick(object sender, RoutedEventArgs e)
@@ -271,7 +271,7 @@ namespace Reports
 
 		private void OnUploadClick(object sender, RoutedEventArgs e)
 		{
-			MyConnect database = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+			MyConnect database = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
 			string text = (string)FolderCombo.SelectedValue;
 			if (text == null)
 			{
@@ -292,7 +292,7 @@ namespace Reports
 			parameters.Add(folderParameter);
 			QueryParameter userParameter = new QueryParameter();
 			userParameter.asl(StringTable.Get(-371561946));
-			userParameter.asm((string)Formatter.nwo(StringTable.Get(-371586104)));
+			userParameter.asm((string)Formatter.GetGlobal(StringTable.Get(-371586104)));
 			parameters.Add(userParameter);
 			database.Execute(StringTable.Get(-371680904), parameters, transaction);
 			database.Commit(transaction);

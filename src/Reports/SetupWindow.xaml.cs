@@ -19,8 +19,8 @@ namespace Reports
     public sealed partial class SetupWindow : BaseWindow
     {
         // saját típusok
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));// nyelvi szövegek
-        private readonly MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));// adatbázis
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));// nyelvi szövegek
+        private readonly MyConnect connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));// adatbázis
         private readonly QueryService queryService = new QueryService();// beállítások
         private readonly Formatter formatter = new Formatter();// formázó
 
@@ -551,11 +551,11 @@ namespace Reports
 
                             QueryParameter locStartParameter = new QueryParameter();
                             locStartParameter.asl(StringTable.Get(-371487959));
-                            locStartParameter.asm(formatter.blm(locStart));
+                            locStartParameter.asm(formatter.FormatDate(locStart));
 
                             QueryParameter locEndParameter = new QueryParameter();
                             locEndParameter.asl(StringTable.Get(-371487973));
-                            locEndParameter.asm(formatter.blm(locEnd));
+                            locEndParameter.asm(formatter.FormatDate(locEnd));
 
                             locContinue = locNewDatabase.Execute(StringTable.Get(-371478129), new List<QueryParameter>
                             {

@@ -28,7 +28,7 @@ namespace Reports
         /// <param name="mode">Jelenlegi üzemmód</param>
         public void BuildBindings(Window window, string elements, string mode)
         {
-            Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+            Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
             new QueryService();
             ownerWindow = window;
             List<ShortcutBinding> primaryBindings = CreateBindings(mode, false);

@@ -23,7 +23,7 @@ namespace Reports
         public void InitializeShortcuts(Window owner, string name, string rights)
         {
             this.ownerWindow = owner;
-            MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+            MyConnect connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
             List<ShortcutEntry> firstShortcuts = [];
             if (rights[0] == 'I')
             {
@@ -133,7 +133,7 @@ namespace Reports
 
         private void OnMenuItemSixClick(object sender, RoutedEventArgs e)
         {
-            new QueryDialog(this.ownerWindow, (string)Formatter.nwo(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371465168));
+            new QueryDialog(this.ownerWindow, (string)Formatter.GetGlobal(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371465168));
         }
 
         private void OnMenuItemSevenClick(object sender, RoutedEventArgs e)

@@ -19,7 +19,7 @@ namespace Reports
 
         public void SetupBindings(Window owner, string code, string rights)
         {
-            Shared.MyConnect connection = (Shared.MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+            Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
             new QueryService();
             ownerWindow = owner;
             var source = new List<ShortcutBinding>();

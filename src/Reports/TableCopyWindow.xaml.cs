@@ -13,8 +13,8 @@ namespace Reports
 
     public sealed partial class TableCopyWindow : BaseWindow
     {
-        private readonly Localizer localizer = new Localizer((string)Formatter.nwo(StringTable.Get(-371555386)));
-        private readonly MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+        private readonly Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
+        private readonly MyConnect connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         private readonly QueryService queryService = new QueryService();
         private ObservableCollection<SelectableItem> items = new ObservableCollection<SelectableItem>();
         private readonly Formatter formatter = new Formatter();
@@ -49,13 +49,13 @@ namespace Reports
             this.ActionComboBox.SelectedIndex = !(databaseType == StringTable.Get(-371480318)) ? 1 : 0;
             if (databaseType != StringTable.Get(-371480318))
             {
-                this.DatabaseBox.Text = databaseName.Replace(year, this.formatter.bli(this.formatter.nxb(year) - 1, 0));
+                this.DatabaseBox.Text = databaseName.Replace(year, this.formatter.FormatValue(this.formatter.nxb(year) - 1, 0));
                 this.ServerBox.Text = this.queryService.SaveRecordFields(StringTable.Get(-371480922), (string)null, (string)null, (string)null);
                 this.UserNameBox.Text = this.queryService.SaveRecordFields(StringTable.Get(-371480938), (string)null, (string)null, (string)null);
             }
             else
             {
-                this.FolderPathBox.Text = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371480933) + this.formatter.bli(this.formatter.nxb(year) - 1, 0) + StringTable.Get(-371480950));
+                this.FolderPathBox.Text = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371480933) + this.formatter.FormatValue(this.formatter.nxb(year) - 1, 0) + StringTable.Get(-371480950));
                 this.LoadTables();
             }
         }
@@ -72,13 +72,13 @@ namespace Reports
             {
                 if (!(this.FolderPathBox.Text == string.Empty))
                     return;
-                this.FolderPathBox.Text = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371480933) + this.formatter.bli(this.formatter.nxb(year) - 1, 0) + StringTable.Get(-371480950));
+                this.FolderPathBox.Text = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371480933) + this.formatter.FormatValue(this.formatter.nxb(year) - 1, 0) + StringTable.Get(-371480950));
             }
             else
             {
                 string databaseName = this.queryService.SaveRecordFields(StringTable.Get(-371480896), (string)null, (string)null, (string)null);
                 if (this.DatabaseBox.Text == string.Empty)
-                    this.DatabaseBox.Text = databaseName.Replace(year, this.formatter.bli(this.formatter.nxb(year) - 1, 0));
+                    this.DatabaseBox.Text = databaseName.Replace(year, this.formatter.FormatValue(this.formatter.nxb(year) - 1, 0));
                 if (this.ServerBox.Text == string.Empty)
                     this.ServerBox.Text = this.queryService.SaveRecordFields(StringTable.Get(-371480922), (string)null, (string)null, (string)null);
                 if (!(this.UserNameBox.Text == string.Empty))
@@ -381,7 +381,7 @@ namespace Reports
                         List<QueryParameter> counterUpdateParameters = new List<QueryParameter>();
                         QueryParameter counterValue = new QueryParameter();
                         counterValue.asl(StringTable.Get(-371562907));
-                        counterValue.asm(this.formatter.bli(counterSource.FieldGetDouble(StringTable.Get(-371562907)), 0));
+                        counterValue.asm(this.formatter.FormatValue(counterSource.FieldGetDouble(StringTable.Get(-371562907)), 0));
                         counterUpdateParameters.Add(counterValue);
                         isSuccessful = this.connection.Execute(counterUpdateSql, counterUpdateParameters, transaction) >= 0;
                     }

@@ -26,7 +26,7 @@ namespace Reports
         public void Setup(Window owner, string userCode, string rights)
         {
             List<ShortcutBinding> firstKeys, secondKeys, thirdKeys;
-            MyConnect connection = (MyConnect)Formatter.nwo(StringTable.Get(-371555370));
+            MyConnect connection = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
             QueryService queryService = new QueryService();
             ownerWindow = owner;
 
@@ -116,7 +116,7 @@ namespace Reports
 
         private void ToolMenuItem6_Click(object sender, RoutedEventArgs e)
         {
-            new QueryDialog(ownerWindow, (string)Formatter.nwo(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371465168));
+            new QueryDialog(ownerWindow, (string)Formatter.GetGlobal(StringTable.Get(-371586104)), StringTable.Get(-371586115), StringTable.Get(-371465168));
         }
 
         private void ToolMenuItem7_Click(object sender, RoutedEventArgs e)

@@ -94,7 +94,7 @@ namespace Reports {
 		public string GetShortDate() {
 			Formatter formatter = new Formatter();
 			System.DateTime date = formatter.nwr(Date);
-			return formatter.blm(date);
+			return formatter.FormatDate(date);
 		}
 
 		public string GetLongDate() {
