@@ -36,16 +36,16 @@ public sealed partial class DocumentController : FormController
 
     List<QueryParameter> _parameterek = new List<QueryParameter>();
     QueryParameter codeParam = new QueryParameter();
-    codeParam.asl(StringTable.Get(-371524298));
-    codeParam.asm(code);
+    codeParam.SetName(StringTable.Get(-371524298));
+    codeParam.SetValue(code);
     _parameterek.Add(codeParam);
     QueryParameter titleParam = new QueryParameter();
-    titleParam.asl(StringTable.Get(-371546905));
-    titleParam.asm(title);
+    titleParam.SetName(StringTable.Get(-371546905));
+    titleParam.SetValue(title);
     _parameterek.Add(titleParam);
     QueryParameter descriptionParam = new QueryParameter();
-    descriptionParam.asl(StringTable.Get(-371523756));
-    descriptionParam.asm(description);
+    descriptionParam.SetName(StringTable.Get(-371523756));
+    descriptionParam.SetValue(description);
     _parameterek.Add(descriptionParam);
 
     MyQuery _record = _mycon.AddQuery(StringTable.Get(-371571096), _parameterek, true);
@@ -81,8 +81,8 @@ public sealed partial class DocumentController : FormController
   {
     List<QueryParameter> _parameterek = new List<QueryParameter>();
     QueryParameter _parameter = new QueryParameter();
-    _parameter.asl(StringTable.Get(-371555574));
-    _parameter.asm(String.Empty);
+    _parameter.SetName(StringTable.Get(-371555574));
+    _parameter.SetValue(String.Empty);
     _parameterek.Add(_parameter);
 
     bool _valasz = _config.ccw(this, StringTable.Get(-371555396), cus(StringTable.Get(-371555396)), 3, ExecutionMode.Standard, StringTable.Get(-371555577), _parameterek, StringTable.Get(-371555588), out string _ertek);
@@ -632,8 +632,8 @@ public sealed partial class DocumentController : FormController
   {
     List<QueryParameter> _parameterek = new List<QueryParameter>();
     QueryParameter _parameter = new QueryParameter();
-    _parameter.asl(StringTable.Get(-371555574));
-    _parameter.asm(String.Empty);
+    _parameter.SetName(StringTable.Get(-371555574));
+    _parameter.SetValue(String.Empty);
     _parameterek.Add(_parameter);
 
     bool _valasz = _config.ccw(this, StringTable.Get(-371571746), cus(StringTable.Get(-371571746)), 8, ExecutionMode.Extended, StringTable.Get(-371564915), _parameterek, StringTable.Get(-371588557), out string _ertek);

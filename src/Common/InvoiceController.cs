@@ -49,8 +49,8 @@ public sealed class InvoiceController
     private static QueryParameter NewParameter(string name, string value)
     {
         QueryParameter parameter = new QueryParameter();
-        parameter.asl(name);
-        parameter.asm(value);
+        parameter.SetName(name);
+        parameter.SetValue(value);
         return parameter;
     }
 

@@ -89,8 +89,8 @@ internal sealed class MenuBuilder
             string settingsSql = StringTable.Get(-371561897);
             List<QueryParameter> initialParameters;
             QueryParameter userParameter = new QueryParameter();
-            userParameter.asl(StringTable.Get(-371561946));
-            userParameter.asm(userCode);
+            userParameter.SetName(StringTable.Get(-371561946));
+            userParameter.SetValue(userCode);
             (initialParameters = new List<QueryParameter>()).Add(userParameter);
             parameters = initialParameters;
             MyQuery menuQuery = connection.AddQuery(menuSql, parameters, true);
@@ -175,13 +175,13 @@ internal sealed class MenuBuilder
                         parameters.Clear();
                         List<QueryParameter> userParameters = parameters;
                         QueryParameter ownerParameter = new QueryParameter();
-                        ownerParameter.asl(StringTable.Get(-371562637));
-                        ownerParameter.asm(userCode);
+                        ownerParameter.SetName(StringTable.Get(-371562637));
+                        ownerParameter.SetValue(userCode);
                         userParameters.Add(ownerParameter);
                         List<QueryParameter> idParameters = parameters;
                         QueryParameter idParameter = new QueryParameter();
-                        idParameter.asl(StringTable.Get(-371562735));
-                        idParameter.asm(menuQuery.FieldGet(StringTable.Get(-371561666)));
+                        idParameter.SetName(StringTable.Get(-371562735));
+                        idParameter.SetValue(menuQuery.FieldGet(StringTable.Get(-371561666)));
                         idParameters.Add(idParameter);
                         MyQuery categoryQuery = connection.AddQuery(categorySql, parameters, true);
                         if (categoryQuery.Status)

@@ -14,8 +14,5 @@ public class QueryParameter
 
     public void SetName(string p_Name) { name = p_Name; }
     public void SetValue(object p_Value) { value = p_Value; }
-
-    public void asl(string p_Name) { SetName(p_Name); }
     public void SetField(string p_Name) { SetName(p_Name); }
-    public void asm(object p_Value) { SetValue(p_Value); }
 }

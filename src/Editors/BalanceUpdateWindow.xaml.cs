@@ -87,8 +87,8 @@ namespace Editors
 		{
 			List<QueryParameter> parameters = new List<QueryParameter>();
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371555574));
-			parameter.asm(string.Empty);
+			parameter.SetName(StringTable.Get(-371555574));
+			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 			string text;
 			bool result = codeValidator.ccw(controller, StringTable.Get(-371540732), controller.cus(StringTable.Get(-371540732)), 3, ValidationMode.Default, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out text);
@@ -142,8 +142,8 @@ namespace Editors
 			string databaseName = databaseBox.Text;
 			string key = sourceBox.Text;
 			QueryParameter keyParameter = new QueryParameter();
-			keyParameter.asl(StringTable.Get(-371540732));
-			keyParameter.asm(key);
+			keyParameter.SetName(StringTable.Get(-371540732));
+			keyParameter.SetValue(key);
 			var myQuery = connection.AddQuery(StringTable.Get(-371464369), new List<QueryParameter> { keyParameter }, true);
 			if (!myQuery.Status)
 			{
@@ -183,8 +183,8 @@ namespace Editors
 										sql = string.Format(secondFormat, filter);
 									}
 									QueryParameter sourceParameter = new QueryParameter();
-									sourceParameter.asl(StringTable.Get(-371548998));
-									sourceParameter.asm(key);
+									sourceParameter.SetName(StringTable.Get(-371548998));
+									sourceParameter.SetValue(key);
 									var myQuery3 = connection.AddQuery(sql, new List<QueryParameter> { sourceParameter }, true);
 									while (myQuery3.Status)
 									{
@@ -232,19 +232,19 @@ namespace Editors
 								myConnect.Reconnect = false;
 								string fieldExpression = StringTable.Get(-371465465);
 								QueryParameter checkParameter = new QueryParameter();
-								checkParameter.asl(StringTable.Get(-371540732));
-								checkParameter.asm(key);
+								checkParameter.SetName(StringTable.Get(-371540732));
+								checkParameter.SetValue(key);
 								var myQuery4 = myConnect.AddQuery(StringTable.Get(-371465530), new List<QueryParameter> { checkParameter }, true);
 								if (myQuery4.Status)
 								{
 									foreach (AccountBalance item in balances)
 									{
 										QueryParameter itemKeyParameter = new QueryParameter();
-										itemKeyParameter.asl(StringTable.Get(-371540732));
-										itemKeyParameter.asm(key);
+										itemKeyParameter.SetName(StringTable.Get(-371540732));
+										itemKeyParameter.SetValue(key);
 										QueryParameter itemCodeParameter = new QueryParameter();
-										itemCodeParameter.asl(StringTable.Get(-371464287));
-										itemCodeParameter.asm(item.cyy());
+										itemCodeParameter.SetName(StringTable.Get(-371464287));
+										itemCodeParameter.SetValue(item.cyy());
 										var myQuery5 = myConnect.AddQuery(fieldExpression, new List<QueryParameter> { itemKeyParameter, itemCodeParameter }, true);
 										if (myQuery5.Status)
 										{

@@ -103,8 +103,8 @@ namespace Editors {
 		private bool CheckTable() {
 			var r = new List<QueryParameter>();
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371555574));
-			parameter.asm(string.Empty);
+			parameter.SetName(StringTable.Get(-371555574));
+			parameter.SetValue(string.Empty);
 			r.Add(parameter);
 
 			bool q = validator.ccw(controller, StringTable.Get(-371571837), controller.cus(StringTable.Get(-371571837)), 3, default(ValidationMode), StringTable.Get(-371555577), r, StringTable.Get(-371555588), out var s);
@@ -133,11 +133,11 @@ namespace Editors {
 
 			table = StringTable.Get(-371459681);
 			QueryParameter tableParameter = new QueryParameter();
-			tableParameter.asl(StringTable.Get(-371571837));
-			tableParameter.asm(tableBox.Text);
+			tableParameter.SetName(StringTable.Get(-371571837));
+			tableParameter.SetValue(tableBox.Text);
 			QueryParameter codeParameter = new QueryParameter();
-			codeParameter.asl(StringTable.Get(-371571851));
-			codeParameter.asm(codeBox.Text);
+			codeParameter.SetName(StringTable.Get(-371571851));
+			codeParameter.SetValue(codeBox.Text);
 			var values = new List<QueryParameter>() { tableParameter, codeParameter };
 
 			Shared.MyQuery query;

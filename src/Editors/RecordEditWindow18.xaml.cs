@@ -159,8 +159,8 @@ namespace Editors
 		{
 			List<QueryParameter> parameters = new List<QueryParameter>();
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371555574));
-			parameter.asm(string.Empty);
+			parameter.SetName(StringTable.Get(-371555574));
+			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 			string text;
 			bool result = codeValidator.ccw(controller, StringTable.Get(-371555396), controller.cus(StringTable.Get(-371555396)), 3, ValidationMode.Default, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out text);
@@ -189,12 +189,12 @@ namespace Editors
 			whereClause = StringTable.Get(-371468268);
 			List<QueryParameter> keyParameters = new List<QueryParameter>();
 			QueryParameter codeParameter = new QueryParameter();
-			codeParameter.asl(StringTable.Get(-371555396));
-			codeParameter.asm(codeBox.Text);
+			codeParameter.SetName(StringTable.Get(-371555396));
+			codeParameter.SetValue(codeBox.Text);
 			keyParameters.Add(codeParameter);
 			QueryParameter numberParameter = new QueryParameter();
-			numberParameter.asl(StringTable.Get(-371548411));
-			numberParameter.asm(numberBox.Text);
+			numberParameter.SetName(StringTable.Get(-371548411));
+			numberParameter.SetValue(numberBox.Text);
 			keyParameters.Add(numberParameter);
 			var myQuery = connection.AddQuery(StringTable.Get(-371467266) + whereClause, keyParameters, true);
 			myQuery.ClearFieldsInfo();
@@ -266,14 +266,14 @@ namespace Editors
 				if (continueCheckBox.IsChecked == true)
 				{
 					QueryParameter activeParameter = new QueryParameter();
-					activeParameter.asl(StringTable.Get(-371547357));
-					activeParameter.asm((activeCheckBox.IsChecked == true) ? StringTable.Get(-371555223) : StringTable.Get(-371548964));
+					activeParameter.SetName(StringTable.Get(-371547357));
+					activeParameter.SetValue((activeCheckBox.IsChecked == true) ? StringTable.Get(-371555223) : StringTable.Get(-371548964));
 					QueryParameter typeParameter = new QueryParameter();
-					typeParameter.asl(StringTable.Get(-371566128));
-					typeParameter.asm(type);
+					typeParameter.SetName(StringTable.Get(-371566128));
+					typeParameter.SetValue(type);
 					QueryParameter recordNumberParameter = new QueryParameter();
-					recordNumberParameter.asl(StringTable.Get(-371548411));
-					recordNumberParameter.asm(numberBox.Text);
+					recordNumberParameter.SetName(StringTable.Get(-371548411));
+					recordNumberParameter.SetValue(numberBox.Text);
 					result = connection.Execute(StringTable.Get(-371467342), new List<QueryParameter> { activeParameter, typeParameter, recordNumberParameter }, transaction);
 				}
 			}

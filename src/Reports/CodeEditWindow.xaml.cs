@@ -106,8 +106,8 @@ namespace Reports
         private bool ValidateCode()
         {
             QueryParameter loPar = new QueryParameter();
-            loPar.asl(StringTable.Get(-371532978));
-            loPar.asm(string.Empty);
+            loPar.SetName(StringTable.Get(-371532978));
+            loPar.SetValue(string.Empty);
             List<QueryParameter> loKord = new List<QueryParameter>();
             loKord.Add(loPar);
 
@@ -138,8 +138,8 @@ namespace Reports
             bool loClose = false;
             loFzmsz = StringTable.Get(-371522098);
             QueryParameter loPar = new QueryParameter();
-            loPar.asl(StringTable.Get(-371532978));
-            loPar.asm(CodeBox.Text);
+            loPar.SetName(StringTable.Get(-371532978));
+            loPar.SetValue(CodeBox.Text);
             List<QueryParameter> loKord = new List<QueryParameter>();
             loKord.Add(loPar);
 

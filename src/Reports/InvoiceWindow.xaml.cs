@@ -79,8 +79,8 @@ namespace Reports
         private bool oni()
         {
             var parameter = new QueryParameter();
-            parameter.asl(StringTable.Get(-371555574));
-            parameter.asm(string.Empty);
+            parameter.SetName(StringTable.Get(-371555574));
+            parameter.SetValue(string.Empty);
             return validator.ccw(bindingHost, StringTable.Get(-371555574), bindingHost.cus(StringTable.Get(-371555574)), 3, default(ValidationMode), StringTable.Get(-371555577),
                 new System.Collections.Generic.List<QueryParameter>() { parameter }, StringTable.Get(-371555588), resultBox);
         }

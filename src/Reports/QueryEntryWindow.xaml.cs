@@ -674,8 +674,8 @@ namespace Reports
                 int index = 0;
                 List<QueryParameter> parameters = new List<QueryParameter>();
                 QueryParameter parameter = new QueryParameter();
-                parameter.asl(StringTable.Get(-371572162));
-                parameter.asm(string.Empty);
+                parameter.SetName(StringTable.Get(-371572162));
+                parameter.SetValue(string.Empty);
                 parameters.Add(parameter);
                 string taxName;
                 result = configStore.ccw((FormController)document, document.cun[document.cuh].Name, document.cus(document.cun[document.cuh].Name), 5, ExecutionMode.Validate, StringTable.Get(-371479902), parameters, StringTable.Get(-371551662), out taxName);

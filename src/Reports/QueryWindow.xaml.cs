@@ -77,8 +77,8 @@ namespace Reports
                     int i_rows;
                     sqlParams = new List<QueryParameter>();
                     QueryParameter kindParam = new QueryParameter();
-                    kindParam.asl(StringTable.Get(-371561946));
-                    kindParam.asm(KIND);
+                    kindParam.SetName(StringTable.Get(-371561946));
+                    kindParam.SetValue(KIND);
                     sqlParams.Add(kindParam);
                     connect = (MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
                     transaction = connect.BeginTransaction();
@@ -88,8 +88,8 @@ namespace Reports
                     {
                         sqlParams.Clear();
                         QueryParameter otherParam = new QueryParameter();
-                        otherParam.asl(StringTable.Get(-371562637));
-                        otherParam.asm(KIND);
+                        otherParam.SetName(StringTable.Get(-371562637));
+                        otherParam.SetValue(KIND);
                         sqlParams.Add(otherParam);
                         sql = false_sql;
                         i_rows = connect.Execute(sql, sqlParams, transaction);

@@ -90,8 +90,8 @@ namespace Reports
 			{
 			List<QueryParameter> parameters = new List<QueryParameter>();
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371572162));
-			parameter.asm(string.Empty);
+			parameter.SetName(StringTable.Get(-371572162));
+			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 
 			return this.configStore.ccw((FormController)this.controller, StringTable.Get(-371572162), this.controller.cus(StringTable.Get(-371572162)), 5, ExecutionMode.Validate, this.controller.ctx, parameters);
@@ -188,8 +188,8 @@ namespace Reports
 
 			List<QueryParameter> parameters = new List<QueryParameter>();
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371572162));
-			parameter.asm(this.NameBox.Text);
+			parameter.SetName(StringTable.Get(-371572162));
+			parameter.SetValue(this.NameBox.Text);
 			parameters.Add(parameter);
 
 			query = this.connection.AddQuery(StringTable.Get(-371462866) + keyFilter, parameters, true);

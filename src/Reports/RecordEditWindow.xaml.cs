@@ -102,8 +102,8 @@ namespace Reports
         {
             List<QueryParameter> parameters = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(StringTable.Get(-371562403));
-            parameter.asm(string.Empty);
+            parameter.SetName(StringTable.Get(-371562403));
+            parameter.SetValue(string.Empty);
             parameters.Add(parameter);
 
             return validator.ccw(controller, StringTable.Get(-371562403), controller.cus(StringTable.Get(-371562403)), 3, ValidationMode.Normal, controller.ctx, parameters);
@@ -131,8 +131,8 @@ namespace Reports
 
             List<QueryParameter> parameters = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(StringTable.Get(-371562403));
-            parameter.asm(firstValueBox.Text);
+            parameter.SetName(StringTable.Get(-371562403));
+            parameter.SetValue(firstValueBox.Text);
             parameters.Add(parameter);
 
             Shared.MyQuery query = connection.AddQuery(StringTable.Get(-371522229) + condition, parameters, true);

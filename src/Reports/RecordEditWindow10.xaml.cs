@@ -89,8 +89,8 @@ namespace Reports
         private bool ValidateKey()
         {
             QueryParameter keyParam = new QueryParameter();
-            keyParam.asl(StringTable.Get(-371565326));
-            keyParam.asm(String.Empty);
+            keyParam.SetName(StringTable.Get(-371565326));
+            keyParam.SetValue(String.Empty);
             List<QueryParameter> whParams = new List<QueryParameter> { keyParam };
             return validator.ccw(form, StringTable.Get(-371565326), form.cus(StringTable.Get(-371565326)), 2, ValidationMode.Unique, form.ctx, whParams);
         }
@@ -128,8 +128,8 @@ namespace Reports
             // SQL tábla - Legyen elérhető a törléshez is
             String tableKey = StringTable.Get(-371462591);
             QueryParameter keyParam = new QueryParameter();
-            keyParam.asl(StringTable.Get(-371565326));
-            keyParam.asm(keyBox.Text);
+            keyParam.SetName(StringTable.Get(-371565326));
+            keyParam.SetValue(keyBox.Text);
             List<QueryParameter> whParams = new List<QueryParameter> { keyParam };
 
             // Tárolás megnyitása

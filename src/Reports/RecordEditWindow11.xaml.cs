@@ -74,8 +74,8 @@ namespace Reports
 			{
 			List<QueryParameter> parameters = new List<QueryParameter>();
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371541540));
-			parameter.asm(string.Empty);
+			parameter.SetName(StringTable.Get(-371541540));
+			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 
 			return this.configStore.ccw(this.controller, StringTable.Get(-371541540), this.controller.cus(StringTable.Get(-371541540)), 8, ExecutionMode.Validate, this.controller.ctx, parameters);
@@ -106,8 +106,8 @@ namespace Reports
 
 			List<QueryParameter> parameters = new List<QueryParameter>();
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371541540));
-			parameter.asm(this.NameBox.Text);
+			parameter.SetName(StringTable.Get(-371541540));
+			parameter.SetValue(this.NameBox.Text);
 			parameters.Add(parameter);
 
 			query = this.connection.AddQuery(StringTable.Get(-371462723) + keyFilter, parameters, true);

@@ -164,8 +164,8 @@ namespace Reports {
         private bool ValidateCode() {
             List<QueryParameter> parameters = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(StringTable.Get(-371555574));
-            parameter.asm(string.Empty);
+            parameter.SetName(StringTable.Get(-371555574));
+            parameter.SetValue(string.Empty);
             parameters.Add(parameter);
             string name;
             bool valid = configStore.ccw(controller, StringTable.Get(-371527089), controller.cus(StringTable.Get(-371527089)), 3, ExecutionMode.Required, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out name);
@@ -180,8 +180,8 @@ namespace Reports {
         private bool ValidateCategory() {
             List<QueryParameter> parameters = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(StringTable.Get(-371462278));
-            parameter.asm(string.Empty);
+            parameter.SetName(StringTable.Get(-371462278));
+            parameter.SetValue(string.Empty);
             parameters.Add(parameter);
             string name;
             configStore.ccw(controller, StringTable.Get(-371585769), controller.cus(StringTable.Get(-371585769)), 10, ExecutionMode.Optional, StringTable.Get(-371462336), parameters, StringTable.Get(-371462292), out name);
@@ -200,8 +200,8 @@ namespace Reports {
         private bool ValidateField23() {
             List<QueryParameter> parameters = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(StringTable.Get(-371565326));
-            parameter.asm(string.Empty);
+            parameter.SetName(StringTable.Get(-371565326));
+            parameter.SetValue(string.Empty);
             parameters.Add(parameter);
             string name;
             bool valid = configStore.ccw(controller, StringTable.Get(-371466968), controller.cus(StringTable.Get(-371466968)), 2, ExecutionMode.Required, StringTable.Get(-371479895), parameters, StringTable.Get(-371546972), out name);
@@ -220,8 +220,8 @@ namespace Reports {
         private bool ValidateField24() {
             List<QueryParameter> parameters = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(StringTable.Get(-371546156));
-            parameter.asm(string.Empty);
+            parameter.SetName(StringTable.Get(-371546156));
+            parameter.SetValue(string.Empty);
             parameters.Add(parameter);
             string name;
             bool valid = configStore.ccw(controller, StringTable.Get(-371564773), controller.cus(StringTable.Get(-371564773)), 2, ExecutionMode.Optional, StringTable.Get(-371546168), parameters, StringTable.Get(-371546170), out name);
@@ -288,12 +288,12 @@ namespace Reports {
             bool closeWindow = false;
             List<QueryParameter> keys = new List<QueryParameter>();
             QueryParameter codeKey = new QueryParameter();
-            codeKey.asl(StringTable.Get(-371527089));
-            codeKey.asm(codeBox.Text);
+            codeKey.SetName(StringTable.Get(-371527089));
+            codeKey.SetValue(codeBox.Text);
             keys.Add(codeKey);
             QueryParameter idKey = new QueryParameter();
-            idKey.asl(StringTable.Get(-371525667));
-            idKey.asm(recordId);
+            idKey.SetName(StringTable.Get(-371525667));
+            idKey.SetValue(recordId);
             keys.Add(idKey);
             query = connection.AddQuery(StringTable.Get(-371462389) + tableName, keys, true);
             query.ClearFieldsInfo();
@@ -327,12 +327,12 @@ namespace Reports {
             if(result >= 0) {
                 List<QueryParameter> systemKeys = new List<QueryParameter>();
                 QueryParameter systemCodeKey = new QueryParameter();
-                systemCodeKey.asl(StringTable.Get(-371527089));
-                systemCodeKey.asm(codeBox.Text);
+                systemCodeKey.SetName(StringTable.Get(-371527089));
+                systemCodeKey.SetValue(codeBox.Text);
                 systemKeys.Add(systemCodeKey);
                 QueryParameter systemIdKey = new QueryParameter();
-                systemIdKey.asl(StringTable.Get(-371525667));
-                systemIdKey.asm(StringTable.Get(-371531305));
+                systemIdKey.SetName(StringTable.Get(-371525667));
+                systemIdKey.SetValue(StringTable.Get(-371531305));
                 systemKeys.Add(systemIdKey);
                 systemQuery = connection.AddQuery(StringTable.Get(-371462389) + tableName, systemKeys, true, transaction);
                 if(!systemQuery.Status) {

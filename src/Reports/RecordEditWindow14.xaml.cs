@@ -272,8 +272,8 @@ namespace Reports {
 
 		private bool ValidateCode() {
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371555574));
-			parameter.asm(string.Empty);
+			parameter.SetName(StringTable.Get(-371555574));
+			parameter.SetValue(string.Empty);
 			return this.codeValidator.ccw(
 				this.controller, StringTable.Get(-371542214), this.controller.cus(StringTable.Get(-371542214)), 3, ValidationMode.Standard, StringTable.Get(-371555577), new List<QueryParameter> {
 					parameter
@@ -299,8 +299,8 @@ namespace Reports {
 
 		private bool ValidateAccount() {
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371458459));
-			parameter.asm(string.Empty);
+			parameter.SetName(StringTable.Get(-371458459));
+			parameter.SetValue(string.Empty);
 			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481617), this.controller.cus(StringTable.Get(-371481617)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371458473), this.AccountNameTextBox);
@@ -324,8 +324,8 @@ namespace Reports {
 
 		private bool ValidateSecondAccount() {
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371458459));
-			parameter.asm(string.Empty);
+			parameter.SetName(StringTable.Get(-371458459));
+			parameter.SetValue(string.Empty);
 			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481647), this.controller.cus(StringTable.Get(-371481647)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371458473), this.SecondAccountNameTextBox);
@@ -349,8 +349,8 @@ namespace Reports {
 
 		private bool ValidateThirdAccount() {
 			QueryParameter parameter = new QueryParameter();
-			parameter.asl(StringTable.Get(-371459814));
-			parameter.asm(string.Empty);
+			parameter.SetName(StringTable.Get(-371459814));
+			parameter.SetValue(string.Empty);
 			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481661), this.controller.cus(StringTable.Get(-371481661)), 2, ValidationMode.Standard, StringTable.Get(-371478107), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371543188), this.ThirdAccountNameTextBox);
@@ -384,8 +384,8 @@ namespace Reports {
 			bool flag = this.CurrencyTextBox.Text == string.Empty;
 			if (!flag) {
 				QueryParameter parameter = new QueryParameter();
-				parameter.asl(StringTable.Get(-371541532));
-				parameter.asm(string.Empty);
+				parameter.SetName(StringTable.Get(-371541532));
+				parameter.SetValue(string.Empty);
 				flag = this.codeValidator.ccw(this.controller, StringTable.Get(-371543400), this.controller.cus(StringTable.Get(-371543400)), 8, ValidationMode.Optional, StringTable.Get(-371541606), new List<QueryParameter> {
 						parameter
 					}, StringTable.Get(-371541631), out string s);
@@ -469,8 +469,8 @@ namespace Reports {
 			bool flag = this.CostCenterTextBox.Text == string.Empty;
 			if (!flag) {
 				QueryParameter parameter = new QueryParameter();
-				parameter.asl(StringTable.Get(-371463027));
-				parameter.asm(string.Empty);
+				parameter.SetName(StringTable.Get(-371463027));
+				parameter.SetValue(string.Empty);
 				flag = this.codeValidator.ccw(this.controller, StringTable.Get(-371543458), this.controller.cus(StringTable.Get(-371543458)), 10, ValidationMode.Required, StringTable.Get(-371480012), new List<QueryParameter> {
 						parameter
 					}, StringTable.Get(-371463041), this.CostCenterNameTextBox);
@@ -626,12 +626,12 @@ namespace Reports {
 			string partnerCode = this.PartnerTextBox.Text;
 			List<QueryParameter> keyParameters = new List<QueryParameter>();
 			QueryParameter codeParameter = new QueryParameter();
-			codeParameter.asl(StringTable.Get(-371542214));
-			codeParameter.asm(this.CodeTextBox.Text);
+			codeParameter.SetName(StringTable.Get(-371542214));
+			codeParameter.SetValue(this.CodeTextBox.Text);
 			keyParameters.Add(codeParameter);
 			QueryParameter partnerParameter = new QueryParameter();
-			partnerParameter.asl(StringTable.Get(-371541306));
-			partnerParameter.asm(this.PartnerTextBox.Text);
+			partnerParameter.SetName(StringTable.Get(-371541306));
+			partnerParameter.SetValue(this.PartnerTextBox.Text);
 			keyParameters.Add(partnerParameter);
 			Shared.MyQuery original = null;
 			Shared.MyQuery query = this.connection.AddQuery(selectSql, new List<QueryParameter>(), true);
@@ -649,12 +649,12 @@ namespace Reports {
 				if (this.controller.cup == EditMode.MO_REKORD) {
 					List<QueryParameter> originalParameters = new List<QueryParameter>();
 					QueryParameter originalCode = new QueryParameter();
-					originalCode.asl(StringTable.Get(-371542214));
-					originalCode.asm(code);
+					originalCode.SetName(StringTable.Get(-371542214));
+					originalCode.SetValue(code);
 					originalParameters.Add(originalCode);
 					QueryParameter originalPartner = new QueryParameter();
-					originalPartner.asl(StringTable.Get(-371541306));
-					originalPartner.asm(partnerCode);
+					originalPartner.SetName(StringTable.Get(-371541306));
+					originalPartner.SetValue(partnerCode);
 					originalParameters.Add(originalPartner);
 					original = this.connection.AddQuery(originalSql, originalParameters, true, transaction);
 				} else {
@@ -667,24 +667,24 @@ namespace Reports {
 					sequence.FreeQuery();
 					List<QueryParameter> sequenceParameters = new List<QueryParameter>();
 					QueryParameter sequenceCode = new QueryParameter();
-					sequenceCode.asl(StringTable.Get(-371555574));
-					sequenceCode.asm(code);
+					sequenceCode.SetName(StringTable.Get(-371555574));
+					sequenceCode.SetValue(code);
 					sequenceParameters.Add(sequenceCode);
 					QueryParameter sequenceValue = new QueryParameter();
-					sequenceValue.asl(StringTable.Get(-371481913));
-					sequenceValue.asm(partnerCode);
+					sequenceValue.SetName(StringTable.Get(-371481913));
+					sequenceValue.SetValue(partnerCode);
 					sequenceParameters.Add(sequenceValue);
 					this.connection.Execute(sequenceSql, sequenceParameters, transaction);
 					query.FieldPut(StringTable.Get(-371541306), partnerCode);
 				}
 				List<QueryParameter> balanceParameters = new List<QueryParameter>();
 				QueryParameter balanceCode = new QueryParameter();
-				balanceCode.asl(StringTable.Get(-371543716));
-				balanceCode.asm(code);
+				balanceCode.SetName(StringTable.Get(-371543716));
+				balanceCode.SetValue(code);
 				balanceParameters.Add(balanceCode);
 				QueryParameter balancePartner = new QueryParameter();
-				balancePartner.asl(StringTable.Get(-371543730));
-				balancePartner.asm(partnerCode);
+				balancePartner.SetName(StringTable.Get(-371543730));
+				balancePartner.SetValue(partnerCode);
 				balanceParameters.Add(balancePartner);
 				Shared.MyQuery balance = this.connection.AddQuery(balanceSql, balanceParameters, true, transaction);
 				if (this.controller.cup == EditMode.MO_REKORD) {
@@ -745,8 +745,8 @@ namespace Reports {
 				result = query.Delete(StringTable.Get(-371564787), condition, keyParameters, transaction) >= 0;
 				if (result) {
 					string deleteSql = StringTable.Get(-371460677);
-					keyParameters[0].asl(StringTable.Get(-371543716));
-					keyParameters[1].asl(StringTable.Get(-371543730));
+					keyParameters[0].SetName(StringTable.Get(-371543716));
+					keyParameters[1].SetName(StringTable.Get(-371543730));
 					result = this.connection.Execute(deleteSql, keyParameters, transaction) >= 0;
 				}
 			}

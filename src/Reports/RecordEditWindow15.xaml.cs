@@ -147,18 +147,18 @@ namespace Reports
                 List<QueryParameter> pars = new List<QueryParameter>();
                 List<QueryParameter> list2 = pars;
                 QueryParameter item = new QueryParameter();
-                item.asl(StringTable.Get(-371524298));
-                item.asm(this.record.t171_17);
+                item.SetName(StringTable.Get(-371524298));
+                item.SetValue(this.record.t171_17);
                 list2.Add(item);
                 List<QueryParameter> list3 = pars;
                 QueryParameter item2 = new QueryParameter();
-                item2.asl(StringTable.Get(-371546891));
-                item2.asm(this.field03Box.Text);
+                item2.SetName(StringTable.Get(-371546891));
+                item2.SetValue(this.field03Box.Text);
                 list3.Add(item2);
                 List<QueryParameter> list4 = pars;
                 QueryParameter item3 = new QueryParameter();
-                item3.asl(StringTable.Get(-371546914));
-                item3.asm(this.queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null));
+                item3.SetName(StringTable.Get(-371546914));
+                item3.SetValue(this.queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null));
                 list4.Add(item3);
                 Shared.MyQuery query = connect.AddQuery(queryString, pars, true);
                 if (query.Status)
@@ -185,8 +185,8 @@ namespace Reports
             string procedure = StringTable.Get(-371479895);
             List<QueryParameter> pars = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(StringTable.Get(-371565326));
-            parameter.asm(string.Empty);
+            parameter.SetName(StringTable.Get(-371565326));
+            parameter.SetValue(string.Empty);
             pars.Add(parameter);
             return store.ccw(docController, name, value, length, mode, procedure, pars, StringTable.Get(-371546972), this.field16DescBox);
         }
@@ -287,8 +287,8 @@ namespace Reports
             string procedure = StringTable.Get(-371478104);
             List<QueryParameter> pars = new List<QueryParameter>();
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(StringTable.Get(-371562403));
-            parameter.asm(string.Empty);
+            parameter.SetName(StringTable.Get(-371562403));
+            parameter.SetValue(string.Empty);
             pars.Add(parameter);
             bool flag2 = store.ccw(docController, name, value, length, mode, procedure, pars, StringTable.Get(-371562417), this.field08DescBox);
             if (flag2)

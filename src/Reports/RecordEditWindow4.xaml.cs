@@ -237,8 +237,8 @@ namespace Reports
         private bool ValidateCode()
         {
             QueryParameter loPar = new QueryParameter();
-            loPar.asl(StringTable.Get(-371555574));
-            loPar.asm(string.Empty);
+            loPar.SetName(StringTable.Get(-371555574));
+            loPar.SetValue(string.Empty);
             List<QueryParameter> loKord = new List<QueryParameter>();
             loKord.Add(loPar);
 
@@ -409,12 +409,12 @@ namespace Reports
 
             List<QueryParameter> loDatePars = new List<QueryParameter>();
             loPar = new QueryParameter();
-            loPar.asl(StringTable.Get(-371543716));
-            loPar.asm(loFzm);
+            loPar.SetName(StringTable.Get(-371543716));
+            loPar.SetValue(loFzm);
             loDatePars.Add(loPar);
             loPar = new QueryParameter();
-            loPar.asl(StringTable.Get(-371543730));
-            loPar.asm(loStfu);
+            loPar.SetName(StringTable.Get(-371543730));
+            loPar.SetValue(loStfu);
             loDatePars.Add(loPar);
             Shared.MyQuery loDmabW = mi_Ms.AddQuery(loSql, loDatePars, true, loNkSfh);
 
@@ -440,16 +440,16 @@ namespace Reports
                     loFaux = loKfhlung.FieldGetDouble(StringTable.Get(-371543800));
                     loIaux = loKfhlung.FieldGetDouble(StringTable.Get(-371543802));
                     loPar = new QueryParameter();
-                    loPar.asl(StringTable.Get(-371543716));
-                    loPar.asm(loFzm);
+                    loPar.SetName(StringTable.Get(-371543716));
+                    loPar.SetValue(loFzm);
                     loKord.Add(loPar);
                     loPar = new QueryParameter();
-                    loPar.asl(StringTable.Get(-371543730));
-                    loPar.asm(loStfu);
+                    loPar.SetName(StringTable.Get(-371543730));
+                    loPar.SetValue(loStfu);
                     loKord.Add(loPar);
                     loPar = new QueryParameter();
-                    loPar.asl(StringTable.Get(-371568479));
-                    loPar.asm(loCzm);
+                    loPar.SetName(StringTable.Get(-371568479));
+                    loPar.SetValue(loCzm);
                     loKord.Add(loPar);
                 }
             }
@@ -463,20 +463,20 @@ namespace Reports
             {
                 List<QueryParameter> ma = new List<QueryParameter>();
                 loPar = new QueryParameter();
-                loPar.asl(StringTable.Get(-371543760));
-                loPar.asm(ApprovedCheckBox.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
+                loPar.SetName(StringTable.Get(-371543760));
+                loPar.SetValue(ApprovedCheckBox.IsChecked == true ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
                 ma.Add(loPar);
                 loPar = new QueryParameter();
-                loPar.asl(StringTable.Get(-371543716));
-                loPar.asm(loFzm);
+                loPar.SetName(StringTable.Get(-371543716));
+                loPar.SetValue(loFzm);
                 ma.Add(loPar);
                 loPar = new QueryParameter();
-                loPar.asl(StringTable.Get(-371543730));
-                loPar.asm(loStfu);
+                loPar.SetName(StringTable.Get(-371543730));
+                loPar.SetValue(loStfu);
                 ma.Add(loPar);
                 loPar = new QueryParameter();
-                loPar.asl(StringTable.Get(-371568479));
-                loPar.asm(loCzm);
+                loPar.SetName(StringTable.Get(-371568479));
+                loPar.SetValue(loCzm);
                 ma.Add(loPar);
 
                 loFlse = mi_Ms.Execute(StringTable.Get(-371460456) + msg, ma, loNkSfh) >= 0;
@@ -618,12 +618,12 @@ namespace Reports
 
                             List<QueryParameter> loTotalPars = new List<QueryParameter>();
                             loPar = new QueryParameter();
-                            loPar.asl(StringTable.Get(-371542214));
-                            loPar.asm(loFzm);
+                            loPar.SetName(StringTable.Get(-371542214));
+                            loPar.SetValue(loFzm);
                             loTotalPars.Add(loPar);
                             loPar = new QueryParameter();
-                            loPar.asl(StringTable.Get(-371541306));
-                            loPar.asm(loStfu);
+                            loPar.SetName(StringTable.Get(-371541306));
+                            loPar.SetValue(loStfu);
                             loTotalPars.Add(loPar);
 
                             loFlse = loKfhlung.Update(StringTable.Get(-371564787), loDdlEk, loTotalPars, loNkSfh) >= 0;
@@ -635,12 +635,12 @@ namespace Reports
                     {
                         List<QueryParameter> loExecPars = new List<QueryParameter>();
                         loPar = new QueryParameter();
-                        loPar.asl(StringTable.Get(-371542214));
-                        loPar.asm(loFzm);
+                        loPar.SetName(StringTable.Get(-371542214));
+                        loPar.SetValue(loFzm);
                         loExecPars.Add(loPar);
                         loPar = new QueryParameter();
-                        loPar.asl(StringTable.Get(-371541306));
-                        loPar.asm(loStfu);
+                        loPar.SetName(StringTable.Get(-371541306));
+                        loPar.SetValue(loStfu);
                         loExecPars.Add(loPar);
 
                         loFlse = mi_Ms.Execute(StringTable.Get(-371460497) + loDdlEk, loExecPars, loNkSfh) >= 0;

@@ -74,8 +74,8 @@ namespace Reports {
 
 		private bool ValidateCode() {
 			var lookupParameter = new QueryParameter();
-			lookupParameter.asl(StringTable.Get(-371555574));
-			lookupParameter.asm(string.Empty);
+			lookupParameter.SetName(StringTable.Get(-371555574));
+			lookupParameter.SetValue(string.Empty);
 			bool by = validator.ccw(formController, StringTable.Get(-371565473), formController.cus(StringTable.Get(-371565473)), 3, ValidationMode.Normal, StringTable.Get(-371555577), new List<QueryParameter> { lookupParameter }, StringTable.Get(-371555588), out string s);
 			MessageBox.Text = s;
 			return by;
@@ -105,11 +105,11 @@ namespace Reports {
 		private bool Save() {
 			string tableName = StringTable.Get(-371469269);
 			var codeParameter = new QueryParameter();
-			codeParameter.asl(StringTable.Get(-371565473));
-			codeParameter.asm(FirstBox.Text);
+			codeParameter.SetName(StringTable.Get(-371565473));
+			codeParameter.SetValue(FirstBox.Text);
 			var sequenceParameter = new QueryParameter();
-			sequenceParameter.asl(StringTable.Get(-371548984));
-			sequenceParameter.asm(SecondBox.Text);
+			sequenceParameter.SetName(StringTable.Get(-371548984));
+			sequenceParameter.SetValue(SecondBox.Text);
 			List<QueryParameter> keyFields = new List<QueryParameter> { codeParameter, sequenceParameter };
 
 			var record = connection.AddQuery(StringTable.Get(-371468299) + tableName, keyFields, true);

@@ -126,8 +126,8 @@ namespace Reports
 			string forrasnev = StringTable.Get(-371476975);
 			var parm = new List<QueryParameter>();
 			var szoveg = new QueryParameter();
-			szoveg.asl(StringTable.Get(-371476633));
-			szoveg.asm(string.Empty);
+			szoveg.SetName(StringTable.Get(-371476633));
+			szoveg.SetValue(string.Empty);
 			parm.Add(szoveg);
 			bool volt = tabla.ccw(fth, mezo, forras, hossz, elsohossz, forrasnev, parm, StringTable.Get(-371513764), out vanadat);
 			return volt;
@@ -162,8 +162,8 @@ namespace Reports
 			string forrasnev = StringTable.Get(-371476899);
 			var parm = new List<QueryParameter>();
 			var szoveg = new QueryParameter();
-			szoveg.asl(StringTable.Get(-371561946));
-			szoveg.asm(string.Empty);
+			szoveg.SetName(StringTable.Get(-371561946));
+			szoveg.SetValue(string.Empty);
 			parm.Add(szoveg);
 			bool volt = tabla.ccw(fth, mezo, forras, hossz, elsohossz, forrasnev, parm, StringTable.Get(-371561943), out vanadat);
 			return volt;
@@ -191,12 +191,12 @@ namespace Reports
 			string feltetel = StringTable.Get(-371513705);
 			var parm = new List<QueryParameter>();
 			var kod = new QueryParameter();
-			kod.asl(StringTable.Get(-371562624));
-			kod.asm(this.nameBox.Text);
+			kod.SetName(StringTable.Get(-371562624));
+			kod.SetValue(this.nameBox.Text);
 			parm.Add(kod);
 			var cikk = new QueryParameter();
-			cikk.asl(StringTable.Get(-371562637));
-			cikk.asm(this.valueBox.Text);
+			cikk.SetName(StringTable.Get(-371562637));
+			cikk.SetValue(this.valueBox.Text);
 			parm.Add(cikk);
 			Shared.MyQuery lekerdezes = connect.AddQuery(StringTable.Get(-371513729) + feltetel, parm, true);
 			lekerdezes.ClearFieldsInfo();

@@ -77,16 +77,16 @@ namespace Reports
             string sql = StringTable.Get(-371681522);
             var parameters = new List<QueryParameter>();
             QueryParameter keyParameter = new QueryParameter();
-            keyParameter.asl(StringTable.Get(-371510117));
-            keyParameter.asm(key.ToString());
+            keyParameter.SetName(StringTable.Get(-371510117));
+            keyParameter.SetValue(key.ToString());
             parameters.Add(keyParameter);
             QueryParameter nameParameter = new QueryParameter();
-            nameParameter.asl(StringTable.Get(-371509892));
-            nameParameter.asm(fieldName);
+            nameParameter.SetName(StringTable.Get(-371509892));
+            nameParameter.SetValue(fieldName);
             parameters.Add(nameParameter);
             QueryParameter codeParameter = new QueryParameter();
-            codeParameter.asl(StringTable.Get(-371513287));
-            codeParameter.asm(code);
+            codeParameter.SetName(StringTable.Get(-371513287));
+            codeParameter.SetValue(code);
             parameters.Add(codeParameter);
             return connection.Execute(sql, parameters, transaction) >= 0;
         }

@@ -409,8 +409,8 @@ namespace Reports
         private static QueryParameter Param(string name, string value)
         {
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(name);
-            parameter.asm(value);
+            parameter.SetName(name);
+            parameter.SetValue(value);
             return parameter;
         }
 

@@ -176,12 +176,12 @@ namespace Reports
                 sql = StringTable.Get(-371467164);
                 parameters = new System.Collections.Generic.List<QueryParameter>();
                 periodParameter = new QueryParameter();
-                periodParameter.asl(StringTable.Get(-371548998));
-                periodParameter.asm(request.dfd(StringTable.Get(-371548998)));
+                periodParameter.SetName(StringTable.Get(-371548998));
+                periodParameter.SetValue(request.dfd(StringTable.Get(-371548998)));
                 parameters.Add(periodParameter);
                 valueParameter = new QueryParameter();
-                valueParameter.asl(StringTable.Get(-371548683));
-                valueParameter.asm(request.ddz);
+                valueParameter.SetName(StringTable.Get(-371548683));
+                valueParameter.SetValue(request.ddz);
                 parameters.Add(valueParameter);
                 Shared.MyQuery categoryQuery = connection.AddQuery(sql, parameters, true);
                 while (categoryQuery.Status)
@@ -194,12 +194,12 @@ namespace Reports
                 categoryQuery.FreeQuery();
                 parameters = new System.Collections.Generic.List<QueryParameter>();
                 periodParameter = new QueryParameter();
-                periodParameter.asl(StringTable.Get(-371548998));
-                periodParameter.asm(request.dfd(StringTable.Get(-371548998)));
+                periodParameter.SetName(StringTable.Get(-371548998));
+                periodParameter.SetValue(request.dfd(StringTable.Get(-371548998)));
                 parameters.Add(periodParameter);
                 valueParameter = new QueryParameter();
-                valueParameter.asl(StringTable.Get(-371548683));
-                valueParameter.asm(request.ddz);
+                valueParameter.SetName(StringTable.Get(-371548683));
+                valueParameter.SetValue(request.ddz);
                 parameters.Add(valueParameter);
                 categoryQuery = connection.AddQuery(sql, parameters, true);
                 count = 0;
@@ -229,12 +229,12 @@ namespace Reports
                 sql = StringTable.Get(-371466377);
                 parameters = new System.Collections.Generic.List<QueryParameter>();
                 periodParameter = new QueryParameter();
-                periodParameter.asl(StringTable.Get(-371548998));
-                periodParameter.asm(request.dfd(StringTable.Get(-371548998)));
+                periodParameter.SetName(StringTable.Get(-371548998));
+                periodParameter.SetValue(request.dfd(StringTable.Get(-371548998)));
                 parameters.Add(periodParameter);
                 valueParameter = new QueryParameter();
-                valueParameter.asl(StringTable.Get(-371548683));
-                valueParameter.asm(request.ddz);
+                valueParameter.SetName(StringTable.Get(-371548683));
+                valueParameter.SetValue(request.ddz);
                 parameters.Add(valueParameter);
                 Shared.MyQuery trendQuery = connection.AddQuery(sql, parameters, true);
                 while (trendQuery.Status)
@@ -247,12 +247,12 @@ namespace Reports
                 trendQuery.FreeQuery();
                 parameters = new System.Collections.Generic.List<QueryParameter>();
                 periodParameter = new QueryParameter();
-                periodParameter.asl(StringTable.Get(-371548998));
-                periodParameter.asm(request.dfd(StringTable.Get(-371548998)));
+                periodParameter.SetName(StringTable.Get(-371548998));
+                periodParameter.SetValue(request.dfd(StringTable.Get(-371548998)));
                 parameters.Add(periodParameter);
                 valueParameter = new QueryParameter();
-                valueParameter.asl(StringTable.Get(-371548683));
-                valueParameter.asm(request.ddz);
+                valueParameter.SetName(StringTable.Get(-371548683));
+                valueParameter.SetValue(request.ddz);
                 parameters.Add(valueParameter);
                 trendQuery = connection.AddQuery(sql, parameters, true);
                 count = 0;

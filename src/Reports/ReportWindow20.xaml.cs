@@ -319,8 +319,8 @@ namespace Reports
         private static QueryParameter CreateParameter(string name, string value)
         {
             QueryParameter parameter = new QueryParameter();
-            parameter.asl(name);
-            parameter.asm(value);
+            parameter.SetName(name);
+            parameter.SetValue(value);
             return parameter;
         }
 

@@ -628,8 +628,8 @@ namespace Reports
         private static QueryParameter CreateParameter(string name, string value)
         {
             var parameter = new QueryParameter();
-            parameter.asl(name);
-            parameter.asm(value);
+            parameter.SetName(name);
+            parameter.SetValue(value);
             return parameter;
         }
 

@@ -287,12 +287,12 @@ namespace Reports
 			archiveService.ReadFieldAndUpdate(archiveTransaction, archiveKey, ((!isChecked.GetValueOrDefault() || !isChecked.HasValue) ? StringTable.Get(-371550229) : StringTable.Get(-371551224)));
 			List<QueryParameter> parameters = new List<QueryParameter>();
 			QueryParameter folderParameter = new QueryParameter();
-			folderParameter.asl(StringTable.Get(-371563150));
-			folderParameter.asm(text);
+			folderParameter.SetName(StringTable.Get(-371563150));
+			folderParameter.SetValue(text);
 			parameters.Add(folderParameter);
 			QueryParameter userParameter = new QueryParameter();
-			userParameter.asl(StringTable.Get(-371561946));
-			userParameter.asm((string)Formatter.GetGlobal(StringTable.Get(-371586104)));
+			userParameter.SetName(StringTable.Get(-371561946));
+			userParameter.SetValue((string)Formatter.GetGlobal(StringTable.Get(-371586104)));
 			parameters.Add(userParameter);
 			database.Execute(StringTable.Get(-371680904), parameters, transaction);
 			database.Commit(transaction);

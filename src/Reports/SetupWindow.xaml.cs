@@ -153,8 +153,8 @@ namespace Reports
                     string locAlterString = StringTable.Get(-371476562);
 
                     QueryParameter locObjectParameter = new QueryParameter();
-                    locObjectParameter.asl(StringTable.Get(-371476633));
-                    locObjectParameter.asm(locDatabaseObjects[locQuery]);
+                    locObjectParameter.SetName(StringTable.Get(-371476633));
+                    locObjectParameter.SetValue(locDatabaseObjects[locQuery]);
 
                     locQueryResult = p_sender.AddQuery(locDefString, new List<QueryParameter>
                     {
@@ -169,12 +169,12 @@ namespace Reports
                         locNewDef = locOldDef.Replace(p_oldYear, p_newYear);
 
                         QueryParameter locDefParameter = new QueryParameter();
-                        locDefParameter.asl(StringTable.Get(-371476632));
-                        locDefParameter.asm(locNewDef);
+                        locDefParameter.SetName(StringTable.Get(-371476632));
+                        locDefParameter.SetValue(locNewDef);
 
                         QueryParameter locNameParameter = new QueryParameter();
-                        locNameParameter.asl(StringTable.Get(-371476633));
-                        locNameParameter.asm(locDatabaseObjects[locQuery]);
+                        locNameParameter.SetName(StringTable.Get(-371476633));
+                        locNameParameter.SetValue(locDatabaseObjects[locQuery]);
 
                         result = p_sender.Execute(locAlterString, new List<QueryParameter>
                         {
@@ -550,12 +550,12 @@ namespace Reports
                             locEnd = new DateTime(formatter.nxb(locDatabase), 12, 31);
 
                             QueryParameter locStartParameter = new QueryParameter();
-                            locStartParameter.asl(StringTable.Get(-371487959));
-                            locStartParameter.asm(formatter.FormatDate(locStart));
+                            locStartParameter.SetName(StringTable.Get(-371487959));
+                            locStartParameter.SetValue(formatter.FormatDate(locStart));
 
                             QueryParameter locEndParameter = new QueryParameter();
-                            locEndParameter.asl(StringTable.Get(-371487973));
-                            locEndParameter.asm(formatter.FormatDate(locEnd));
+                            locEndParameter.SetName(StringTable.Get(-371487973));
+                            locEndParameter.SetValue(formatter.FormatDate(locEnd));
 
                             locContinue = locNewDatabase.Execute(StringTable.Get(-371478129), new List<QueryParameter>
                             {
@@ -586,12 +586,12 @@ namespace Reports
                             while (locSelectResult.Status && locContinue)
                             {
                                 QueryParameter locReplacedParameter = new QueryParameter();
-                                locReplacedParameter.asl(StringTable.Get(-371563242));
-                                locReplacedParameter.asm(locSelectResult.FieldGet(StringTable.Get(-371563242)).Replace(locOldYear, locDatabase));
+                                locReplacedParameter.SetName(StringTable.Get(-371563242));
+                                locReplacedParameter.SetValue(locSelectResult.FieldGet(StringTable.Get(-371563242)).Replace(locOldYear, locDatabase));
 
                                 QueryParameter locKeyParameter = new QueryParameter();
-                                locKeyParameter.asl(StringTable.Get(-371563225));
-                                locKeyParameter.asm(locSelectResult.FieldGet(StringTable.Get(-371563225)));
+                                locKeyParameter.SetName(StringTable.Get(-371563225));
+                                locKeyParameter.SetValue(locSelectResult.FieldGet(StringTable.Get(-371563225)));
 
                                 locContinue = locNewDatabase.Execute(locQuerySelect, new List<QueryParameter>
                                 {

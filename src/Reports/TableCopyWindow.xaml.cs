@@ -136,8 +136,8 @@ namespace Reports
                         {
                             List<QueryParameter> parameters = new List<QueryParameter>();
                             QueryParameter parameter = new QueryParameter();
-                            parameter.asl(StringTable.Get(-371542214));
-                            parameter.asm(myQuery.FieldGet(StringTable.Get(-371555574)));
+                            parameter.SetName(StringTable.Get(-371542214));
+                            parameter.SetValue(myQuery.FieldGet(StringTable.Get(-371555574)));
                             parameters.Add(parameter);
                             MyQuery existingQuery = this.connection.AddQuery(StringTable.Get(-371480975), parameters, true);
                             this.items.Add(new SelectableItem()
@@ -206,16 +206,16 @@ namespace Reports
             this.connection.Log(string.Format(this.localizer.Translate(StringTable.Get(-371482193)), (object)table.ID, (object)table.Desc), transaction);
             List<QueryParameter> clearHeadersParameters = new List<QueryParameter>();
             QueryParameter clearHeadersKey = new QueryParameter();
-            clearHeadersKey.asl(StringTable.Get(-371542214));
-            clearHeadersKey.asm(table.ID);
+            clearHeadersKey.SetName(StringTable.Get(-371542214));
+            clearHeadersKey.SetValue(table.ID);
             clearHeadersParameters.Add(clearHeadersKey);
             bool isSuccessful = this.connection.Execute(clearHeadersSql, clearHeadersParameters, transaction) >= 0;
             if (isSuccessful)
             {
                 List<QueryParameter> clearLinesParameters = new List<QueryParameter>();
                 QueryParameter clearLinesKey = new QueryParameter();
-                clearLinesKey.asl(StringTable.Get(-371543716));
-                clearLinesKey.asm(table.ID);
+                clearLinesKey.SetName(StringTable.Get(-371543716));
+                clearLinesKey.SetValue(table.ID);
                 clearLinesParameters.Add(clearLinesKey);
                 isSuccessful = this.connection.Execute(clearLinesSql, clearLinesParameters, transaction) >= 0;
             }
@@ -229,34 +229,34 @@ namespace Reports
                 string counterUpdateSql = StringTable.Get(-371482572);
                 List<QueryParameter> targetHeaderParameters = new List<QueryParameter>();
                 QueryParameter targetHeaderKey = new QueryParameter();
-                targetHeaderKey.asl(StringTable.Get(-371542214));
-                targetHeaderKey.asm(table.ID);
+                targetHeaderKey.SetName(StringTable.Get(-371542214));
+                targetHeaderKey.SetValue(table.ID);
                 targetHeaderParameters.Add(targetHeaderKey);
                 QueryParameter targetHeaderMode = new QueryParameter();
-                targetHeaderMode.asl(StringTable.Get(-371482613));
-                targetHeaderMode.asm(overwrite ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
+                targetHeaderMode.SetName(StringTable.Get(-371482613));
+                targetHeaderMode.SetValue(overwrite ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
                 targetHeaderParameters.Add(targetHeaderMode);
                 MyQuery headerTarget = this.connection.AddQuery(string.Format(headerSql, (object)StringTable.Get(-371555223)), targetHeaderParameters, true, transaction);
                 headerTarget.Status = true;
                 List<QueryParameter> targetLineParameters = new List<QueryParameter>();
                 QueryParameter targetLineKey = new QueryParameter();
-                targetLineKey.asl(StringTable.Get(-371543716));
-                targetLineKey.asm(string.Empty);
+                targetLineKey.SetName(StringTable.Get(-371543716));
+                targetLineKey.SetValue(string.Empty);
                 targetLineParameters.Add(targetLineKey);
                 QueryParameter targetLineSerial = new QueryParameter();
-                targetLineSerial.asl(StringTable.Get(-371543730));
-                targetLineSerial.asm(string.Empty);
+                targetLineSerial.SetName(StringTable.Get(-371543730));
+                targetLineSerial.SetValue(string.Empty);
                 targetLineParameters.Add(targetLineSerial);
                 MyQuery lineTarget = this.connection.AddQuery(lineSql, targetLineParameters, true, transaction);
                 lineTarget.Status = true;
                 List<QueryParameter> sourceHeaderParameters = new List<QueryParameter>();
                 QueryParameter sourceHeaderKey = new QueryParameter();
-                sourceHeaderKey.asl(StringTable.Get(-371542214));
-                sourceHeaderKey.asm(table.ID);
+                sourceHeaderKey.SetName(StringTable.Get(-371542214));
+                sourceHeaderKey.SetValue(table.ID);
                 sourceHeaderParameters.Add(sourceHeaderKey);
                 QueryParameter sourceHeaderMode = new QueryParameter();
-                sourceHeaderMode.asl(StringTable.Get(-371482613));
-                sourceHeaderMode.asm(overwrite ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
+                sourceHeaderMode.SetName(StringTable.Get(-371482613));
+                sourceHeaderMode.SetValue(overwrite ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
                 sourceHeaderParameters.Add(sourceHeaderMode);
                 MyQuery headerSource = source.AddQuery(string.Format(headerSql, (object)StringTable.Get(-371555223)), sourceHeaderParameters, true);
                 if (headerSource.Status && isSuccessful)
@@ -316,12 +316,12 @@ namespace Reports
                         {
                             List<QueryParameter> sourceLineParameters = new List<QueryParameter>();
                             QueryParameter sourceLineKey = new QueryParameter();
-                            sourceLineKey.asl(StringTable.Get(-371542214));
-                            sourceLineKey.asm(headerKey);
+                            sourceLineKey.SetName(StringTable.Get(-371542214));
+                            sourceLineKey.SetValue(headerKey);
                             sourceLineParameters.Add(sourceLineKey);
                             QueryParameter sourceLineSerial = new QueryParameter();
-                            sourceLineSerial.asl(StringTable.Get(-371543730));
-                            sourceLineSerial.asm(headerSerial);
+                            sourceLineSerial.SetName(StringTable.Get(-371543730));
+                            sourceLineSerial.SetValue(headerSerial);
                             sourceLineParameters.Add(sourceLineSerial);
                             MyQuery lineSource = source.AddQuery(lineSql, sourceLineParameters, true);
                             while (lineSource.Status && isSuccessful)
@@ -357,20 +357,20 @@ namespace Reports
                     }
                     List<QueryParameter> tableInfoParameters = new List<QueryParameter>();
                     QueryParameter tableInfoKey = new QueryParameter();
-                    tableInfoKey.asl(StringTable.Get(-371555574));
-                    tableInfoKey.asm(table.ID);
+                    tableInfoKey.SetName(StringTable.Get(-371555574));
+                    tableInfoKey.SetValue(table.ID);
                     tableInfoParameters.Add(tableInfoKey);
                     MyQuery tableInfoSource = source.AddQuery(tableInfoSql, tableInfoParameters, true);
                     if (isSuccessful && tableInfoSource.Status)
                     {
                         List<QueryParameter> tableInfoUpdateParameters = new List<QueryParameter>();
                         QueryParameter tableInfoValue = new QueryParameter();
-                        tableInfoValue.asl(StringTable.Get(-371481913));
-                        tableInfoValue.asm(tableInfoSource.FieldGet(StringTable.Get(-371481913)));
+                        tableInfoValue.SetName(StringTable.Get(-371481913));
+                        tableInfoValue.SetValue(tableInfoSource.FieldGet(StringTable.Get(-371481913)));
                         tableInfoUpdateParameters.Add(tableInfoValue);
                         QueryParameter tableInfoUpdateKey = new QueryParameter();
-                        tableInfoUpdateKey.asl(StringTable.Get(-371555574));
-                        tableInfoUpdateKey.asm(table.ID);
+                        tableInfoUpdateKey.SetName(StringTable.Get(-371555574));
+                        tableInfoUpdateKey.SetValue(table.ID);
                         tableInfoUpdateParameters.Add(tableInfoUpdateKey);
                         isSuccessful = this.connection.Execute(tableInfoUpdateSql, tableInfoUpdateParameters, transaction) >= 0;
                     }
@@ -380,8 +380,8 @@ namespace Reports
                     {
                         List<QueryParameter> counterUpdateParameters = new List<QueryParameter>();
                         QueryParameter counterValue = new QueryParameter();
-                        counterValue.asl(StringTable.Get(-371562907));
-                        counterValue.asm(this.formatter.FormatValue(counterSource.FieldGetDouble(StringTable.Get(-371562907)), 0));
+                        counterValue.SetName(StringTable.Get(-371562907));
+                        counterValue.SetValue(this.formatter.FormatValue(counterSource.FieldGetDouble(StringTable.Get(-371562907)), 0));
                         counterUpdateParameters.Add(counterValue);
                         isSuccessful = this.connection.Execute(counterUpdateSql, counterUpdateParameters, transaction) >= 0;
                     }
