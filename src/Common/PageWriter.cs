@@ -294,55 +294,42 @@ public class PageWriter
     {
         Process.Start(new ProcessStartInfo(path) { UseShellExecute = true, Verb = p_Print ? "print" : string.Empty });
     }
-
-    public void ofg() { NewPage(); }
     public void ResizerImage() { NewPage(); }
-    public double dab(double p_Size) { return ToFontSize(p_Size); }
     public double ScaleSize(double p_Size) { return ToFontSize(p_Size); }
     public double FontSize(double p_Size) { return ToFontSize(p_Size); }
     public double ScaleFontSize(double p_Size) { return ToFontSize(p_Size); }
     public double ResizingF(double p_Size) { return ToFontSize(p_Size); }
     public double GetFontSize(double p_Size) { return ToFontSize(p_Size); }
-    public XFont dab(string p_Name, bool p_Italic, bool p_Bold, bool p_Underline) { return CreateFont(p_Name, p_Italic, p_Bold, p_Underline); }
     public XFont GetFont(string p_Name, bool p_Italic, bool p_Bold, bool p_Underline) { return CreateFont(p_Name, p_Italic, p_Bold, p_Underline); }
     public XFont LoadFont(string p_Name, bool p_Italic, bool p_Bold, bool p_Underline) { return CreateFont(p_Name, p_Italic, p_Bold, p_Underline); }
     public XFont WriteFile(string p_Name, bool p_Italic, bool p_Bold, bool p_Underline) { return CreateFont(p_Name, p_Italic, p_Bold, p_Underline); }
     public XFont GetColor(string p_Name, bool p_Italic, bool p_Bold, bool p_Underline) { return CreateFont(p_Name, p_Italic, p_Bold, p_Underline); }
-    public void dab(CellBox p_Cell, string p_Text, TextStyle p_Style, Color p_Color, TextAlignment p_Alignment) { WriteText(p_Cell, p_Text, p_Style, p_Color, p_Alignment); }
     public void DrawText(CellBox p_Cell, string p_Text, TextStyle p_Style, Color p_Color, TextAlignment p_Alignment) { WriteText(p_Cell, p_Text, p_Style, p_Color, p_Alignment); }
     public void PrintText(CellBox p_Cell, string p_Text, TextStyle p_Style, Color p_Color, TextAlignment p_Alignment) { WriteText(p_Cell, p_Text, p_Style, p_Color, p_Alignment); }
     public void Add(CellBox p_Cell, string p_Text, TextStyle p_Style, Color p_Color, TextAlignment p_Alignment) { WriteText(p_Cell, p_Text, p_Style, p_Color, p_Alignment); }
-    public void dac(double p_Left, double p_Top, double p_Right, double p_Bottom, Color p_Color, double p_Width) { DrawBox(p_Left, p_Top, p_Right, p_Bottom, p_Color, p_Width); }
-    public void dab(double p_Left, double p_Top, double p_Right, double p_Bottom, Color p_Color, double p_Width) { DrawBox(p_Left, p_Top, p_Right, p_Bottom, p_Color, p_Width); }
     /// <summary>A hívó maga írja a lapszámot a lapjaira: akkor az író nem számoz</summary>
     public void dab(bool p_OwnNumbers) { numbering = !p_OwnNumbers; }
     public void DrawRectangle(double p_Left, double p_Top, double p_Right, double p_Bottom, Color p_Color, double p_Width) { DrawBox(p_Left, p_Top, p_Right, p_Bottom, p_Color, p_Width); }
-    public void dab(ReportLayout p_Layout) { DrawHeader(p_Layout); }
     public void DrawPageHeader(ReportLayout p_Layout) { DrawHeader(p_Layout); }
     public void DrawLayout(ReportLayout p_Layout) { DrawHeader(p_Layout); }
     public void WriteHeader(ReportLayout p_Layout) { DrawHeader(p_Layout); }
     public void WriteLayout(ReportLayout p_Layout) { DrawHeader(p_Layout); }
-    public void ofl() { ClosePage(); }
     public void CloseLastPage() { ClosePage(); }
     public void EndPage() { ClosePage(); }
     public void FinishPage() { ClosePage(); }
     public void WriteFooters() { ClosePage(); }
     public void finishDoc() { ClosePage(); }
-    public void ofn() { NumberPages(); }
     public void AddPageFooters() { NumberPages(); }
     public void EndDocument() { NumberPages(); }
     public void WriteDocument() { NumberPages(); }
     public void FinishDocument() { NumberPages(); }
     public void finishPage() { NumberPages(); }
-    public void dae() { Save(); }
     public void SaveDocument() { Save(); }
     public void Close() { Save(); }
     public void NewDoc() { Save(); }
     public void Finish() { Save(); }
-    public int ofi() { return PageCount(); }
     public int GetPageCount() { return PageCount(); }
     public int OpenProgramDet() { return PageCount(); }
-    public void dac(bool p_Print) { Show(p_Print); }
     public void Open(bool p_Print) { Show(p_Print); }
     public void Display(bool p_Print) { Show(p_Print); }
     public void Preview(bool p_Print) { Show(p_Print); }

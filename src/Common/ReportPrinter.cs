@@ -234,7 +234,7 @@ public sealed class ReportPrinter {
               string outputPath = Path.Combine(directoryName, fileName);
               this.document = new ReportDocument(owner, this.localizer.Translate(StringTable.Get(-371536961)), PageOrientation.Portrait, PageOrientation2.Portrait, (Action)(() => this.DrawPageHeader()), PageMargin.Normal, SortOrder.None, this.layout.cnp(), outputPath, this.formatter.ToFileName(this.entityName) + StringTable.Get(-371548739) + this.formatter.ToFileName(this.localizer.Translate(StringTable.Get(-371536961))) + StringTable.Get(-371548739) + this.formatter.ToFileName(this.invoiceNumberNode.GetDate()) + StringTable.Get(-371536987));
               this.document.dab(true);
-              this.document.dab((double)this.layout.cnr());
+              this.document.ToFontSize((double)this.layout.cnr());
               string fontName = this.queryService.SaveRecordFields(StringTable.Get(-371536984), (string)null, (string)null, (string)null);
               this.titleStyle = new TextStyle() {
                 Name = fontName,
@@ -243,8 +243,8 @@ public sealed class ReportPrinter {
               this.titleStyle.ceg(true);
               this.titleStyle.cef(false);
               this.titleStyle.ceh(false);
-              this.titleStyle.Size = this.document.dab(14);
-              this.titleStyle.cee = this.document.dab(fontName, false, true, false);
+              this.titleStyle.Size = this.document.ToFontSize(14);
+              this.titleStyle.cee = this.document.CreateFont(fontName, false, true, false);
               this.normalStyle = new TextStyle() {
                 Name = fontName,
                 ced = new System.Windows.Media.FontFamily(fontName)
@@ -252,8 +252,8 @@ public sealed class ReportPrinter {
               this.normalStyle.ceg(false);
               this.normalStyle.cef(false);
               this.normalStyle.ceh(false);
-              this.normalStyle.Size = this.document.dab(10);
-              this.normalStyle.cee = this.document.dab(fontName, false, false, false);
+              this.normalStyle.Size = this.document.ToFontSize(10);
+              this.normalStyle.cee = this.document.CreateFont(fontName, false, false, false);
               this.boldStyle = new TextStyle() {
                 Name = fontName,
                 ced = new System.Windows.Media.FontFamily(fontName)
@@ -261,8 +261,8 @@ public sealed class ReportPrinter {
               this.boldStyle.ceg(true);
               this.boldStyle.cef(false);
               this.boldStyle.ceh(false);
-              this.boldStyle.Size = this.document.dab(10);
-              this.boldStyle.cee = this.document.dab(fontName, false, true, false);
+              this.boldStyle.Size = this.document.ToFontSize(10);
+              this.boldStyle.cee = this.document.CreateFont(fontName, false, true, false);
               this.smallStyle = new TextStyle() {
                 Name = fontName,
                 ced = new System.Windows.Media.FontFamily(fontName)
@@ -270,8 +270,8 @@ public sealed class ReportPrinter {
               this.smallStyle.ceg(false);
               this.smallStyle.cef(false);
               this.smallStyle.ceh(false);
-              this.smallStyle.Size = this.document.dab(8);
-              this.smallStyle.cee = this.document.dab(fontName, false, false, false);
+              this.smallStyle.Size = this.document.ToFontSize(8);
+              this.smallStyle.cee = this.document.CreateFont(fontName, false, false, false);
               this.smallBoldStyle = new TextStyle() {
                 Name = fontName,
                 ced = new System.Windows.Media.FontFamily(fontName)
@@ -279,8 +279,8 @@ public sealed class ReportPrinter {
               this.smallBoldStyle.ceg(true);
               this.smallBoldStyle.cef(false);
               this.smallBoldStyle.ceh(false);
-              this.smallBoldStyle.Size = this.document.dab(8);
-              this.smallBoldStyle.cee = this.document.dab(fontName, false, true, false);
+              this.smallBoldStyle.Size = this.document.ToFontSize(8);
+              this.smallBoldStyle.cee = this.document.CreateFont(fontName, false, true, false);
               this.footerStyle = new TextStyle() {
                 Name = fontName,
                 ced = new System.Windows.Media.FontFamily(fontName)
@@ -288,8 +288,8 @@ public sealed class ReportPrinter {
               this.footerStyle.ceg(false);
               this.footerStyle.cef(false);
               this.footerStyle.ceh(false);
-              this.footerStyle.Size = this.document.dab(7);
-              this.footerStyle.cee = this.document.dab(fontName, false, false, false);
+              this.footerStyle.Size = this.document.ToFontSize(7);
+              this.footerStyle.cee = this.document.CreateFont(fontName, false, false, false);
               double vatRate = 0.0;
               double netAmount = 0.0;
               double summaryRate = 0.0;
@@ -311,7 +311,7 @@ public sealed class ReportPrinter {
                 if (lineNode.GetName() == StringTable.Get(-371537321))
                 {
                   if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
-                    this.document.ofg();
+                    this.document.NewPage();
                   List<TreeNode> lineChildren = lineNode.GetChildren();
                   quantity = unitPrice = vatAmount = summaryRate = netAmount = vatRate = 0.0;
                   description = unitName = string.Empty;
@@ -409,15 +409,15 @@ public sealed class ReportPrinter {
                       }
                     }
                   }
-                  this.document.dab(CreateCell(1.0, this.layout.Row, 80.0, this.layout.Row + this.layout.cnr()), description, this.smallStyle, Colors.Black, TextAlignment.Left);
-                  this.document.dab(CreateCell(81.0, this.layout.Row, 99.0, this.layout.Row + this.layout.cnr()), quantity.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(100.0, this.layout.Row, 109.0, this.layout.Row + this.layout.cnr()), unitName, this.smallStyle, Colors.Black, TextAlignment.Left);
-                  this.document.dab(CreateCell(110.0, this.layout.Row, 128.0, this.layout.Row + this.layout.cnr()), unitPrice.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(1.0, this.layout.Row, 80.0, this.layout.Row + this.layout.cnr()), description, this.smallStyle, Colors.Black, TextAlignment.Left);
+                  this.document.WriteText(CreateCell(81.0, this.layout.Row, 99.0, this.layout.Row + this.layout.cnr()), quantity.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(100.0, this.layout.Row, 109.0, this.layout.Row + this.layout.cnr()), unitName, this.smallStyle, Colors.Black, TextAlignment.Left);
+                  this.document.WriteText(CreateCell(110.0, this.layout.Row, 128.0, this.layout.Row + this.layout.cnr()), unitPrice.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                   if (vatRate != 0.0)
-                    this.document.dab(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), vatRate.ToString(StringTable.Get(-371550286)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), netAmount.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), vatAmount.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (netAmount + vatAmount).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                    this.document.WriteText(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), vatRate.ToString(StringTable.Get(-371550286)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), netAmount.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), vatAmount.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (netAmount + vatAmount).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                   this.layout.Row += this.layout.cnr();
                 }
               }
@@ -432,15 +432,15 @@ public sealed class ReportPrinter {
                   double summaryVat = 0.0;
                   this.layout.Row += this.layout.cnr();
                   if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
-                    this.document.ofg();
-                  this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538831)), this.smallStyle, Colors.Black, TextAlignment.Left);
-                  this.document.dab(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538833)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538849)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538865)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538895)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                    this.document.NewPage();
+                  this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538831)), this.smallStyle, Colors.Black, TextAlignment.Left);
+                  this.document.WriteText(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538833)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538849)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538865)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538895)), this.smallStyle, Colors.Black, TextAlignment.Right);
                   this.layout.Row += this.layout.cnr();
                   if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
-                    this.document.ofg();
+                    this.document.NewPage();
                   foreach (TreeNode summaryNode in rateSummaryNodes)
                   {
                     if (summaryNode.GetName() == StringTable.Get(-371538898))
@@ -530,15 +530,15 @@ public sealed class ReportPrinter {
                       if (vatNodes != null)
                         rateVatNode = this.invoice.nzg(vatNodes, StringTable.Get(-371539469));
                       if (rateLabel != string.Empty)
-                        this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), rateLabel, this.smallStyle, Colors.Black, TextAlignment.Left);
+                        this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), rateLabel, this.smallStyle, Colors.Black, TextAlignment.Left);
                       if (summaryRate != 0.0)
-                        this.document.dab(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), summaryRate.ToString(StringTable.Get(-371550286)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.WriteText(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), summaryRate.ToString(StringTable.Get(-371550286)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       if (rateNetNode != null)
-                        this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.formatter.ParseNumber(rateNetNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.formatter.ParseNumber(rateNetNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       if (rateVatNode != null)
-                        this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.formatter.ParseNumber(rateVatNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.formatter.ParseNumber(rateVatNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       if (rateNetNode != null && rateVatNode != null)
-                        this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (this.formatter.ParseNumber(rateNetNode.GetDate()) + this.formatter.ParseNumber(rateVatNode.GetDate())).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (this.formatter.ParseNumber(rateNetNode.GetDate()) + this.formatter.ParseNumber(rateVatNode.GetDate())).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       this.layout.Row += this.layout.cnr();
                     }
                     else if (summaryNode.GetName() == StringTable.Get(-371539596))
@@ -553,20 +553,20 @@ public sealed class ReportPrinter {
                       {
                         this.layout.Row += this.layout.cnr();
                         if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
-                          this.document.ofg();
-                        this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)this.currencyNode.GetDate()), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+                          this.document.NewPage();
+                        this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)this.currencyNode.GetDate()), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
                         if (summaryNet != 0.0)
-                          this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), summaryNet.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                          this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), summaryNet.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                         if (summaryVat != 0.0)
-                          this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), summaryVat.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                          this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), summaryVat.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                         if (summaryNet != 0.0)
-                          this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (summaryNet + summaryVat).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                          this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (summaryNet + summaryVat).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                         if (this.currencyNode.GetDate() != StringTable.Get(-371539712) && this.exchangeRateNode != null)
                         {
                           this.layout.Row += this.layout.cnr();
                           if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
-                            this.document.ofg();
-                          this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539722)), (object)this.currencyNode.GetDate(), (object)this.exchangeRateNode.GetDate(), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+                            this.document.NewPage();
+                          this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539722)), (object)this.currencyNode.GetDate(), (object)this.exchangeRateNode.GetDate(), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
                           double netInHomeCurrency = summaryNet * this.formatter.ParseNumber(this.exchangeRateNode.GetDate());
                           double vatInHomeCurrency = summaryVat * this.formatter.ParseNumber(this.exchangeRateNode.GetDate());
                           double grossInHomeCurrency = netInHomeCurrency + vatInHomeCurrency;
@@ -574,11 +574,11 @@ public sealed class ReportPrinter {
                           {
                             this.layout.Row += this.layout.cnr();
                             if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
-                              this.document.ofg();
-                            this.document.dab(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
-                            this.document.dab(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), netInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                            this.document.dab(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), vatInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                            this.document.dab(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), grossInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                              this.document.NewPage();
+                            this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+                            this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), netInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                            this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), vatInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                            this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), grossInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                           }
                         }
                       }
@@ -586,11 +586,11 @@ public sealed class ReportPrinter {
                   }
                 }
               }
-              this.document.ofl();
-              this.document.ofn();
-              this.document.dae();
-              if (this.document.ofi() > 0)
-                this.document.dac(printDirectly);
+              this.document.ClosePage();
+              this.document.NumberPages();
+              this.document.Save();
+              if (this.document.PageCount() > 0)
+                this.document.Show(printDirectly);
             }
           }
         }
@@ -608,47 +608,47 @@ public sealed class ReportPrinter {
     int pageNumber = currentLayout.cns();
     currentLayout.cns(pageNumber + 1);
     this.layout.cnr(5);
-    this.document.dab(0.0, 10.0, (double) this.layout.cnp(), 45.0, Colors.Black, 1);
-    this.document.dac(98.0, 10.0, 98.0, 45.0, Colors.Black, 1);
-    this.document.dab(0.0, 46.0, 49.0, 56.0, Colors.Black, 1);
-    this.document.dab(49.0, 46.0, 98.0, 56.0, Colors.Black, 1);
-    this.document.dab(98.0, 46.0, 147.0, 56.0, Colors.Black, 1);
-    this.document.dab(147.0, 46.0, 195.0, 56.0, Colors.Black, 1);
-    this.document.dac(0.0, 62.0, (double) this.layout.cnp(), 62.0, Colors.Black, 1);
-    this.document.dac(0.0, 260.0, (double) this.layout.cnp(), 260.0, Colors.Black, 1);
-    this.document.dab(CreateCell(0.0, 0.0, 100.0, 10.0), this.localizer.Translate(StringTable.Get(-371536961)), this.titleStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(110.0, 0.0, (double) this.layout.cnp(), (double) this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539720)), (object)this.invoiceNumberNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
+    this.document.DrawBox(0.0, 10.0, (double) this.layout.cnp(), 45.0, Colors.Black, 1);
+    this.document.DrawBox(98.0, 10.0, 98.0, 45.0, Colors.Black, 1);
+    this.document.DrawBox(0.0, 46.0, 49.0, 56.0, Colors.Black, 1);
+    this.document.DrawBox(49.0, 46.0, 98.0, 56.0, Colors.Black, 1);
+    this.document.DrawBox(98.0, 46.0, 147.0, 56.0, Colors.Black, 1);
+    this.document.DrawBox(147.0, 46.0, 195.0, 56.0, Colors.Black, 1);
+    this.document.DrawBox(0.0, 62.0, (double) this.layout.cnp(), 62.0, Colors.Black, 1);
+    this.document.DrawBox(0.0, 260.0, (double) this.layout.cnp(), 260.0, Colors.Black, 1);
+    this.document.WriteText(CreateCell(0.0, 0.0, 100.0, 10.0), this.localizer.Translate(StringTable.Get(-371536961)), this.titleStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(110.0, 0.0, (double) this.layout.cnp(), (double) this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539720)), (object)this.invoiceNumberNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
     if (this.modifiedInvoiceNode != null)
-      this.document.dab(CreateCell(110.0, 5.0, (double) this.layout.cnp(), (double) (5 + this.layout.cnr())), string.Format(this.localizer.Translate(StringTable.Get(-371539733)), (object)this.modifiedInvoiceNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.Translate(StringTable.Get(-371539770)), this.footerStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(0.0, 260.0, (double) this.layout.cnp(), 265.0), string.Format(this.localizer.Translate(StringTable.Get(-371539768)), (object)this.layout.cns()), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.Translate(StringTable.Get(-371539784)), this.footerStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(1.0, 12.0, 98.0, 17.0), this.localizer.Translate(StringTable.Get(-371539800)), this.boldStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(1.0, 19.0, 98.0, 24.0), this.supplierNameNode.GetDate(), this.boldStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(1.0, 26.0, 98.0, 31.0), this.supplierAddressPart1 + StringTable.Get(-371548964) + this.supplierAddressPart2 + StringTable.Get(-371548964) + this.supplierAddressPart3, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(1.0, 31.0, 98.0, 36.0), this.localizer.Translate(StringTable.Get(-371539816)) + this.supplierTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(1.0, 36.0, 98.0, 41.0), this.localizer.Translate(StringTable.Get(-371539850)) + (this.supplierAccountNode != null ? this.supplierAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(99.0, 12.0, (double) (this.layout.cnp() - 1), 17.0), this.localizer.Translate(StringTable.Get(-371539857)), this.boldStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(99.0, 19.0, (double) (this.layout.cnp() - 1), 24.0), this.customerName, this.boldStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(99.0, 26.0, (double) (this.layout.cnp() - 1), 31.0), this.customerAddressPart1 + StringTable.Get(-371548964) + this.customerAddressPart2 + StringTable.Get(-371548964) + this.customerAddressPart3, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(99.0, 31.0, (double) (this.layout.cnp() - 1), 36.0), this.localizer.Translate(StringTable.Get(-371539816)) + this.customerTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(99.0, 36.0, (double) (this.layout.cnp() - 1), 41.0), this.localizer.Translate(StringTable.Get(-371539850)) + (this.customerAccountNode != null ? this.customerAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(1.0, 47.0, 48.0, 51.0), this.localizer.Translate(StringTable.Get(-371539874)), this.boldStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(50.0, 47.0, 97.0, 51.0), this.localizer.Translate(StringTable.Get(-371539903)), this.boldStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(99.0, 47.0, 146.0, 51.0), this.localizer.Translate(StringTable.Get(-371539920)), this.boldStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(148.0, 47.0, 194.0, 51.0), this.localizer.Translate(StringTable.Get(-371539933)), this.boldStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(1.0, 51.0, 48.0, 56.0), this.paymentMethodText, this.normalStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(50.0, 51.0, 97.0, 56.0), this.issueDateNode.GetDate(), this.normalStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(99.0, 51.0, 146.0, 56.0), this.deliveryDateNode != null ? this.deliveryDateNode.GetDate() : string.Empty, this.normalStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(148.0, 51.0, 194.0, 56.0), this.paymentDateNode != null ? this.paymentDateNode.GetDate() : string.Empty, this.normalStyle, Colors.Black, TextAlignment.Center);
-    this.document.dab(CreateCell(1.0, 57.0, 80.0, 61.0), this.localizer.Translate(StringTable.Get(-371539950)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(81.0, 57.0, 99.0, 61.0), this.localizer.Translate(StringTable.Get(-371539965)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(100.0, 57.0, 109.0, 61.0), this.localizer.Translate(StringTable.Get(-371538957)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
-    this.document.dab(CreateCell(110.0, 57.0, 128.0, 61.0), this.localizer.Translate(StringTable.Get(-371538972)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(129.0, 57.0, 137.0, 61.0), this.localizer.Translate(StringTable.Get(-371538833)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(138.0, 57.0, 155.0, 61.0), this.localizer.Translate(StringTable.Get(-371538849)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(156.0, 57.0, 173.0, 61.0), this.localizer.Translate(StringTable.Get(-371538865)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.dab(CreateCell(174.0, 57.0, 194.0, 61.0), this.localizer.Translate(StringTable.Get(-371538895)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+      this.document.WriteText(CreateCell(110.0, 5.0, (double) this.layout.cnp(), (double) (5 + this.layout.cnr())), string.Format(this.localizer.Translate(StringTable.Get(-371539733)), (object)this.modifiedInvoiceNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.Translate(StringTable.Get(-371539770)), this.footerStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(0.0, 260.0, (double) this.layout.cnp(), 265.0), string.Format(this.localizer.Translate(StringTable.Get(-371539768)), (object)this.layout.cns()), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.Translate(StringTable.Get(-371539784)), this.footerStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(1.0, 12.0, 98.0, 17.0), this.localizer.Translate(StringTable.Get(-371539800)), this.boldStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(1.0, 19.0, 98.0, 24.0), this.supplierNameNode.GetDate(), this.boldStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(1.0, 26.0, 98.0, 31.0), this.supplierAddressPart1 + StringTable.Get(-371548964) + this.supplierAddressPart2 + StringTable.Get(-371548964) + this.supplierAddressPart3, this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(1.0, 31.0, 98.0, 36.0), this.localizer.Translate(StringTable.Get(-371539816)) + this.supplierTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(1.0, 36.0, 98.0, 41.0), this.localizer.Translate(StringTable.Get(-371539850)) + (this.supplierAccountNode != null ? this.supplierAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 12.0, (double) (this.layout.cnp() - 1), 17.0), this.localizer.Translate(StringTable.Get(-371539857)), this.boldStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 19.0, (double) (this.layout.cnp() - 1), 24.0), this.customerName, this.boldStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 26.0, (double) (this.layout.cnp() - 1), 31.0), this.customerAddressPart1 + StringTable.Get(-371548964) + this.customerAddressPart2 + StringTable.Get(-371548964) + this.customerAddressPart3, this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 31.0, (double) (this.layout.cnp() - 1), 36.0), this.localizer.Translate(StringTable.Get(-371539816)) + this.customerTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 36.0, (double) (this.layout.cnp() - 1), 41.0), this.localizer.Translate(StringTable.Get(-371539850)) + (this.customerAccountNode != null ? this.customerAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(1.0, 47.0, 48.0, 51.0), this.localizer.Translate(StringTable.Get(-371539874)), this.boldStyle, Colors.Black, TextAlignment.Center);
+    this.document.WriteText(CreateCell(50.0, 47.0, 97.0, 51.0), this.localizer.Translate(StringTable.Get(-371539903)), this.boldStyle, Colors.Black, TextAlignment.Center);
+    this.document.WriteText(CreateCell(99.0, 47.0, 146.0, 51.0), this.localizer.Translate(StringTable.Get(-371539920)), this.boldStyle, Colors.Black, TextAlignment.Center);
+    this.document.WriteText(CreateCell(148.0, 47.0, 194.0, 51.0), this.localizer.Translate(StringTable.Get(-371539933)), this.boldStyle, Colors.Black, TextAlignment.Center);
+    this.document.WriteText(CreateCell(1.0, 51.0, 48.0, 56.0), this.paymentMethodText, this.normalStyle, Colors.Black, TextAlignment.Center);
+    this.document.WriteText(CreateCell(50.0, 51.0, 97.0, 56.0), this.issueDateNode.GetDate(), this.normalStyle, Colors.Black, TextAlignment.Center);
+    this.document.WriteText(CreateCell(99.0, 51.0, 146.0, 56.0), this.deliveryDateNode != null ? this.deliveryDateNode.GetDate() : string.Empty, this.normalStyle, Colors.Black, TextAlignment.Center);
+    this.document.WriteText(CreateCell(148.0, 51.0, 194.0, 56.0), this.paymentDateNode != null ? this.paymentDateNode.GetDate() : string.Empty, this.normalStyle, Colors.Black, TextAlignment.Center);
+    this.document.WriteText(CreateCell(1.0, 57.0, 80.0, 61.0), this.localizer.Translate(StringTable.Get(-371539950)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(81.0, 57.0, 99.0, 61.0), this.localizer.Translate(StringTable.Get(-371539965)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(100.0, 57.0, 109.0, 61.0), this.localizer.Translate(StringTable.Get(-371538957)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(110.0, 57.0, 128.0, 61.0), this.localizer.Translate(StringTable.Get(-371538972)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(129.0, 57.0, 137.0, 61.0), this.localizer.Translate(StringTable.Get(-371538833)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(138.0, 57.0, 155.0, 61.0), this.localizer.Translate(StringTable.Get(-371538849)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(156.0, 57.0, 173.0, 61.0), this.localizer.Translate(StringTable.Get(-371538865)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(174.0, 57.0, 194.0, 61.0), this.localizer.Translate(StringTable.Get(-371538895)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
     this.layout.cnr(4);
     this.layout.Row = 63;
   }

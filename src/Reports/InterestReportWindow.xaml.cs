@@ -155,8 +155,8 @@ namespace Reports
             font.ceg(bold);
             font.cef(false);
             font.ceh(false);
-            font.Size = GLOBAL_class_MSPrint.dab(size);
-            font.cee = GLOBAL_class_MSPrint.dab(fontName, false, bold, false);
+            font.Size = GLOBAL_class_MSPrint.ToFontSize(size);
+            font.cee = GLOBAL_class_MSPrint.CreateFont(fontName, false, bold, false);
             return font;
         }
 
@@ -176,7 +176,7 @@ namespace Reports
             CellBox cell = new CellBox() { Left = left, Top = GLOBAL_table.Row };
             cell.dbs(right);
             cell.dbt((double)(GLOBAL_table.Row + GLOBAL_table.cnr()));
-            GLOBAL_class_MSPrint.dab(cell, text, GLOBAL_fontHeCalibri, Color.FromRgb(0, 0, 0), alignment);
+            GLOBAL_class_MSPrint.WriteText(cell, text, GLOBAL_fontHeCalibri, Color.FromRgb(0, 0, 0), alignment);
         }
 
         private void PrintInterestRow(DateTime dtDATE1, DateTime dtDATE2, string sREFERENCE, string sREFERENCE_TYPE, double dbJAVITOTT, double dbKamatDates, long retVal, double dbValue, double dtTMDByVALUE)
@@ -184,7 +184,7 @@ namespace Reports
             // Ha a következő sor már nem fér ki, új oldal kezdődik
             if (GLOBAL_table.Row > GLOBAL_table.cnq() - GLOBAL_table.cnr() * 2)
             {
-                GLOBAL_class_MSPrint.ofg();
+                GLOBAL_class_MSPrint.NewPage();
             }
             PrintCell(1d, 26d, GLOBAL_formatter.bll(dtDATE1), TextAlignment.Left);
             PrintCell(26d, 51d, GLOBAL_formatter.bll(dtDATE2), TextAlignment.Left);
@@ -494,12 +494,12 @@ namespace Reports
                         PrintCell(168d, 194d, dbTMP_VALUE.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
                     }
                     Mouse.OverrideCursor = Cursors.Arrow;
-                    GLOBAL_class_MSPrint.ofl();
-                    GLOBAL_class_MSPrint.ofn();
-                    GLOBAL_class_MSPrint.dae();
-                    if (GLOBAL_class_MSPrint.ofi() > 0)
+                    GLOBAL_class_MSPrint.ClosePage();
+                    GLOBAL_class_MSPrint.NumberPages();
+                    GLOBAL_class_MSPrint.Save();
+                    if (GLOBAL_class_MSPrint.PageCount() > 0)
                     {
-                        GLOBAL_class_MSPrint.dac(false);
+                        GLOBAL_class_MSPrint.Show(false);
                     }
                 }
                 else
@@ -581,10 +581,10 @@ namespace Reports
                 AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_dateTo), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeCalibri, false);
                 AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_asOfDate), TextAlignment.Right, 1d, 194d, GLOBAL_fontHeCalibri, true);
 
-                GLOBAL_class_MSPrint.dab(GLOBAL_table);
-                GLOBAL_class_MSPrint.dac(97d, 10d, 97d, GLOBAL_table.cnr() * v4, Color.FromRgb(0, 0, 0), 1);
+                GLOBAL_class_MSPrint.DrawHeader(GLOBAL_table);
+                GLOBAL_class_MSPrint.DrawBox(97d, 10d, 97d, GLOBAL_table.cnr() * v4, Color.FromRgb(0, 0, 0), 1);
                 //A VÍZSZINTES VONAL KIHÚZÁSA
-                GLOBAL_class_MSPrint.dac(0d, GLOBAL_table.cnr() * v4, 195d, GLOBAL_table.cnr() * v4, Color.FromRgb(0, 0, 0), 1);
+                GLOBAL_class_MSPrint.DrawBox(0d, GLOBAL_table.cnr() * v4, 195d, GLOBAL_table.cnr() * v4, Color.FromRgb(0, 0, 0), 1);
             }
         }
 

@@ -272,11 +272,11 @@ namespace Reports
                     innen.Skip();
                 }
                 Mouse.OverrideCursor = Cursors.Arrow;
-                varazsloszelvenye.ofl();
-                varazsloszelvenye.ofn();
-                varazsloszelvenye.dae();
-                if (varazsloszelvenye.ofi() > 0)
-                    varazsloszelvenye.dac(false);
+                varazsloszelvenye.ClosePage();
+                varazsloszelvenye.NumberPages();
+                varazsloszelvenye.Save();
+                if (varazsloszelvenye.PageCount() > 0)
+                    varazsloszelvenye.Show(false);
             }
             else
             {
@@ -297,7 +297,7 @@ namespace Reports
             while (rugot.Status)
             {
                 if (layout.Row > layout.cnq() - layout.cnr() * 4)
-                    varazsloszelvenye.ofg();
+                    varazsloszelvenye.NewPage();
 
                 ujlekerdezes = myConnect.AddQuery(itemQuery, new List<QueryParameter>
                 {
@@ -319,14 +319,14 @@ namespace Reports
                 if (rugot.FieldGetDouble(StringTable.Get(-371523670)).ToString(StringTable.Get(-371549110)) != paid.ToString(StringTable.Get(-371549110)))
                 {
                     if (layout.Row > layout.cnq() - layout.cnr() * 4)
-                        varazsloszelvenye.ofg();
-                    varazsloszelvenye.dab(Cell(1d, 40d), rugot.FieldGet(StringTable.Get(-371546891)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                    varazsloszelvenye.dab(Cell(40d, 65d), formatter.bll(rugot.FieldGetDate(StringTable.Get(-371546914))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                    varazsloszelvenye.dab(Cell(63d, 90d), formatter.bll(rugot.FieldGetDate(StringTable.Get(-371546958))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                    varazsloszelvenye.dab(Cell(90d, 115d), formatter.bll(rugot.FieldGetDate(StringTable.Get(-371546944))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                    varazsloszelvenye.dab(Cell(115d, 145d), rugot.FieldGetDouble(StringTable.Get(-371523670)).ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
-                    varazsloszelvenye.dab(Cell(145d, 175d), paid.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
-                    varazsloszelvenye.dab(Cell(176d, 194d), rugot.FieldGet(StringTable.Get(-371523656)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                        varazsloszelvenye.NewPage();
+                    varazsloszelvenye.WriteText(Cell(1d, 40d), rugot.FieldGet(StringTable.Get(-371546891)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                    varazsloszelvenye.WriteText(Cell(40d, 65d), formatter.bll(rugot.FieldGetDate(StringTable.Get(-371546914))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                    varazsloszelvenye.WriteText(Cell(63d, 90d), formatter.bll(rugot.FieldGetDate(StringTable.Get(-371546958))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                    varazsloszelvenye.WriteText(Cell(90d, 115d), formatter.bll(rugot.FieldGetDate(StringTable.Get(-371546944))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                    varazsloszelvenye.WriteText(Cell(115d, 145d), rugot.FieldGetDouble(StringTable.Get(-371523670)).ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                    varazsloszelvenye.WriteText(Cell(145d, 175d), paid.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                    varazsloszelvenye.WriteText(Cell(176d, 194d), rugot.FieldGet(StringTable.Get(-371523656)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
                     Osszbrutto += rugot.FieldGetDouble(StringTable.Get(-371523670));
                     Osszbrutto_forintban += paid;
@@ -337,25 +337,25 @@ namespace Reports
             remaining = Osszbrutto;
             remaining -= Osszbrutto_forintban;
 
-            varazsloszelvenye.dac(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
+            varazsloszelvenye.DrawBox(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
             if (layout.Row > layout.cnq() - layout.cnr() * 4)
-                varazsloszelvenye.ofg();
+                varazsloszelvenye.NewPage();
 
-            varazsloszelvenye.dab(Cell(1d, 40d), otthon.Translate(StringTable.Get(-371546986)) + StringTable.Get(-371549647), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-            varazsloszelvenye.dab(Cell(115d, 145d), Osszbrutto.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
-            varazsloszelvenye.dab(Cell(145d, 175d), Osszbrutto_forintban.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
-            varazsloszelvenye.dab(Cell(176d, 194d), azon, fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+            varazsloszelvenye.WriteText(Cell(1d, 40d), otthon.Translate(StringTable.Get(-371546986)) + StringTable.Get(-371549647), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+            varazsloszelvenye.WriteText(Cell(115d, 145d), Osszbrutto.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
+            varazsloszelvenye.WriteText(Cell(145d, 175d), Osszbrutto_forintban.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
+            varazsloszelvenye.WriteText(Cell(176d, 194d), azon, fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
             layout.Row += layout.cnr();
             if (layout.Row > layout.cnq() - layout.cnr() * 4)
-                varazsloszelvenye.ofg();
+                varazsloszelvenye.NewPage();
 
-            varazsloszelvenye.dab(Cell(1d, 40d), otthon.Translate(StringTable.Get(-371585629)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-            varazsloszelvenye.dab(Cell(145d, 175d), remaining.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
-            varazsloszelvenye.dab(Cell(176d, 194d), azon, fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+            varazsloszelvenye.WriteText(Cell(1d, 40d), otthon.Translate(StringTable.Get(-371585629)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+            varazsloszelvenye.WriteText(Cell(145d, 175d), remaining.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
+            varazsloszelvenye.WriteText(Cell(176d, 194d), azon, fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
             layout.Row += layout.cnr();
-            varazsloszelvenye.dac(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
+            varazsloszelvenye.DrawBox(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
         }
 
         private void Oke()
@@ -397,12 +397,12 @@ namespace Reports
                 {
                     AddHeaderValue(mini[v], 1d, (double)(layout.cnp() - 1));
                 }
-                varazsloszelvenye.dab(layout);
+                varazsloszelvenye.DrawHeader(layout);
 
                 ReportCell2 footer = new ReportCell2 { Left = 1d, Top = layout.cnq() - layout.cnr() * 2 };
                 footer.dbs((double)(layout.cnp() - 1));
                 footer.dbt((double)(layout.cnq() - layout.cnr()));
-                varazsloszelvenye.dab(footer, partnerQuery.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + formatter.bll(printDate), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                varazsloszelvenye.WriteText(footer, partnerQuery.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + formatter.bll(printDate), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
             }
         }
 
@@ -424,8 +424,8 @@ namespace Reports
             style.ceg(bold);
             style.cef(false);
             style.ceh(false);
-            style.Size = varazsloszelvenye.dab(size);
-            style.cee = varazsloszelvenye.dab(fontName, false, bold, false);
+            style.Size = varazsloszelvenye.ToFontSize(size);
+            style.cee = varazsloszelvenye.CreateFont(fontName, false, bold, false);
             return style;
         }
 

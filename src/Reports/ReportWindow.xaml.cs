@@ -467,7 +467,7 @@ namespace Reports {
                                 layout.Row = 9999;
                             } else {
                                 layout.Row += layout.cnr();
-                                document.dac(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
+                                document.DrawBox(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
                             }
 
                             if (csvFile != null) {
@@ -492,12 +492,12 @@ namespace Reports {
                         }
                     }
 
-                    document.ofl();
-                    document.ofn();
-                    document.dae();
+                    document.ClosePage();
+                    document.NumberPages();
+                    document.Save();
 
-                    if (document.ofi() > 0) {
-                        document.dac(false);
+                    if (document.PageCount() > 0) {
+                        document.Show(false);
                     }
 
                     if (csvFile != null) {
@@ -525,12 +525,12 @@ namespace Reports {
             layout.cns(layout.cns() + 1);
             layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
 
-            document.dab(layout);
+            document.DrawHeader(layout);
         }
 
         void CheckPageBottom() {
             if (layout.Row > layout.cnq() - layout.cnr() * 3) {
-                document.ofg();
+                document.NewPage();
             }
         }
 
@@ -538,7 +538,7 @@ namespace Reports {
             ReportCell2 cell = new ReportCell2 { Left = left, Top = layout.Row };
             cell.dbs(right);
             cell.dbt((double)(layout.Row + layout.cnr()));
-            document.dab(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
+            document.WriteText(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
         }
 
         void AddColumn(double left, double right, string caption, TextAlignment alignment) {
@@ -555,8 +555,8 @@ namespace Reports {
             style.ceg(bold);
             style.cef(false);
             style.ceh(false);
-            style.Size = document.dab(size);
-            style.cee = document.dab(fontName, false, bold, false);
+            style.Size = document.ToFontSize(size);
+            style.cee = document.CreateFont(fontName, false, bold, false);
             return style;
         }
 

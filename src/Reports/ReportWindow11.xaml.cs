@@ -131,8 +131,8 @@ namespace Reports {
             style.ceg(bold);
             style.cef(false);
             style.ceh(false);
-            style.Size = writer.dab(size);
-            style.cee = writer.dab(fontName, false, bold, false);
+            style.Size = writer.ToFontSize(size);
+            style.cee = writer.CreateFont(fontName, false, bold, false);
             return style;
         }
 
@@ -148,7 +148,7 @@ namespace Reports {
 
         void EnsureRoom() {
             if (layout.Row > layout.cnq() - layout.cnr()) {
-                writer.ofg();
+                writer.NewPage();
             }
         }
 
@@ -156,7 +156,7 @@ namespace Reports {
             CellBox cell = new CellBox() { Left = left, Top = layout.Row };
             cell.dbs(right);
             cell.dbt((double)(layout.Row + layout.cnr()));
-            writer.dab(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
+            writer.WriteText(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
         }
 
         void DrawAmount(double left, double right, double value, string format, TextStyle style) {
@@ -367,14 +367,14 @@ namespace Reports {
                             layout.Row += layout.cnr();
                             query.Skip();
                         }
-                        writer.dac(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
+                        writer.DrawBox(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
                     }
                     Mouse.OverrideCursor = Cursors.Arrow;
-                    writer.ofl();
-                    writer.ofn();
-                    writer.dae();
-                    if (writer.ofi() > 0) {
-                        writer.dac(false);
+                    writer.ClosePage();
+                    writer.NumberPages();
+                    writer.Save();
+                    if (writer.PageCount() > 0) {
+                        writer.Show(false);
                     }
 
                     if (exportHtml) {
@@ -420,7 +420,7 @@ namespace Reports {
             layout.cns(page + 1);
             page = layout.cns();
             layout.cnt(page.ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
-            writer.dab(layout);
+            writer.DrawHeader(layout);
         }
     }
 }

@@ -337,8 +337,8 @@ namespace Reports
                     titleStyle.ceg(true);
                     titleStyle.cef(false);
                     titleStyle.ceh(false);
-                    titleStyle.Size = pageWriter.dab(14);
-                    titleStyle.cee = pageWriter.dab(fontName, false, true, false);
+                    titleStyle.Size = pageWriter.ToFontSize(14);
+                    titleStyle.cee = pageWriter.CreateFont(fontName, false, true, false);
                     textStyle = new TextStyle
                     {
                         Name = fontName,
@@ -347,8 +347,8 @@ namespace Reports
                     textStyle.ceg(false);
                     textStyle.cef(false);
                     textStyle.ceh(false);
-                    textStyle.Size = pageWriter.dab(7);
-                    textStyle.cee = pageWriter.dab(fontName, false, false, false);
+                    textStyle.Size = pageWriter.ToFontSize(7);
+                    textStyle.cee = pageWriter.CreateFont(fontName, false, false, false);
                     totalStyle = new TextStyle
                     {
                         Name = fontName,
@@ -357,8 +357,8 @@ namespace Reports
                     totalStyle.ceg(true);
                     totalStyle.cef(false);
                     totalStyle.ceh(false);
-                    totalStyle.Size = pageWriter.dab(7);
-                    totalStyle.cee = pageWriter.dab(fontName, false, true, false);
+                    totalStyle.Size = pageWriter.ToFontSize(7);
+                    totalStyle.cee = pageWriter.CreateFont(fontName, false, true, false);
                     subtitleStyle = new TextStyle
                     {
                         Name = fontName,
@@ -367,8 +367,8 @@ namespace Reports
                     subtitleStyle.ceg(false);
                     subtitleStyle.cef(false);
                     subtitleStyle.ceh(false);
-                    subtitleStyle.Size = pageWriter.dab(7);
-                    subtitleStyle.cee = pageWriter.dab(fontName, false, false, false);
+                    subtitleStyle.Size = pageWriter.ToFontSize(7);
+                    subtitleStyle.cee = pageWriter.CreateFont(fontName, false, false, false);
                     layout.Row = 999;
                     layout.cns(0);
                     layout.cnp(queryService.SaveRecordFields(StringTable.Get(-371581646), null, null, null));
@@ -462,19 +462,19 @@ namespace Reports
                         {
                             if (layout.Row > layout.cnq() - (layout.cnr() * 2))
                             {
-                                pageWriter.ofg();
+                                pageWriter.NewPage();
                             }
 
                             if (entries.FieldGet(StringTable.Get(-371581175)) == StringTable.Get(-371548322))
                             {
                                 documentNumber = entries.FieldGet(StringTable.Get(-371581450));
-                                pageWriter.dab(CreateCell(1.0, 10.0), documentNumber, textStyle, Color.FromRgb(0, 0, 0),
+                                pageWriter.WriteText(CreateCell(1.0, 10.0), documentNumber, textStyle, Color.FromRgb(0, 0, 0),
                                     TextAlignment.Left);
-                                pageWriter.dab(CreateCell(11.0, 24.0), formatter.bll(entries.FieldGetDate(StringTable.Get(-371581448))), textStyle,
+                                pageWriter.WriteText(CreateCell(11.0, 24.0), formatter.bll(entries.FieldGetDate(StringTable.Get(-371581448))), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                                pageWriter.dab(CreateCell(25.0, 44.0), entries.FieldGet(StringTable.Get(-371581462)), textStyle, Color.FromRgb(0, 0, 0),
+                                pageWriter.WriteText(CreateCell(25.0, 44.0), entries.FieldGet(StringTable.Get(-371581462)), textStyle, Color.FromRgb(0, 0, 0),
                                     TextAlignment.Left);
-                                pageWriter.dab(CreateCell(45.0, 89.0), entries.FieldGet(StringTable.Get(-371581476)), textStyle, Color.FromRgb(0, 0, 0),
+                                pageWriter.WriteText(CreateCell(45.0, 89.0), entries.FieldGet(StringTable.Get(-371581476)), textStyle, Color.FromRgb(0, 0, 0),
                                     TextAlignment.Left);
                                 amount = 0.0;
                                 for (columnIndex = 0; columnIndex < columnCount; columnIndex++)
@@ -497,7 +497,7 @@ namespace Reports
                                     }
                                 }
 
-                                pageWriter.dab(CreateCell(columnPositions[columnIndex], columnPositions[columnIndex] + 13),
+                                pageWriter.WriteText(CreateCell(columnPositions[columnIndex], columnPositions[columnIndex] + 13),
                                     entries.FieldGetDouble(StringTable.Get(-371588590)).ToString(numberFormat), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Right);
                                 nextAmount = 0.0;
@@ -540,18 +540,18 @@ namespace Reports
                                     exportFile.ald(line, 0, line.Length);
                                 }
 
-                                pageWriter.dab(CreateCell(columnPositions[columnIndex], columnPositions[columnIndex] + 13),
+                                pageWriter.WriteText(CreateCell(columnPositions[columnIndex], columnPositions[columnIndex] + 13),
                                     entries.FieldGetDouble(StringTable.Get(-371588590)).ToString(numberFormat), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Right);
                                 left = columnPositions[(columnData[2, columnIndex] == 1.0) ? debitTotalIndex : creditTotalIndex];
                                 right = columnPositions[(columnData[2, columnIndex] == 1.0) ? debitTotalIndex : creditTotalIndex] + 13;
-                                pageWriter.dab(CreateCell(left, right), amount.ToString(numberFormat), textStyle, Color.FromRgb(0, 0, 0),
+                                pageWriter.WriteText(CreateCell(left, right), amount.ToString(numberFormat), textStyle, Color.FromRgb(0, 0, 0),
                                     TextAlignment.Right);
                                 if (showBalance)
                                 {
                                     left = columnPositions[creditTotalIndex] + 14;
                                     right = columnPositions[creditTotalIndex] + 14 + 13;
-                                    pageWriter.dab(CreateCell(left, right), balance.ToString(numberFormat), textStyle,
+                                    pageWriter.WriteText(CreateCell(left, right), balance.ToString(numberFormat), textStyle,
                                         (balance > 0.0)
                                             ? Color.FromRgb(0, 0, 0)
                                             : Color.FromRgb((byte) byte.MaxValue, 0, 0),
@@ -562,13 +562,13 @@ namespace Reports
                             {
                                 layout.Row += layout.cnr();
                                 documentNumber = entries.FieldGet(StringTable.Get(-371581450));
-                                pageWriter.dab(CreateCell(1.0, 10.0), entries.FieldGet(StringTable.Get(-371581450)), textStyle,
+                                pageWriter.WriteText(CreateCell(1.0, 10.0), entries.FieldGet(StringTable.Get(-371581450)), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                                pageWriter.dab(CreateCell(11.0, 24.0), formatter.bll(entries.FieldGetDate(StringTable.Get(-371581448))), textStyle,
+                                pageWriter.WriteText(CreateCell(11.0, 24.0), formatter.bll(entries.FieldGetDate(StringTable.Get(-371581448))), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                                pageWriter.dab(CreateCell(24.0, 44.0), entries.FieldGet(StringTable.Get(-371581462)), textStyle,
+                                pageWriter.WriteText(CreateCell(24.0, 44.0), entries.FieldGet(StringTable.Get(-371581462)), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                                pageWriter.dab(CreateCell(45.0, 84.0), entries.FieldGet(StringTable.Get(-371581476)), textStyle,
+                                pageWriter.WriteText(CreateCell(45.0, 84.0), entries.FieldGet(StringTable.Get(-371581476)), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
                                 amount = 0.0;
                                 for (columnIndex = 0; columnIndex < columnCount; columnIndex++)
@@ -610,18 +610,18 @@ namespace Reports
                                     exportFile.ald(line, 0, line.Length);
                                 }
 
-                                pageWriter.dab(CreateCell(columnPositions[columnIndex], columnPositions[columnIndex] + 13),
+                                pageWriter.WriteText(CreateCell(columnPositions[columnIndex], columnPositions[columnIndex] + 13),
                                     entries.FieldGetDouble(StringTable.Get(-371588590)).ToString(numberFormat), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Right);
                                 left = columnPositions[(columnData[2, columnIndex] == 1.0) ? debitTotalIndex : creditTotalIndex];
                                 right = columnPositions[(columnData[2, columnIndex] == 1.0) ? debitTotalIndex : creditTotalIndex] + 13;
-                                pageWriter.dab(CreateCell(left, right), amount.ToString(numberFormat), textStyle, Color.FromRgb(0, 0, 0),
+                                pageWriter.WriteText(CreateCell(left, right), amount.ToString(numberFormat), textStyle, Color.FromRgb(0, 0, 0),
                                     TextAlignment.Right);
                                 if (showBalance)
                                 {
                                     left = columnPositions[creditTotalIndex] + 14;
                                     right = columnPositions[creditTotalIndex] + 14 + 13;
-                                    pageWriter.dab(CreateCell(left, right), balance.ToString(numberFormat), textStyle,
+                                    pageWriter.WriteText(CreateCell(left, right), balance.ToString(numberFormat), textStyle,
                                         (balance > 0.0)
                                             ? Color.FromRgb(0, 0, 0)
                                             : Color.FromRgb((byte) byte.MaxValue, 0, 0),
@@ -635,11 +635,11 @@ namespace Reports
                         layout.Row += layout.cnr();
                         if (layout.Row > layout.cnq() - (layout.cnr() * 2))
                         {
-                            pageWriter.ofg();
+                            pageWriter.NewPage();
                         }
 
-                        pageWriter.dac(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
-                        pageWriter.dab(CreateCell(1.0, 85.0), string.Format(localizer.Translate(StringTable.Get(-371581247)), groupKey), totalStyle, Color.FromRgb(0, 0, 0),
+                        pageWriter.DrawBox(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
+                        pageWriter.WriteText(CreateCell(1.0, 85.0), string.Format(localizer.Translate(StringTable.Get(-371581247)), groupKey), totalStyle, Color.FromRgb(0, 0, 0),
                             TextAlignment.Left);
                         groupTotals[debitTotalIndex] = 0.0;
                         groupTotals[creditTotalIndex] = 0.0;
@@ -659,18 +659,18 @@ namespace Reports
                             {
                                 left = columnPositions[columnIndex];
                                 right = columnPositions[columnIndex] + 13;
-                                pageWriter.dab(CreateCell(left, right), groupTotals[columnIndex].ToString(numberFormat), totalStyle, Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                                pageWriter.WriteText(CreateCell(left, right), groupTotals[columnIndex].ToString(numberFormat), totalStyle, Color.FromRgb(0, 0, 0), TextAlignment.Right);
                             }
                         }
 
                         layout.Row += layout.cnr();
                         if (layout.Row > layout.cnq() - (layout.cnr() * 2))
                         {
-                            pageWriter.ofg();
+                            pageWriter.NewPage();
                         }
 
                         layout.Row += layout.cnr();
-                        pageWriter.dab(CreateCell(1.0, 85.0), string.Format(localizer.Translate(StringTable.Get(-371581247)), startDate + StringTable.Get(-371548739) + groupKey), totalStyle,
+                        pageWriter.WriteText(CreateCell(1.0, 85.0), string.Format(localizer.Translate(StringTable.Get(-371581247)), startDate + StringTable.Get(-371548739) + groupKey), totalStyle,
                             Color.FromRgb(0, 0, 0), TextAlignment.Left);
                         columnData[1, debitTotalIndex] = 0.0;
                         columnData[1, creditTotalIndex] = 0.0;
@@ -690,12 +690,12 @@ namespace Reports
                             {
                                 left = columnPositions[columnIndex];
                                 right = columnPositions[columnIndex] + 13;
-                                pageWriter.dab(CreateCell(left, right), columnData[1, columnIndex].ToString(numberFormat), totalStyle, Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                                pageWriter.WriteText(CreateCell(left, right), columnData[1, columnIndex].ToString(numberFormat), totalStyle, Color.FromRgb(0, 0, 0), TextAlignment.Right);
                             }
                         }
 
                         layout.Row += layout.cnr();
-                        pageWriter.dac(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
+                        pageWriter.DrawBox(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
                     }
 
                     if (exportFile != null)
@@ -725,12 +725,12 @@ namespace Reports
                         exportFile.ald(line, 0, line.Length);
                     }
 
-                    pageWriter.ofl();
-                    pageWriter.ofn();
-                    pageWriter.dae();
-                    if (pageWriter.ofi() > 0)
+                    pageWriter.ClosePage();
+                    pageWriter.NumberPages();
+                    pageWriter.Save();
+                    if (pageWriter.PageCount() > 0)
                     {
-                        pageWriter.dac(false);
+                        pageWriter.Show(false);
                     }
 
                     if (exportFile != null)
@@ -765,7 +765,7 @@ namespace Reports
             int lastPosition = 0;
             layout.cns(layout.cns() + 1);
             layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
-            pageWriter.dab(layout);
+            pageWriter.DrawHeader(layout);
             columnData[1, debitTotalIndex] = 0.0;
             columnData[1, creditTotalIndex] = 0.0;
             for (columnIndex = 0; columnIndex < debitTotalIndex; columnIndex++)
@@ -788,7 +788,7 @@ namespace Reports
                 balance -= columnData[1, creditTotalIndex];
             }
 
-            pageWriter.dab(CreateCell(1.0, layout.cnp() - 1), localizer.Translate(StringTable.Get(-371581326)), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+            pageWriter.WriteText(CreateCell(1.0, layout.cnp() - 1), localizer.Translate(StringTable.Get(-371581326)), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Left);
             layout.Row += layout.cnr();
             for (columnIndex = 0; columnIndex < columnCount; columnIndex++)
             {
@@ -796,7 +796,7 @@ namespace Reports
                 {
                     left = columnPositions[columnIndex];
                     right = columnPositions[columnIndex] + 13;
-                    pageWriter.dab(CreateCell(left, right), columnData[1, columnIndex].ToString(numberFormat), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                    pageWriter.WriteText(CreateCell(left, right), columnData[1, columnIndex].ToString(numberFormat), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Right);
                 }
 
                 lastPosition = columnPositions[columnIndex];
@@ -806,11 +806,11 @@ namespace Reports
             {
                 left = lastPosition + 14;
                 right = lastPosition + 14 + 13;
-                pageWriter.dab(CreateCell(left, right), balance.ToString(numberFormat), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Right);
+                pageWriter.WriteText(CreateCell(left, right), balance.ToString(numberFormat), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Right);
             }
 
             layout.Row += layout.cnr();
-            pageWriter.dac(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
+            pageWriter.DrawBox(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
             layout.Row -= layout.cnr();
         }
     }

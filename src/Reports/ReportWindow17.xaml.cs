@@ -234,32 +234,32 @@ namespace Reports {
                     this.titleStyle.ceg(true);
                     this.titleStyle.cef(false);
                     this.titleStyle.ceh(false);
-                    this.titleStyle.Size = this.writer.dab(14);
-                    this.titleStyle.cee = this.writer.dab(fontName, false, true, false);
+                    this.titleStyle.Size = this.writer.ToFontSize(14);
+                    this.titleStyle.cee = this.writer.CreateFont(fontName, false, true, false);
                     this.normalStyle = new TextStyle() {
                             Name = fontName,
                             ced = new System.Windows.Media.FontFamily(fontName)};
                     this.normalStyle.ceg(false);
                     this.normalStyle.cef(false);
                     this.normalStyle.ceh(false);
-                    this.normalStyle.Size = this.writer.dab(8);
-                    this.normalStyle.cee = this.writer.dab(fontName, false, false, false);
+                    this.normalStyle.Size = this.writer.ToFontSize(8);
+                    this.normalStyle.cee = this.writer.CreateFont(fontName, false, false, false);
                     this.boldStyle = new TextStyle() {
                             Name = fontName,
                             ced = new System.Windows.Media.FontFamily(fontName)};
                     this.boldStyle.ceg(true);
                     this.boldStyle.cef(false);
                     this.boldStyle.ceh(false);
-                    this.boldStyle.Size = this.writer.dab(8);
-                    this.boldStyle.cee = this.writer.dab(fontName, false, true, false);
+                    this.boldStyle.Size = this.writer.ToFontSize(8);
+                    this.boldStyle.cee = this.writer.CreateFont(fontName, false, true, false);
                     this.smallStyle = new TextStyle() {
                             Name = fontName,
                             ced = new System.Windows.Media.FontFamily(fontName)};
                     this.smallStyle.ceg(false);
                     this.smallStyle.cef(false);
                     this.smallStyle.ceh(false);
-                    this.smallStyle.Size = this.writer.dab(7);
-                    this.smallStyle.cee = this.writer.dab(fontName, false, false, false);
+                    this.smallStyle.Size = this.writer.ToFontSize(7);
+                    this.smallStyle.cee = this.writer.CreateFont(fontName, false, false, false);
                     this.layout.Row = 999;
                     this.layout.cns(0);
                     this.layout.cnp(this.localizer.Translate(StringTable.Get(-371530008)));
@@ -335,22 +335,22 @@ namespace Reports {
                             balanceTotal = 0;
                             this.layout.Row = (this.layout.Row + this.layout.cnr());
                             if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
-                                this.writer.ofg();
+                                this.writer.NewPage();
                             }
                             string account = query.FieldGet(StringTable.Get(-371541374));
                             string accountTitle = ((query.FieldGet(StringTable.Get(-371549400)).Length > 50) ? query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : query.FieldGet(StringTable.Get(-371549400)));
                             CellBox cell = new CellBox() {Left = 1, Top = this.layout.Row};
                             cell.dbs(18d);
                             cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                            this.writer.dab(cell, account, this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
+                            this.writer.WriteText(cell, account, this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
                             cell = new CellBox() {Left = 19, Top = this.layout.Row};
                             cell.dbs(74d);
                             cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                            this.writer.dab(cell, accountTitle, this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
+                            this.writer.WriteText(cell, accountTitle, this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
                             this.layout.Row = (this.layout.Row + this.layout.cnr());
                             while ((query.Status && ((group == query.FieldGet(StringTable.Get(-371542214))) && (account == query.FieldGet(StringTable.Get(-371541374)))))) {
                                 if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
-                                    this.writer.ofg();
+                                    this.writer.NewPage();
                                 }
                                 double balance = (query.FieldGetDouble(StringTable.Get(-371530156)) - query.FieldGetDouble((netTotals ? StringTable.Get(-371543084) : StringTable.Get(-371543070))));
                                 amountTotal = (amountTotal + query.FieldGetDouble(StringTable.Get(-371530156)));
@@ -358,70 +358,70 @@ namespace Reports {
                                 cell = new CellBox() {Left = 1, Top = this.layout.Row};
                                 cell.dbs(18d);
                                 cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                                this.writer.dab(cell, this.formatter.bll(query.FieldGetDate(StringTable.Get(-371543337))), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                                this.writer.WriteText(cell, this.formatter.bll(query.FieldGetDate(StringTable.Get(-371543337))), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                                 cell = new CellBox() {Left = 19, Top = this.layout.Row};
                                 cell.dbs(35d);
                                 cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                                this.writer.dab(cell, query.FieldGet(StringTable.Get(-371541306)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                                this.writer.WriteText(cell, query.FieldGet(StringTable.Get(-371541306)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                                 cell = new CellBox() {Left = 35, Top = this.layout.Row};
                                 cell.dbs(90d);
                                 cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                                this.writer.dab(cell, query.FieldGet(StringTable.Get(-371543885)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                                this.writer.WriteText(cell, query.FieldGet(StringTable.Get(-371543885)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                                 cell = new CellBox() {Left = 90, Top = this.layout.Row};
                                 cell.dbs(115d);
                                 cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                                this.writer.dab(cell, query.FieldGetDouble(StringTable.Get(-371530156)).ToString(StringTable.Get(-371550286)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
+                                this.writer.WriteText(cell, query.FieldGetDouble(StringTable.Get(-371530156)).ToString(StringTable.Get(-371550286)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
                                 cell = new CellBox() {Left = 116, Top = this.layout.Row};
                                 cell.dbs(155d);
                                 cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                                this.writer.dab(cell, query.FieldGet(StringTable.Get(-371543249)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                                this.writer.WriteText(cell, query.FieldGet(StringTable.Get(-371543249)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                                 cell = new CellBox() {Left = 156, Top = this.layout.Row};
                                 cell.dbs(179d);
                                 cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                                this.writer.dab(cell, balance.ToString(StringTable.Get(-371550286)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
-                                this.writer.dac(180d, ((double)((this.layout.Row + (this.layout.cnr() - 1)))), ((double)(this.layout.cnp())), ((double)((this.layout.Row + (this.layout.cnr() - 1)))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
+                                this.writer.WriteText(cell, balance.ToString(StringTable.Get(-371550286)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
+                                this.writer.DrawBox(180d, ((double)((this.layout.Row + (this.layout.cnr() - 1)))), ((double)(this.layout.cnp())), ((double)((this.layout.Row + (this.layout.cnr() - 1)))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
                                 this.layout.Row = (this.layout.Row + this.layout.cnr());
                                 query.Skip();
                             }
                             this.layout.Row = (this.layout.Row + this.layout.cnr());
                             if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
-                                this.writer.ofg();
+                                this.writer.NewPage();
                             }
                             cell = new CellBox() {Left = 1, Top = this.layout.Row};
                             cell.dbs(90d);
                             cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                            this.writer.dab(cell, (account + (StringTable.Get(-371548964) + (accountTitle + (StringTable.Get(-371548964) + this.localizer.Translate(StringTable.Get(-371535972)))))), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
+                            this.writer.WriteText(cell, (account + (StringTable.Get(-371548964) + (accountTitle + (StringTable.Get(-371548964) + this.localizer.Translate(StringTable.Get(-371535972)))))), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
                             cell = new CellBox() {Left = 90, Top = this.layout.Row};
                             cell.dbs(115d);
                             cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                            this.writer.dab(cell, amountTotal.ToString(StringTable.Get(-371550286)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Right);
+                            this.writer.WriteText(cell, amountTotal.ToString(StringTable.Get(-371550286)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Right);
                             cell = new CellBox() {Left = 156, Top = this.layout.Row};
                             cell.dbs(179d);
                             cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                            this.writer.dab(cell, balanceTotal.ToString(StringTable.Get(-371550286)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Right);
+                            this.writer.WriteText(cell, balanceTotal.ToString(StringTable.Get(-371550286)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Right);
                             this.layout.Row = (this.layout.Row + (this.layout.cnr() * 2));
                         }
                         this.layout.Row = (this.layout.Row + (this.layout.cnr() * 2));
                         if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
-                            this.writer.ofg();
+                            this.writer.NewPage();
                         }
-                        this.writer.dac(0d, ((double)((this.layout.Row + this.layout.cnr()))), 30d, ((double)((this.layout.Row + this.layout.cnr()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
-                        this.writer.dac(170d, ((double)((this.layout.Row + this.layout.cnr()))), ((double)(this.layout.cnp())), ((double)((this.layout.Row + this.layout.cnr()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
+                        this.writer.DrawBox(0d, ((double)((this.layout.Row + this.layout.cnr()))), 30d, ((double)((this.layout.Row + this.layout.cnr()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
+                        this.writer.DrawBox(170d, ((double)((this.layout.Row + this.layout.cnr()))), ((double)(this.layout.cnp())), ((double)((this.layout.Row + this.layout.cnr()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
                         this.layout.Row = (this.layout.Row + this.layout.cnr());
                         CellBox footer = new CellBox() {Left = 1, Top = this.layout.Row};
                         footer.dbs(30d);
                         footer.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                        this.writer.dab(footer, this.localizer.Translate(StringTable.Get(-371530170)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                        this.writer.WriteText(footer, this.localizer.Translate(StringTable.Get(-371530170)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                         footer = new CellBox() {Left = 170, Top = this.layout.Row};
                         footer.dbs(199d);
                         footer.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                        this.writer.dab(footer, this.localizer.Translate(StringTable.Get(-371530185)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
+                        this.writer.WriteText(footer, this.localizer.Translate(StringTable.Get(-371530185)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
                     }
-                    this.writer.ofl();
-                    this.writer.ofn();
-                    this.writer.dae();
-                    if ((this.writer.ofi() > 0)) {
-                        this.writer.dac(false);
+                    this.writer.ClosePage();
+                    this.writer.NumberPages();
+                    this.writer.Save();
+                    if ((this.writer.PageCount() > 0)) {
+                        this.writer.Show(false);
                     }
                 }
                 query.FreeQuery();
@@ -438,7 +438,7 @@ namespace Reports {
         private void WritePageHeader() {
             this.layout.cns((this.layout.cns() + 1));
             this.layout.cnt((this.layout.cns().ToString() + (StringTable.Get(-371552548) + this.localizer.Translate(StringTable.Get(-371548228)))));
-            this.writer.dab(this.layout);
+            this.writer.DrawHeader(this.layout);
         }
     }
 }

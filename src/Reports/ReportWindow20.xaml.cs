@@ -191,13 +191,13 @@ namespace Reports
                     this.formatter.blj(System.DateTime.Now) : string.Empty) +
                     StringTable.Get(-371552548) + (this.optionsPanel.PrimaryCombo.SelectedValue as string)!.ToLower());
                     this.titleStyle = new() { Name = fontName, ced = new(fontName) };
-                    this.titleStyle.ceg(true); this.titleStyle.cef(false); this.titleStyle.ceh(false); this.titleStyle.Size = this.writer.dab(14); this.titleStyle.cee = this.writer.dab(fontName, false, true, false);
+                    this.titleStyle.ceg(true); this.titleStyle.cef(false); this.titleStyle.ceh(false); this.titleStyle.Size = this.writer.ToFontSize(14); this.titleStyle.cee = this.writer.CreateFont(fontName, false, true, false);
                     this.normalStyle = new() { Name = fontName, ced = new(fontName) };
-                    this.normalStyle.ceg(false); this.normalStyle.cef(false); this.normalStyle.ceh(false); this.normalStyle.Size = this.writer.dab(10); this.normalStyle.cee = this.writer.dab(fontName, false, false, false);
+                    this.normalStyle.ceg(false); this.normalStyle.cef(false); this.normalStyle.ceh(false); this.normalStyle.Size = this.writer.ToFontSize(10); this.normalStyle.cee = this.writer.CreateFont(fontName, false, false, false);
                     this.boldStyle = new() { Name = fontName, ced = new(fontName) };
-                    this.boldStyle.ceg(true); this.boldStyle.cef(false); this.boldStyle.ceh(false); this.boldStyle.Size = this.writer.dab(10); this.boldStyle.cee = this.writer.dab(fontName, false, true, false);
+                    this.boldStyle.ceg(true); this.boldStyle.cef(false); this.boldStyle.ceh(false); this.boldStyle.Size = this.writer.ToFontSize(10); this.boldStyle.cee = this.writer.CreateFont(fontName, false, true, false);
                     this.smallStyle = new() { Name = fontName, ced = new(fontName) };
-                    this.smallStyle.ceg(false); this.smallStyle.cef(false); this.smallStyle.ceh(false); this.smallStyle.Size = this.writer.dab(7); this.smallStyle.cee = this.writer.dab(fontName, false, false, false);
+                    this.smallStyle.ceg(false); this.smallStyle.cef(false); this.smallStyle.ceh(false); this.smallStyle.Size = this.writer.ToFontSize(7); this.smallStyle.cee = this.writer.CreateFont(fontName, false, false, false);
                     this.layout.Row = 999; this.layout.cns(0);
                     this.layout.cnp(this.localizer.Translate(StringTable.Get(-371534006)));
                     this.layout.cnq(this.businessYear);
@@ -236,14 +236,14 @@ namespace Reports
                             partnerName = query.FieldGet(StringTable.Get(-371541667));
                             debitTotal = 0;
                             creditTotal = 0;
-                            if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.ofg(); }
+                            if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.NewPage(); }
                             this.layout.Row += this.layout.cnr();
                             this.DrawCell(1, 100,
                             string.Format(StringTable.Get(-371534169), this.localizer.Translate(StringTable.Get(-371534189)), partnerCode, partnerName), this.boldStyle, System.Windows.TextAlignment.Left);
                             this.layout.Row += this.layout.cnr();
                             while (query.Status && groupKey == query.FieldGet(StringTable.Get(-371548998)) && partnerCode == query.FieldGet(StringTable.Get(-371549159)))
                             {
-                                if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.ofg(); }
+                                if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.NewPage(); }
                                 this.layout.Row += this.layout.cnr();
                                 this.DrawCell(1, 20,
                                 this.formatter.bll(query.FieldGetDate(StringTable.Get(-371548683))), this.normalStyle, System.Windows.TextAlignment.Left);
@@ -272,7 +272,7 @@ namespace Reports
                                 query.Skip();
                             }
                             this.layout.Row += this.layout.cnr() + this.layout.cnr();
-                            if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.ofg(); }
+                            if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.NewPage(); }
                             this.DrawCell(1, 100,
                             this.localizer.Translate(StringTable.Get(-371534204)) + partnerName, this.boldStyle, System.Windows.TextAlignment.Left);
                             if (debitTotal != 0) { this.DrawCell(235, 260, debitTotal.ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.TextAlignment.Right); }
@@ -280,12 +280,12 @@ namespace Reports
                             this.layout.Row += this.layout.cnr();
                         }
                     }
-                    writer.ofl();
-                    writer.ofn();
-                    writer.dae();
-                    if (this.writer.ofi() > 0)
+                    writer.ClosePage();
+                    writer.NumberPages();
+                    writer.Save();
+                    if (this.writer.PageCount() > 0)
                     {
-                        writer.dac(false);
+                        writer.Show(false);
                     }
                 }
                 else
@@ -345,7 +345,7 @@ namespace Reports
             CellBox cell = new CellBox() { Left = left, Top = this.layout.Row };
             cell.dbs(right);
             cell.dbt((double)(this.layout.Row + this.layout.cnr()));
-            this.writer.dab(cell, text, style, System.Windows.Media.Color.FromRgb(0, 0, 0), alignment);
+            this.writer.WriteText(cell, text, style, System.Windows.Media.Color.FromRgb(0, 0, 0), alignment);
         }
 
         /// <summary>
@@ -355,7 +355,7 @@ namespace Reports
         {
             this.layout.cns(layout.cns() + 1);
             this.layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + this.localizer.Translate(StringTable.Get(-371548228)));
-            writer.dab(this.layout);
+            writer.DrawHeader(this.layout);
         }
     }
 }

@@ -153,29 +153,29 @@ namespace Reports
                     i_FirstRowFont.ceg(true);
                     i_FirstRowFont.cef(false);
                     i_FirstRowFont.ceh(false);
-                    i_FirstRowFont.Size = _Report.dab(14);
-                    i_FirstRowFont.cee = _Report.dab(i_SubTitle, false, true, false);
+                    i_FirstRowFont.Size = _Report.ToFontSize(14);
+                    i_FirstRowFont.cee = _Report.CreateFont(i_SubTitle, false, true, false);
                     _ReportGridFirstRowFont = i_FirstRowFont;
                     var i_RowFont = new TextStyle { Name = i_SubTitle, ced = new System.Windows.Media.FontFamily(i_SubTitle) };
                     i_RowFont.ceg(false);
                     i_RowFont.cef(false);
                     i_RowFont.ceh(false);
-                    i_RowFont.Size = _Report.dab(9);
-                    i_RowFont.cee = _Report.dab(i_SubTitle, false, false, false);
+                    i_RowFont.Size = _Report.ToFontSize(9);
+                    i_RowFont.cee = _Report.CreateFont(i_SubTitle, false, false, false);
                     _ReportGridRowFont = i_RowFont;
                     var i_FirstRowFontL = new TextStyle { Name = i_SubTitle, ced = new System.Windows.Media.FontFamily(i_SubTitle) };
                     i_FirstRowFontL.ceg(true);
                     i_FirstRowFontL.cef(false);
                     i_FirstRowFontL.ceh(false);
-                    i_FirstRowFontL.Size = _Report.dab(9);
-                    i_FirstRowFontL.cee = _Report.dab(i_SubTitle, false, true, false);
+                    i_FirstRowFontL.Size = _Report.ToFontSize(9);
+                    i_FirstRowFontL.cee = _Report.CreateFont(i_SubTitle, false, true, false);
                     _ReportGridFirstRowFontL = i_FirstRowFontL;
                     var i_RowFontL = new TextStyle { Name = i_SubTitle, ced = new System.Windows.Media.FontFamily(i_SubTitle) };
                     i_RowFontL.ceg(false);
                     i_RowFontL.cef(false);
                     i_RowFontL.ceh(false);
-                    i_RowFontL.Size = _Report.dab(7);
-                    i_RowFontL.cee = _Report.dab(i_SubTitle, false, false, false);
+                    i_RowFontL.Size = _Report.ToFontSize(7);
+                    i_RowFontL.cee = _Report.CreateFont(i_SubTitle, false, false, false);
                     _ReportGridRowFontL = i_RowFontL;
                     _Control.Row = 999;
                     _Control.cns(0);
@@ -221,27 +221,27 @@ namespace Reports
                     while (i_Query.Status)
                     {
                         if (_Control.Row > _Control.cnq() - _Control.cnr())
-                            _Report.ofg();
+                            _Report.NewPage();
                         var i_CodeCell = new CellBox { Left = 1, Top = _Control.Row };
                         i_CodeCell.dbs(25);
                         i_CodeCell.dbt((double)(_Control.Row + _Control.cnr()));
-                        _Report.dab(i_CodeCell, i_Query.FieldGet(StringTable.Get(-371548411)), i_Query.FieldGet(StringTable.Get(-371547357)) == StringTable.Get(-371555223) ? _ReportGridFirstRowFontL : _ReportGridRowFont
+                        _Report.WriteText(i_CodeCell, i_Query.FieldGet(StringTable.Get(-371548411)), i_Query.FieldGet(StringTable.Get(-371547357)) == StringTable.Get(-371555223) ? _ReportGridFirstRowFontL : _ReportGridRowFont
                         , System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
                         var i_DescCell = new CellBox { Left = 26, Top = _Control.Row };
                         i_DescCell.dbs(194);
                         i_DescCell.dbt((double)(_Control.Row + _Control.cnr()));
-                        _Report.dab(i_DescCell, i_Query.FieldGet(StringTable.Get(-371549400)).Length > 100 ? i_Query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : i_Query.FieldGet(StringTable.Get(-371549400)), i_Query.FieldGet(StringTable.Get(-371547357)) == StringTable.Get(-371555223) ? _ReportGridFirstRowFontL : _ReportGridRowFont
+                        _Report.WriteText(i_DescCell, i_Query.FieldGet(StringTable.Get(-371549400)).Length > 100 ? i_Query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : i_Query.FieldGet(StringTable.Get(-371549400)), i_Query.FieldGet(StringTable.Get(-371547357)) == StringTable.Get(-371555223) ? _ReportGridFirstRowFontL : _ReportGridRowFont
                         , System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
                         _Control.Row += _Control.cnr();
                         i_Query.Skip();
                     }
-                    _Report.ofl();
-                    _Report.ofn();
-                    _Report.dae();
-                    if (_Report.ofi() > 0)
-                        _Report.dac(false);
+                    _Report.ClosePage();
+                    _Report.NumberPages();
+                    _Report.Save();
+                    if (_Report.PageCount() > 0)
+                        _Report.Show(false);
                     else
                         Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
                 }
@@ -265,7 +265,7 @@ namespace Reports
         {
             _Control.cns(_Control.cns() + 1);
             _Control.cnt(_Control.cns().ToString() + StringTable.Get(-371552548) + _DesLoc.Translate(StringTable.Get(-371548228)));
-            _Report.dab(_Control);
+            _Report.DrawHeader(_Control);
         }
 
         #endregion

@@ -452,7 +452,7 @@ namespace Reports
                         {
                             if (reportLayout.Row > reportLayout.cnq() - reportLayout.cnr() * 2)
                             {
-                                document.ofg();
+                                document.NewPage();
                             }
 
                             if (showDetails)
@@ -506,7 +506,7 @@ namespace Reports
                                 {
                                     if (reportLayout.Row > reportLayout.cnq() - reportLayout.cnr() * 2)
                                     {
-                                        document.ofg();
+                                        document.NewPage();
                                     }
 
                                     var detailAmounts = GetAmounts(detail);
@@ -540,7 +540,7 @@ namespace Reports
 
                         if (reportLayout.Row > reportLayout.cnq() - reportLayout.cnr() * 2)
                         {
-                            document.ofg();
+                            document.NewPage();
                         }
 
                         groupName = groupName + StringTable.Get(-371548964) + localizer.Translate(StringTable.Get(-371530690));
@@ -567,7 +567,7 @@ namespace Reports
 
                     if (reportLayout.Row > reportLayout.cnq() - reportLayout.cnr() * 2)
                     {
-                        document.ofg();
+                        document.NewPage();
                     }
 
                     var totalLabel = localizer.Translate(StringTable.Get(-371546986)) + StringTable.Get(-371549186);
@@ -581,14 +581,14 @@ namespace Reports
                         exportFile.ald(footer, 0, footer.Length);
                     }
 
-                    document.ofl();
+                    document.ClosePage();
 
-                    document.ofn();
+                    document.NumberPages();
 
-                    document.dae();
+                    document.Save();
 
-                    if (document.ofi() > 0)
-                        document.dac(false);
+                    if (document.PageCount() > 0)
+                        document.Show(false);
 
                     if (exportFile != null)
                     {
@@ -622,7 +622,7 @@ namespace Reports
 
             reportLayout.cnt(reportLayout.cns().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
 
-            document.dab(reportLayout);
+            document.DrawHeader(reportLayout);
         }
 
         private static QueryParameter CreateParameter(string name, string value)
@@ -752,8 +752,8 @@ namespace Reports
             style.ceg(bold);
             style.cef(false);
             style.ceh(false);
-            style.Size = document.dab(size);
-            style.cee = document.dab(fontName, false, bold, false);
+            style.Size = document.ToFontSize(size);
+            style.cee = document.CreateFont(fontName, false, bold, false);
             return style;
         }
 
@@ -776,7 +776,7 @@ namespace Reports
             };
             cell.dbs(right);
             cell.dbt(reportLayout.Row + reportLayout.cnr());
-            document.dab(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
+            document.WriteText(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
         }
 
         private void DrawAmounts(double[] amounts)
