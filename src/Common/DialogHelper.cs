@@ -34,8 +34,6 @@ public static partial class DialogHelper
         browser.ShowDialog();
         return browser.Tag as string ?? string.Empty;
     }
-
-    public static bool apf(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
     public static string apg(Window p_Owner, string p_Folder) { return apf(p_Owner, p_Folder); }
 
     /// <summary>Fájl választása megnyitásra a megadott mappától (FolderPickerWindow2), a megadott szűrővel (minta és neve) vagy minden fájlból;
@@ -91,5 +89,4 @@ public static partial class DialogHelper
     /// <summary>Kérdés: true, ha OK-val zárták</summary>
     public static bool Ask(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
     public static bool Confirm(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
-    public static bool nuc(Window p_Owner, string p_Title, string p_Message, MessageKind p_Kind) { return Show(p_Owner, p_Title, p_Message, p_Kind); }
 }

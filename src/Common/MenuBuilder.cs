@@ -366,7 +366,7 @@ internal sealed class MenuBuilder
             }
         }
         else
-            DialogHelper.apf(System.Windows.Application.Current.MainWindow, StringTable.Get(-371500618), StringTable.Get(-371500614), MessageKind.Warning);
+            DialogHelper.Show(System.Windows.Application.Current.MainWindow, StringTable.Get(-371500618), StringTable.Get(-371500614), MessageKind.Warning);
     }
 
     public MenuBuilder()

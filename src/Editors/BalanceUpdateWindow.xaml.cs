@@ -261,7 +261,7 @@ namespace Editors
 							}
 							else
 							{
-								DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465583)), MessageKind.Error);
+								DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465583)), MessageKind.Error);
 							}
 							myConnect.Disconnect();
 						}
@@ -283,24 +283,24 @@ namespace Editors
 						{
 							context.ddr = connection.Commit(transaction);
 							context.ofr();
-							DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371465585)), MessageKind.Information);
+							DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371465585)), MessageKind.Information);
 						}
 						else
 						{
 							connection.Rollback(transaction);
-							DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465603)), MessageKind.Error);
+							DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465603)), MessageKind.Error);
 						}
 					}
 					else
 					{
-						DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465801)), MessageKind.Error);
+						DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465801)), MessageKind.Error);
 					}
 				}
 				myQuery2.FreeQuery();
 			}
 			else
 			{
-				DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465621)), MessageKind.Error);
+				DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371465621)), MessageKind.Error);
 			}
 			myQuery.FreeQuery();
 			return false;

@@ -73,7 +73,7 @@ namespace Reports
             }
             else
             {
-                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(string.Empty), MessageKind.Error);
+                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(string.Empty), MessageKind.Error);
             }
         }
 
@@ -123,7 +123,7 @@ namespace Reports
 
         private void ExportButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371473551)), localizer.Translate(StringTable.Get(-371473561)), MessageKind.Information))
+            if (!DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371473551)), localizer.Translate(StringTable.Get(-371473561)), MessageKind.Information))
             {
                 return;
             }
@@ -285,7 +285,7 @@ namespace Reports
                             else
                             {
                                 connection.Rollback(transaction);
-                                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371467023)), item.Desc), MessageKind.Error);
+                                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371467023)), item.Desc), MessageKind.Error);
                                 break;
                             }
                         }
@@ -296,7 +296,7 @@ namespace Reports
                     headerQuery.FreeQuery();
                     if (count > 0 & success)
                     {
-                        DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371467026)), MessageKind.Information);
+                        DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371467026)), MessageKind.Information);
                     }
                 }
             }

@@ -504,13 +504,13 @@ namespace Reports
                 }
                 else
                 {
-                    DialogHelper.apf(this, GLOBAL_localizer.Translate(StringTable.Get(-371548216)), GLOBAL_localizer.Translate(StringTable.Get(-371523877)), MessageKind.Information);
+                    DialogHelper.Show(this, GLOBAL_localizer.Translate(StringTable.Get(-371548216)), GLOBAL_localizer.Translate(StringTable.Get(-371523877)), MessageKind.Information);
                 }
             }
             catch (Exception ex)
             {
                 Mouse.OverrideCursor = Cursors.Arrow;
-                DialogHelper.apf(this, GLOBAL_localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                DialogHelper.Show(this, GLOBAL_localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             return false;
         }

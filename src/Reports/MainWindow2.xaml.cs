@@ -221,7 +221,7 @@ namespace Reports
             else if (e.Key == Key.Escape)
             {
                 Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
-                if (DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371489227)), localizer.Translate(StringTable.Get(-371508098)), MessageKind.Question))
+                if (DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371489227)), localizer.Translate(StringTable.Get(-371508098)), MessageKind.Question))
                     Environment.Exit(0);
             }
             if (command != string.Empty) MenuBuilder.RunMenuAction((string)Formatter.GetGlobal(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.GetGlobal(StringTable.Get(-371508114)), formatter.nxb(command), (bool)Formatter.GetGlobal(StringTable.Get(-371484176)));

@@ -64,7 +64,7 @@ namespace Reports
             {
                 Localizer _langdb = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))); ;
                 string tablename = bc.dfd(StringTable.Get(-371561960));
-                if (DialogHelper.nuc(bc.dcz, _langdb.Translate(StringTable.Get(-371489227)), string.Format(_langdb.Translate(StringTable.Get(-371514158)), tablename), MessageKind.Question))
+                if (DialogHelper.Show(bc.dcz, _langdb.Translate(StringTable.Get(-371489227)), string.Format(_langdb.Translate(StringTable.Get(-371514158)), tablename), MessageKind.Question))
                 {
                     // update data table
                     string KIND = bc.dfd(StringTable.Get(-371561946));

@@ -246,17 +246,17 @@ namespace Reports
                         context.ofr();
                     }
 
-                    DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371517998)), MessageKind.Information);
+                    DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371517998)), MessageKind.Information);
                 }
                 else
                 {
                     connection.Rollback(transaction);
-                    DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371518006)), MessageKind.Error);
+                    DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371518006)), MessageKind.Error);
                 }
             }
             else
             {
-                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371518046)), MessageKind.Error);
+                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371518046)), MessageKind.Error);
             }
 
             return false;

@@ -49,10 +49,10 @@ namespace Reports
         public static string ReportResult(CalculationContext context)
         {
             var result = context.ofp();
-            DialogHelper.apf(context.dcz, string.Empty, string.Format(StringTable.Get(-371513246), result, context.ofs()), MessageKind.Information);
+            DialogHelper.Show(context.dcz, string.Empty, string.Format(StringTable.Get(-371513246), result, context.ofs()), MessageKind.Information);
 
             result = context.dfd(StringTable.Get(-371513287));
-            DialogHelper.apf(context.dcz, StringTable.Get(-371513302), result, MessageKind.Information);
+            DialogHelper.Show(context.dcz, StringTable.Get(-371513302), result, MessageKind.Information);
 
             return result;
         }

@@ -75,7 +75,7 @@ namespace Reports
                 {
                     if (!g.nxg(searchBox.Text))
                     {
-                        DialogHelper.apf(this, l.Translate("5.1.7dN"), l.Translate("dCM"), MessageKind.Information);
+                        DialogHelper.Show(this, l.Translate("5.1.7dN"), l.Translate("dCM"), MessageKind.Information);
                         return;
                     }
 

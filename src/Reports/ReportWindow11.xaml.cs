@@ -400,8 +400,8 @@ namespace Reports {
                                 fields[i] = StringTable.Get(fieldKeys[i]);
                             }
                             if (!exportQuery.SaveToHTML(fileName, reportTitle, captions, fields, fields.Length, null)) {
-                                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371586957)), (object)fileName), MessageKind.Error);
-                            } else if (DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371549691)), string.Format(localizer.Translate(StringTable.Get(-371586963)), (object)fileName), MessageKind.Question)) {
+                                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371586957)), (object)fileName), MessageKind.Error);
+                            } else if (DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371549691)), string.Format(localizer.Translate(StringTable.Get(-371586963)), (object)fileName), MessageKind.Question)) {
                                 Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
                             }
                         }
@@ -410,7 +410,7 @@ namespace Reports {
                 query.FreeQuery();
             } catch (Exception ex) {
                 Mouse.OverrideCursor = Cursors.Arrow;
-                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             return false;
         }

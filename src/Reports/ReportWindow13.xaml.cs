@@ -738,7 +738,7 @@ namespace Reports
                         exportPath = exportFile.ntz();
                         exportFile.ald();
                         exportFile = null;
-                        if (DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371549691)),
+                        if (DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371549691)),
                             string.Format(localizer.Translate(StringTable.Get(-371581309)), exportPath), MessageKind.Question))
                         {
                             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(exportPath) { UseShellExecute = true });
@@ -748,7 +748,7 @@ namespace Reports
             }
             catch (Exception ex)
             {
-                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             finally
             {

@@ -427,7 +427,7 @@ namespace Reports {
                 query.FreeQuery();
             }
             catch (System.Exception ex) {
-                DialogHelper.apf(this, this.localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
+                DialogHelper.Show(this, this.localizer.Translate(StringTable.Get(-371548216)), ex.Message, MessageKind.Error);
             }
             finally {
                 System.Windows.Input.Mouse.OverrideCursor = null;

@@ -290,7 +290,7 @@ namespace Reports
                 }
                 else
                 {
-                    DialogHelper.apf(
+                    DialogHelper.Show(
                     this,
                     this.localizer.Translate(StringTable.Get(-371548216)),
                     this.localizer.Translate(StringTable.Get(-371541195)),
@@ -300,7 +300,7 @@ namespace Reports
             }
             catch (System.Exception)
             {
-                DialogHelper.apf(
+                DialogHelper.Show(
                     this,
                     this.localizer.Translate(StringTable.Get(-371548216)),
                     this.localizer.Translate(StringTable.Get(-371541195)),

@@ -248,7 +248,7 @@ namespace Reports
             }
             catch (Exception i_AnyEx)
             {
-                DialogHelper.apf(this, _DesLoc.Translate(StringTable.Get(-371548216)), i_AnyEx.Message, MessageKind.Warning);
+                DialogHelper.Show(this, _DesLoc.Translate(StringTable.Get(-371548216)), i_AnyEx.Message, MessageKind.Warning);
             }
             finally
             {

@@ -597,7 +597,7 @@ namespace Reports
                         exportFile.ald();
                         exportFile = null;
 
-                        if (DialogHelper.nuc(this, localizer.Translate(StringTable.Get(-371549691)), string.Format(localizer.Translate(StringTable.Get(-371550730)), exportPath), MessageKind.Question))
+                        if (DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371549691)), string.Format(localizer.Translate(StringTable.Get(-371550730)), exportPath), MessageKind.Question))
                         {
                             Process.Start(new ProcessStartInfo(exportPath) { UseShellExecute = true });
                         }
@@ -610,7 +610,7 @@ namespace Reports
             catch (Exception exception)
             {
                 Mouse.OverrideCursor = Cursors.Arrow;
-                DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), exception.Message, MessageKind.Error);
+                DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), exception.Message, MessageKind.Error);
             }
 
             return false;

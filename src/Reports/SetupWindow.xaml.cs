@@ -279,7 +279,7 @@ namespace Reports
                 }
                 else
                 {
-                    DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371476829)), locMdfPath), MessageKind.Error);
+                    DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371476829)), locMdfPath), MessageKind.Error);
                     locContinue = false;
                 }
 
@@ -289,7 +289,7 @@ namespace Reports
 
                     if (!locContinue)
                     {
-                        DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), connection.LastError, MessageKind.Error);
+                        DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), connection.LastError, MessageKind.Error);
                     }
                 }
             }
@@ -314,7 +314,7 @@ namespace Reports
                     else
                     {
                         connection.Rollback(locTransaction);
-                        DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), connection.LastError, MessageKind.Error);
+                        DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), connection.LastError, MessageKind.Error);
                     }
                 }
             }
@@ -622,12 +622,12 @@ namespace Reports
                             locNewDatabase.Log(string.Format(localizer.Translate(StringTable.Get(-371478343)), locExportStatus), locFundamentalDeletion);
 
                             locNewDatabase.Commit(locFundamentalDeletion);
-                            DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371523883)), string.Format(localizer.Translate(StringTable.Get(-371478343)), locExportStatus), MessageKind.Information);
+                            DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371523883)), string.Format(localizer.Translate(StringTable.Get(-371478343)), locExportStatus), MessageKind.Information);
                         }
                         else
                         {
                             locNewDatabase.Rollback(locFundamentalDeletion);
-                            DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371478379)), MessageKind.Error);
+                            DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371478379)), MessageKind.Error);
 
                             locFundamentalDeletion = locNewDatabase.BeginTransaction();
                             locNewDatabase.Log(localizer.Translate(StringTable.Get(-371478379)), locFundamentalDeletion);
@@ -638,7 +638,7 @@ namespace Reports
                     {
                         DbTransaction locLogTransaction;
 
-                        DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371478399)), MessageKind.Error);
+                        DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371478399)), MessageKind.Error);
 
                         locLogTransaction = locNewDatabase.BeginTransaction();
                         locNewDatabase.Log(localizer.Translate(StringTable.Get(-371478399)), locLogTransaction);
@@ -647,7 +647,7 @@ namespace Reports
                 }
                 else
                 {
-                    DialogHelper.apf(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371478403)) + StringTable.Get(-371548739) + serverBox.Text + StringTable.Get(-371548739) + databaseNameBox.Text, MessageKind.Error);
+                    DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371548216)), localizer.Translate(StringTable.Get(-371478403)) + StringTable.Get(-371548739) + serverBox.Text + StringTable.Get(-371548739) + databaseNameBox.Text, MessageKind.Error);
 
                     DbTransaction locLogTransaction = locNewDatabase.BeginTransaction();
                     locNewDatabase.Log(localizer.Translate(StringTable.Get(-371478403)) + StringTable.Get(-371548739) + serverBox.Text + StringTable.Get(-371548739) + databaseNameBox.Text, locLogTransaction);

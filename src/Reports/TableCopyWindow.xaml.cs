@@ -159,13 +159,13 @@ namespace Reports
             {
                 myQuery?.FreeQuery();
                 myConnect?.Disconnect();
-                DialogHelper.apf((Window)this, this.localizer.Translate(StringTable.Get(-371480503)), ex.Message, MessageKind.Error);
+                DialogHelper.Show((Window)this, this.localizer.Translate(StringTable.Get(-371480503)), ex.Message, MessageKind.Error);
             }
         }
 
         private void CopyButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!DialogHelper.nuc((Window)this, this.localizer.Translate(StringTable.Get(-371523883)), this.localizer.Translate(StringTable.Get(-371481022)), MessageKind.Question))
+            if (!DialogHelper.Show((Window)this, this.localizer.Translate(StringTable.Get(-371523883)), this.localizer.Translate(StringTable.Get(-371481022)), MessageKind.Question))
                 return;
             this.CopyTables();
         }
@@ -187,12 +187,12 @@ namespace Reports
                     bool? isChecked = this.OverwriteCheckBox.IsChecked;
                     isSuccessful = this.CopyTable((Window)this, myConnect, table, isChecked.GetValueOrDefault() == true & isChecked.HasValue);
                     if (!isSuccessful)
-                        DialogHelper.apf((Window)this, this.localizer.Translate(StringTable.Get(-371523883)), string.Format(this.localizer.Translate(StringTable.Get(-371481027)), (object)table.Desc), MessageKind.Error);
+                        DialogHelper.Show((Window)this, this.localizer.Translate(StringTable.Get(-371523883)), string.Format(this.localizer.Translate(StringTable.Get(-371481027)), (object)table.Desc), MessageKind.Error);
                 }
                 Mouse.OverrideCursor = Cursors.Arrow;
                 if (copiedCount > 0 & isSuccessful)
                 {
-                    DialogHelper.apf((Window)this, this.localizer.Translate(StringTable.Get(-371523883)), this.localizer.Translate(StringTable.Get(-371481071)), MessageKind.Information);
+                    DialogHelper.Show((Window)this, this.localizer.Translate(StringTable.Get(-371523883)), this.localizer.Translate(StringTable.Get(-371481071)), MessageKind.Information);
                 }
             }
             myConnect?.Disconnect();
@@ -394,7 +394,7 @@ namespace Reports
                 else
                 {
                     this.connection.Rollback(transaction);
-                    DialogHelper.apf(owner, this.localizer.Translate(StringTable.Get(-371523883)), string.Format(this.localizer.Translate(StringTable.Get(-371481911)), (object)table.ID, (object)table.Desc), MessageKind.Information);
+                    DialogHelper.Show(owner, this.localizer.Translate(StringTable.Get(-371523883)), string.Format(this.localizer.Translate(StringTable.Get(-371481911)), (object)table.ID, (object)table.Desc), MessageKind.Information);
                     this.connection.Log(string.Format(this.localizer.Translate(StringTable.Get(-371481911)), (object)table.ID, (object)table.Desc));
                 }
                 this.connection.FreeQuery(headerTarget);
@@ -404,7 +404,7 @@ namespace Reports
             else
             {
                 this.connection.Rollback(transaction);
-                DialogHelper.apf(owner, this.localizer.Translate(StringTable.Get(-371523883)), string.Format(this.localizer.Translate(StringTable.Get(-371481939)), (object)table.ID, (object)table.Desc), MessageKind.Information);
+                DialogHelper.Show(owner, this.localizer.Translate(StringTable.Get(-371523883)), string.Format(this.localizer.Translate(StringTable.Get(-371481939)), (object)table.ID, (object)table.Desc), MessageKind.Information);
                 this.connection.Log(string.Format(this.localizer.Translate(StringTable.Get(-371481939)), (object)table.ID, (object)table.Desc));
             }
             return isSuccessful;
