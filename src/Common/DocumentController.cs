@@ -59,6 +59,7 @@ public sealed partial class DocumentController : FormController
     return true;
   }
 
+  /// <summary>F1 a cégkódon: választás a cégek listájából</summary>
   public bool ShowDetailsDialog()
   {
     ViewItem item = FindControlByName(StringTable.Get(-371555396));
@@ -77,6 +78,7 @@ public sealed partial class DocumentController : FormController
     return true;
   }
 
+  /// <summary>A cégkód ellenőrzése (a T103 cégei között); a cég neve a mező név-dobozába kerül</summary>
   public bool RunReportProcedure()
   {
     List<QueryParameter> _parameterek = new List<QueryParameter>();
@@ -280,6 +282,7 @@ public sealed partial class DocumentController : FormController
     return true;
   }
 
+  /// <summary>F1 a „számlától” mezőn: választás a cég számlatükréből</summary>
   public bool CloseRecord()
   {
     ViewItem item = FindControlByName(StringTable.Get(-371548378));
@@ -291,6 +294,7 @@ public sealed partial class DocumentController : FormController
     return true;
   }
 
+  /// <summary>F1 a „számláig” mezőn: választás a cég számlatükréből</summary>
   public bool ArchiveRecord()
   {
     ViewItem item = FindControlByName(StringTable.Get(-371548446));

@@ -84,7 +84,7 @@ namespace Reports
 
         private bool CheckField2()
         {
-            return controller.dlc(Field1Box.Text, Field2Box, Field2ResultBox, false);
+            return controller.VerifyCodeState(Field1Box.Text, Field2Box, Field2ResultBox, false);
         }
 
         private bool Field2Lookup()

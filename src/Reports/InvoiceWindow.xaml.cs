@@ -102,7 +102,7 @@ namespace Reports
 
         private bool net()
         {
-            return bindingHost.dlc(searchBox.Text, invoiceNumberBox, null, false);
+            return bindingHost.VerifyCodeState(searchBox.Text, invoiceNumberBox, null, false);
         }
 
 

@@ -373,7 +373,7 @@ namespace Reports {
 		}
 
 		private bool ValidateBranch() {
-			return this.controller.dlc(this.CodeTextBox.Text, this.BranchTextBox, this.BranchNameTextBox, true);
+			return this.controller.VerifyCodeState(this.CodeTextBox.Text, this.BranchTextBox, this.BranchNameTextBox, true);
 		}
 
 		private bool LookupBranch() {
@@ -413,7 +413,7 @@ namespace Reports {
 		}
 
 		private bool ValidateRegion() {
-			return this.controller.dlc(this.CodeTextBox.Text, this.RegionTextBox, this.RegionNameTextBox, false);
+			return this.controller.VerifyCodeState(this.CodeTextBox.Text, this.RegionTextBox, this.RegionNameTextBox, false);
 		}
 
 		private bool LookupRegion() {
@@ -421,7 +421,7 @@ namespace Reports {
 		}
 
 		private bool ValidateDepartment() {
-			return this.controller.dlc(this.CodeTextBox.Text, this.DepartmentTextBox, this.DepartmentNameTextBox, false);
+			return this.controller.VerifyCodeState(this.CodeTextBox.Text, this.DepartmentTextBox, this.DepartmentNameTextBox, false);
 		}
 
 		private bool LookupDepartment() {
@@ -495,7 +495,7 @@ namespace Reports {
 		}
 
 		private bool ValidateReference() {
-			return this.controller.dlc(this.CodeTextBox.Text, this.ReferenceTextBox, null, false);
+			return this.controller.VerifyCodeState(this.CodeTextBox.Text, this.ReferenceTextBox, null, false);
 		}
 
 		private bool LookupReference() {
@@ -503,7 +503,7 @@ namespace Reports {
 		}
 
 		private bool ValidateAltReference() {
-			return this.controller.dlc(this.CodeTextBox.Text, this.AltReferenceTextBox, null, false);
+			return this.controller.VerifyCodeState(this.CodeTextBox.Text, this.AltReferenceTextBox, null, false);
 		}
 
 		private bool LookupAltReference() {
@@ -511,7 +511,7 @@ namespace Reports {
 		}
 
 		private bool ValidateClass() {
-			return this.controller.dlc(this.CodeTextBox.Text, this.ClassTextBox, null, false);
+			return this.controller.VerifyCodeState(this.CodeTextBox.Text, this.ClassTextBox, null, false);
 		}
 
 		private bool LookupClass() {
@@ -519,7 +519,7 @@ namespace Reports {
 		}
 
 		private bool ValidateType() {
-			return this.controller.dlc(this.CodeTextBox.Text, this.TypeTextBox, null, false);
+			return this.controller.VerifyCodeState(this.CodeTextBox.Text, this.TypeTextBox, null, false);
 		}
 
 		private bool LookupType() {

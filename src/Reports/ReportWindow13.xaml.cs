@@ -165,13 +165,13 @@ namespace Reports
                 cum = runButton
             };
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0,
-                StringTable.Get(-371555434), new ValidationHandler(bindingHost.dld), titleLabel, codeTextBox, new System.Collections.Generic.List<KeyBinding>
+                StringTable.Get(-371555434), new ValidationHandler(bindingHost.RunReportProcedure), titleLabel, codeTextBox, new System.Collections.Generic.List<KeyBinding>
                 {
                     new KeyBinding
                     {
                         cmr = Key.F1,
                         cmu = helpButton,
-                        cms = new CommandHandler(bindingHost.dlc)
+                        cms = new CommandHandler(bindingHost.ShowDetailsDialog)
                     }
                 }, nameTextBox));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371588772), businessYear + StringTable.Get(-371588792),

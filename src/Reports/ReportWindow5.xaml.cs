@@ -109,13 +109,13 @@ namespace Reports
                 cum = runButton
             };
             controller.cun.Add(controller.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
-                new ValidationHandler(controller.dld), yearLabel, yearBox, new List<KeyBinding>
+                new ValidationHandler(controller.RunReportProcedure), yearLabel, yearBox, new List<KeyBinding>
                 {
                     new KeyBinding
                     {
                         cmr = Key.F1,
                         cmu = firstHelpButton,
-                        cms = new CommandHandler(controller.dlc)
+                        cms = new CommandHandler(controller.ShowDetailsDialog)
                     }
                 }, resultBox));
 
