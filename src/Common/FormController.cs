@@ -549,8 +549,6 @@ public partial class FormController
     public void SetNumber(string p_Name, double p_Value, int p_Decimals) { SetValue(p_Name, p_Value, p_Decimals); }
     public void SetFieldValue(string p_Name, double p_Value, int p_Decimals) { SetValue(p_Name, p_Value, p_Decimals); }
     public void SetFieldText(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
-    public void cur(string p_Name, string p_Value) { SetValue(p_Name, p_Value); }
-    public void cur(string p_Name, double p_Value, int p_Decimals) { SetValue(p_Name, p_Value, p_Decimals); }
 
     /// <summary>Dátum a mező beviteli dobozába</summary>
     public void SetValue(string p_Name, DateTime p_Value)
@@ -565,8 +563,6 @@ public partial class FormController
     }
 
     /// <summary>A sorszámú mező szövege</summary>
-    public string cur(int p_Index) { return GetText(p_Index); }
-
     public string GetText(int p_Index)
     {
         return p_Index < 0 || p_Index >= Items.Count ? string.Empty : cus(Items[p_Index].Name);

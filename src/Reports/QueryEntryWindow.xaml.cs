@@ -667,7 +667,7 @@ namespace Reports
         private bool ValidateTaxCode()
         {
             int column = (document.cuh - 7) % 8 + 7;
-            bool result = document.cur(document.cuh).Trim().Length == 0;
+            bool result = document.GetText(document.cuh).Trim().Length == 0;
             string separator = (column <= 8) ? StringTable.Get(-371548163) : StringTable.Get(-371549568);
             if (!result)
             {
@@ -700,7 +700,7 @@ namespace Reports
                         }
                         double gross = document.odw(StringTable.Get(-371461261));
                         double net = gross / (myQuery.FieldGetDouble(StringTable.Get(-371588604)) + 100.0) * 100.0;
-                        document.cur(fieldRows[i].ocv() + separator + formatter.blj(index + 1, 2), net, 2);
+                        document.SetValue(fieldRows[i].ocv() + separator + formatter.blj(index + 1, 2), net, 2);
                         if (column <= 8)
                         {
                             document.cun[document.cuh + 5].sr.Text = gross.ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
@@ -720,7 +720,7 @@ namespace Reports
             }
             else
             {
-                document.cur(document.cun[document.cuh].Name, string.Empty);
+                document.SetValue(document.cun[document.cuh].Name, string.Empty);
                 int index = 0;
                 for (int k = 0; k < fieldRows.Count; k++)
                 {

@@ -232,10 +232,10 @@ namespace Reports {
 				double nsq = this.formatter.ParseNumber(this.queryService.SaveRecordFields(StringTable.Get(-371473066), null, null, null));
 				double val = Math.Round(num * nsq / 100.0, 0, MidpointRounding.AwayFromZero);
 				if (this.controller.odw(StringTable.Get(-371544036)) == 0.0) {
-					this.controller.cur(StringTable.Get(-371544036), val, 0);
+					this.controller.SetValue(StringTable.Get(-371544036), val, 0);
 				}
 				if (this.controller.odw(StringTable.Get(-371544050)) == 0.0) {
-					this.controller.cur(StringTable.Get(-371544050), val, 0);
+					this.controller.SetValue(StringTable.Get(-371544050), val, 0);
 				}
 				this.TertiaryAmountTextBox.Text = (this.SecondaryAmountTextBox.Text = num.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture));
 			}
@@ -250,7 +250,7 @@ namespace Reports {
 					v = this.controller.odx(StringTable.Get(-371543337));
 					long days = (long)(365.0 / num * 100.0);
 					v = v.AddDays((double)days);
-					this.controller.cur(StringTable.Get(-371543141), this.formatter.bll(v));
+					this.controller.SetValue(StringTable.Get(-371543141), this.formatter.bll(v));
 				}
 			}
 			return true;
@@ -264,7 +264,7 @@ namespace Reports {
 					v = this.controller.odx(StringTable.Get(-371543337));
 					long days = (long)(365.0 / num * 100.0);
 					v = v.AddDays((double)days);
-					this.controller.cur(StringTable.Get(-371543155), this.formatter.bll(v));
+					this.controller.SetValue(StringTable.Get(-371543155), this.formatter.bll(v));
 				}
 			}
 			return true;

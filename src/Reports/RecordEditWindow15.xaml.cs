@@ -304,7 +304,7 @@ namespace Reports
                     return flag2;
                 }
                 this.field10Box.Text = this.formatter.FormatValue(1, 6);
-                this.controller.cur(StringTable.Get(-371523684), this.controller.odw(StringTable.Get(-371523670)), 2);
+                this.controller.SetValue(StringTable.Get(-371523684), this.controller.odw(StringTable.Get(-371523670)), 2);
                 this.field11Box.IsReadOnly = false;
                 this.field11Box.Focus();
                 this.field10Box.IsReadOnly = true;
@@ -337,7 +337,7 @@ namespace Reports
             if (this.field08Box.Text == str)
             {
                 this.field10Box.Text = this.formatter.FormatValue(1, 6);
-                this.controller.cur(StringTable.Get(-371523684), this.controller.odw(StringTable.Get(-371523670)), 2);
+                this.controller.SetValue(StringTable.Get(-371523684), this.controller.odw(StringTable.Get(-371523670)), 2);
             }
             return true;
         }
@@ -359,7 +359,7 @@ namespace Reports
             double num = this.controller.odw(StringTable.Get(-371587775));
             double num2 = this.controller.odw(StringTable.Get(-371523684));
             int index = (this.formatter.nxb(this.queryService.SaveRecordFields(StringTable.Get(-371563907), null, null, null)) > 0) ? 0 : 2;
-            this.controller.cur(StringTable.Get(-371523670), num * num2, index);
+            this.controller.SetValue(StringTable.Get(-371523670), num * num2, index);
             return true;
         }
 
