@@ -410,7 +410,7 @@ public sealed partial class DocumentController : FormController
     bool _valasz = codeBox.Text.Trim() == String.Empty;
     if (!_valasz)
     {
-      MyQuery _record = _query.bev(codeBox.Text);
+      MyQuery _record = _query.OpenByRateCode(codeBox.Text);
       _valasz = _record.Status;
       if (_valasz)
       {
@@ -451,7 +451,7 @@ public sealed partial class DocumentController : FormController
     bool _valasz = codeBox.Text.Trim() == String.Empty;
     if (!_valasz)
     {
-      MyQuery _record = _query.bev(codeBox.Text);
+      MyQuery _record = _query.OpenByRateCode(codeBox.Text);
       _valasz = _record.Status;
       if (_valasz)
       {
@@ -521,7 +521,7 @@ public sealed partial class DocumentController : FormController
     bool _valasz = codeBox.Text == String.Empty;
     if (!_valasz)
     {
-      MyQuery _record = _query.bey(codeBox.Text);
+      MyQuery _record = _query.OpenBySubClassKey(codeBox.Text);
       _valasz = _record.Status;
       if (_valasz)
       {
@@ -542,7 +542,7 @@ public sealed partial class DocumentController : FormController
     if (!_valasz)
     {
       codeBox.Text = codeBox.Text.PadRight(8, '0');
-      MyQuery _record = _query.bew(codeBox.Text);
+      MyQuery _record = _query.OpenByGroupKey(codeBox.Text);
       _valasz = _record.Status;
       if (_valasz)
       {
@@ -564,7 +564,7 @@ public sealed partial class DocumentController : FormController
     if (!_valasz)
     {
       codeBox.Text = codeBox.Text.PadRight(8, '0');
-      MyQuery _record = _query.bex(codeBox.Text);
+      MyQuery _record = _query.OpenByClassKey(codeBox.Text);
       _valasz = _record.Status;
       if (_valasz)
       {

@@ -452,7 +452,7 @@ public sealed class InvoiceController
                         {
                             if (item.IiIIIiIi11lI.Trim() != string.Empty)
                             {
-                                Shared.MyQuery vatQuery = queries.bev(item.IiIIIiIi11lI);
+                                Shared.MyQuery vatQuery = queries.OpenByRateCode(item.IiIIIiIi11lI);
                                 ok = vatQuery.Status;
                                 vatQuery.FreeQuery();
                                 if (!ok)
@@ -1217,7 +1217,7 @@ public sealed class InvoiceController
                             ok = formatter.nxg(record.t171_07);
                             if (ok)
                             {
-                                Shared.MyQuery typeQuery = queries.bez(record.t171_16);
+                                Shared.MyQuery typeQuery = queries.OpenByCategoryKey(record.t171_16);
                                 ok = typeQuery.Status;
                                 typeQuery.FreeQuery();
                                 if (!ok)
@@ -1267,7 +1267,7 @@ public sealed class InvoiceController
                             {
                                 if (line.t136_11.Trim() != string.Empty)
                                 {
-                                    Shared.MyQuery vatQuery = queries.bev(line.t136_11);
+                                    Shared.MyQuery vatQuery = queries.OpenByRateCode(line.t136_11);
                                     ok = vatQuery.Status;
                                     vatQuery.FreeQuery();
                                     if (!ok)
@@ -1704,7 +1704,7 @@ public sealed class InvoiceController
                                                 if (!failed)
                                                 {
                                                     vatCode = SafeSubstring(line, 157, 2);
-                                                    vatQuery = queries.bev(vatCode);
+                                                    vatQuery = queries.OpenByRateCode(vatCode);
                                                     failed = !vatQuery.Status;
                                                     if (!failed)
                                                     {
@@ -1730,7 +1730,7 @@ public sealed class InvoiceController
                                                 linkCode = SafeSubstring(line, 127, 8).Trim().PadRight(8, '0');
                                                 if (linkCode != StringTable.Get(-371548398))
                                                 {
-                                                    linkQuery = queries.bex(linkCode);
+                                                    linkQuery = queries.OpenByClassKey(linkCode);
                                                     failed = !linkQuery.Status;
                                                     connection.FreeQuery(linkQuery);
                                                 }
@@ -1741,7 +1741,7 @@ public sealed class InvoiceController
                                                     partnerCode = SafeSubstring(line, 136, 8).Trim();
                                                     if (partnerCode != string.Empty)
                                                     {
-                                                        partnerQuery = queries.bey(partnerCode);
+                                                        partnerQuery = queries.OpenBySubClassKey(partnerCode);
                                                         failed = !partnerQuery.Status;
                                                         connection.FreeQuery(partnerQuery);
                                                     }
@@ -1852,7 +1852,7 @@ public sealed class InvoiceController
                             if (formatter.nxm(performanceDate))
                                 query.FieldPut(StringTable.Get(-371549538), performanceDate);
                             vatCode = SafeSubstring(line, 157, 2);
-                            vatQuery = queries.bev(vatCode);
+                            vatQuery = queries.OpenByRateCode(vatCode);
                             if (vatQuery.Status)
                             {
                                 query.FieldPut(StringTable.Get(-371551648), vatCode);

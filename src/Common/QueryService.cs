@@ -321,6 +321,7 @@ public sealed partial class QueryService
 		return myConnect.AddQuery(text, list, true);
 	}
 
+	/// <summary>A BEALLITASOK szöveges beállítás értéke (ha value nem null, előbb beírja)</summary>
 	public string GetOrSetValue(string key, string value, QueryOptions transaction)
 	{
 		string text = string.Empty;

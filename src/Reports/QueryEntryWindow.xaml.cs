@@ -685,7 +685,7 @@ namespace Reports
                     string currentName = document.cun[document.cuh].Name;
                     if (fieldName == currentName)
                     {
-                        Shared.MyQuery myQuery = queries.bev(document.odv(document.cun[document.cuh].Name));
+                        Shared.MyQuery myQuery = queries.OpenByRateCode(document.odv(document.cun[document.cuh].Name));
                         if (!myQuery.Status)
                         {
                             break;

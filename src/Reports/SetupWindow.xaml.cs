@@ -531,7 +531,7 @@ namespace Reports
                     }
 
                     // alapadatok táblatörlés
-                    string locFundamentalDelete = queryService.bes(StringTable.Get(-371478113), null, null);
+                    string locFundamentalDelete = queryService.GetOrSetValue(StringTable.Get(-371478113), null, null);
 
                     if (locFundamentalDelete != string.Empty && locContinue)
                     {

@@ -502,7 +502,7 @@ namespace Fokonyv.Tests
             debit.Add(Item("T", Vat, 100d, "0000003"));
             credit.Add(Item("K", Supplier, 100d, "0000004"));
             debit[1].IiIIIiIi11lI = "00000";
-            MyQuery vat = new QueryService().bev(debit[1].IiIIIiIi11lI);
+            MyQuery vat = new QueryService().OpenByRateCode(debit[1].IiIIIiIi11lI);
             Assert.True(vat.Status);
             vat.FreeQuery();
             Assert.True(controller.PersistItems("372", "VKN", date, document, debit, credit, EditMode.Modify, "TE"), connection.LastError);
