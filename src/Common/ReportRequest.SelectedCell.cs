@@ -8,6 +8,4 @@ public partial class ReportRequest
     {
         return column.Length == 0 ? string.Empty : dfd(column);
     }
-
-    public string ofp() { return SelectedCellValue(); }
 }

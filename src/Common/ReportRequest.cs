@@ -287,9 +287,6 @@ public partial class ReportRequest
     {
         dcb = p_Children ?? new List<ReportRequest>();
     }
-
-    public void dfd(List<ReportRequest> p_Children) { SetChildren(p_Children); }
-    public void dfd(ReportRequest p_Parent) { SetParent(p_Parent); }
     public void AddBrotherCB(ReportRequest p_Parent) { SetParent(p_Parent); }
     public void AddBrotherCB(List<ReportRequest> p_Children) { SetChildren(p_Children); }
 

@@ -93,7 +93,7 @@ namespace Reports
                 f9Button.IsEnabled = (secondRequest.dfd(EditMode.Bizonylat) >= 0);
                 Title = secondRequest.dfg();
             }
-            secondRequest.dfd(firstRequest); firstRequest.dfd(new List<ReportRequest>() { secondRequest });
+            secondRequest.SetParent(firstRequest); firstRequest.SetChildren(new List<ReportRequest>() { secondRequest });
         }
 
         private void OnViewLoaded(object b, RoutedEventArgs e)

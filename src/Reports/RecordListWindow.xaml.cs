@@ -48,7 +48,7 @@ namespace Reports
 
         public static string ReportResult(CalculationContext context)
         {
-            var result = context.ofp();
+            var result = context.SelectedCellValue();
             DialogHelper.Show(context.dcz, string.Empty, string.Format(StringTable.Get(-371513246), result, context.ofs()), MessageKind.Information);
 
             result = context.dfd(StringTable.Get(-371513287));

@@ -57,8 +57,8 @@ namespace Reports
                             Key = System.Windows.Input.Key.F9});
             }
             this.monthRequest = new ReportRequest(this, this.connection, this.reportId, this.permissions, StringTable.Get(-371582243), this.SecondaryList, true, monthShortcuts);
-            this.monthRequest.dfd(this.mainRequest);
-            this.mainRequest.dfd(new System.Collections.Generic.List<ReportRequest>(new ReportRequest[] {
+            this.monthRequest.SetParent(this.mainRequest);
+            this.mainRequest.SetChildren(new System.Collections.Generic.List<ReportRequest>(new ReportRequest[] {
                             this.monthRequest}));
             this.RefreshCharts();
         }

@@ -43,11 +43,11 @@ namespace Reports
             tertiaryRequest = new ReportRequest(window, connection, elements, mode, StringTable.Get(-371514452), TertiaryKeyBox, true, tertiaryBindings);
             List<ShortcutBinding> quaternaryBindings = CreateBindings(mode, false);
             quaternaryRequest = new ReportRequest(window, connection, elements, mode, StringTable.Get(-371514478), QuaternaryKeyBox, true, quaternaryBindings);
-            primaryRequest.dfd(new List<ReportRequest> { secondaryRequest });
-            secondaryRequest.dfd(primaryRequest);
-            secondaryRequest.dfd(new List<ReportRequest> { quaternaryRequest, tertiaryRequest });
-            quaternaryRequest.dfd(secondaryRequest);
-            tertiaryRequest.dfd(secondaryRequest);
+            primaryRequest.SetChildren(new List<ReportRequest> { secondaryRequest });
+            secondaryRequest.SetParent(primaryRequest);
+            secondaryRequest.SetChildren(new List<ReportRequest> { quaternaryRequest, tertiaryRequest });
+            quaternaryRequest.SetParent(secondaryRequest);
+            tertiaryRequest.SetParent(secondaryRequest);
         }
 
         private List<ShortcutBinding> CreateBindings(string mode, bool withButtons)

@@ -91,10 +91,10 @@ namespace Reports
             {
                 dcw = this.F9Button
             };
-            this.firstContext.dfd(new List<CalculationContext> { this.secondContext });
-            this.secondContext.dfd(this.firstContext);
-            this.secondContext.dfd(new List<CalculationContext> { this.thirdContext });
-            this.thirdContext.dfd(this.secondContext);
+            this.firstContext.SetChildren(new List<CalculationContext> { this.secondContext });
+            this.secondContext.SetParent(this.firstContext);
+            this.secondContext.SetChildren(new List<CalculationContext> { this.thirdContext });
+            this.thirdContext.SetParent(this.secondContext);
         }
 
         public bool HasPrimaryGroup()

@@ -167,16 +167,16 @@ namespace Reports
                 Key = Key.Escape
             });
             thirdRequest = new ReportRequest(owner, connection, code, rights, StringTable.Get(-371582899), thirdEditor, true, list3);
-            firstRequest.dfd(new List<ReportRequest>
+            firstRequest.SetChildren(new List<ReportRequest>
             {
                 secondRequest
             });
-            secondRequest.dfd(firstRequest);
-            secondRequest.dfd(new List<ReportRequest>
+            secondRequest.SetParent(firstRequest);
+            secondRequest.SetChildren(new List<ReportRequest>
             {
                 thirdRequest
             });
-            thirdRequest.dfd(secondRequest);
+            thirdRequest.SetParent(secondRequest);
         }
 
         public bool HasPrimaryBinding()

@@ -80,10 +80,10 @@ namespace Reports
             thirdRequest = new ReportRequest(owner, connection, userCode, rights, StringTable.Get(-371477438), ThirdSelector, true, thirdKeys) 
                 { dcw = F9Button };
 
-            firstRequest.dfd(new List<ReportRequest>() { secondRequest });
-            secondRequest.dfd(firstRequest);
-            secondRequest.dfd(new List<ReportRequest>() { thirdRequest });
-            thirdRequest.dfd(secondRequest);
+            firstRequest.SetChildren(new List<ReportRequest>() { secondRequest });
+            secondRequest.SetParent(firstRequest);
+            secondRequest.SetChildren(new List<ReportRequest>() { thirdRequest });
+            thirdRequest.SetParent(secondRequest);
         }
 
         #region Menu Bejegyzések Eseményei
