@@ -17,8 +17,5 @@ public class FieldValue2
     public string djo() { return field; }
     public string djp() { return value; }
     public int ogq() { return index; }
-
-    public void chx(string p_Field) { SetField(p_Field); }
-    public void chy(string p_Value) { SetValue(p_Value); }
     public string chy() { return djp(); }
 }

@@ -1918,7 +1918,7 @@ public sealed class InvoiceController
                 }
                 catch (Exception ex)
                 {
-                    BufferedFile.ntx(localizer.Translate(StringTable.Get(-371487498)) + StringTable.Get(-371549186) + ex.Message);
+                    BufferedFile.Write(localizer.Translate(StringTable.Get(-371487498)) + StringTable.Get(-371549186) + ex.Message);
                     query?.FreeQuery();
                     connection.Rollback(transaction);
                 }

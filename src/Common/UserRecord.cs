@@ -32,7 +32,6 @@ public class UserRecord
     public string GetExportFolder() { return email; }
     public string GetHomeFolder() { return printer; }
     public string GetDatabase() { return folder; }
-    public string amg() { return GetDatabase(); }
     public string GetDataFolder() { return format; }
     /// <summary>A titkosított jelszó</summary>
     public string alw() { return password; }

@@ -3,7 +3,7 @@ namespace Reports {
 		public PreviewWindow(string s, string a, string src, string u, int u2) {
 			Owner = System.Windows.Application.Current.MainWindow;
 			InitializeComponent();
-			Preview.lyy(this, s, a);
+			Preview.Setup(this, s, a);
 			Show();
 		}
 
@@ -14,7 +14,7 @@ namespace Reports {
 		public PreviewWindow(System.Windows.Window owner, string companyCode, CalculationContext context) {
 			Owner = owner;
 			InitializeComponent();
-			Preview.lyy(this, context.UserCode, context.ddy);
+			Preview.Setup(this, context.UserCode, context.ddy);
 			Preview.SelectCompany(companyCode);
 			Show();
 		}

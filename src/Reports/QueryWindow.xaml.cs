@@ -117,8 +117,8 @@ namespace Reports
                 foreach (string checkBoxName in bc.dcf)
                 {
                     FieldValue r0 = new FieldValue();
-                    r0.chx(checkBoxName);
-                    r0.chy(bc.dfd(checkBoxName));
+                    r0.SetField(checkBoxName);
+                    r0.SetValue(bc.dfd(checkBoxName));
                     bc.dce.Add(r0);
                 }
                 try

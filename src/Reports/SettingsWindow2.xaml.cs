@@ -119,7 +119,7 @@ namespace Reports
 			if (folderItems.Count > 0)
 			{
 				UserRecord item = queries.LoadRecordDetails(null, (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
-				FolderCombo.SelectedIndex = formatter.bli(item.amg(), folderItems);
+				FolderCombo.SelectedIndex = formatter.bli(item.GetDatabase(), folderItems);
 				ArchiveCheckBox.IsChecked = queries.SaveRecordFields(StringTable.Get(-371499468)) == StringTable.Get(-371551224);
 				UploadPathBox.Text = queries.SaveRecordFields(StringTable.Get(-371499502));
 				LoadImages(baseFolder);

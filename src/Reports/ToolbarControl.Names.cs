@@ -10,7 +10,6 @@ namespace Reports
     {
         public void InitializePanel(Window owner, string userCode, string rights) { Setup(owner, userCode, rights); }
         public void LoadContent(Window owner, string userCode, string rights) { Setup(owner, userCode, rights); }
-        public void lyy(Window owner, string userCode, string rights) { Setup(owner, userCode, rights); }
         public new bool HasContent() { return IsPanelReady(); }
 
         /// <summary>A cégek listájában a cég kiválasztása a kódja (T103_01) szerint</summary>
