@@ -190,10 +190,10 @@ public partial class FormController
             }
             if (item.Choices != null)
                 foreach (KeyBinding key in item.Choices)
-                    if (key.cmu != null)
+                    if (key.Button != null)
                     {
                         KeyBinding pressed = key;
-                        key.cmu.Click += (sender, e) => { cuh = index; Run(pressed); };
+                        key.Button.Click += (sender, e) => { cuh = index; Run(pressed); };
                     }
         }
         if (cum != null)
@@ -226,7 +226,7 @@ public partial class FormController
         List<KeyBinding> keys = Items[p_Index].Choices;
         if (keys != null)
             foreach (KeyBinding key in keys)
-                if (key.cmr == p_Event.Key)
+                if (key.Key == p_Event.Key)
                 {
                     p_Event.Handled = true;
                     Run(key);
@@ -248,10 +248,10 @@ public partial class FormController
 
     static void Run(KeyBinding p_Key)
     {
-        if (p_Key.cms != null)
-            p_Key.cms();
-        else if (p_Key.cmt != null)
-            _ = p_Key.cmt();
+        if (p_Key.Handler != null)
+            p_Key.Handler();
+        else if (p_Key.AsyncHandler != null)
+            _ = p_Key.AsyncHandler();
     }
 
     /// <summary>A mező elhagyása: az ellenőrző eljárása; hibánál az állapotsor mondja meg, mi a baj</summary>
@@ -408,8 +408,8 @@ public partial class FormController
                 item.ValueBox.IsEnabled = p_Enabled;
             if (item.Choices != null)
                 foreach (KeyBinding key in item.Choices)
-                    if (key.cmu != null)
-                        key.cmu.IsEnabled = p_Enabled;
+                    if (key.Button != null)
+                        key.Button.IsEnabled = p_Enabled;
         }
     }
 

@@ -8,29 +8,25 @@ using System.Windows.Input;
 public class KeyBinding
 {
     /// <summary>A billentyű</summary>
-    public Key cmr;
+    public Key Key;
     /// <summary>A parancs</summary>
-    public CommandHandler cms;
+    public CommandHandler Handler;
     /// <summary>Aszinkron parancs (pl. árfolyam lekérdezés)</summary>
-    public AsyncCheck cmt;
+    public AsyncCheck AsyncHandler;
     /// <summary>A gomb, amely ugyanezt futtatja</summary>
-    public Button cmu;
+    public Button Button;
 
-    public Key Key { get { return cmr; } set { cmr = value; } }
-    public Key Shortcut { get { return cmr; } set { cmr = value; } }
-    public Key ShortcutKey { get { return cmr; } set { cmr = value; } }
-    public Key PressedKey { get { return cmr; } set { cmr = value; } }
-    public CommandHandler Handler { get { return cms; } set { cms = value; } }
-    public CommandHandler Command { get { return cms; } set { cms = value; } }
-    public CommandHandler Action { get { return cms; } set { cms = value; } }
-    public CommandHandler Check { get { return cms; } set { cms = value; } }
-    public CommandHandler Selected { get { return cms; } set { cms = value; } }
-    public AsyncCheck AsyncHandler { get { return cmt; } set { cmt = value; } }
-    public AsyncCheck AsyncAction { get { return cmt; } set { cmt = value; } }
-    public Button Button { get { return cmu; } set { cmu = value; } }
-    public Button TriggerButton { get { return cmu; } set { cmu = value; } }
-    public Button ObjBtn { get { return cmu; } set { cmu = value; } }
-    public Button Target { get { return cmu; } set { cmu = value; } }
+    public Key Shortcut { get { return Key; } set { Key = value; } }
+    public Key ShortcutKey { get { return Key; } set { Key = value; } }
+    public Key PressedKey { get { return Key; } set { Key = value; } }
+    public CommandHandler Command { get { return Handler; } set { Handler = value; } }
+    public CommandHandler Action { get { return Handler; } set { Handler = value; } }
+    public CommandHandler Check { get { return Handler; } set { Handler = value; } }
+    public CommandHandler Selected { get { return Handler; } set { Handler = value; } }
+    public AsyncCheck AsyncAction { get { return AsyncHandler; } set { AsyncHandler = value; } }
+    public Button TriggerButton { get { return Button; } set { Button = value; } }
+    public Button ObjBtn { get { return Button; } set { Button = value; } }
+    public Button Target { get { return Button; } set { Button = value; } }
 }
 
 /// <summary>

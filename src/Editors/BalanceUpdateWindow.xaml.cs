@@ -53,9 +53,9 @@ namespace Editors
 			{
 				new KeyBinding
 				{
-					cmr = Key.F1,
-					cms = ShowLookup,
-					cmu = helpButton
+					Key = Key.F1,
+					Handler = ShowLookup,
+					Button = helpButton
 				}
 			}, null));
 			controller.cun.Add(controller.cur(StringTable.Get(-371465977), queryService.SaveRecordFields(StringTable.Get(-371465977), null, null, null), localizer.Translate(StringTable.Get(-371465976)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), controller.cuz, countLabel, databaseBox, null, null));

@@ -74,7 +74,7 @@ namespace Editors {
 			};
 
 			controller.cun.Add(controller.cur(StringTable.Get(-371571837), tableCode == string.Empty ? initialTableCode : tableCode, this.CheckTable, tableLabel, tableBox, 
-				new List<KeyBinding> { new KeyBinding() { cmr = Key.F1, cms = this.ShowLookup, cmu = helpButton } }, (TextBox)null));
+				new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = this.ShowLookup, Button = helpButton } }, (TextBox)null));
 
 			controller.cun.Add(controller.cur(StringTable.Get(-371571851), context != null ? context.dbw == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371571851)) : string.Empty, 

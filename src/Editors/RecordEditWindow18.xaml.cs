@@ -124,9 +124,9 @@ namespace Editors
 			{
 				new KeyBinding
 				{
-					cmr = Key.F1,
-					cms = ShowLookup,
-					cmu = lookupButton
+					Key = Key.F1,
+					Handler = ShowLookup,
+					Button = lookupButton
 				}
 			}, null));
 			controller.cun.Add(controller.cur(StringTable.Get(-371548411), (context == null) ? defaultNumber : ((context.dbw == EditMode.New) ? defaultNumber : currentRecord.FieldGet(StringTable.Get(-371548411))), ValidateNumber, numberLabel, numberBox, null, null));

@@ -62,7 +62,7 @@ namespace Reports
             TableIdLabel, // Az adat neve mezőt megjelenítő label
             TableIdBox, // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
             new List<KeyBinding>{ // Kereső szűrő mezők
-                new KeyBinding { cmr = Key.F1,cms = new CommandHandler(OpenTableSearch) ,cmu = TableSearchButton }, // Ha több keresés rendelhető hozzá, akkor több kell legyen
+                new KeyBinding { Key = Key.F1,Handler = new CommandHandler(OpenTableSearch) ,Button = TableSearchButton }, // Ha több keresés rendelhető hozzá, akkor több kell legyen
             },
             null // A keresés mező ha van ilyen
             ));

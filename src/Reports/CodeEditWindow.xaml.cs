@@ -71,7 +71,7 @@ namespace Reports
                 new ValidationHandler(ValidateCode),
                 CodeLabel,
                 CodeBox,
-                new List<KeyBinding>() { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(SearchCode) } },
+                new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(SearchCode) } },
                 null
             ));
 

@@ -65,17 +65,17 @@ namespace Reports
 
             controller.cun.Add(controller.cur(StringTable.Get(-371547371), initialCode, new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
             {
-                new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(LookupCode), cmu = CodeLookupButton }
+                new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupCode), Button = CodeLookupButton }
             }));
 
             controller.cun.Add(controller.cur(StringTable.Get(-371547385), initialName, new ValidationHandler(ValidateName), NameLabel, NameTextBox, new List<KeyBinding>
             {
-                new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(LookupName), cmu = NameLookupButton }
+                new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupName), Button = NameLookupButton }
             }));
 
             controller.cun.Add(controller.cur(StringTable.Get(-371547411), initialLevel, new ValidationHandler(ValidateLevel), LevelLabel, LevelTextBox, new List<KeyBinding>
             {
-                new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(LookupLevel), cmu = LevelLookupButton }
+                new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupLevel), Button = LevelLookupButton }
             }));
 
             controller.cun.Add(controller.cur(StringTable.Get(-371547383), context.dbw == EditMode.etpAdd ? string.Empty : context.dfd(StringTable.Get(-371547383)), new ValidationHandler(controller.cvb), AmountLabel, AmountTextBox));

@@ -83,7 +83,7 @@ namespace Reports
             controller.cun.Add(controller.cur("NYOMTATVANYSOR_04", RowValue("NYOMTATVANYSOR_04").Length > 0 ? RowValue("NYOMTATVANYSOR_04") : StringTable.Get(-371539228), localizer.Translate(StringTable.Get(-371532435)), text, 2, 0, string.Empty, new ActionHandler(ValidateDirection), DirectionLabel, DirectionBox));
             controller.cun.Add(controller.cur("NYOMTATVANYSOR_07", selected ? VoucherAddress(company, RowValue("NYOMTATVANYSOR_02"), RowValue("NYOMTATVANYSOR_03")) : string.Empty, localizer.Translate(StringTable.Get(-371532697)), text, 100, 0, string.Empty, new ActionHandler(controller.cva), AddressLabel, AddressBox));
 
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate(StringTable.Get(-371532695)), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }));
+            controller.cun.Add(controller.cur("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate(StringTable.Get(-371532695)), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
             controller.cun.Add(controller.cur("BIZONYLATTETELEK_07", string.Empty, localizer.Translate(StringTable.Get(-371531800)), text, 40, 0, string.Empty, new ActionHandler(ValidateLineRequired), TextLabel, LineTextBox));
             controller.cun.Add(controller.cur("BIZONYLATTETELEK_24", string.Empty, localizer.Translate(StringTable.Get(-371461247)), text, 30, 0, string.Empty, new ActionHandler(controller.cva), PartnerLabel, PartnerBox));
             controller.cun.Add(controller.cur("BIZONYLATTETELEK_08", string.Empty, localizer.Translate(StringTable.Get(-371532798)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(ValidateLineRequired), AmountLabel, AmountBox));
@@ -96,7 +96,7 @@ namespace Reports
 
         private static List<KeyBinding> Keys(IsValidCheck p_Command, Button p_Button)
         {
-            return new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = p_Command, cmu = p_Button } };
+            return new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = p_Command, Button = p_Button } };
         }
 
         /// <summary>Felvitelnél a kiválasztott bizonylat, módosításnál és törlésnél a bizonylat kulcsa nem változik; törlésnél semmi sem</summary>

@@ -42,7 +42,7 @@ namespace Reports
             };
             string code = StringTable.Get(-371463027);
             string name = StringTable.Get(-371463041);
-            controller.cun.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(ShowCodeLookup), cmu = CodeButton } }));
+            controller.cun.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = CodeButton } }));
             controller.cun.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), NameLabel, NameBox));
             controller.cur();
         }

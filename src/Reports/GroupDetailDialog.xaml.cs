@@ -73,7 +73,7 @@ namespace Reports
             };
             string code = StringTable.Get(tableKeys[2]);
             string name = StringTable.Get(tableKeys[3]);
-            controller.cun.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 8, 0, string.Empty, new ActionHandler(ValidateCode), LabelCode, CodeBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(ShowCodeLookup), cmu = HelpButton } }));
+            controller.cun.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 8, 0, string.Empty, new ActionHandler(ValidateCode), LabelCode, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = HelpButton } }));
             controller.cun.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), LabelName, NameBox));
             controller.cur();
         }

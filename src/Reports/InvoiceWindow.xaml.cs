@@ -46,10 +46,10 @@ namespace Reports
             };
 
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371555574), ledgerRow.ValueOne, localizer.Translate(StringTable.Get(-371555574)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), oni,
-                titleLabel, searchBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { cmr = System.Windows.Input.Key.F1, cms = neq, cmu = searchButton } }, resultBox)
+                titleLabel, searchBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { Key = System.Windows.Input.Key.F1, Handler = neq, Button = searchButton } }, resultBox)
                 );
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548984), ledgerRow.ValueThree, localizer.Translate(StringTable.Get(-371548984)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ner,
-                resultLabel, startDateBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { cmr = System.Windows.Input.Key.F1, cms = nes, cmu = startDateButton } }, endDateBox
+                resultLabel, startDateBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { Key = System.Windows.Input.Key.F1, Handler = nes, Button = startDateButton } }, endDateBox
             ));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548378), ledgerRow.t002_02Start, localizer.Translate(StringTable.Get(-371486036)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
                 startDateLabel, startTimeBox, null, null
@@ -58,7 +58,7 @@ namespace Reports
                 endTimeLabel, endTimeBox, null, null
             ));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371486106), ledgerRow.t002_02Ellenszamla, localizer.Translate(StringTable.Get(-371486124)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), net,
-                invoiceNumberLabel, invoiceNumberBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { cmr = System.Windows.Input.Key.F1, cms = neu, cmu = invoiceNumberButton } }, null
+                invoiceNumberLabel, invoiceNumberBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { Key = System.Windows.Input.Key.F1, Handler = neu, Button = invoiceNumberButton } }, null
             ));
             bindingHost.cur();
         }

@@ -50,14 +50,14 @@ namespace Reports
             string currency = StringTable.Get(-371463336), quote = StringTable.Get(-371463350), date = StringTable.Get(-371463364), rate = StringTable.Get(-371463378);
             controller.cun.Add(controller.cur(currency, insert ? string.Empty : request.GetValue(currency), localizer.Translate(currency), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, Keys(ShowCurrencyLookup, CurrencyButton), CurrencyNameBox));
             controller.cun.Add(controller.cur(quote, insert ? StringTable.Get(-371539712) : request.GetValue(quote), localizer.Translate(quote), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(ValidateQuoteCurrency), QuoteCurrencyLabel, QuoteCurrencyBox, Keys(ShowQuoteCurrencyLookup, QuoteCurrencyButton), QuoteCurrencyNameBox));
-            controller.cun.Add(controller.cur(date, insert ? string.Empty : request.GetValue(date), localizer.Translate(date), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateKey), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }));
+            controller.cun.Add(controller.cur(date, insert ? string.Empty : request.GetValue(date), localizer.Translate(date), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateKey), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
             controller.cun.Add(controller.cur(rate, insert ? 0d : formatter.ParseNumber(request.GetValue(rate)), localizer.Translate(rate), StringTable.Get(-371548330), 15, 6, string.Empty, new ActionHandler(controller.cvb), RateLabel, RateBox));
             controller.cur();
         }
 
         private static List<KeyBinding> Keys(IsValidCheck p_Command, Button p_Button)
         {
-            return new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = p_Command, cmu = p_Button } };
+            return new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = p_Command, Button = p_Button } };
         }
 
         private bool ShowLookup(TextBox p_CodeBox, TextBox p_NameBox)

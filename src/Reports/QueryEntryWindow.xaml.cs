@@ -102,24 +102,24 @@ namespace Reports
             {
                 new KeyBinding()
                 {
-                    cmr = Key.F1,
-                    cms = new IsValidCheck(document.odt)
+                    Key = Key.F1,
+                    Handler = new IsValidCheck(document.odt)
                 }
             }, null));
             document.cun.Add(document.cur(StringTable.Get(-371557088), string.Empty, localizer.Translate(StringTable.Get(-371557088)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
-                    cmr = Key.F1,
-                    cms = new IsValidCheck(document.odt)
+                    Key = Key.F1,
+                    Handler = new IsValidCheck(document.odt)
                 }
             }, null));
             document.cun.Add(document.cur(StringTable.Get(-371549538), string.Empty, localizer.Translate(StringTable.Get(-371549538)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
-                    cmr = Key.F1,
-                    cms = new IsValidCheck(document.odt)
+                    Key = Key.F1,
+                    Handler = new IsValidCheck(document.odt)
                 }
             }, null));
             document.cun.Add(document.cur(StringTable.Get(-371461261), string.Empty, localizer.Translate(StringTable.Get(-371461279)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
@@ -129,21 +129,21 @@ namespace Reports
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new IsValidCheck(LookupItemForCurrentField)
+                        Key = Key.F1,
+                        Handler = new IsValidCheck(LookupItemForCurrentField)
                     },
                     new KeyBinding()
                     {
-                        cmr = Key.F2,
-                        cms = new IsValidCheck(LoadTemplate)
+                        Key = Key.F2,
+                        Handler = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
                 document.cun.Add(document.cur(fieldRows[row].oct() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new IsValidCheck(LookupTaxForCurrentField)
+                        Key = Key.F1,
+                        Handler = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
                 document.cun.Add(((FormController)document).cur(fieldRows[row].ocv() + StringTable.Get(-371548163) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row].cmi(), null, null));
@@ -151,29 +151,29 @@ namespace Reports
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new IsValidCheck(LookupAccountForCurrentField)
+                        Key = Key.F1,
+                        Handler = new IsValidCheck(LookupAccountForCurrentField)
                     }
                 }, null));
                 document.cun.Add(document.cur(fieldRows[row + 5].ocr() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new IsValidCheck(LookupItemForCurrentField)
+                        Key = Key.F1,
+                        Handler = new IsValidCheck(LookupItemForCurrentField)
                     },
                     new KeyBinding()
                     {
-                        cmr = Key.F2,
-                        cms = new IsValidCheck(LoadTemplate)
+                        Key = Key.F2,
+                        Handler = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
                 document.cun.Add(document.cur(fieldRows[row + 5].oct() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new IsValidCheck(LookupTaxForCurrentField)
+                        Key = Key.F1,
+                        Handler = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
                 document.cun.Add(((FormController)document).cur(fieldRows[row + 5].ocv() + StringTable.Get(-371549568) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row + 5].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmi(), null, null));
@@ -181,8 +181,8 @@ namespace Reports
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new IsValidCheck(LookupAccountForCurrentField)
+                        Key = Key.F1,
+                        Handler = new IsValidCheck(LookupAccountForCurrentField)
                     }
                 }, null));
                 row++;

@@ -76,7 +76,7 @@ namespace Reports
 
             List<KeyBinding> firstKeys = new List<KeyBinding>
             {
-                new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(ShowLookup) }
+                new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(ShowLookup) }
             };
 
             controller.cun.Add(controller.cur(StringTable.Get(-371562403), firstValue, new ValidationHandler(ValidateCode), firstLabel, firstValueBox, firstKeys, (TextBox)null));

@@ -69,7 +69,7 @@ namespace Reports
             };          
 
             // Adatok
-            form.cun.Add(form.cur(StringTable.Get(-371565326), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371565326)) : string.Empty, new ValidationHandler(ValidateKey), keyLabel, keyBox, new List<KeyBinding> { new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new CommandHandler(OpenLookup), cmu = helpButton } }));
+            form.cun.Add(form.cur(StringTable.Get(-371565326), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371565326)) : string.Empty, new ValidationHandler(ValidateKey), keyLabel, keyBox, new List<KeyBinding> { new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(OpenLookup), Button = helpButton } }));
             form.cun.Add(form.cur(StringTable.Get(-371546972), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371546972)) : string.Empty, new ValidationHandler(form.cvb), valueLabel, valueBox));
 
             // Beolvasás

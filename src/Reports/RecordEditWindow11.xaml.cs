@@ -55,7 +55,7 @@ namespace Reports
 				cul = this.LookupBox,
 				cum = this.CloseButton
 				};
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541540), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541540)) : string.Empty, new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(this.ShowNameLookup), cmu = this.HelpButton } }));
+			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541540), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541540)) : string.Empty, new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541667), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541667)) : string.Empty, new ActionHandler(this.controller.cvb), this.LabelValue, this.ValueBox));
 
 			this.controller.cur();

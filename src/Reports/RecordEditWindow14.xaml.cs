@@ -57,9 +57,9 @@ namespace Reports {
 
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371542214), this.documentCode, new ValidationHandler(this.ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupCode),
-				cmu = CodeLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupCode),
+				Button = CodeLookupButton
 				}
 			}, NameTextBox));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541306), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541306)) : string.Empty, new ValidationHandler(this.controller.cuz), PartnerLabel, PartnerTextBox, null, null));
@@ -67,147 +67,147 @@ namespace Reports {
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543249), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543249)) : string.Empty, new ValidationHandler(this.controller.cuz), SupervisorLabel, SupervisorTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481617), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481617)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateAccount), AccountLabel, AccountTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupAccount), 
-				cmu = AccountLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupAccount), 
+				Button = AccountLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481647), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481647)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateSecondAccount), SecondAccountLabel, SecondAccountTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupSecondAccount), 
-				cmu = SecondAccountLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupSecondAccount), 
+				Button = SecondAccountLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481661), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481661)) : string.Empty, new ValidationHandler(this.ValidateThirdAccount), ThirdAccountLabel, ThirdAccountTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupThirdAccount), 
-				cmu = ThirdAccountLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupThirdAccount), 
+				Button = ThirdAccountLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541374), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541374)) : string.Empty, new ValidationHandler(this.ValidateBranch), BranchLabel, BranchTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupBranch), 
-				cmu = BranchLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupBranch), 
+				Button = BranchLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543400), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543400)) : string.Empty, new ValidationHandler(this.ValidateCurrency), CurrencyLabel, CurrencyTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupCurrency), 
-				cmu = CurrencyLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupCurrency), 
+				Button = CurrencyLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371530463), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371530463)) : string.Empty, new ValidationHandler(this.ValidateRegion), RegionLabel, RegionTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupRegion), 
-				cmu = RegionLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupRegion), 
+				Button = RegionLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543351), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543351)) : string.Empty, new ValidationHandler(this.ValidateDepartment), DepartmentLabel, DepartmentTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupDepartment), 
-				cmu = DepartmentLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupDepartment), 
+				Button = DepartmentLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543427), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543427)) : string.Empty, new ValidationHandler(this.ValidateProject), ProjectLabel, ProjectTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupProject), 
-				cmu = ProjectLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupProject), 
+				Button = ProjectLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543458), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543458)) : string.Empty, new ValidationHandler(this.ValidateCostCenter), CostCenterLabel, CostCenterTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupCostCenter), 
-				cmu = CostCenterLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupCostCenter), 
+				Button = CostCenterLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543220), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543220))) : string.Empty, new ValidationHandler(this.controller.cus), StartDateLabel, StartDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.controller.odt)
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543296), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543296))) : string.Empty, new ValidationHandler(this.controller.cus), EndDateLabel, EndDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.controller.odt)
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543337), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543337))) : string.Empty, new ValidationHandler(this.ValidateReviewDate), ReviewDateLabel, ReviewDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.controller.odt)
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371530156), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371530156)) : 0.0, this.localizer.Translate(StringTable.Get(-371530156)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.ValidateAmount), AmountLabel, AmountTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543114), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543114))) : string.Empty, new ValidationHandler(this.controller.cus), PostDateLabel, PostDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.controller.odt)
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371481773), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481773)) : 0.0, this.localizer.Translate(StringTable.Get(-371481773)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateRate), RateLabel, RateTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543141), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543141))) : string.Empty, new ValidationHandler(this.controller.cus), ExpiryDateLabel, ExpiryDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.controller.odt)
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371544036), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544036)) : 0.0, this.localizer.Translate(StringTable.Get(-371544036)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), InterestLabel, InterestTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543112), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543112))) : string.Empty, new ValidationHandler(this.controller.cus), MaturityLabel, MaturityTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.controller.odt)
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371481787), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481787)) : 0.0, this.localizer.Translate(StringTable.Get(-371481787)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateAccrualRate), AccrualRateLabel, AccrualRateTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543155), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543155))) : string.Empty, new ValidationHandler(this.controller.cus), AccrualDateLabel, AccrualDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.controller.odt)
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371544050), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544050)) : 0.0, this.localizer.Translate(StringTable.Get(-371544050)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), FeeLabel, FeeTextBox, null, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371459385), string.Empty, this.localizer.Translate(StringTable.Get(-371543828)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateReference), ReferenceLabel, ReferenceTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupReference),
-				cmu = ReferenceLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupReference),
+				Button = ReferenceLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371459401), string.Empty, this.localizer.Translate(StringTable.Get(-371543842)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateAltReference), AltReferenceLabel, AltReferenceTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupAltReference),
-				cmu = AltReferenceLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupAltReference),
+				Button = AltReferenceLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481687), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481687)) : string.Empty, new ValidationHandler(this.ValidateClass), ClassLabel, ClassTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupClass),
-				cmu = ClassLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupClass),
+				Button = ClassLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481701), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481701)) : string.Empty, new ValidationHandler(this.ValidateType), TypeLabel, TypeTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupType),
-				cmu = TypeLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupType),
+				Button = TypeLookupButton
 				}
 			}, null));
 			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481715), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481715)) : string.Empty, new ValidationHandler(this.ValidateNotes), NotesLabel, NotesTextBox, new List<KeyBinding> {
 				new KeyBinding {
-				cmr = System.Windows.Input.Key.F1, 
-				cms = new CommandHandler(this.LookupNotes),
-				cmu = NotesLookupButton
+				Key = System.Windows.Input.Key.F1, 
+				Handler = new CommandHandler(this.LookupNotes),
+				Button = NotesLookupButton
 				}
 			}, null));
 			this.controller.cur();

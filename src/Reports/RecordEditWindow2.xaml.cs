@@ -59,16 +59,16 @@ namespace Reports
                 cum = SaveButton
             };
 
-            binder.cun.Add(binder.cur(StringTable.Get(-371568558), initialKey, new ValidationHandler(ValidateKey), KeyLabel, KeyTextBox, new List<KeyBinding> { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(LookupKey), cmu = KeyLookupButton } }, KeyDescriptionBox));
+            binder.cun.Add(binder.cur(StringTable.Get(-371568558), initialKey, new ValidationHandler(ValidateKey), KeyLabel, KeyTextBox, new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupKey), Button = KeyLookupButton } }, KeyDescriptionBox));
 
             binder.cun.Add(binder.cur(StringTable.Get(-371568572), context.dbw == EditMode.etpAdd ? string.Empty : context.dfd(StringTable.Get(-371568572)), new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
-            { new KeyBinding() { cmr=Key.F1, cms=new CommandHandler(LookupCode), cmu=CodeLookupButton } }, CodeNameBox));
+            { new KeyBinding() { Key=Key.F1, Handler=new CommandHandler(LookupCode), Button=CodeLookupButton } }, CodeNameBox));
 
             binder.cun.Add(binder.cur(StringTable.Get(-371458686), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458686)))), new ValidationHandler(binder.cus), FirstLabel, FirstTextBox, new List<KeyBinding>
-            { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(binder.odt) } }));
+            { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
 
             binder.cun.Add(binder.cur(StringTable.Get(-371458700), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458700)))), new ValidationHandler(binder.cus), SecondLabel, SecondTextBox, new List<KeyBinding>
-            { new KeyBinding() { cmr = Key.F1, cms = new CommandHandler(binder.odt) } }));
+            { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
             binder.cur();
         }
 

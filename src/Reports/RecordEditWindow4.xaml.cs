@@ -107,9 +107,9 @@ namespace Reports
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new CommandHandler(SearchCode),
-                        cmu = CodeLookupButton
+                        Key = Key.F1,
+                        Handler = new CommandHandler(SearchCode),
+                        Button = CodeLookupButton
                     }
                 },
                 StatusBox
@@ -125,9 +125,9 @@ namespace Reports
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new CommandHandler(SearchNumber),
-                        cmu = NumberLookupButton
+                        Key = Key.F1,
+                        Handler = new CommandHandler(SearchNumber),
+                        Button = NumberLookupButton
                     }
                 },
                 DescriptionBox
@@ -143,8 +143,8 @@ namespace Reports
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new CommandHandler(mi_Tu.odt)
+                        Key = Key.F1,
+                        Handler = new CommandHandler(mi_Tu.odt)
                     }
                 },
                 null
@@ -170,9 +170,9 @@ namespace Reports
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new CommandHandler(SearchStart),
-                        cmu = StartLookupButton
+                        Key = Key.F1,
+                        Handler = new CommandHandler(SearchStart),
+                        Button = StartLookupButton
                     }
                 },
                 StartCodeBox
@@ -188,9 +188,9 @@ namespace Reports
                 {
                     new KeyBinding()
                     {
-                        cmr = Key.F1,
-                        cms = new CommandHandler(SearchEnd),
-                        cmu = EndLookupButton
+                        Key = Key.F1,
+                        Handler = new CommandHandler(SearchEnd),
+                        Button = EndLookupButton
                     }
                 },
                 EndCodeBox

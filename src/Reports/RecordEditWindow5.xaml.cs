@@ -55,7 +55,7 @@ namespace Reports {
 				cuj = new SaveCallback(Save), cul = StatusView, cum = CancelButton
 			};
 
-			formController.cun.Add(formController.cur(StringTable.Get(-371565473), currentCode == string.Empty ? initialCode : currentCode, new ValidationHandler(ValidateCode), FirstLabel, FirstBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new CommandHandler(Search), cmu = LookupButton } }));
+			formController.cun.Add(formController.cur(StringTable.Get(-371565473), currentCode == string.Empty ? initialCode : currentCode, new ValidationHandler(ValidateCode), FirstLabel, FirstBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new CommandHandler(Search), Button = LookupButton } }));
 			formController.cun.Add(formController.cur(StringTable.Get(-371548984), context != null ? (int)context.dbw == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371548984)) : string.Empty, new ValidationHandler(ValidateSequence), SecondLabel, SecondBox));
 			formController.cun.Add(formController.cur(StringTable.Get(-371549012), context != null ? (int)context.dbw == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371549012)) : string.Empty, new ValidationHandler(formController.cvb), ThirdLabel, ThirdBox));
 			formController.cur();

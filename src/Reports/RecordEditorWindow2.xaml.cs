@@ -47,9 +47,9 @@ namespace Reports
             {
                 new KeyBinding
                 {
-                    cmr = Key.F1,
-                    cmu = sourceLookupButton,
-                    cms = OpenSourceLookup
+                    Key = Key.F1,
+                    Button = sourceLookupButton,
+                    Handler = OpenSourceLookup
                 }
             }, resultTextBox));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371516539), StringTable.Get(-371521743), localizer.Translate(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeStartTextBox, (List<KeyBinding>)null, (TextBox)null));
@@ -58,32 +58,32 @@ namespace Reports
             {
                 new KeyBinding
                 {
-                    cmr = Key.F1,
-                    cms = bindingHost.odt
+                    Key = Key.F1,
+                    Handler = bindingHost.odt
                 }
             }, (TextBox)null));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371526046), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateFirstDatesChecked, firstDateLabel, secondDateTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
-                    cmr = Key.F1,
-                    cms = bindingHost.odt
+                    Key = Key.F1,
+                    Handler = bindingHost.odt
                 }
             }, (TextBox)null));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371531365), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, secondLabel, secondTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
-                    cmr = Key.F1,
-                    cms = bindingHost.odt
+                    Key = Key.F1,
+                    Handler = bindingHost.odt
                 }
             }, (TextBox)null));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371531401), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateSecondDatesChecked, secondLabel, secondAltTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
-                    cmr = Key.F1,
-                    cms = bindingHost.odt
+                    Key = Key.F1,
+                    Handler = bindingHost.odt
                 }
             }, (TextBox)null));
             bindingHost.cur();

@@ -66,9 +66,9 @@ namespace Reports
 				{
 					new KeyBinding()
 					{
-						cmr = System.Windows.Input.Key.F1,
-						cmu = this.nameLookupButton,
-						cms = new CommandHandler(SearchKod)
+						Key = System.Windows.Input.Key.F1,
+						Button = this.nameLookupButton,
+						Handler = new CommandHandler(SearchKod)
 					}
 				},
 				null));
@@ -87,9 +87,9 @@ namespace Reports
 				{
 					new KeyBinding()
 					{
-						cmr = System.Windows.Input.Key.F1,
-						cmu = this.valueLookupButton,
-						cms = new CommandHandler(SearchCikk)
+						Key = System.Windows.Input.Key.F1,
+						Button = this.valueLookupButton,
+						Handler = new CommandHandler(SearchCikk)
 					}
 				},
 				null));

@@ -59,11 +59,11 @@ namespace Reports
                 year = DateTime.Today.Year;
             string text = StringTable.Get(-371555410), date = StringTable.Get(-371555547);
 
-            controller.cun.Add(Field(-371555574, value(-371555574), text, 3, new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(ShowCompanyLookup), cmu = CodeButton } }));
+            controller.cun.Add(Field(-371555574, value(-371555574), text, 3, new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCompanyLookup), Button = CodeButton } }));
             controller.cun.Add(Field(-371555588, value(-371555588), text, 50, new ActionHandler(controller.cvb), NameLabel, NameBox));
-            controller.cun.Add(Field(-371549322, record != null ? value(-371549322) : StringTable.Get(-371539712), text, 3, new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(ShowCurrencyLookup), cmu = CurrencyButton } }, CurrencyNameBox));
-            controller.cun.Add(Field(-371487959, record != null ? value(-371487959) : formatter.FormatDate(new DateTime(year, 1, 1)), date, 10, new ActionHandler(controller.cus), YearStartLabel, YearStartBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }));
-            controller.cun.Add(Field(-371487973, record != null ? value(-371487973) : formatter.FormatDate(new DateTime(year, 12, 31)), date, 10, new ActionHandler(ValidateYearEnd), YearEndLabel, YearEndBox, new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = new IsValidCheck(controller.odt) } }));
+            controller.cun.Add(Field(-371549322, record != null ? value(-371549322) : StringTable.Get(-371539712), text, 3, new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCurrencyLookup), Button = CurrencyButton } }, CurrencyNameBox));
+            controller.cun.Add(Field(-371487959, record != null ? value(-371487959) : formatter.FormatDate(new DateTime(year, 1, 1)), date, 10, new ActionHandler(controller.cus), YearStartLabel, YearStartBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.cun.Add(Field(-371487973, record != null ? value(-371487973) : formatter.FormatDate(new DateTime(year, 12, 31)), date, 10, new ActionHandler(ValidateYearEnd), YearEndLabel, YearEndBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
             controller.cun.Add(Field(-371585680, value(-371585680), text, 13, new ActionHandler(controller.cva), TaxNumberLabel, TaxNumberBox));
             controller.cun.Add(Field(-371540030, value(-371540030), text, 10, new ActionHandler(controller.cva), ZipLabel, ZipBox));
             controller.cun.Add(Field(-371540044, value(-371540044), text, 30, new ActionHandler(controller.cva), CityLabel, CityBox));

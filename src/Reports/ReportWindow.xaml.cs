@@ -113,19 +113,19 @@ namespace Reports {
                 cuj = new IsEnabledCheck(PrintReport), cul = HeaderControl, cum = ExportButton
             };
             controller.cun.Add(controller.cur(StringTable.Get(-371555396), defaultCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.LookupAndFill), CodeLabel, CodeInput, new List<KeyBinding>() {
-                new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = CodeButton, cms = new IsValidCheck(controller.ShowDetailsDialog) } },
+                new KeyBinding { Key = System.Windows.Input.Key.F1, Button = CodeButton, Handler = new IsValidCheck(controller.ShowDetailsDialog) } },
                 ResultInput));
             controller.cun.Add(controller.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameFromInput, new List<KeyBinding>() {
-                new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = NameFromButton, cms = new IsValidCheck(controller.CloseRecord) } },
+                new KeyBinding { Key = System.Windows.Input.Key.F1, Button = NameFromButton, Handler = new IsValidCheck(controller.CloseRecord) } },
                 (TextBox)null));
             controller.cun.Add(controller.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameToInput, new List<KeyBinding>() {
-                new KeyBinding { cmr = System.Windows.Input.Key.F1, cmu = NameToButton, cms = new IsValidCheck(controller.ArchiveRecord) } },
+                new KeyBinding { Key = System.Windows.Input.Key.F1, Button = NameToButton, Handler = new IsValidCheck(controller.ArchiveRecord) } },
                 (TextBox)null));
             controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555520), ldtFirstDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), PeriodLabel, PeriodFromInput, new List<KeyBinding>() {
-                new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new IsValidCheck(controller.odt) } },
+                new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new IsValidCheck(controller.odt) } },
                 (TextBox)null));
             controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555566), ldtLastDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), PeriodLabel, PeriodToInput, new List<KeyBinding>() {
-                new KeyBinding { cmr = System.Windows.Input.Key.F1, cms = new IsValidCheck(controller.odt) } },
+                new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new IsValidCheck(controller.odt) } },
                 (TextBox)null));
 
             controller.cur();

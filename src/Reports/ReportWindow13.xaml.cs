@@ -169,9 +169,9 @@ namespace Reports
                 {
                     new KeyBinding
                     {
-                        cmr = Key.F1,
-                        cmu = helpButton,
-                        cms = new CommandHandler(bindingHost.ShowDetailsDialog)
+                        Key = Key.F1,
+                        Button = helpButton,
+                        Handler = new CommandHandler(bindingHost.ShowDetailsDialog)
                     }
                 }, nameTextBox));
             bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371588772), businessYear + StringTable.Get(-371588792),

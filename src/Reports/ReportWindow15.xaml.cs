@@ -64,34 +64,34 @@ namespace Reports
             controller.cun.Add(controller.cur(StringTable.Get(-371555396), accountCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(controller.RunReportProcedure), accountLabel, accountBox, new System.Collections.Generic.List<KeyBinding>() {
                 new KeyBinding()
                 {
-                    cmr= Key.F1,
-                    cms = new CommandHandler(controller.ShowDetailsDialog),
-                    cmu = lookupButton
+                    Key= Key.F1,
+                    Handler = new CommandHandler(controller.ShowDetailsDialog),
+                    Button = lookupButton
                 }
             }, lookupResultBox));
             //■Kezdődátum
             controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555520), yearStart, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(controller.cus), fromLabel, fromDateBox, new System.Collections.Generic.List<KeyBinding>() {
                 new KeyBinding()
                 {
-                    cmr=Key.F1,
-                    cms = new CommandHandler(controller.odt)
+                    Key=Key.F1,
+                    Handler = new CommandHandler(controller.odt)
                 }
             }));
             //■Végdátum
             controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371555566), yearEnd, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(controller.cus), fromLabel, toDateBox, new System.Collections.Generic.List<KeyBinding>() {
                 new KeyBinding()
                 {
-                    cmr= Key.F1,
-                    cms= new CommandHandler(controller.odt)
+                    Key= Key.F1,
+                    Handler= new CommandHandler(controller.odt)
                 }
             }));
             //■Mentési útvonal
             controller.cun.Add(controller.cur(StringTable.Get(-371550794), Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + StringTable.Get(-371550788), localizer.Translate(StringTable.Get(-371550825)), StringTable.Get(-371555410), 200, 0, StringTable.Get(-371550844), new ValidationHandler(CheckFolder), folderLabel, folderBox, new System.Collections.Generic.List<KeyBinding>() {
                 new KeyBinding()
                 {
-                    cmr= Key.F1,
-                    cmu = browseButton,
-                    cms = new CommandHandler(BrowseFolder)
+                    Key= Key.F1,
+                    Button = browseButton,
+                    Handler = new CommandHandler(BrowseFolder)
                 }
             }));
             //■Inicializálom a formot

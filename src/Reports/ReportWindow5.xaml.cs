@@ -113,9 +113,9 @@ namespace Reports
                 {
                     new KeyBinding
                     {
-                        cmr = Key.F1,
-                        cmu = firstHelpButton,
-                        cms = new CommandHandler(controller.ShowDetailsDialog)
+                        Key = Key.F1,
+                        Button = firstHelpButton,
+                        Handler = new CommandHandler(controller.ShowDetailsDialog)
                     }
                 }, resultBox));
 
@@ -124,9 +124,9 @@ namespace Reports
                 {
                     new KeyBinding
                     {
-                        cmr = Key.F1,
-                        cmu = firstLookupButton,
-                        cms = new CommandHandler(LookupFirstFilter)
+                        Key = Key.F1,
+                        Button = firstLookupButton,
+                        Handler = new CommandHandler(LookupFirstFilter)
                     }
                 }, null));
             controller.cun.Add(controller.cur(StringTable.Get(-371534284), StringTable.Get(-371541255), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
@@ -134,9 +134,9 @@ namespace Reports
                 {
                     new KeyBinding
                     {
-                        cmr = Key.F1,
-                        cmu = secondLookupButton,
-                        cms = new CommandHandler(LookupSecondFilter)
+                        Key = Key.F1,
+                        Button = secondLookupButton,
+                        Handler = new CommandHandler(LookupSecondFilter)
                     }
                 }, null));
             controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371534302), startOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
@@ -144,8 +144,8 @@ namespace Reports
                 {
                     new KeyBinding
                     {
-                        cmr = Key.F1,
-                        cms = new CommandHandler(controller.odt)
+                        Key = Key.F1,
+                        Handler = new CommandHandler(controller.odt)
                     }
                 }, null));
             controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371534306), endOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
@@ -153,8 +153,8 @@ namespace Reports
                 {
                     new KeyBinding
                     {
-                        cmr = Key.F1,
-                        cms = new CommandHandler(controller.odt)
+                        Key = Key.F1,
+                        Handler = new CommandHandler(controller.odt)
                     }
                 }, null));
 

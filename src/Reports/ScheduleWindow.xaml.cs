@@ -61,7 +61,7 @@ namespace Reports
 
         private static List<KeyBinding> Keys(IsValidCheck p_Command, Button p_Button)
         {
-            return new List<KeyBinding> { new KeyBinding { cmr = Key.F1, cms = p_Command, cmu = p_Button } };
+            return new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = p_Command, Button = p_Button } };
         }
 
         private bool Lookup(string p_List, TextBox p_CodeBox, string p_CodeColumn, TextBox p_NameBox, string p_NameColumn)
