@@ -79,7 +79,7 @@ public class CodeValidator
 
         if (p_Form != null)
             p_Form.SetValue(p_Field, code);
-        bool ownTable = p_Form != null && p_Form.ctx == p_Table && p_Form.cup == EditMode.etpAdd;
+        bool ownTable = p_Form != null && p_Form.TableName == p_Table && p_Form.Mode == EditMode.etpAdd;
         if (ownTable && exists)
             return Fail(p_Form, localizer.Translate(StringTable.Get(-371400562)) + StringTable.Get(-371548970) + code);
         if (!ownTable && !exists)

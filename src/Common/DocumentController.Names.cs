@@ -16,7 +16,7 @@ public sealed partial class DocumentController
     public bool ValidateLongCode() { return cuv(); }
     /// <summary>Partnerkód: csupa számjegy, balról nullákkal a mező hosszára</summary>
     public bool ValidateShortCode() { return cuu(); }
-    public Reports.StatusPanel StatusArea { get { return cul; } set { cul = value; } }
-    public Button ExitButton { get { return cum; } set { cum = value; } }
+    public Reports.StatusPanel StatusArea { get { return StatusPanel; } set { StatusPanel = value; } }
+    public Button ExitButton { get { return SaveButton; } set { SaveButton = value; } }
     public bool ShowMessageDialog(string p_Company, TextBox p_CodeBox, TextBox p_NameBox, bool p_MustMatch) { return VerifyCodeState(p_Company, p_CodeBox, p_NameBox, p_MustMatch); }
 }

@@ -88,7 +88,7 @@ public sealed partial class DocumentController : FormController
     _parameterek.Add(_parameter);
 
     bool _valasz = _config.ccw(this, StringTable.Get(-371555396), cus(StringTable.Get(-371555396)), 3, ExecutionMode.Standard, StringTable.Get(-371555577), _parameterek, StringTable.Get(-371555588), out string _ertek);
-    if (cun[cuh].HintBox != null) cun[cuh].HintBox.Text = _ertek;
+    if (Fields[CurrentIndex].HintBox != null) Fields[CurrentIndex].HintBox.Text = _ertek;
     return _valasz;
   }
 
@@ -201,7 +201,7 @@ public sealed partial class DocumentController : FormController
     ViewItem page = FindControlByName(StringTable.Get(-371555396));
     if (page != null)
     {
-      _valasz = VerifyPageNumber(page.ValueBox.Text, cun[cuh].ValueBox, cun[cuh].HintBox);
+      _valasz = VerifyPageNumber(page.ValueBox.Text, Fields[CurrentIndex].ValueBox, Fields[CurrentIndex].HintBox);
     }
     return _valasz;
   }
@@ -213,10 +213,10 @@ public sealed partial class DocumentController : FormController
     nameBox.Text = _nev;
     if (!_valasz)
     {
-      cul.gcd.Text = _localizer.Translate(StringTable.Get(-371488665)) + numberBox.Text;
+      StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371488665)) + numberBox.Text;
       return _valasz;
     }
-    cul.gcd.Text = String.Empty;
+    StatusPanel.gcd.Text = String.Empty;
     return _valasz;
   }
 
@@ -227,10 +227,10 @@ public sealed partial class DocumentController : FormController
     nameBox.Text = _nev;
     if (!_valasz)
     {
-      cul.gcd.Text = _localizer.Translate(StringTable.Get(-371488740)) + numberBox.Text;
+      StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371488740)) + numberBox.Text;
       return _valasz;
     }
-    cul.gcd.Text = String.Empty;
+    StatusPanel.gcd.Text = String.Empty;
     return _valasz;
   }
 
@@ -249,12 +249,12 @@ public sealed partial class DocumentController : FormController
         _valasz = _record.FieldGet(StringTable.Get(-371547357)) != StringTable.Get(-371555223);
 
       if (!_valasz)
-        cul.gcd.Text = _localizer.Translate(mustMatch ? StringTable.Get(-371487752) : StringTable.Get(-371488759)) + _record.FieldGet(StringTable.Get(-371548411)) + StringTable.Get(-371548964) + _record.FieldGet(StringTable.Get(-371549400));
+        StatusPanel.gcd.Text = _localizer.Translate(mustMatch ? StringTable.Get(-371487752) : StringTable.Get(-371488759)) + _record.FieldGet(StringTable.Get(-371548411)) + StringTable.Get(-371548964) + _record.FieldGet(StringTable.Get(-371549400));
     }
     else
     {
       if (nameBox != null) nameBox.Text = String.Empty;
-      cul.gcd.Text = _localizer.Translate(StringTable.Get(-371488574)) + codeBox.Text;
+      StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371488574)) + codeBox.Text;
     }
     _record.FreeQuery();
     return _valasz;
@@ -417,7 +417,7 @@ public sealed partial class DocumentController : FormController
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371551662));
 
         amountBox.IsEnabled = field1.IsEnabled = button1.IsEnabled = field2.IsEnabled = button2.IsEnabled = field3.IsEnabled = button3.IsEnabled = field4.IsEnabled = button4.IsEnabled = true;
-        cul.gcd.Text = String.Empty;
+        StatusPanel.gcd.Text = String.Empty;
 
         double _osszeg = percent / 100d * _record.FieldGetDouble(StringTable.Get(-371588604));
         if (amountBox.Text.Trim() == String.Empty)
@@ -425,7 +425,7 @@ public sealed partial class DocumentController : FormController
       }
       else
       {
-        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
 
         amountBox.IsEnabled = field1.IsEnabled = button1.IsEnabled = field2.IsEnabled = button2.IsEnabled = field3.IsEnabled = button3.IsEnabled = field4.IsEnabled = button4.IsEnabled = false;
         amountBox.Text = field1.Text = field2.Text = field3.Text = field4.Text = String.Empty;
@@ -456,11 +456,11 @@ public sealed partial class DocumentController : FormController
       if (_valasz)
       {
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371551662));
-        cul.gcd.Text = String.Empty;
+        StatusPanel.gcd.Text = String.Empty;
       }
       else
       {
-        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
       }
       _record.FreeQuery();
     }
@@ -526,11 +526,11 @@ public sealed partial class DocumentController : FormController
       if (_valasz)
       {
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371541667));
-        cul.gcd.Text = String.Empty;
+        StatusPanel.gcd.Text = String.Empty;
       }
       else
       {
-        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
       }
     }
     return _valasz;
@@ -547,11 +547,11 @@ public sealed partial class DocumentController : FormController
       if (_valasz)
       {
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371541579));
-        cul.gcd.Text = String.Empty;
+        StatusPanel.gcd.Text = String.Empty;
       }
       else
       {
-        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
         if (nameBox != null) nameBox.Text = String.Empty;
       }
     }
@@ -569,11 +569,11 @@ public sealed partial class DocumentController : FormController
       if (_valasz)
       {
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371541631));
-        cul.gcd.Text = String.Empty;
+        StatusPanel.gcd.Text = String.Empty;
       }
       else
       {
-        cul.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
         if (nameBox != null) nameBox.Text = String.Empty;
       }
     }
@@ -618,16 +618,16 @@ public sealed partial class DocumentController : FormController
   {
     bool _valasz = false;
 
-    cun[cuh].ValueBox.Text = cun[cuh].ValueBox.Text.PadLeft(3, '0');
+    Fields[CurrentIndex].ValueBox.Text = Fields[CurrentIndex].ValueBox.Text.PadLeft(3, '0');
 
     var page = FindControlByName(StringTable.Get(-371555396));
 
     if (page != null)
     {
-      _valasz = _query.TryGetFieldByName(page.ValueBox.Text, cun[cuh].ValueBox.Text, out string nev);
-      if (!_valasz) cul.gcd.Text = String.Format(_localizer.Translate(StringTable.Get(-371539121)) + StringTable.Get(-371539140), cun[cuh].TitleBlock.Text.ToLower(), cun[cuh].ValueBox.Text);
+      _valasz = _query.TryGetFieldByName(page.ValueBox.Text, Fields[CurrentIndex].ValueBox.Text, out string nev);
+      if (!_valasz) StatusPanel.gcd.Text = String.Format(_localizer.Translate(StringTable.Get(-371539121)) + StringTable.Get(-371539140), Fields[CurrentIndex].TitleBlock.Text.ToLower(), Fields[CurrentIndex].ValueBox.Text);
 
-      cun[cuh].HintBox.Text = nev;
+      Fields[CurrentIndex].HintBox.Text = nev;
     }
     return _valasz;
   }
@@ -641,7 +641,7 @@ public sealed partial class DocumentController : FormController
     _parameterek.Add(_parameter);
 
     bool _valasz = _config.ccw(this, StringTable.Get(-371571746), cus(StringTable.Get(-371571746)), 8, ExecutionMode.Extended, StringTable.Get(-371564915), _parameterek, StringTable.Get(-371588557), out string _ertek);
-    if (cun[cuh].HintBox != null) cun[cuh].HintBox.Text = _ertek;
+    if (Fields[CurrentIndex].HintBox != null) Fields[CurrentIndex].HintBox.Text = _ertek;
     return _valasz;
   }
 
@@ -694,10 +694,10 @@ public sealed partial class DocumentController : FormController
       _valasz = _record.Status;
       if (_valasz)
       {
-        DateTime _datum = _formatter.nwr(cun[cuh].ValueBox.Text);
+        DateTime _datum = _formatter.nwr(Fields[CurrentIndex].ValueBox.Text);
         _valasz = _datum >= _record.FieldGetDate(StringTable.Get(-371487959)) && _datum <= _record.FieldGetDate(StringTable.Get(-371487973));
         if (!_valasz)
-          cul.gcd.Text = String.Format(_localizer.Translate(StringTable.Get(-371487987)), _formatter.bll(_datum), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487959))), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487973))));
+          StatusPanel.gcd.Text = String.Format(_localizer.Translate(StringTable.Get(-371487987)), _formatter.bll(_datum), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487959))), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487973))));
       }
       _record.FreeQuery();
     }
@@ -706,7 +706,7 @@ public sealed partial class DocumentController : FormController
 
   public ViewItem FindControlByName(string name)
   {
-    foreach (ViewItem item in cun)
+    foreach (ViewItem item in Fields)
     {
       if (item.Name == name) return item;
     }

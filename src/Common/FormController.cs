@@ -14,86 +14,77 @@ public partial class FormController
     public List<ViewItem> Items = new List<ViewItem>();
 
     /// <summary>A tábla neve</summary>
-    public string ctx;
+    public string TableName;
     /// <summary>Az ablak</summary>
-    public Window cug;
+    public Window Window;
     /// <summary>Indításkor futó eljárás</summary>
-    public IsReadyCheck cuk;
+    public IsReadyCheck Prepare;
     /// <summary>Üzemmód</summary>
-    public EditMode cup;
+    public EditMode Mode;
     /// <summary>Mentés (az elfogadó gombra)</summary>
-    public IsEnabledCheck cuj;
+    public IsEnabledCheck Save;
     /// <summary>Állapotsor</summary>
-    public Reports.StatusPanel cul;
+    public Reports.StatusPanel StatusPanel;
     /// <summary>Elfogadó gomb</summary>
-    public Button cum;
+    public Button SaveButton;
     /// <summary>Az éppen szerkesztett (ellenőrzött) mező sorszáma</summary>
-    public int cuh;
+    public int CurrentIndex;
     /// <summary>A mezőknek van beviteli dobozuk (az ablakon)</summary>
     bool boxes;
 
     readonly Formatter formatter = new Formatter();
 
     /// <summary>A mezők listája</summary>
-    public List<ViewItem> cun { get { return Items; } }
     public List<ViewItem> Fields { get { return Items; } }
 
-    public string TableName { get { return ctx; } set { ctx = value; } }
-    public string Title { get { return ctx; } set { ctx = value; } }
-    public string Filter { get { return ctx; } set { ctx = value; } }
-    public string ContextText { get { return ctx; } set { ctx = value; } }
-    public Window Window { get { return cug; } set { cug = value; } }
-    public Window HostWindow { get { return cug; } set { cug = value; } }
-    public Window Owner { get { return cug; } set { cug = value; } }
-    public Window OwnerWindow { get { return cug; } set { cug = value; } }
-    public IsReadyCheck Prepare { get { return cuk; } set { cuk = value; } }
-    public IsReadyCheck InitHandler { get { return cuk; } set { cuk = value; } }
-    public IsReadyCheck InitializeHandler { get { return cuk; } set { cuk = value; } }
-    public IsReadyCheck OnInitialize { get { return cuk; } set { cuk = value; } }
-    public IsReadyCheck LoadHandler { get { return cuk; } set { cuk = value; } }
-    public EditMode Mode { get { return cup; } set { cup = value; } }
-    public IsEnabledCheck Save { get { return cuj; } set { cuj = value; } }
-    public IsEnabledCheck SaveHandler { get { return cuj; } set { cuj = value; } }
-    public IsEnabledCheck OnSave { get { return cuj; } set { cuj = value; } }
-    public Reports.StatusPanel StatusDisplay { get { return cul; } set { cul = value; } }
-    public Reports.StatusPanel StatusPanel { get { return cul; } set { cul = value; } }
-    public Reports.StatusPanel MessagePanel { get { return cul; } set { cul = value; } }
-    public Reports.StatusPanel Panel { get { return cul; } set { cul = value; } }
-    public Reports.StatusPanel StatusBar { get { return cul; } set { cul = value; } }
-    public Reports.StatusPanel Status { get { return cul; } set { cul = value; } }
-    public Button SaveButton { get { return cum; } set { cum = value; } }
-    public Button AcceptButton { get { return cum; } set { cum = value; } }
-    public Button ConfirmButton { get { return cum; } set { cum = value; } }
-    public Button ActionButton { get { return cum; } set { cum = value; } }
-    public int CurrentIndex { get { return cuh; } set { cuh = value; } }
-    public string Caption { get { return ctx; } set { ctx = value; } }
-    public Window Host { get { return cug; } set { cug = value; } }
-    public Window ObjOwner { get { return cug; } set { cug = value; } }
-    public IsReadyCheck ctxSelect { get { return cuk; } set { cuk = value; } }
-    public IsEnabledCheck ctxFocus { get { return cuj; } set { cuj = value; } }
-    public Reports.StatusPanel ObjStatus { get { return cul; } set { cul = value; } }
-    public Button ObjBtn { get { return cum; } set { cum = value; } }
-    public Button RunButton { get { return cum; } set { cum = value; } }
+    public string Title { get { return TableName; } set { TableName = value; } }
+    public string Filter { get { return TableName; } set { TableName = value; } }
+    public string ContextText { get { return TableName; } set { TableName = value; } }
+    public Window HostWindow { get { return Window; } set { Window = value; } }
+    public Window Owner { get { return Window; } set { Window = value; } }
+    public Window OwnerWindow { get { return Window; } set { Window = value; } }
+    public IsReadyCheck InitHandler { get { return Prepare; } set { Prepare = value; } }
+    public IsReadyCheck InitializeHandler { get { return Prepare; } set { Prepare = value; } }
+    public IsReadyCheck OnInitialize { get { return Prepare; } set { Prepare = value; } }
+    public IsReadyCheck LoadHandler { get { return Prepare; } set { Prepare = value; } }
+    public IsEnabledCheck SaveHandler { get { return Save; } set { Save = value; } }
+    public IsEnabledCheck OnSave { get { return Save; } set { Save = value; } }
+    public Reports.StatusPanel StatusDisplay { get { return StatusPanel; } set { StatusPanel = value; } }
+    public Reports.StatusPanel MessagePanel { get { return StatusPanel; } set { StatusPanel = value; } }
+    public Reports.StatusPanel Panel { get { return StatusPanel; } set { StatusPanel = value; } }
+    public Reports.StatusPanel StatusBar { get { return StatusPanel; } set { StatusPanel = value; } }
+    public Reports.StatusPanel Status { get { return StatusPanel; } set { StatusPanel = value; } }
+    public Button AcceptButton { get { return SaveButton; } set { SaveButton = value; } }
+    public Button ConfirmButton { get { return SaveButton; } set { SaveButton = value; } }
+    public Button ActionButton { get { return SaveButton; } set { SaveButton = value; } }
+    public string Caption { get { return TableName; } set { TableName = value; } }
+    public Window Host { get { return Window; } set { Window = value; } }
+    public Window ObjOwner { get { return Window; } set { Window = value; } }
+    public IsReadyCheck ctxSelect { get { return Prepare; } set { Prepare = value; } }
+    public IsEnabledCheck ctxFocus { get { return Save; } set { Save = value; } }
+    public Reports.StatusPanel ObjStatus { get { return StatusPanel; } set { StatusPanel = value; } }
+    public Button ObjBtn { get { return SaveButton; } set { SaveButton = value; } }
+    public Button RunButton { get { return SaveButton; } set { SaveButton = value; } }
     public List<ViewItem> ctxList { get { return Items; } }
-    public string Context { get { return ctx; } set { ctx = value; } }
-    public IsReadyCheck AfterLoad { get { return cuk; } set { cuk = value; } }
-    public IsEnabledCheck RunHandler { get { return cuj; } set { cuj = value; } }
-    public Reports.StatusPanel PreviewPanel { get { return cul; } set { cul = value; } }
-    public Button PrintButton { get { return cum; } set { cum = value; } }
-    public IsReadyCheck ReadyCheck { get { return cuk; } set { cuk = value; } }
-    public IsReadyCheck OnLoad { get { return cuk; } set { cuk = value; } }
-    public IsEnabledCheck OnRun { get { return cuj; } set { cuj = value; } }
-    public IsEnabledCheck SaveAction { get { return cuj; } set { cuj = value; } }
-    public Reports.StatusPanel StatusControl { get { return cul; } set { cul = value; } }
-    public Button CloseControl { get { return cum; } set { cum = value; } }
-    public Button CancelButton { get { return cum; } set { cum = value; } }
-    public Button CloseButton { get { return cum; } set { cum = value; } }
-    public Button OkButton { get { return cum; } set { cum = value; } }
-    public Button ExtraButton { get { return cum; } set { cum = value; } }
-    public string DefaultText { get { return ctx; } set { ctx = value; } }
-    public IsReadyCheck ReadyHandler { get { return cuk; } set { cuk = value; } }
-    public IsEnabledCheck ExportAction { get { return cuj; } set { cuj = value; } }
-    public int ActiveField { get { return cuh; } set { cuh = value; } }
+    public string Context { get { return TableName; } set { TableName = value; } }
+    public IsReadyCheck AfterLoad { get { return Prepare; } set { Prepare = value; } }
+    public IsEnabledCheck RunHandler { get { return Save; } set { Save = value; } }
+    public Reports.StatusPanel PreviewPanel { get { return StatusPanel; } set { StatusPanel = value; } }
+    public Button PrintButton { get { return SaveButton; } set { SaveButton = value; } }
+    public IsReadyCheck ReadyCheck { get { return Prepare; } set { Prepare = value; } }
+    public IsReadyCheck OnLoad { get { return Prepare; } set { Prepare = value; } }
+    public IsEnabledCheck OnRun { get { return Save; } set { Save = value; } }
+    public IsEnabledCheck SaveAction { get { return Save; } set { Save = value; } }
+    public Reports.StatusPanel StatusControl { get { return StatusPanel; } set { StatusPanel = value; } }
+    public Button CloseControl { get { return SaveButton; } set { SaveButton = value; } }
+    public Button CancelButton { get { return SaveButton; } set { SaveButton = value; } }
+    public Button CloseButton { get { return SaveButton; } set { SaveButton = value; } }
+    public Button OkButton { get { return SaveButton; } set { SaveButton = value; } }
+    public Button ExtraButton { get { return SaveButton; } set { SaveButton = value; } }
+    public string DefaultText { get { return TableName; } set { TableName = value; } }
+    public IsReadyCheck ReadyHandler { get { return Prepare; } set { Prepare = value; } }
+    public IsEnabledCheck ExportAction { get { return Save; } set { Save = value; } }
+    public int ActiveField { get { return CurrentIndex; } set { CurrentIndex = value; } }
 
     /// <summary>A mező sorszáma a neve alapján (-1, ha nincs)</summary>
     public int odz(string p_Name)
@@ -185,7 +176,7 @@ public partial class FormController
             {
                 item.ValueBox.MaxLength = item.GetWidth();
                 item.ValueBox.ToolTip = localizer.Translate(item.GetHint());
-                item.ValueBox.GotFocus += (sender, e) => cuh = index;
+                item.ValueBox.GotFocus += (sender, e) => CurrentIndex = index;
                 item.ValueBox.PreviewKeyDown += (sender, e) => OnFieldKey(index, e);
             }
             if (item.Choices != null)
@@ -193,17 +184,17 @@ public partial class FormController
                     if (key.Button != null)
                     {
                         KeyBinding pressed = key;
-                        key.Button.Click += (sender, e) => { cuh = index; Run(pressed); };
+                        key.Button.Click += (sender, e) => { CurrentIndex = index; Run(pressed); };
                     }
         }
-        if (cum != null)
+        if (SaveButton != null)
         {
-            cum.Content = localizer.Translate(StringTable.Get(-371400558) + (int)cup);
-            cum.IsDefault = true;
-            cum.Click += (sender, e) => Accept();
+            SaveButton.Content = localizer.Translate(StringTable.Get(-371400558) + (int)Mode);
+            SaveButton.IsDefault = true;
+            SaveButton.Click += (sender, e) => Accept();
         }
-        if (cuk != null)
-            cuk();
+        if (Prepare != null)
+            Prepare();
         if (Items.Count > 0 && Items[0].ValueBox != null)
             Items[0].ValueBox.Focus();
     }
@@ -222,7 +213,7 @@ public partial class FormController
     /// <summary>Billentyű egy mezőn: a mező billentyűje futtatja a parancsát, az Enter ellenőriz és továbblép</summary>
     void OnFieldKey(int p_Index, KeyEventArgs p_Event)
     {
-        cuh = p_Index;
+        CurrentIndex = p_Index;
         List<KeyBinding> keys = Items[p_Index].Choices;
         if (keys != null)
             foreach (KeyBinding key in keys)
@@ -241,8 +232,8 @@ public partial class FormController
                     Items[i].ValueBox.Focus();
                     return;
                 }
-            if (cum != null)
-                cum.Focus();
+            if (SaveButton != null)
+                SaveButton.Focus();
         }
     }
 
@@ -257,7 +248,7 @@ public partial class FormController
     /// <summary>A mező elhagyása: az ellenőrző eljárása; hibánál az állapotsor mondja meg, mi a baj</summary>
     public bool Leave(int p_Index)
     {
-        cuh = p_Index;
+        CurrentIndex = p_Index;
         ViewItem item = Items[p_Index];
         if (item.Host == null || boxes && !BoxEnabled(item) || item.Host())
             return true;
@@ -272,8 +263,8 @@ public partial class FormController
         for (int i = 0; i < Items.Count; i++)
             if (!Leave(i))
                 return false;
-        bool saved = cuj == null || cuj();
-        if (saved && boxes && cup <= EditMode.etpDelete)
+        bool saved = Save == null || Save();
+        if (saved && boxes && Mode <= EditMode.etpDelete)
             CloseWindow();
         return saved;
     }
@@ -291,8 +282,8 @@ public partial class FormController
 
     void CloseWindow()
     {
-        if (cug != null && cug.IsLoaded)
-            cug.Close();
+        if (Window != null && Window.IsLoaded)
+            Window.Close();
     }
 
     static string BoxText(ViewItem p_Item)
@@ -315,18 +306,18 @@ public partial class FormController
 
     void StatusText(string p_Text)
     {
-        if (cul != null)
-            cul.gcd.Text = p_Text;
+        if (StatusPanel != null)
+            StatusPanel.gcd.Text = p_Text;
     }
 
     string CurrentText()
     {
-        return boxes && cuh >= 0 && cuh < Items.Count ? BoxText(Items[cuh]).Trim() : string.Empty;
+        return boxes && CurrentIndex >= 0 && CurrentIndex < Items.Count ? BoxText(Items[CurrentIndex]).Trim() : string.Empty;
     }
 
     bool Fail(string p_Key)
     {
-        ShowStatus(Localizer().Translate(p_Key) + (cuh >= 0 && cuh < Items.Count ? ": " + Items[cuh].GetCaption() : string.Empty));
+        ShowStatus(Localizer().Translate(p_Key) + (CurrentIndex >= 0 && CurrentIndex < Items.Count ? ": " + Items[CurrentIndex].GetCaption() : string.Empty));
         return false;
     }
 
@@ -340,7 +331,7 @@ public partial class FormController
     public bool cuz()
     {
         string text = CurrentText();
-        string type = cuh >= 0 && cuh < Items.Count ? Items[cuh].GetLabel() : string.Empty;
+        string type = CurrentIndex >= 0 && CurrentIndex < Items.Count ? Items[CurrentIndex].GetLabel() : string.Empty;
         if (text.Length == 0)
             return true;
         if (type == StringTable.Get(-371548330))
@@ -422,7 +413,7 @@ public partial class FormController
         foreach (ViewItem item in Items)
             if (item.ValueBox != null)
                 item.ValueBox.Text = string.Empty;
-        cuh = 0;
+        CurrentIndex = 0;
         StatusText(string.Empty);
     }
     public bool ValidateRangeEnd() { return cuv(); }
@@ -449,14 +440,14 @@ public partial class FormController
         foreach (char c in text)
             if (!char.IsDigit(c))
                 return Fail(StringTable.Get(-371400560));
-        int width = Items[cuh].GetWidth();
+        int width = Items[CurrentIndex].GetWidth();
         return Normalize(p_Left ? text.PadLeft(width, '0') : text.PadRight(width, '0'));
     }
 
     bool Normalize(string p_Text)
     {
         if (boxes)
-            SetBoxText(Items[cuh], p_Text);
+            SetBoxText(Items[CurrentIndex], p_Text);
         ShowStatus(string.Empty);
         return true;
     }
@@ -482,7 +473,7 @@ public partial class FormController
     /// <summary>Naptár a dátummezőhöz (F1): a kiválasztott nap kerül a mezőbe</summary>
     public bool odt()
     {
-        ViewItem item = cuh >= 0 && cuh < Items.Count ? Items[cuh] : null;
+        ViewItem item = CurrentIndex >= 0 && CurrentIndex < Items.Count ? Items[CurrentIndex] : null;
         if (item == null || item.ValueBox == null)
             return true;
         string date = DialogHelper.EditText(item.ValueBox);
@@ -586,18 +577,18 @@ public partial class FormController
     {
         Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
         QueryOptions transaction = connection.BeginTransaction();
-        Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + ctx + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
+        Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + TableName + " WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
         int result;
-        if (cup == EditMode.Delete)
+        if (Mode == EditMode.Delete)
         {
             result = p_BeforeDelete != null ? p_BeforeDelete(transaction) : 0;
             if (result >= 0)
-                result = query.Delete(ctx, p_KeyFilter, p_Keys, transaction);
+                result = query.Delete(TableName, p_KeyFilter, p_Keys, transaction);
         }
         else
         {
             p_Put(query);
-            result = cup == EditMode.Insert ? query.Insert(ctx, transaction) : query.Update(ctx, p_KeyFilter, p_Keys, transaction);
+            result = Mode == EditMode.Insert ? query.Insert(TableName, transaction) : query.Update(TableName, p_KeyFilter, p_Keys, transaction);
         }
         query.FreeQuery();
         if (result < 0)

@@ -41,15 +41,15 @@ namespace Editors
 			Title = localizer.Translate(StringTable.Get(-371465964));
 			controller = new FormController
 			{
-				ctx = StringTable.Get(-371561756),
-				cug = this,
-				cuk = LoadForm,
-				cup = (context == null) ? EditMode.New : context.dbw,
-				cuj = SaveBalances,
-				cul = itemSelector,
-				cum = saveButton
+				TableName = StringTable.Get(-371561756),
+				Window = this,
+				Prepare = LoadForm,
+				Mode = (context == null) ? EditMode.New : context.dbw,
+				Save = SaveBalances,
+				StatusPanel = itemSelector,
+				SaveButton = saveButton
 			};
-			controller.cun.Add(controller.cur(StringTable.Get(-371540732), (context == null) ? string.Empty : context.dca.dfd(StringTable.Get(-371555574)), ValidateSource, sourceLabel, sourceBox, new List<KeyBinding>
+			controller.Fields.Add(controller.cur(StringTable.Get(-371540732), (context == null) ? string.Empty : context.dca.dfd(StringTable.Get(-371555574)), ValidateSource, sourceLabel, sourceBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{
@@ -58,7 +58,7 @@ namespace Editors
 					Button = helpButton
 				}
 			}, null));
-			controller.cun.Add(controller.cur(StringTable.Get(-371465977), queryService.SaveRecordFields(StringTable.Get(-371465977), null, null, null), localizer.Translate(StringTable.Get(-371465976)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), controller.cuz, countLabel, databaseBox, null, null));
+			controller.Fields.Add(controller.cur(StringTable.Get(-371465977), queryService.SaveRecordFields(StringTable.Get(-371465977), null, null, null), localizer.Translate(StringTable.Get(-371465976)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), controller.cuz, countLabel, databaseBox, null, null));
 			controller.cur();
 		}
 

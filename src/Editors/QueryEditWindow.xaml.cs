@@ -64,29 +64,29 @@ namespace Editors {
 				: localizer.Translate(StringTable.Get(-371459627)) + StringTable.Get(-371551719) + s[0];
 
 			controller = new FormController() {
-				ctx = StringTable.Get(-371561801),
-				cug = this,
-				cuk = this.PrepareControls,
-				cup = context != null ? context.dbw : EditMode.Add,
-				cuj = this.Save,
-				cul = statusPanel,
-				cum = secondaryButton
+				TableName = StringTable.Get(-371561801),
+				Window = this,
+				Prepare = this.PrepareControls,
+				Mode = context != null ? context.dbw : EditMode.Add,
+				Save = this.Save,
+				StatusPanel = statusPanel,
+				SaveButton = secondaryButton
 			};
 
-			controller.cun.Add(controller.cur(StringTable.Get(-371571837), tableCode == string.Empty ? initialTableCode : tableCode, this.CheckTable, tableLabel, tableBox, 
+			controller.Fields.Add(controller.cur(StringTable.Get(-371571837), tableCode == string.Empty ? initialTableCode : tableCode, this.CheckTable, tableLabel, tableBox, 
 				new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = this.ShowLookup, Button = helpButton } }, (TextBox)null));
 
-			controller.cun.Add(controller.cur(StringTable.Get(-371571851), context != null ? context.dbw == EditMode.Add 
+			controller.Fields.Add(controller.cur(StringTable.Get(-371571851), context != null ? context.dbw == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371571851)) : string.Empty, 
 				this.CheckCode, codeLabel, codeBox, (List<KeyBinding>)null, (TextBox)null));
 
-			controller.cun.Add(controller.cur(StringTable.Get(-371459624), context != null ? context.dbw == EditMode.Add 
+			controller.Fields.Add(controller.cur(StringTable.Get(-371459624), context != null ? context.dbw == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371459624)) : string.Empty, controller.cvb, titleLabel, titleBox, (List<KeyBinding>)null, (TextBox)null));
 
-			controller.cun.Add(controller.cur(StringTable.Get(-371459638), context != null ? context.dbw == EditMode.Add 
+			controller.Fields.Add(controller.cur(StringTable.Get(-371459638), context != null ? context.dbw == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371459638)) : string.Empty, controller.cuz, valueLabel, valueBox, (List<KeyBinding>)null, (TextBox)null));
 
-			controller.cun.Add(controller.cur(StringTable.Get(-371459652), context != null ? context.dbw == EditMode.Add 
+			controller.Fields.Add(controller.cur(StringTable.Get(-371459652), context != null ? context.dbw == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371459652)) : string.Empty, controller.cuz, extraLabel, extraBox, (List<KeyBinding>)null, (TextBox)null));
 			controller.cur();
 		}
@@ -145,7 +145,7 @@ namespace Editors {
 			query.ClearFieldsInfo();
 			DbTransaction transaction = connect.BeginTransaction();
 
-			if(controller.cup == EditMode.Add) {
+			if(controller.Mode == EditMode.Add) {
 				query.FieldPut(StringTable.Get(-371571837), tableBox.Text);
 				query.FieldPut(StringTable.Get(-371571851), codeBox.Text);
 			}
@@ -154,12 +154,12 @@ namespace Editors {
 			query.FieldPut(StringTable.Get(-371459638), valueBox.Text, true);
 			query.FieldPut(StringTable.Get(-371459652), extraBox.Text, true);
 
-			if(controller.cup == EditMode.Add) {
-				count = query.Insert(controller.ctx, transaction);
-			} else if(controller.cup == EditMode.Edit) {
-				count = query.Update(controller.ctx, table, values, transaction);
+			if(controller.Mode == EditMode.Add) {
+				count = query.Insert(controller.TableName, transaction);
+			} else if(controller.Mode == EditMode.Edit) {
+				count = query.Update(controller.TableName, table, values, transaction);
 			} else if(queryService.VerifyTableFieldUnique(transaction, tableBox.Text, codeBox.Text)) {
-				count = query.Delete(controller.ctx, table, values, transaction);
+				count = query.Delete(controller.TableName, table, values, transaction);
 			} else {
 				count = -1;
 			}
@@ -203,13 +203,13 @@ namespace Editors {
 		}
 
 		private bool PrepareControls() {
-			if(controller.cup == EditMode.Edit || controller.cup == EditMode.Delete) {
+			if(controller.Mode == EditMode.Edit || controller.Mode == EditMode.Delete) {
 				tableBox.IsEnabled = false;
 				codeBox.IsEnabled = false;
 				helpButton.IsEnabled = false;
 				messageBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), tableBox.Text, StringTable.Get(-371555588), null);
 
-				if(controller.cup == EditMode.Delete) {
+				if(controller.Mode == EditMode.Delete) {
 					titleBox.IsEnabled = false;
 					valueBox.IsEnabled = false;
 					extraBox.IsEnabled = false;

@@ -112,15 +112,15 @@ namespace Editors
 			Title = ((context != null) ? (context.dfg() + StringTable.Get(-371551719) + modeNames[(int)context.dbw]) : (localizer.Translate(StringTable.Get(-371584706)) + StringTable.Get(-371551719) + modeNames[0]));
 			controller = new FormController
 			{
-				ctx = StringTable.Get(-371561712),
-				cug = this,
-				cuk = LoadForm,
-				cup = ((context != null) ? context.dbw : EditMode.New),
-				cuj = Save,
-				cul = itemSelector,
-				cum = saveButton
+				TableName = StringTable.Get(-371561712),
+				Window = this,
+				Prepare = LoadForm,
+				Mode = ((context != null) ? context.dbw : EditMode.New),
+				Save = Save,
+				StatusPanel = itemSelector,
+				SaveButton = saveButton
 			};
-			controller.cun.Add(controller.cur(StringTable.Get(-371555396), (!(code == string.Empty)) ? code : defaultCode, ValidateCode, codeLabel, codeBox, new List<KeyBinding>
+			controller.Fields.Add(controller.cur(StringTable.Get(-371555396), (!(code == string.Empty)) ? code : defaultCode, ValidateCode, codeLabel, codeBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{
@@ -129,8 +129,8 @@ namespace Editors
 					Button = lookupButton
 				}
 			}, null));
-			controller.cun.Add(controller.cur(StringTable.Get(-371548411), (context == null) ? defaultNumber : ((context.dbw == EditMode.New) ? defaultNumber : currentRecord.FieldGet(StringTable.Get(-371548411))), ValidateNumber, numberLabel, numberBox, null, null));
-			controller.cun.Add(controller.cur(StringTable.Get(-371549400), (context == null) ? defaultDescription : ((context.dbw == EditMode.New) ? defaultDescription : currentRecord.FieldGet(StringTable.Get(-371549400))), controller.cvb, descriptionLabel, descriptionBox, null, null));
+			controller.Fields.Add(controller.cur(StringTable.Get(-371548411), (context == null) ? defaultNumber : ((context.dbw == EditMode.New) ? defaultNumber : currentRecord.FieldGet(StringTable.Get(-371548411))), ValidateNumber, numberLabel, numberBox, null, null));
+			controller.Fields.Add(controller.cur(StringTable.Get(-371549400), (context == null) ? defaultDescription : ((context.dbw == EditMode.New) ? defaultDescription : currentRecord.FieldGet(StringTable.Get(-371549400))), controller.cvb, descriptionLabel, descriptionBox, null, null));
 			controller.cur();
 		}
 		
@@ -199,7 +199,7 @@ namespace Editors
 			var myQuery = connection.AddQuery(StringTable.Get(-371467266) + whereClause, keyParameters, true);
 			myQuery.ClearFieldsInfo();
 			DbTransaction transaction = connection.BeginTransaction();
-			if (controller.cup == EditMode.New)
+			if (controller.Mode == EditMode.New)
 			{
 				myQuery.FieldPut(StringTable.Get(-371555396), codeBox.Text);
 				myQuery.FieldPut(StringTable.Get(-371548411), numberBox.Text);
@@ -244,18 +244,18 @@ namespace Editors
 			myQuery.FieldPut(StringTable.Get(-371467298), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
 			myQuery.FieldPut(StringTable.Get(-371467328), Environment.MachineName);
 			int result;
-			if (controller.cup == EditMode.New)
+			if (controller.Mode == EditMode.New)
 			{
-				result = myQuery.Insert(controller.ctx, transaction);
+				result = myQuery.Insert(controller.TableName, transaction);
 			}
-			else if (controller.cup == EditMode.Modify)
+			else if (controller.Mode == EditMode.Modify)
 			{
 				myQuery.FieldPut(StringTable.Get(-371486488), string.Empty, false);
-				result = myQuery.Update(controller.ctx, whereClause, keyParameters, transaction);
+				result = myQuery.Update(controller.TableName, whereClause, keyParameters, transaction);
 			}
 			else if (queryService.VerifyThreeTableFields(transaction, codeBox.Text, numberBox.Text))
 			{
-				result = myQuery.Delete(controller.ctx, whereClause, keyParameters, transaction);
+				result = myQuery.Delete(controller.TableName, whereClause, keyParameters, transaction);
 			}
 			else
 			{
@@ -322,7 +322,7 @@ namespace Editors
 		{
 			continueCheckBox.IsChecked = (queryService.SaveRecordFields(StringTable.Get(-371467395), null, null, null) == StringTable.Get(-371551224));
 			statusBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), codeBox.Text, StringTable.Get(-371555588), null);
-			if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+			if (controller.Mode == EditMode.Modify || controller.Mode == EditMode.Delete)
 			{
 				firstOption.IsChecked = (currentRecord.FieldGet(StringTable.Get(-371566128)) == StringTable.Get(-371546903));
 				secondOption.IsChecked = (currentRecord.FieldGet(StringTable.Get(-371566128)) == StringTable.Get(-371489001));
@@ -337,7 +337,7 @@ namespace Editors
 				numberBox.IsEnabled = false;
 				lookupButton.IsEnabled = false;
 				activeCheckBox.IsChecked = (currentRecord.FieldGet(StringTable.Get(-371547357)) == StringTable.Get(-371555223));
-				if (controller.cup == EditMode.Delete)
+				if (controller.Mode == EditMode.Delete)
 				{
 					firstOption.IsEnabled = false;
 					secondOption.IsEnabled = false;

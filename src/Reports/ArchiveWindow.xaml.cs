@@ -46,17 +46,17 @@ namespace Reports
             /// Az űrlap focusmanager létrehozása
             _form = new FormController
             {
-                ctx = StringTable.Get(-371479946),   // Az űrlap neve
-                cug = this,      // Az űrlap címsora
-                cuk = LoadForm,   // Az űrlapnyitó feltöltő eljárása, init
-                cup = _caller.dbw,     // Az űrlap nyitási módja    
-                cuj = SaveRecord,             // A rögzítő eljárás        
-                cul = ListButtonsPanel,  // A lista gombok panelje 
-                cum = OkButton,            // Az ok ablak gomb panelje
+                TableName = StringTable.Get(-371479946),   // Az űrlap neve
+                Window = this,      // Az űrlap címsora
+                Prepare = LoadForm,   // Az űrlapnyitó feltöltő eljárása, init
+                Mode = _caller.dbw,     // Az űrlap nyitási módja    
+                Save = SaveRecord,             // A rögzítő eljárás        
+                StatusPanel = ListButtonsPanel,  // A lista gombok panelje 
+                SaveButton = OkButton,            // Az ok ablak gomb panelje
             };
 
             // Az adatmezők elemeinek beállítása, annyi mező kell ahanyat vártunk az argumentumokból
-            _form.cun.Add(_form.cur(StringTable.Get(-371580988),
+            _form.Fields.Add(_form.cur(StringTable.Get(-371580988),
             (int)_caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371580988)), // A mező neve és tartalma induláskor
             new ValidationHandler(ValidateTableId), // Validáló eljárás
             TableIdLabel, // Az adat neve mezőt megjelenítő label
@@ -67,14 +67,14 @@ namespace Reports
             null // A keresés mező ha van ilyen
             ));
 
-            _form.cun.Add(_form.cur(StringTable.Get(-371458208),
+            _form.Fields.Add(_form.cur(StringTable.Get(-371458208),
             (int)_caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458208)), // A mező neve és tartalma induláskor            
             new ValidationHandler(_form.cvb), // Validáló eljárás
             FieldNameLabel, // Az adat neve mezőt megjelenítő label
             FieldNameBox // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
             ));
 
-            _form.cun.Add(_form.cur(StringTable.Get(-371581024),
+            _form.Fields.Add(_form.cur(StringTable.Get(-371581024),
             (int)_caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371581024)), // A mező neve és tartalma induláskor            
             new ValidationHandler(_form.cvb), // Validáló eljárás
             FieldValueLabel, // Az adat neve mezőt megjelenítő label
@@ -99,7 +99,7 @@ namespace Reports
             parameters.Add(new QueryParameter() { cqz = StringTable.Get(-371580988), cra = string.Empty });
 
             return _validator.ccw(_form, /* ctx */ StringTable.Get(-371580988), _form.cus(StringTable.Get(-371580988)) /* text */,
-                /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.ctx /* nev */, parameters);
+                /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.TableName /* nev */, parameters);
         }
 
         #endregion
@@ -113,7 +113,7 @@ namespace Reports
             FirstChoiceCombo.ItemsSource = _firstItems;
             SecondChoiceCombo.ItemsSource = _secondItems;
             // Az adatok fogadása a combobox-ba
-            if (_form.cup == EditMode.Modosit || _form.cup == EditMode.ReadOnly)
+            if (_form.Mode == EditMode.Modosit || _form.Mode == EditMode.ReadOnly)
             {
                 TableIdBox.IsEnabled = false;
                 TableSearchButton.IsEnabled = false;
@@ -122,7 +122,7 @@ namespace Reports
                 int index = _formatter.bli(_caller.dfd(StringTable.Get(-371458968)), _secondItems);
                 SecondChoiceCombo.SelectedIndex = index == -1 ? 1 : index;
 
-                if (_form.cup == EditMode.ReadOnly)
+                if (_form.Mode == EditMode.ReadOnly)
                 {
                     FieldNameBox.IsEnabled = false;
                     FieldValueBox.IsEnabled = false;
@@ -159,18 +159,18 @@ namespace Reports
             cmd.FieldPut(StringTable.Get(-371458968), (string)SecondChoiceCombo.SelectedValue);
 
             bool rec;
-            if (_form.cup == EditMode.Uj)               // Mindegyik a transaction szerint!
+            if (_form.Mode == EditMode.Uj)               // Mindegyik a transaction szerint!
             {
-                rec = cmd.Insert(_form.ctx, transaction) >= 0; // A lekérdezés végrehajtása
+                rec = cmd.Insert(_form.TableName, transaction) >= 0; // A lekérdezés végrehajtása
             }
-            else if (_form.cup == EditMode.Modosit)                        // Update
+            else if (_form.Mode == EditMode.Modosit)                        // Update
             {
-                rec = cmd.Update(_form.ctx, condition, keys, transaction) >= 0;
+                rec = cmd.Update(_form.TableName, condition, keys, transaction) >= 0;
             }
             else
             {
                 // Delete, ha az ellenőrzés engedi
-                rec = _queryService.VerifyTwoTableFieldsAlt(transaction, TableIdBox.Text) ? cmd.Delete(_form.ctx, condition, keys, transaction) >= 0 : false;
+                rec = _queryService.VerifyTwoTableFieldsAlt(transaction, TableIdBox.Text) ? cmd.Delete(_form.TableName, condition, keys, transaction) >= 0 : false;
             }
             if (rec)    // Ha az eredmény rendben van akkor commit különben rollback
             {

@@ -56,16 +56,16 @@ namespace Reports
             Title = mi_Uw != null ? mi_Uw.dfg() + StringTable.Get(-371551719) + loEft[(int)mi_Uw.dbw] : mi_Ult.Translate(StringTable.Get(-371522085)) + StringTable.Get(-371551719) + loEft[0];
             mi_Tu = new FormController()
             {
-                ctx = StringTable.Get(-371479974),
-                cug = this,
-                cuk = LoadRecord,
-                cup = mi_Uw != null ? mi_Uw.dbw : EditMode.New,
-                cuj = SaveRecord,
-                cul = CommandBar,
-                cum = SaveButton
+                TableName = StringTable.Get(-371479974),
+                Window = this,
+                Prepare = LoadRecord,
+                Mode = mi_Uw != null ? mi_Uw.dbw : EditMode.New,
+                Save = SaveRecord,
+                StatusPanel = CommandBar,
+                SaveButton = SaveButton
             };
 
-            mi_Tu.cun.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371532978),
                 mi_Uw != null ? (mi_Uw.dbw == EditMode.New ? string.Empty : mi_Uw.dfd(StringTable.Get(-371532978))) : string.Empty,
                 new ValidationHandler(ValidateCode),
@@ -75,7 +75,7 @@ namespace Reports
                 null
             ));
 
-            mi_Tu.cun.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371534682),
                 mi_Uw != null ? (mi_Uw.dbw == EditMode.New ? string.Empty : mi_Uw.dfd(StringTable.Get(-371534682))) : string.Empty,
                 new ValidationHandler(mi_Tu.cvb),
@@ -111,16 +111,16 @@ namespace Reports
             List<QueryParameter> loKord = new List<QueryParameter>();
             loKord.Add(loPar);
 
-            return mi_UwCe.ccw(mi_Tu, StringTable.Get(-371532978), mi_Tu.cus(StringTable.Get(-371532978)), 3, 0, mi_Tu.ctx, loKord);
+            return mi_UwCe.ccw(mi_Tu, StringTable.Get(-371532978), mi_Tu.cus(StringTable.Get(-371532978)), 3, 0, mi_Tu.TableName, loKord);
         }
 
         // Űrlap initializálása a rekord alapján
         private bool LoadRecord()
         {
-            if (mi_Tu.cup == EditMode.Modify || mi_Tu.cup == EditMode.Delete)
+            if (mi_Tu.Mode == EditMode.Modify || mi_Tu.Mode == EditMode.Delete)
             {
                 CodeBox.IsEnabled = false;
-                if (mi_Tu.cup == EditMode.Delete)
+                if (mi_Tu.Mode == EditMode.Delete)
                 {
                     NameBox.IsEnabled = false;
                 }
@@ -151,26 +151,26 @@ namespace Reports
             // Tranzakció megindítása
             loNkSfh = mi_Ms.BeginTransaction();
 
-            if (mi_Tu.cup == EditMode.New)
+            if (mi_Tu.Mode == EditMode.New)
             {
                 loTjVaue.FieldPut(StringTable.Get(-371532978), CodeBox.Text);
             }
             loTjVaue.FieldPut(StringTable.Get(-371534682), NameBox.Text);
 
             // Új rekord felvitele
-            if (mi_Tu.cup == EditMode.New)
+            if (mi_Tu.Mode == EditMode.New)
             {
-                loFlse = loTjVaue.Insert(mi_Tu.ctx, loNkSfh);
+                loFlse = loTjVaue.Insert(mi_Tu.TableName, loNkSfh);
             }
             // Rekord módosítása
-            else if (mi_Tu.cup == EditMode.Modify)
+            else if (mi_Tu.Mode == EditMode.Modify)
             {
-                loFlse = loTjVaue.Update(mi_Tu.ctx, loFzmsz, loKord, loNkSfh);
+                loFlse = loTjVaue.Update(mi_Tu.TableName, loFzmsz, loKord, loNkSfh);
             }
             // Rekord törlése
             else
             {
-                loFlse = loTjVaue.Delete(mi_Tu.ctx, loFzmsz, loKord, loNkSfh);
+                loFlse = loTjVaue.Delete(mi_Tu.TableName, loFzmsz, loKord, loNkSfh);
             }
 
             if (loFlse >= 0)

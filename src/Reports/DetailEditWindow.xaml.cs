@@ -54,31 +54,31 @@ namespace Reports
 
             controller = new FormController()
             {
-                ctx = StringTable.Get(-371561743),
-                cug = this,
-                cuk = new InitializeCallback(InitializeForm),
-                cup = context.dbw,
-                cuj = new SaveCallback(SaveRecord),
-                cul = StatusView,
-                cum = SaveButton
+                TableName = StringTable.Get(-371561743),
+                Window = this,
+                Prepare = new InitializeCallback(InitializeForm),
+                Mode = context.dbw,
+                Save = new SaveCallback(SaveRecord),
+                StatusPanel = StatusView,
+                SaveButton = SaveButton
             };
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371547371), initialCode, new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
+            controller.Fields.Add(controller.cur(StringTable.Get(-371547371), initialCode, new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
             {
                 new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupCode), Button = CodeLookupButton }
             }));
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371547385), initialName, new ValidationHandler(ValidateName), NameLabel, NameTextBox, new List<KeyBinding>
+            controller.Fields.Add(controller.cur(StringTable.Get(-371547385), initialName, new ValidationHandler(ValidateName), NameLabel, NameTextBox, new List<KeyBinding>
             {
                 new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupName), Button = NameLookupButton }
             }));
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371547411), initialLevel, new ValidationHandler(ValidateLevel), LevelLabel, LevelTextBox, new List<KeyBinding>
+            controller.Fields.Add(controller.cur(StringTable.Get(-371547411), initialLevel, new ValidationHandler(ValidateLevel), LevelLabel, LevelTextBox, new List<KeyBinding>
             {
                 new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupLevel), Button = LevelLookupButton }
             }));
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371547383), context.dbw == EditMode.etpAdd ? string.Empty : context.dfd(StringTable.Get(-371547383)), new ValidationHandler(controller.cvb), AmountLabel, AmountTextBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371547383), context.dbw == EditMode.etpAdd ? string.Empty : context.dfd(StringTable.Get(-371547383)), new ValidationHandler(controller.cvb), AmountLabel, AmountTextBox));
 
             controller.cur();
         }
@@ -151,7 +151,7 @@ namespace Reports
 
         private bool InitializeForm()
         {
-            if (controller.cup == EditMode.etpModify || controller.cup == EditMode.etpDelete)
+            if (controller.Mode == EditMode.etpModify || controller.Mode == EditMode.etpDelete)
             {
                 CodeTextBox.IsEnabled = false;
                 NameTextBox.IsEnabled = false;
@@ -166,7 +166,7 @@ namespace Reports
                 queryService.TryGetFieldWithTransaction(CodeTextBox.Text, LevelTextBox.Text, out tmpReg, null);
                 LevelDescriptionBox.Text = tmpReg;
 
-                if (controller.cup == EditMode.etpDelete)
+                if (controller.Mode == EditMode.etpDelete)
                 {
                     LevelTextBox.IsEnabled = false;
                 }
@@ -190,24 +190,24 @@ namespace Reports
             tmpTud = connection.BeginTransaction();
 
             // Beillesztés esetén a kulcsmezők is kellenek
-            if (controller.cup == EditMode.etpAdd)
+            if (controller.Mode == EditMode.etpAdd)
             {
                 tmpQuery.FieldPut(StringTable.Get(-371547371), CodeTextBox.Text);
                 tmpQuery.FieldPut(StringTable.Get(-371547385), NameTextBox.Text);
                 tmpQuery.FieldPut(StringTable.Get(-371547411), LevelTextBox.Text);
             }
             tmpQuery.FieldPut(StringTable.Get(-371547383), AmountTextBox.Text);
-            if (controller.cup == EditMode.etpAdd)
+            if (controller.Mode == EditMode.etpAdd)
             {
-                tmpRes = tmpQuery.Insert(controller.ctx, tmpTud);
+                tmpRes = tmpQuery.Insert(controller.TableName, tmpTud);
             }
-            else if (controller.cup == EditMode.etpModify)
+            else if (controller.Mode == EditMode.etpModify)
             {
-                tmpRes = tmpQuery.Update(controller.ctx, elapche, selapbe, tmpTud);
+                tmpRes = tmpQuery.Update(controller.TableName, elapche, selapbe, tmpTud);
             }
             else
             {
-                tmpRes = tmpQuery.Delete(controller.ctx, elapche, selapbe, tmpTud);
+                tmpRes = tmpQuery.Delete(controller.TableName, elapche, selapbe, tmpTud);
             }
 
             if (tmpRes >= 0)

@@ -35,24 +35,24 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = StringTable.Get(-371476887),
-                cug = this,
-                cuk = new IsReadyCheck(PrepareFields),
-                cup = mode,
-                cuj = new IsEnabledCheck(SaveRecord),
-                cul = StatusBox,
-                cum = SaveButton
+                TableName = StringTable.Get(-371476887),
+                Window = this,
+                Prepare = new IsReadyCheck(PrepareFields),
+                Mode = mode,
+                Save = new IsEnabledCheck(SaveRecord),
+                StatusPanel = StatusBox,
+                SaveButton = SaveButton
             };
             string id = StringTable.Get(-371561666), caption = StringTable.Get(-371561695), code = StringTable.Get(-371512333), group = StringTable.Get(-371513485);
             string command = StringTable.Get(-371512364), icon = StringTable.Get(-371509429), toolbarIcon = StringTable.Get(-371509471);
             string text = StringTable.Get(-371555410);
-            controller.cun.Add(controller.cur(id, insert ? NextId() : request.GetValue(id), localizer.Translate(id), StringTable.Get(-371548330), 9, 0, string.Empty, new ActionHandler(ValidateId), IdLabel, IdBox));
-            controller.cun.Add(controller.cur(caption, insert ? string.Empty : request.GetValue(caption), localizer.Translate(caption), text, 60, 0, string.Empty, new ActionHandler(controller.cvb), CaptionLabel, CaptionBox));
-            controller.cun.Add(controller.cur(code, request.GetValue(code), localizer.Translate(code), text, 8, 0, string.Empty, new ActionHandler(ValidateDigits), CodeLabel, CodeBox));
-            controller.cun.Add(controller.cur(group, insert ? string.Empty : request.GetValue(group), localizer.Translate(group), text, 2, 0, string.Empty, new ActionHandler(ValidateDigits), GroupLabel, GroupBox));
-            controller.cun.Add(controller.cur(command, insert ? string.Empty : request.GetValue(command), localizer.Translate(command), text, 100, 0, string.Empty, new ActionHandler(ValidateCommand), CommandLabel, CommandBox));
-            controller.cun.Add(controller.cur(icon, insert ? string.Empty : request.GetValue(icon), localizer.Translate(icon), text, 100, 0, string.Empty, new ActionHandler(controller.cva), IconLabel, IconBox));
-            controller.cun.Add(controller.cur(toolbarIcon, insert ? string.Empty : request.GetValue(toolbarIcon), localizer.Translate(toolbarIcon), text, 100, 0, string.Empty, new ActionHandler(controller.cva), ToolbarIconLabel, ToolbarIconBox));
+            controller.Fields.Add(controller.cur(id, insert ? NextId() : request.GetValue(id), localizer.Translate(id), StringTable.Get(-371548330), 9, 0, string.Empty, new ActionHandler(ValidateId), IdLabel, IdBox));
+            controller.Fields.Add(controller.cur(caption, insert ? string.Empty : request.GetValue(caption), localizer.Translate(caption), text, 60, 0, string.Empty, new ActionHandler(controller.cvb), CaptionLabel, CaptionBox));
+            controller.Fields.Add(controller.cur(code, request.GetValue(code), localizer.Translate(code), text, 8, 0, string.Empty, new ActionHandler(ValidateDigits), CodeLabel, CodeBox));
+            controller.Fields.Add(controller.cur(group, insert ? string.Empty : request.GetValue(group), localizer.Translate(group), text, 2, 0, string.Empty, new ActionHandler(ValidateDigits), GroupLabel, GroupBox));
+            controller.Fields.Add(controller.cur(command, insert ? string.Empty : request.GetValue(command), localizer.Translate(command), text, 100, 0, string.Empty, new ActionHandler(ValidateCommand), CommandLabel, CommandBox));
+            controller.Fields.Add(controller.cur(icon, insert ? string.Empty : request.GetValue(icon), localizer.Translate(icon), text, 100, 0, string.Empty, new ActionHandler(controller.cva), IconLabel, IconBox));
+            controller.Fields.Add(controller.cur(toolbarIcon, insert ? string.Empty : request.GetValue(toolbarIcon), localizer.Translate(toolbarIcon), text, 100, 0, string.Empty, new ActionHandler(controller.cva), ToolbarIconLabel, ToolbarIconBox));
             controller.cur();
         }
 
@@ -70,7 +70,7 @@ namespace Reports
         private bool ValidateId()
         {
             string id = StringTable.Get(-371561666);
-            return controller.cvb() && configStore.ccw(controller, id, controller.cus(id), 9, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = id, Value = string.Empty } });
+            return controller.cvb() && configStore.ccw(controller, id, controller.cus(id), 9, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = id, Value = string.Empty } });
         }
 
         /// <summary>Kötelező, csupa számjegy, balról nullákkal a mező hosszára</summary>
@@ -98,10 +98,10 @@ namespace Reports
         /// <summary>Módosításnál az azonosító, törlésnél minden mező csak olvasható</summary>
         private bool PrepareFields()
         {
-            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            if (controller.Mode == EditMode.Modify || controller.Mode == EditMode.Delete)
             {
                 IdBox.IsEnabled = false;
-                if (controller.cup == EditMode.Delete)
+                if (controller.Mode == EditMode.Delete)
                     controller.SetEditable(false);
             }
             return true;
@@ -119,7 +119,7 @@ namespace Reports
                 query.FieldPut(StringTable.Get(-371512364), controller.cus(StringTable.Get(-371512364)));
                 query.FieldPut(StringTable.Get(-371509429), controller.cus(StringTable.Get(-371509429)));
                 query.FieldPut(StringTable.Get(-371509471), controller.cus(StringTable.Get(-371509471)));
-                if (controller.cup == EditMode.Insert)
+                if (controller.Mode == EditMode.Insert)
                     query.FieldPut(id, controller.odw(id), 0, false);
             }, transaction => connection.Execute("DELETE FROM MENUJOGOK WHERE MENUJOGOK_03 = @MENUJOGOK_03", new List<QueryParameter> { new QueryParameter { Name = "MENUJOGOK_03", Value = controller.cus(id) } }, transaction));
         }

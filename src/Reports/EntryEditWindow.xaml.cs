@@ -68,29 +68,29 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = "NYOMTATVANYSOR",
-                cug = this,
-                cuk = new IsReadyCheck(PrepareFields),
-                cup = mode,
-                cuj = new IsEnabledCheck(SaveRecord),
-                cul = StatusBox,
-                cum = SaveButton
+                TableName = "NYOMTATVANYSOR",
+                Window = this,
+                Prepare = new IsReadyCheck(PrepareFields),
+                Mode = mode,
+                Save = new IsEnabledCheck(SaveRecord),
+                StatusPanel = StatusBox,
+                SaveButton = SaveButton
             };
             string text = StringTable.Get(-371555410), number = StringTable.Get(-371548330), date = StringTable.Get(-371555547);
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_01", company, localizer.Translate(StringTable.Get(-371532421)), text, 3, 0, string.Empty, new ActionHandler(ValidateCompany), CompanyLabel, CompanyBox, Keys(ShowCompanyLookup, CompanyButton), CompanyNameBox));
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_02", RowValue("NYOMTATVANYSOR_02"), localizer.Translate(StringTable.Get(-371538980)), text, 3, 0, string.Empty, new ActionHandler(ValidateDesk), DeskLabel, DeskBox, Keys(ShowDeskLookup, DeskButton), DeskNameBox));
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_03", selected ? RowValue("NYOMTATVANYSOR_03") : string.Empty, localizer.Translate(StringTable.Get(-371539011)), text, 6, 0, string.Empty, new ActionHandler(ValidateSerial), SerialLabel, SerialBox, Keys(ShowVoucherLookup, SerialButton)));
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_04", RowValue("NYOMTATVANYSOR_04").Length > 0 ? RowValue("NYOMTATVANYSOR_04") : StringTable.Get(-371539228), localizer.Translate(StringTable.Get(-371532435)), text, 2, 0, string.Empty, new ActionHandler(ValidateDirection), DirectionLabel, DirectionBox));
-            controller.cun.Add(controller.cur("NYOMTATVANYSOR_07", selected ? VoucherAddress(company, RowValue("NYOMTATVANYSOR_02"), RowValue("NYOMTATVANYSOR_03")) : string.Empty, localizer.Translate(StringTable.Get(-371532697)), text, 100, 0, string.Empty, new ActionHandler(controller.cva), AddressLabel, AddressBox));
+            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_01", company, localizer.Translate(StringTable.Get(-371532421)), text, 3, 0, string.Empty, new ActionHandler(ValidateCompany), CompanyLabel, CompanyBox, Keys(ShowCompanyLookup, CompanyButton), CompanyNameBox));
+            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_02", RowValue("NYOMTATVANYSOR_02"), localizer.Translate(StringTable.Get(-371538980)), text, 3, 0, string.Empty, new ActionHandler(ValidateDesk), DeskLabel, DeskBox, Keys(ShowDeskLookup, DeskButton), DeskNameBox));
+            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_03", selected ? RowValue("NYOMTATVANYSOR_03") : string.Empty, localizer.Translate(StringTable.Get(-371539011)), text, 6, 0, string.Empty, new ActionHandler(ValidateSerial), SerialLabel, SerialBox, Keys(ShowVoucherLookup, SerialButton)));
+            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_04", RowValue("NYOMTATVANYSOR_04").Length > 0 ? RowValue("NYOMTATVANYSOR_04") : StringTable.Get(-371539228), localizer.Translate(StringTable.Get(-371532435)), text, 2, 0, string.Empty, new ActionHandler(ValidateDirection), DirectionLabel, DirectionBox));
+            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_07", selected ? VoucherAddress(company, RowValue("NYOMTATVANYSOR_02"), RowValue("NYOMTATVANYSOR_03")) : string.Empty, localizer.Translate(StringTable.Get(-371532697)), text, 100, 0, string.Empty, new ActionHandler(controller.cva), AddressLabel, AddressBox));
 
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate(StringTable.Get(-371532695)), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_07", string.Empty, localizer.Translate(StringTable.Get(-371531800)), text, 40, 0, string.Empty, new ActionHandler(ValidateLineRequired), TextLabel, LineTextBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_24", string.Empty, localizer.Translate(StringTable.Get(-371461247)), text, 30, 0, string.Empty, new ActionHandler(controller.cva), PartnerLabel, PartnerBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_08", string.Empty, localizer.Translate(StringTable.Get(-371532798)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(ValidateLineRequired), AmountLabel, AmountBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_09", string.Empty, localizer.Translate(StringTable.Get(-371461281)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton), AccountNameBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_06", string.Empty, localizer.Translate(StringTable.Get(-371564901)), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_10", string.Empty, localizer.Translate(StringTable.Get(-371531802)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(controller.cuz), VatAmountLabel, VatAmountBox));
-            controller.cun.Add(controller.cur("BIZONYLATTETELEK_11", string.Empty, localizer.Translate(StringTable.Get(-371461325)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
+            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate(StringTable.Get(-371532695)), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_07", string.Empty, localizer.Translate(StringTable.Get(-371531800)), text, 40, 0, string.Empty, new ActionHandler(ValidateLineRequired), TextLabel, LineTextBox));
+            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_24", string.Empty, localizer.Translate(StringTable.Get(-371461247)), text, 30, 0, string.Empty, new ActionHandler(controller.cva), PartnerLabel, PartnerBox));
+            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_08", string.Empty, localizer.Translate(StringTable.Get(-371532798)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(ValidateLineRequired), AmountLabel, AmountBox));
+            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_09", string.Empty, localizer.Translate(StringTable.Get(-371461281)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton), AccountNameBox));
+            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_06", string.Empty, localizer.Translate(StringTable.Get(-371564901)), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
+            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_10", string.Empty, localizer.Translate(StringTable.Get(-371531802)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(controller.cuz), VatAmountLabel, VatAmountBox));
+            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_11", string.Empty, localizer.Translate(StringTable.Get(-371461325)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
             controller.cur();
         }
 

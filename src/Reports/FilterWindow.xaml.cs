@@ -32,18 +32,18 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = StringTable.Get(-371480012),
-                cug = this,
-                cuk = new IsReadyCheck(PrepareFields),
-                cup = mode,
-                cuj = new IsEnabledCheck(SaveRecord),
-                cul = StatusBox,
-                cum = SaveButton
+                TableName = StringTable.Get(-371480012),
+                Window = this,
+                Prepare = new IsReadyCheck(PrepareFields),
+                Mode = mode,
+                Save = new IsEnabledCheck(SaveRecord),
+                StatusPanel = StatusBox,
+                SaveButton = SaveButton
             };
             string code = StringTable.Get(-371463027);
             string name = StringTable.Get(-371463041);
-            controller.cun.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = CodeButton } }));
-            controller.cun.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), NameLabel, NameBox));
+            controller.Fields.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = CodeButton } }));
+            controller.Fields.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), NameLabel, NameBox));
             controller.cur();
         }
 
@@ -58,16 +58,16 @@ namespace Reports
         private bool ValidateCode()
         {
             string code = StringTable.Get(-371463027);
-            return controller.cvb() && configStore.ccw(controller, code, controller.cus(code), 10, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+            return controller.cvb() && configStore.ccw(controller, code, controller.cus(code), 10, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
         }
 
         /// <summary>Módosításnál a kód, törlésnél minden mező csak olvasható</summary>
         private bool PrepareFields()
         {
-            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            if (controller.Mode == EditMode.Modify || controller.Mode == EditMode.Delete)
             {
                 CodeBox.IsEnabled = CodeButton.IsEnabled = false;
-                if (controller.cup == EditMode.Delete)
+                if (controller.Mode == EditMode.Delete)
                     NameBox.IsEnabled = false;
             }
             return true;
@@ -80,7 +80,7 @@ namespace Reports
             return controller.SaveListRecord(request, code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.cus(code) } }, query =>
             {
                 query.FieldPut(StringTable.Get(-371463041), controller.odv(StringTable.Get(-371463041)));
-                if (controller.cup == EditMode.Insert)
+                if (controller.Mode == EditMode.Insert)
                     query.FieldPut(code, controller.cus(code));
             });
         }

@@ -63,18 +63,18 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = StringTable.Get(tableKeys[1]),
-                cug = this,
-                cuk = new IsReadyCheck(PrepareFields),
-                cup = mode,
-                cuj = new IsEnabledCheck(SaveRecord),
-                cul = StatusBox,
-                cum = CloseButton
+                TableName = StringTable.Get(tableKeys[1]),
+                Window = this,
+                Prepare = new IsReadyCheck(PrepareFields),
+                Mode = mode,
+                Save = new IsEnabledCheck(SaveRecord),
+                StatusPanel = StatusBox,
+                SaveButton = CloseButton
             };
             string code = StringTable.Get(tableKeys[2]);
             string name = StringTable.Get(tableKeys[3]);
-            controller.cun.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 8, 0, string.Empty, new ActionHandler(ValidateCode), LabelCode, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = HelpButton } }));
-            controller.cun.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), LabelName, NameBox));
+            controller.Fields.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 8, 0, string.Empty, new ActionHandler(ValidateCode), LabelCode, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = HelpButton } }));
+            controller.Fields.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), LabelName, NameBox));
             controller.cur();
         }
 
@@ -91,16 +91,16 @@ namespace Reports
         private bool ValidateCode()
         {
             string code = StringTable.Get(tableKeys[2]);
-            return controller.cvb() && controller.cuv() && configStore.ccw(controller, code, controller.cus(code), 8, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+            return controller.cvb() && controller.cuv() && configStore.ccw(controller, code, controller.cus(code), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
         }
 
         /// <summary>Módosításnál a kód, törlésnél minden mező csak olvasható</summary>
         private bool PrepareFields()
         {
-            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            if (controller.Mode == EditMode.Modify || controller.Mode == EditMode.Delete)
             {
                 CodeBox.IsEnabled = HelpButton.IsEnabled = false;
-                if (controller.cup == EditMode.Delete)
+                if (controller.Mode == EditMode.Delete)
                     NameBox.IsEnabled = false;
             }
             return true;
@@ -115,19 +115,19 @@ namespace Reports
             Shared.MyQuery query = OpenRecord(CodeBox.Text);
             QueryOptions transaction = connection.BeginTransaction();
             int result;
-            if (controller.cup == EditMode.Delete)
-                result = queryService.VerifyFieldUniqueByValue(transaction, StringTable.Get(tableKeys[5]), CodeBox.Text) ? query.Delete(controller.ctx, keyFilter, keys, transaction) : -1;
+            if (controller.Mode == EditMode.Delete)
+                result = queryService.VerifyFieldUniqueByValue(transaction, StringTable.Get(tableKeys[5]), CodeBox.Text) ? query.Delete(controller.TableName, keyFilter, keys, transaction) : -1;
             else
             {
                 query.FieldPut(StringTable.Get(tableKeys[3]), NameBox.Text);
-                if (controller.cup == EditMode.Insert)
+                if (controller.Mode == EditMode.Insert)
                 {
                     query.FieldPut(code, CodeBox.Text);
                     query.FieldPut(StringTable.Get(tableKeys[6]), StringTable.Get(-371548964));
-                    result = query.Insert(controller.ctx, transaction);
+                    result = query.Insert(controller.TableName, transaction);
                 }
                 else
-                    result = query.Update(controller.ctx, keyFilter, keys, transaction);
+                    result = query.Update(controller.TableName, keyFilter, keys, transaction);
             }
             query.FreeQuery();
 

@@ -101,22 +101,22 @@ namespace Reports
             DateTime date2 = new DateTime(GLOBAL_formatter.nxb(GLOBAL_yearText), 12, 31);
             GLOBAL_binding = new BindingHost(this)
             {
-                ctx = String.Empty,
-                cug = this,
-                cuk = new InitializeCallback(OK_CommandExecuting),
-                cup = EditMode.Report,
-                cuj = new SaveCallback(SetCommandState),
-                cul = typeCombo,
-                cum = printButton
+                TableName = String.Empty,
+                Window = this,
+                Prepare = new InitializeCallback(OK_CommandExecuting),
+                Mode = EditMode.Report,
+                Save = new SaveCallback(SetCommandState),
+                StatusPanel = typeCombo,
+                SaveButton = printButton
             };
 
-            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371555396), GLOBAL_startCode, GLOBAL_localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(GLOBAL_binding.RunReportProcedure), titleLabel, searchBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = searchButton, Handler = new CommandHandler(GLOBAL_binding.ShowDetailsDialog) } }, fromDateBox));
-            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371531269), StringTable.Get(-371531305), GLOBAL_localizer.Translate(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, toDateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = toDateButton, Handler = new CommandHandler(GLOBAL_binding.ShowNotice) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371531335), StringTable.Get(-371531369), GLOBAL_localizer.Translate(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, accountBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = accountButton, Handler = new CommandHandler(GLOBAL_binding.ShowWarning) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526026), date1, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, rateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526046), date2, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, asOfBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371587046), DateTime.Now, GLOBAL_localizer.Translate(StringTable.Get(-371587072)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), asOfLabel, asOfDateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
-            GLOBAL_binding.cun.Add(GLOBAL_binding.cur(StringTable.Get(-371586062), GLOBAL_query.SaveRecordFields(StringTable.Get(-371586055), null, null, null), GLOBAL_localizer.Translate(StringTable.Get(-371586071)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(GLOBAL_binding.cvb), noteLabel, noteBox, (List<KeyBinding>)null, (TextBox)null));
+            GLOBAL_binding.Fields.Add(GLOBAL_binding.cur(StringTable.Get(-371555396), GLOBAL_startCode, GLOBAL_localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(GLOBAL_binding.RunReportProcedure), titleLabel, searchBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = searchButton, Handler = new CommandHandler(GLOBAL_binding.ShowDetailsDialog) } }, fromDateBox));
+            GLOBAL_binding.Fields.Add(GLOBAL_binding.cur(StringTable.Get(-371531269), StringTable.Get(-371531305), GLOBAL_localizer.Translate(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, toDateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = toDateButton, Handler = new CommandHandler(GLOBAL_binding.ShowNotice) } }, (TextBox)null));
+            GLOBAL_binding.Fields.Add(GLOBAL_binding.cur(StringTable.Get(-371531335), StringTable.Get(-371531369), GLOBAL_localizer.Translate(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, accountBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = accountButton, Handler = new CommandHandler(GLOBAL_binding.ShowWarning) } }, (TextBox)null));
+            GLOBAL_binding.Fields.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526026), date1, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, rateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.Fields.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371526046), date2, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), rateLabel, asOfBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.Fields.Add(((FormController)GLOBAL_binding).cur(StringTable.Get(-371587046), DateTime.Now, GLOBAL_localizer.Translate(StringTable.Get(-371587072)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.cus), asOfLabel, asOfDateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.Fields.Add(GLOBAL_binding.cur(StringTable.Get(-371586062), GLOBAL_query.SaveRecordFields(StringTable.Get(-371586055), null, null, null), GLOBAL_localizer.Translate(StringTable.Get(-371586071)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(GLOBAL_binding.cvb), noteLabel, noteBox, (List<KeyBinding>)null, (TextBox)null));
 
             GLOBAL_binding.cur();
         }

@@ -36,28 +36,28 @@ namespace Reports
         {
             bindingHost = new BindingHost(this)
             {
-                ctx = string.Empty,
-                cug = this,
-                cuk = nev,
-                cup = EditMode.Right,
-                cuj = nex,
-                cul = commandBar,
-                cum = closeButton,
+                TableName = string.Empty,
+                Window = this,
+                Prepare = nev,
+                Mode = EditMode.Right,
+                Save = nex,
+                StatusPanel = commandBar,
+                SaveButton = closeButton,
             };
 
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371555574), ledgerRow.ValueOne, localizer.Translate(StringTable.Get(-371555574)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), oni,
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371555574), ledgerRow.ValueOne, localizer.Translate(StringTable.Get(-371555574)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), oni,
                 titleLabel, searchBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { Key = System.Windows.Input.Key.F1, Handler = neq, Button = searchButton } }, resultBox)
                 );
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548984), ledgerRow.ValueThree, localizer.Translate(StringTable.Get(-371548984)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ner,
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371548984), ledgerRow.ValueThree, localizer.Translate(StringTable.Get(-371548984)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ner,
                 resultLabel, startDateBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { Key = System.Windows.Input.Key.F1, Handler = nes, Button = startDateButton } }, endDateBox
             ));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548378), ledgerRow.t002_02Start, localizer.Translate(StringTable.Get(-371486036)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371548378), ledgerRow.t002_02Start, localizer.Translate(StringTable.Get(-371486036)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
                 startDateLabel, startTimeBox, null, null
             ));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371548446), ledgerRow.t002_02End, localizer.Translate(StringTable.Get(-371486080)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371548446), ledgerRow.t002_02End, localizer.Translate(StringTable.Get(-371486080)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
                 endTimeLabel, endTimeBox, null, null
             ));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371486106), ledgerRow.t002_02Ellenszamla, localizer.Translate(StringTable.Get(-371486124)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), net,
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371486106), ledgerRow.t002_02Ellenszamla, localizer.Translate(StringTable.Get(-371486124)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), net,
                 invoiceNumberLabel, invoiceNumberBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { Key = System.Windows.Input.Key.F1, Handler = neu, Button = invoiceNumberButton } }, null
             ));
             bindingHost.cur();

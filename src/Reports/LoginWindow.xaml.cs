@@ -32,16 +32,16 @@ namespace Reports
         {
             controller = new FormController()
             {
-                ctx = string.Empty,
-                cug = this,
-                cuk = new InitializeCallback(LoadSettings),
-                cup = EditMode.etpGetServer,
-                cuj = new SaveCallback(Login),
-                cul = null,
-                cum = LoginButton
+                TableName = string.Empty,
+                Window = this,
+                Prepare = new InitializeCallback(LoadSettings),
+                Mode = EditMode.etpGetServer,
+                Save = new SaveCallback(Login),
+                StatusPanel = null,
+                SaveButton = LoginButton
             };
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371474112), string.Empty, localizer.Translate(StringTable.Get(-371474121)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(controller.cvb), UserLabel, UserTextBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371474112), string.Empty, localizer.Translate(StringTable.Get(-371474121)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(controller.cvb), UserLabel, UserTextBox));
             controller.cur();
         }
 

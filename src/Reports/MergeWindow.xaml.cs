@@ -41,25 +41,25 @@ namespace Reports
             /// Az űrlap focusmanager létrehozása
             _form = new FormController
             {
-                ctx = StringTable.Get(-371478082),   // Az űrlap neve
-                cug = this,                              // Az űrlap címsora
-                cuk = LoadForm,                         // Az űrlapnyitó feltöltő eljárása, init
-                cup = _caller != null ? _caller.dbw : EditMode.Uj,     // Az űrlap nyitási módja            
-                cuj = SaveRecord,                    // A rögzítő eljárás         
-                cul = ListButtonsPanel,             // A lista gombok panelje 
-                cum = OkButton,                       // Az ok ablak gomb panelje
+                TableName = StringTable.Get(-371478082),   // Az űrlap neve
+                Window = this,                              // Az űrlap címsora
+                Prepare = LoadForm,                         // Az űrlapnyitó feltöltő eljárása, init
+                Mode = _caller != null ? _caller.dbw : EditMode.Uj,     // Az űrlap nyitási módja            
+                Save = SaveRecord,                    // A rögzítő eljárás         
+                StatusPanel = ListButtonsPanel,             // A lista gombok panelje 
+                SaveButton = OkButton,                       // Az ok ablak gomb panelje
             };
 
             // Az adatmezők elemeinek beállítása
-            _form.cun.Add(_form.cur(StringTable.Get(-371458459), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458459)) : string.Empty, // A mező neve és tartalma induláskor
+            _form.Fields.Add(_form.cur(StringTable.Get(-371458459), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458459)) : string.Empty, // A mező neve és tartalma induláskor
             new ValidationHandler(ValidateAccountNumber), // Validáló eljárás
             AccountLabel, // Az adat neve mezőt megjelenítő label
             AccountBox, // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
             null, // A keresés gomb eseményei, ha van ilyen
             null // A keresés mező ha van ilyen
             ));
-            _form.cun.Add(_form.cur(StringTable.Get(-371458473), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458473)) : string.Empty, new ValidationHandler(_form.cuz), NameLabel, NameBox, null, null));
-            _form.cun.Add(_form.cur(StringTable.Get(-371458471), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458471)) : string.Empty, new ValidationHandler(_form.cuz), ValueLabel, ValueBox, null, null));
+            _form.Fields.Add(_form.cur(StringTable.Get(-371458473), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458473)) : string.Empty, new ValidationHandler(_form.cuz), NameLabel, NameBox, null, null));
+            _form.Fields.Add(_form.cur(StringTable.Get(-371458471), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458471)) : string.Empty, new ValidationHandler(_form.cuz), ValueLabel, ValueBox, null, null));
 
             _form.cur();
         }
@@ -73,7 +73,7 @@ namespace Reports
             parameters.Add(new QueryParameter() { cqz = StringTable.Get(-371458459), cra = string.Empty }); // olyan mintha le lenne kérdezve, ez minden adatra igaz
 
             return _validator.ccw(_form, /* ctx */ StringTable.Get(-371458459), _form.cus(StringTable.Get(-371458459)) /* text */,
-                /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.ctx /* nev */, parameters);
+                /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.TableName /* nev */, parameters);
         }
 
         #endregion
@@ -81,11 +81,11 @@ namespace Reports
         #region űrlap lezárs, Init, Store      
         private bool LoadForm() // Űrlap feltöltés
         {
-            if (_form.cup == EditMode.Modosit || _form.cup == EditMode.ReadOnly)
+            if (_form.Mode == EditMode.Modosit || _form.Mode == EditMode.ReadOnly)
             {
 
                 AccountBox.IsEnabled = false;
-                if (_form.cup == EditMode.ReadOnly)
+                if (_form.Mode == EditMode.ReadOnly)
                 {
                     NameBox.IsEnabled = false;
                     ValueBox.IsEnabled = false;
@@ -104,7 +104,7 @@ namespace Reports
             MyQuery cmd = _connection.AddQuery(StringTable.Get(-371458521) + condition, keys, true);
             cmd.ClearFieldsInfo();
             DbTransaction transaction = _connection.BeginTransaction();
-            if (_form.cup == EditMode.Uj)            // Új elem felvitele
+            if (_form.Mode == EditMode.Uj)            // Új elem felvitele
             {
                 cmd.FieldPut(StringTable.Get(-371458459), AccountBox.Text);
             }
@@ -112,17 +112,17 @@ namespace Reports
             cmd.FieldPut(StringTable.Get(-371458471), _form.odw(StringTable.Get(-371458471)), 0, false);
 
             int res;                                  // Az eredmény, 
-            if (_form.cup == EditMode.Uj)         // Mindegyik a transaction szerint!
+            if (_form.Mode == EditMode.Uj)         // Mindegyik a transaction szerint!
             {
-                res = cmd.Insert(_form.ctx, transaction);          // A lekérdezés végrehajtása
+                res = cmd.Insert(_form.TableName, transaction);          // A lekérdezés végrehajtása
             }
-            else if (_form.cup == EditMode.Modosit)         // Update
+            else if (_form.Mode == EditMode.Modosit)         // Update
             {
-                res = cmd.Update(_form.ctx, condition, keys, transaction);
+                res = cmd.Update(_form.TableName, condition, keys, transaction);
             }
             else                                      // Delete
             {
-                res = cmd.Delete(_form.ctx, condition, keys, transaction);
+                res = cmd.Delete(_form.TableName, condition, keys, transaction);
             }
 
             if (res >= 0)

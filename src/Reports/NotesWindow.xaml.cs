@@ -39,19 +39,19 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = StringTable.Get(-371478041),
-                cug = this,
-                cuk = new IsReadyCheck(PrepareFields),
-                cup = mode,
-                cuj = new IsEnabledCheck(SaveRecord),
-                cul = StatusBox,
-                cum = SaveButton
+                TableName = StringTable.Get(-371478041),
+                Window = this,
+                Prepare = new IsReadyCheck(PrepareFields),
+                Mode = mode,
+                Save = new IsEnabledCheck(SaveRecord),
+                StatusPanel = StatusBox,
+                SaveButton = SaveButton
             };
             string currency = StringTable.Get(-371463336), quote = StringTable.Get(-371463350), date = StringTable.Get(-371463364), rate = StringTable.Get(-371463378);
-            controller.cun.Add(controller.cur(currency, insert ? string.Empty : request.GetValue(currency), localizer.Translate(currency), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, Keys(ShowCurrencyLookup, CurrencyButton), CurrencyNameBox));
-            controller.cun.Add(controller.cur(quote, insert ? StringTable.Get(-371539712) : request.GetValue(quote), localizer.Translate(quote), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(ValidateQuoteCurrency), QuoteCurrencyLabel, QuoteCurrencyBox, Keys(ShowQuoteCurrencyLookup, QuoteCurrencyButton), QuoteCurrencyNameBox));
-            controller.cun.Add(controller.cur(date, insert ? string.Empty : request.GetValue(date), localizer.Translate(date), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateKey), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
-            controller.cun.Add(controller.cur(rate, insert ? 0d : formatter.ParseNumber(request.GetValue(rate)), localizer.Translate(rate), StringTable.Get(-371548330), 15, 6, string.Empty, new ActionHandler(controller.cvb), RateLabel, RateBox));
+            controller.Fields.Add(controller.cur(currency, insert ? string.Empty : request.GetValue(currency), localizer.Translate(currency), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, Keys(ShowCurrencyLookup, CurrencyButton), CurrencyNameBox));
+            controller.Fields.Add(controller.cur(quote, insert ? StringTable.Get(-371539712) : request.GetValue(quote), localizer.Translate(quote), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(ValidateQuoteCurrency), QuoteCurrencyLabel, QuoteCurrencyBox, Keys(ShowQuoteCurrencyLookup, QuoteCurrencyButton), QuoteCurrencyNameBox));
+            controller.Fields.Add(controller.cur(date, insert ? string.Empty : request.GetValue(date), localizer.Translate(date), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateKey), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.Fields.Add(controller.cur(rate, insert ? 0d : formatter.ParseNumber(request.GetValue(rate)), localizer.Translate(rate), StringTable.Get(-371548330), 15, 6, string.Empty, new ActionHandler(controller.cvb), RateLabel, RateBox));
             controller.cur();
         }
 
@@ -100,9 +100,9 @@ namespace Reports
         {
             if (!controller.cus())
                 return false;
-            if (controller.cup != EditMode.Insert)
+            if (controller.Mode != EditMode.Insert)
                 return true;
-            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE " + KeyFilter(), KeyParameters(), true);
+            Shared.MyQuery query = connection.AddQuery("SELECT * FROM " + controller.TableName + " WHERE " + KeyFilter(), KeyParameters(), true);
             bool exists = query.Status;
             query.FreeQuery();
             if (exists)
@@ -113,12 +113,12 @@ namespace Reports
         /// <summary>Módosításnál és törlésnél a kulcs, törlésnél minden mező csak olvasható</summary>
         private bool PrepareFields()
         {
-            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            if (controller.Mode == EditMode.Modify || controller.Mode == EditMode.Delete)
             {
                 CurrencyBox.IsEnabled = CurrencyButton.IsEnabled = QuoteCurrencyBox.IsEnabled = QuoteCurrencyButton.IsEnabled = DateBox.IsEnabled = false;
                 CurrencyNameBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371478104), StringTable.Get(-371562403), CurrencyBox.Text, StringTable.Get(-371562417), null);
                 QuoteCurrencyNameBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371478104), StringTable.Get(-371562403), QuoteCurrencyBox.Text, StringTable.Get(-371562417), null);
-                if (controller.cup == EditMode.Delete)
+                if (controller.Mode == EditMode.Delete)
                     RateBox.IsEnabled = false;
             }
             return true;
@@ -130,7 +130,7 @@ namespace Reports
             return controller.SaveListRecord(request, KeyFilter(), KeyParameters(), query =>
             {
                 query.FieldPut(StringTable.Get(-371463378), controller.odw(StringTable.Get(-371463378)), 6, false);
-                if (controller.cup == EditMode.Insert)
+                if (controller.Mode == EditMode.Insert)
                 {
                     query.FieldPut(StringTable.Get(-371463336), controller.cus(StringTable.Get(-371463336)));
                     query.FieldPut(StringTable.Get(-371463350), controller.cus(StringTable.Get(-371463350)));

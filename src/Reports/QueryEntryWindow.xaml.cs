@@ -87,18 +87,18 @@ namespace Reports
             int row = 0;
             document = new DocumentController(this)
             {
-                ctx = string.Empty,
-                cug = this,
-                cuk = new IsReadyCheck(InitializeHeader),
-                cup = editMode,
-                cuj = new IsEnabledCheck(SaveRows),
-                cul = StatusBar,
-                cum = Button111
+                TableName = string.Empty,
+                Window = this,
+                Prepare = new IsReadyCheck(InitializeHeader),
+                Mode = editMode,
+                Save = new IsEnabledCheck(SaveRows),
+                StatusPanel = StatusBar,
+                SaveButton = Button111
             };
-            document.cun.Add(document.cur(StringTable.Get(-371549098), string.Empty, localizer.Translate(StringTable.Get(-371549098)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(document.cvb), Label4, Input5, null, null));
-            document.cun.Add(document.cur(StringTable.Get(-371549070), string.Empty, localizer.Translate(StringTable.Get(-371549070)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label6, Input7, null, null));
-            document.cun.Add(document.cur(StringTable.Get(-371549084), string.Empty, localizer.Translate(StringTable.Get(-371549084)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label8, Input9, null, null));
-            document.cun.Add(document.cur(StringTable.Get(-371549056), string.Empty, localizer.Translate(StringTable.Get(-371549056)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cus), Label10, Input11, new List<KeyBinding>
+            document.Fields.Add(document.cur(StringTable.Get(-371549098), string.Empty, localizer.Translate(StringTable.Get(-371549098)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(document.cvb), Label4, Input5, null, null));
+            document.Fields.Add(document.cur(StringTable.Get(-371549070), string.Empty, localizer.Translate(StringTable.Get(-371549070)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label6, Input7, null, null));
+            document.Fields.Add(document.cur(StringTable.Get(-371549084), string.Empty, localizer.Translate(StringTable.Get(-371549084)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label8, Input9, null, null));
+            document.Fields.Add(document.cur(StringTable.Get(-371549056), string.Empty, localizer.Translate(StringTable.Get(-371549056)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cus), Label10, Input11, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -106,7 +106,7 @@ namespace Reports
                     Handler = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.cun.Add(document.cur(StringTable.Get(-371557088), string.Empty, localizer.Translate(StringTable.Get(-371557088)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
+            document.Fields.Add(document.cur(StringTable.Get(-371557088), string.Empty, localizer.Translate(StringTable.Get(-371557088)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -114,7 +114,7 @@ namespace Reports
                     Handler = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.cun.Add(document.cur(StringTable.Get(-371549538), string.Empty, localizer.Translate(StringTable.Get(-371549538)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
+            document.Fields.Add(document.cur(StringTable.Get(-371549538), string.Empty, localizer.Translate(StringTable.Get(-371549538)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -122,10 +122,10 @@ namespace Reports
                     Handler = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.cun.Add(document.cur(StringTable.Get(-371461261), string.Empty, localizer.Translate(StringTable.Get(-371461279)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
+            document.Fields.Add(document.cur(StringTable.Get(-371461261), string.Empty, localizer.Translate(StringTable.Get(-371461279)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
             for (int i = 1; i <= 5; i++)
             {
-                document.cun.Add(document.cur(fieldRows[row].ocr() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row].cmf(), new List<KeyBinding>
+                document.Fields.Add(document.cur(fieldRows[row].ocr() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row].cmf(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -138,7 +138,7 @@ namespace Reports
                         Handler = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
-                document.cun.Add(document.cur(fieldRows[row].oct() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
+                document.Fields.Add(document.cur(fieldRows[row].oct() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -146,8 +146,8 @@ namespace Reports
                         Handler = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
-                document.cun.Add(((FormController)document).cur(fieldRows[row].ocv() + StringTable.Get(-371548163) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row].cmi(), null, null));
-                document.cun.Add(document.cur(fieldRows[row].ocx() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row].cmj(), new List<KeyBinding>
+                document.Fields.Add(((FormController)document).cur(fieldRows[row].ocv() + StringTable.Get(-371548163) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row].cmi(), null, null));
+                document.Fields.Add(document.cur(fieldRows[row].ocx() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row].cmj(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -155,7 +155,7 @@ namespace Reports
                         Handler = new IsValidCheck(LookupAccountForCurrentField)
                     }
                 }, null));
-                document.cun.Add(document.cur(fieldRows[row + 5].ocr() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
+                document.Fields.Add(document.cur(fieldRows[row + 5].ocr() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -168,7 +168,7 @@ namespace Reports
                         Handler = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
-                document.cun.Add(document.cur(fieldRows[row + 5].oct() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
+                document.Fields.Add(document.cur(fieldRows[row + 5].oct() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -176,8 +176,8 @@ namespace Reports
                         Handler = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
-                document.cun.Add(((FormController)document).cur(fieldRows[row + 5].ocv() + StringTable.Get(-371549568) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row + 5].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmi(), null, null));
-                document.cun.Add(document.cur(fieldRows[row + 5].ocx() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmj(), new List<KeyBinding>
+                document.Fields.Add(((FormController)document).cur(fieldRows[row + 5].ocv() + StringTable.Get(-371549568) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row + 5].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmi(), null, null));
+                document.Fields.Add(document.cur(fieldRows[row + 5].ocx() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmj(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -417,7 +417,7 @@ namespace Reports
                 new TextInputHolder()
                 {
                     Caption = StringTable.Get(-371541540),
-                    InputBox = document.cun[document.cuh].sr
+                    InputBox = document.Fields[document.CurrentIndex].sr
                 }
             }, DialogMode.Select)
             {
@@ -502,7 +502,7 @@ namespace Reports
                 new TextInputHolder()
                 {
                     Caption = StringTable.Get(-371548411),
-                    InputBox = document.cun[document.cuh].sr
+                    InputBox = document.Fields[document.CurrentIndex].sr
                 }
             }, filter, DialogMode.Select)
             {
@@ -515,9 +515,9 @@ namespace Reports
         private bool ValidateItemCode()
         {
             bool valid = true;
-            if (document.cun[document.cuh].sr.Text != string.Empty)
+            if (document.Fields[document.CurrentIndex].sr.Text != string.Empty)
             {
-                string code = document.cun[document.cuh].sr.Text.Trim().PadRight(8, '0');
+                string code = document.Fields[document.CurrentIndex].sr.Text.Trim().PadRight(8, '0');
                 if (!code.Contains(StringTable.Get(-371548964)))
                 {
                     bool unrestricted = formatter.nxb(queries.SaveRecordFields(StringTable.Get(-371471800), null, null, null)) > 0;
@@ -544,7 +544,7 @@ namespace Reports
                     }
                     if (allowed)
                     {
-                        document.cun[document.cuh].sr.Text = code;
+                        document.Fields[document.CurrentIndex].sr.Text = code;
                         Shared.MyQuery myQuery = queries.OpenByNameCode(headerCode, code);
                         valid = myQuery.Status;
                         if (valid)
@@ -654,7 +654,7 @@ namespace Reports
                 new TextInputHolder()
                 {
                     Caption = StringTable.Get(-371572162),
-                    InputBox = document.cun[document.cuh].sr
+                    InputBox = document.Fields[document.CurrentIndex].sr
                 }
             }, DialogMode.Select)
             {
@@ -666,8 +666,8 @@ namespace Reports
 
         private bool ValidateTaxCode()
         {
-            int column = (document.cuh - 7) % 8 + 7;
-            bool result = document.GetText(document.cuh).Trim().Length == 0;
+            int column = (document.CurrentIndex - 7) % 8 + 7;
+            bool result = document.GetText(document.CurrentIndex).Trim().Length == 0;
             string separator = (column <= 8) ? StringTable.Get(-371548163) : StringTable.Get(-371549568);
             if (!result)
             {
@@ -678,21 +678,21 @@ namespace Reports
                 parameter.SetValue(string.Empty);
                 parameters.Add(parameter);
                 string taxName;
-                result = configStore.ccw((FormController)document, document.cun[document.cuh].Name, document.cus(document.cun[document.cuh].Name), 5, ExecutionMode.Validate, StringTable.Get(-371479902), parameters, StringTable.Get(-371551662), out taxName);
+                result = configStore.ccw((FormController)document, document.Fields[document.CurrentIndex].Name, document.cus(document.Fields[document.CurrentIndex].Name), 5, ExecutionMode.Validate, StringTable.Get(-371479902), parameters, StringTable.Get(-371551662), out taxName);
                 for (int i = 0; i < fieldRows.Count; i++)
                 {
                     string fieldName = fieldRows[i].oct() + separator + formatter.blj(index + 1, 2);
-                    string currentName = document.cun[document.cuh].Name;
+                    string currentName = document.Fields[document.CurrentIndex].Name;
                     if (fieldName == currentName)
                     {
-                        Shared.MyQuery myQuery = queries.OpenByRateCode(document.odv(document.cun[document.cuh].Name));
+                        Shared.MyQuery myQuery = queries.OpenByRateCode(document.odv(document.Fields[document.CurrentIndex].Name));
                         if (!myQuery.Status)
                         {
                             break;
                         }
                         for (int j = 0; j < fieldRows.Count; j++)
                         {
-                            if (fieldRows[j].cmg() == document.cun[document.cuh].sr)
+                            if (fieldRows[j].cmg() == document.Fields[document.CurrentIndex].sr)
                             {
                                 fieldRows[j].cmh().Text = taxName;
                                 break;
@@ -703,15 +703,15 @@ namespace Reports
                         document.SetValue(fieldRows[i].ocv() + separator + formatter.blj(index + 1, 2), net, 2);
                         if (column <= 8)
                         {
-                            document.cun[document.cuh + 5].sr.Text = gross.ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
-                            if (document.cuh + 9 < document.cun.Count)
-                                document.cun[document.cuh + 9].sr.Text = (gross - net).ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
+                            document.Fields[document.CurrentIndex + 5].sr.Text = gross.ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
+                            if (document.CurrentIndex + 9 < document.Fields.Count)
+                                document.Fields[document.CurrentIndex + 9].sr.Text = (gross - net).ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else
                         {
-                            document.cun[document.cuh - 3].sr.Text = gross.ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
-                            if (document.cuh + 9 < document.cun.Count)
-                                document.cun[document.cuh + 9].sr.Text = (gross - net).ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
+                            document.Fields[document.CurrentIndex - 3].sr.Text = gross.ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
+                            if (document.CurrentIndex + 9 < document.Fields.Count)
+                                document.Fields[document.CurrentIndex + 9].sr.Text = (gross - net).ToString(StringTable.Get(-371549110), System.Globalization.CultureInfo.InvariantCulture);
                         }
                         break;
                     }
@@ -720,12 +720,12 @@ namespace Reports
             }
             else
             {
-                document.SetValue(document.cun[document.cuh].Name, string.Empty);
+                document.SetValue(document.Fields[document.CurrentIndex].Name, string.Empty);
                 int index = 0;
                 for (int k = 0; k < fieldRows.Count; k++)
                 {
                     string fieldName = fieldRows[k].oct() + separator + formatter.blj(index + 1, 2);
-                    string currentName = document.cun[document.cuh].Name;
+                    string currentName = document.Fields[document.CurrentIndex].Name;
                     if (fieldName == currentName)
                     {
                         fieldRows[k].cmh().Text = string.Empty;

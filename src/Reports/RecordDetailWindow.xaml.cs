@@ -54,19 +54,19 @@ namespace Reports
 	
 			this.controller = new DocumentController(this)
 				{
-				ctx = StringTable.Get(-371479902),
-				cug = this,
-				cuk = new IsReadyCheck(this.PrepareFields),
-				cup = (EditMode)(this.request != null ? (int)this.request.dbw : 0),
-				cuj = new IsEnabledCheck(this.SaveRecord),
-				cul = this.LookupBox,
-				cum = this.CloseButton
+				TableName = StringTable.Get(-371479902),
+				Window = this,
+				Prepare = new IsReadyCheck(this.PrepareFields),
+				Mode = (EditMode)(this.request != null ? (int)this.request.dbw : 0),
+				Save = new IsEnabledCheck(this.SaveRecord),
+				StatusPanel = this.LookupBox,
+				SaveButton = this.CloseButton
 				};
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371572162), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371572162)), new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371551662), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371551662)), new ActionHandler(this.controller.cvb), this.LabelCode, this.CodeBox));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371588604), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371588604)), new ActionHandler(this.controller.cuz), this.LabelDetail, this.DetailBox));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371537427), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537427)), new ActionHandler(this.ValidateAmount), this.LabelAmount, this.AmountBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupAmount), Button = this.AmountHelpButton } }, this.AmountResultBox));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371537413), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537413)), new ActionHandler(this.ValidateRate), this.LabelRate, this.RateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupRate), Button = this.RateHelpButton } }, this.RateResultBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371572162), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371572162)), new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371551662), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371551662)), new ActionHandler(this.controller.cvb), this.LabelCode, this.CodeBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371588604), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371588604)), new ActionHandler(this.controller.cuz), this.LabelDetail, this.DetailBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371537427), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537427)), new ActionHandler(this.ValidateAmount), this.LabelAmount, this.AmountBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupAmount), Button = this.AmountHelpButton } }, this.AmountResultBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371537413), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537413)), new ActionHandler(this.ValidateRate), this.LabelRate, this.RateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupRate), Button = this.RateHelpButton } }, this.RateResultBox));
 
 			this.LabelCategory.Text = this.localizer.Translate(StringTable.Get(-371490702));
 			this.LabelUnit.Text = this.localizer.Translate(StringTable.Get(-371485768));
@@ -94,7 +94,7 @@ namespace Reports
 			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 
-			return this.configStore.ccw((FormController)this.controller, StringTable.Get(-371572162), this.controller.cus(StringTable.Get(-371572162)), 5, ExecutionMode.Validate, this.controller.ctx, parameters);
+			return this.configStore.ccw((FormController)this.controller, StringTable.Get(-371572162), this.controller.cus(StringTable.Get(-371572162)), 5, ExecutionMode.Validate, this.controller.TableName, parameters);
 			}
 
 		private bool ValidateAmount()
@@ -137,7 +137,7 @@ namespace Reports
 			this.CategoryCombo.ItemsSource = (IEnumerable)this.categoryItems;
 			this.UnitCombo.ItemsSource = (IEnumerable)this.unitItems;
 
-			if (this.controller.cup == EditMode.Update || this.controller.cup == EditMode.Delete)
+			if (this.controller.Mode == EditMode.Update || this.controller.Mode == EditMode.Delete)
 				{
 				string lookupSource = this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null);
 
@@ -160,7 +160,7 @@ namespace Reports
 				this.queryService.TryGetFieldWithTransaction(lookupSource, this.RateBox.Text, out description, null);
 				this.RateResultBox.Text = description;
 
-				if (this.controller.cup == EditMode.Delete)
+				if (this.controller.Mode == EditMode.Delete)
 					{
 					this.AmountHelpButton.IsEnabled = false;
 					this.RateHelpButton.IsEnabled = false;
@@ -196,7 +196,7 @@ namespace Reports
 			transaction = this.connection.BeginTransaction();
 			query.ClearFieldsInfo();
 
-			if (this.NameBox.Text.Trim() == string.Empty && this.controller.cup == EditMode.Insert)
+			if (this.NameBox.Text.Trim() == string.Empty && this.controller.Mode == EditMode.Insert)
 				this.NameBox.Text = string.Empty.PadRight(5, ' ');
 
 			this.queryService.CopyRecordFields((FormController)this.controller, query);
@@ -225,12 +225,12 @@ namespace Reports
 			else
 				query.FieldPut(StringTable.Get(-371485768), string.Empty, true);
 
-			if (this.controller.cup == EditMode.Insert)
-				saved = query.Insert(this.controller.ctx, transaction) >= 0;
-			else if (this.controller.cup == EditMode.Update)
-				saved = query.Update(this.controller.ctx, keyFilter, parameters, transaction) >= 0;
+			if (this.controller.Mode == EditMode.Insert)
+				saved = query.Insert(this.controller.TableName, transaction) >= 0;
+			else if (this.controller.Mode == EditMode.Update)
+				saved = query.Update(this.controller.TableName, keyFilter, parameters, transaction) >= 0;
 			else
-				saved = this.queryService.VerifyFourTableFields(transaction, this.NameBox.Text) ? query.Delete(this.controller.ctx, keyFilter, parameters, transaction) >= 0 : false;
+				saved = this.queryService.VerifyFourTableFields(transaction, this.NameBox.Text) ? query.Delete(this.controller.TableName, keyFilter, parameters, transaction) >= 0 : false;
 
 			if (saved)
 				{

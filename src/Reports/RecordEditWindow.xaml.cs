@@ -53,13 +53,13 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = StringTable.Get(-371478104),
-                cug = this,
-                cuk = new InitializeCallback(PrepareFields),
-                cup = context != null ? context.dbw : EditMode.Insert,
-                cuj = new SaveCallback(SaveRecord),
-                cul = toolbar,
-                cum = confirmButton
+                TableName = StringTable.Get(-371478104),
+                Window = this,
+                Prepare = new InitializeCallback(PrepareFields),
+                Mode = context != null ? context.dbw : EditMode.Insert,
+                Save = new SaveCallback(SaveRecord),
+                StatusPanel = toolbar,
+                SaveButton = confirmButton
             };
 
             string firstValue = string.Empty;
@@ -79,8 +79,8 @@ namespace Reports
                 new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(ShowLookup) }
             };
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371562403), firstValue, new ValidationHandler(ValidateCode), firstLabel, firstValueBox, firstKeys, (TextBox)null));
-            controller.cun.Add(controller.cur(StringTable.Get(-371562417), secondValue, new ValidationHandler(controller.cvb), secondLabel, secondValueBox, (List<KeyBinding>)null, (TextBox)null));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371562403), firstValue, new ValidationHandler(ValidateCode), firstLabel, firstValueBox, firstKeys, (TextBox)null));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371562417), secondValue, new ValidationHandler(controller.cvb), secondLabel, secondValueBox, (List<KeyBinding>)null, (TextBox)null));
             controller.cur();
         }
 
@@ -106,16 +106,16 @@ namespace Reports
             parameter.SetValue(string.Empty);
             parameters.Add(parameter);
 
-            return validator.ccw(controller, StringTable.Get(-371562403), controller.cus(StringTable.Get(-371562403)), 3, ValidationMode.Normal, controller.ctx, parameters);
+            return validator.ccw(controller, StringTable.Get(-371562403), controller.cus(StringTable.Get(-371562403)), 3, ValidationMode.Normal, controller.TableName, parameters);
         }
 
         private bool PrepareFields()
         {
-            if (controller.cup == EditMode.Update || controller.cup == EditMode.Delete)
+            if (controller.Mode == EditMode.Update || controller.Mode == EditMode.Delete)
             {
                 firstValueBox.IsEnabled = false;
 
-                if (controller.cup == EditMode.Delete)
+                if (controller.Mode == EditMode.Delete)
                 {
                     secondValueBox.IsEnabled = false;
                 }
@@ -140,24 +140,24 @@ namespace Reports
 
             DbTransaction transaction = connection.BeginTransaction();
 
-            if (controller.cup == EditMode.Insert)
+            if (controller.Mode == EditMode.Insert)
             {
                 query.FieldPut(StringTable.Get(-371562403), firstValueBox.Text);
             }
             query.FieldPut(StringTable.Get(-371562417), secondValueBox.Text);
 
             int result;
-            if (controller.cup == EditMode.Insert)
+            if (controller.Mode == EditMode.Insert)
             {
-                result = query.Insert(controller.ctx, transaction);
+                result = query.Insert(controller.TableName, transaction);
             }
-            else if (controller.cup == EditMode.Update)
+            else if (controller.Mode == EditMode.Update)
             {
-                result = query.Update(controller.ctx, condition, parameters, transaction);
+                result = query.Update(controller.TableName, condition, parameters, transaction);
             }
             else
             {
-                result = query.Delete(controller.ctx, condition, parameters, transaction);
+                result = query.Delete(controller.TableName, condition, parameters, transaction);
             }
 
             if (result >= 0)

@@ -59,18 +59,18 @@ namespace Reports
             this.Title = owningContext != null ? owningContext.dfg() + StringTable.Get(-371551719) + statusz[(int)owningContext.dbw] : localizer.Translate(StringTable.Get(-371462552)) + StringTable.Get(-371551719) + statusz[0];
             form = new FormController
             {
-                ctx = StringTable.Get(-371479895), // Tábla név
-                cug = this, // Ablak
-                cuk = new InitializeCallback(LoadData), // Adatok feltöltése
-                cup = (EditMode)(owningContext != null ? owningContext.dbw : 0), // Lap státuszának tükrözése
-                cuj = new SaveCallback(SaveData), // Commit részkomponens
-                cul = picker,
-                cum = saveButton // Tábla felvitele
+                TableName = StringTable.Get(-371479895), // Tábla név
+                Window = this, // Ablak
+                Prepare = new InitializeCallback(LoadData), // Adatok feltöltése
+                Mode = (EditMode)(owningContext != null ? owningContext.dbw : 0), // Lap státuszának tükrözése
+                Save = new SaveCallback(SaveData), // Commit részkomponens
+                StatusPanel = picker,
+                SaveButton = saveButton // Tábla felvitele
             };          
 
             // Adatok
-            form.cun.Add(form.cur(StringTable.Get(-371565326), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371565326)) : string.Empty, new ValidationHandler(ValidateKey), keyLabel, keyBox, new List<KeyBinding> { new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(OpenLookup), Button = helpButton } }));
-            form.cun.Add(form.cur(StringTable.Get(-371546972), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371546972)) : string.Empty, new ValidationHandler(form.cvb), valueLabel, valueBox));
+            form.Fields.Add(form.cur(StringTable.Get(-371565326), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371565326)) : string.Empty, new ValidationHandler(ValidateKey), keyLabel, keyBox, new List<KeyBinding> { new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(OpenLookup), Button = helpButton } }));
+            form.Fields.Add(form.cur(StringTable.Get(-371546972), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371546972)) : string.Empty, new ValidationHandler(form.cvb), valueLabel, valueBox));
 
             // Beolvasás
             form.cur();
@@ -92,7 +92,7 @@ namespace Reports
             keyParam.SetName(StringTable.Get(-371565326));
             keyParam.SetValue(String.Empty);
             List<QueryParameter> whParams = new List<QueryParameter> { keyParam };
-            return validator.ccw(form, StringTable.Get(-371565326), form.cus(StringTable.Get(-371565326)), 2, ValidationMode.Unique, form.ctx, whParams);
+            return validator.ccw(form, StringTable.Get(-371565326), form.cus(StringTable.Get(-371565326)), 2, ValidationMode.Unique, form.TableName, whParams);
         }
 
         /// <summary> Adatok visszaolvasása </summary>
@@ -101,11 +101,11 @@ namespace Reports
             // Kotlesztipek
             items = queryService.BuildFiveItemList();
             categoryCombo.ItemsSource = items;
-            if(form.cup == EditMode.Update || form.cup == EditMode.Delete) {
+            if(form.Mode == EditMode.Update || form.Mode == EditMode.Delete) {
                 categoryCombo.SelectedIndex = formatter.bli(owningContext.dfd(StringTable.Get(-371462561)), items, DefaultPosition.First);
                 keyBox.IsEnabled = false;
                 helpButton.IsEnabled = false;
-                if(form.cup == EditMode.Delete)
+                if(form.Mode == EditMode.Delete)
                 {
                     valueBox.IsEnabled = false;
                     categoryCombo.IsEnabled = false;
@@ -135,13 +135,13 @@ namespace Reports
             // Tárolás megnyitása
             query = connection.AddQuery(StringTable.Get(-371462595) + tableKey, whParams, true);
             transaction = connection.BeginTransaction();
-            if(form.cup == EditMode.Insert) query.FieldPut(StringTable.Get(-371565326), keyBox.Text); 
+            if(form.Mode == EditMode.Insert) query.FieldPut(StringTable.Get(-371565326), keyBox.Text); 
             query.FieldPut(StringTable.Get(-371546972), valueBox.Text); // Nev
             query.FieldPut(StringTable.Get(-371462561), (string)categoryCombo.SelectedValue); // Csoport.ID
             // Tárolás és elengedés
-            if(form.cup == EditMode.Insert) result = query.Insert(form.ctx, transaction);
-            else if (form.cup == EditMode.Update) result = query.Update(form.ctx, tableKey, whParams, transaction);
-            else if (queryService.VerifySingleFieldUnique(transaction, keyBox.Text)) result = query.Delete(form.ctx, tableKey, whParams, transaction);
+            if(form.Mode == EditMode.Insert) result = query.Insert(form.TableName, transaction);
+            else if (form.Mode == EditMode.Update) result = query.Update(form.TableName, tableKey, whParams, transaction);
+            else if (queryService.VerifySingleFieldUnique(transaction, keyBox.Text)) result = query.Delete(form.TableName, tableKey, whParams, transaction);
             else result = -1;
 
             if (result >= 0)

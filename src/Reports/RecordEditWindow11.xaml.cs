@@ -47,16 +47,16 @@ namespace Reports
 
 			this.controller = new FormController
 				{
-				ctx = StringTable.Get(-371541674),
-				cug = this,
-				cuk = new IsReadyCheck(this.PrepareFields),
-				cup = (EditMode)(this.request != null ? (int)this.request.dbw : (int)0),
-				cuj = new IsEnabledCheck(this.SaveRecord),
-				cul = this.LookupBox,
-				cum = this.CloseButton
+				TableName = StringTable.Get(-371541674),
+				Window = this,
+				Prepare = new IsReadyCheck(this.PrepareFields),
+				Mode = (EditMode)(this.request != null ? (int)this.request.dbw : (int)0),
+				Save = new IsEnabledCheck(this.SaveRecord),
+				StatusPanel = this.LookupBox,
+				SaveButton = this.CloseButton
 				};
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541540), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541540)) : string.Empty, new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541667), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541667)) : string.Empty, new ActionHandler(this.controller.cvb), this.LabelValue, this.ValueBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541540), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541540)) : string.Empty, new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541667), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541667)) : string.Empty, new ActionHandler(this.controller.cvb), this.LabelValue, this.ValueBox));
 
 			this.controller.cur();
 			}
@@ -78,17 +78,17 @@ namespace Reports
 			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 
-			return this.configStore.ccw(this.controller, StringTable.Get(-371541540), this.controller.cus(StringTable.Get(-371541540)), 8, ExecutionMode.Validate, this.controller.ctx, parameters);
+			return this.configStore.ccw(this.controller, StringTable.Get(-371541540), this.controller.cus(StringTable.Get(-371541540)), 8, ExecutionMode.Validate, this.controller.TableName, parameters);
 			}
 
 
 		private bool PrepareFields()
 			{
-			if (this.controller.cup == EditMode.Update || this.controller.cup == EditMode.Delete)
+			if (this.controller.Mode == EditMode.Update || this.controller.Mode == EditMode.Delete)
 				{
 				this.NameBox.IsEnabled = this.HelpButton.IsEnabled = false;
 
-				if (this.controller.cup == EditMode.Delete)
+				if (this.controller.Mode == EditMode.Delete)
 					this.ValueBox.IsEnabled = false;
 				}
 
@@ -114,18 +114,18 @@ namespace Reports
 
 			transaction = this.connection.BeginTransaction();
 
-			if (this.controller.cup == EditMode.Insert)
+			if (this.controller.Mode == EditMode.Insert)
 				query.FieldPut(StringTable.Get(-371541540), this.NameBox.Text);
 
 			query.FieldPut(StringTable.Get(-371541667), this.ValueBox.Text);
 
 			query.FieldPut(StringTable.Get(-371541712), StringTable.Get(-371548964));
-			if (this.controller.cup == EditMode.Insert)
-				result = query.Insert(this.controller.ctx, transaction);
-			else if (this.controller.cup == EditMode.Update)
-				result = query.Update(this.controller.ctx, keyFilter, parameters, transaction);
+			if (this.controller.Mode == EditMode.Insert)
+				result = query.Insert(this.controller.TableName, transaction);
+			else if (this.controller.Mode == EditMode.Update)
+				result = query.Update(this.controller.TableName, keyFilter, parameters, transaction);
 			else
-				result = this.queryService.VerifyFieldUniqueByValue(transaction, StringTable.Get(-371540356), this.NameBox.Text) ? query.Delete(this.controller.ctx, keyFilter, parameters, transaction) : -1;
+				result = this.queryService.VerifyFieldUniqueByValue(transaction, StringTable.Get(-371540356), this.NameBox.Text) ? query.Delete(this.controller.TableName, keyFilter, parameters, transaction) : -1;
 
 			if (result >= 0)
 				{

@@ -130,30 +130,30 @@ namespace Reports {
             }
             string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
             Title = request != null ? request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)request.dbw] : localizer.Translate(StringTable.Get(-371462271)) + StringTable.Get(-371551719) + (editMode != EditMode.None ? modeTitles[(int)editMode] : modeTitles[0]);
-            controller = new FormController() { ctx = StringTable.Get(-371564777), cug = this, cuk = new IsReadyCheck(OnInitialize), cup = request != null ? request.dbw : editMode != EditMode.None ? editMode : EditMode.Insert, cuj = new IsEnabledCheck(Save), cul = detailsPanel, cum = saveButton };
-            controller.cun.Add(controller.cur(StringTable.Get(-371527089), currentCode == string.Empty ? initialCode : currentCode, new ActionHandler(ValidateCode), codeLabel, codeBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickCode), Button = codeLookupButton } }));
-            controller.cun.Add(controller.cur(StringTable.Get(-371546817), request != null ? request.dbw == EditMode.Insert ? descriptionValue : recordQuery.FieldGet(StringTable.Get(-371546817)) : descriptionValue, new ActionHandler(controller.cvb), descriptionLabel, descriptionBox));
-            controller.cun.Add(controller.cur(StringTable.Get(-371585769), request != null ? request.dbw == EditMode.Insert ? categoryValue : recordQuery.FieldGet(StringTable.Get(-371585769)) : categoryValue, new ActionHandler(ValidateCategory), categoryLabel, categoryBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickCategory), Button = categoryLookupButton } }));
-            controller.cun.Add(controller.cur(StringTable.Get(-371585767), request != null ? request.dbw == EditMode.Insert ? remarksValue : recordQuery.FieldGet(StringTable.Get(-371585767)) : remarksValue, new ActionHandler(controller.cuz), remarksLabel, remarksBox));
-            controller.cun.Add(controller.cur(StringTable.Get(-371585781), request != null ? request.dbw == EditMode.Insert ? titleValue : recordQuery.FieldGet(StringTable.Get(-371585781)) : titleValue, new ActionHandler(controller.cuz), titleLabel, titleBox));
-            controller.cun.Add(controller.cur(StringTable.Get(-371462159), request != null ? request.dbw == EditMode.Insert ? notesValue : recordQuery.FieldGet(StringTable.Get(-371462159)) : notesValue, new ActionHandler(controller.cuz), notesLabel, notesBox));
-            controller.cun.Add(controller.cur(StringTable.Get(-371587845), request != null ? request.dbw == EditMode.Insert ? referenceValue : recordQuery.FieldGet(StringTable.Get(-371587845)) : referenceValue, new ActionHandler(controller.cuz), referenceLabel, referenceBox));
-            controller.cun.Add(controller.cur(StringTable.Get(-371462173), request != null ? request.dbw == EditMode.Insert ? unitValue : recordQuery.FieldGet(StringTable.Get(-371462173)) : unitValue, new ActionHandler(controller.cuz), unitLabel, unitBox));
-            controller.cun.Add(controller.cur(StringTable.Get(-371462187), request != null ? request.dbw == EditMode.Insert ? field12Value : recordQuery.FieldGet(StringTable.Get(-371462187)) : field12Value, new ActionHandler(controller.cuz), field12Label, field12Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371462201), request != null ? request.dbw == EditMode.Insert ? field13Value : recordQuery.FieldGet(StringTable.Get(-371462201)) : field13Value, new ActionHandler(controller.cuz), field13Label, field13Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371462199), request != null ? request.dbw == EditMode.Insert ? field14Value : recordQuery.FieldGet(StringTable.Get(-371462199)) : field14Value, new ActionHandler(controller.cva), field14Label, field14Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371462213), request != null ? request.dbw == EditMode.Insert ? field15Value : recordQuery.FieldGet(StringTable.Get(-371462213)) : field15Value, new ActionHandler(controller.cuz), field15Label, field15Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371473868), request != null ? request.dbw == EditMode.Insert ? field16Value : recordQuery.FieldGet(StringTable.Get(-371473868)) : field16Value, new ActionHandler(controller.cuz), field16Label, field16Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371462227), request != null ? request.dbw == EditMode.Insert ? field17Value : recordQuery.FieldGet(StringTable.Get(-371462227)) : field17Value, new ActionHandler(controller.cuz), field17Label, field17Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371462241), request != null ? request.dbw == EditMode.Insert ? field18Value : recordQuery.FieldGet(StringTable.Get(-371462241)) : field18Value, new ActionHandler(controller.cuz), field18Label, field18Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371546847), request != null ? request.dbw == EditMode.Insert ? field19Value : recordQuery.FieldGet(StringTable.Get(-371546847)) : field19Value, new ActionHandler(controller.cuz), field19Label, field19Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371563742), request != null ? request.dbw == EditMode.Insert ? field20Value : recordQuery.FieldGet(StringTable.Get(-371563742)) : field20Value, new ActionHandler(controller.cuz), field20Label, field20Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371563756), request != null ? request.dbw == EditMode.Insert ? field21Value : recordQuery.FieldGet(StringTable.Get(-371563756)) : field21Value, new ActionHandler(controller.cuz), field21Label, field21Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371563770), request != null ? request.dbw == EditMode.Insert ? field22Value : recordQuery.FieldGet(StringTable.Get(-371563770)) : field22Value, new ActionHandler(controller.cuz), field22Label, field22Box));
-            controller.cun.Add(controller.cur(StringTable.Get(-371466968), request != null ? request.dbw == EditMode.Insert ? field23Value : recordQuery.FieldGet(StringTable.Get(-371466968)) : field23Value, new ActionHandler(ValidateField23), field23Label, field23Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField23), Button = field23PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField23), Button = field23EditButton } }));
-            controller.cun.Add(controller.cur(StringTable.Get(-371564773), request != null ? request.dbw == EditMode.Insert ? field24Value : recordQuery.FieldGet(StringTable.Get(-371564773)) : field24Value, new ActionHandler(ValidateField24), field24Label, field24Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField24), Button = field24PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField24), Button = field24EditButton } }));
-            controller.cun.Add(controller.cur(StringTable.Get(-371531540), request != null ? request.dbw == EditMode.Insert ? field25Value : recordQuery.FieldGet(StringTable.Get(-371531540)) : field25Value, new ActionHandler(ValidateField25), field25Label, field25Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField25), Button = field25PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField25), Button = field25EditButton } }));
-            controller.cun.Add(controller.cur(StringTable.Get(-371531554), request != null ? request.dbw == EditMode.Insert ? field26Value : recordQuery.FieldGet(StringTable.Get(-371531554)) : field26Value, new ActionHandler(ValidateField26), field26Label, field26Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField26), Button = field26PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField26), Button = field26EditButton } }));
+            controller = new FormController() { TableName = StringTable.Get(-371564777), Window = this, Prepare = new IsReadyCheck(OnInitialize), Mode = request != null ? request.dbw : editMode != EditMode.None ? editMode : EditMode.Insert, Save = new IsEnabledCheck(Save), StatusPanel = detailsPanel, SaveButton = saveButton };
+            controller.Fields.Add(controller.cur(StringTable.Get(-371527089), currentCode == string.Empty ? initialCode : currentCode, new ActionHandler(ValidateCode), codeLabel, codeBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickCode), Button = codeLookupButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371546817), request != null ? request.dbw == EditMode.Insert ? descriptionValue : recordQuery.FieldGet(StringTable.Get(-371546817)) : descriptionValue, new ActionHandler(controller.cvb), descriptionLabel, descriptionBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371585769), request != null ? request.dbw == EditMode.Insert ? categoryValue : recordQuery.FieldGet(StringTable.Get(-371585769)) : categoryValue, new ActionHandler(ValidateCategory), categoryLabel, categoryBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickCategory), Button = categoryLookupButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371585767), request != null ? request.dbw == EditMode.Insert ? remarksValue : recordQuery.FieldGet(StringTable.Get(-371585767)) : remarksValue, new ActionHandler(controller.cuz), remarksLabel, remarksBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371585781), request != null ? request.dbw == EditMode.Insert ? titleValue : recordQuery.FieldGet(StringTable.Get(-371585781)) : titleValue, new ActionHandler(controller.cuz), titleLabel, titleBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462159), request != null ? request.dbw == EditMode.Insert ? notesValue : recordQuery.FieldGet(StringTable.Get(-371462159)) : notesValue, new ActionHandler(controller.cuz), notesLabel, notesBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371587845), request != null ? request.dbw == EditMode.Insert ? referenceValue : recordQuery.FieldGet(StringTable.Get(-371587845)) : referenceValue, new ActionHandler(controller.cuz), referenceLabel, referenceBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462173), request != null ? request.dbw == EditMode.Insert ? unitValue : recordQuery.FieldGet(StringTable.Get(-371462173)) : unitValue, new ActionHandler(controller.cuz), unitLabel, unitBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462187), request != null ? request.dbw == EditMode.Insert ? field12Value : recordQuery.FieldGet(StringTable.Get(-371462187)) : field12Value, new ActionHandler(controller.cuz), field12Label, field12Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462201), request != null ? request.dbw == EditMode.Insert ? field13Value : recordQuery.FieldGet(StringTable.Get(-371462201)) : field13Value, new ActionHandler(controller.cuz), field13Label, field13Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462199), request != null ? request.dbw == EditMode.Insert ? field14Value : recordQuery.FieldGet(StringTable.Get(-371462199)) : field14Value, new ActionHandler(controller.cva), field14Label, field14Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462213), request != null ? request.dbw == EditMode.Insert ? field15Value : recordQuery.FieldGet(StringTable.Get(-371462213)) : field15Value, new ActionHandler(controller.cuz), field15Label, field15Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371473868), request != null ? request.dbw == EditMode.Insert ? field16Value : recordQuery.FieldGet(StringTable.Get(-371473868)) : field16Value, new ActionHandler(controller.cuz), field16Label, field16Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462227), request != null ? request.dbw == EditMode.Insert ? field17Value : recordQuery.FieldGet(StringTable.Get(-371462227)) : field17Value, new ActionHandler(controller.cuz), field17Label, field17Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462241), request != null ? request.dbw == EditMode.Insert ? field18Value : recordQuery.FieldGet(StringTable.Get(-371462241)) : field18Value, new ActionHandler(controller.cuz), field18Label, field18Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371546847), request != null ? request.dbw == EditMode.Insert ? field19Value : recordQuery.FieldGet(StringTable.Get(-371546847)) : field19Value, new ActionHandler(controller.cuz), field19Label, field19Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371563742), request != null ? request.dbw == EditMode.Insert ? field20Value : recordQuery.FieldGet(StringTable.Get(-371563742)) : field20Value, new ActionHandler(controller.cuz), field20Label, field20Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371563756), request != null ? request.dbw == EditMode.Insert ? field21Value : recordQuery.FieldGet(StringTable.Get(-371563756)) : field21Value, new ActionHandler(controller.cuz), field21Label, field21Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371563770), request != null ? request.dbw == EditMode.Insert ? field22Value : recordQuery.FieldGet(StringTable.Get(-371563770)) : field22Value, new ActionHandler(controller.cuz), field22Label, field22Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371466968), request != null ? request.dbw == EditMode.Insert ? field23Value : recordQuery.FieldGet(StringTable.Get(-371466968)) : field23Value, new ActionHandler(ValidateField23), field23Label, field23Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField23), Button = field23PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField23), Button = field23EditButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371564773), request != null ? request.dbw == EditMode.Insert ? field24Value : recordQuery.FieldGet(StringTable.Get(-371564773)) : field24Value, new ActionHandler(ValidateField24), field24Label, field24Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField24), Button = field24PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField24), Button = field24EditButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371531540), request != null ? request.dbw == EditMode.Insert ? field25Value : recordQuery.FieldGet(StringTable.Get(-371531540)) : field25Value, new ActionHandler(ValidateField25), field25Label, field25Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField25), Button = field25PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField25), Button = field25EditButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371531554), request != null ? request.dbw == EditMode.Insert ? field26Value : recordQuery.FieldGet(StringTable.Get(-371531554)) : field26Value, new ActionHandler(ValidateField26), field26Label, field26Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField26), Button = field26PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField26), Button = field26EditButton } }));
             controller.cur();
         }
         private bool PickCode() {
@@ -259,13 +259,13 @@ namespace Reports {
             field25ResultBox.Text = value;
             queryService.TryGetFieldWithTransaction(codeBox.Text, field26Box.Text, out value, null);
             field26ResultBox.Text = value;
-            if(controller.cup == EditMode.Update || controller.cup == EditMode.Delete) {
+            if(controller.Mode == EditMode.Update || controller.Mode == EditMode.Delete) {
                 MessageDialog.apf(toolbarPanel.fbg, recordQuery.FieldGet(StringTable.Get(-371462337)), StringTable.Get(-371484156));
                 codeBox.IsEnabled = false;
                 codeBox.IsEnabled = false;
                 codeLookupButton.IsEnabled = false;
                 codeResultBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), codeBox.Text, StringTable.Get(-371555588), null);
-                if(controller.cup == EditMode.Delete) {
+                if(controller.Mode == EditMode.Delete) {
                     toolbarPanel.IsEnabled = false;
                     field24PickButton.IsEnabled = false;
                     field24EditButton.IsEnabled = false;
@@ -298,7 +298,7 @@ namespace Reports {
             query = connection.AddQuery(StringTable.Get(-371462389) + tableName, keys, true);
             query.ClearFieldsInfo();
             transaction = connection.BeginTransaction();
-            if(controller.cup == EditMode.Insert) {
+            if(controller.Mode == EditMode.Insert) {
                 recordId = queryService.NextSequenceCodeFormatted(StringTable.Get(-371564777), StringTable.Get(-371525667), 5, transaction);
                 query.FieldPut(StringTable.Get(-371527089), codeBox.Text);
                 query.FieldPut(StringTable.Get(-371525667), recordId);
@@ -315,12 +315,12 @@ namespace Reports {
             query.FieldPutDateTime(StringTable.Get(-371462424), formatter.nxn(DateTime.Now));
             query.FieldPut(StringTable.Get(-371462438), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
             query.FieldPut(StringTable.Get(-371462452), Environment.MachineName);
-            if(controller.cup == EditMode.Insert) {
-                result = query.Insert(controller.ctx, transaction);
-            } else if(controller.cup == EditMode.Update) {
-                result = query.Update(controller.ctx, tableName, keys, transaction);
+            if(controller.Mode == EditMode.Insert) {
+                result = query.Insert(controller.TableName, transaction);
+            } else if(controller.Mode == EditMode.Update) {
+                result = query.Update(controller.TableName, tableName, keys, transaction);
             } else if(queryService.VerifyFieldPairUniqueAlt(transaction, codeBox.Text, recordId)) {
-                result = query.Delete(controller.ctx, tableName, keys, transaction);
+                result = query.Delete(controller.TableName, tableName, keys, transaction);
             } else {
                 result = -1;
             }

@@ -46,164 +46,164 @@ namespace Reports {
 			base.Title = this.request.dfg() + StringTable.Get(-371551719) + array[(int)this.request.dbw];
 
 			this.controller = new BindingHost(this) {
-				ctx = StringTable.Get(-371564787),
-				cug = this,
-				cuk = new InitializeCallback(this.LoadRecord),
-				cup = this.request.dbw,
-				cuj = new SaveCallback(this.SaveRecord),
-				cul = StatusIndicator,
-				cum = CloseButton
+				TableName = StringTable.Get(-371564787),
+				Window = this,
+				Prepare = new InitializeCallback(this.LoadRecord),
+				Mode = this.request.dbw,
+				Save = new SaveCallback(this.SaveRecord),
+				StatusPanel = StatusIndicator,
+				SaveButton = CloseButton
 			};
 
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371542214), this.documentCode, new ValidationHandler(this.ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371542214), this.documentCode, new ValidationHandler(this.ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupCode),
 				Button = CodeLookupButton
 				}
 			}, NameTextBox));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541306), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541306)) : string.Empty, new ValidationHandler(this.controller.cuz), PartnerLabel, PartnerTextBox, null, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543885), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543885)) : string.Empty, new ValidationHandler(this.controller.cvb), ReviewerLabel, ReviewerTextBox, null, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543249), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543249)) : string.Empty, new ValidationHandler(this.controller.cuz), SupervisorLabel, SupervisorTextBox, null, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481617), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481617)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateAccount), AccountLabel, AccountTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541306), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541306)) : string.Empty, new ValidationHandler(this.controller.cuz), PartnerLabel, PartnerTextBox, null, null));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543885), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543885)) : string.Empty, new ValidationHandler(this.controller.cvb), ReviewerLabel, ReviewerTextBox, null, null));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543249), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543249)) : string.Empty, new ValidationHandler(this.controller.cuz), SupervisorLabel, SupervisorTextBox, null, null));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481617), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481617)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateAccount), AccountLabel, AccountTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupAccount), 
 				Button = AccountLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481647), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481647)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateSecondAccount), SecondAccountLabel, SecondAccountTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481647), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481647)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateSecondAccount), SecondAccountLabel, SecondAccountTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupSecondAccount), 
 				Button = SecondAccountLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481661), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481661)) : string.Empty, new ValidationHandler(this.ValidateThirdAccount), ThirdAccountLabel, ThirdAccountTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481661), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481661)) : string.Empty, new ValidationHandler(this.ValidateThirdAccount), ThirdAccountLabel, ThirdAccountTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupThirdAccount), 
 				Button = ThirdAccountLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371541374), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541374)) : string.Empty, new ValidationHandler(this.ValidateBranch), BranchLabel, BranchTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541374), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541374)) : string.Empty, new ValidationHandler(this.ValidateBranch), BranchLabel, BranchTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupBranch), 
 				Button = BranchLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543400), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543400)) : string.Empty, new ValidationHandler(this.ValidateCurrency), CurrencyLabel, CurrencyTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543400), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543400)) : string.Empty, new ValidationHandler(this.ValidateCurrency), CurrencyLabel, CurrencyTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupCurrency), 
 				Button = CurrencyLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371530463), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371530463)) : string.Empty, new ValidationHandler(this.ValidateRegion), RegionLabel, RegionTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371530463), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371530463)) : string.Empty, new ValidationHandler(this.ValidateRegion), RegionLabel, RegionTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupRegion), 
 				Button = RegionLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543351), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543351)) : string.Empty, new ValidationHandler(this.ValidateDepartment), DepartmentLabel, DepartmentTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543351), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543351)) : string.Empty, new ValidationHandler(this.ValidateDepartment), DepartmentLabel, DepartmentTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupDepartment), 
 				Button = DepartmentLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543427), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543427)) : string.Empty, new ValidationHandler(this.ValidateProject), ProjectLabel, ProjectTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543427), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543427)) : string.Empty, new ValidationHandler(this.ValidateProject), ProjectLabel, ProjectTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupProject), 
 				Button = ProjectLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543458), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543458)) : string.Empty, new ValidationHandler(this.ValidateCostCenter), CostCenterLabel, CostCenterTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543458), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543458)) : string.Empty, new ValidationHandler(this.ValidateCostCenter), CostCenterLabel, CostCenterTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupCostCenter), 
 				Button = CostCenterLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543220), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543220))) : string.Empty, new ValidationHandler(this.controller.cus), StartDateLabel, StartDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543220), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543220))) : string.Empty, new ValidationHandler(this.controller.cus), StartDateLabel, StartDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543296), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543296))) : string.Empty, new ValidationHandler(this.controller.cus), EndDateLabel, EndDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543296), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543296))) : string.Empty, new ValidationHandler(this.controller.cus), EndDateLabel, EndDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543337), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543337))) : string.Empty, new ValidationHandler(this.ValidateReviewDate), ReviewDateLabel, ReviewDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543337), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543337))) : string.Empty, new ValidationHandler(this.ValidateReviewDate), ReviewDateLabel, ReviewDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371530156), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371530156)) : 0.0, this.localizer.Translate(StringTable.Get(-371530156)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.ValidateAmount), AmountLabel, AmountTextBox, null, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543114), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543114))) : string.Empty, new ValidationHandler(this.controller.cus), PostDateLabel, PostDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371530156), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371530156)) : 0.0, this.localizer.Translate(StringTable.Get(-371530156)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.ValidateAmount), AmountLabel, AmountTextBox, null, null));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543114), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543114))) : string.Empty, new ValidationHandler(this.controller.cus), PostDateLabel, PostDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371481773), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481773)) : 0.0, this.localizer.Translate(StringTable.Get(-371481773)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateRate), RateLabel, RateTextBox, null, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543141), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543141))) : string.Empty, new ValidationHandler(this.controller.cus), ExpiryDateLabel, ExpiryDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371481773), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481773)) : 0.0, this.localizer.Translate(StringTable.Get(-371481773)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateRate), RateLabel, RateTextBox, null, null));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543141), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543141))) : string.Empty, new ValidationHandler(this.controller.cus), ExpiryDateLabel, ExpiryDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371544036), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544036)) : 0.0, this.localizer.Translate(StringTable.Get(-371544036)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), InterestLabel, InterestTextBox, null, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543112), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543112))) : string.Empty, new ValidationHandler(this.controller.cus), MaturityLabel, MaturityTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371544036), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544036)) : 0.0, this.localizer.Translate(StringTable.Get(-371544036)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), InterestLabel, InterestTextBox, null, null));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543112), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543112))) : string.Empty, new ValidationHandler(this.controller.cus), MaturityLabel, MaturityTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371481787), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481787)) : 0.0, this.localizer.Translate(StringTable.Get(-371481787)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateAccrualRate), AccrualRateLabel, AccrualRateTextBox, null, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371543155), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543155))) : string.Empty, new ValidationHandler(this.controller.cus), AccrualDateLabel, AccrualDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371481787), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481787)) : 0.0, this.localizer.Translate(StringTable.Get(-371481787)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateAccrualRate), AccrualRateLabel, AccrualRateTextBox, null, null));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543155), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543155))) : string.Empty, new ValidationHandler(this.controller.cus), AccrualDateLabel, AccrualDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371544050), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544050)) : 0.0, this.localizer.Translate(StringTable.Get(-371544050)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), FeeLabel, FeeTextBox, null, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371459385), string.Empty, this.localizer.Translate(StringTable.Get(-371543828)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateReference), ReferenceLabel, ReferenceTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371544050), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544050)) : 0.0, this.localizer.Translate(StringTable.Get(-371544050)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), FeeLabel, FeeTextBox, null, null));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371459385), string.Empty, this.localizer.Translate(StringTable.Get(-371543828)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateReference), ReferenceLabel, ReferenceTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupReference),
 				Button = ReferenceLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371459401), string.Empty, this.localizer.Translate(StringTable.Get(-371543842)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateAltReference), AltReferenceLabel, AltReferenceTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371459401), string.Empty, this.localizer.Translate(StringTable.Get(-371543842)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateAltReference), AltReferenceLabel, AltReferenceTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupAltReference),
 				Button = AltReferenceLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481687), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481687)) : string.Empty, new ValidationHandler(this.ValidateClass), ClassLabel, ClassTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481687), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481687)) : string.Empty, new ValidationHandler(this.ValidateClass), ClassLabel, ClassTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupClass),
 				Button = ClassLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481701), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481701)) : string.Empty, new ValidationHandler(this.ValidateType), TypeLabel, TypeTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481701), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481701)) : string.Empty, new ValidationHandler(this.ValidateType), TypeLabel, TypeTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupType),
 				Button = TypeLookupButton
 				}
 			}, null));
-			this.controller.cun.Add(this.controller.cur(StringTable.Get(-371481715), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481715)) : string.Empty, new ValidationHandler(this.ValidateNotes), NotesLabel, NotesTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481715), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481715)) : string.Empty, new ValidationHandler(this.ValidateNotes), NotesLabel, NotesTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupNotes),
@@ -228,7 +228,7 @@ namespace Reports {
 
 		private bool ValidateAmount() {
 			double num = this.controller.odw(StringTable.Get(-371530156));
-			if (this.controller.cun[this.controller.cuh].sz() != this.controller.odv(StringTable.Get(-371530156)) && num != 0.0) {
+			if (this.controller.Fields[this.controller.CurrentIndex].sz() != this.controller.odv(StringTable.Get(-371530156)) && num != 0.0) {
 				double nsq = this.formatter.ParseNumber(this.queryService.SaveRecordFields(StringTable.Get(-371473066), null, null, null));
 				double val = Math.Round(num * nsq / 100.0, 0, MidpointRounding.AwayFromZero);
 				if (this.controller.odw(StringTable.Get(-371544036)) == 0.0) {
@@ -645,8 +645,8 @@ namespace Reports {
 			query.SetNull(StringTable.Get(-371530463));
 			query.SetNull(StringTable.Get(-371543427));
 			query.SetNull(StringTable.Get(-371543458));
-			if (this.controller.cup == EditMode.UJ_REKORD || this.controller.cup == EditMode.MO_REKORD) {
-				if (this.controller.cup == EditMode.MO_REKORD) {
+			if (this.controller.Mode == EditMode.UJ_REKORD || this.controller.Mode == EditMode.MO_REKORD) {
+				if (this.controller.Mode == EditMode.MO_REKORD) {
 					List<QueryParameter> originalParameters = new List<QueryParameter>();
 					QueryParameter originalCode = new QueryParameter();
 					originalCode.SetName(StringTable.Get(-371542214));
@@ -687,7 +687,7 @@ namespace Reports {
 				balancePartner.SetValue(partnerCode);
 				balanceParameters.Add(balancePartner);
 				Shared.MyQuery balance = this.connection.AddQuery(balanceSql, balanceParameters, true, transaction);
-				if (this.controller.cup == EditMode.MO_REKORD) {
+				if (this.controller.Mode == EditMode.MO_REKORD) {
 					if (balance.Status && original != null && original.Status && original.FieldGetDouble(StringTable.Get(-371530156)) != original.FieldGetDouble(StringTable.Get(-371543070))) {
 						query.FieldPut(StringTable.Get(-371543070), balance.FieldGetDouble(StringTable.Get(-371460660)), 2, false);
 					} else {
@@ -708,14 +708,14 @@ namespace Reports {
 				query.FieldPut(StringTable.Get(-371543988), this.formatter.ParseNumber(this.SecondaryAmountTextBox.Text.Replace(StringTable.Get(-371549532), string.Empty)), 2, false);
 				query.FieldPut(StringTable.Get(-371544002), this.formatter.ParseNumber(this.TertiaryAmountTextBox.Text.Replace(StringTable.Get(-371549532), string.Empty)), 2, false);
 				query.FieldPut(StringTable.Get(-371543501), this.RemarksTextBox.Text, true);
-				if (this.controller.cup == EditMode.UJ_REKORD) {
+				if (this.controller.Mode == EditMode.UJ_REKORD) {
 					query.FieldPut(StringTable.Get(-371481729), StringTable.Get(-371557116));
 				} else {
 					query.FieldPut(StringTable.Get(-371481729), (this.IsClosedCheckBox.IsChecked == true) ? StringTable.Get(-371577682) : StringTable.Get(-371557116));
 				}
 				query.FieldPut(StringTable.Get(-371481759), (this.IsActiveCheckBox.IsChecked == true) ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
 				query.FieldPut(StringTable.Get(-371482613), (this.IsApprovedCheckBox.IsChecked == true) ? StringTable.Get(-371548322) : StringTable.Get(-371548330));
-				if (this.controller.cup == EditMode.MO_REKORD) {
+				if (this.controller.Mode == EditMode.MO_REKORD) {
 					result = query.Update(StringTable.Get(-371564787), condition, keyParameters, transaction) >= 0;
 				} else {
 					result = query.Insert(StringTable.Get(-371564787), transaction) >= 0;

@@ -47,45 +47,45 @@ namespace Reports
 
             this.controller = new DocumentController(this)
             {
-                ctx = string.Empty,
-                cug = this,
-                cuk = new IsReadyCheck(this.LoadRecord),
-                cup = EditMode.HIGH,
-                cuj = new IsEnabledCheck(this.SaveRecord),
-                cul = this.attachmentControl,
-                cum = this.okButton
+                TableName = string.Empty,
+                Window = this,
+                Prepare = new IsReadyCheck(this.LoadRecord),
+                Mode = EditMode.HIGH,
+                Save = new IsEnabledCheck(this.SaveRecord),
+                StatusPanel = this.attachmentControl,
+                SaveButton = this.okButton
             };
 
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546803), this.record.t171_04Desc, this.localizer.Translate(StringTable.Get(-371546803)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), new ActionHandler(this.ValidateCode), this.nameLabel, this.nameBox, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546803), this.record.t171_04Desc, this.localizer.Translate(StringTable.Get(-371546803)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), new ActionHandler(this.ValidateCode), this.nameLabel, this.nameBox, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Button = this.nameSearchButton, Handler = new IsValidCheck(this.SearchName) },
                 new KeyBinding() { Key = Key.F2, Button = this.nameNewButton, Handler = new IsValidCheck(this.NewName) },
                 new KeyBinding() { Key = Key.F3, Button = this.nameCheckButton, Handler = new IsValidCheck(this.CheckName) }
             }, this.codeBox));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546891), this.record.t171_03, this.localizer.Translate(StringTable.Get(-371546891)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.ValidateField03), this.field03Label, this.field03Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371523840), this.record.t171_18, this.localizer.Translate(StringTable.Get(-371523840)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field18Label, this.field18Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371570604), this.record.t171_21, this.localizer.Translate(StringTable.Get(-371570604)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field21Label, this.field21Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371564707), this.record.t171_16, this.localizer.Translate(StringTable.Get(-371564707)), StringTable.Get(-371555410), 2, 0, StringTable.Get(-371468394), new ActionHandler(this.ValidateField16), this.field16Label, this.field16Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546891), this.record.t171_03, this.localizer.Translate(StringTable.Get(-371546891)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.ValidateField03), this.field03Label, this.field03Box, null, null));
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371523840), this.record.t171_18, this.localizer.Translate(StringTable.Get(-371523840)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field18Label, this.field18Box, null, null));
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371570604), this.record.t171_21, this.localizer.Translate(StringTable.Get(-371570604)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field21Label, this.field21Box, null, null));
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371564707), this.record.t171_16, this.localizer.Translate(StringTable.Get(-371564707)), StringTable.Get(-371555410), 2, 0, StringTable.Get(-371468394), new ActionHandler(this.ValidateField16), this.field16Label, this.field16Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Button = this.field16LookupButton, Handler = new IsValidCheck(this.LookupField16) }
             }, this.field16DescBox));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546914), this.record.t171_05, this.localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField05), this.field05Label, this.field05Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546914), this.record.t171_05, this.localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField05), this.field05Label, this.field05Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.odt) }
             }, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546944), this.record.t171_06, this.localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField06), this.field06Label, this.field06Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546944), this.record.t171_06, this.localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField06), this.field06Label, this.field06Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.odt) }
             }, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371546958), this.record.t171_07, this.localizer.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField07), this.field07Label, this.field07Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546958), this.record.t171_07, this.localizer.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField07), this.field07Label, this.field07Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.odt) }
             }, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371523656), this.record.t171_08, this.localizer.Translate(StringTable.Get(-371523656)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371467791), new ActionHandler(this.ValidateField08), this.field08Label, this.field08Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371523656), this.record.t171_08, this.localizer.Translate(StringTable.Get(-371523656)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371467791), new ActionHandler(this.ValidateField08), this.field08Label, this.field08Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Button = this.field08LookupButton, Handler = new IsValidCheck(this.LookupField08) }
             }, this.field08DescBox));
-            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371523670), this.record.t171_11, this.localizer.Translate(StringTable.Get(-371523670)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField11), this.field11Label, this.field11Box, null, null));
-            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371587775), this.record.t171_10, this.localizer.Translate(StringTable.Get(-371587775)), StringTable.Get(-371548330), 14, 6, StringTable.Get(-371467832), new ActionHandler(this.ValidateField10), this.field10Label, this.field10Box, new List<KeyBinding> {
+            this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371523670), this.record.t171_11, this.localizer.Translate(StringTable.Get(-371523670)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField11), this.field11Label, this.field11Box, null, null));
+            this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371587775), this.record.t171_10, this.localizer.Translate(StringTable.Get(-371587775)), StringTable.Get(-371548330), 14, 6, StringTable.Get(-371467832), new ActionHandler(this.ValidateField10), this.field10Label, this.field10Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Button = this.field10RateButton, AsyncHandler = new AsyncCheck(this.FetchRateAsync) }
             }, null));
-            this.controller.cun.Add(((FormController)this.controller).cur(StringTable.Get(-371523684), this.record.t171_12, this.localizer.Translate(StringTable.Get(-371523684)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField12), this.field12Label, this.field12Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371558865), this.record.t171_30, this.localizer.Translate(StringTable.Get(-371558865)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(this.controller.cuz), this.field30Label, this.field30Box, null, null));
-            this.controller.cun.Add(this.controller.cur(StringTable.Get(-371549524), this.record.t171_29, this.localizer.Translate(StringTable.Get(-371549524)), StringTable.Get(-371555410), 30, 0, StringTable.Get(-371461208), new ActionHandler(this.controller.cuz), this.field29Label, this.field29Box, null, null));
+            this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371523684), this.record.t171_12, this.localizer.Translate(StringTable.Get(-371523684)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField12), this.field12Label, this.field12Box, null, null));
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371558865), this.record.t171_30, this.localizer.Translate(StringTable.Get(-371558865)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(this.controller.cuz), this.field30Label, this.field30Box, null, null));
+            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371549524), this.record.t171_29, this.localizer.Translate(StringTable.Get(-371549524)), StringTable.Get(-371555410), 30, 0, StringTable.Get(-371461208), new ActionHandler(this.controller.cuz), this.field29Label, this.field29Box, null, null));
             this.controller.cur();
         }
 
@@ -100,12 +100,12 @@ namespace Reports
                 {
                     this.field30Box.Text = query.FieldGet(StringTable.Get(-371473868));
                 }
-                this.controller.cul.gcd.Text = string.Empty;
+                this.controller.StatusPanel.gcd.Text = string.Empty;
             }
             else
             {
                 this.statusBox.Text = string.Empty;
-                this.controller.cul.gcd.Text = this.localizer.Translate(StringTable.Get(-371523072));
+                this.controller.StatusPanel.gcd.Text = this.localizer.Translate(StringTable.Get(-371523072));
             }
             query.FreeQuery();
             return status;
@@ -140,7 +140,7 @@ namespace Reports
 
         private bool ValidateField03()
         {
-            if (this.controller.cup == EditMode.LOW)
+            if (this.controller.Mode == EditMode.LOW)
             {
                 Shared.MyConnect connect = this.connection;
                 string queryString = StringTable.Get(-371517400);
@@ -163,11 +163,11 @@ namespace Reports
                 Shared.MyQuery query = connect.AddQuery(queryString, pars, true);
                 if (query.Status)
                 {
-                    this.controller.cul.gcd.Text = this.localizer.Translate(StringTable.Get(-371516031));
+                    this.controller.StatusPanel.gcd.Text = this.localizer.Translate(StringTable.Get(-371516031));
                 }
                 else
                 {
-                    this.controller.cul.gcd.Text = string.Empty;
+                    this.controller.StatusPanel.gcd.Text = string.Empty;
                 }
                 query.FreeQuery();
             }
@@ -221,7 +221,7 @@ namespace Reports
                 int num = (int) (DateTime.Now - time).TotalDays;
                 if ((num > 365) || (num < -365))
                 {
-                    this.controller.cul.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
+                    this.controller.StatusPanel.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
                 }
             }
             return flag;
@@ -238,7 +238,7 @@ namespace Reports
                     int num = (int) (DateTime.Now - time).TotalDays;
                     if ((num > 365) || (num < -365))
                     {
-                        this.controller.cul.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
+                        this.controller.StatusPanel.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace Reports
                     int num = (int) (DateTime.Now - time).TotalDays;
                     if ((num > 365) || (num < -365))
                     {
-                        this.controller.cul.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
+                        this.controller.StatusPanel.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
                     }
                 }
             }
@@ -300,7 +300,7 @@ namespace Reports
                     this.field10Box.IsTabStop = true;
                     this.field12Box.IsEnabled = true;
                     this.field10Box.Focus();
-                    this.controller.cuh = this.controller.odz(StringTable.Get(-371523684));
+                    this.controller.CurrentIndex = this.controller.odz(StringTable.Get(-371523684));
                     return flag2;
                 }
                 this.field10Box.Text = this.formatter.FormatValue(1, 6);
@@ -366,7 +366,7 @@ namespace Reports
         private bool LoadRecord()
         {
             this.codeInfoBox.Text = this.queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), this.record.t171_17, StringTable.Get(-371555588), null);
-            if (this.controller.cup != EditMode.LOW)
+            if (this.controller.Mode != EditMode.LOW)
             {
                 this.codeBox.Text = this.record.t171_04;
                 Shared.MyQuery query = this.queryService.OpenByCodeAndLabel(this.record.t171_17, this.record.t171_04);

@@ -50,24 +50,24 @@ namespace Reports
             Title = context.dfg() + StringTable.Get(-371551719) + tmpStr[(int)context.dbw];
             binder = new BindingHost(this)
             {
-                ctx = StringTable.Get(-371561792),
-                cug = this,
-                cuk = new InitializeCallback(InitializeForm),
-                cup = context.dbw,
-                cuj = new SaveCallback(SaveRecord),
-                cul = StatusView,
-                cum = SaveButton
+                TableName = StringTable.Get(-371561792),
+                Window = this,
+                Prepare = new InitializeCallback(InitializeForm),
+                Mode = context.dbw,
+                Save = new SaveCallback(SaveRecord),
+                StatusPanel = StatusView,
+                SaveButton = SaveButton
             };
 
-            binder.cun.Add(binder.cur(StringTable.Get(-371568558), initialKey, new ValidationHandler(ValidateKey), KeyLabel, KeyTextBox, new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupKey), Button = KeyLookupButton } }, KeyDescriptionBox));
+            binder.Fields.Add(binder.cur(StringTable.Get(-371568558), initialKey, new ValidationHandler(ValidateKey), KeyLabel, KeyTextBox, new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupKey), Button = KeyLookupButton } }, KeyDescriptionBox));
 
-            binder.cun.Add(binder.cur(StringTable.Get(-371568572), context.dbw == EditMode.etpAdd ? string.Empty : context.dfd(StringTable.Get(-371568572)), new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.cur(StringTable.Get(-371568572), context.dbw == EditMode.etpAdd ? string.Empty : context.dfd(StringTable.Get(-371568572)), new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
             { new KeyBinding() { Key=Key.F1, Handler=new CommandHandler(LookupCode), Button=CodeLookupButton } }, CodeNameBox));
 
-            binder.cun.Add(binder.cur(StringTable.Get(-371458686), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458686)))), new ValidationHandler(binder.cus), FirstLabel, FirstTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.cur(StringTable.Get(-371458686), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458686)))), new ValidationHandler(binder.cus), FirstLabel, FirstTextBox, new List<KeyBinding>
             { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
 
-            binder.cun.Add(binder.cur(StringTable.Get(-371458700), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458700)))), new ValidationHandler(binder.cus), SecondLabel, SecondTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.cur(StringTable.Get(-371458700), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458700)))), new ValidationHandler(binder.cus), SecondLabel, SecondTextBox, new List<KeyBinding>
             { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
             binder.cur();
         }
@@ -105,7 +105,7 @@ namespace Reports
             KeyDescriptionBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), KeyTextBox.Text, StringTable.Get(-371555588), null);
             if (context.dbw != EditMode.etpAdd)
             {
-                binder.cuh = binder.odz(StringTable.Get(-371568572));
+                binder.CurrentIndex = binder.odz(StringTable.Get(-371568572));
                 ValidateCode();
                 KeyTextBox.IsEnabled = false;
                 CodeTextBox.IsEnabled = false;
@@ -135,17 +135,17 @@ namespace Reports
             queryService.CopyRecordFields(binder, tmpQuery);
 
             // módosítás vagy beillesztés vagy törlés
-            if (binder.cup == EditMode.etpAdd)
+            if (binder.Mode == EditMode.etpAdd)
             {
-                tmpRes = tmpQuery.Insert(binder.ctx, tmpTud) >= 0;
+                tmpRes = tmpQuery.Insert(binder.TableName, tmpTud) >= 0;
             }
-            else if (binder.cup == EditMode.etpModify)
+            else if (binder.Mode == EditMode.etpModify)
             {
-                tmpRes = tmpQuery.Update(binder.ctx, elapche, selapbe, tmpTud) >= 0;
+                tmpRes = tmpQuery.Update(binder.TableName, elapche, selapbe, tmpTud) >= 0;
             }
             else
             {
-                tmpRes = tmpQuery.Delete(binder.ctx, elapche, selapbe, tmpTud) >= 0;
+                tmpRes = tmpQuery.Delete(binder.TableName, elapche, selapbe, tmpTud) >= 0;
             }
 
             if (tmpRes)

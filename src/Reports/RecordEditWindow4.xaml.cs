@@ -74,30 +74,30 @@ namespace Reports
             mi_Tu = new BindingHost(this)
             {
                 // Tábla neve
-                ctx = StringTable.Get(-371561798),
+                TableName = StringTable.Get(-371561798),
 
                 // Az űrlap
-                cug = this,
+                Window = this,
 
                 // Az űrlap inicializálása a rekord alapján
-                cuk = LoadRecord,
+                Prepare = LoadRecord,
 
                 // Az űrlap behívásának a módja
-                cup = loTwl,
+                Mode = loTwl,
 
                 // Mentés
-                cuj = SaveRecord,
+                Save = SaveRecord,
 
                 // Gomb alappal
-                cul = CommandBar,
+                StatusPanel = CommandBar,
 
                 // Gomb
-                cum = SaveButton
+                SaveButton = SaveButton
             };
 
             // --- Az elemek listája ---
 
-            mi_Tu.cun.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371543716),
                 mi_TkFtCe,
                 new ValidationHandler(ValidateCode),
@@ -115,7 +115,7 @@ namespace Reports
                 StatusBox
             ));
 
-            mi_Tu.cun.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371543730),
                 mi_Qoty == null ? string.Empty : mi_Qoty.FieldGet(StringTable.Get(-371543730)),
                 new ValidationHandler(ValidateNumber),
@@ -133,7 +133,7 @@ namespace Reports
                 DescriptionBox
             ));
 
-            mi_Tu.cun.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371543774),
                 mi_Qoty == null ? string.Empty : mi_GwCe.bll(mi_Qoty.FieldGetDate(StringTable.Get(-371543774))),
                 new ValidationHandler(ValidateDate),
@@ -150,7 +150,7 @@ namespace Reports
                 null
             ));
 
-            mi_Tu.cun.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371543814),
                 mi_Qoty == null ? string.Empty : mi_Qoty.FieldGet(StringTable.Get(-371543814)),
                 new ValidationHandler(mi_Tu.cvb),
@@ -160,7 +160,7 @@ namespace Reports
                 null
             ));
 
-            mi_Tu.cun.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371543828),
                 mi_Qoty == null ? string.Empty : mi_Qoty.FieldGet(StringTable.Get(-371543828)),
                 new ValidationHandler(ValidateStart),
@@ -178,7 +178,7 @@ namespace Reports
                 StartCodeBox
             ));
 
-            mi_Tu.cun.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371543842),
                 mi_Qoty == null ? string.Empty : mi_Qoty.FieldGet(StringTable.Get(-371543842)),
                 new ValidationHandler(ValidateEnd),
@@ -196,7 +196,7 @@ namespace Reports
                 EndCodeBox
             ));
 
-            mi_Tu.cun.Add(
+            mi_Tu.Fields.Add(
                 ((FormController)mi_Tu).cur(
                     StringTable.Get(-371543802),
                     mi_Qoty == null ? 0 : mi_Qoty.FieldGetDouble(StringTable.Get(-371543802)),
@@ -213,7 +213,7 @@ namespace Reports
                 )
             );
 
-            mi_Tu.cun.Add(
+            mi_Tu.Fields.Add(
                 ((FormController)mi_Tu).cur(
                     StringTable.Get(-371543800),
                     mi_Qoty == null ? 0 : mi_Qoty.FieldGetDouble(StringTable.Get(-371543800)),
@@ -346,7 +346,7 @@ namespace Reports
                 CodeLookupButton.IsEnabled = false;
                 NumberLookupButton.IsEnabled = false;
 
-                mi_Tu.cuh = mi_Tu.odz(StringTable.Get(-371543730));
+                mi_Tu.CurrentIndex = mi_Tu.odz(StringTable.Get(-371543730));
 
                 ValidateNumber();
 
@@ -358,7 +358,7 @@ namespace Reports
                 PrimaryCheckBox.IsChecked = (mi_Qoty.FieldGet(StringTable.Get(-371543788)) == StringTable.Get(-371548322));
                 ApprovedCheckBox.IsChecked = (mi_Qoty.FieldGet(StringTable.Get(-371543760)) == StringTable.Get(-371548322));
                 PostedCheckBox.IsChecked = (mi_Qoty.FieldGet(StringTable.Get(-371587533)) == StringTable.Get(-371548322));
-                if (mi_Tu.cup == EditMode.Delete || mi_Tu.cup == EditMode.Approve)
+                if (mi_Tu.Mode == EditMode.Delete || mi_Tu.Mode == EditMode.Approve)
                 {
                     DateBox.IsEnabled = false;
                     BalanceBox.IsEnabled = false;
@@ -367,7 +367,7 @@ namespace Reports
                     DebitBox.IsEnabled = false;
                     CreditBox.IsEnabled = false;
                     PrimaryCheckBox.IsEnabled = false;
-                    if (mi_Tu.cup == EditMode.Delete) ApprovedCheckBox.IsEnabled = false;
+                    if (mi_Tu.Mode == EditMode.Delete) ApprovedCheckBox.IsEnabled = false;
                     PostedCheckBox.IsEnabled = false;
                     StartLookupButton.IsEnabled = false;
                     EndLookupButton.IsEnabled = false;
@@ -459,7 +459,7 @@ namespace Reports
             }
 
             // Jóváhagyás
-            if (mi_Tu.cup == EditMode.Approve)
+            if (mi_Tu.Mode == EditMode.Approve)
             {
                 List<QueryParameter> ma = new List<QueryParameter>();
                 loPar = new QueryParameter();
@@ -501,19 +501,19 @@ namespace Reports
                 loKfhlung.FieldPut(StringTable.Get(-371481899), System.Environment.MachineName);
 
                 // Új rekord felvitele
-                if (mi_Tu.cup == EditMode.New)
+                if (mi_Tu.Mode == EditMode.New)
                 {
-                    loFlse = loKfhlung.Insert(mi_Tu.ctx, loNkSfh) >= 0;
+                    loFlse = loKfhlung.Insert(mi_Tu.TableName, loNkSfh) >= 0;
                 }
                 // Rekord módosítása
-                else if (mi_Tu.cup == EditMode.Modify)
+                else if (mi_Tu.Mode == EditMode.Modify)
                 {
-                    loFlse = loKfhlung.Update(mi_Tu.ctx, msg, loKord, loNkSfh) >= 0;
+                    loFlse = loKfhlung.Update(mi_Tu.TableName, msg, loKord, loNkSfh) >= 0;
                 }
                 // Rekord törlése
-                else if (mi_Tu.cup == EditMode.Delete)
+                else if (mi_Tu.Mode == EditMode.Delete)
                 {
-                    loFlse = loKfhlung.Delete(mi_Tu.ctx, msg, loKord, loNkSfh) >= 0;
+                    loFlse = loKfhlung.Delete(mi_Tu.TableName, msg, loKord, loNkSfh) >= 0;
                 }
 
                 // A kapcsolódó összesítések módosítása
@@ -534,7 +534,7 @@ namespace Reports
                             double loFsdo = loKfhlung.FieldGetDouble(StringTable.Get(-371530156));
                             DateTime loCaux = loKfhlung.FieldGetDate(StringTable.Get(-371543337));
 
-                            if (mi_Tu.cup == EditMode.New)
+                            if (mi_Tu.Mode == EditMode.New)
                             {
                                 if (PrimaryCheckBox.IsChecked == true)
                                 {
@@ -548,7 +548,7 @@ namespace Reports
                                     loFmux += mi_Tu.odw(StringTable.Get(-371543800));
                                 }
                             }
-                            else if (mi_Tu.cup == EditMode.Modify)
+                            else if (mi_Tu.Mode == EditMode.Modify)
                             {
                                 if (PrimaryCheckBox.IsChecked == true)
                                 {
@@ -567,7 +567,7 @@ namespace Reports
                                     loFmux += mi_Tu.odw(StringTable.Get(-371543800));
                                 }
                             }
-                            else if (mi_Tu.cup == EditMode.Delete)
+                            else if (mi_Tu.Mode == EditMode.Delete)
                             {
                                 if (PrimaryCheckBox.IsChecked == true)
                                 {
@@ -610,7 +610,7 @@ namespace Reports
                                 loArVt = now;
                             }
 
-                            if (mi_Tu.cup == EditMode.New || mi_Tu.cup == EditMode.Delete)
+                            if (mi_Tu.Mode == EditMode.New || mi_Tu.Mode == EditMode.Delete)
                             {
                                 loKfhlung.FieldPut(StringTable.Get(-371543114), loArVt);
                                 loKfhlung.FieldPut(StringTable.Get(-371543112), loArVt);

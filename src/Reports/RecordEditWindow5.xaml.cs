@@ -50,14 +50,14 @@ namespace Reports {
 			Title = context != null ? context.dfg() + StringTable.Get(-371551719) + modeNames[(int)context.dbw] : localizer.Translate(StringTable.Get(-371469257)) + StringTable.Get(-371551719) + modeNames[0];
 
 			formController = new FormController {
-				ctx = StringTable.Get(-371561721), cug = this, cuk = new InitializeCallback(PrepareFields),
-				cup = (EditMode)(context != null ? (int)context.dbw : 0),
-				cuj = new SaveCallback(Save), cul = StatusView, cum = CancelButton
+				TableName = StringTable.Get(-371561721), Window = this, Prepare = new InitializeCallback(PrepareFields),
+				Mode = (EditMode)(context != null ? (int)context.dbw : 0),
+				Save = new SaveCallback(Save), StatusPanel = StatusView, SaveButton = CancelButton
 			};
 
-			formController.cun.Add(formController.cur(StringTable.Get(-371565473), currentCode == string.Empty ? initialCode : currentCode, new ValidationHandler(ValidateCode), FirstLabel, FirstBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new CommandHandler(Search), Button = LookupButton } }));
-			formController.cun.Add(formController.cur(StringTable.Get(-371548984), context != null ? (int)context.dbw == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371548984)) : string.Empty, new ValidationHandler(ValidateSequence), SecondLabel, SecondBox));
-			formController.cun.Add(formController.cur(StringTable.Get(-371549012), context != null ? (int)context.dbw == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371549012)) : string.Empty, new ValidationHandler(formController.cvb), ThirdLabel, ThirdBox));
+			formController.Fields.Add(formController.cur(StringTable.Get(-371565473), currentCode == string.Empty ? initialCode : currentCode, new ValidationHandler(ValidateCode), FirstLabel, FirstBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new CommandHandler(Search), Button = LookupButton } }));
+			formController.Fields.Add(formController.cur(StringTable.Get(-371548984), context != null ? (int)context.dbw == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371548984)) : string.Empty, new ValidationHandler(ValidateSequence), SecondLabel, SecondBox));
+			formController.Fields.Add(formController.cur(StringTable.Get(-371549012), context != null ? (int)context.dbw == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371549012)) : string.Empty, new ValidationHandler(formController.cvb), ThirdLabel, ThirdBox));
 			formController.cur();
 		}
 
@@ -93,7 +93,7 @@ namespace Reports {
 		}
 
 		private bool PrepareFields() {
-			if(formController.cup == EditMode.Modify || formController.cup == EditMode.Delete) {
+			if(formController.Mode == EditMode.Modify || formController.Mode == EditMode.Delete) {
 				FirstBox.IsEnabled = false;
 				SecondBox.IsEnabled = false;
 				LookupButton.IsEnabled = false; // Deactivate search button
@@ -116,7 +116,7 @@ namespace Reports {
 			record.ClearFieldsInfo();
 
 			var transaction = connection.BeginTransaction();
-			if(formController.cup == EditMode.New) {
+			if(formController.Mode == EditMode.New) {
 				record.FieldPut(StringTable.Get(-371565473), FirstBox.Text);
 				record.FieldPut(StringTable.Get(-371548984), SecondBox.Text);
 			}
@@ -124,13 +124,13 @@ namespace Reports {
 			record.FieldPut(StringTable.Get(-371549012), ThirdBox.Text);
 
 			int result;
-			if(formController.cup == EditMode.New) {
-				result = record.Insert(formController.ctx, transaction);
-			} else if(formController.cup == EditMode.Modify) {
+			if(formController.Mode == EditMode.New) {
+				result = record.Insert(formController.TableName, transaction);
+			} else if(formController.Mode == EditMode.Modify) {
 				record.FieldPut(StringTable.Get(-371486488), string.Empty, false);
-				result = record.Update(formController.ctx, tableName, keyFields, transaction);
+				result = record.Update(formController.TableName, tableName, keyFields, transaction);
 			} else if(queryService.VerifyFieldPairUnique(transaction, FirstBox.Text, SecondBox.Text)) {
-				result = record.Delete(formController.ctx, tableName, keyFields, transaction);
+				result = record.Delete(formController.TableName, tableName, keyFields, transaction);
 			} else result = -1;
 
 			bool by = false;

@@ -74,7 +74,7 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = StringTable.Get(-371561823),
+                TableName = StringTable.Get(-371561823),
                 Window = this,
                 ReadyCheck = new IsReadyCheck(PrepareForm),
                 Mode = (EditMode)(request != null ? (int)request.Mode : 0),
@@ -311,15 +311,15 @@ namespace Reports
             int result;
             if (controller.Mode == EditMode.Insert)
             {
-                result = query.Insert(controller.ctx, transaction);
+                result = query.Insert(controller.TableName, transaction);
             }
             else if (controller.Mode == EditMode.Update)
             {
-                result = query.Update(controller.ctx, condition, keys, transaction);
+                result = query.Update(controller.TableName, condition, keys, transaction);
             }
             else if (queryService.VerifyTableFieldUniqueB(transaction, CodeBox.Text, SequenceBox.Text))
             {
-                result = query.Delete(controller.ctx, condition, keys, transaction);
+                result = query.Delete(controller.TableName, condition, keys, transaction);
             }
             else
             {

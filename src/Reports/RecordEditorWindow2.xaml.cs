@@ -34,16 +34,16 @@ namespace Reports
         {
             bindingHost = new BindingHost(this)
             {
-                ctx = string.Empty,
-                cug = this,
-                cuk = LoadData,
-                cup = EditMode.Process,
-                cuj = Save,
-                cul = actionBar,
-                cum = saveButton
+                TableName = string.Empty,
+                Window = this,
+                Prepare = LoadData,
+                Mode = EditMode.Process,
+                Save = Save,
+                StatusPanel = actionBar,
+                SaveButton = saveButton
             };
 
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371524298), context.dfd(StringTable.Get(-371524298)), localizer.Translate(StringTable.Get(-371524298)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ValidateSource, sourceLabel, sourceTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371524298), context.dfd(StringTable.Get(-371524298)), localizer.Translate(StringTable.Get(-371524298)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ValidateSource, sourceLabel, sourceTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -52,9 +52,9 @@ namespace Reports
                     Handler = OpenSourceLookup
                 }
             }, resultTextBox));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371516539), StringTable.Get(-371521743), localizer.Translate(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeStartTextBox, (List<KeyBinding>)null, (TextBox)null));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371516559), StringTable.Get(-371521780), localizer.Translate(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeEndTextBox, (List<KeyBinding>)null, (TextBox)null));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371526026), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, firstDateLabel, firstDateTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371516539), StringTable.Get(-371521743), localizer.Translate(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeStartTextBox, (List<KeyBinding>)null, (TextBox)null));
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371516559), StringTable.Get(-371521780), localizer.Translate(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeEndTextBox, (List<KeyBinding>)null, (TextBox)null));
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371526026), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, firstDateLabel, firstDateTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -62,7 +62,7 @@ namespace Reports
                     Handler = bindingHost.odt
                 }
             }, (TextBox)null));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371526046), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateFirstDatesChecked, firstDateLabel, secondDateTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371526046), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateFirstDatesChecked, firstDateLabel, secondDateTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -70,7 +70,7 @@ namespace Reports
                     Handler = bindingHost.odt
                 }
             }, (TextBox)null));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371531365), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, secondLabel, secondTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371531365), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, secondLabel, secondTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -78,7 +78,7 @@ namespace Reports
                     Handler = bindingHost.odt
                 }
             }, (TextBox)null));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371531401), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateSecondDatesChecked, secondLabel, secondAltTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371531401), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateSecondDatesChecked, secondLabel, secondAltTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {

@@ -43,15 +43,15 @@ namespace Reports
 			}
 			host = new BindingHost(this)
 			{
-				ctx = StringTable.Get(-371476927),
-				cug = this,
-				cuk = new InitializeCallback(Khiba),
-				cup = popup != null ? popup.dbw : EditMode.Insert,
-				cuj = new SaveCallback(Rogzit),
-				cul = this.optionsPanel,
-				cum = this.saveButton
+				TableName = StringTable.Get(-371476927),
+				Window = this,
+				Prepare = new InitializeCallback(Khiba),
+				Mode = popup != null ? popup.dbw : EditMode.Insert,
+				Save = new SaveCallback(Rogzit),
+				StatusPanel = this.optionsPanel,
+				SaveButton = this.saveButton
 			};
-			host.cun.Add(host.cur(
+			host.Fields.Add(host.cur(
 				StringTable.Get(-371562624),
 				this.kodstr,
 				szotar.Translate(StringTable.Get(-371513672)),
@@ -72,7 +72,7 @@ namespace Reports
 					}
 				},
 				null));
-			host.cun.Add(host.cur(
+			host.Fields.Add(host.cur(
 				StringTable.Get(-371562637),
 				this.cikkstr,
 				szotar.Translate(StringTable.Get(-371562637)),
@@ -98,7 +98,7 @@ namespace Reports
 
 		private bool Khiba()
 		{
-			if (host.cup != EditMode.Insert) {
+			if (host.Mode != EditMode.Insert) {
 				nameBox.IsEnabled = false;
 				valueBox.IsEnabled = false;
 				nameLookupButton.IsEnabled = false;
@@ -201,7 +201,7 @@ namespace Reports
 			Shared.MyQuery lekerdezes = connect.AddQuery(StringTable.Get(-371513729) + feltetel, parm, true);
 			lekerdezes.ClearFieldsInfo();
 			DbTransaction tranzakcio = connect.BeginTransaction();
-			if (host.cup == EditMode.Insert) {
+			if (host.Mode == EditMode.Insert) {
 				lekerdezes.FieldPut(StringTable.Get(-371562624), this.nameBox.Text);
 				lekerdezes.FieldPut(StringTable.Get(-371562637), this.valueBox.Text);
 			}
@@ -213,14 +213,14 @@ namespace Reports
 			tulajdonsag += osztalycikkek.bli(flagFiveCheck);
 			lekerdezes.FieldPut(StringTable.Get(-371562706), tulajdonsag);
 			bool rogzit;
-			if (host.cup == EditMode.Insert) {
-				rogzit = lekerdezes.Insert(host.ctx, tranzakcio) >= 0;
+			if (host.Mode == EditMode.Insert) {
+				rogzit = lekerdezes.Insert(host.TableName, tranzakcio) >= 0;
 			}
-			else if (host.cup == EditMode.Update) {
-				rogzit = lekerdezes.Update(host.ctx, feltetel, parm, tranzakcio) >= 0;
+			else if (host.Mode == EditMode.Update) {
+				rogzit = lekerdezes.Update(host.TableName, feltetel, parm, tranzakcio) >= 0;
 			}
 			else {
-				rogzit = lekerdezes.Delete(host.ctx, feltetel, parm, tranzakcio) >= 0;
+				rogzit = lekerdezes.Delete(host.TableName, feltetel, parm, tranzakcio) >= 0;
 			}
 			if (rogzit) {
 				bool veglegesitve = connect.Commit(tranzakcio);

@@ -41,37 +41,37 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = StringTable.Get(-371555577),
-                cug = this,
-                cuk = new IsReadyCheck(PrepareFields),
-                cup = mode,
-                cuj = new IsEnabledCheck(SaveRecord),
-                cul = StatusBox,
-                cum = SaveButton
+                TableName = StringTable.Get(-371555577),
+                Window = this,
+                Prepare = new IsReadyCheck(PrepareFields),
+                Mode = mode,
+                Save = new IsEnabledCheck(SaveRecord),
+                StatusPanel = StatusBox,
+                SaveButton = SaveButton
             };
             string code = StringTable.Get(-371555574);
             Shared.MyQuery record = null;
             if (mode != EditMode.Insert)
-                record = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE " + code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = request.GetValue(code) } }, true);
+                record = connection.AddQuery("SELECT * FROM " + controller.TableName + " WHERE " + code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = request.GetValue(code) } }, true);
             Func<int, string> value = key => record != null ? record.FieldGet(StringTable.Get(key)) : string.Empty;
             int year = formatter.nxb(queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null));
             if (year < 1900)
                 year = DateTime.Today.Year;
             string text = StringTable.Get(-371555410), date = StringTable.Get(-371555547);
 
-            controller.cun.Add(Field(-371555574, value(-371555574), text, 3, new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCompanyLookup), Button = CodeButton } }));
-            controller.cun.Add(Field(-371555588, value(-371555588), text, 50, new ActionHandler(controller.cvb), NameLabel, NameBox));
-            controller.cun.Add(Field(-371549322, record != null ? value(-371549322) : StringTable.Get(-371539712), text, 3, new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCurrencyLookup), Button = CurrencyButton } }, CurrencyNameBox));
-            controller.cun.Add(Field(-371487959, record != null ? value(-371487959) : formatter.FormatDate(new DateTime(year, 1, 1)), date, 10, new ActionHandler(controller.cus), YearStartLabel, YearStartBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
-            controller.cun.Add(Field(-371487973, record != null ? value(-371487973) : formatter.FormatDate(new DateTime(year, 12, 31)), date, 10, new ActionHandler(ValidateYearEnd), YearEndLabel, YearEndBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
-            controller.cun.Add(Field(-371585680, value(-371585680), text, 13, new ActionHandler(controller.cva), TaxNumberLabel, TaxNumberBox));
-            controller.cun.Add(Field(-371540030, value(-371540030), text, 10, new ActionHandler(controller.cva), ZipLabel, ZipBox));
-            controller.cun.Add(Field(-371540044, value(-371540044), text, 30, new ActionHandler(controller.cva), CityLabel, CityBox));
-            controller.cun.Add(Field(-371540058, value(-371540058), text, 30, new ActionHandler(controller.cva), StreetLabel, StreetBox));
-            controller.cun.Add(Field(-371585707, value(-371585707), text, 30, new ActionHandler(controller.cva), BankAccountLabel, BankAccountBox));
-            controller.cun.Add(Field(-371527302, value(-371527302), text, 20, new ActionHandler(controller.cva), PhoneLabel, PhoneBox));
-            controller.cun.Add(Field(-371527316, value(-371527316), text, 40, new ActionHandler(controller.cva), EmailLabel, EmailBox));
-            controller.cun.Add(Field(-371549320, record != null ? value(-371549320) : "5", text, 1, new ActionHandler(ValidateCostClass), CostClassLabel, CostClassBox));
+            controller.Fields.Add(Field(-371555574, value(-371555574), text, 3, new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCompanyLookup), Button = CodeButton } }));
+            controller.Fields.Add(Field(-371555588, value(-371555588), text, 50, new ActionHandler(controller.cvb), NameLabel, NameBox));
+            controller.Fields.Add(Field(-371549322, record != null ? value(-371549322) : StringTable.Get(-371539712), text, 3, new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCurrencyLookup), Button = CurrencyButton } }, CurrencyNameBox));
+            controller.Fields.Add(Field(-371487959, record != null ? value(-371487959) : formatter.FormatDate(new DateTime(year, 1, 1)), date, 10, new ActionHandler(controller.cus), YearStartLabel, YearStartBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.Fields.Add(Field(-371487973, record != null ? value(-371487973) : formatter.FormatDate(new DateTime(year, 12, 31)), date, 10, new ActionHandler(ValidateYearEnd), YearEndLabel, YearEndBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.Fields.Add(Field(-371585680, value(-371585680), text, 13, new ActionHandler(controller.cva), TaxNumberLabel, TaxNumberBox));
+            controller.Fields.Add(Field(-371540030, value(-371540030), text, 10, new ActionHandler(controller.cva), ZipLabel, ZipBox));
+            controller.Fields.Add(Field(-371540044, value(-371540044), text, 30, new ActionHandler(controller.cva), CityLabel, CityBox));
+            controller.Fields.Add(Field(-371540058, value(-371540058), text, 30, new ActionHandler(controller.cva), StreetLabel, StreetBox));
+            controller.Fields.Add(Field(-371585707, value(-371585707), text, 30, new ActionHandler(controller.cva), BankAccountLabel, BankAccountBox));
+            controller.Fields.Add(Field(-371527302, value(-371527302), text, 20, new ActionHandler(controller.cva), PhoneLabel, PhoneBox));
+            controller.Fields.Add(Field(-371527316, value(-371527316), text, 40, new ActionHandler(controller.cva), EmailLabel, EmailBox));
+            controller.Fields.Add(Field(-371549320, record != null ? value(-371549320) : "5", text, 1, new ActionHandler(ValidateCostClass), CostClassLabel, CostClassBox));
             if (record != null)
                 record.FreeQuery();
             controller.cur();
@@ -101,7 +101,7 @@ namespace Reports
         private bool ValidateCode()
         {
             string code = StringTable.Get(-371555574);
-            return controller.cvb() && configStore.ccw(controller, code, controller.cus(code), 3, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+            return controller.cvb() && configStore.ccw(controller, code, controller.cus(code), 3, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
         }
 
         /// <summary>A devizanem létező devizanem (DEVIZANEMEK)</summary>
@@ -140,10 +140,10 @@ namespace Reports
         private bool PrepareFields()
         {
             CurrencyNameBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371478104), StringTable.Get(-371562403), CurrencyBox.Text, StringTable.Get(-371562417), null);
-            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            if (controller.Mode == EditMode.Modify || controller.Mode == EditMode.Delete)
             {
                 CodeBox.IsEnabled = CodeButton.IsEnabled = false;
-                if (controller.cup == EditMode.Delete)
+                if (controller.Mode == EditMode.Delete)
                     controller.SetEditable(false);
             }
             return true;
@@ -175,7 +175,7 @@ namespace Reports
                 query.FieldPutDate(StringTable.Get(-371487959), controller.odx(StringTable.Get(-371487959)));
                 query.FieldPutDate(StringTable.Get(-371487973), controller.odx(StringTable.Get(-371487973)));
                 query.FieldPut(StringTable.Get(-371549320), controller.cus(StringTable.Get(-371549320)));
-                if (controller.cup == EditMode.Insert)
+                if (controller.Mode == EditMode.Insert)
                 {
                     query.FieldPut(code, controller.cus(code));
                     query.FieldPut(StringTable.Get(-371539219), StringTable.Get(-371548330));

@@ -156,15 +156,15 @@ namespace Reports
             businessYear = queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
             bindingHost = new BindingHost(this)
             {
-                ctx = string.Empty,
-                cug = this,
-                cuk = new InitializeCallback(LoadName),
-                cup = EditMode.Report,
-                cuj = new SaveCallback(RunReport),
-                cul = commandBar,
-                cum = runButton
+                TableName = string.Empty,
+                Window = this,
+                Prepare = new InitializeCallback(LoadName),
+                Mode = EditMode.Report,
+                Save = new SaveCallback(RunReport),
+                StatusPanel = commandBar,
+                SaveButton = runButton
             };
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0,
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0,
                 StringTable.Get(-371555434), new ValidationHandler(bindingHost.RunReportProcedure), titleLabel, codeTextBox, new System.Collections.Generic.List<KeyBinding>
                 {
                     new KeyBinding
@@ -174,9 +174,9 @@ namespace Reports
                         Handler = new CommandHandler(bindingHost.ShowDetailsDialog)
                     }
                 }, nameTextBox));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371588772), businessYear + StringTable.Get(-371588792),
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371588772), businessYear + StringTable.Get(-371588792),
                 localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(bindingHost.cuw), dateLabel, startDateTextBox));
-            bindingHost.cun.Add(bindingHost.cur(StringTable.Get(-371588847), businessYear + StringTable.Get(-371588849),
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371588847), businessYear + StringTable.Get(-371588849),
                 localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(bindingHost.cuw), dateLabel, endDateTextBox));
             bindingHost.cur();
         }

@@ -139,7 +139,7 @@ namespace Reports
             HeaderText = myFile.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
             modalClassViewObject = new BindingHost(this)
             {
-                ctx = string.Empty,
+                TableName = string.Empty,
                 ObjOwner = this,
                 ctxSelect = new InitializeCallback(ModalClassViewObject_Klt),
                 Mode = EditMode.Print,

@@ -92,18 +92,18 @@ namespace Reports
         {
             _Core = new BindingHost(this)
             {
-                ctx = string.Empty,
-                cug = this,
-                cuk = new InitializeCallback(_RefreshResult),
-                cup = EditMode.Report,
-                cuj = new SaveCallback(LP_Execute_Delegate),
-                cul = ResultViewer,
-                cum = ExportButton
+                TableName = string.Empty,
+                Window = this,
+                Prepare = new InitializeCallback(_RefreshResult),
+                Mode = EditMode.Report,
+                Save = new SaveCallback(LP_Execute_Delegate),
+                StatusPanel = ResultViewer,
+                SaveButton = ExportButton
             };
 
-            _Core.cun.Add(_Core.cur(StringTable.Get(-371555396), _Path, _DesLoc.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(_Core.RunReportProcedure), FirstLabel, FirstInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = FirstHelpButton, Handler = new CommandHandler(_Core.ShowDetailsDialog) } }, FirstResult));
-            _Core.cun.Add(_Core.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, SecondInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = SecondHelpButton, Handler = new CommandHandler(_Core.CloseRecord) } }, null));
-            _Core.cun.Add(_Core.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, ThirdInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = ThirdHelpButton, Handler = new CommandHandler(_Core.ArchiveRecord) } }, null));
+            _Core.Fields.Add(_Core.cur(StringTable.Get(-371555396), _Path, _DesLoc.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(_Core.RunReportProcedure), FirstLabel, FirstInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = FirstHelpButton, Handler = new CommandHandler(_Core.ShowDetailsDialog) } }, FirstResult));
+            _Core.Fields.Add(_Core.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, SecondInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = SecondHelpButton, Handler = new CommandHandler(_Core.CloseRecord) } }, null));
+            _Core.Fields.Add(_Core.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, ThirdInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = ThirdHelpButton, Handler = new CommandHandler(_Core.ArchiveRecord) } }, null));
             _Core.cur();
         }
         #region Simple Part.

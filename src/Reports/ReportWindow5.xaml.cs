@@ -99,16 +99,16 @@ namespace Reports
 
             controller = new BindingHost(this)
             {
-                ctx = string.Empty,
-                cug = this,
+                TableName = string.Empty,
+                Window = this,
 
-                cuk = LoadDefaults,
-                cup = EditMode.Report,
-                cuj = RunReport,
-                cul = statusBar,
-                cum = runButton
+                Prepare = LoadDefaults,
+                Mode = EditMode.Report,
+                Save = RunReport,
+                StatusPanel = statusBar,
+                SaveButton = runButton
             };
-            controller.cun.Add(controller.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
+            controller.Fields.Add(controller.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
                 new ValidationHandler(controller.RunReportProcedure), yearLabel, yearBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -119,7 +119,7 @@ namespace Reports
                     }
                 }, resultBox));
 
-            controller.cun.Add(controller.cur(StringTable.Get(-371534248), StringTable.Get(-371541257), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
+            controller.Fields.Add(controller.cur(StringTable.Get(-371534248), StringTable.Get(-371541257), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
                 7, 0, StringTable.Get(-371541304), new ValidationHandler(controller.cuu), firstFilterLabel, firstFilterBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -129,7 +129,7 @@ namespace Reports
                         Handler = new CommandHandler(LookupFirstFilter)
                     }
                 }, null));
-            controller.cun.Add(controller.cur(StringTable.Get(-371534284), StringTable.Get(-371541255), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
+            controller.Fields.Add(controller.cur(StringTable.Get(-371534284), StringTable.Get(-371541255), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
                 7, 0, StringTable.Get(-371541304), new ValidationHandler(controller.cuu), firstFilterLabel, secondFilterBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -139,7 +139,7 @@ namespace Reports
                         Handler = new CommandHandler(LookupSecondFilter)
                     }
                 }, null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371534302), startOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371534302), startOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
                 new ValidationHandler(controller.cus), startDateLabel, startDateBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -148,7 +148,7 @@ namespace Reports
                         Handler = new CommandHandler(controller.odt)
                     }
                 }, null));
-            controller.cun.Add(((FormController)controller).cur(StringTable.Get(-371534306), endOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371534306), endOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
                 new ValidationHandler(controller.cus), startDateLabel, endDateBox, new List<KeyBinding>
                 {
                     new KeyBinding

@@ -36,24 +36,24 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = StringTable.Get(-371564915),
-                cug = this,
-                cuk = new IsReadyCheck(PrepareFields),
-                cup = mode,
-                cuj = new IsEnabledCheck(SaveRecord),
-                cul = StatusBox,
-                cum = SaveButton
+                TableName = StringTable.Get(-371564915),
+                Window = this,
+                Prepare = new IsReadyCheck(PrepareFields),
+                Mode = mode,
+                Save = new IsEnabledCheck(SaveRecord),
+                StatusPanel = StatusBox,
+                SaveButton = SaveButton
             };
             string account = StringTable.Get(-371571746), category = StringTable.Get(-371564944), name = StringTable.Get(-371588557), vatAccount = StringTable.Get(-371458909), vatCode = StringTable.Get(-371458100);
             Shared.MyQuery record = null;
             if (mode != EditMode.Insert)
-                record = connection.AddQuery("SELECT * FROM " + controller.ctx + " WHERE " + account + " = @" + account, new List<QueryParameter> { new QueryParameter { Name = account, Value = request.GetValue(account) } }, true);
+                record = connection.AddQuery("SELECT * FROM " + controller.TableName + " WHERE " + account + " = @" + account, new List<QueryParameter> { new QueryParameter { Name = account, Value = request.GetValue(account) } }, true);
             string text = StringTable.Get(-371555410);
-            controller.cun.Add(controller.cur(account, record != null ? record.FieldGet(account) : string.Empty, localizer.Translate(account), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton)));
-            controller.cun.Add(controller.cur(name, record != null ? record.FieldGet(name) : string.Empty, localizer.Translate(name), text, 100, 0, string.Empty, new ActionHandler(controller.cvb), NameLabel, NameBox));
-            controller.cun.Add(controller.cur(category, record != null ? record.FieldGet(category) : string.Empty, localizer.Translate(category), text, 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCategory), CategoryLabel, CategoryBox, Keys(ShowCategoryLookup, CategoryButton), CategoryNameBox));
-            controller.cun.Add(controller.cur(vatAccount, record != null ? record.FieldGet(vatAccount) : string.Empty, localizer.Translate(vatAccount), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
-            controller.cun.Add(controller.cur(vatCode, record != null ? record.FieldGet(vatCode) : string.Empty, localizer.Translate(vatCode), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
+            controller.Fields.Add(controller.cur(account, record != null ? record.FieldGet(account) : string.Empty, localizer.Translate(account), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton)));
+            controller.Fields.Add(controller.cur(name, record != null ? record.FieldGet(name) : string.Empty, localizer.Translate(name), text, 100, 0, string.Empty, new ActionHandler(controller.cvb), NameLabel, NameBox));
+            controller.Fields.Add(controller.cur(category, record != null ? record.FieldGet(category) : string.Empty, localizer.Translate(category), text, 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCategory), CategoryLabel, CategoryBox, Keys(ShowCategoryLookup, CategoryButton), CategoryNameBox));
+            controller.Fields.Add(controller.cur(vatAccount, record != null ? record.FieldGet(vatAccount) : string.Empty, localizer.Translate(vatAccount), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
+            controller.Fields.Add(controller.cur(vatCode, record != null ? record.FieldGet(vatCode) : string.Empty, localizer.Translate(vatCode), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
             if (record != null)
                 record.FreeQuery();
             controller.cur();
@@ -82,7 +82,7 @@ namespace Reports
         private bool ValidateAccount()
         {
             string account = StringTable.Get(-371571746);
-            return controller.cvb() && controller.cuv() && configStore.ccw(controller, account, controller.cus(account), 8, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = account, Value = string.Empty } });
+            return controller.cvb() && controller.cuv() && configStore.ccw(controller, account, controller.cus(account), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = account, Value = string.Empty } });
         }
 
         /// <summary>A kategória kötelező és létezik (KATEGORIAK)</summary>
@@ -101,7 +101,7 @@ namespace Reports
             if (!controller.cuv())
                 return false;
             // A saját táblában keres, de felvitelkor is léteznie kell (nem a felvitt számla maga)
-            VatAccountNameBox.Text = queryService.BuildSelectedFieldValue(controller.ctx, StringTable.Get(-371571746), controller.cus(vatAccount), StringTable.Get(-371588557), null);
+            VatAccountNameBox.Text = queryService.BuildSelectedFieldValue(controller.TableName, StringTable.Get(-371571746), controller.cus(vatAccount), StringTable.Get(-371588557), null);
             if (VatAccountNameBox.Text.Length == 0)
             {
                 controller.ShowStatus(localizer.Translate(StringTable.Get(-371400563)) + StringTable.Get(-371548970) + controller.cus(vatAccount));
@@ -122,13 +122,13 @@ namespace Reports
         /// <summary>Módosításnál a számlaszám, törlésnél minden mező csak olvasható; a nevek a név-dobozokba</summary>
         private bool PrepareFields()
         {
-            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            if (controller.Mode == EditMode.Modify || controller.Mode == EditMode.Delete)
             {
                 AccountBox.IsEnabled = AccountButton.IsEnabled = false;
                 CategoryNameBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371479946), StringTable.Get(-371580988), CategoryBox.Text, StringTable.Get(-371458208), null);
-                VatAccountNameBox.Text = VatAccountBox.Text.Length == 0 ? string.Empty : queryService.BuildSelectedFieldValue(controller.ctx, StringTable.Get(-371571746), VatAccountBox.Text, StringTable.Get(-371588557), null);
+                VatAccountNameBox.Text = VatAccountBox.Text.Length == 0 ? string.Empty : queryService.BuildSelectedFieldValue(controller.TableName, StringTable.Get(-371571746), VatAccountBox.Text, StringTable.Get(-371588557), null);
                 VatCodeNameBox.Text = VatCodeBox.Text.Length == 0 ? string.Empty : queryService.BuildSelectedFieldValue(StringTable.Get(-371479902), StringTable.Get(-371572162), VatCodeBox.Text, StringTable.Get(-371551662), null);
-                if (controller.cup == EditMode.Delete)
+                if (controller.Mode == EditMode.Delete)
                     controller.SetEditable(false);
             }
             return true;
@@ -144,7 +144,7 @@ namespace Reports
                 query.FieldPut(StringTable.Get(-371588557), controller.odv(StringTable.Get(-371588557)));
                 query.FieldPut(StringTable.Get(-371458909), controller.cus(StringTable.Get(-371458909)), true);
                 query.FieldPut(StringTable.Get(-371458100), controller.cus(StringTable.Get(-371458100)), true);
-                if (controller.cup == EditMode.Insert)
+                if (controller.Mode == EditMode.Insert)
                     query.FieldPut(account, controller.cus(account));
             });
         }

@@ -33,20 +33,20 @@ namespace Reports
 
             controller = new FormController
             {
-                ctx = StringTable.Get(-371563448),
-                cug = this,
-                cuk = new IsReadyCheck(PrepareFields),
-                cup = mode,
-                cuj = new IsEnabledCheck(SaveRecord),
-                cul = StatusBox,
-                cum = SaveButton
+                TableName = StringTable.Get(-371563448),
+                Window = this,
+                Prepare = new IsReadyCheck(PrepareFields),
+                Mode = mode,
+                Save = new IsEnabledCheck(SaveRecord),
+                StatusPanel = StatusBox,
+                SaveButton = SaveButton
             };
             string key = StringTable.Get(-371563225), type = StringTable.Get(-371563340), value = StringTable.Get(-371563242), description = StringTable.Get(-371563381);
             string text = StringTable.Get(-371555410);
-            controller.cun.Add(controller.cur(key, insert ? string.Empty : request.GetValue(key), localizer.Translate(key), text, 50, 0, string.Empty, new ActionHandler(ValidateKey), KeyLabel, KeyBox));
-            controller.cun.Add(controller.cur(type, insert ? text : request.GetValue(type), localizer.Translate(type), text, 1, 0, string.Empty, new ActionHandler(controller.cva), TypeLabel, TypeBox));
-            controller.cun.Add(controller.cur(value, insert ? string.Empty : request.GetValue(value), localizer.Translate(value), text, 4000, 0, string.Empty, new ActionHandler(controller.cva), ValueLabel, ValueBox));
-            controller.cun.Add(controller.cur(description, insert ? string.Empty : request.GetValue(description), localizer.Translate(description), text, 250, 0, string.Empty, new ActionHandler(controller.cva), DescriptionLabel, DescriptionBox));
+            controller.Fields.Add(controller.cur(key, insert ? string.Empty : request.GetValue(key), localizer.Translate(key), text, 50, 0, string.Empty, new ActionHandler(ValidateKey), KeyLabel, KeyBox));
+            controller.Fields.Add(controller.cur(type, insert ? text : request.GetValue(type), localizer.Translate(type), text, 1, 0, string.Empty, new ActionHandler(controller.cva), TypeLabel, TypeBox));
+            controller.Fields.Add(controller.cur(value, insert ? string.Empty : request.GetValue(value), localizer.Translate(value), text, 4000, 0, string.Empty, new ActionHandler(controller.cva), ValueLabel, ValueBox));
+            controller.Fields.Add(controller.cur(description, insert ? string.Empty : request.GetValue(description), localizer.Translate(description), text, 250, 0, string.Empty, new ActionHandler(controller.cva), DescriptionLabel, DescriptionBox));
             controller.cur();
         }
 
@@ -54,16 +54,16 @@ namespace Reports
         private bool ValidateKey()
         {
             string key = StringTable.Get(-371563225);
-            return controller.cvb() && configStore.ccw(controller, key, controller.cus(key).ToUpperInvariant(), 50, ValidationMode.Default, controller.ctx, new List<QueryParameter> { new QueryParameter { Name = key, Value = string.Empty } });
+            return controller.cvb() && configStore.ccw(controller, key, controller.cus(key).ToUpperInvariant(), 50, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = key, Value = string.Empty } });
         }
 
         /// <summary>Módosításnál a név, törlésnél minden mező csak olvasható</summary>
         private bool PrepareFields()
         {
-            if (controller.cup == EditMode.Modify || controller.cup == EditMode.Delete)
+            if (controller.Mode == EditMode.Modify || controller.Mode == EditMode.Delete)
             {
                 KeyBox.IsEnabled = false;
-                if (controller.cup == EditMode.Delete)
+                if (controller.Mode == EditMode.Delete)
                     controller.SetEditable(false);
             }
             return true;
@@ -78,7 +78,7 @@ namespace Reports
                 query.FieldPut(StringTable.Get(-371563340), controller.cus(StringTable.Get(-371563340)));
                 query.FieldPut(StringTable.Get(-371563242), controller.odv(StringTable.Get(-371563242)));
                 query.FieldPut(StringTable.Get(-371563381), controller.odv(StringTable.Get(-371563381)));
-                if (controller.cup == EditMode.Insert)
+                if (controller.Mode == EditMode.Insert)
                     query.FieldPut(key, controller.cus(key));
             });
         }

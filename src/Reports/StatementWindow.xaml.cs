@@ -92,7 +92,7 @@ namespace Reports
 
             oecs = new BindingHost(this)
             {
-                ctx = string.Empty,
+                TableName = string.Empty,
                 OwnerWindow = this,
                 OnInitialize = new InitializeCallback(LoadDefaults),
                 Mode = EditMode.Report,

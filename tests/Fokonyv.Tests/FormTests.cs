@@ -22,7 +22,7 @@ namespace Fokonyv.Tests
             MyConnect connection = TestDatabase.Open(engine);
             TestDatabase.Insert(connection, StringTable.Get(-371555577), StringTable.Get(-371555574), "071", StringTable.Get(-371555588), "Ellenőrzött Kft.");
             var validator = new CodeValidator();
-            var form = new FormController { ctx = "SZAMLATUKOR", cup = EditMode.etpModify };
+            var form = new FormController { TableName = "SZAMLATUKOR", Mode = EditMode.etpModify };
             string name;
 
             Assert.True(validator.ccw(form, "KOD", "071", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
@@ -51,8 +51,8 @@ namespace Fokonyv.Tests
             MyConnect connection = TestDatabase.Open(engine);
             TestDatabase.Insert(connection, StringTable.Get(-371555577), StringTable.Get(-371555574), "072", StringTable.Get(-371555588), "Meglévő Kft.");
             var validator = new CodeValidator();
-            var insert = new FormController { ctx = StringTable.Get(-371555577), cup = EditMode.etpAdd };
-            var modify = new FormController { ctx = StringTable.Get(-371555577), cup = EditMode.etpModify };
+            var insert = new FormController { TableName = StringTable.Get(-371555577), Mode = EditMode.etpAdd };
+            var modify = new FormController { TableName = StringTable.Get(-371555577), Mode = EditMode.etpModify };
 
             Assert.False(validator.ccw(insert, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
             Assert.True(validator.ccw(insert, "KOD", "073", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
@@ -72,18 +72,18 @@ namespace Fokonyv.Tests
         public void FieldThatFailsItsCheckStopsTheSave()
         {
             bool saved = false, lastChecked = false;
-            var form = new FormController { cup = EditMode.etpModify, cuj = () => saved = true };
-            form.cun.Add(Field("ELSO", () => true));
-            form.cun.Add(Field("MASODIK", form.cvb));
-            form.cun.Add(Field("HARMADIK", () => lastChecked = true));
+            var form = new FormController { Mode = EditMode.etpModify, Save = () => saved = true };
+            form.Fields.Add(Field("ELSO", () => true));
+            form.Fields.Add(Field("MASODIK", form.cvb));
+            form.Fields.Add(Field("HARMADIK", () => lastChecked = true));
 
             // A kötelező, üres második mezőnél megáll: a harmadikat nem ellenőrzi, nem ment
             Assert.False(form.Accept());
             Assert.False(saved);
             Assert.False(lastChecked);
-            Assert.Equal(1, form.cuh);
+            Assert.Equal(1, form.CurrentIndex);
 
-            form.cun[1].Host = () => true;
+            form.Fields[1].Host = () => true;
             Assert.True(form.Accept());
             Assert.True(saved);
             Assert.True(lastChecked);
