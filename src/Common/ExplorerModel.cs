@@ -66,9 +66,9 @@ public class ExplorerModel
         if (p_Item == null)
             return lines;
         lines.Add(string.Format(new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))).Translate(StringTable.Get(-371400547)), p_Year ?? string.Empty));
-        if (p_Context != null && p_Context.dcx >= 0 && p_Context.dfd(StringTable.Get(-371555574)) == p_Item.GetKey())
+        if (p_Context != null && p_Context.dcx >= 0 && p_Context.GetValue(StringTable.Get(-371555574)) == p_Item.GetKey())
             foreach (ListColumn column in p_Context.Columns)
-                lines.Add(column.Header + StringTable.Get(-371548970) + p_Context.dfd(column.Field));
+                lines.Add(column.Header + StringTable.Get(-371548970) + p_Context.GetValue(column.Field));
         else
             lines.Add(p_Item.Text);
         return lines;

@@ -2104,9 +2104,9 @@ public sealed class InvoiceController
                 result = GetInvoiceLineValue(1, fieldName, company, documentType, documentNumber, entryNumber, record?.t136_records);
         }
         else if (source == StringTable.Get(-371487633))
-            result = request.dfd(fieldName);
+            result = request.GetValue(fieldName);
         else
-            result = request.dfd(alternateField);
+            result = request.GetValue(alternateField);
         return result;
     }
 

@@ -25,16 +25,16 @@ public partial class ReportRequest
     public TextBox TotalOutBox { get { return dcu; } set { dcu = value; } }
     public TextBox TotalBalanceBox { get { return dcv; } set { dcv = value; } }
 
-    public string FilterValue { get { return ddz; } set { ddz = value; } }
-    public string BrowseValue { get { return ddz; } set { ddz = value; } }
-    public string SelectedValue { get { return ddz; } set { ddz = value; } }
-    public string Selection { get { return ddz; } set { ddz = value; } }
-    public string GetSelection(string p_Column) { return dfd(p_Column); }
+    public string FilterValue { get { return Argument; } set { Argument = value; } }
+    public string BrowseValue { get { return Argument; } set { Argument = value; } }
+    public string SelectedValue { get { return Argument; } set { Argument = value; } }
+    public string Selection { get { return Argument; } set { Argument = value; } }
+    public string GetSelection(string p_Column) { return GetValue(p_Column); }
 
-    public Window HostWindow { get { return dcz; } }
+    public Window HostWindow { get { return Window; } }
     public List<ShortcutBinding> Shortcuts { get { return ddu; } }
     public int SelectedShortcutIndex { get { return dds; } }
-    public ReportRequest ParentContext { get { return dca; } }
+    public ReportRequest ParentContext { get { return Parent; } }
     /// <summary>A lista rácsa (a helyi menü ehhez igazodik)</summary>
     public UIElement ListControl { get { return dbz; } }
     /// <summary>A kiválasztott sor sorszáma</summary>

@@ -25,8 +25,8 @@ public partial class ReportRequest
     /// <summary>Az utoljára lenyomott billentyű sorszáma</summary>
     public int CommandIndex { get { return dds; } }
     /// <summary>A szülő lista</summary>
-    public ReportRequest Master { get { return dca; } }
-    public bool CommitResult { get { return ddr; } set { ddr = value; } }
+    public ReportRequest Master { get { return Parent; } }
+    public bool CommitResult { get { return Saved; } set { Saved = value; } }
     public int FindCommand(EditMode p_Mode) { return dfd(p_Mode); }
 
     /// <summary>A kiválasztott sor sorszáma (-1: nincs)</summary>

@@ -6,6 +6,6 @@ public partial class ReportRequest
     /// <summary>A kiválasztott cella értéke szövegként (üres, ha nincs kiválasztott sor vagy oszlop)</summary>
     public string SelectedCellValue()
     {
-        return column.Length == 0 ? string.Empty : dfd(column);
+        return column.Length == 0 ? string.Empty : GetValue(column);
     }
 }

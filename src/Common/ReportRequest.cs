@@ -35,7 +35,7 @@ public partial class ReportRequest
     bool grid;
 
     /// <summary>Az ablak, amelyen a lista van</summary>
-    public Window dcz;
+    public Window Window;
     /// <summary>A lista rácsa</summary>
     public Reports.KeyAwareDataGrid dbz;
     /// <summary>A lista billentyűi és gombjai</summary>
@@ -43,17 +43,17 @@ public partial class ReportRequest
     /// <summary>Az utoljára lenyomott billentyű sorszáma a billentyűk között</summary>
     public int dds = -1;
     /// <summary>Üzemmód: az utoljára lenyomott billentyű állítja be</summary>
-    public EditMode dbw;
+    public EditMode Mode;
     /// <summary>Az utolsó mentés sikeres volt-e</summary>
-    public bool ddr;
+    public bool Saved;
     /// <summary>A szülő lista</summary>
-    public ReportRequest dca;
+    public ReportRequest Parent;
     /// <summary>A gyermek listák</summary>
     public List<ReportRequest> dcb = new List<ReportRequest>();
     /// <summary>A felhasználó jogai (IIIII: felvitel, módosítás, törlés, F9, kijelölés)</summary>
     public string ddy = string.Empty;
     /// <summary>A listából nyíló ablakoknak átadott érték (pl. a kiválasztott cég kódja)</summary>
-    public string ddz = string.Empty;
+    public string Argument = string.Empty;
     /// <summary>A listából nyíló ablakoknak átadott további értékek (pl. a pénztár, a sorszámok, a fajta)</summary>
     public string dea = string.Empty, deb = string.Empty, dec = string.Empty, ded = string.Empty;
     /// <summary>Lapozás (null: a lista nem lapoz)</summary>
@@ -106,7 +106,7 @@ public partial class ReportRequest
     public ReportRequest(Window p_Owner, Shared.MyConnect p_Connection, string p_User, string p_Rights, string p_List, Reports.RecordNavigator p_Navigator, bool p_Detail, List<ShortcutBinding> p_Keys)
         : this(p_Connection, p_User, p_Rights, p_List, p_Detail)
     {
-        dcz = p_Owner;
+        Window = p_Owner;
         ddu = p_Keys ?? new List<ShortcutBinding>();
         for (int i = 0; i < ddu.Count; i++)
         {
@@ -164,10 +164,10 @@ public partial class ReportRequest
     /// <summary>A lista feltételei: gyermek listánál a szülő kiválasztott sorának minden kötő oszlopa, és a lista szűrője</summary>
     void AddFilters(List<string> p_Conditions, List<QueryParameter> p_Parameters)
     {
-        foreach (string[] link in dca != null ? links : new List<string[]>())
+        foreach (string[] link in Parent != null ? links : new List<string[]>())
         {
             p_Conditions.Add(link[0] + " = @" + link[0]);
-            p_Parameters.Add(new QueryParameter { Name = link[0], Value = dca.dfd(link[1]) });
+            p_Parameters.Add(new QueryParameter { Name = link[0], Value = Parent.GetValue(link[1]) });
         }
         if (Condition.Length > 0)
             p_Conditions.Add("(" + Condition + ")");
@@ -200,13 +200,13 @@ public partial class ReportRequest
     }
 
     /// <summary>A lista címe</summary>
-    public string dfg() { return title; }
+    public string Caption() { return title; }
 
-    public string GetTitle() { return dfg(); }
-    public string GetCaption() { return dfg(); }
+    public string GetTitle() { return Caption(); }
+    public string GetCaption() { return Caption(); }
 
     /// <summary>A kiválasztott sor egy oszlopának értéke szövegként (üres, ha nincs sor vagy oszlop)</summary>
-    public string dfd(string p_Column)
+    public string GetValue(string p_Column)
     {
         if (position < 0 || position >= rows.Count)
             return string.Empty;
@@ -216,9 +216,7 @@ public partial class ReportRequest
                 return Shared.MyQuery.AsText(row.GetValue(i));
         return string.Empty;
     }
-
-    public string GetValue(string p_Column) { return dfd(p_Column); }
-    public string GetFieldValue(string p_Column) { return dfd(p_Column); }
+    public string GetFieldValue(string p_Column) { return GetValue(p_Column); }
 
     /// <summary>Egy sor adott sorszámú oszlopának értéke szövegként (üres, ha nincs ilyen oszlop)</summary>
     public string dfd(System.Data.IDataRecord p_Record, int p_Index)
@@ -245,13 +243,13 @@ public partial class ReportRequest
     void RowChanged()
     {
         foreach (ReportRequest child in dcb)
-            child.ofr();
+            child.Refresh();
         if (Loader != null)
             Loader(this);
     }
 
     /// <summary>Újratöltés (mentés után): a sorok, a rács és a gyermek listák</summary>
-    public void ofr()
+    public void Refresh()
     {
         Load();
         if (grid)
@@ -259,27 +257,25 @@ public partial class ReportRequest
         RowChanged();
     }
 
-    public void Refresh() { ofr(); }
-
     /// <summary>A lista beállítása név szerint: a FELTETEL a sorok szűrése (a lista újratöltődik)</summary>
     public void SetValue(string p_Name, string p_Value)
     {
         if (p_Name == StringTable.Get(-371512239))
         {
             Condition = p_Value;
-            ofr();
+            Refresh();
         }
     }
-    public void Reload() { ofr(); }
-    public void RefreshMain() { ofr(); }
+    public void Reload() { Refresh(); }
+    public void RefreshMain() { Refresh(); }
 
     /// <summary>A szülő lista beállítása; a gyermek lista ettől kezdve a szülő sorára szűr</summary>
     public void SetParent(ReportRequest p_Parent)
     {
-        dca = p_Parent;
-        if (dca != null && !dca.dcb.Contains(this))
-            dca.dcb.Add(this);
-        ofr();
+        Parent = p_Parent;
+        if (Parent != null && !Parent.dcb.Contains(this))
+            Parent.dcb.Add(this);
+        Refresh();
     }
 
     /// <summary>A gyermek listák beállítása</summary>
@@ -299,7 +295,7 @@ public partial class ReportRequest
         CommandTarget target;
         if (p_Key == null || !keys.TryGetValue(p_Key, out target))
             return string.Empty;
-        dbw = target.akh;
+        Mode = target.akh;
         return target.akf == null ? string.Empty : target.akf(this);
     }
 
@@ -341,7 +337,7 @@ public partial class ReportRequest
         else if (p_Event.Key == Key.Space && ddw.Length > 0)
         {
             p_Event.Handled = true;
-            Mark(dfd(ddw));
+            Mark(GetValue(ddw));
             ofv();
         }
     }
@@ -418,7 +414,7 @@ public partial class ReportRequest
     void NextPage()
     {
         dbz.ItemsSource = null;
-        dbz.Dispatcher.BeginInvoke(new Action(ofr));
+        dbz.Dispatcher.BeginInvoke(new Action(Refresh));
     }
 
     bool IsMarked(string p_Code)
@@ -482,35 +478,28 @@ public partial class ReportRequest
     }
 
     /// <summary>A listából nyíló ablakok tulajdonosa</summary>
-    public Window dda { get { return dcz; } }
-    public Window Owner { get { return dcz; } }
-    public Window OwnerWindow { get { return dcz; } }
-    public Window MainWindow { get { return dcz; } }
-    public Window CallerWindow { get { return dcz; } }
-    public Window ParentWindow { get { return dcz; } }
-    public Window Window { get { return dcz; } }
+    public Window Owner { get { return Window; } }
+    public Window OwnerWindow { get { return Window; } }
+    public Window MainWindow { get { return Window; } }
+    public Window CallerWindow { get { return Window; } }
+    public Window ParentWindow { get { return Window; } }
     /// <summary>A lista maga (a kiválasztott sorának értékeivel)</summary>
     public ReportRequest Record { get { return this; } }
-
-    public EditMode Mode { get { return dbw; } set { dbw = value; } }
-    public bool Saved { get { return ddr; } set { ddr = value; } }
-    public bool Changed { get { return ddr; } set { ddr = value; } }
-    public bool IsChanged { get { return ddr; } set { ddr = value; } }
-    public bool Succeeded { get { return ddr; } set { ddr = value; } }
-    public bool LastCommit { get { return ddr; } set { ddr = value; } }
-    public bool Committed { get { return ddr; } set { ddr = value; } }
-    public ReportRequest Parent { get { return dca; } }
-    public ReportRequest Source { get { return dca; } }
-    public ReportRequest SelectedRow { get { return dca; } }
-    public ReportRequest Parameters { get { return dca; } }
-    public string Argument { get { return ddz; } }
-    public string CallerCode { get { return ddz; } }
-    public string Code { get { return ddz; } }
-    public string InitialValue { get { return ddz; } }
-    public string Parameter { get { return ddz; } }
-    public string Table { get { return ddz; } }
-    public string ID { get { return ddz; } }
-    public string FirstCode { get { return ddz; } }
+    public bool Changed { get { return Saved; } set { Saved = value; } }
+    public bool IsChanged { get { return Saved; } set { Saved = value; } }
+    public bool Succeeded { get { return Saved; } set { Saved = value; } }
+    public bool LastCommit { get { return Saved; } set { Saved = value; } }
+    public bool Committed { get { return Saved; } set { Saved = value; } }
+    public ReportRequest Source { get { return Parent; } }
+    public ReportRequest SelectedRow { get { return Parent; } }
+    public ReportRequest Parameters { get { return Parent; } }
+    public string CallerCode { get { return Argument; } }
+    public string Code { get { return Argument; } }
+    public string InitialValue { get { return Argument; } }
+    public string Parameter { get { return Argument; } }
+    public string Table { get { return Argument; } }
+    public string ID { get { return Argument; } }
+    public string FirstCode { get { return Argument; } }
     public string SecondCode { get { return dea; } }
     public string CallerWhere { get { return dea; } }
     public string StartValue { get { return deb; } }
@@ -519,9 +508,8 @@ public partial class ReportRequest
     public string Sorrend { get { return dec; } }
     public string Kind { get { return ded; } }
     public string Dk { get { return ded; } }
-    public string GetField(string p_Column) { return dfd(p_Column); }
-    public string FieldValue(string p_Column) { return dfd(p_Column); }
-    public string GetParameter(string p_Column) { return dfd(p_Column); }
-    public string Get(string p_Column) { return dfd(p_Column); }
-    public string Caption() { return dfg(); }
+    public string GetField(string p_Column) { return GetValue(p_Column); }
+    public string FieldValue(string p_Column) { return GetValue(p_Column); }
+    public string GetParameter(string p_Column) { return GetValue(p_Column); }
+    public string Get(string p_Column) { return GetValue(p_Column); }
 }

@@ -29,7 +29,7 @@ namespace Editors
 			if (calculationContext != null)
 			{
 				context = calculationContext;
-				Owner = calculationContext.dcz;
+				Owner = calculationContext.Window;
 			}
 			InitializeComponent();
 			InitializeForm();
@@ -44,12 +44,12 @@ namespace Editors
 				TableName = StringTable.Get(-371561756),
 				Window = this,
 				Prepare = LoadForm,
-				Mode = (context == null) ? EditMode.New : context.dbw,
+				Mode = (context == null) ? EditMode.New : context.Mode,
 				Save = SaveBalances,
 				StatusPanel = itemSelector,
 				SaveButton = saveButton
 			};
-			controller.Fields.Add(controller.cur(StringTable.Get(-371540732), (context == null) ? string.Empty : context.dca.dfd(StringTable.Get(-371555574)), ValidateSource, sourceLabel, sourceBox, new List<KeyBinding>
+			controller.Fields.Add(controller.cur(StringTable.Get(-371540732), (context == null) ? string.Empty : context.Parent.GetValue(StringTable.Get(-371555574)), ValidateSource, sourceLabel, sourceBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{
@@ -281,8 +281,8 @@ namespace Editors
 						}
 						if (success)
 						{
-							context.ddr = connection.Commit(transaction);
-							context.ofr();
+							context.Saved = connection.Commit(transaction);
+							context.Refresh();
 							DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371465585)), MessageKind.Information);
 						}
 						else

@@ -25,7 +25,7 @@ namespace Editors {
 		public QueryEditWindow(CalculationContext source) {
 			if (source != null) {
 				context = source;
-				Owner = source.dcz;
+				Owner = source.Window;
 			}
 
 			InitializeComponent();
@@ -45,11 +45,11 @@ namespace Editors {
 		}
 
 		private void MakeForm() {
-			if(context != null && context.dbw != EditMode.Add) {
-				tableCode = context.dfd(StringTable.Get(-371571837));
-				record = queryService.OpenByPairItems(tableCode, context.dfd(StringTable.Get(-371571851)));
+			if(context != null && context.Mode != EditMode.Add) {
+				tableCode = context.GetValue(StringTable.Get(-371571837));
+				record = queryService.OpenByPairItems(tableCode, context.GetValue(StringTable.Get(-371571851)));
 			} else if(context != null) {
-				tableCode = context.dfd(StringTable.Get(-371571837));
+				tableCode = context.GetValue(StringTable.Get(-371571837));
 			}
 
 			String[] s;
@@ -60,14 +60,14 @@ namespace Editors {
 			};
 
 			this.Title = context != null
-				? context.dfg() + StringTable.Get(-371551719) + s[(int)context.dbw]
+				? context.Caption() + StringTable.Get(-371551719) + s[(int)context.Mode]
 				: localizer.Translate(StringTable.Get(-371459627)) + StringTable.Get(-371551719) + s[0];
 
 			controller = new FormController() {
 				TableName = StringTable.Get(-371561801),
 				Window = this,
 				Prepare = this.PrepareControls,
-				Mode = context != null ? context.dbw : EditMode.Add,
+				Mode = context != null ? context.Mode : EditMode.Add,
 				Save = this.Save,
 				StatusPanel = statusPanel,
 				SaveButton = secondaryButton
@@ -76,17 +76,17 @@ namespace Editors {
 			controller.Fields.Add(controller.cur(StringTable.Get(-371571837), tableCode == string.Empty ? initialTableCode : tableCode, this.CheckTable, tableLabel, tableBox, 
 				new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = this.ShowLookup, Button = helpButton } }, (TextBox)null));
 
-			controller.Fields.Add(controller.cur(StringTable.Get(-371571851), context != null ? context.dbw == EditMode.Add 
+			controller.Fields.Add(controller.cur(StringTable.Get(-371571851), context != null ? context.Mode == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371571851)) : string.Empty, 
 				this.CheckCode, codeLabel, codeBox, (List<KeyBinding>)null, (TextBox)null));
 
-			controller.Fields.Add(controller.cur(StringTable.Get(-371459624), context != null ? context.dbw == EditMode.Add 
+			controller.Fields.Add(controller.cur(StringTable.Get(-371459624), context != null ? context.Mode == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371459624)) : string.Empty, controller.cvb, titleLabel, titleBox, (List<KeyBinding>)null, (TextBox)null));
 
-			controller.Fields.Add(controller.cur(StringTable.Get(-371459638), context != null ? context.dbw == EditMode.Add 
+			controller.Fields.Add(controller.cur(StringTable.Get(-371459638), context != null ? context.Mode == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371459638)) : string.Empty, controller.cuz, valueLabel, valueBox, (List<KeyBinding>)null, (TextBox)null));
 
-			controller.Fields.Add(controller.cur(StringTable.Get(-371459652), context != null ? context.dbw == EditMode.Add 
+			controller.Fields.Add(controller.cur(StringTable.Get(-371459652), context != null ? context.Mode == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371459652)) : string.Empty, controller.cuz, extraLabel, extraBox, (List<KeyBinding>)null, (TextBox)null));
 			controller.cur();
 		}
@@ -167,12 +167,12 @@ namespace Editors {
 			bool result = false;
 			if(count >= 0) {
 				if (context != null) {
-					context.ddr = connect.Commit(transaction);
-					result = context.ddr;
+					context.Saved = connect.Commit(transaction);
+					result = context.Saved;
 
-					if(context.ddr) {
-						if(context.dfd(StringTable.Get(-371571837)) == tableCode) {
-							context.ofr();
+					if(context.Saved) {
+						if(context.GetValue(StringTable.Get(-371571837)) == tableCode) {
+							context.Refresh();
 						}
 					}
 				} else {

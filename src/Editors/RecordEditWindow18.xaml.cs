@@ -49,7 +49,7 @@ namespace Editors
 			if (calculationContext != null)
 			{
 				context = calculationContext;
-				Owner = calculationContext.dcz;
+				Owner = calculationContext.Window;
 			}
 			InitializeComponent();
 			InitializeForm();
@@ -94,14 +94,14 @@ namespace Editors
 
 		private void InitializeForm()
 		{
-			if (context != null && context.dbw != EditMode.New)
+			if (context != null && context.Mode != EditMode.New)
 			{
-				code = context.dfd(StringTable.Get(-371555396));
-				currentRecord = queryService.OpenByNameCode(code, context.dfd(StringTable.Get(-371548411)));
+				code = context.GetValue(StringTable.Get(-371555396));
+				currentRecord = queryService.OpenByNameCode(code, context.GetValue(StringTable.Get(-371548411)));
 			}
 			else if (context != null)
 			{
-				code = context.dfd(StringTable.Get(-371555396));
+				code = context.GetValue(StringTable.Get(-371555396));
 			}
 			string[] modeNames = new string[3]
 			{
@@ -109,13 +109,13 @@ namespace Editors
 				localizer.Translate(StringTable.Get(-371466640)),
 				localizer.Translate(StringTable.Get(-371466651))
 			};
-			Title = ((context != null) ? (context.dfg() + StringTable.Get(-371551719) + modeNames[(int)context.dbw]) : (localizer.Translate(StringTable.Get(-371584706)) + StringTable.Get(-371551719) + modeNames[0]));
+			Title = ((context != null) ? (context.Caption() + StringTable.Get(-371551719) + modeNames[(int)context.Mode]) : (localizer.Translate(StringTable.Get(-371584706)) + StringTable.Get(-371551719) + modeNames[0]));
 			controller = new FormController
 			{
 				TableName = StringTable.Get(-371561712),
 				Window = this,
 				Prepare = LoadForm,
-				Mode = ((context != null) ? context.dbw : EditMode.New),
+				Mode = ((context != null) ? context.Mode : EditMode.New),
 				Save = Save,
 				StatusPanel = itemSelector,
 				SaveButton = saveButton
@@ -129,8 +129,8 @@ namespace Editors
 					Button = lookupButton
 				}
 			}, null));
-			controller.Fields.Add(controller.cur(StringTable.Get(-371548411), (context == null) ? defaultNumber : ((context.dbw == EditMode.New) ? defaultNumber : currentRecord.FieldGet(StringTable.Get(-371548411))), ValidateNumber, numberLabel, numberBox, null, null));
-			controller.Fields.Add(controller.cur(StringTable.Get(-371549400), (context == null) ? defaultDescription : ((context.dbw == EditMode.New) ? defaultDescription : currentRecord.FieldGet(StringTable.Get(-371549400))), controller.cvb, descriptionLabel, descriptionBox, null, null));
+			controller.Fields.Add(controller.cur(StringTable.Get(-371548411), (context == null) ? defaultNumber : ((context.Mode == EditMode.New) ? defaultNumber : currentRecord.FieldGet(StringTable.Get(-371548411))), ValidateNumber, numberLabel, numberBox, null, null));
+			controller.Fields.Add(controller.cur(StringTable.Get(-371549400), (context == null) ? defaultDescription : ((context.Mode == EditMode.New) ? defaultDescription : currentRecord.FieldGet(StringTable.Get(-371549400))), controller.cvb, descriptionLabel, descriptionBox, null, null));
 			controller.cur();
 		}
 		
@@ -282,8 +282,8 @@ namespace Editors
 				if (context != null)
 				{
 					connection.Commit(transaction);
-					context.ddr = true;
-					context.ofr();
+					context.Saved = true;
+					context.Refresh();
 				}
 				else
 				{

@@ -73,7 +73,7 @@ namespace Reports
                 deleteButton.IsEnabled = (firstRequest.dfd(EditMode.Torles) >= 0);
                 f9Button.IsEnabled = (firstRequest.dfd(EditMode.Bizonylat) >= 0);
 
-                Title = firstRequest.dfg();
+                Title = firstRequest.Caption();
             }
 
             List<ShortcutBinding> secondShortcuts = new List<ShortcutBinding>();
@@ -91,7 +91,7 @@ namespace Reports
                 returnButton.IsEnabled = (secondRequest.dfd(EditMode.Modositas) >= 0);
                 deleteButton.IsEnabled = (secondRequest.dfd(EditMode.Torles) >= 0);
                 f9Button.IsEnabled = (secondRequest.dfd(EditMode.Bizonylat) >= 0);
-                Title = secondRequest.dfg();
+                Title = secondRequest.Caption();
             }
             secondRequest.SetParent(firstRequest); firstRequest.SetChildren(new List<ReportRequest>() { secondRequest });
         }
@@ -103,11 +103,11 @@ namespace Reports
 
         public static string OpenPrimaryView(ReportRequest request)
         {
-            if (request.dbw == EditMode.Bizonylat)
+            if (request.Mode == EditMode.Bizonylat)
                 request.ddu[request.dds].Target.akf(request);
-            else if (request.dbw == EditMode.Insert || request.dfd(StringTable.Get(-371472842)) != "")
+            else if (request.Mode == EditMode.Insert || request.GetValue(StringTable.Get(-371472842)) != "")
             {
-                new RecordEditorWindow(request) { Owner = request.dcz, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
+                new RecordEditorWindow(request) { Owner = request.Window, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
             }
             return "";
         }
@@ -125,44 +125,44 @@ namespace Reports
 
         public static string OpenSecondaryView(ReportRequest request)
         {
-            if (request.dbw == EditMode.Bizonylat)
+            if (request.Mode == EditMode.Bizonylat)
                 request.ddu[request.dds].Target.akf(request);
-            else if (request.dbw == EditMode.Insert || request.dfd(StringTable.Get(-371472854)) != "")
+            else if (request.Mode == EditMode.Insert || request.GetValue(StringTable.Get(-371472854)) != "")
             {
-                new ItemEditWindow(request) { Owner = request.dcz, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
+                new ItemEditWindow(request) { Owner = request.Window, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
             }
             return "";
         }
 
         public static string OpenTertiaryView(ReportRequest request)
         {
-            if (request.dbw == EditMode.Bizonylat)
+            if (request.Mode == EditMode.Bizonylat)
                 request.ddu[request.dds].Target.akf(request);
-            else if (request.dbw == EditMode.Insert || request.dfd(StringTable.Get(-371565473)) != "")
+            else if (request.Mode == EditMode.Insert || request.GetValue(StringTable.Get(-371565473)) != "")
             {
-                new RecordEditWindow5(request) { Owner = request.dcz, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
+                new RecordEditWindow5(request) { Owner = request.Window, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
             }
             return "";
         }
 
         public static string OpenQuaternaryView(ReportRequest request)
         {
-            if (request.dbw == EditMode.Bizonylat)
+            if (request.Mode == EditMode.Bizonylat)
                 request.ddu[request.dds].Target.akf(request);
-            else if (request.dbw == EditMode.Insert || request.dfd(StringTable.Get(-371584167)) != "")
+            else if (request.Mode == EditMode.Insert || request.GetValue(StringTable.Get(-371584167)) != "")
             {
-                new RecordEditWindow8(request) { Owner = request.dcz, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
+                new RecordEditWindow8(request) { Owner = request.Window, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
             }
             return "";
         }
 
         public static string OpenQuinaryView(ReportRequest request)
         {
-            if (request.dbw == EditMode.Bizonylat)
+            if (request.Mode == EditMode.Bizonylat)
                 request.ddu[request.dds].Target.akf(request);
-            else if (request.dbw == EditMode.Insert || request.dfd(StringTable.Get(-371472868)) != "")
+            else if (request.Mode == EditMode.Insert || request.GetValue(StringTable.Get(-371472868)) != "")
             {
-                new RecordEditWindow7(request) { Owner = request.dcz, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
+                new RecordEditWindow7(request) { Owner = request.Window, WindowStartupLocation = WindowStartupLocation.CenterOwner }.Show();
             }
             return "";
         }

@@ -30,7 +30,7 @@ namespace Reports
             if (_Caller != null)
             {
                 _caller = _Caller;
-                Owner = _Caller.dcz;
+                Owner = _Caller.Window;
             }
 
             InitializeComponent();
@@ -41,7 +41,7 @@ namespace Reports
         {
             // Az ablak megnyitási módjához igazítom a feliratot
             string[] tit = { _localizer.Translate(StringTable.Get(-371466609)), _localizer.Translate(StringTable.Get(-371466640)), _localizer.Translate(StringTable.Get(-371466651)) };
-            Title = _caller.dfg() + StringTable.Get(-371551719) + tit[(int)_caller.dbw];
+            Title = _caller.Caption() + StringTable.Get(-371551719) + tit[(int)_caller.Mode];
 
             /// Az űrlap focusmanager létrehozása
             _form = new FormController
@@ -49,7 +49,7 @@ namespace Reports
                 TableName = StringTable.Get(-371479946),   // Az űrlap neve
                 Window = this,      // Az űrlap címsora
                 Prepare = LoadForm,   // Az űrlapnyitó feltöltő eljárása, init
-                Mode = _caller.dbw,     // Az űrlap nyitási módja    
+                Mode = _caller.Mode,     // Az űrlap nyitási módja    
                 Save = SaveRecord,             // A rögzítő eljárás        
                 StatusPanel = ListButtonsPanel,  // A lista gombok panelje 
                 SaveButton = OkButton,            // Az ok ablak gomb panelje
@@ -57,7 +57,7 @@ namespace Reports
 
             // Az adatmezők elemeinek beállítása, annyi mező kell ahanyat vártunk az argumentumokból
             _form.Fields.Add(_form.cur(StringTable.Get(-371580988),
-            (int)_caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371580988)), // A mező neve és tartalma induláskor
+            (int)_caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371580988)), // A mező neve és tartalma induláskor
             new ValidationHandler(ValidateTableId), // Validáló eljárás
             TableIdLabel, // Az adat neve mezőt megjelenítő label
             TableIdBox, // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
@@ -68,14 +68,14 @@ namespace Reports
             ));
 
             _form.Fields.Add(_form.cur(StringTable.Get(-371458208),
-            (int)_caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458208)), // A mező neve és tartalma induláskor            
+            (int)_caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458208)), // A mező neve és tartalma induláskor            
             new ValidationHandler(_form.cvb), // Validáló eljárás
             FieldNameLabel, // Az adat neve mezőt megjelenítő label
             FieldNameBox // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
             ));
 
             _form.Fields.Add(_form.cur(StringTable.Get(-371581024),
-            (int)_caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371581024)), // A mező neve és tartalma induláskor            
+            (int)_caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371581024)), // A mező neve és tartalma induláskor            
             new ValidationHandler(_form.cvb), // Validáló eljárás
             FieldValueLabel, // Az adat neve mezőt megjelenítő label
             FieldValueBox // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
@@ -118,8 +118,8 @@ namespace Reports
                 TableIdBox.IsEnabled = false;
                 TableSearchButton.IsEnabled = false;
 
-                FirstChoiceCombo.SelectedIndex = _formatter.bli(_caller.dfd(StringTable.Get(-371581002)), _firstItems);
-                int index = _formatter.bli(_caller.dfd(StringTable.Get(-371458968)), _secondItems);
+                FirstChoiceCombo.SelectedIndex = _formatter.bli(_caller.GetValue(StringTable.Get(-371581002)), _firstItems);
+                int index = _formatter.bli(_caller.GetValue(StringTable.Get(-371458968)), _secondItems);
                 SecondChoiceCombo.SelectedIndex = index == -1 ? 1 : index;
 
                 if (_form.Mode == EditMode.ReadOnly)
@@ -174,10 +174,10 @@ namespace Reports
             }
             if (rec)    // Ha az eredmény rendben van akkor commit különben rollback
             {
-                _caller.ddr = _connection.Commit(transaction);
-                if (_caller.ddr)
+                _caller.Saved = _connection.Commit(transaction);
+                if (_caller.Saved)
                 {
-                    _caller.ofr();
+                    _caller.Refresh();
                 }
             }
             else

@@ -19,7 +19,7 @@ namespace Reports
         {
             Shared.MyConnect connection = (Shared.MyConnect)Formatter.GetGlobal(StringTable.Get(-371555370));
             string rights = p_Request != null ? p_Request.ddy : StringTable.Get(-371479076);
-            string company = p_Request != null ? p_Request.ddz : string.Empty;
+            string company = p_Request != null ? p_Request.Argument : string.Empty;
             Width = 720;
             Height = 460;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -42,12 +42,12 @@ namespace Reports
             Content = panel;
 
             list = new ReportRequest(this, connection, (string)Formatter.GetGlobal(StringTable.Get(-371586104)), rights, StringTable.Get(-371539099), navigator, true, keys);
-            list.ddz = company;
+            list.Argument = company;
             list.Condition = string.Format(StringTable.Get(-371539059), company.Replace("'", "''"));
-            list.ofr();
+            list.Refresh();
             if (p_Request != null && p_Request.dea.Length > 0)
                 list.Locate(StringTable.Get(-371539093), p_Request.dea);
-            Title = list.dfg() + StringTable.Get(-371551719) + company;
+            Title = list.Caption() + StringTable.Get(-371551719) + company;
             PreviewKeyDown += OnKey;
         }
 

@@ -28,7 +28,7 @@ namespace Reports
             if (b != null)
             {
                 mi_Uw = b;
-                Owner = b.dcz;
+                Owner = b.Window;
             }
 
             InitializeComponent();
@@ -53,13 +53,13 @@ namespace Reports
         private void PrepareForm()
         {
             string[] loEft = { mi_Ult.Translate(StringTable.Get(-371466609)), mi_Ult.Translate(StringTable.Get(-371466640)), mi_Ult.Translate(StringTable.Get(-371466651)) };
-            Title = mi_Uw != null ? mi_Uw.dfg() + StringTable.Get(-371551719) + loEft[(int)mi_Uw.dbw] : mi_Ult.Translate(StringTable.Get(-371522085)) + StringTable.Get(-371551719) + loEft[0];
+            Title = mi_Uw != null ? mi_Uw.Caption() + StringTable.Get(-371551719) + loEft[(int)mi_Uw.Mode] : mi_Ult.Translate(StringTable.Get(-371522085)) + StringTable.Get(-371551719) + loEft[0];
             mi_Tu = new FormController()
             {
                 TableName = StringTable.Get(-371479974),
                 Window = this,
                 Prepare = LoadRecord,
-                Mode = mi_Uw != null ? mi_Uw.dbw : EditMode.New,
+                Mode = mi_Uw != null ? mi_Uw.Mode : EditMode.New,
                 Save = SaveRecord,
                 StatusPanel = CommandBar,
                 SaveButton = SaveButton
@@ -67,7 +67,7 @@ namespace Reports
 
             mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371532978),
-                mi_Uw != null ? (mi_Uw.dbw == EditMode.New ? string.Empty : mi_Uw.dfd(StringTable.Get(-371532978))) : string.Empty,
+                mi_Uw != null ? (mi_Uw.Mode == EditMode.New ? string.Empty : mi_Uw.GetValue(StringTable.Get(-371532978))) : string.Empty,
                 new ValidationHandler(ValidateCode),
                 CodeLabel,
                 CodeBox,
@@ -77,7 +77,7 @@ namespace Reports
 
             mi_Tu.Fields.Add(mi_Tu.cur(
                 StringTable.Get(-371534682),
-                mi_Uw != null ? (mi_Uw.dbw == EditMode.New ? string.Empty : mi_Uw.dfd(StringTable.Get(-371534682))) : string.Empty,
+                mi_Uw != null ? (mi_Uw.Mode == EditMode.New ? string.Empty : mi_Uw.GetValue(StringTable.Get(-371534682))) : string.Empty,
                 new ValidationHandler(mi_Tu.cvb),
                 NameLabel,
                 NameBox,
@@ -177,10 +177,10 @@ namespace Reports
             {
                 if (mi_Uw != null)
                 {
-                    mi_Uw.ddr = mi_Ms.Commit(loNkSfh);
-                    if (mi_Uw.ddr)
+                    mi_Uw.Saved = mi_Ms.Commit(loNkSfh);
+                    if (mi_Uw.Saved)
                     {
-                        mi_Uw.ofr();
+                        mi_Uw.Refresh();
                     }
                 }
                 else

@@ -28,7 +28,7 @@ namespace Reports
             if (data != null)
             {
                 context = data;
-                Owner = data.dcz;
+                Owner = data.Window;
             }
             InitializeComponent();
             SetupForm();
@@ -37,27 +37,27 @@ namespace Reports
 
         private void SetupForm()
         {
-            if (context.dbw != EditMode.etpAdd)
+            if (context.Mode != EditMode.etpAdd)
             {
-                initialCode = context.dfd(StringTable.Get(-371547371));
-                initialName = context.dfd(StringTable.Get(-371547385));
-                initialLevel = context.dfd(StringTable.Get(-371547411));
-                detailQuery = queryService.OpenByThreeNames(context.dfd(StringTable.Get(-371547371)), context.dfd(StringTable.Get(-371547385)), context.dfd(StringTable.Get(-371547411)));
+                initialCode = context.GetValue(StringTable.Get(-371547371));
+                initialName = context.GetValue(StringTable.Get(-371547385));
+                initialLevel = context.GetValue(StringTable.Get(-371547411));
+                detailQuery = queryService.OpenByThreeNames(context.GetValue(StringTable.Get(-371547371)), context.GetValue(StringTable.Get(-371547385)), context.GetValue(StringTable.Get(-371547411)));
             }
             else if (context != null)
             {
-                initialLevel = context.dca.dfd(StringTable.Get(-371547411));
+                initialLevel = context.Parent.GetValue(StringTable.Get(-371547411));
             }
 
             string[] tmpStr = { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            Title = context.dfg() + StringTable.Get(-371551719) + tmpStr[(int)context.dbw];
+            Title = context.Caption() + StringTable.Get(-371551719) + tmpStr[(int)context.Mode];
 
             controller = new FormController()
             {
                 TableName = StringTable.Get(-371561743),
                 Window = this,
                 Prepare = new InitializeCallback(InitializeForm),
-                Mode = context.dbw,
+                Mode = context.Mode,
                 Save = new SaveCallback(SaveRecord),
                 StatusPanel = StatusView,
                 SaveButton = SaveButton
@@ -78,7 +78,7 @@ namespace Reports
                 new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupLevel), Button = LevelLookupButton }
             }));
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371547383), context.dbw == EditMode.etpAdd ? string.Empty : context.dfd(StringTable.Get(-371547383)), new ValidationHandler(controller.cvb), AmountLabel, AmountTextBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371547383), context.Mode == EditMode.etpAdd ? string.Empty : context.GetValue(StringTable.Get(-371547383)), new ValidationHandler(controller.cvb), AmountLabel, AmountTextBox));
 
             controller.cur();
         }
@@ -212,10 +212,10 @@ namespace Reports
 
             if (tmpRes >= 0)
             {
-                context.ddr = connection.Commit(tmpTud);
-                if (context.ddr && context.dfd(StringTable.Get(-371547411)) == initialLevel)
+                context.Saved = connection.Commit(tmpTud);
+                if (context.Saved && context.GetValue(StringTable.Get(-371547411)) == initialLevel)
                 {
-                    context.ofr();
+                    context.Refresh();
                 }
             }
             else

@@ -63,7 +63,7 @@ namespace Reports
             if (company.Length == 0 && request != null && request.Parent != null)
                 company = request.Parent.GetValue(StringTable.Get(-371555574));
             if (company.Length == 0 && request != null)
-                company = request.ddz;
+                company = request.Argument;
             bool selected = addToSelected && RowValue("NYOMTATVANYSOR_03").Length > 0;
 
             controller = new FormController

@@ -19,7 +19,7 @@ namespace Reports
         public GroupEditorWindow(ReportRequest p_Request)
         {
             request = p_Request;
-            company = request.ddz;
+            company = request.Argument;
             InitializeComponent();
             string name = new QueryService().BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), company, StringTable.Get(-371555588), null);
             Title = localizer.Translate(StringTable.Get(-371400515)) + StringTable.Get(-371551719) + company + StringTable.Get(-371548964) + name;

@@ -28,8 +28,8 @@ namespace Reports
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             request = new ReportRequest(this, connection, (string)Formatter.GetGlobal(StringTable.Get(-371586104)), StringTable.Get(-371479076), p_List, navigator, true, null);
             request.Condition = p_Filter ?? string.Empty;
-            request.ofr();
-            Title = request.dfg();
+            request.Refresh();
+            Title = request.Caption();
             PreviewKeyDown += OnKey;
             navigator.resultGrid.MouseDoubleClick += (sender, e) => Choose();
         }
@@ -55,7 +55,7 @@ namespace Reports
                 return;
             foreach (DialogField field in fields)
                 if (field.InputBox != null)
-                    field.InputBox.Text = request.dfd(field.Caption);
+                    field.InputBox.Text = request.GetValue(field.Caption);
             DialogResult = true;
         }
     }

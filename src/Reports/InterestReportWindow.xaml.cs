@@ -47,7 +47,7 @@ namespace Reports
 
         public static string OpenReport(CalculationContext b)
         {
-            new InterestReportWindow(b.dda, b.ddz);
+            new InterestReportWindow(b.Window, b.Argument);
             return String.Empty;
         }
 

@@ -24,7 +24,7 @@ namespace Reports
             if (_Caller != null)
             {
                 _caller = _Caller;
-                Owner = _Caller.dcz;
+                Owner = _Caller.Window;
             }
 
             InitializeComponent();
@@ -36,7 +36,7 @@ namespace Reports
         private void InitializeForm() // Inicializálás után történtek
         {
             string[] tit = new string[] { _localizer.Translate(StringTable.Get(-371466609)), _localizer.Translate(StringTable.Get(-371466640)), _localizer.Translate(StringTable.Get(-371466651)) };
-            Title = _caller != null ? _caller.dfg() + StringTable.Get(-371551719) + tit[(int)_caller.dbw] : _localizer.Translate(StringTable.Get(-371458434)) + StringTable.Get(-371551719) + tit[0];
+            Title = _caller != null ? _caller.Caption() + StringTable.Get(-371551719) + tit[(int)_caller.Mode] : _localizer.Translate(StringTable.Get(-371458434)) + StringTable.Get(-371551719) + tit[0];
 
             /// Az űrlap focusmanager létrehozása
             _form = new FormController
@@ -44,22 +44,22 @@ namespace Reports
                 TableName = StringTable.Get(-371478082),   // Az űrlap neve
                 Window = this,                              // Az űrlap címsora
                 Prepare = LoadForm,                         // Az űrlapnyitó feltöltő eljárása, init
-                Mode = _caller != null ? _caller.dbw : EditMode.Uj,     // Az űrlap nyitási módja            
+                Mode = _caller != null ? _caller.Mode : EditMode.Uj,     // Az űrlap nyitási módja            
                 Save = SaveRecord,                    // A rögzítő eljárás         
                 StatusPanel = ListButtonsPanel,             // A lista gombok panelje 
                 SaveButton = OkButton,                       // Az ok ablak gomb panelje
             };
 
             // Az adatmezők elemeinek beállítása
-            _form.Fields.Add(_form.cur(StringTable.Get(-371458459), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458459)) : string.Empty, // A mező neve és tartalma induláskor
+            _form.Fields.Add(_form.cur(StringTable.Get(-371458459), _caller != null ? _caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458459)) : string.Empty, // A mező neve és tartalma induláskor
             new ValidationHandler(ValidateAccountNumber), // Validáló eljárás
             AccountLabel, // Az adat neve mezőt megjelenítő label
             AccountBox, // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
             null, // A keresés gomb eseményei, ha van ilyen
             null // A keresés mező ha van ilyen
             ));
-            _form.Fields.Add(_form.cur(StringTable.Get(-371458473), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458473)) : string.Empty, new ValidationHandler(_form.cuz), NameLabel, NameBox, null, null));
-            _form.Fields.Add(_form.cur(StringTable.Get(-371458471), _caller != null ? _caller.dbw == 0 ? string.Empty : _caller.dfd(StringTable.Get(-371458471)) : string.Empty, new ValidationHandler(_form.cuz), ValueLabel, ValueBox, null, null));
+            _form.Fields.Add(_form.cur(StringTable.Get(-371458473), _caller != null ? _caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458473)) : string.Empty, new ValidationHandler(_form.cuz), NameLabel, NameBox, null, null));
+            _form.Fields.Add(_form.cur(StringTable.Get(-371458471), _caller != null ? _caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458471)) : string.Empty, new ValidationHandler(_form.cuz), ValueLabel, ValueBox, null, null));
 
             _form.cur();
         }
@@ -130,10 +130,10 @@ namespace Reports
                 bool committed = _connection.Commit(transaction);
                 if (_caller != null)
                 {
-                    _caller.ddr = committed;
-                    if (_caller.ddr)
+                    _caller.Saved = committed;
+                    if (_caller.Saved)
                     {
-                        _caller.ofr();
+                        _caller.Refresh();
                     }
                 }
             }

@@ -69,7 +69,7 @@ namespace Reports
 
         public static String Launch(ReportRequest request)
         {
-            new QueryResultWindow(request.Owner, request.ddz, request.dea, request.deb, request.dec, request.ded);
+            new QueryResultWindow(request.Owner, request.Argument, request.dea, request.deb, request.dec, request.ded);
             return String.Empty;
         } // Function
 

@@ -63,11 +63,11 @@ namespace Reports
             if ((bool)Formatter.GetGlobal(StringTable.Get(-371484176)))
             {
                 Localizer _langdb = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386))); ;
-                string tablename = bc.dfd(StringTable.Get(-371561960));
-                if (DialogHelper.Show(bc.dcz, _langdb.Translate(StringTable.Get(-371489227)), string.Format(_langdb.Translate(StringTable.Get(-371514158)), tablename), MessageKind.Question))
+                string tablename = bc.GetValue(StringTable.Get(-371561960));
+                if (DialogHelper.Show(bc.Window, _langdb.Translate(StringTable.Get(-371489227)), string.Format(_langdb.Translate(StringTable.Get(-371514158)), tablename), MessageKind.Question))
                 {
                     // update data table
-                    string KIND = bc.dfd(StringTable.Get(-371561946));
+                    string KIND = bc.GetValue(StringTable.Get(-371561946));
                     string true_sql = StringTable.Get(-371514175);
                     string false_sql = StringTable.Get(-371514222);
                     string sql;
@@ -97,8 +97,8 @@ namespace Reports
                     if (i_rows >= 0)
                     {
                         connect.Commit(transaction);
-                        bc.ddr = true;
-                        bc.ofr();
+                        bc.Saved = true;
+                        bc.Refresh();
                     }
                     else
                     {
@@ -118,12 +118,12 @@ namespace Reports
                 {
                     FieldValue r0 = new FieldValue();
                     r0.SetField(checkBoxName);
-                    r0.SetValue(bc.dfd(checkBoxName));
+                    r0.SetValue(bc.GetValue(checkBoxName));
                     bc.dce.Add(r0);
                 }
                 try
                 {
-                    UserEditWindow editWindow = new UserEditWindow(bc, bc.dce[0].chy()) { Owner = bc.dcz, WindowStartupLocation = WindowStartupLocation.CenterOwner };
+                    UserEditWindow editWindow = new UserEditWindow(bc, bc.dce[0].chy()) { Owner = bc.Window, WindowStartupLocation = WindowStartupLocation.CenterOwner };
                     editWindow.Show();
                 }
                 catch { }

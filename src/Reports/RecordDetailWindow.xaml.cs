@@ -27,7 +27,7 @@ namespace Reports
 			if (request != null)
 				{
 				this.request = request;
-				this.Owner = request.dcz;
+				this.Owner = request.Window;
 				}
 			this.InitializeComponent();
 			this.InitializeForm();
@@ -48,7 +48,7 @@ namespace Reports
 			{
 			string[] modeTitles = new string[] { this.localizer.Translate(StringTable.Get(-371466609)), this.localizer.Translate(StringTable.Get(-371466640)), this.localizer.Translate(StringTable.Get(-371466651)) };
 			if (this.request != null)
-				this.Title = this.request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)this.request.dbw];
+				this.Title = this.request.Caption() + StringTable.Get(-371551719) + modeTitles[(int)this.request.Mode];
 			else
 				this.Title = this.localizer.Translate(StringTable.Get(-371462805)) + StringTable.Get(-371551719) + modeTitles[0];
 	
@@ -57,16 +57,16 @@ namespace Reports
 				TableName = StringTable.Get(-371479902),
 				Window = this,
 				Prepare = new IsReadyCheck(this.PrepareFields),
-				Mode = (EditMode)(this.request != null ? (int)this.request.dbw : 0),
+				Mode = (EditMode)(this.request != null ? (int)this.request.Mode : 0),
 				Save = new IsEnabledCheck(this.SaveRecord),
 				StatusPanel = this.LookupBox,
 				SaveButton = this.CloseButton
 				};
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371572162), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371572162)), new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371551662), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371551662)), new ActionHandler(this.controller.cvb), this.LabelCode, this.CodeBox));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371588604), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371588604)), new ActionHandler(this.controller.cuz), this.LabelDetail, this.DetailBox));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371537427), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537427)), new ActionHandler(this.ValidateAmount), this.LabelAmount, this.AmountBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupAmount), Button = this.AmountHelpButton } }, this.AmountResultBox));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371537413), this.request == null || (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371537413)), new ActionHandler(this.ValidateRate), this.LabelRate, this.RateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupRate), Button = this.RateHelpButton } }, this.RateResultBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371572162), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371572162)), new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371551662), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371551662)), new ActionHandler(this.controller.cvb), this.LabelCode, this.CodeBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371588604), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371588604)), new ActionHandler(this.controller.cuz), this.LabelDetail, this.DetailBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371537427), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371537427)), new ActionHandler(this.ValidateAmount), this.LabelAmount, this.AmountBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupAmount), Button = this.AmountHelpButton } }, this.AmountResultBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371537413), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371537413)), new ActionHandler(this.ValidateRate), this.LabelRate, this.RateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupRate), Button = this.RateHelpButton } }, this.RateResultBox));
 
 			this.LabelCategory.Text = this.localizer.Translate(StringTable.Get(-371490702));
 			this.LabelUnit.Text = this.localizer.Translate(StringTable.Get(-371485768));
@@ -141,14 +141,14 @@ namespace Reports
 				{
 				string lookupSource = this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null);
 
-				this.FlagOneCheck.IsChecked = this.request.dfd(StringTable.Get(-371551676)) == StringTable.Get(-371548322);
-				this.FlagTwoCheck.IsChecked = this.request.dfd(StringTable.Get(-371462818)) == StringTable.Get(-371551224);
-				this.FlagThreeCheck.IsChecked = this.request.dfd(StringTable.Get(-371462848)) == StringTable.Get(-371548322);
+				this.FlagOneCheck.IsChecked = this.request.GetValue(StringTable.Get(-371551676)) == StringTable.Get(-371548322);
+				this.FlagTwoCheck.IsChecked = this.request.GetValue(StringTable.Get(-371462818)) == StringTable.Get(-371551224);
+				this.FlagThreeCheck.IsChecked = this.request.GetValue(StringTable.Get(-371462848)) == StringTable.Get(-371548322);
 
-				this.CategoryCombo.SelectedIndex = this.formatter.bli(this.request.dfd(StringTable.Get(-371490702)),
-					this.request.dfd(StringTable.Get(-371490716)), this.categoryItems);
+				this.CategoryCombo.SelectedIndex = this.formatter.bli(this.request.GetValue(StringTable.Get(-371490702)),
+					this.request.GetValue(StringTable.Get(-371490716)), this.categoryItems);
 
-				this.UnitCombo.SelectedIndex = this.formatter.bli(this.request.dfd(StringTable.Get(-371485768)), this.unitItems);
+				this.UnitCombo.SelectedIndex = this.formatter.bli(this.request.GetValue(StringTable.Get(-371485768)), this.unitItems);
 
 				this.NameBox.IsEnabled = false;
 				this.HelpButton.IsEnabled = false;
@@ -236,10 +236,10 @@ namespace Reports
 				{
 				if (this.request != null)
 					{
-					this.request.ddr = this.connection.Commit(transaction);
+					this.request.Saved = this.connection.Commit(transaction);
 
-					if (this.request.ddr)
-						this.request.ofr();
+					if (this.request.Saved)
+						this.request.Refresh();
 					}
 				else
 					{

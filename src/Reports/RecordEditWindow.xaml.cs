@@ -19,7 +19,7 @@ namespace Reports
             if (context != null)
             {
                 this.context = context;
-                Owner = context.dcz;
+                Owner = context.Window;
             }
 
             InitializeComponent();
@@ -48,7 +48,7 @@ namespace Reports
             };
 
             Title = context != null
-                ? context.dfg() + StringTable.Get(-371551719) + modeTitles[(int)context.dbw]
+                ? context.Caption() + StringTable.Get(-371551719) + modeTitles[(int)context.Mode]
                 : localizer.Translate(StringTable.Get(-371522200)) + StringTable.Get(-371551719) + modeTitles[0];
 
             controller = new FormController
@@ -56,22 +56,22 @@ namespace Reports
                 TableName = StringTable.Get(-371478104),
                 Window = this,
                 Prepare = new InitializeCallback(PrepareFields),
-                Mode = context != null ? context.dbw : EditMode.Insert,
+                Mode = context != null ? context.Mode : EditMode.Insert,
                 Save = new SaveCallback(SaveRecord),
                 StatusPanel = toolbar,
                 SaveButton = confirmButton
             };
 
             string firstValue = string.Empty;
-            if (context != null && context.dbw != EditMode.Insert)
+            if (context != null && context.Mode != EditMode.Insert)
             {
-                firstValue = context.dfd(StringTable.Get(-371562403));
+                firstValue = context.GetValue(StringTable.Get(-371562403));
             }
 
             string secondValue = string.Empty;
-            if (context != null && context.dbw != EditMode.Insert)
+            if (context != null && context.Mode != EditMode.Insert)
             {
-                secondValue = context.dfd(StringTable.Get(-371562417));
+                secondValue = context.GetValue(StringTable.Get(-371562417));
             }
 
             List<KeyBinding> firstKeys = new List<KeyBinding>
@@ -164,10 +164,10 @@ namespace Reports
             {
                 if (context != null)
                 {
-                    context.ddr = connection.Commit(transaction);
-                    if (context.ddr)
+                    context.Saved = connection.Commit(transaction);
+                    if (context.Saved)
                     {
-                        context.ofr();
+                        context.Refresh();
                     }
                 }
                 else

@@ -32,7 +32,7 @@ namespace Reports
             if (caller != null)
             {
                 owningContext = caller;
-                this.Owner = caller.dcz;
+                this.Owner = caller.Window;
             }
             this.InitializeComponent();
             Init();
@@ -56,21 +56,21 @@ namespace Reports
         {
             // Ablak elemek
             string[] statusz = { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            this.Title = owningContext != null ? owningContext.dfg() + StringTable.Get(-371551719) + statusz[(int)owningContext.dbw] : localizer.Translate(StringTable.Get(-371462552)) + StringTable.Get(-371551719) + statusz[0];
+            this.Title = owningContext != null ? owningContext.Caption() + StringTable.Get(-371551719) + statusz[(int)owningContext.Mode] : localizer.Translate(StringTable.Get(-371462552)) + StringTable.Get(-371551719) + statusz[0];
             form = new FormController
             {
                 TableName = StringTable.Get(-371479895), // Tábla név
                 Window = this, // Ablak
                 Prepare = new InitializeCallback(LoadData), // Adatok feltöltése
-                Mode = (EditMode)(owningContext != null ? owningContext.dbw : 0), // Lap státuszának tükrözése
+                Mode = (EditMode)(owningContext != null ? owningContext.Mode : 0), // Lap státuszának tükrözése
                 Save = new SaveCallback(SaveData), // Commit részkomponens
                 StatusPanel = picker,
                 SaveButton = saveButton // Tábla felvitele
             };          
 
             // Adatok
-            form.Fields.Add(form.cur(StringTable.Get(-371565326), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371565326)) : string.Empty, new ValidationHandler(ValidateKey), keyLabel, keyBox, new List<KeyBinding> { new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(OpenLookup), Button = helpButton } }));
-            form.Fields.Add(form.cur(StringTable.Get(-371546972), owningContext != null ? (int)owningContext.dbw == 0 ? String.Empty : owningContext.dfd(StringTable.Get(-371546972)) : string.Empty, new ValidationHandler(form.cvb), valueLabel, valueBox));
+            form.Fields.Add(form.cur(StringTable.Get(-371565326), owningContext != null ? (int)owningContext.Mode == 0 ? String.Empty : owningContext.GetValue(StringTable.Get(-371565326)) : string.Empty, new ValidationHandler(ValidateKey), keyLabel, keyBox, new List<KeyBinding> { new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(OpenLookup), Button = helpButton } }));
+            form.Fields.Add(form.cur(StringTable.Get(-371546972), owningContext != null ? (int)owningContext.Mode == 0 ? String.Empty : owningContext.GetValue(StringTable.Get(-371546972)) : string.Empty, new ValidationHandler(form.cvb), valueLabel, valueBox));
 
             // Beolvasás
             form.cur();
@@ -102,7 +102,7 @@ namespace Reports
             items = queryService.BuildFiveItemList();
             categoryCombo.ItemsSource = items;
             if(form.Mode == EditMode.Update || form.Mode == EditMode.Delete) {
-                categoryCombo.SelectedIndex = formatter.bli(owningContext.dfd(StringTable.Get(-371462561)), items, DefaultPosition.First);
+                categoryCombo.SelectedIndex = formatter.bli(owningContext.GetValue(StringTable.Get(-371462561)), items, DefaultPosition.First);
                 keyBox.IsEnabled = false;
                 helpButton.IsEnabled = false;
                 if(form.Mode == EditMode.Delete)
@@ -148,8 +148,8 @@ namespace Reports
             {
                 if (owningContext != null)
                 {
-                    owningContext.ddr = connection.Commit(transaction);
-                    if (owningContext.ddr) owningContext.ofr();
+                    owningContext.Saved = connection.Commit(transaction);
+                    if (owningContext.Saved) owningContext.Refresh();
                 }
                 else
                 {

@@ -23,7 +23,7 @@ namespace Reports
 			if (request != null)
 				{
 				this.request = request;
-				this.Owner = request.dcz;
+				this.Owner = request.Window;
 				}
 			this.InitializeComponent();
 			this.InitializeForm();
@@ -43,20 +43,20 @@ namespace Reports
 		private void InitializeForm()
 			{
 			string[] modeTitles = new string[] { this.localizer.Translate(StringTable.Get(-371466609)), this.localizer.Translate(StringTable.Get(-371466640)), this.localizer.Translate(StringTable.Get(-371466651)) };
-			this.Title = this.request != null ? this.request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)this.request.dbw] : this.localizer.Translate(StringTable.Get(-371462694)) + StringTable.Get(-371551719) + modeTitles[0];
+			this.Title = this.request != null ? this.request.Caption() + StringTable.Get(-371551719) + modeTitles[(int)this.request.Mode] : this.localizer.Translate(StringTable.Get(-371462694)) + StringTable.Get(-371551719) + modeTitles[0];
 
 			this.controller = new FormController
 				{
 				TableName = StringTable.Get(-371541674),
 				Window = this,
 				Prepare = new IsReadyCheck(this.PrepareFields),
-				Mode = (EditMode)(this.request != null ? (int)this.request.dbw : (int)0),
+				Mode = (EditMode)(this.request != null ? (int)this.request.Mode : (int)0),
 				Save = new IsEnabledCheck(this.SaveRecord),
 				StatusPanel = this.LookupBox,
 				SaveButton = this.CloseButton
 				};
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541540), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541540)) : string.Empty, new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541667), this.request != null ? (int)this.request.dbw == 0 ? string.Empty : this.request.dfd(StringTable.Get(-371541667)) : string.Empty, new ActionHandler(this.controller.cvb), this.LabelValue, this.ValueBox));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541540), this.request != null ? (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371541540)) : string.Empty, new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
+			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541667), this.request != null ? (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371541667)) : string.Empty, new ActionHandler(this.controller.cvb), this.LabelValue, this.ValueBox));
 
 			this.controller.cur();
 			}
@@ -131,10 +131,10 @@ namespace Reports
 				{
 				if (this.request != null)
 					{
-					this.request.ddr = this.connection.Commit(transaction);
+					this.request.Saved = this.connection.Commit(transaction);
 
-					if (this.request.ddr)
-						this.request.ofr();
+					if (this.request.Saved)
+						this.request.Refresh();
 					}
 				else
 					{

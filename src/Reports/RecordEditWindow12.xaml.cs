@@ -49,7 +49,7 @@ namespace Reports {
         public RecordEditWindow12(ReportRequest reportRequest) {
             if(reportRequest != null) {
                 request = reportRequest;
-                Owner = reportRequest.dcz;
+                Owner = reportRequest.Window;
             }
             InitializeComponent();
             LoadFields();
@@ -119,41 +119,41 @@ namespace Reports {
                     field22Value = recordQuery.FieldGet(StringTable.Get(-371563770));
                     field20Value = recordQuery.FieldGet(StringTable.Get(-371563742));
                 }
-            } else if(request != null && request.dbw != EditMode.Insert) {
-                currentCode = request.dfd(StringTable.Get(-371527089));
-                recordQuery = queryService.OpenByCodeAndLabel(currentCode, request.dfd(StringTable.Get(-371525667)));
+            } else if(request != null && request.Mode != EditMode.Insert) {
+                currentCode = request.GetValue(StringTable.Get(-371527089));
+                recordQuery = queryService.OpenByCodeAndLabel(currentCode, request.GetValue(StringTable.Get(-371525667)));
                 if(recordQuery.Status) {
                     recordId = recordQuery.FieldGet(StringTable.Get(-371525667));
                 }
             } else if(request != null) {
-                currentCode = request.dfd(StringTable.Get(-371527089));
+                currentCode = request.GetValue(StringTable.Get(-371527089));
             }
             string[] modeTitles = new string[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            Title = request != null ? request.dfg() + StringTable.Get(-371551719) + modeTitles[(int)request.dbw] : localizer.Translate(StringTable.Get(-371462271)) + StringTable.Get(-371551719) + (editMode != EditMode.None ? modeTitles[(int)editMode] : modeTitles[0]);
-            controller = new FormController() { TableName = StringTable.Get(-371564777), Window = this, Prepare = new IsReadyCheck(OnInitialize), Mode = request != null ? request.dbw : editMode != EditMode.None ? editMode : EditMode.Insert, Save = new IsEnabledCheck(Save), StatusPanel = detailsPanel, SaveButton = saveButton };
+            Title = request != null ? request.Caption() + StringTable.Get(-371551719) + modeTitles[(int)request.Mode] : localizer.Translate(StringTable.Get(-371462271)) + StringTable.Get(-371551719) + (editMode != EditMode.None ? modeTitles[(int)editMode] : modeTitles[0]);
+            controller = new FormController() { TableName = StringTable.Get(-371564777), Window = this, Prepare = new IsReadyCheck(OnInitialize), Mode = request != null ? request.Mode : editMode != EditMode.None ? editMode : EditMode.Insert, Save = new IsEnabledCheck(Save), StatusPanel = detailsPanel, SaveButton = saveButton };
             controller.Fields.Add(controller.cur(StringTable.Get(-371527089), currentCode == string.Empty ? initialCode : currentCode, new ActionHandler(ValidateCode), codeLabel, codeBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickCode), Button = codeLookupButton } }));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371546817), request != null ? request.dbw == EditMode.Insert ? descriptionValue : recordQuery.FieldGet(StringTable.Get(-371546817)) : descriptionValue, new ActionHandler(controller.cvb), descriptionLabel, descriptionBox));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371585769), request != null ? request.dbw == EditMode.Insert ? categoryValue : recordQuery.FieldGet(StringTable.Get(-371585769)) : categoryValue, new ActionHandler(ValidateCategory), categoryLabel, categoryBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickCategory), Button = categoryLookupButton } }));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371585767), request != null ? request.dbw == EditMode.Insert ? remarksValue : recordQuery.FieldGet(StringTable.Get(-371585767)) : remarksValue, new ActionHandler(controller.cuz), remarksLabel, remarksBox));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371585781), request != null ? request.dbw == EditMode.Insert ? titleValue : recordQuery.FieldGet(StringTable.Get(-371585781)) : titleValue, new ActionHandler(controller.cuz), titleLabel, titleBox));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371462159), request != null ? request.dbw == EditMode.Insert ? notesValue : recordQuery.FieldGet(StringTable.Get(-371462159)) : notesValue, new ActionHandler(controller.cuz), notesLabel, notesBox));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371587845), request != null ? request.dbw == EditMode.Insert ? referenceValue : recordQuery.FieldGet(StringTable.Get(-371587845)) : referenceValue, new ActionHandler(controller.cuz), referenceLabel, referenceBox));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371462173), request != null ? request.dbw == EditMode.Insert ? unitValue : recordQuery.FieldGet(StringTable.Get(-371462173)) : unitValue, new ActionHandler(controller.cuz), unitLabel, unitBox));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371462187), request != null ? request.dbw == EditMode.Insert ? field12Value : recordQuery.FieldGet(StringTable.Get(-371462187)) : field12Value, new ActionHandler(controller.cuz), field12Label, field12Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371462201), request != null ? request.dbw == EditMode.Insert ? field13Value : recordQuery.FieldGet(StringTable.Get(-371462201)) : field13Value, new ActionHandler(controller.cuz), field13Label, field13Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371462199), request != null ? request.dbw == EditMode.Insert ? field14Value : recordQuery.FieldGet(StringTable.Get(-371462199)) : field14Value, new ActionHandler(controller.cva), field14Label, field14Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371462213), request != null ? request.dbw == EditMode.Insert ? field15Value : recordQuery.FieldGet(StringTable.Get(-371462213)) : field15Value, new ActionHandler(controller.cuz), field15Label, field15Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371473868), request != null ? request.dbw == EditMode.Insert ? field16Value : recordQuery.FieldGet(StringTable.Get(-371473868)) : field16Value, new ActionHandler(controller.cuz), field16Label, field16Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371462227), request != null ? request.dbw == EditMode.Insert ? field17Value : recordQuery.FieldGet(StringTable.Get(-371462227)) : field17Value, new ActionHandler(controller.cuz), field17Label, field17Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371462241), request != null ? request.dbw == EditMode.Insert ? field18Value : recordQuery.FieldGet(StringTable.Get(-371462241)) : field18Value, new ActionHandler(controller.cuz), field18Label, field18Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371546847), request != null ? request.dbw == EditMode.Insert ? field19Value : recordQuery.FieldGet(StringTable.Get(-371546847)) : field19Value, new ActionHandler(controller.cuz), field19Label, field19Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371563742), request != null ? request.dbw == EditMode.Insert ? field20Value : recordQuery.FieldGet(StringTable.Get(-371563742)) : field20Value, new ActionHandler(controller.cuz), field20Label, field20Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371563756), request != null ? request.dbw == EditMode.Insert ? field21Value : recordQuery.FieldGet(StringTable.Get(-371563756)) : field21Value, new ActionHandler(controller.cuz), field21Label, field21Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371563770), request != null ? request.dbw == EditMode.Insert ? field22Value : recordQuery.FieldGet(StringTable.Get(-371563770)) : field22Value, new ActionHandler(controller.cuz), field22Label, field22Box));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371466968), request != null ? request.dbw == EditMode.Insert ? field23Value : recordQuery.FieldGet(StringTable.Get(-371466968)) : field23Value, new ActionHandler(ValidateField23), field23Label, field23Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField23), Button = field23PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField23), Button = field23EditButton } }));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371564773), request != null ? request.dbw == EditMode.Insert ? field24Value : recordQuery.FieldGet(StringTable.Get(-371564773)) : field24Value, new ActionHandler(ValidateField24), field24Label, field24Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField24), Button = field24PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField24), Button = field24EditButton } }));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371531540), request != null ? request.dbw == EditMode.Insert ? field25Value : recordQuery.FieldGet(StringTable.Get(-371531540)) : field25Value, new ActionHandler(ValidateField25), field25Label, field25Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField25), Button = field25PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField25), Button = field25EditButton } }));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371531554), request != null ? request.dbw == EditMode.Insert ? field26Value : recordQuery.FieldGet(StringTable.Get(-371531554)) : field26Value, new ActionHandler(ValidateField26), field26Label, field26Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField26), Button = field26PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField26), Button = field26EditButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371546817), request != null ? request.Mode == EditMode.Insert ? descriptionValue : recordQuery.FieldGet(StringTable.Get(-371546817)) : descriptionValue, new ActionHandler(controller.cvb), descriptionLabel, descriptionBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371585769), request != null ? request.Mode == EditMode.Insert ? categoryValue : recordQuery.FieldGet(StringTable.Get(-371585769)) : categoryValue, new ActionHandler(ValidateCategory), categoryLabel, categoryBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickCategory), Button = categoryLookupButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371585767), request != null ? request.Mode == EditMode.Insert ? remarksValue : recordQuery.FieldGet(StringTable.Get(-371585767)) : remarksValue, new ActionHandler(controller.cuz), remarksLabel, remarksBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371585781), request != null ? request.Mode == EditMode.Insert ? titleValue : recordQuery.FieldGet(StringTable.Get(-371585781)) : titleValue, new ActionHandler(controller.cuz), titleLabel, titleBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462159), request != null ? request.Mode == EditMode.Insert ? notesValue : recordQuery.FieldGet(StringTable.Get(-371462159)) : notesValue, new ActionHandler(controller.cuz), notesLabel, notesBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371587845), request != null ? request.Mode == EditMode.Insert ? referenceValue : recordQuery.FieldGet(StringTable.Get(-371587845)) : referenceValue, new ActionHandler(controller.cuz), referenceLabel, referenceBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462173), request != null ? request.Mode == EditMode.Insert ? unitValue : recordQuery.FieldGet(StringTable.Get(-371462173)) : unitValue, new ActionHandler(controller.cuz), unitLabel, unitBox));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462187), request != null ? request.Mode == EditMode.Insert ? field12Value : recordQuery.FieldGet(StringTable.Get(-371462187)) : field12Value, new ActionHandler(controller.cuz), field12Label, field12Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462201), request != null ? request.Mode == EditMode.Insert ? field13Value : recordQuery.FieldGet(StringTable.Get(-371462201)) : field13Value, new ActionHandler(controller.cuz), field13Label, field13Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462199), request != null ? request.Mode == EditMode.Insert ? field14Value : recordQuery.FieldGet(StringTable.Get(-371462199)) : field14Value, new ActionHandler(controller.cva), field14Label, field14Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462213), request != null ? request.Mode == EditMode.Insert ? field15Value : recordQuery.FieldGet(StringTable.Get(-371462213)) : field15Value, new ActionHandler(controller.cuz), field15Label, field15Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371473868), request != null ? request.Mode == EditMode.Insert ? field16Value : recordQuery.FieldGet(StringTable.Get(-371473868)) : field16Value, new ActionHandler(controller.cuz), field16Label, field16Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462227), request != null ? request.Mode == EditMode.Insert ? field17Value : recordQuery.FieldGet(StringTable.Get(-371462227)) : field17Value, new ActionHandler(controller.cuz), field17Label, field17Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371462241), request != null ? request.Mode == EditMode.Insert ? field18Value : recordQuery.FieldGet(StringTable.Get(-371462241)) : field18Value, new ActionHandler(controller.cuz), field18Label, field18Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371546847), request != null ? request.Mode == EditMode.Insert ? field19Value : recordQuery.FieldGet(StringTable.Get(-371546847)) : field19Value, new ActionHandler(controller.cuz), field19Label, field19Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371563742), request != null ? request.Mode == EditMode.Insert ? field20Value : recordQuery.FieldGet(StringTable.Get(-371563742)) : field20Value, new ActionHandler(controller.cuz), field20Label, field20Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371563756), request != null ? request.Mode == EditMode.Insert ? field21Value : recordQuery.FieldGet(StringTable.Get(-371563756)) : field21Value, new ActionHandler(controller.cuz), field21Label, field21Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371563770), request != null ? request.Mode == EditMode.Insert ? field22Value : recordQuery.FieldGet(StringTable.Get(-371563770)) : field22Value, new ActionHandler(controller.cuz), field22Label, field22Box));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371466968), request != null ? request.Mode == EditMode.Insert ? field23Value : recordQuery.FieldGet(StringTable.Get(-371466968)) : field23Value, new ActionHandler(ValidateField23), field23Label, field23Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField23), Button = field23PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField23), Button = field23EditButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371564773), request != null ? request.Mode == EditMode.Insert ? field24Value : recordQuery.FieldGet(StringTable.Get(-371564773)) : field24Value, new ActionHandler(ValidateField24), field24Label, field24Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField24), Button = field24PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField24), Button = field24EditButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371531540), request != null ? request.Mode == EditMode.Insert ? field25Value : recordQuery.FieldGet(StringTable.Get(-371531540)) : field25Value, new ActionHandler(ValidateField25), field25Label, field25Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField25), Button = field25PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField25), Button = field25EditButton } }));
+            controller.Fields.Add(controller.cur(StringTable.Get(-371531554), request != null ? request.Mode == EditMode.Insert ? field26Value : recordQuery.FieldGet(StringTable.Get(-371531554)) : field26Value, new ActionHandler(ValidateField26), field26Label, field26Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(PickField26), Button = field26PickButton }, new KeyBinding() { Key = Key.F2, Handler = new IsValidCheck(EditField26), Button = field26EditButton } }));
             controller.cur();
         }
         private bool PickCode() {
@@ -345,9 +345,9 @@ namespace Reports {
                 }
                 systemQuery.FreeQuery();
                 if(request != null) {
-                    request.ddr = connection.Commit(transaction);
-                    if(request.ddr && request.dfd(StringTable.Get(-371527089)) == currentCode) {
-                        request.ofr();
+                    request.Saved = connection.Commit(transaction);
+                    if(request.Saved && request.GetValue(StringTable.Get(-371527089)) == currentCode) {
+                        request.Refresh();
                     }
                 } else {
                     if(!connection.Commit(transaction)) {

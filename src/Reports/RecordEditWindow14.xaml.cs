@@ -20,16 +20,16 @@ namespace Reports {
 		public RecordEditWindow14(CalculationContext request) {
 			if (request != null) {
 				this.request = request;
-				base.Owner = request.dcz;
-				if (request.dbw != EditMode.UJ_REKORD) {
-					this.documentCode = request.dfd(StringTable.Get(-371542214));
-					this.record = this.queryService.OpenWithTransactionPairB(request.dfd(StringTable.Get(-371542214)), request.dfd(StringTable.Get(-371541306)), null);
+				base.Owner = request.Window;
+				if (request.Mode != EditMode.UJ_REKORD) {
+					this.documentCode = request.GetValue(StringTable.Get(-371542214));
+					this.record = this.queryService.OpenWithTransactionPairB(request.GetValue(StringTable.Get(-371542214)), request.GetValue(StringTable.Get(-371541306)), null);
 					if (!this.record.Status) {
 						this.record.FreeQuery();
 						this.record = null;
 					}
-				} else if (null != request.dca) {
-					this.documentCode = request.dca.dfd(StringTable.Get(-371555574));
+				} else if (null != request.Parent) {
+					this.documentCode = request.Parent.GetValue(StringTable.Get(-371555574));
 				}
 			}
 			this.InitializeComponent();
@@ -43,13 +43,13 @@ namespace Reports {
 				this.localizer.Translate(StringTable.Get(-371466640)),
 				this.localizer.Translate(StringTable.Get(-371466651))
 			};
-			base.Title = this.request.dfg() + StringTable.Get(-371551719) + array[(int)this.request.dbw];
+			base.Title = this.request.Caption() + StringTable.Get(-371551719) + array[(int)this.request.Mode];
 
 			this.controller = new BindingHost(this) {
 				TableName = StringTable.Get(-371564787),
 				Window = this,
 				Prepare = new InitializeCallback(this.LoadRecord),
-				Mode = this.request.dbw,
+				Mode = this.request.Mode,
 				Save = new SaveCallback(this.SaveRecord),
 				StatusPanel = StatusIndicator,
 				SaveButton = CloseButton
@@ -215,7 +215,7 @@ namespace Reports {
 
 		private bool ValidateReviewDate() {
 			bool flag = this.controller.cus();
-			if (flag && this.request.dbw == EditMode.UJ_REKORD) {
+			if (flag && this.request.Mode == EditMode.UJ_REKORD) {
 				if (this.PostDateTextBox.Text == string.Empty) {
 					this.PostDateTextBox.Text = this.ReviewDateTextBox.Text;
 				}
@@ -538,7 +538,7 @@ namespace Reports {
 			this.NameTextBox.Text = this.queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), this.CodeTextBox.Text, StringTable.Get(-371555588), null);
 			this.AccountNameTextBox.Text = this.queryService.BuildSelectedFieldValue(StringTable.Get(-371478082), StringTable.Get(-371458459), this.AccountTextBox.Text, StringTable.Get(-371458473), null);
 			this.SecondAccountNameTextBox.Text = this.queryService.BuildSelectedFieldValue(StringTable.Get(-371478082), StringTable.Get(-371458459), this.SecondAccountTextBox.Text, StringTable.Get(-371458473), null);
-			if (this.request.dbw != EditMode.UJ_REKORD) {
+			if (this.request.Mode != EditMode.UJ_REKORD) {
 				this.CodeTextBox.IsEnabled = false;
 				this.CodeLookupButton.IsEnabled = false;
 				this.PartnerTextBox.Text = ((this.record != null) ? this.record.FieldGet(StringTable.Get(-371541306)) : string.Empty);
@@ -566,7 +566,7 @@ namespace Reports {
 					this.TertiaryAmountTextBox.Text = this.record.FieldGetDouble(StringTable.Get(-371544002)).ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture);
 					this.RemarksTextBox.Text = this.record.FieldGet(StringTable.Get(-371543501));
 				}
-				if (this.request.dbw == EditMode.RE_KORD) {
+				if (this.request.Mode == EditMode.RE_KORD) {
 					this.ReviewerTextBox.IsEnabled = false;
 					this.SupervisorTextBox.IsEnabled = false;
 					this.AccountTextBox.IsEnabled = false;
@@ -751,9 +751,9 @@ namespace Reports {
 				}
 			}
 			if (result) {
-				this.request.ddr = this.connection.Commit(transaction);
-				if (this.request.ddr) {
-					this.request.ofr();
+				this.request.Saved = this.connection.Commit(transaction);
+				if (this.request.Saved) {
+					this.request.Refresh();
 				}
 			} else {
 				this.connection.Rollback(transaction);

@@ -29,14 +29,14 @@ namespace Reports
             if (data != null)
             {
                 context = data;
-                Owner = data.dcz;
-                if (data.dbw != EditMode.etpAdd)
+                Owner = data.Window;
+                if (data.Mode != EditMode.etpAdd)
                 {
-                    initialKey = data.dfd(StringTable.Get(-371568558));
+                    initialKey = data.GetValue(StringTable.Get(-371568558));
                 }
-                else if (data.dca.dca != null)
+                else if (data.Parent.Parent != null)
                 {
-                    initialKey = data.dca.dca.dfd(StringTable.Get(-371555574));
+                    initialKey = data.Parent.Parent.GetValue(StringTable.Get(-371555574));
                 }
             }
             InitializeComponent();
@@ -47,13 +47,13 @@ namespace Reports
         private void SetupForm()
         {
             string[] tmpStr = { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
-            Title = context.dfg() + StringTable.Get(-371551719) + tmpStr[(int)context.dbw];
+            Title = context.Caption() + StringTable.Get(-371551719) + tmpStr[(int)context.Mode];
             binder = new BindingHost(this)
             {
                 TableName = StringTable.Get(-371561792),
                 Window = this,
                 Prepare = new InitializeCallback(InitializeForm),
-                Mode = context.dbw,
+                Mode = context.Mode,
                 Save = new SaveCallback(SaveRecord),
                 StatusPanel = StatusView,
                 SaveButton = SaveButton
@@ -61,13 +61,13 @@ namespace Reports
 
             binder.Fields.Add(binder.cur(StringTable.Get(-371568558), initialKey, new ValidationHandler(ValidateKey), KeyLabel, KeyTextBox, new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupKey), Button = KeyLookupButton } }, KeyDescriptionBox));
 
-            binder.Fields.Add(binder.cur(StringTable.Get(-371568572), context.dbw == EditMode.etpAdd ? string.Empty : context.dfd(StringTable.Get(-371568572)), new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.cur(StringTable.Get(-371568572), context.Mode == EditMode.etpAdd ? string.Empty : context.GetValue(StringTable.Get(-371568572)), new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
             { new KeyBinding() { Key=Key.F1, Handler=new CommandHandler(LookupCode), Button=CodeLookupButton } }, CodeNameBox));
 
-            binder.Fields.Add(binder.cur(StringTable.Get(-371458686), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458686)))), new ValidationHandler(binder.cus), FirstLabel, FirstTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.cur(StringTable.Get(-371458686), context.Mode == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.GetValue(StringTable.Get(-371458686)))), new ValidationHandler(binder.cus), FirstLabel, FirstTextBox, new List<KeyBinding>
             { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
 
-            binder.Fields.Add(binder.cur(StringTable.Get(-371458700), context.dbw == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.dfd(StringTable.Get(-371458700)))), new ValidationHandler(binder.cus), SecondLabel, SecondTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.cur(StringTable.Get(-371458700), context.Mode == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.GetValue(StringTable.Get(-371458700)))), new ValidationHandler(binder.cus), SecondLabel, SecondTextBox, new List<KeyBinding>
             { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
             binder.cur();
         }
@@ -103,7 +103,7 @@ namespace Reports
         private bool InitializeForm()
         {
             KeyDescriptionBox.Text = queryService.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), KeyTextBox.Text, StringTable.Get(-371555588), null);
-            if (context.dbw != EditMode.etpAdd)
+            if (context.Mode != EditMode.etpAdd)
             {
                 binder.CurrentIndex = binder.odz(StringTable.Get(-371568572));
                 ValidateCode();
@@ -150,10 +150,10 @@ namespace Reports
 
             if (tmpRes)
             {
-                context.ddr = connection.Commit(tmpTud);
-                if (context.ddr)
+                context.Saved = connection.Commit(tmpTud);
+                if (context.Saved)
                 {
-                    context.ofr();
+                    context.Refresh();
                 }
             }
             else

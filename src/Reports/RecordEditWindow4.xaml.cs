@@ -36,11 +36,11 @@ namespace Reports
             if (b != null)
             {
                 mi_Ft = b;
-                Owner = b.dcz;
-                if (b.dbw != EditMode.New)
+                Owner = b.Window;
+                if (b.Mode != EditMode.New)
                 {
-                    mi_TkFtCe = b.dfd(StringTable.Get(-371543716));
-                    mi_Qoty = mi_Cu.OpenWithTransactionTriple(b.dfd(StringTable.Get(-371543716)), b.dfd(StringTable.Get(-371543730)), b.dfd(StringTable.Get(-371568479)), null);
+                    mi_TkFtCe = b.GetValue(StringTable.Get(-371543716));
+                    mi_Qoty = mi_Cu.OpenWithTransactionTriple(b.GetValue(StringTable.Get(-371543716)), b.GetValue(StringTable.Get(-371543730)), b.GetValue(StringTable.Get(-371568479)), null);
                     // Nem találtuk meg, nincs is rá szükség
                     if (!mi_Qoty.Status)
                     {
@@ -48,9 +48,9 @@ namespace Reports
                         mi_Qoty = null;
                     }
                 }
-                else if (b.dca != null)
+                else if (b.Parent != null)
                 {
-                    mi_TkFtCe = b.dca.dfd(StringTable.Get(-371555574));
+                    mi_TkFtCe = b.Parent.GetValue(StringTable.Get(-371555574));
                 }
             }
             // Az űrlap létrehozása
@@ -69,8 +69,8 @@ namespace Reports
         private void PrepareForm()
         {
             string[] loEft = { mi_Ult.Translate(StringTable.Get(-371466609)), mi_Ult.Translate(StringTable.Get(-371466640)), mi_Ult.Translate(StringTable.Get(-371466651)), mi_Ult.Translate(StringTable.Get(-371460276)) };
-            Title = mi_Ft.dfg() + StringTable.Get(-371551719) + loEft[(int)mi_Ft.dbw];
-            EditMode loTwl = mi_Ft.dbw;
+            Title = mi_Ft.Caption() + StringTable.Get(-371551719) + loEft[(int)mi_Ft.Mode];
+            EditMode loTwl = mi_Ft.Mode;
             mi_Tu = new BindingHost(this)
             {
                 // Tábla neve
@@ -337,7 +337,7 @@ namespace Reports
         private bool LoadRecord()
         {
             StatusBox.Text = mi_Cu.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), CodeBox.Text, StringTable.Get(-371555588), null);
-            if (mi_Ft.dbw != EditMode.New)
+            if (mi_Ft.Mode != EditMode.New)
             {
                 TypeBox.Text = mi_Qoty.FieldGet(StringTable.Get(-371568479));
 
@@ -433,7 +433,7 @@ namespace Reports
             // A leolvasó létrehozása
             Shared.MyQuery loKfhlung = mi_Cu.OpenWithTransactionTriple(loFzm, loStfu, loCzm, loNkSfh);
 
-            if (mi_Ft.dbw != EditMode.New)
+            if (mi_Ft.Mode != EditMode.New)
             {
                 if (loKfhlung.Status)
                 {
@@ -650,11 +650,11 @@ namespace Reports
 
             if (loFlse)
             {
-                mi_Ft.dca.ddr = mi_Ms.Commit(loNkSfh);
+                mi_Ft.Parent.Saved = mi_Ms.Commit(loNkSfh);
 
-                if (mi_Ft.dca.ddr)
+                if (mi_Ft.Parent.Saved)
                 {
-                    mi_Ft.dca.ofr();
+                    mi_Ft.Parent.Refresh();
                 }
             }
             else

@@ -20,7 +20,7 @@ namespace Reports {
 		public RecordEditWindow5(CalculationContext id) {
 			if(id != null) {
 				context = id;
-				Owner = id.dcz;
+				Owner = id.Window;
 			}
 
 			InitializeComponent();
@@ -39,25 +39,25 @@ namespace Reports {
 		}
 
 		private void SetupForm() {
-			if(context != null && context.dbw != 0) {
-				currentCode = context.dfd(StringTable.Get(-371565473));
-				query = queryService.OpenByLinkedPair(currentCode, context.dfd(StringTable.Get(-371548984)));
+			if(context != null && context.Mode != 0) {
+				currentCode = context.GetValue(StringTable.Get(-371565473));
+				query = queryService.OpenByLinkedPair(currentCode, context.GetValue(StringTable.Get(-371548984)));
 			} else if(context != null) {
-				currentCode = context.dfd(StringTable.Get(-371565473));
+				currentCode = context.GetValue(StringTable.Get(-371565473));
 			}
 
 			var modeNames = new[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651))};
-			Title = context != null ? context.dfg() + StringTable.Get(-371551719) + modeNames[(int)context.dbw] : localizer.Translate(StringTable.Get(-371469257)) + StringTable.Get(-371551719) + modeNames[0];
+			Title = context != null ? context.Caption() + StringTable.Get(-371551719) + modeNames[(int)context.Mode] : localizer.Translate(StringTable.Get(-371469257)) + StringTable.Get(-371551719) + modeNames[0];
 
 			formController = new FormController {
 				TableName = StringTable.Get(-371561721), Window = this, Prepare = new InitializeCallback(PrepareFields),
-				Mode = (EditMode)(context != null ? (int)context.dbw : 0),
+				Mode = (EditMode)(context != null ? (int)context.Mode : 0),
 				Save = new SaveCallback(Save), StatusPanel = StatusView, SaveButton = CancelButton
 			};
 
 			formController.Fields.Add(formController.cur(StringTable.Get(-371565473), currentCode == string.Empty ? initialCode : currentCode, new ValidationHandler(ValidateCode), FirstLabel, FirstBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new CommandHandler(Search), Button = LookupButton } }));
-			formController.Fields.Add(formController.cur(StringTable.Get(-371548984), context != null ? (int)context.dbw == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371548984)) : string.Empty, new ValidationHandler(ValidateSequence), SecondLabel, SecondBox));
-			formController.Fields.Add(formController.cur(StringTable.Get(-371549012), context != null ? (int)context.dbw == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371549012)) : string.Empty, new ValidationHandler(formController.cvb), ThirdLabel, ThirdBox));
+			formController.Fields.Add(formController.cur(StringTable.Get(-371548984), context != null ? (int)context.Mode == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371548984)) : string.Empty, new ValidationHandler(ValidateSequence), SecondLabel, SecondBox));
+			formController.Fields.Add(formController.cur(StringTable.Get(-371549012), context != null ? (int)context.Mode == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371549012)) : string.Empty, new ValidationHandler(formController.cvb), ThirdLabel, ThirdBox));
 			formController.cur();
 		}
 
@@ -136,8 +136,8 @@ namespace Reports {
 			bool by = false;
 			if(result >= 0) {
 				if(context != null) {
-					context.ddr = connection.Commit(transaction);
-					if(context.ddr && context.dfd(StringTable.Get(-371565473)) == currentCode) { context.ofr(); }
+					context.Saved = connection.Commit(transaction);
+					if(context.Saved && context.GetValue(StringTable.Get(-371565473)) == currentCode) { context.Refresh(); }
 				} else {
 					if(!connection.Commit(transaction)) return false;
 					if(sequenceTargetBox != null) sequenceTargetBox.Text = SecondBox.Text;

@@ -24,7 +24,7 @@ namespace Reports
         public RecordEditorWindow2(CalculationContext b)
         {
             context = b;
-            Owner = b.dcz;
+            Owner = b.Window;
             InitializeComponent();
             SetupFields();
             Show();
@@ -43,7 +43,7 @@ namespace Reports
                 SaveButton = saveButton
             };
 
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371524298), context.dfd(StringTable.Get(-371524298)), localizer.Translate(StringTable.Get(-371524298)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ValidateSource, sourceLabel, sourceTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371524298), context.GetValue(StringTable.Get(-371524298)), localizer.Translate(StringTable.Get(-371524298)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ValidateSource, sourceLabel, sourceTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -239,11 +239,11 @@ namespace Reports
 
                 if (connection.Execute(cmdText, parameters, transaction) >= 0)
                 {
-                    context.ddr = connection.Commit(transaction);
+                    context.Saved = connection.Commit(transaction);
 
-                    if (context.ddr)
+                    if (context.Saved)
                     {
-                        context.ofr();
+                        context.Refresh();
                     }
 
                     DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371523883)), localizer.Translate(StringTable.Get(-371517998)), MessageKind.Information);

@@ -20,11 +20,11 @@ namespace Reports
 		{
 			if (popupForm != null) {
 				this.popup = popupForm;
-				this.Owner = popup.dcz;
-				if (popup.dbw != EditMode.Insert) {
-					kodstr = popup.dfd(StringTable.Get(-371562624));
-					cikkstr = popup.dfd(StringTable.Get(-371562637));
-					tulajstr = popup.dfd(StringTable.Get(-371562706));
+				this.Owner = popup.Window;
+				if (popup.Mode != EditMode.Insert) {
+					kodstr = popup.GetValue(StringTable.Get(-371562624));
+					cikkstr = popup.GetValue(StringTable.Get(-371562637));
+					tulajstr = popup.GetValue(StringTable.Get(-371562706));
 				}
 			}
 			this.InitializeComponent();
@@ -36,7 +36,7 @@ namespace Reports
 		{
 			string[] cim = { szotar.Translate(StringTable.Get(-371466609)), szotar.Translate(StringTable.Get(-371466640)), szotar.Translate(StringTable.Get(-371466651)) };
 			if (popup != null) {
-				Title = this.popup.dfg() + StringTable.Get(-371551719) + cim[(int)this.popup.dbw];
+				Title = this.popup.Caption() + StringTable.Get(-371551719) + cim[(int)this.popup.Mode];
 			}
 			else {
 				Title = this.szotar.Translate(StringTable.Get(-371513656)) + StringTable.Get(-371551719) + cim[0];
@@ -46,7 +46,7 @@ namespace Reports
 				TableName = StringTable.Get(-371476927),
 				Window = this,
 				Prepare = new InitializeCallback(Khiba),
-				Mode = popup != null ? popup.dbw : EditMode.Insert,
+				Mode = popup != null ? popup.Mode : EditMode.Insert,
 				Save = new SaveCallback(Rogzit),
 				StatusPanel = this.optionsPanel,
 				SaveButton = this.saveButton
@@ -225,9 +225,9 @@ namespace Reports
 			if (rogzit) {
 				bool veglegesitve = connect.Commit(tranzakcio);
 				if (popup != null) {
-					popup.ddr = veglegesitve;
-					if (popup.ddr) {
-						popup.ofr();
+					popup.Saved = veglegesitve;
+					if (popup.Saved) {
+						popup.Refresh();
 					}
 				}
 			}

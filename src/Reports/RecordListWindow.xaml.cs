@@ -49,35 +49,35 @@ namespace Reports
         public static string ReportResult(CalculationContext context)
         {
             var result = context.SelectedCellValue();
-            DialogHelper.Show(context.dcz, string.Empty, string.Format(StringTable.Get(-371513246), result, context.ofs()), MessageKind.Information);
+            DialogHelper.Show(context.Window, string.Empty, string.Format(StringTable.Get(-371513246), result, context.ofs()), MessageKind.Information);
 
-            result = context.dfd(StringTable.Get(-371513287));
-            DialogHelper.Show(context.dcz, StringTable.Get(-371513302), result, MessageKind.Information);
+            result = context.GetValue(StringTable.Get(-371513287));
+            DialogHelper.Show(context.Window, StringTable.Get(-371513302), result, MessageKind.Information);
 
             return result;
         }
 
         public static string ReportResult(CalculationContext context, EditMode mode)
         {
-            context.dbw = mode;
+            context.Mode = mode;
             return ReportResult(context);
         }
 
         public static string SetModeFromSelection(CalculationContext context)
         {
-            context.dbw = context.ddu[context.dds].rs.akh;
+            context.Mode = context.ddu[context.dds].rs.akh;
             return ReportResult(context);
         }
 
         public static string SetModeOne(CalculationContext context)
         {
-            context.dbw = EditMode.Add;
+            context.Mode = EditMode.Add;
             return ReportResult(context);
         }
 
         public static string SetModeTwo(CalculationContext context)
         {
-            context.dbw = EditMode.Modify;
+            context.Mode = EditMode.Modify;
             return ReportResult(context);
         }
 
@@ -89,18 +89,18 @@ namespace Reports
 
         public static string CloseWindow(CalculationContext context)
         {
-            context.dcz.Close();
+            context.Window.Close();
             return string.Empty;
         }
 
         public static string OpenDetailWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371512333)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371512333)) != string.Empty)
                 new DetailWindow2(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -108,12 +108,12 @@ namespace Reports
 
         public static string OpenEditWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371562624)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371562624)) != string.Empty)
                 _ = new RecordEditorWindow3(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 };
             return string.Empty;
@@ -121,12 +121,12 @@ namespace Reports
 
         public static string OpenSearchWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371563225)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371563225)) != string.Empty)
                 new SearchWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -134,12 +134,12 @@ namespace Reports
 
         public static string OpenReportWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371571914)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371571914)) != string.Empty)
                 new RecordEditDialog(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -147,12 +147,12 @@ namespace Reports
 
         public static string OpenSummaryWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371523728)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371523728)) != string.Empty)
                 new InvoiceEditWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -160,12 +160,12 @@ namespace Reports
 
         public static string OpenHistoryWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371540449)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371540449)) != string.Empty)
                 new GroupDetailDialog(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -173,12 +173,12 @@ namespace Reports
 
         public static string OpenAuditWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371541532)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371541532)) != string.Empty)
                 new RecordEditWindow13(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -186,12 +186,12 @@ namespace Reports
 
         public static string OpenSettingsWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371555574)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371555574)) != string.Empty)
                 new RecordEditorWindow5(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -199,12 +199,12 @@ namespace Reports
 
         public static string OpenExportWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371541540)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371541540)) != string.Empty)
                 new RecordEditWindow11(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -212,12 +212,12 @@ namespace Reports
 
         public static string OpenPrintWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371572162)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371572162)) != string.Empty)
                 new RecordDetailWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -225,12 +225,12 @@ namespace Reports
 
         public static string OpenFilterWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371463027)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371463027)) != string.Empty)
                 new FilterWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -238,12 +238,12 @@ namespace Reports
 
         public static string OpenImportWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371565326)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371565326)) != string.Empty)
                 new RecordEditWindow10(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -251,12 +251,12 @@ namespace Reports
 
         public static string OpenLookupWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371546156)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371546156)) != string.Empty)
                 new RecordEditWindow9(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -264,13 +264,13 @@ namespace Reports
 
         public static string OpenNotesWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371463336)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371463336)) != string.Empty)
             {
                 _ = new NotesWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 };
             }
@@ -279,120 +279,120 @@ namespace Reports
 
         public static string OpenActionDialog(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
             else
             {
                 int formId;
-                if (context.dbw == 0)
+                if (context.Mode == 0)
                 {
-                    var choice = new ChoiceWindow(context.dcz)
+                    var choice = new ChoiceWindow(context.Window)
                     {
-                        Owner = context.dcz
+                        Owner = context.Window
                     };
                     _ = choice.ShowDialog();
                     if ((string)choice.Tag == StringTable.Get(-371551224))
                     {
-                        _ = new EntryWindow(context, context.dcz, Formatter.bkq, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371540775), string.Empty, StringTable.Get(-371487633), EditMode.Insert, true)
+                        _ = new EntryWindow(context, context.Window, Formatter.bkq, context.Parent.GetValue(StringTable.Get(-371524298)), StringTable.Get(-371540775), string.Empty, StringTable.Get(-371487633), EditMode.Insert, true)
                         {
-                            Owner = context.dcz
+                            Owner = context.Window
                         };
                     }
                     else if ((string)choice.Tag == StringTable.Get(-371550237))
                     {
-                        _ = new TransactionEntryWindow(context, Formatter.bkr, context.dbw, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371540775), string.Empty, StringTable.Get(-371487633))
+                        _ = new TransactionEntryWindow(context, Formatter.bkr, context.Mode, context.Parent.GetValue(StringTable.Get(-371524298)), StringTable.Get(-371540775), string.Empty, StringTable.Get(-371487633))
                         {
-                            Owner = context.dcz
+                            Owner = context.Window
                         };
                     }
                     else if ((string)choice.Tag == StringTable.Get(-371540447))
                     {
-                        _ = new TransactionEntryWindow(context, Formatter.bks, context.dbw, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371562066), string.Empty, StringTable.Get(-371487633))
+                        _ = new TransactionEntryWindow(context, Formatter.bks, context.Mode, context.Parent.GetValue(StringTable.Get(-371524298)), StringTable.Get(-371562066), string.Empty, StringTable.Get(-371487633))
                         {
-                            Owner = context.dcz
+                            Owner = context.Window
                         };
                     }
                     else if ((string)choice.Tag == StringTable.Get(-371463546))
                     {
-                        _ = new RecordEditorWindow4(context, Formatter.bkt, context.dbw, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371540775), string.Empty, string.Empty, StringTable.Get(-371487633))
+                        _ = new RecordEditorWindow4(context, Formatter.bkt, context.Mode, context.Parent.GetValue(StringTable.Get(-371524298)), StringTable.Get(-371540775), string.Empty, string.Empty, StringTable.Get(-371487633))
                         {
-                            Owner = context.dcz
+                            Owner = context.Window
                         };
                     }
                     else if ((string)choice.Tag == StringTable.Get(-371560691))
                     {
-                        _ = new EntryWindow(context, context.dcz, Formatter.bkz, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371546903), string.Empty, StringTable.Get(-371487633), EditMode.Insert, true)
+                        _ = new EntryWindow(context, context.Window, Formatter.bkz, context.Parent.GetValue(StringTable.Get(-371524298)), StringTable.Get(-371546903), string.Empty, StringTable.Get(-371487633), EditMode.Insert, true)
                         {
-                            Owner = context.dcz
+                            Owner = context.Window
                         };
                     }
                     else if ((string)choice.Tag == StringTable.Get(-371463538))
                     {
-                        _ = new TransactionEntryWindow(context, Formatter.bla, context.dbw, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371546903), string.Empty, StringTable.Get(-371487633))
+                        _ = new TransactionEntryWindow(context, Formatter.bla, context.Mode, context.Parent.GetValue(StringTable.Get(-371524298)), StringTable.Get(-371546903), string.Empty, StringTable.Get(-371487633))
                         {
-                            Owner = context.dcz
+                            Owner = context.Window
                         };
                     }
                     else if ((string)choice.Tag == StringTable.Get(-371463562))
                     {
-                        _ = new TransactionEntryWindow(context, Formatter.blb, context.dbw, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371562066), string.Empty, StringTable.Get(-371487633))
+                        _ = new TransactionEntryWindow(context, Formatter.blb, context.Mode, context.Parent.GetValue(StringTable.Get(-371524298)), StringTable.Get(-371562066), string.Empty, StringTable.Get(-371487633))
                         {
-                            Owner = context.dcz
+                            Owner = context.Window
                         };
                     }
                     else if ((string)choice.Tag == StringTable.Get(-371466999))
                     {
-                        _ = new RecordEditorWindow4(context, Formatter.blc, context.dbw, context.dca.dfd(StringTable.Get(-371524298)), StringTable.Get(-371546903), string.Empty, string.Empty, StringTable.Get(-371487633))
+                        _ = new RecordEditorWindow4(context, Formatter.blc, context.Mode, context.Parent.GetValue(StringTable.Get(-371524298)), StringTable.Get(-371546903), string.Empty, string.Empty, StringTable.Get(-371487633))
                         {
-                            Owner = context.dcz
+                            Owner = context.Window
                         };
                     }
                 }
                 else
                 {
                     var formatter = new Formatter();
-                    var rowFormId = formatter.nxb(context.dfd(StringTable.Get(-371563531)));
-                    if (context.dfd(StringTable.Get(-371525681)) != string.Empty && rowFormId != 9 && rowFormId != 10)
+                    var rowFormId = formatter.nxb(context.GetValue(StringTable.Get(-371563531)));
+                    if (context.GetValue(StringTable.Get(-371525681)) != string.Empty && rowFormId != 9 && rowFormId != 10)
                     {
-                        var firstValue = context.dca.dfd(StringTable.Get(-371524298));
-                        var secondValue = context.dca.dfd(StringTable.Get(-371546905));
-                        var key = context.dfd(StringTable.Get(-371525711));
-                        formId = formatter.nxb(context.dfd(StringTable.Get(-371560350)));
+                        var firstValue = context.Parent.GetValue(StringTable.Get(-371524298));
+                        var secondValue = context.Parent.GetValue(StringTable.Get(-371546905));
+                        var key = context.GetValue(StringTable.Get(-371525711));
+                        formId = formatter.nxb(context.GetValue(StringTable.Get(-371560350)));
                         if (formId == Formatter.bkq)
                         {
-                            _ = new EntryWindow(context, context.dcz, formId, firstValue, secondValue, key, StringTable.Get(-371487633), context.dbw, true)
+                            _ = new EntryWindow(context, context.Window, formId, firstValue, secondValue, key, StringTable.Get(-371487633), context.Mode, true)
                             {
-                                Owner = context.dcz
+                                Owner = context.Window
                             };
                         }
                         else if (formId == Formatter.bkz)
                         {
-                            _ = new EntryWindow(context, context.dcz, formId, firstValue, secondValue, key, StringTable.Get(-371487633), context.dbw, true)
+                            _ = new EntryWindow(context, context.Window, formId, firstValue, secondValue, key, StringTable.Get(-371487633), context.Mode, true)
                             {
-                                Owner = context.dcz
+                                Owner = context.Window
                             };
                         }
                         else if (formId == Formatter.bkr || formId == Formatter.bks)
                         {
-                            _ = new TransactionEntryWindow(context, formId, context.dbw, firstValue, secondValue, key, StringTable.Get(-371487633))
+                            _ = new TransactionEntryWindow(context, formId, context.Mode, firstValue, secondValue, key, StringTable.Get(-371487633))
                             {
-                                Owner = context.dcz
+                                Owner = context.Window
                             };
                         }
                         else if (formId == Formatter.bla || formId == Formatter.blb)
                         {
-                            _ = new TransactionEntryWindow(context, formId, context.dbw, firstValue, secondValue, key, StringTable.Get(-371487633))
+                            _ = new TransactionEntryWindow(context, formId, context.Mode, firstValue, secondValue, key, StringTable.Get(-371487633))
                             {
-                                Owner = context.dcz
+                                Owner = context.Window
                             };
                         }
                         else if (formId == Formatter.bkt)
                         {
-                            _ = new RecordEditorWindow4(context, formId, context.dbw, firstValue, secondValue, key, context.dfd(StringTable.Get(-371564541)), StringTable.Get(-371487633));
+                            _ = new RecordEditorWindow4(context, formId, context.Mode, firstValue, secondValue, key, context.GetValue(StringTable.Get(-371564541)), StringTable.Get(-371487633));
                         }
                         else if (formId == Formatter.blc)
                         {
-                            _ = new RecordEditorWindow4(context, formId, context.dbw, firstValue, secondValue, key, context.dfd(StringTable.Get(-371564541)), StringTable.Get(-371487633));
+                            _ = new RecordEditorWindow4(context, formId, context.Mode, firstValue, secondValue, key, context.GetValue(StringTable.Get(-371564541)), StringTable.Get(-371487633));
                         }
                     }
                 }
@@ -402,12 +402,12 @@ namespace Reports
 
         public static string OpenApprovalWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371587803)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371587803)) != string.Empty)
                 new RecordEditWindow17(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -415,13 +415,13 @@ namespace Reports
 
         public static string OpenDraftWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371568558)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371568558)) != string.Empty)
             {
                 _ = new RecordEditWindow2(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 };
             }
@@ -430,12 +430,12 @@ namespace Reports
 
         public static string OpenTransferWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371571746)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371571746)) != string.Empty)
                 new ScheduleWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -443,12 +443,12 @@ namespace Reports
 
         public static string OpenScheduleWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371580988)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371580988)) != string.Empty)
                 new ArchiveWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -456,12 +456,12 @@ namespace Reports
 
         public static string OpenArchiveWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371458459)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371458459)) != string.Empty)
                 new MergeWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -469,12 +469,12 @@ namespace Reports
 
         public static string OpenMergeWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371459814)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371459814)) != string.Empty)
                 new EntryEditWindow2(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -482,12 +482,12 @@ namespace Reports
 
         public static string OpenCompareWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371542214)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371542214)) != string.Empty)
                 new RecordEditWindow14(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -495,13 +495,13 @@ namespace Reports
 
         public static string OpenLogWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371543716)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371543716)) != string.Empty)
             {
                 _ = new RecordEditWindow4(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 };
             }
@@ -510,13 +510,13 @@ namespace Reports
 
         public static string OpenPreviewWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371532421)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371532421)) != string.Empty)
             {
                 _ = new EntryEditWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 };
             }
@@ -525,23 +525,23 @@ namespace Reports
 
         public static string OpenDefaultWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0)
+            else if (context.Mode == 0)
             {
-                _ = new EntryEditWindow(context.dca)
+                _ = new EntryEditWindow(context.Parent)
                 {
-                    Owner = context.dca.dcz,
+                    Owner = context.Parent.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 };
             }
-            else if (context.dbw == EditMode.Modify || context.dbw == EditMode.Delete)
+            else if (context.Mode == EditMode.Modify || context.Mode == EditMode.Delete)
             {
-                if (context.dfd(StringTable.Get(-371533578)) != string.Empty)
+                if (context.GetValue(StringTable.Get(-371533578)) != string.Empty)
                 {
                     _ = new RecordEditPage(context)
                     {
-                        Owner = context.dcz,
+                        Owner = context.Window,
                         WindowStartupLocation = WindowStartupLocation.CenterOwner
                     };
                 }
@@ -551,12 +551,12 @@ namespace Reports
 
         public static string OpenContactWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371532978)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371532978)) != string.Empty)
                 new CodeEditWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -564,12 +564,12 @@ namespace Reports
 
         public static string OpenRequestWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371562403)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371562403)) != string.Empty)
                 new RecordEditWindow(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -577,12 +577,12 @@ namespace Reports
 
         public static string OpenTemplateWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371522324)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371522324)) != string.Empty)
                 new DetailEditWindow2(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 }.Show();
             return string.Empty;
@@ -590,13 +590,13 @@ namespace Reports
 
         public static string OpenRuleWindow(CalculationContext context)
         {
-            if (context.dbw == EditMode.Call)
+            if (context.Mode == EditMode.Call)
                 context.ddu[context.dds].rs.akf(context);
-            else if (context.dbw == 0 || context.dfd(StringTable.Get(-371546905)) != string.Empty)
+            else if (context.Mode == 0 || context.GetValue(StringTable.Get(-371546905)) != string.Empty)
             {
                 _ = new RecordEditorWindow6(context)
                 {
-                    Owner = context.dcz,
+                    Owner = context.Window,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                 };
             }
@@ -663,7 +663,7 @@ namespace Reports
             {
                 F9Button.IsEnabled = false;
             }
-            Title = reportContext.dfg() + StringTable.Get(-371551719) + localizer.Translate(StringTable.Get(-371512350));
+            Title = reportContext.Caption() + StringTable.Get(-371551719) + localizer.Translate(StringTable.Get(-371512350));
         }
 
         private static string NoRefresh(CalculationContext context) => string.Empty;

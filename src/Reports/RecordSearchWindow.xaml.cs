@@ -22,9 +22,9 @@ namespace Reports
             InitializeComponent();
 
             dm = form;
-            dm.dbw = EditMode.TablaOszlop;
+            dm.Mode = EditMode.TablaOszlop;
             l = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
-            Title = l.Translate(StringTable.Get(-371685854)) + "::" + form.dfg() + "::" + form.dff();
+            Title = l.Translate(StringTable.Get(-371685854)) + "::" + form.Caption() + "::" + form.dff();
 
             iKeresMez = form.dfd();
 
@@ -241,7 +241,7 @@ namespace Reports
         {
             RecordSearchWindow form = new RecordSearchWindow(dm)
             {
-                Owner = dm.dcz,
+                Owner = dm.Window,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner
             };
             form.ShowDialog();

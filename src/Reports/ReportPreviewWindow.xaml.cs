@@ -69,7 +69,7 @@ namespace Reports
 
         public static string ShowForRequest(ReportRequest request)
         {
-            new ReportPreviewWindow(request.dda, request.ddz);
+            new ReportPreviewWindow(request.Window, request.Argument);
             return string.Empty;
         }
 

@@ -97,7 +97,7 @@ namespace Reports {
         #endregion
 
         public static string OpenReportRequest(ReportRequest request) {
-            new ReportWindow(request.dda, request.ddz);
+            new ReportWindow(request.Window, request.Argument);
 
             return string.Empty;
         }

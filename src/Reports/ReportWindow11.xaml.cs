@@ -29,7 +29,7 @@ namespace Reports {
         readonly string englishWord = string.Empty;
 
         public static string CreateFromArgs(CalculationContext process) {
-            _ = new ReportWindow11(process.dda, process.ddz);
+            _ = new ReportWindow11(process.Window, process.Argument);
             return string.Empty;
         }
 

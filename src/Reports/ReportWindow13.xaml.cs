@@ -90,7 +90,7 @@ namespace Reports
 
         public static string ShowReport(CalculationContext request)
         {
-            new ReportWindow13(request != null ? request.dda : null, request == null ? null : request.dca == null ? request.ddz : request.dca.dfd(StringTable.Get(-371555574)));
+            new ReportWindow13(request != null ? request.Window : null, request == null ? null : request.Parent == null ? request.Argument : request.Parent.GetValue(StringTable.Get(-371555574)));
             return string.Empty;
         }
 

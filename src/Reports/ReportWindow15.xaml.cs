@@ -42,7 +42,7 @@ namespace Reports
 
         public static string ShowForRecord(CalculationContext context)
         {
-            new ReportWindow15(context.dda, context.ddz);
+            new ReportWindow15(context.Window, context.Argument);
             return string.Empty;
         }
 

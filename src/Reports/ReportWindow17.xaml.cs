@@ -81,7 +81,7 @@ namespace Reports {
         }
         
         public static string OpenFromArgs(CalculationContext context) {
-            ReportWindow17 window = new ReportWindow17(context.dda, context.ddz, context.dea, context.deb, context.dec, context.ded);
+            ReportWindow17 window = new ReportWindow17(context.Window, context.Argument, context.dea, context.deb, context.dec, context.ded);
             return string.Empty;
         }
         

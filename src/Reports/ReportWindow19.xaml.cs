@@ -43,8 +43,8 @@ namespace Reports
                             Key = System.Windows.Input.Key.F9});
             }
             this.mainRequest = new ReportRequest(this, this.connection, this.reportId, this.permissions, StringTable.Get(-371477492), this.MainList, false, mainShortcuts);
-            this.Title = this.mainRequest.dfg();
-            this.mainRequest.ddz = this.queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
+            this.Title = this.mainRequest.Caption();
+            this.mainRequest.Argument = this.queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
             this.mainRequest.dci = this.MainChart;
             this.mainRequest.dcj = this.MonthChart;
             this.mainRequest.dck = this.CategoryChart;
@@ -143,7 +143,7 @@ namespace Reports
                 mainPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 mainPlot.Plot.Style(ScottPlot.Style.Monospace);
                 mainPlot.Plot.SetAxisLimits(0, default, default, default, default, default);
-                mainPlot.Plot.Title((request.dfg() + (StringTable.Get(-371551719) + request.ddz)), true, default, default, null);
+                mainPlot.Plot.Title((request.Caption() + (StringTable.Get(-371551719) + request.Argument)), true, default, default, null);
                 mainPlot.Plot.Style(System.Drawing.Color.FromArgb(237, 222, 191));
                 mainPlot.Refresh(false);
 
@@ -166,7 +166,7 @@ namespace Reports
                 monthPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 monthPlot.Plot.Style(ScottPlot.Style.Monospace);
                 monthPlot.Plot.SetAxisLimits(0, default, default, default, default, default);
-                monthPlot.Plot.Title((request.dfd(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (request.dfg() + (StringTable.Get(-371551719) + request.ddz)))), true, default, default, null);
+                monthPlot.Plot.Title((request.GetValue(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (request.Caption() + (StringTable.Get(-371551719) + request.Argument)))), true, default, default, null);
                 monthPlot.Plot.Style(System.Drawing.Color.FromArgb(237, 222, 191));
                 monthPlot.Refresh(false);
 
@@ -177,11 +177,11 @@ namespace Reports
                 parameters = new System.Collections.Generic.List<QueryParameter>();
                 periodParameter = new QueryParameter();
                 periodParameter.SetName(StringTable.Get(-371548998));
-                periodParameter.SetValue(request.dfd(StringTable.Get(-371548998)));
+                periodParameter.SetValue(request.GetValue(StringTable.Get(-371548998)));
                 parameters.Add(periodParameter);
                 valueParameter = new QueryParameter();
                 valueParameter.SetName(StringTable.Get(-371548683));
-                valueParameter.SetValue(request.ddz);
+                valueParameter.SetValue(request.Argument);
                 parameters.Add(valueParameter);
                 Shared.MyQuery categoryQuery = connection.AddQuery(sql, parameters, true);
                 while (categoryQuery.Status)
@@ -195,11 +195,11 @@ namespace Reports
                 parameters = new System.Collections.Generic.List<QueryParameter>();
                 periodParameter = new QueryParameter();
                 periodParameter.SetName(StringTable.Get(-371548998));
-                periodParameter.SetValue(request.dfd(StringTable.Get(-371548998)));
+                periodParameter.SetValue(request.GetValue(StringTable.Get(-371548998)));
                 parameters.Add(periodParameter);
                 valueParameter = new QueryParameter();
                 valueParameter.SetName(StringTable.Get(-371548683));
-                valueParameter.SetValue(request.ddz);
+                valueParameter.SetValue(request.Argument);
                 parameters.Add(valueParameter);
                 categoryQuery = connection.AddQuery(sql, parameters, true);
                 count = 0;
@@ -219,7 +219,7 @@ namespace Reports
                 categoryPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 categoryPlot.Plot.Style(ScottPlot.Style.Monospace);
                 categoryPlot.Plot.SetAxisLimits(0, default, default, default, default, default);
-                categoryPlot.Plot.Title((request.dfd(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (localizer.Translate(StringTable.Get(-371466362)) + (StringTable.Get(-371551719) + request.ddz)))), true, default, default, null);
+                categoryPlot.Plot.Title((request.GetValue(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (localizer.Translate(StringTable.Get(-371466362)) + (StringTable.Get(-371551719) + request.Argument)))), true, default, default, null);
                 categoryPlot.Plot.Style(System.Drawing.Color.FromArgb(237, 222, 191));
                 categoryPlot.Refresh(false);
 
@@ -230,11 +230,11 @@ namespace Reports
                 parameters = new System.Collections.Generic.List<QueryParameter>();
                 periodParameter = new QueryParameter();
                 periodParameter.SetName(StringTable.Get(-371548998));
-                periodParameter.SetValue(request.dfd(StringTable.Get(-371548998)));
+                periodParameter.SetValue(request.GetValue(StringTable.Get(-371548998)));
                 parameters.Add(periodParameter);
                 valueParameter = new QueryParameter();
                 valueParameter.SetName(StringTable.Get(-371548683));
-                valueParameter.SetValue(request.ddz);
+                valueParameter.SetValue(request.Argument);
                 parameters.Add(valueParameter);
                 Shared.MyQuery trendQuery = connection.AddQuery(sql, parameters, true);
                 while (trendQuery.Status)
@@ -248,11 +248,11 @@ namespace Reports
                 parameters = new System.Collections.Generic.List<QueryParameter>();
                 periodParameter = new QueryParameter();
                 periodParameter.SetName(StringTable.Get(-371548998));
-                periodParameter.SetValue(request.dfd(StringTable.Get(-371548998)));
+                periodParameter.SetValue(request.GetValue(StringTable.Get(-371548998)));
                 parameters.Add(periodParameter);
                 valueParameter = new QueryParameter();
                 valueParameter.SetName(StringTable.Get(-371548683));
-                valueParameter.SetValue(request.ddz);
+                valueParameter.SetValue(request.Argument);
                 parameters.Add(valueParameter);
                 trendQuery = connection.AddQuery(sql, parameters, true);
                 count = 0;
@@ -272,7 +272,7 @@ namespace Reports
                 trendPlot.Plot.Palette = ScottPlot.Palette.Nero;
                 trendPlot.Plot.Style(ScottPlot.Style.Monospace);
                 trendPlot.Plot.SetAxisLimits(0, default, default, default, default, default);
-                trendPlot.Plot.Title((request.dfd(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (localizer.Translate(StringTable.Get(-371466550)) + (StringTable.Get(-371551719) + request.ddz)))), true, default, default, null);
+                trendPlot.Plot.Title((request.GetValue(StringTable.Get(-371555588)) + (StringTable.Get(-371551719) + (localizer.Translate(StringTable.Get(-371466550)) + (StringTable.Get(-371551719) + request.Argument)))), true, default, default, null);
                 trendPlot.Plot.Style(System.Drawing.Color.FromArgb(237, 222, 191));
                 trendPlot.Refresh(false);
             }

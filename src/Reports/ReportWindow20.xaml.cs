@@ -53,7 +53,7 @@ namespace Reports
 
         public static string Open(CalculationContext b)
         {
-            new ReportWindow20(b.dda, b.ddz);
+            new ReportWindow20(b.Window, b.Argument);
             return string.Empty;
         }
 

@@ -70,7 +70,7 @@ namespace Reports
 
         public static string ShowFromRequest(CalculationContext p_Core)
         {
-            var i_Resp = new ReportWindow4(p_Core.dda, p_Core.dfd(StringTable.Get(-371555396)));
+            var i_Resp = new ReportWindow4(p_Core.Window, p_Core.GetValue(StringTable.Get(-371555396)));
             return string.Empty;
         }
 

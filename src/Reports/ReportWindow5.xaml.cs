@@ -75,7 +75,7 @@ namespace Reports
         public static string Open(CalculationContext context)
         {
 
-            new ReportWindow5(context.dda, context.ddz);
+            new ReportWindow5(context.Window, context.Argument);
 
             return string.Empty;
         }

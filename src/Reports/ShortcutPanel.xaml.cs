@@ -81,16 +81,16 @@ namespace Reports
 
         private void EditorMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            primaryRequest.ddz = primaryRequest.dfd(StringTable.Get(-371555574));
-            new BindingEditorWindow(this.primaryRequest) { Owner = this.primaryRequest.dcz }.Show();
+            primaryRequest.Argument = primaryRequest.GetValue(StringTable.Get(-371555574));
+            new BindingEditorWindow(this.primaryRequest) { Owner = this.primaryRequest.Window }.Show();
         }
         private void CompareMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            new StatementWindow(ownerWindow, primaryRequest.dfd(StringTable.Get(-371555574)), secondaryRequest.dfd(StringTable.Get(-371541306)), secondaryRequest.dfd(StringTable.Get(-371541306)), secondaryRequest.dfd(StringTable.Get(-371541374)), secondaryRequest.dfd(StringTable.Get(-371541374)));
+            new StatementWindow(ownerWindow, primaryRequest.GetValue(StringTable.Get(-371555574)), secondaryRequest.GetValue(StringTable.Get(-371541306)), secondaryRequest.GetValue(StringTable.Get(-371541306)), secondaryRequest.GetValue(StringTable.Get(-371541374)), secondaryRequest.GetValue(StringTable.Get(-371541374)));
         }
         private void MergeMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            new QueryResultWindow(ownerWindow, primaryRequest.dfd(StringTable.Get(-371555574)), secondaryRequest.dfd(StringTable.Get(-371541306)), secondaryRequest.dfd(StringTable.Get(-371541306)), secondaryRequest.dfd(StringTable.Get(-371541374)), secondaryRequest.dfd(StringTable.Get(-371541374)));
+            new QueryResultWindow(ownerWindow, primaryRequest.GetValue(StringTable.Get(-371555574)), secondaryRequest.GetValue(StringTable.Get(-371541306)), secondaryRequest.GetValue(StringTable.Get(-371541306)), secondaryRequest.GetValue(StringTable.Get(-371541374)), secondaryRequest.GetValue(StringTable.Get(-371541374)));
         }
         private void HistoryMenuItem_Click(object sender, RoutedEventArgs e)
         {
@@ -98,15 +98,15 @@ namespace Reports
         }
         private void DetailsMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow5(ownerWindow, primaryRequest.dfd(StringTable.Get(-371555574)));
+            new ReportWindow5(ownerWindow, primaryRequest.GetValue(StringTable.Get(-371555574)));
         }
         private void ReportMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow17(ownerWindow, primaryRequest.dfd(StringTable.Get(-371555574)), secondaryRequest.dfd(StringTable.Get(-371541306)), secondaryRequest.dfd(StringTable.Get(-371541306)), secondaryRequest.dfd(StringTable.Get(-371541374)), secondaryRequest.dfd(StringTable.Get(-371541374)));
+            new ReportWindow17(ownerWindow, primaryRequest.GetValue(StringTable.Get(-371555574)), secondaryRequest.GetValue(StringTable.Get(-371541306)), secondaryRequest.GetValue(StringTable.Get(-371541306)), secondaryRequest.GetValue(StringTable.Get(-371541374)), secondaryRequest.GetValue(StringTable.Get(-371541374)));
         }
         private void PreviewMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow3(ownerWindow, primaryRequest.dfd(StringTable.Get(-371555574)));
+            new ReportWindow3(ownerWindow, primaryRequest.GetValue(StringTable.Get(-371555574)));
         }
         private void ConfigMenuItem_Click(object sender, RoutedEventArgs e)
         {

@@ -104,31 +104,31 @@ namespace Reports
 
         private void OnMenuItemOneClick(object sender, RoutedEventArgs e)
         {
-            this.firstContext.ddz = this.firstContext.dfd(StringTable.Get(-371555574));
+            this.firstContext.Argument = this.firstContext.GetValue(StringTable.Get(-371555574));
             new GroupEditorWindow(this.firstContext)
             {
-                Owner = this.firstContext.dcz
+                Owner = this.firstContext.Window
             }.Show();
         }
 
         private void OnMenuItemTwoClick(object sender, RoutedEventArgs e)
         {
-            new ReportWindow7(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new ReportWindow7(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
 
         private void OnMenuItemThreeClick(object sender, RoutedEventArgs e)
         {
-            new ReportWindow(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new ReportWindow(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
 
         private void OnMenuItemFourClick(object sender, RoutedEventArgs e)
         {
-            new ReportWindow9(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new ReportWindow9(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
 
         private void OnMenuItemFiveClick(object sender, RoutedEventArgs e)
         {
-            new ReportWindow10(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new ReportWindow10(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
 
         private void OnMenuItemSixClick(object sender, RoutedEventArgs e)
@@ -138,32 +138,32 @@ namespace Reports
 
         private void OnMenuItemSevenClick(object sender, RoutedEventArgs e)
         {
-            new ReportWindow20(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new ReportWindow20(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
 
         private void OnMenuItemEightClick(object sender, RoutedEventArgs e)
         {
-            new ReportWindow21(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new ReportWindow21(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
 
         private void OnMenuItemNineClick(object sender, RoutedEventArgs e)
         {
-            new ReportWindow2(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new ReportWindow2(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
 
         private void OnMenuItemTenClick(object sender, RoutedEventArgs e)
         {
-            new DeleteWindow(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new DeleteWindow(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
 
         private void OnMenuItemElevenClick(object sender, RoutedEventArgs e)
         {
-            new ReportWindow15(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new ReportWindow15(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
 
         private void OnMenuItemTwelveClick(object sender, RoutedEventArgs e)
         {
-            new ExportWindow2(this.ownerWindow, this.firstContext.dfd(StringTable.Get(-371555574)));
+            new ExportWindow2(this.ownerWindow, this.firstContext.GetValue(StringTable.Get(-371555574)));
         }
     }
 }

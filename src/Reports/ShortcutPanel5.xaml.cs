@@ -186,27 +186,27 @@ namespace Reports
 
         private void ShowMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            firstRequest.ddz = firstRequest.dfd(StringTable.Get(-371555574));
-            firstRequest.dea = secondRequest.dfd(StringTable.Get(-371538980));
+            firstRequest.Argument = firstRequest.GetValue(StringTable.Get(-371555574));
+            firstRequest.dea = secondRequest.GetValue(StringTable.Get(-371538980));
             new BindingEditorWindow(firstRequest)
             {
-                Owner = firstRequest.dcz
+                Owner = firstRequest.Window
             }.Show();
         }
 
         private void ExportMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow18(ownerWindow, firstRequest.dfd(StringTable.Get(-371555574)), secondRequest.dfd(StringTable.Get(-371538980)), secondRequest.dfd(StringTable.Get(-371539011)), secondRequest.dfd(StringTable.Get(-371539011)), secondRequest.dfd(StringTable.Get(-371532435)));
+            new ReportWindow18(ownerWindow, firstRequest.GetValue(StringTable.Get(-371555574)), secondRequest.GetValue(StringTable.Get(-371538980)), secondRequest.GetValue(StringTable.Get(-371539011)), secondRequest.GetValue(StringTable.Get(-371539011)), secondRequest.GetValue(StringTable.Get(-371532435)));
         }
 
         private void CompareMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            new ShortcutCompareWindow(ownerWindow, firstRequest.dfd(StringTable.Get(-371555574)), secondRequest.dfd(StringTable.Get(-371538980)));
+            new ShortcutCompareWindow(ownerWindow, firstRequest.GetValue(StringTable.Get(-371555574)), secondRequest.GetValue(StringTable.Get(-371538980)));
         }
 
         private void MergeMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            new ShortcutMergeWindow(ownerWindow, firstRequest.dfd(StringTable.Get(-371555574)), secondRequest.dfd(StringTable.Get(-371538980)));
+            new ShortcutMergeWindow(ownerWindow, firstRequest.GetValue(StringTable.Get(-371555574)), secondRequest.GetValue(StringTable.Get(-371538980)));
         }
 
         private void ResetMenuItem_Click(object sender, RoutedEventArgs e)

@@ -58,7 +58,7 @@ namespace Reports
             secondKeys.Add(new ShortcutBinding { Text = StringTable.Get(-371582528), Key = Key.F3 });
             secondKeys.Add(new ShortcutBinding { Text = StringTable.Get(-371479082), Key = Key.Escape });
             secondRequest = new ReportRequest(owner, connection, userCode, rights, StringTable.Get(-371515154), SecondSelector, true, secondKeys);
-            secondRequest.ddz = queryService.SaveRecordFields(StringTable.Get(-371555379), (string)null, (string)null, (string)null);
+            secondRequest.Argument = queryService.SaveRecordFields(StringTable.Get(-371555379), (string)null, (string)null, (string)null);
             secondRequest.dcq = FieldBox1;
             secondRequest.dcr = FieldBox2;
             secondRequest.dcs = FieldBox3;
@@ -90,28 +90,28 @@ namespace Reports
 
         private void ToolMenuItem1_Click(object sender, RoutedEventArgs e)
         {
-            thirdRequest.ddz = secondRequest.dfd(StringTable.Get(-371555396));
-            new GroupEditorWindow(thirdRequest) { Owner = thirdRequest.dcz }.Show();
+            thirdRequest.Argument = secondRequest.GetValue(StringTable.Get(-371555396));
+            new GroupEditorWindow(thirdRequest) { Owner = thirdRequest.Window }.Show();
         }
 
         private void ToolMenuItem2_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow7(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new ReportWindow7(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         private void ToolMenuItem4_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow9(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new ReportWindow9(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         private void ToolMenuItem3_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new ReportWindow(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         private void ToolMenuItem5_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow10(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new ReportWindow10(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         private void ToolMenuItem6_Click(object sender, RoutedEventArgs e)
@@ -121,32 +121,32 @@ namespace Reports
 
         private void ToolMenuItem7_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow20(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new ReportWindow20(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         private void ToolMenuItem8_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow21(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new ReportWindow21(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         private void ToolMenuItem9_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow2(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new ReportWindow2(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         private void ToolMenuItem10_Click(object sender, RoutedEventArgs e)
         {
-            new DeleteWindow(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new DeleteWindow(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         private void ToolMenuItem11_Click(object sender, RoutedEventArgs e)
         {
-            new ReportWindow15(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new ReportWindow15(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         private void ToolMenuItem12_Click(object sender, RoutedEventArgs e)
         {
-            new ExportWindow2(ownerWindow, secondRequest.dfd(StringTable.Get(-371555396)));
+            new ExportWindow2(ownerWindow, secondRequest.GetValue(StringTable.Get(-371555396)));
         }
 
         #endregion

@@ -54,7 +54,7 @@ namespace Fokonyv.Tests
                 // A részletező: a tárgyév, és a cég listasorának oszlopai a lista feliratával
                 var list = new ReportRequest(connection, "admin", "IIIII", "V_CEGFORGALOM", false);
                 list.Condition = "T103_01 IN ('" + First + "', '" + Second + "')";
-                list.ofr();
+                list.Refresh();
                 Assert.Equal(0, list.dcx);
                 List<string> lines = ExplorerModel.DetailLines(list, item, "2026");
                 Assert.Equal("Tárgyév: 2026", lines[0]);

@@ -30,21 +30,21 @@ namespace Fokonyv.Tests
             {
                 var companies = new ReportRequest(connection, "admin", "IIIII", "V_CEGEK", false);
                 companies.Condition = company + " IN ('081', '082')";
-                companies.ofr();
-                Assert.Equal("Cégek", companies.dfg());
-                Assert.Equal("081", companies.dfd(company));
+                companies.Refresh();
+                Assert.Equal("Cégek", companies.Caption());
+                Assert.Equal("081", companies.GetValue(company));
                 Assert.Equal("Első Kft.", companies.GetValue(StringTable.Get(-371555588)));
 
-                Assert.Equal(string.Empty, companies.dfd("NINCS_ILYEN_OSZLOP"));
+                Assert.Equal(string.Empty, companies.GetValue("NINCS_ILYEN_OSZLOP"));
 
                 // A billentyű a definíciója szerinti üzemmódot állítja; a definíció nélküli billentyű semmit
                 companies.RunKey("Return");
                 Assert.Equal(EditMode.etpModify, companies.Mode);
                 Assert.Equal(string.Empty, companies.RunKey("F9"));
-                Assert.Equal(EditMode.etpCall, companies.dbw);
+                Assert.Equal(EditMode.etpCall, companies.Mode);
                 Assert.False(companies.HasKey("F9"));
                 companies.RunKey("Delete");
-                Assert.Equal(EditMode.etpCall, companies.dbw);
+                Assert.Equal(EditMode.etpCall, companies.Mode);
             }
             finally
             {
@@ -71,10 +71,10 @@ namespace Fokonyv.Tests
                 accounts.SetChildren(new List<ReportRequest> { items });
                 items.SetParent(accounts);
                 Assert.True(accounts.Locate("SZAMLATUKOR_01", "192"));
-                Assert.Equal("192", items.dfd("T001_01"));
+                Assert.Equal("192", items.GetValue("T001_01"));
                 Assert.False(items.Locate("T001_01", "191"));
-                Assert.Equal("1", items.dfd("T001_33"));
-                Assert.Equal("3", items.dfd("T001_34"));
+                Assert.Equal("1", items.GetValue("T001_33"));
+                Assert.Equal("3", items.GetValue("T001_34"));
             }
             finally
             {

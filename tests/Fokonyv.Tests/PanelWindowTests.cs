@@ -166,11 +166,11 @@ namespace Fokonyv.Tests
             {
                 // A cégek listája (a PreviewWindow panelje) a cég kódjára áll
                 var companies = new ReportRequest(connection, "admin", "IIIII", "V_CEGLISTA", false) { Condition = company + " IN ('Q52', 'R52')" };
-                companies.ofr();
-                Assert.Equal(Company, companies.dfd(company));
+                companies.Refresh();
+                Assert.Equal(Company, companies.GetValue(company));
                 Assert.True(companies.Locate(company, Other));
                 Assert.Equal(1, companies.dcx);
-                Assert.Equal("Második Kft.", companies.dfd(StringTable.Get(-371555588)));
+                Assert.Equal("Második Kft.", companies.GetValue(StringTable.Get(-371555588)));
                 Assert.False(companies.Locate(company, "ZZZ"));
                 Assert.Equal(1, companies.dcx);
             }

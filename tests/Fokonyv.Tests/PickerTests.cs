@@ -54,7 +54,7 @@ namespace Fokonyv.Tests
             {
                 var companies = new ReportRequest(connection, "admin", "IIIII", "V_CEGEK", false);
                 companies.Condition = "T103_01 IN ('961', '962', '963')";
-                companies.ofr();
+                companies.Refresh();
                 Assert.Equal(0, companies.dfd());
                 Assert.Equal("VARCHAR", companies.dfe("T103_02"));
                 Assert.Equal(1, companies.ofw("T103_02"));
@@ -77,7 +77,7 @@ namespace Fokonyv.Tests
                 // Dátum és szám oszlop: a keresés típusa és a keresés
                 var rates = new ReportRequest(connection, "admin", "IIIII", "V_ARFOLYAMOK", false);
                 rates.Condition = "ARFOLYAMOK_02 = 'ZZZ'";
-                rates.ofr();
+                rates.Refresh();
                 Assert.Equal("INTEGER", rates.dfe("ARFOLYAMOK_03"));
                 Assert.Equal("FLOAT", rates.dfe("ARFOLYAMOK_04"));
                 Assert.Equal(1, rates.dfd("ARFOLYAMOK_03", "INTEGER", "2026-01-16", 0, string.Empty));
