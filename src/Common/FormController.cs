@@ -106,7 +106,7 @@ public partial class FormController
     /// Mező létrehozása: név, kezdőérték, felirat, típus (C, N, D), hossz, tizedesek, súgó szöveg,
     /// ellenőrző eljárás, a felirat és a beviteli doboz, a mező billentyűi és a kiegészítő (név) doboz
     /// </summary>
-    public ViewItem cur(string p_Name, string p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
+    public ViewItem CreateField(string p_Name, string p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
     {
         ViewItem item = new ViewItem { Name = p_Name, Host = p_Validator, TitleBlock = p_Label, ValueBox = p_Box, HintBox = p_HintBox, Choices = p_Keys };
         boxes = boxes || p_Box != null;
@@ -123,36 +123,31 @@ public partial class FormController
     }
 
     /// <summary>Számmező a tizedesjegyeivel formázott kezdőértékkel</summary>
-    public ViewItem cur(string p_Name, double p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
+    public ViewItem CreateField(string p_Name, double p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
     {
-        return cur(p_Name, formatter.FormatValue(p_Value, p_Decimals), p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
+        return CreateField(p_Name, formatter.FormatValue(p_Value, p_Decimals), p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
     }
 
     /// <summary>Dátummező</summary>
-    public ViewItem cur(string p_Name, DateTime p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
+    public ViewItem CreateField(string p_Name, DateTime p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
     {
-        return cur(p_Name, formatter.FormatDate(p_Value), p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
+        return CreateField(p_Name, formatter.FormatDate(p_Value), p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
     }
 
     /// <summary>Mező a nevével mint felirattal (a nyelvi fájlból), hossz nélkül</summary>
-    public ViewItem cur(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
+    public ViewItem CreateField(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
     {
-        return cur(p_Name, p_Value, Localizer().Translate(p_Name), StringTable.Get(-371555410), 0, 0, string.Empty, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
+        return CreateField(p_Name, p_Value, Localizer().Translate(p_Name), StringTable.Get(-371555410), 0, 0, string.Empty, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
     }
 
     /// <summary>Számmező a nevével mint felirattal</summary>
-    public ViewItem cur(string p_Name, double p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
+    public ViewItem CreateField(string p_Name, double p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null)
     {
-        return cur(p_Name, formatter.FormatValue(p_Value, 2), Localizer().Translate(p_Name), StringTable.Get(-371548330), 0, 2, string.Empty, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
+        return CreateField(p_Name, formatter.FormatValue(p_Value, 2), Localizer().Translate(p_Name), StringTable.Get(-371548330), 0, 2, string.Empty, p_Validator, p_Label, p_Box, p_Keys, p_HintBox);
     }
 
-    public ViewItem CreateField(string p_Name, string p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
-    public ViewItem CreateField(string p_Name, double p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
-    public ViewItem CreateField(string p_Name, DateTime p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
-    public ViewItem CreateField(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
-    public ViewItem CreateField(string p_Name, double p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
-    public ViewItem lfAdd(string p_Name, string p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
-    public ViewItem Build(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return cur(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
+    public ViewItem lfAdd(string p_Name, string p_Value, string p_Caption, string p_Type, int p_Width, int p_Decimals, string p_Hint, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return CreateField(p_Name, p_Value, p_Caption, p_Type, p_Width, p_Decimals, p_Hint, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
+    public ViewItem Build(string p_Name, string p_Value, ActionHandler p_Validator, TextBlock p_Label, TextBox p_Box, List<KeyBinding> p_Keys = null, TextBox p_HintBox = null) { return CreateField(p_Name, p_Value, p_Validator, p_Label, p_Box, p_Keys, p_HintBox); }
 
     Localizer Localizer()
     {
@@ -163,7 +158,7 @@ public partial class FormController
     /// Az ablak indítása: feliratok, hosszak, a mezők eseményei (belépés, Enter: ellenőrzés és tovább,
     /// a mező billentyűi és gombjai), az elfogadó gomb, majd az indító eljárás
     /// </summary>
-    public void cur()
+    public void Start()
     {
         Localizer localizer = Localizer();
         for (int i = 0; i < Items.Count; i++)
@@ -199,16 +194,15 @@ public partial class FormController
             Items[0].ValueBox.Focus();
     }
 
-    public void Start() { cur(); }
-    public void Build() { cur(); }
-    public void Initialize() { cur(); }
-    public void Activate() { cur(); }
-    public void Load() { cur(); }
-    public void Setup() { cur(); }
-    public void lfInitialize() { cur(); }
-    public void BindFields() { cur(); }
-    public void FinishFields() { cur(); }
-    public void BuildCursorList() { cur(); }
+    public void Build() { Start(); }
+    public void Initialize() { Start(); }
+    public void Activate() { Start(); }
+    public void Load() { Start(); }
+    public void Setup() { Start(); }
+    public void lfInitialize() { Start(); }
+    public void BindFields() { Start(); }
+    public void FinishFields() { Start(); }
+    public void BuildCursorList() { Start(); }
 
     /// <summary>Billentyű egy mezőn: a mező billentyűje futtatja a parancsát, az Enter ellenőriz és továbblép</summary>
     void OnFieldKey(int p_Index, KeyEventArgs p_Event)
@@ -322,13 +316,13 @@ public partial class FormController
     }
 
     /// <summary>Ellenőrzés: az éppen ellenőrzött mező nem üres, és értéke a típusának megfelelő</summary>
-    public bool cvb()
+    public bool ValidateRequired()
     {
-        return CurrentText().Length == 0 ? Fail(StringTable.Get(-371400559)) : cuz();
+        return CurrentText().Length == 0 ? Fail(StringTable.Get(-371400559)) : ValidateValue();
     }
 
     /// <summary>Ellenőrzés a mező típusa szerint: szám (N) vagy dátum (D) legyen, ha ki van töltve</summary>
-    public bool cuz()
+    public bool ValidateValue()
     {
         string text = CurrentText();
         string type = CurrentIndex >= 0 && CurrentIndex < Items.Count ? Items[CurrentIndex].GetLabel() : string.Empty;
@@ -346,7 +340,7 @@ public partial class FormController
     }
 
     /// <summary>Ellenőrzés: az éppen ellenőrzött mező érvényes dátum (éééé-hh-nn)</summary>
-    public bool cus()
+    public bool ValidateDate()
     {
         return formatter.nwr(CurrentText()) == DateTime.MinValue ? Fail(StringTable.Get(-371400510)) : Normalize(formatter.FormatDate(formatter.nwr(CurrentText())));
     }
@@ -354,7 +348,7 @@ public partial class FormController
     /// <summary>Ellenőrzés: az éppen ellenőrzött mező üres vagy érvényes dátum</summary>
     public bool cut()
     {
-        return CurrentText().Length == 0 || cus();
+        return CurrentText().Length == 0 || ValidateDate();
     }
 
     /// <summary>Ellenőrzés: csupa számjegy, balról nullákkal a mező hosszára kiegészítve (kódtartomány)</summary>
@@ -377,17 +371,15 @@ public partial class FormController
 
     /// <summary>Sorszám: csupa számjegy, balról nullákkal a mező hosszára (így is írják)</summary>
     public bool ValidateChoice() { return cuu(); }
-    public bool ValidateLookupCode() { return cuz(); }
-    public bool ValidateAny() { return cuz(); }
-    public bool ValidateCurrent() { return cuz(); }
-    public bool CheckValues() { return cuz(); }
+    public bool ValidateLookupCode() { return ValidateValue(); }
+    public bool ValidateAny() { return ValidateValue(); }
+    public bool ValidateCurrent() { return ValidateValue(); }
+    public bool CheckValues() { return ValidateValue(); }
     public bool ValidateFields() { return cut(); }
-    public bool ValidateLookup() { return cuz(); }
+    public bool ValidateLookup() { return ValidateValue(); }
     public bool ValidateOptionalText() { return cut(); }
     public bool OpenTextEditor() { return odt(); }
-    /// <summary>Szabad szöveges mező (név, cím): ellenőrzés a típusa szerint, üresen is jó</summary>
-    public bool cva() { return cuz(); }
-    public bool NoValidation() { return cuz(); }
+    public bool NoValidation() { return ValidateValue(); }
     public bool ValidateOptionalDate() { return cut(); }
 
     /// <summary>A mezők beviteli dobozainak és gombjainak engedélyezése / tiltása (törlésnél csak olvashatók)</summary>
@@ -452,21 +444,18 @@ public partial class FormController
         return true;
     }
 
-    public bool ValidateRequired() { return cvb(); }
-    public bool CheckRequired() { return cvb(); }
-    public bool ValidateNotEmpty() { return cvb(); }
-    public bool ValidateValue() { return cuz(); }
-    public bool ValidateDefault() { return cuz(); }
-    public bool ValidateText() { return cuz(); }
-    public bool CheckText() { return cuz(); }
-    public bool AcceptAny() { return cuz(); }
-    public bool CheckOptional() { return cuz(); }
-    public bool ValidateNumber() { return cuz(); }
-    public bool ValidateDecimal() { return cuz(); }
-    public bool ValidateField() { return cuz(); }
-    public bool ValidateRecordKey() { return cvb(); }
-    public bool ValidateDate() { return cus(); }
-    public bool CheckDate() { return cus(); }
+    public bool CheckRequired() { return ValidateRequired(); }
+    public bool ValidateNotEmpty() { return ValidateRequired(); }
+    public bool ValidateDefault() { return ValidateValue(); }
+    public bool ValidateText() { return ValidateValue(); }
+    public bool CheckText() { return ValidateValue(); }
+    public bool AcceptAny() { return ValidateValue(); }
+    public bool CheckOptional() { return ValidateValue(); }
+    public bool ValidateNumber() { return ValidateValue(); }
+    public bool ValidateDecimal() { return ValidateValue(); }
+    public bool ValidateField() { return ValidateValue(); }
+    public bool ValidateRecordKey() { return ValidateRequired(); }
+    public bool CheckDate() { return ValidateDate(); }
     public bool PickDate() { return odt(); }
     public bool PickText() { return odt(); }
 
@@ -486,7 +475,7 @@ public partial class FormController
     public bool ShowDatePicker() { return odt(); }
 
     /// <summary>A mező beviteli dobozának szövege (szóközök nélkül)</summary>
-    public string cus(string p_Name)
+    public string GetText(string p_Name)
     {
         ViewItem item = Find(p_Name);
         return item == null || !boxes ? string.Empty : BoxText(item).Trim();
@@ -499,19 +488,18 @@ public partial class FormController
         return item == null || !boxes ? string.Empty : BoxText(item);
     }
 
-    public string GetText(string p_Name) { return cus(p_Name); }
-    public string GetFieldText(string p_Name) { return cus(p_Name); }
-    public string GetKeyValue(string p_Name) { return cus(p_Name); }
-    public string GetFieldValue(string p_Name) { return cus(p_Name); }
-    public string GetValue(string p_Name) { return cus(p_Name); }
-    public string FieldValue(string p_Name) { return cus(p_Name); }
-    public string FieldText(string p_Name) { return cus(p_Name); }
-    public string GetFieldString(string p_Name) { return cus(p_Name); }
+    public string GetFieldText(string p_Name) { return GetText(p_Name); }
+    public string GetKeyValue(string p_Name) { return GetText(p_Name); }
+    public string GetFieldValue(string p_Name) { return GetText(p_Name); }
+    public string GetValue(string p_Name) { return GetText(p_Name); }
+    public string FieldValue(string p_Name) { return GetText(p_Name); }
+    public string FieldText(string p_Name) { return GetText(p_Name); }
+    public string GetFieldString(string p_Name) { return GetText(p_Name); }
 
     /// <summary>A mező értéke számként</summary>
     public double odw(string p_Name)
     {
-        return formatter.ParseNumber(cus(p_Name));
+        return formatter.ParseNumber(GetText(p_Name));
     }
 
     public double GetNumber(string p_Name) { return odw(p_Name); }
@@ -521,7 +509,7 @@ public partial class FormController
     /// <summary>A mező értéke dátumként (hibás szövegre DateTime.MinValue)</summary>
     public DateTime odx(string p_Name)
     {
-        return formatter.nwr(cus(p_Name));
+        return formatter.nwr(GetText(p_Name));
     }
 
     public DateTime GetDate(string p_Name) { return odx(p_Name); }
@@ -556,7 +544,7 @@ public partial class FormController
     /// <summary>A sorszámú mező szövege</summary>
     public string GetText(int p_Index)
     {
-        return p_Index < 0 || p_Index >= Items.Count ? string.Empty : cus(Items[p_Index].Name);
+        return p_Index < 0 || p_Index >= Items.Count ? string.Empty : GetText(Items[p_Index].Name);
     }
 
     /// <summary>A sorszámú mező értéke számként</summary>
@@ -566,7 +554,7 @@ public partial class FormController
     }
 
     /// <summary>Az éppen szerkesztett mező ellenőrzése a típusa szerint</summary>
-    public bool ApplyCurrent() { return cuz(); }
+    public bool ApplyCurrent() { return ValidateValue(); }
 
     /// <summary>
     /// A lista sorának mentése a táblába (ctx) egy tranzakcióban, az üzemmód szerint: törlésnél előbb a p_BeforeDelete (ha

@@ -49,7 +49,7 @@ namespace Editors
 				StatusPanel = itemSelector,
 				SaveButton = saveButton
 			};
-			controller.Fields.Add(controller.cur(StringTable.Get(-371540732), (context == null) ? string.Empty : context.Parent.GetValue(StringTable.Get(-371555574)), ValidateSource, sourceLabel, sourceBox, new List<KeyBinding>
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371540732), (context == null) ? string.Empty : context.Parent.GetValue(StringTable.Get(-371555574)), ValidateSource, sourceLabel, sourceBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{
@@ -58,8 +58,8 @@ namespace Editors
 					Button = helpButton
 				}
 			}, null));
-			controller.Fields.Add(controller.cur(StringTable.Get(-371465977), queryService.SaveRecordFields(StringTable.Get(-371465977), null, null, null), localizer.Translate(StringTable.Get(-371465976)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), controller.cuz, countLabel, databaseBox, null, null));
-			controller.cur();
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371465977), queryService.SaveRecordFields(StringTable.Get(-371465977), null, null, null), localizer.Translate(StringTable.Get(-371465976)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), controller.ValidateValue, countLabel, databaseBox, null, null));
+			controller.Start();
 		}
 
 		private bool ShowLookup()
@@ -91,7 +91,7 @@ namespace Editors
 			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 			string text;
-			bool result = codeValidator.ccw(controller, StringTable.Get(-371540732), controller.cus(StringTable.Get(-371540732)), 3, ValidationMode.Default, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out text);
+			bool result = codeValidator.ccw(controller, StringTable.Get(-371540732), controller.GetText(StringTable.Get(-371540732)), 3, ValidationMode.Default, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out text);
 			resultBox.Text = text;
 			return result;
 		}

@@ -73,22 +73,22 @@ namespace Editors {
 				SaveButton = secondaryButton
 			};
 
-			controller.Fields.Add(controller.cur(StringTable.Get(-371571837), tableCode == string.Empty ? initialTableCode : tableCode, this.CheckTable, tableLabel, tableBox, 
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371571837), tableCode == string.Empty ? initialTableCode : tableCode, this.CheckTable, tableLabel, tableBox, 
 				new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = this.ShowLookup, Button = helpButton } }, (TextBox)null));
 
-			controller.Fields.Add(controller.cur(StringTable.Get(-371571851), context != null ? context.Mode == EditMode.Add 
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371571851), context != null ? context.Mode == EditMode.Add 
 				? string.Empty : record.FieldGet(StringTable.Get(-371571851)) : string.Empty, 
 				this.CheckCode, codeLabel, codeBox, (List<KeyBinding>)null, (TextBox)null));
 
-			controller.Fields.Add(controller.cur(StringTable.Get(-371459624), context != null ? context.Mode == EditMode.Add 
-				? string.Empty : record.FieldGet(StringTable.Get(-371459624)) : string.Empty, controller.cvb, titleLabel, titleBox, (List<KeyBinding>)null, (TextBox)null));
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371459624), context != null ? context.Mode == EditMode.Add 
+				? string.Empty : record.FieldGet(StringTable.Get(-371459624)) : string.Empty, controller.ValidateRequired, titleLabel, titleBox, (List<KeyBinding>)null, (TextBox)null));
 
-			controller.Fields.Add(controller.cur(StringTable.Get(-371459638), context != null ? context.Mode == EditMode.Add 
-				? string.Empty : record.FieldGet(StringTable.Get(-371459638)) : string.Empty, controller.cuz, valueLabel, valueBox, (List<KeyBinding>)null, (TextBox)null));
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371459638), context != null ? context.Mode == EditMode.Add 
+				? string.Empty : record.FieldGet(StringTable.Get(-371459638)) : string.Empty, controller.ValidateValue, valueLabel, valueBox, (List<KeyBinding>)null, (TextBox)null));
 
-			controller.Fields.Add(controller.cur(StringTable.Get(-371459652), context != null ? context.Mode == EditMode.Add 
-				? string.Empty : record.FieldGet(StringTable.Get(-371459652)) : string.Empty, controller.cuz, extraLabel, extraBox, (List<KeyBinding>)null, (TextBox)null));
-			controller.cur();
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371459652), context != null ? context.Mode == EditMode.Add 
+				? string.Empty : record.FieldGet(StringTable.Get(-371459652)) : string.Empty, controller.ValidateValue, extraLabel, extraBox, (List<KeyBinding>)null, (TextBox)null));
+			controller.Start();
 		}
 
 		private bool ShowLookup() {
@@ -107,7 +107,7 @@ namespace Editors {
 			parameter.SetValue(string.Empty);
 			r.Add(parameter);
 
-			bool q = validator.ccw(controller, StringTable.Get(-371571837), controller.cus(StringTable.Get(-371571837)), 3, default(ValidationMode), StringTable.Get(-371555577), r, StringTable.Get(-371555588), out var s);
+			bool q = validator.ccw(controller, StringTable.Get(-371571837), controller.GetText(StringTable.Get(-371571837)), 3, default(ValidationMode), StringTable.Get(-371555577), r, StringTable.Get(-371555588), out var s);
 			messageBox.Text = s;
 			return q;
 		}

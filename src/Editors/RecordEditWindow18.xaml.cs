@@ -120,7 +120,7 @@ namespace Editors
 				StatusPanel = itemSelector,
 				SaveButton = saveButton
 			};
-			controller.Fields.Add(controller.cur(StringTable.Get(-371555396), (!(code == string.Empty)) ? code : defaultCode, ValidateCode, codeLabel, codeBox, new List<KeyBinding>
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371555396), (!(code == string.Empty)) ? code : defaultCode, ValidateCode, codeLabel, codeBox, new List<KeyBinding>
 			{
 				new KeyBinding
 				{
@@ -129,9 +129,9 @@ namespace Editors
 					Button = lookupButton
 				}
 			}, null));
-			controller.Fields.Add(controller.cur(StringTable.Get(-371548411), (context == null) ? defaultNumber : ((context.Mode == EditMode.New) ? defaultNumber : currentRecord.FieldGet(StringTable.Get(-371548411))), ValidateNumber, numberLabel, numberBox, null, null));
-			controller.Fields.Add(controller.cur(StringTable.Get(-371549400), (context == null) ? defaultDescription : ((context.Mode == EditMode.New) ? defaultDescription : currentRecord.FieldGet(StringTable.Get(-371549400))), controller.cvb, descriptionLabel, descriptionBox, null, null));
-			controller.cur();
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371548411), (context == null) ? defaultNumber : ((context.Mode == EditMode.New) ? defaultNumber : currentRecord.FieldGet(StringTable.Get(-371548411))), ValidateNumber, numberLabel, numberBox, null, null));
+			controller.Fields.Add(controller.CreateField(StringTable.Get(-371549400), (context == null) ? defaultDescription : ((context.Mode == EditMode.New) ? defaultDescription : currentRecord.FieldGet(StringTable.Get(-371549400))), controller.ValidateRequired, descriptionLabel, descriptionBox, null, null));
+			controller.Start();
 		}
 		
 		private bool ShowLookup()
@@ -163,7 +163,7 @@ namespace Editors
 			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 			string text;
-			bool result = codeValidator.ccw(controller, StringTable.Get(-371555396), controller.cus(StringTable.Get(-371555396)), 3, ValidationMode.Default, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out text);
+			bool result = codeValidator.ccw(controller, StringTable.Get(-371555396), controller.GetText(StringTable.Get(-371555396)), 3, ValidationMode.Default, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out text);
 			statusBox.Text = text;
 			return result;
 		}

@@ -56,7 +56,7 @@ namespace Reports
             };
 
             // Az adatmezők elemeinek beállítása, annyi mező kell ahanyat vártunk az argumentumokból
-            _form.Fields.Add(_form.cur(StringTable.Get(-371580988),
+            _form.Fields.Add(_form.CreateField(StringTable.Get(-371580988),
             (int)_caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371580988)), // A mező neve és tartalma induláskor
             new ValidationHandler(ValidateTableId), // Validáló eljárás
             TableIdLabel, // Az adat neve mezőt megjelenítő label
@@ -67,21 +67,21 @@ namespace Reports
             null // A keresés mező ha van ilyen
             ));
 
-            _form.Fields.Add(_form.cur(StringTable.Get(-371458208),
+            _form.Fields.Add(_form.CreateField(StringTable.Get(-371458208),
             (int)_caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458208)), // A mező neve és tartalma induláskor            
-            new ValidationHandler(_form.cvb), // Validáló eljárás
+            new ValidationHandler(_form.ValidateRequired), // Validáló eljárás
             FieldNameLabel, // Az adat neve mezőt megjelenítő label
             FieldNameBox // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
             ));
 
-            _form.Fields.Add(_form.cur(StringTable.Get(-371581024),
+            _form.Fields.Add(_form.CreateField(StringTable.Get(-371581024),
             (int)_caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371581024)), // A mező neve és tartalma induláskor            
-            new ValidationHandler(_form.cvb), // Validáló eljárás
+            new ValidationHandler(_form.ValidateRequired), // Validáló eljárás
             FieldValueLabel, // Az adat neve mezőt megjelenítő label
             FieldValueBox // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
             ));
 
-            _form.cur();
+            _form.Start();
         }
 
         private bool OpenTableSearch() // Tabla kereső nyitása
@@ -98,7 +98,7 @@ namespace Reports
             List<QueryParameter> parameters = new List<QueryParameter>();
             parameters.Add(new QueryParameter() { cqz = StringTable.Get(-371580988), cra = string.Empty });
 
-            return _validator.ccw(_form, /* ctx */ StringTable.Get(-371580988), _form.cus(StringTable.Get(-371580988)) /* text */,
+            return _validator.ccw(_form, /* ctx */ StringTable.Get(-371580988), _form.GetText(StringTable.Get(-371580988)) /* text */,
                 /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.TableName /* nev */, parameters);
         }
 

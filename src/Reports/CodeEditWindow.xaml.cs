@@ -65,7 +65,7 @@ namespace Reports
                 SaveButton = SaveButton
             };
 
-            mi_Tu.Fields.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.CreateField(
                 StringTable.Get(-371532978),
                 mi_Uw != null ? (mi_Uw.Mode == EditMode.New ? string.Empty : mi_Uw.GetValue(StringTable.Get(-371532978))) : string.Empty,
                 new ValidationHandler(ValidateCode),
@@ -75,16 +75,16 @@ namespace Reports
                 null
             ));
 
-            mi_Tu.Fields.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.CreateField(
                 StringTable.Get(-371534682),
                 mi_Uw != null ? (mi_Uw.Mode == EditMode.New ? string.Empty : mi_Uw.GetValue(StringTable.Get(-371534682))) : string.Empty,
-                new ValidationHandler(mi_Tu.cvb),
+                new ValidationHandler(mi_Tu.ValidateRequired),
                 NameLabel,
                 NameBox,
                 null,
                 null
             ));
-            mi_Tu.cur();
+            mi_Tu.Start();
         }
 
         // Kód keresése gombbal
@@ -111,7 +111,7 @@ namespace Reports
             List<QueryParameter> loKord = new List<QueryParameter>();
             loKord.Add(loPar);
 
-            return mi_UwCe.ccw(mi_Tu, StringTable.Get(-371532978), mi_Tu.cus(StringTable.Get(-371532978)), 3, 0, mi_Tu.TableName, loKord);
+            return mi_UwCe.ccw(mi_Tu, StringTable.Get(-371532978), mi_Tu.GetText(StringTable.Get(-371532978)), 3, 0, mi_Tu.TableName, loKord);
         }
 
         // Űrlap initializálása a rekord alapján

@@ -63,24 +63,24 @@ namespace Reports
                 SaveButton = SaveButton
             };
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371547371), initialCode, new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371547371), initialCode, new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
             {
                 new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupCode), Button = CodeLookupButton }
             }));
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371547385), initialName, new ValidationHandler(ValidateName), NameLabel, NameTextBox, new List<KeyBinding>
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371547385), initialName, new ValidationHandler(ValidateName), NameLabel, NameTextBox, new List<KeyBinding>
             {
                 new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupName), Button = NameLookupButton }
             }));
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371547411), initialLevel, new ValidationHandler(ValidateLevel), LevelLabel, LevelTextBox, new List<KeyBinding>
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371547411), initialLevel, new ValidationHandler(ValidateLevel), LevelLabel, LevelTextBox, new List<KeyBinding>
             {
                 new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupLevel), Button = LevelLookupButton }
             }));
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371547383), context.Mode == EditMode.etpAdd ? string.Empty : context.GetValue(StringTable.Get(-371547383)), new ValidationHandler(controller.cvb), AmountLabel, AmountTextBox));
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371547383), context.Mode == EditMode.etpAdd ? string.Empty : context.GetValue(StringTable.Get(-371547383)), new ValidationHandler(controller.ValidateRequired), AmountLabel, AmountTextBox));
 
-            controller.cur();
+            controller.Start();
         }
 
         private bool LookupCode()
@@ -95,7 +95,7 @@ namespace Reports
         private bool ValidateCode()
         {
             string tmpText;
-            bool tmpRes = codeValidator.ccw(controller, StringTable.Get(-371547371), controller.cus(StringTable.Get(-371547371)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter>()
+            bool tmpRes = codeValidator.ccw(controller, StringTable.Get(-371547371), controller.GetText(StringTable.Get(-371547371)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter>()
             {
                 new QueryParameter() { Name = StringTable.Get(-371555574), Value = string.Empty }
             }, StringTable.Get(-371555588), out tmpText);
@@ -115,7 +115,7 @@ namespace Reports
         private bool ValidateName()
         {
             string tmpText;
-            bool tmpRes = codeValidator.ccw(controller, StringTable.Get(-371547385), controller.cus(StringTable.Get(-371547385)), 2, ValidationMode.mdcOwnName, StringTable.Get(-371546168), new List<QueryParameter>()
+            bool tmpRes = codeValidator.ccw(controller, StringTable.Get(-371547385), controller.GetText(StringTable.Get(-371547385)), 2, ValidationMode.mdcOwnName, StringTable.Get(-371546168), new List<QueryParameter>()
             {
                 new QueryParameter() { Name = StringTable.Get(-371546156), Value = string.Empty }
             }, StringTable.Get(-371546170), out tmpText);

@@ -46,14 +46,14 @@ namespace Reports
             string id = StringTable.Get(-371561666), caption = StringTable.Get(-371561695), code = StringTable.Get(-371512333), group = StringTable.Get(-371513485);
             string command = StringTable.Get(-371512364), icon = StringTable.Get(-371509429), toolbarIcon = StringTable.Get(-371509471);
             string text = StringTable.Get(-371555410);
-            controller.Fields.Add(controller.cur(id, insert ? NextId() : request.GetValue(id), localizer.Translate(id), StringTable.Get(-371548330), 9, 0, string.Empty, new ActionHandler(ValidateId), IdLabel, IdBox));
-            controller.Fields.Add(controller.cur(caption, insert ? string.Empty : request.GetValue(caption), localizer.Translate(caption), text, 60, 0, string.Empty, new ActionHandler(controller.cvb), CaptionLabel, CaptionBox));
-            controller.Fields.Add(controller.cur(code, request.GetValue(code), localizer.Translate(code), text, 8, 0, string.Empty, new ActionHandler(ValidateDigits), CodeLabel, CodeBox));
-            controller.Fields.Add(controller.cur(group, insert ? string.Empty : request.GetValue(group), localizer.Translate(group), text, 2, 0, string.Empty, new ActionHandler(ValidateDigits), GroupLabel, GroupBox));
-            controller.Fields.Add(controller.cur(command, insert ? string.Empty : request.GetValue(command), localizer.Translate(command), text, 100, 0, string.Empty, new ActionHandler(ValidateCommand), CommandLabel, CommandBox));
-            controller.Fields.Add(controller.cur(icon, insert ? string.Empty : request.GetValue(icon), localizer.Translate(icon), text, 100, 0, string.Empty, new ActionHandler(controller.cva), IconLabel, IconBox));
-            controller.Fields.Add(controller.cur(toolbarIcon, insert ? string.Empty : request.GetValue(toolbarIcon), localizer.Translate(toolbarIcon), text, 100, 0, string.Empty, new ActionHandler(controller.cva), ToolbarIconLabel, ToolbarIconBox));
-            controller.cur();
+            controller.Fields.Add(controller.CreateField(id, insert ? NextId() : request.GetValue(id), localizer.Translate(id), StringTable.Get(-371548330), 9, 0, string.Empty, new ActionHandler(ValidateId), IdLabel, IdBox));
+            controller.Fields.Add(controller.CreateField(caption, insert ? string.Empty : request.GetValue(caption), localizer.Translate(caption), text, 60, 0, string.Empty, new ActionHandler(controller.ValidateRequired), CaptionLabel, CaptionBox));
+            controller.Fields.Add(controller.CreateField(code, request.GetValue(code), localizer.Translate(code), text, 8, 0, string.Empty, new ActionHandler(ValidateDigits), CodeLabel, CodeBox));
+            controller.Fields.Add(controller.CreateField(group, insert ? string.Empty : request.GetValue(group), localizer.Translate(group), text, 2, 0, string.Empty, new ActionHandler(ValidateDigits), GroupLabel, GroupBox));
+            controller.Fields.Add(controller.CreateField(command, insert ? string.Empty : request.GetValue(command), localizer.Translate(command), text, 100, 0, string.Empty, new ActionHandler(ValidateCommand), CommandLabel, CommandBox));
+            controller.Fields.Add(controller.CreateField(icon, insert ? string.Empty : request.GetValue(icon), localizer.Translate(icon), text, 100, 0, string.Empty, new ActionHandler(controller.ValidateValue), IconLabel, IconBox));
+            controller.Fields.Add(controller.CreateField(toolbarIcon, insert ? string.Empty : request.GetValue(toolbarIcon), localizer.Translate(toolbarIcon), text, 100, 0, string.Empty, new ActionHandler(controller.ValidateValue), ToolbarIconLabel, ToolbarIconBox));
+            controller.Start();
         }
 
         /// <summary>Az új menüpont azonosítója: a legnagyobb eddiginél eggyel több</summary>
@@ -70,19 +70,19 @@ namespace Reports
         private bool ValidateId()
         {
             string id = StringTable.Get(-371561666);
-            return controller.cvb() && configStore.ccw(controller, id, controller.cus(id), 9, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = id, Value = string.Empty } });
+            return controller.ValidateRequired() && configStore.ccw(controller, id, controller.GetText(id), 9, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = id, Value = string.Empty } });
         }
 
         /// <summary>Kötelező, csupa számjegy, balról nullákkal a mező hosszára</summary>
         private bool ValidateDigits()
         {
-            return controller.cvb() && controller.cuu();
+            return controller.ValidateRequired() && controller.cuu();
         }
 
         /// <summary>A parancs üres (almenü), vagy a menüparancsok között álló akció, zárójelben a paramétereivel</summary>
         private bool ValidateCommand()
         {
-            string command = controller.cus(StringTable.Get(-371512364));
+            string command = controller.GetText(StringTable.Get(-371512364));
             if (command.Length == 0)
                 return true;
             int bracket = command.IndexOf('(');
@@ -111,17 +111,17 @@ namespace Reports
         private bool SaveRecord()
         {
             string id = StringTable.Get(-371561666);
-            return controller.SaveListRecord(request, id + " = @" + id, new List<QueryParameter> { new QueryParameter { Name = id, Value = controller.cus(id) } }, query =>
+            return controller.SaveListRecord(request, id + " = @" + id, new List<QueryParameter> { new QueryParameter { Name = id, Value = controller.GetText(id) } }, query =>
             {
                 query.FieldPut(StringTable.Get(-371561695), controller.odv(StringTable.Get(-371561695)));
-                query.FieldPut(StringTable.Get(-371512333), controller.cus(StringTable.Get(-371512333)));
-                query.FieldPut(StringTable.Get(-371513485), controller.cus(StringTable.Get(-371513485)));
-                query.FieldPut(StringTable.Get(-371512364), controller.cus(StringTable.Get(-371512364)));
-                query.FieldPut(StringTable.Get(-371509429), controller.cus(StringTable.Get(-371509429)));
-                query.FieldPut(StringTable.Get(-371509471), controller.cus(StringTable.Get(-371509471)));
+                query.FieldPut(StringTable.Get(-371512333), controller.GetText(StringTable.Get(-371512333)));
+                query.FieldPut(StringTable.Get(-371513485), controller.GetText(StringTable.Get(-371513485)));
+                query.FieldPut(StringTable.Get(-371512364), controller.GetText(StringTable.Get(-371512364)));
+                query.FieldPut(StringTable.Get(-371509429), controller.GetText(StringTable.Get(-371509429)));
+                query.FieldPut(StringTable.Get(-371509471), controller.GetText(StringTable.Get(-371509471)));
                 if (controller.Mode == EditMode.Insert)
                     query.FieldPut(id, controller.odw(id), 0, false);
-            }, transaction => connection.Execute("DELETE FROM MENUJOGOK WHERE MENUJOGOK_03 = @MENUJOGOK_03", new List<QueryParameter> { new QueryParameter { Name = "MENUJOGOK_03", Value = controller.cus(id) } }, transaction));
+            }, transaction => connection.Execute("DELETE FROM MENUJOGOK WHERE MENUJOGOK_03 = @MENUJOGOK_03", new List<QueryParameter> { new QueryParameter { Name = "MENUJOGOK_03", Value = controller.GetText(id) } }, transaction));
         }
     }
 }

@@ -77,21 +77,21 @@ namespace Reports
                 SaveButton = SaveButton
             };
             string text = StringTable.Get(-371555410), number = StringTable.Get(-371548330), date = StringTable.Get(-371555547);
-            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_01", company, localizer.Translate(StringTable.Get(-371532421)), text, 3, 0, string.Empty, new ActionHandler(ValidateCompany), CompanyLabel, CompanyBox, Keys(ShowCompanyLookup, CompanyButton), CompanyNameBox));
-            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_02", RowValue("NYOMTATVANYSOR_02"), localizer.Translate(StringTable.Get(-371538980)), text, 3, 0, string.Empty, new ActionHandler(ValidateDesk), DeskLabel, DeskBox, Keys(ShowDeskLookup, DeskButton), DeskNameBox));
-            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_03", selected ? RowValue("NYOMTATVANYSOR_03") : string.Empty, localizer.Translate(StringTable.Get(-371539011)), text, 6, 0, string.Empty, new ActionHandler(ValidateSerial), SerialLabel, SerialBox, Keys(ShowVoucherLookup, SerialButton)));
-            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_04", RowValue("NYOMTATVANYSOR_04").Length > 0 ? RowValue("NYOMTATVANYSOR_04") : StringTable.Get(-371539228), localizer.Translate(StringTable.Get(-371532435)), text, 2, 0, string.Empty, new ActionHandler(ValidateDirection), DirectionLabel, DirectionBox));
-            controller.Fields.Add(controller.cur("NYOMTATVANYSOR_07", selected ? VoucherAddress(company, RowValue("NYOMTATVANYSOR_02"), RowValue("NYOMTATVANYSOR_03")) : string.Empty, localizer.Translate(StringTable.Get(-371532697)), text, 100, 0, string.Empty, new ActionHandler(controller.cva), AddressLabel, AddressBox));
+            controller.Fields.Add(controller.CreateField("NYOMTATVANYSOR_01", company, localizer.Translate(StringTable.Get(-371532421)), text, 3, 0, string.Empty, new ActionHandler(ValidateCompany), CompanyLabel, CompanyBox, Keys(ShowCompanyLookup, CompanyButton), CompanyNameBox));
+            controller.Fields.Add(controller.CreateField("NYOMTATVANYSOR_02", RowValue("NYOMTATVANYSOR_02"), localizer.Translate(StringTable.Get(-371538980)), text, 3, 0, string.Empty, new ActionHandler(ValidateDesk), DeskLabel, DeskBox, Keys(ShowDeskLookup, DeskButton), DeskNameBox));
+            controller.Fields.Add(controller.CreateField("NYOMTATVANYSOR_03", selected ? RowValue("NYOMTATVANYSOR_03") : string.Empty, localizer.Translate(StringTable.Get(-371539011)), text, 6, 0, string.Empty, new ActionHandler(ValidateSerial), SerialLabel, SerialBox, Keys(ShowVoucherLookup, SerialButton)));
+            controller.Fields.Add(controller.CreateField("NYOMTATVANYSOR_04", RowValue("NYOMTATVANYSOR_04").Length > 0 ? RowValue("NYOMTATVANYSOR_04") : StringTable.Get(-371539228), localizer.Translate(StringTable.Get(-371532435)), text, 2, 0, string.Empty, new ActionHandler(ValidateDirection), DirectionLabel, DirectionBox));
+            controller.Fields.Add(controller.CreateField("NYOMTATVANYSOR_07", selected ? VoucherAddress(company, RowValue("NYOMTATVANYSOR_02"), RowValue("NYOMTATVANYSOR_03")) : string.Empty, localizer.Translate(StringTable.Get(-371532697)), text, 100, 0, string.Empty, new ActionHandler(controller.ValidateValue), AddressLabel, AddressBox));
 
-            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate(StringTable.Get(-371532695)), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
-            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_07", string.Empty, localizer.Translate(StringTable.Get(-371531800)), text, 40, 0, string.Empty, new ActionHandler(ValidateLineRequired), TextLabel, LineTextBox));
-            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_24", string.Empty, localizer.Translate(StringTable.Get(-371461247)), text, 30, 0, string.Empty, new ActionHandler(controller.cva), PartnerLabel, PartnerBox));
-            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_08", string.Empty, localizer.Translate(StringTable.Get(-371532798)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(ValidateLineRequired), AmountLabel, AmountBox));
-            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_09", string.Empty, localizer.Translate(StringTable.Get(-371461281)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton), AccountNameBox));
-            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_06", string.Empty, localizer.Translate(StringTable.Get(-371564901)), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
-            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_10", string.Empty, localizer.Translate(StringTable.Get(-371531802)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(controller.cuz), VatAmountLabel, VatAmountBox));
-            controller.Fields.Add(controller.cur("BIZONYLATTETELEK_11", string.Empty, localizer.Translate(StringTable.Get(-371461325)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
-            controller.cur();
+            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate(StringTable.Get(-371532695)), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_07", string.Empty, localizer.Translate(StringTable.Get(-371531800)), text, 40, 0, string.Empty, new ActionHandler(ValidateLineRequired), TextLabel, LineTextBox));
+            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_24", string.Empty, localizer.Translate(StringTable.Get(-371461247)), text, 30, 0, string.Empty, new ActionHandler(controller.ValidateValue), PartnerLabel, PartnerBox));
+            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_08", string.Empty, localizer.Translate(StringTable.Get(-371532798)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(ValidateLineRequired), AmountLabel, AmountBox));
+            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_09", string.Empty, localizer.Translate(StringTable.Get(-371461281)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton), AccountNameBox));
+            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_06", string.Empty, localizer.Translate(StringTable.Get(-371564901)), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
+            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_10", string.Empty, localizer.Translate(StringTable.Get(-371531802)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(controller.ValidateValue), VatAmountLabel, VatAmountBox));
+            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_11", string.Empty, localizer.Translate(StringTable.Get(-371461325)), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
+            controller.Start();
         }
 
         private static List<KeyBinding> Keys(IsValidCheck p_Command, Button p_Button)
@@ -128,8 +128,8 @@ namespace Reports
             return true;
         }
 
-        private string Company() { return controller.cus("NYOMTATVANYSOR_01"); }
-        private string Desk() { return controller.cus("NYOMTATVANYSOR_02"); }
+        private string Company() { return controller.GetText("NYOMTATVANYSOR_01"); }
+        private string Desk() { return controller.GetText("NYOMTATVANYSOR_02"); }
 
         private bool ShowCompanyLookup() { return Lookup("V_CEGEK", string.Empty, CompanyBox, "T103_01", CompanyNameBox, "T103_02"); }
         private bool ShowDeskLookup() { return Lookup("V_KODLISTA", "KODLISTA_01 = " + Quote(Company()), DeskBox, "KODLISTA_02", DeskNameBox, "KODLISTA_03"); }
@@ -153,13 +153,13 @@ namespace Reports
         /// <summary>A sorszám üres (új bizonylat a következő sorszámmal) vagy csupa számjegy, balról nullákkal 6 jegyre</summary>
         private bool ValidateSerial()
         {
-            return controller.cus("NYOMTATVANYSOR_03").Length == 0 || controller.cuu();
+            return controller.GetText("NYOMTATVANYSOR_03").Length == 0 || controller.cuu();
         }
 
         /// <summary>Bevétel (BE) vagy kiadás (KI)</summary>
         private bool ValidateDirection()
         {
-            string direction = controller.cus("NYOMTATVANYSOR_04").ToUpperInvariant();
+            string direction = controller.GetText("NYOMTATVANYSOR_04").ToUpperInvariant();
             if (direction != StringTable.Get(-371539228) && direction != StringTable.Get(-371532449))
             {
                 controller.ShowStatus(localizer.Translate(StringTable.Get(-371400567)));
@@ -172,17 +172,17 @@ namespace Reports
         /// <summary>Van-e új tétel: felvitelnél mindig, módosításnál ha a szövege vagy az összege ki van töltve</summary>
         private bool HasLine()
         {
-            return mode == EditMode.Insert || mode == EditMode.Modify && (controller.cus("BIZONYLATTETELEK_07").Length > 0 || controller.cus("BIZONYLATTETELEK_08").Length > 0);
+            return mode == EditMode.Insert || mode == EditMode.Modify && (controller.GetText("BIZONYLATTETELEK_07").Length > 0 || controller.GetText("BIZONYLATTETELEK_08").Length > 0);
         }
 
-        private bool ValidateLineRequired() { return !HasLine() || controller.cvb(); }
-        private bool ValidateLineDate() { return !HasLine() || controller.cus(); }
+        private bool ValidateLineRequired() { return !HasLine() || controller.ValidateRequired(); }
+        private bool ValidateLineDate() { return !HasLine() || controller.ValidateDate(); }
 
         private bool ValidateAccountCode(string p_Field, TextBox p_NameBox, bool p_Required)
         {
-            if (!HasLine() || !p_Required && controller.cus(p_Field).Length == 0)
+            if (!HasLine() || !p_Required && controller.GetText(p_Field).Length == 0)
                 return true;
-            return configStore.ccw(controller, p_Field, controller.cus(p_Field), 8, ValidationMode.Default, "SZAMLATUKOR", new List<QueryParameter> { new QueryParameter { Name = "SZAMLATUKOR_02", Value = string.Empty }, new QueryParameter { Name = "SZAMLATUKOR_01", Value = Company() } }, "SZAMLATUKOR_03", p_NameBox);
+            return configStore.ccw(controller, p_Field, controller.GetText(p_Field), 8, ValidationMode.Default, "SZAMLATUKOR", new List<QueryParameter> { new QueryParameter { Name = "SZAMLATUKOR_02", Value = string.Empty }, new QueryParameter { Name = "SZAMLATUKOR_01", Value = Company() } }, "SZAMLATUKOR_03", p_NameBox);
         }
 
         /// <summary>A tétel számlája kötelező, a cég számlatükrében</summary>
@@ -194,9 +194,9 @@ namespace Reports
         /// <summary>Az áfakód üres, vagy létező áfakód (AFAKODOK)</summary>
         private bool ValidateVatCode()
         {
-            if (!HasLine() || controller.cus("BIZONYLATTETELEK_06").Length == 0)
+            if (!HasLine() || controller.GetText("BIZONYLATTETELEK_06").Length == 0)
                 return true;
-            return configStore.ccw(controller, "BIZONYLATTETELEK_06", controller.cus("BIZONYLATTETELEK_06"), 5, ValidationMode.Default, "AFAKODOK", new List<QueryParameter> { new QueryParameter { Name = "AFAKODOK_01", Value = string.Empty } }, "AFAKODOK_02", VatCodeNameBox);
+            return configStore.ccw(controller, "BIZONYLATTETELEK_06", controller.GetText("BIZONYLATTETELEK_06"), 5, ValidationMode.Default, "AFAKODOK", new List<QueryParameter> { new QueryParameter { Name = "AFAKODOK_01", Value = string.Empty } }, "AFAKODOK_02", VatCodeNameBox);
         }
 
         private List<QueryParameter> VoucherKeys(string p_Serial)
@@ -238,7 +238,7 @@ namespace Reports
         private bool SaveRecord()
         {
             QueryOptions transaction = connection.BeginTransaction();
-            string serial = controller.cus("NYOMTATVANYSOR_03");
+            string serial = controller.GetText("NYOMTATVANYSOR_03");
             string error = StringTable.Get(-371400568);
             bool success;
             if (mode == EditMode.Delete)
@@ -249,7 +249,7 @@ namespace Reports
                 if (serial.Length == 0)
                     serial = CashVoucherPosting.NextSerial(MaxValue("NYOMTATVANYSOR_03", "NYOMTATVANYSOR", "NYOMTATVANYSOR_01 = @NYOMTATVANYSOR_01 AND NYOMTATVANYSOR_02 = @NYOMTATVANYSOR_02", VoucherKeys(string.Empty).GetRange(0, 2), transaction), 6);
                 Shared.MyQuery voucher = connection.AddQuery("SELECT * FROM NYOMTATVANYSOR WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
-                voucher.FieldPut("NYOMTATVANYSOR_04", controller.cus("NYOMTATVANYSOR_04"));
+                voucher.FieldPut("NYOMTATVANYSOR_04", controller.GetText("NYOMTATVANYSOR_04"));
                 voucher.FieldPut("NYOMTATVANYSOR_07", controller.odv("NYOMTATVANYSOR_07"), true);
                 if (exists)
                     success = voucher.Update("NYOMTATVANYSOR", VoucherFilter, VoucherKeys(serial), transaction) >= 0;
@@ -303,7 +303,7 @@ namespace Reports
                 new QueryParameter { Name = "BIZONYLATTETELEK_03", Value = p_Serial }
             };
             string line = CashVoucherPosting.NextSerial(MaxValue("BIZONYLATTETELEK_04", "BIZONYLATTETELEK", "BIZONYLATTETELEK_01 = @BIZONYLATTETELEK_01 AND BIZONYLATTETELEK_02 = @BIZONYLATTETELEK_02 AND BIZONYLATTETELEK_03 = @BIZONYLATTETELEK_03", keys, p_Transaction), 6);
-            string vatCode = controller.cus("BIZONYLATTETELEK_06");
+            string vatCode = controller.GetText("BIZONYLATTETELEK_06");
             Shared.MyQuery record = connection.AddQuery("SELECT * FROM BIZONYLATTETELEK WHERE 1 = 0", new List<QueryParameter>(), true, p_Transaction);
             record.FieldPut("BIZONYLATTETELEK_01", Company());
             record.FieldPut("BIZONYLATTETELEK_02", Desk());
@@ -312,9 +312,9 @@ namespace Reports
             record.FieldPut("BIZONYLATTETELEK_06", vatCode.Length == 0 ? string.Empty.PadLeft(5, ' ') : vatCode);
             record.FieldPut("BIZONYLATTETELEK_07", controller.odv("BIZONYLATTETELEK_07"));
             record.FieldPut("BIZONYLATTETELEK_08", controller.odw("BIZONYLATTETELEK_08"), 2, false);
-            record.FieldPut("BIZONYLATTETELEK_09", controller.cus("BIZONYLATTETELEK_09"));
+            record.FieldPut("BIZONYLATTETELEK_09", controller.GetText("BIZONYLATTETELEK_09"));
             record.FieldPut("BIZONYLATTETELEK_10", controller.odw("BIZONYLATTETELEK_10"), 2, false);
-            record.FieldPut("BIZONYLATTETELEK_11", controller.cus("BIZONYLATTETELEK_11"), true);
+            record.FieldPut("BIZONYLATTETELEK_11", controller.GetText("BIZONYLATTETELEK_11"), true);
             record.FieldPut("BIZONYLATTETELEK_13", vatCode.Length == 0 ? 0d : queryService.GetAmountTotal(vatCode, p_Transaction), 0, false);
             record.FieldPut("BIZONYLATTETELEK_24", controller.odv("BIZONYLATTETELEK_24"), true);
             record.FieldPutDate("BIZONYLATTETELEK_25", controller.odx("BIZONYLATTETELEK_25"));

@@ -67,17 +67,17 @@ namespace Reports
                 SaveButton = Field5Button
             };
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371525725), firstCode, localizer.Translate(StringTable.Get(-371525725)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.cuz), Field1Label, Field1Box, (List<KeyBinding>)null, (TextBox)null));
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371525725), firstCode, localizer.Translate(StringTable.Get(-371525725)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.ValidateValue), Field1Label, Field1Box, (List<KeyBinding>)null, (TextBox)null));
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371585877), secondCode, localizer.Translate(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(CheckField2), Field2Label, Field2Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = Field2Button, Handler = new IsValidCheck(Field2Lookup) } }, Field2ResultBox));
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371585877), secondCode, localizer.Translate(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(CheckField2), Field2Label, Field2Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = Field2Button, Handler = new IsValidCheck(Field2Lookup) } }, Field2ResultBox));
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371511445), string.Empty, localizer.Translate(StringTable.Get(-371511463)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(controller.cuz), Field3Label, Field3Box, (List<KeyBinding>)null, (TextBox)null));
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371511445), string.Empty, localizer.Translate(StringTable.Get(-371511463)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(controller.ValidateValue), Field3Label, Field3Box, (List<KeyBinding>)null, (TextBox)null));
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371511502), string.Empty, localizer.Translate(StringTable.Get(-371511518)), StringTable.Get(-371548330), 16, 6, StringTable.Get(-371467832), new ActionHandler(controller.cuz), Field4Label, Field4Box, (List<KeyBinding>)null, (TextBox)null));
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371511502), string.Empty, localizer.Translate(StringTable.Get(-371511518)), StringTable.Get(-371548330), 16, 6, StringTable.Get(-371467832), new ActionHandler(controller.ValidateValue), Field4Label, Field4Box, (List<KeyBinding>)null, (TextBox)null));
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371511521), string.Empty, localizer.Translate(StringTable.Get(-371511538)), StringTable.Get(-371548330), 16, 6, StringTable.Get(-371467832), new ActionHandler(controller.cuz), Field5Label, Field5Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = Field5Button, Handler = new IsValidCheck(CalculateField5) } }, (TextBox)null));
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371511521), string.Empty, localizer.Translate(StringTable.Get(-371511538)), StringTable.Get(-371548330), 16, 6, StringTable.Get(-371467832), new ActionHandler(controller.ValidateValue), Field5Label, Field5Box, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = Field5Button, Handler = new IsValidCheck(CalculateField5) } }, (TextBox)null));
 
-            controller.cur();
+            controller.Start();
         }
 
         #region Call Back functions

@@ -42,9 +42,9 @@ namespace Reports
             };
             string code = StringTable.Get(-371463027);
             string name = StringTable.Get(-371463041);
-            controller.Fields.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = CodeButton } }));
-            controller.Fields.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), NameLabel, NameBox));
-            controller.cur();
+            controller.Fields.Add(controller.CreateField(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = CodeButton } }));
+            controller.Fields.Add(controller.CreateField(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.ValidateRequired), NameLabel, NameBox));
+            controller.Start();
         }
 
         /// <summary>F1 a kódon: a meglévő helyszínek listája</summary>
@@ -58,7 +58,7 @@ namespace Reports
         private bool ValidateCode()
         {
             string code = StringTable.Get(-371463027);
-            return controller.cvb() && configStore.ccw(controller, code, controller.cus(code), 10, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+            return controller.ValidateRequired() && configStore.ccw(controller, code, controller.GetText(code), 10, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
         }
 
         /// <summary>Módosításnál a kód, törlésnél minden mező csak olvasható</summary>
@@ -77,11 +77,11 @@ namespace Reports
         private bool SaveRecord()
         {
             string code = StringTable.Get(-371463027);
-            return controller.SaveListRecord(request, code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.cus(code) } }, query =>
+            return controller.SaveListRecord(request, code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.GetText(code) } }, query =>
             {
                 query.FieldPut(StringTable.Get(-371463041), controller.odv(StringTable.Get(-371463041)));
                 if (controller.Mode == EditMode.Insert)
-                    query.FieldPut(code, controller.cus(code));
+                    query.FieldPut(code, controller.GetText(code));
             });
         }
     }

@@ -73,9 +73,9 @@ namespace Reports
             };
             string code = StringTable.Get(tableKeys[2]);
             string name = StringTable.Get(tableKeys[3]);
-            controller.Fields.Add(controller.cur(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 8, 0, string.Empty, new ActionHandler(ValidateCode), LabelCode, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = HelpButton } }));
-            controller.Fields.Add(controller.cur(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.cvb), LabelName, NameBox));
-            controller.cur();
+            controller.Fields.Add(controller.CreateField(code, mode == EditMode.Insert ? string.Empty : request.GetValue(code), localizer.Translate(code), StringTable.Get(-371555410), 8, 0, string.Empty, new ActionHandler(ValidateCode), LabelCode, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCodeLookup), Button = HelpButton } }));
+            controller.Fields.Add(controller.CreateField(name, mode == EditMode.Insert ? string.Empty : request.GetValue(name), localizer.Translate(name), StringTable.Get(-371555410), 50, 0, string.Empty, new ActionHandler(controller.ValidateRequired), LabelName, NameBox));
+            controller.Start();
         }
 
         /// <summary>F1 a kódon: a meglévő kódok listája</summary>
@@ -91,7 +91,7 @@ namespace Reports
         private bool ValidateCode()
         {
             string code = StringTable.Get(tableKeys[2]);
-            return controller.cvb() && controller.cuv() && configStore.ccw(controller, code, controller.cus(code), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+            return controller.ValidateRequired() && controller.cuv() && configStore.ccw(controller, code, controller.GetText(code), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
         }
 
         /// <summary>Módosításnál a kód, törlésnél minden mező csak olvasható</summary>

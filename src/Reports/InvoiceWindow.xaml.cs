@@ -45,22 +45,22 @@ namespace Reports
                 SaveButton = closeButton,
             };
 
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371555574), ledgerRow.ValueOne, localizer.Translate(StringTable.Get(-371555574)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), oni,
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371555574), ledgerRow.ValueOne, localizer.Translate(StringTable.Get(-371555574)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), oni,
                 titleLabel, searchBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { Key = System.Windows.Input.Key.F1, Handler = neq, Button = searchButton } }, resultBox)
                 );
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371548984), ledgerRow.ValueThree, localizer.Translate(StringTable.Get(-371548984)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ner,
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371548984), ledgerRow.ValueThree, localizer.Translate(StringTable.Get(-371548984)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ner,
                 resultLabel, startDateBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { Key = System.Windows.Input.Key.F1, Handler = nes, Button = startDateButton } }, endDateBox
             ));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371548378), ledgerRow.t002_02Start, localizer.Translate(StringTable.Get(-371486036)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371548378), ledgerRow.t002_02Start, localizer.Translate(StringTable.Get(-371486036)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
                 startDateLabel, startTimeBox, null, null
             ));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371548446), ledgerRow.t002_02End, localizer.Translate(StringTable.Get(-371486080)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371548446), ledgerRow.t002_02End, localizer.Translate(StringTable.Get(-371486080)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), bindingHost.cuv,
                 endTimeLabel, endTimeBox, null, null
             ));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371486106), ledgerRow.t002_02Ellenszamla, localizer.Translate(StringTable.Get(-371486124)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), net,
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371486106), ledgerRow.t002_02Ellenszamla, localizer.Translate(StringTable.Get(-371486124)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), net,
                 invoiceNumberLabel, invoiceNumberBox, new System.Collections.Generic.List<KeyBinding>() { new KeyBinding() { Key = System.Windows.Input.Key.F1, Handler = neu, Button = invoiceNumberButton } }, null
             ));
-            bindingHost.cur();
+            bindingHost.Start();
         }
 
 
@@ -81,7 +81,7 @@ namespace Reports
             var parameter = new QueryParameter();
             parameter.SetName(StringTable.Get(-371555574));
             parameter.SetValue(string.Empty);
-            return validator.ccw(bindingHost, StringTable.Get(-371555574), bindingHost.cus(StringTable.Get(-371555574)), 3, default(ValidationMode), StringTable.Get(-371555577),
+            return validator.ccw(bindingHost, StringTable.Get(-371555574), bindingHost.GetText(StringTable.Get(-371555574)), 3, default(ValidationMode), StringTable.Get(-371555577),
                 new System.Collections.Generic.List<QueryParameter>() { parameter }, StringTable.Get(-371555588), resultBox);
         }
 

@@ -41,8 +41,8 @@ namespace Reports
                 SaveButton = LoginButton
             };
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371474112), string.Empty, localizer.Translate(StringTable.Get(-371474121)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(controller.cvb), UserLabel, UserTextBox));
-            controller.cur();
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371474112), string.Empty, localizer.Translate(StringTable.Get(-371474121)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ValidationHandler(controller.ValidateRequired), UserLabel, UserTextBox));
+            controller.Start();
         }
 
         private bool LoadSettings()

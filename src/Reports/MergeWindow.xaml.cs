@@ -51,17 +51,17 @@ namespace Reports
             };
 
             // Az adatmezők elemeinek beállítása
-            _form.Fields.Add(_form.cur(StringTable.Get(-371458459), _caller != null ? _caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458459)) : string.Empty, // A mező neve és tartalma induláskor
+            _form.Fields.Add(_form.CreateField(StringTable.Get(-371458459), _caller != null ? _caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458459)) : string.Empty, // A mező neve és tartalma induláskor
             new ValidationHandler(ValidateAccountNumber), // Validáló eljárás
             AccountLabel, // Az adat neve mezőt megjelenítő label
             AccountBox, // Az adat érték mezőt megjelenítő textbox vagy adatszerkesztő
             null, // A keresés gomb eseményei, ha van ilyen
             null // A keresés mező ha van ilyen
             ));
-            _form.Fields.Add(_form.cur(StringTable.Get(-371458473), _caller != null ? _caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458473)) : string.Empty, new ValidationHandler(_form.cuz), NameLabel, NameBox, null, null));
-            _form.Fields.Add(_form.cur(StringTable.Get(-371458471), _caller != null ? _caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458471)) : string.Empty, new ValidationHandler(_form.cuz), ValueLabel, ValueBox, null, null));
+            _form.Fields.Add(_form.CreateField(StringTable.Get(-371458473), _caller != null ? _caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458473)) : string.Empty, new ValidationHandler(_form.ValidateValue), NameLabel, NameBox, null, null));
+            _form.Fields.Add(_form.CreateField(StringTable.Get(-371458471), _caller != null ? _caller.Mode == 0 ? string.Empty : _caller.GetValue(StringTable.Get(-371458471)) : string.Empty, new ValidationHandler(_form.ValidateValue), ValueLabel, ValueBox, null, null));
 
-            _form.cur();
+            _form.Start();
         }
 
         #endregion
@@ -72,7 +72,7 @@ namespace Reports
             List<QueryParameter> parameters = new List<QueryParameter>();
             parameters.Add(new QueryParameter() { cqz = StringTable.Get(-371458459), cra = string.Empty }); // olyan mintha le lenne kérdezve, ez minden adatra igaz
 
-            return _validator.ccw(_form, /* ctx */ StringTable.Get(-371458459), _form.cus(StringTable.Get(-371458459)) /* text */,
+            return _validator.ccw(_form, /* ctx */ StringTable.Get(-371458459), _form.GetText(StringTable.Get(-371458459)) /* text */,
                 /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.TableName /* nev */, parameters);
         }
 

@@ -95,10 +95,10 @@ namespace Reports
                 StatusPanel = StatusBar,
                 SaveButton = Button111
             };
-            document.Fields.Add(document.cur(StringTable.Get(-371549098), string.Empty, localizer.Translate(StringTable.Get(-371549098)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(document.cvb), Label4, Input5, null, null));
-            document.Fields.Add(document.cur(StringTable.Get(-371549070), string.Empty, localizer.Translate(StringTable.Get(-371549070)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label6, Input7, null, null));
-            document.Fields.Add(document.cur(StringTable.Get(-371549084), string.Empty, localizer.Translate(StringTable.Get(-371549084)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.cuz), Label8, Input9, null, null));
-            document.Fields.Add(document.cur(StringTable.Get(-371549056), string.Empty, localizer.Translate(StringTable.Get(-371549056)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cus), Label10, Input11, new List<KeyBinding>
+            document.Fields.Add(document.CreateField(StringTable.Get(-371549098), string.Empty, localizer.Translate(StringTable.Get(-371549098)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(document.ValidateRequired), Label4, Input5, null, null));
+            document.Fields.Add(document.CreateField(StringTable.Get(-371549070), string.Empty, localizer.Translate(StringTable.Get(-371549070)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.ValidateValue), Label6, Input7, null, null));
+            document.Fields.Add(document.CreateField(StringTable.Get(-371549084), string.Empty, localizer.Translate(StringTable.Get(-371549084)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(document.ValidateValue), Label8, Input9, null, null));
+            document.Fields.Add(document.CreateField(StringTable.Get(-371549056), string.Empty, localizer.Translate(StringTable.Get(-371549056)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.ValidateDate), Label10, Input11, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -106,7 +106,7 @@ namespace Reports
                     Handler = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.Fields.Add(document.cur(StringTable.Get(-371557088), string.Empty, localizer.Translate(StringTable.Get(-371557088)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
+            document.Fields.Add(document.CreateField(StringTable.Get(-371557088), string.Empty, localizer.Translate(StringTable.Get(-371557088)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -114,7 +114,7 @@ namespace Reports
                     Handler = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.Fields.Add(document.cur(StringTable.Get(-371549538), string.Empty, localizer.Translate(StringTable.Get(-371549538)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
+            document.Fields.Add(document.CreateField(StringTable.Get(-371549538), string.Empty, localizer.Translate(StringTable.Get(-371549538)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
             {
                 new KeyBinding()
                 {
@@ -122,10 +122,10 @@ namespace Reports
                     Handler = new IsValidCheck(document.odt)
                 }
             }, null));
-            document.Fields.Add(document.cur(StringTable.Get(-371461261), string.Empty, localizer.Translate(StringTable.Get(-371461279)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
+            document.Fields.Add(document.CreateField(StringTable.Get(-371461261), string.Empty, localizer.Translate(StringTable.Get(-371461279)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
             for (int i = 1; i <= 5; i++)
             {
-                document.Fields.Add(document.cur(fieldRows[row].ocr() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row].cmf(), new List<KeyBinding>
+                document.Fields.Add(document.CreateField(fieldRows[row].ocr() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row].cmf(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -138,7 +138,7 @@ namespace Reports
                         Handler = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
-                document.Fields.Add(document.cur(fieldRows[row].oct() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
+                document.Fields.Add(document.CreateField(fieldRows[row].oct() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -146,8 +146,8 @@ namespace Reports
                         Handler = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
-                document.Fields.Add(((FormController)document).cur(fieldRows[row].ocv() + StringTable.Get(-371548163) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row].cmi(), null, null));
-                document.Fields.Add(document.cur(fieldRows[row].ocx() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row].cmj(), new List<KeyBinding>
+                document.Fields.Add(((FormController)document).CreateField(fieldRows[row].ocv() + StringTable.Get(-371548163) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.ValidateValue), null, fieldRows[row].cmi(), null, null));
+                document.Fields.Add(document.CreateField(fieldRows[row].ocx() + StringTable.Get(-371548163) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.ValidateValue), null, fieldRows[row].cmj(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -155,7 +155,7 @@ namespace Reports
                         Handler = new IsValidCheck(LookupAccountForCurrentField)
                     }
                 }, null));
-                document.Fields.Add(document.cur(fieldRows[row + 5].ocr() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
+                document.Fields.Add(document.CreateField(fieldRows[row + 5].ocr() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocr()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateItemCode), null, fieldRows[row + 5].cmf(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -168,7 +168,7 @@ namespace Reports
                         Handler = new IsValidCheck(LoadTemplate)
                     }
                 }, null));
-                document.Fields.Add(document.cur(fieldRows[row + 5].oct() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
+                document.Fields.Add(document.CreateField(fieldRows[row + 5].oct() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].oct()), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateTaxCode), null, fieldRows[row + 5].cmg(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -176,8 +176,8 @@ namespace Reports
                         Handler = new IsValidCheck(LookupTaxForCurrentField)
                     }
                 }, null));
-                document.Fields.Add(((FormController)document).cur(fieldRows[row + 5].ocv() + StringTable.Get(-371549568) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row + 5].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmi(), null, null));
-                document.Fields.Add(document.cur(fieldRows[row + 5].ocx() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.cuz), null, fieldRows[row + 5].cmj(), new List<KeyBinding>
+                document.Fields.Add(((FormController)document).CreateField(fieldRows[row + 5].ocv() + StringTable.Get(-371549568) + formatter.blj(i, 2), 0.0, localizer.Translate(fieldRows[row + 5].ocv()), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(document.ValidateValue), null, fieldRows[row + 5].cmi(), null, null));
+                document.Fields.Add(document.CreateField(fieldRows[row + 5].ocx() + StringTable.Get(-371549568) + formatter.blj(i, 2), string.Empty, localizer.Translate(fieldRows[row + 5].ocx()), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371540370), new ActionHandler(document.ValidateValue), null, fieldRows[row + 5].cmj(), new List<KeyBinding>
                 {
                     new KeyBinding()
                     {
@@ -187,7 +187,7 @@ namespace Reports
                 }, null));
                 row++;
             }
-            document.cur();
+            document.Start();
         }
 
         private bool DefaultRowAmounts()
@@ -678,7 +678,7 @@ namespace Reports
                 parameter.SetValue(string.Empty);
                 parameters.Add(parameter);
                 string taxName;
-                result = configStore.ccw((FormController)document, document.Fields[document.CurrentIndex].Name, document.cus(document.Fields[document.CurrentIndex].Name), 5, ExecutionMode.Validate, StringTable.Get(-371479902), parameters, StringTable.Get(-371551662), out taxName);
+                result = configStore.ccw((FormController)document, document.Fields[document.CurrentIndex].Name, document.GetText(document.Fields[document.CurrentIndex].Name), 5, ExecutionMode.Validate, StringTable.Get(-371479902), parameters, StringTable.Get(-371551662), out taxName);
                 for (int i = 0; i < fieldRows.Count; i++)
                 {
                     string fieldName = fieldRows[i].oct() + separator + formatter.blj(index + 1, 2);

@@ -62,11 +62,11 @@ namespace Reports
 				StatusPanel = this.LookupBox,
 				SaveButton = this.CloseButton
 				};
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371572162), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371572162)), new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371551662), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371551662)), new ActionHandler(this.controller.cvb), this.LabelCode, this.CodeBox));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371588604), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371588604)), new ActionHandler(this.controller.cuz), this.LabelDetail, this.DetailBox));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371537427), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371537427)), new ActionHandler(this.ValidateAmount), this.LabelAmount, this.AmountBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupAmount), Button = this.AmountHelpButton } }, this.AmountResultBox));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371537413), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371537413)), new ActionHandler(this.ValidateRate), this.LabelRate, this.RateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupRate), Button = this.RateHelpButton } }, this.RateResultBox));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371572162), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371572162)), new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371551662), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371551662)), new ActionHandler(this.controller.ValidateRequired), this.LabelCode, this.CodeBox));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371588604), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371588604)), new ActionHandler(this.controller.ValidateValue), this.LabelDetail, this.DetailBox));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371537427), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371537427)), new ActionHandler(this.ValidateAmount), this.LabelAmount, this.AmountBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupAmount), Button = this.AmountHelpButton } }, this.AmountResultBox));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371537413), this.request == null || (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371537413)), new ActionHandler(this.ValidateRate), this.LabelRate, this.RateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.LookupRate), Button = this.RateHelpButton } }, this.RateResultBox));
 
 			this.LabelCategory.Text = this.localizer.Translate(StringTable.Get(-371490702));
 			this.LabelUnit.Text = this.localizer.Translate(StringTable.Get(-371485768));
@@ -74,7 +74,7 @@ namespace Reports
 			this.FlagTwoCheck.Content = this.localizer.Translate(StringTable.Get(-371462818));
 			this.FlagThreeCheck.Content = this.localizer.Translate(StringTable.Get(-371462848));
 
-			this.controller.cur();
+			this.controller.Start();
 			}
 
 		private bool ShowNameLookup()
@@ -94,7 +94,7 @@ namespace Reports
 			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 
-			return this.configStore.ccw((FormController)this.controller, StringTable.Get(-371572162), this.controller.cus(StringTable.Get(-371572162)), 5, ExecutionMode.Validate, this.controller.TableName, parameters);
+			return this.configStore.ccw((FormController)this.controller, StringTable.Get(-371572162), this.controller.GetText(StringTable.Get(-371572162)), 5, ExecutionMode.Validate, this.controller.TableName, parameters);
 			}
 
 		private bool ValidateAmount()

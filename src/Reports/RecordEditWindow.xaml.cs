@@ -79,9 +79,9 @@ namespace Reports
                 new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(ShowLookup) }
             };
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371562403), firstValue, new ValidationHandler(ValidateCode), firstLabel, firstValueBox, firstKeys, (TextBox)null));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371562417), secondValue, new ValidationHandler(controller.cvb), secondLabel, secondValueBox, (List<KeyBinding>)null, (TextBox)null));
-            controller.cur();
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371562403), firstValue, new ValidationHandler(ValidateCode), firstLabel, firstValueBox, firstKeys, (TextBox)null));
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371562417), secondValue, new ValidationHandler(controller.ValidateRequired), secondLabel, secondValueBox, (List<KeyBinding>)null, (TextBox)null));
+            controller.Start();
         }
 
         private bool ShowLookup()
@@ -106,7 +106,7 @@ namespace Reports
             parameter.SetValue(string.Empty);
             parameters.Add(parameter);
 
-            return validator.ccw(controller, StringTable.Get(-371562403), controller.cus(StringTable.Get(-371562403)), 3, ValidationMode.Normal, controller.TableName, parameters);
+            return validator.ccw(controller, StringTable.Get(-371562403), controller.GetText(StringTable.Get(-371562403)), 3, ValidationMode.Normal, controller.TableName, parameters);
         }
 
         private bool PrepareFields()

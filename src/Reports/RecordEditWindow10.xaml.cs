@@ -69,11 +69,11 @@ namespace Reports
             };          
 
             // Adatok
-            form.Fields.Add(form.cur(StringTable.Get(-371565326), owningContext != null ? (int)owningContext.Mode == 0 ? String.Empty : owningContext.GetValue(StringTable.Get(-371565326)) : string.Empty, new ValidationHandler(ValidateKey), keyLabel, keyBox, new List<KeyBinding> { new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(OpenLookup), Button = helpButton } }));
-            form.Fields.Add(form.cur(StringTable.Get(-371546972), owningContext != null ? (int)owningContext.Mode == 0 ? String.Empty : owningContext.GetValue(StringTable.Get(-371546972)) : string.Empty, new ValidationHandler(form.cvb), valueLabel, valueBox));
+            form.Fields.Add(form.CreateField(StringTable.Get(-371565326), owningContext != null ? (int)owningContext.Mode == 0 ? String.Empty : owningContext.GetValue(StringTable.Get(-371565326)) : string.Empty, new ValidationHandler(ValidateKey), keyLabel, keyBox, new List<KeyBinding> { new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new CommandHandler(OpenLookup), Button = helpButton } }));
+            form.Fields.Add(form.CreateField(StringTable.Get(-371546972), owningContext != null ? (int)owningContext.Mode == 0 ? String.Empty : owningContext.GetValue(StringTable.Get(-371546972)) : string.Empty, new ValidationHandler(form.ValidateRequired), valueLabel, valueBox));
 
             // Beolvasás
-            form.cur();
+            form.Start();
         }
 
         /// <summary> Névválasztás hívása </summary>
@@ -92,7 +92,7 @@ namespace Reports
             keyParam.SetName(StringTable.Get(-371565326));
             keyParam.SetValue(String.Empty);
             List<QueryParameter> whParams = new List<QueryParameter> { keyParam };
-            return validator.ccw(form, StringTable.Get(-371565326), form.cus(StringTable.Get(-371565326)), 2, ValidationMode.Unique, form.TableName, whParams);
+            return validator.ccw(form, StringTable.Get(-371565326), form.GetText(StringTable.Get(-371565326)), 2, ValidationMode.Unique, form.TableName, whParams);
         }
 
         /// <summary> Adatok visszaolvasása </summary>

@@ -55,10 +55,10 @@ namespace Reports
 				StatusPanel = this.LookupBox,
 				SaveButton = this.CloseButton
 				};
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541540), this.request != null ? (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371541540)) : string.Empty, new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541667), this.request != null ? (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371541667)) : string.Empty, new ActionHandler(this.controller.cvb), this.LabelValue, this.ValueBox));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371541540), this.request != null ? (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371541540)) : string.Empty, new ActionHandler(this.ValidateName), this.LabelName, this.NameBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(this.ShowNameLookup), Button = this.HelpButton } }));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371541667), this.request != null ? (int)this.request.Mode == 0 ? string.Empty : this.request.GetValue(StringTable.Get(-371541667)) : string.Empty, new ActionHandler(this.controller.ValidateRequired), this.LabelValue, this.ValueBox));
 
-			this.controller.cur();
+			this.controller.Start();
 			}
 
 		private bool ShowNameLookup()
@@ -78,7 +78,7 @@ namespace Reports
 			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 
-			return this.configStore.ccw(this.controller, StringTable.Get(-371541540), this.controller.cus(StringTable.Get(-371541540)), 8, ExecutionMode.Validate, this.controller.TableName, parameters);
+			return this.configStore.ccw(this.controller, StringTable.Get(-371541540), this.controller.GetText(StringTable.Get(-371541540)), 8, ExecutionMode.Validate, this.controller.TableName, parameters);
 			}
 
 

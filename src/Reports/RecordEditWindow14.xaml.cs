@@ -55,166 +55,166 @@ namespace Reports {
 				SaveButton = CloseButton
 			};
 
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371542214), this.documentCode, new ValidationHandler(this.ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371542214), this.documentCode, new ValidationHandler(this.ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupCode),
 				Button = CodeLookupButton
 				}
 			}, NameTextBox));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541306), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541306)) : string.Empty, new ValidationHandler(this.controller.cuz), PartnerLabel, PartnerTextBox, null, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543885), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543885)) : string.Empty, new ValidationHandler(this.controller.cvb), ReviewerLabel, ReviewerTextBox, null, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543249), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543249)) : string.Empty, new ValidationHandler(this.controller.cuz), SupervisorLabel, SupervisorTextBox, null, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481617), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481617)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateAccount), AccountLabel, AccountTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371541306), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541306)) : string.Empty, new ValidationHandler(this.controller.ValidateValue), PartnerLabel, PartnerTextBox, null, null));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543885), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543885)) : string.Empty, new ValidationHandler(this.controller.ValidateRequired), ReviewerLabel, ReviewerTextBox, null, null));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543249), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543249)) : string.Empty, new ValidationHandler(this.controller.ValidateValue), SupervisorLabel, SupervisorTextBox, null, null));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371481617), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481617)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateAccount), AccountLabel, AccountTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupAccount), 
 				Button = AccountLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481647), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481647)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateSecondAccount), SecondAccountLabel, SecondAccountTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371481647), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481647)) : StringTable.Get(-371546903), new ValidationHandler(this.ValidateSecondAccount), SecondAccountLabel, SecondAccountTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupSecondAccount), 
 				Button = SecondAccountLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481661), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481661)) : string.Empty, new ValidationHandler(this.ValidateThirdAccount), ThirdAccountLabel, ThirdAccountTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371481661), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481661)) : string.Empty, new ValidationHandler(this.ValidateThirdAccount), ThirdAccountLabel, ThirdAccountTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupThirdAccount), 
 				Button = ThirdAccountLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371541374), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541374)) : string.Empty, new ValidationHandler(this.ValidateBranch), BranchLabel, BranchTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371541374), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371541374)) : string.Empty, new ValidationHandler(this.ValidateBranch), BranchLabel, BranchTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupBranch), 
 				Button = BranchLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543400), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543400)) : string.Empty, new ValidationHandler(this.ValidateCurrency), CurrencyLabel, CurrencyTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543400), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543400)) : string.Empty, new ValidationHandler(this.ValidateCurrency), CurrencyLabel, CurrencyTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupCurrency), 
 				Button = CurrencyLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371530463), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371530463)) : string.Empty, new ValidationHandler(this.ValidateRegion), RegionLabel, RegionTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371530463), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371530463)) : string.Empty, new ValidationHandler(this.ValidateRegion), RegionLabel, RegionTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupRegion), 
 				Button = RegionLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543351), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543351)) : string.Empty, new ValidationHandler(this.ValidateDepartment), DepartmentLabel, DepartmentTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543351), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543351)) : string.Empty, new ValidationHandler(this.ValidateDepartment), DepartmentLabel, DepartmentTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupDepartment), 
 				Button = DepartmentLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543427), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543427)) : string.Empty, new ValidationHandler(this.ValidateProject), ProjectLabel, ProjectTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543427), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543427)) : string.Empty, new ValidationHandler(this.ValidateProject), ProjectLabel, ProjectTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupProject), 
 				Button = ProjectLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543458), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543458)) : string.Empty, new ValidationHandler(this.ValidateCostCenter), CostCenterLabel, CostCenterTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543458), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371543458)) : string.Empty, new ValidationHandler(this.ValidateCostCenter), CostCenterLabel, CostCenterTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupCostCenter), 
 				Button = CostCenterLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543220), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543220))) : string.Empty, new ValidationHandler(this.controller.cus), StartDateLabel, StartDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543220), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543220))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), StartDateLabel, StartDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543296), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543296))) : string.Empty, new ValidationHandler(this.controller.cus), EndDateLabel, EndDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543296), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543296))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), EndDateLabel, EndDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543337), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543337))) : string.Empty, new ValidationHandler(this.ValidateReviewDate), ReviewDateLabel, ReviewDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543337), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543337))) : string.Empty, new ValidationHandler(this.ValidateReviewDate), ReviewDateLabel, ReviewDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371530156), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371530156)) : 0.0, this.localizer.Translate(StringTable.Get(-371530156)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.ValidateAmount), AmountLabel, AmountTextBox, null, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543114), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543114))) : string.Empty, new ValidationHandler(this.controller.cus), PostDateLabel, PostDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371530156), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371530156)) : 0.0, this.localizer.Translate(StringTable.Get(-371530156)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.ValidateAmount), AmountLabel, AmountTextBox, null, null));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543114), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543114))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), PostDateLabel, PostDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371481773), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481773)) : 0.0, this.localizer.Translate(StringTable.Get(-371481773)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateRate), RateLabel, RateTextBox, null, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543141), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543141))) : string.Empty, new ValidationHandler(this.controller.cus), ExpiryDateLabel, ExpiryDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371481773), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481773)) : 0.0, this.localizer.Translate(StringTable.Get(-371481773)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateRate), RateLabel, RateTextBox, null, null));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543141), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543141))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), ExpiryDateLabel, ExpiryDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371544036), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544036)) : 0.0, this.localizer.Translate(StringTable.Get(-371544036)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), InterestLabel, InterestTextBox, null, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543112), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543112))) : string.Empty, new ValidationHandler(this.controller.cus), MaturityLabel, MaturityTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371544036), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544036)) : 0.0, this.localizer.Translate(StringTable.Get(-371544036)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.ValidateValue), InterestLabel, InterestTextBox, null, null));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543112), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543112))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), MaturityLabel, MaturityTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371481787), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481787)) : 0.0, this.localizer.Translate(StringTable.Get(-371481787)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateAccrualRate), AccrualRateLabel, AccrualRateTextBox, null, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371543155), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543155))) : string.Empty, new ValidationHandler(this.controller.cus), AccrualDateLabel, AccrualDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371481787), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481787)) : 0.0, this.localizer.Translate(StringTable.Get(-371481787)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateAccrualRate), AccrualRateLabel, AccrualRateTextBox, null, null));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543155), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543155))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), AccrualDateLabel, AccrualDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371544050), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544050)) : 0.0, this.localizer.Translate(StringTable.Get(-371544050)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.cuz), FeeLabel, FeeTextBox, null, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371459385), string.Empty, this.localizer.Translate(StringTable.Get(-371543828)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateReference), ReferenceLabel, ReferenceTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371544050), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544050)) : 0.0, this.localizer.Translate(StringTable.Get(-371544050)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.ValidateValue), FeeLabel, FeeTextBox, null, null));
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371459385), string.Empty, this.localizer.Translate(StringTable.Get(-371543828)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateReference), ReferenceLabel, ReferenceTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupReference),
 				Button = ReferenceLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371459401), string.Empty, this.localizer.Translate(StringTable.Get(-371543842)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateAltReference), AltReferenceLabel, AltReferenceTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371459401), string.Empty, this.localizer.Translate(StringTable.Get(-371543842)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.ValidateAltReference), AltReferenceLabel, AltReferenceTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupAltReference),
 				Button = AltReferenceLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481687), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481687)) : string.Empty, new ValidationHandler(this.ValidateClass), ClassLabel, ClassTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371481687), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481687)) : string.Empty, new ValidationHandler(this.ValidateClass), ClassLabel, ClassTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupClass),
 				Button = ClassLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481701), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481701)) : string.Empty, new ValidationHandler(this.ValidateType), TypeLabel, TypeTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371481701), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481701)) : string.Empty, new ValidationHandler(this.ValidateType), TypeLabel, TypeTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupType),
 				Button = TypeLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371481715), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481715)) : string.Empty, new ValidationHandler(this.ValidateNotes), NotesLabel, NotesTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371481715), (this.record != null) ? this.record.FieldGet(StringTable.Get(-371481715)) : string.Empty, new ValidationHandler(this.ValidateNotes), NotesLabel, NotesTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.LookupNotes),
 				Button = NotesLookupButton
 				}
 			}, null));
-			this.controller.cur();
+			this.controller.Start();
 		}
 
 		private bool ValidateReviewDate() {
-			bool flag = this.controller.cus();
+			bool flag = this.controller.ValidateDate();
 			if (flag && this.request.Mode == EditMode.UJ_REKORD) {
 				if (this.PostDateTextBox.Text == string.Empty) {
 					this.PostDateTextBox.Text = this.ReviewDateTextBox.Text;
@@ -275,7 +275,7 @@ namespace Reports {
 			parameter.SetName(StringTable.Get(-371555574));
 			parameter.SetValue(string.Empty);
 			return this.codeValidator.ccw(
-				this.controller, StringTable.Get(-371542214), this.controller.cus(StringTable.Get(-371542214)), 3, ValidationMode.Standard, StringTable.Get(-371555577), new List<QueryParameter> {
+				this.controller, StringTable.Get(-371542214), this.controller.GetText(StringTable.Get(-371542214)), 3, ValidationMode.Standard, StringTable.Get(-371555577), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371555588), this.NameTextBox
 			);
@@ -301,7 +301,7 @@ namespace Reports {
 			QueryParameter parameter = new QueryParameter();
 			parameter.SetName(StringTable.Get(-371458459));
 			parameter.SetValue(string.Empty);
-			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481617), this.controller.cus(StringTable.Get(-371481617)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
+			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481617), this.controller.GetText(StringTable.Get(-371481617)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371458473), this.AccountNameTextBox);
 		}
@@ -326,7 +326,7 @@ namespace Reports {
 			QueryParameter parameter = new QueryParameter();
 			parameter.SetName(StringTable.Get(-371458459));
 			parameter.SetValue(string.Empty);
-			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481647), this.controller.cus(StringTable.Get(-371481647)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
+			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481647), this.controller.GetText(StringTable.Get(-371481647)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371458473), this.SecondAccountNameTextBox);
 		}
@@ -351,7 +351,7 @@ namespace Reports {
 			QueryParameter parameter = new QueryParameter();
 			parameter.SetName(StringTable.Get(-371459814));
 			parameter.SetValue(string.Empty);
-			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481661), this.controller.cus(StringTable.Get(-371481661)), 2, ValidationMode.Standard, StringTable.Get(-371478107), new List<QueryParameter> {
+			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481661), this.controller.GetText(StringTable.Get(-371481661)), 2, ValidationMode.Standard, StringTable.Get(-371478107), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371543188), this.ThirdAccountNameTextBox);
 		}
@@ -386,7 +386,7 @@ namespace Reports {
 				QueryParameter parameter = new QueryParameter();
 				parameter.SetName(StringTable.Get(-371541532));
 				parameter.SetValue(string.Empty);
-				flag = this.codeValidator.ccw(this.controller, StringTable.Get(-371543400), this.controller.cus(StringTable.Get(-371543400)), 8, ValidationMode.Optional, StringTable.Get(-371541606), new List<QueryParameter> {
+				flag = this.codeValidator.ccw(this.controller, StringTable.Get(-371543400), this.controller.GetText(StringTable.Get(-371543400)), 8, ValidationMode.Optional, StringTable.Get(-371541606), new List<QueryParameter> {
 						parameter
 					}, StringTable.Get(-371541631), out string s);
 				this.CurrencyNameTextBox.Text = s;
@@ -471,7 +471,7 @@ namespace Reports {
 				QueryParameter parameter = new QueryParameter();
 				parameter.SetName(StringTable.Get(-371463027));
 				parameter.SetValue(string.Empty);
-				flag = this.codeValidator.ccw(this.controller, StringTable.Get(-371543458), this.controller.cus(StringTable.Get(-371543458)), 10, ValidationMode.Required, StringTable.Get(-371480012), new List<QueryParameter> {
+				flag = this.codeValidator.ccw(this.controller, StringTable.Get(-371543458), this.controller.GetText(StringTable.Get(-371543458)), 10, ValidationMode.Required, StringTable.Get(-371480012), new List<QueryParameter> {
 						parameter
 					}, StringTable.Get(-371463041), this.CostCenterNameTextBox);
 			}

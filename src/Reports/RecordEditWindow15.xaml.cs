@@ -56,37 +56,37 @@ namespace Reports
                 SaveButton = this.okButton
             };
 
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546803), this.record.t171_04Desc, this.localizer.Translate(StringTable.Get(-371546803)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), new ActionHandler(this.ValidateCode), this.nameLabel, this.nameBox, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371546803), this.record.t171_04Desc, this.localizer.Translate(StringTable.Get(-371546803)), StringTable.Get(-371555410), 100, 0, StringTable.Get(-371547092), new ActionHandler(this.ValidateCode), this.nameLabel, this.nameBox, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Button = this.nameSearchButton, Handler = new IsValidCheck(this.SearchName) },
                 new KeyBinding() { Key = Key.F2, Button = this.nameNewButton, Handler = new IsValidCheck(this.NewName) },
                 new KeyBinding() { Key = Key.F3, Button = this.nameCheckButton, Handler = new IsValidCheck(this.CheckName) }
             }, this.codeBox));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546891), this.record.t171_03, this.localizer.Translate(StringTable.Get(-371546891)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.ValidateField03), this.field03Label, this.field03Box, null, null));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371523840), this.record.t171_18, this.localizer.Translate(StringTable.Get(-371523840)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field18Label, this.field18Box, null, null));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371570604), this.record.t171_21, this.localizer.Translate(StringTable.Get(-371570604)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.cuz), this.field21Label, this.field21Box, null, null));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371564707), this.record.t171_16, this.localizer.Translate(StringTable.Get(-371564707)), StringTable.Get(-371555410), 2, 0, StringTable.Get(-371468394), new ActionHandler(this.ValidateField16), this.field16Label, this.field16Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371546891), this.record.t171_03, this.localizer.Translate(StringTable.Get(-371546891)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.ValidateField03), this.field03Label, this.field03Box, null, null));
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371523840), this.record.t171_18, this.localizer.Translate(StringTable.Get(-371523840)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.ValidateValue), this.field18Label, this.field18Box, null, null));
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371570604), this.record.t171_21, this.localizer.Translate(StringTable.Get(-371570604)), StringTable.Get(-371555410), 25, 0, StringTable.Get(-371551180), new ActionHandler(this.controller.ValidateValue), this.field21Label, this.field21Box, null, null));
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371564707), this.record.t171_16, this.localizer.Translate(StringTable.Get(-371564707)), StringTable.Get(-371555410), 2, 0, StringTable.Get(-371468394), new ActionHandler(this.ValidateField16), this.field16Label, this.field16Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Button = this.field16LookupButton, Handler = new IsValidCheck(this.LookupField16) }
             }, this.field16DescBox));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546914), this.record.t171_05, this.localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField05), this.field05Label, this.field05Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371546914), this.record.t171_05, this.localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField05), this.field05Label, this.field05Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.odt) }
             }, null));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546944), this.record.t171_06, this.localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField06), this.field06Label, this.field06Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371546944), this.record.t171_06, this.localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField06), this.field06Label, this.field06Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.odt) }
             }, null));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371546958), this.record.t171_07, this.localizer.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField07), this.field07Label, this.field07Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371546958), this.record.t171_07, this.localizer.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField07), this.field07Label, this.field07Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.odt) }
             }, null));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371523656), this.record.t171_08, this.localizer.Translate(StringTable.Get(-371523656)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371467791), new ActionHandler(this.ValidateField08), this.field08Label, this.field08Box, new List<KeyBinding> {
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371523656), this.record.t171_08, this.localizer.Translate(StringTable.Get(-371523656)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371467791), new ActionHandler(this.ValidateField08), this.field08Label, this.field08Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Button = this.field08LookupButton, Handler = new IsValidCheck(this.LookupField08) }
             }, this.field08DescBox));
-            this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371523670), this.record.t171_11, this.localizer.Translate(StringTable.Get(-371523670)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField11), this.field11Label, this.field11Box, null, null));
-            this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371587775), this.record.t171_10, this.localizer.Translate(StringTable.Get(-371587775)), StringTable.Get(-371548330), 14, 6, StringTable.Get(-371467832), new ActionHandler(this.ValidateField10), this.field10Label, this.field10Box, new List<KeyBinding> {
+            this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371523670), this.record.t171_11, this.localizer.Translate(StringTable.Get(-371523670)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField11), this.field11Label, this.field11Box, null, null));
+            this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371587775), this.record.t171_10, this.localizer.Translate(StringTable.Get(-371587775)), StringTable.Get(-371548330), 14, 6, StringTable.Get(-371467832), new ActionHandler(this.ValidateField10), this.field10Label, this.field10Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Button = this.field10RateButton, AsyncHandler = new AsyncCheck(this.FetchRateAsync) }
             }, null));
-            this.controller.Fields.Add(((FormController)this.controller).cur(StringTable.Get(-371523684), this.record.t171_12, this.localizer.Translate(StringTable.Get(-371523684)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField12), this.field12Label, this.field12Box, null, null));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371558865), this.record.t171_30, this.localizer.Translate(StringTable.Get(-371558865)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(this.controller.cuz), this.field30Label, this.field30Box, null, null));
-            this.controller.Fields.Add(this.controller.cur(StringTable.Get(-371549524), this.record.t171_29, this.localizer.Translate(StringTable.Get(-371549524)), StringTable.Get(-371555410), 30, 0, StringTable.Get(-371461208), new ActionHandler(this.controller.cuz), this.field29Label, this.field29Box, null, null));
-            this.controller.cur();
+            this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371523684), this.record.t171_12, this.localizer.Translate(StringTable.Get(-371523684)), StringTable.Get(-371548330), 16, 2, StringTable.Get(-371468389), new ActionHandler(this.ValidateField12), this.field12Label, this.field12Box, null, null));
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371558865), this.record.t171_30, this.localizer.Translate(StringTable.Get(-371558865)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(this.controller.ValidateValue), this.field30Label, this.field30Box, null, null));
+            this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371549524), this.record.t171_29, this.localizer.Translate(StringTable.Get(-371549524)), StringTable.Get(-371555410), 30, 0, StringTable.Get(-371461208), new ActionHandler(this.controller.ValidateValue), this.field29Label, this.field29Box, null, null));
+            this.controller.Start();
         }
 
         private bool ValidateCode()
@@ -179,7 +179,7 @@ namespace Reports
             ConfigStore store = this.configStore;
             DocumentController docController = this.controller;
             string name = StringTable.Get(-371564707);
-            string value = this.controller.cus(StringTable.Get(-371564707));
+            string value = this.controller.GetText(StringTable.Get(-371564707));
             int length = 2;
             ExecutionMode mode = ExecutionMode.Normal;
             string procedure = StringTable.Get(-371479895);
@@ -214,7 +214,7 @@ namespace Reports
 
         private bool ValidateField05()
         {
-            bool flag = this.controller.cus();
+            bool flag = this.controller.ValidateDate();
             if (flag)
             {
                 DateTime time = this.controller.odx(StringTable.Get(-371546914));
@@ -281,7 +281,7 @@ namespace Reports
             ConfigStore store = this.configStore;
             DocumentController docController = this.controller;
             string name = StringTable.Get(-371523656);
-            string value = this.controller.cus(StringTable.Get(-371523656));
+            string value = this.controller.GetText(StringTable.Get(-371523656));
             int length = 3;
             ExecutionMode mode = ExecutionMode.Strict;
             string procedure = StringTable.Get(-371478104);

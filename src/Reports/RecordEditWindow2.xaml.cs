@@ -59,22 +59,22 @@ namespace Reports
                 SaveButton = SaveButton
             };
 
-            binder.Fields.Add(binder.cur(StringTable.Get(-371568558), initialKey, new ValidationHandler(ValidateKey), KeyLabel, KeyTextBox, new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupKey), Button = KeyLookupButton } }, KeyDescriptionBox));
+            binder.Fields.Add(binder.CreateField(StringTable.Get(-371568558), initialKey, new ValidationHandler(ValidateKey), KeyLabel, KeyTextBox, new List<KeyBinding> { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(LookupKey), Button = KeyLookupButton } }, KeyDescriptionBox));
 
-            binder.Fields.Add(binder.cur(StringTable.Get(-371568572), context.Mode == EditMode.etpAdd ? string.Empty : context.GetValue(StringTable.Get(-371568572)), new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.CreateField(StringTable.Get(-371568572), context.Mode == EditMode.etpAdd ? string.Empty : context.GetValue(StringTable.Get(-371568572)), new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
             { new KeyBinding() { Key=Key.F1, Handler=new CommandHandler(LookupCode), Button=CodeLookupButton } }, CodeNameBox));
 
-            binder.Fields.Add(binder.cur(StringTable.Get(-371458686), context.Mode == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.GetValue(StringTable.Get(-371458686)))), new ValidationHandler(binder.cus), FirstLabel, FirstTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.CreateField(StringTable.Get(-371458686), context.Mode == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.GetValue(StringTable.Get(-371458686)))), new ValidationHandler(binder.ValidateDate), FirstLabel, FirstTextBox, new List<KeyBinding>
             { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
 
-            binder.Fields.Add(binder.cur(StringTable.Get(-371458700), context.Mode == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.GetValue(StringTable.Get(-371458700)))), new ValidationHandler(binder.cus), SecondLabel, SecondTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.CreateField(StringTable.Get(-371458700), context.Mode == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.GetValue(StringTable.Get(-371458700)))), new ValidationHandler(binder.ValidateDate), SecondLabel, SecondTextBox, new List<KeyBinding>
             { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
-            binder.cur();
+            binder.Start();
         }
 
         private bool ValidateKey()
         {
-            return codeValidator.ccw(binder, StringTable.Get(-371568558), binder.cus(StringTable.Get(-371568558)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371555574), Value = string.Empty } }, StringTable.Get(-371555588), KeyDescriptionBox);
+            return codeValidator.ccw(binder, StringTable.Get(-371568558), binder.GetText(StringTable.Get(-371568558)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371555574), Value = string.Empty } }, StringTable.Get(-371555588), KeyDescriptionBox);
         }
 
         private bool LookupKey()

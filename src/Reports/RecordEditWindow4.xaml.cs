@@ -97,7 +97,7 @@ namespace Reports
 
             // --- Az elemek listája ---
 
-            mi_Tu.Fields.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.CreateField(
                 StringTable.Get(-371543716),
                 mi_TkFtCe,
                 new ValidationHandler(ValidateCode),
@@ -115,7 +115,7 @@ namespace Reports
                 StatusBox
             ));
 
-            mi_Tu.Fields.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.CreateField(
                 StringTable.Get(-371543730),
                 mi_Qoty == null ? string.Empty : mi_Qoty.FieldGet(StringTable.Get(-371543730)),
                 new ValidationHandler(ValidateNumber),
@@ -133,7 +133,7 @@ namespace Reports
                 DescriptionBox
             ));
 
-            mi_Tu.Fields.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.CreateField(
                 StringTable.Get(-371543774),
                 mi_Qoty == null ? string.Empty : mi_GwCe.bll(mi_Qoty.FieldGetDate(StringTable.Get(-371543774))),
                 new ValidationHandler(ValidateDate),
@@ -150,17 +150,17 @@ namespace Reports
                 null
             ));
 
-            mi_Tu.Fields.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.CreateField(
                 StringTable.Get(-371543814),
                 mi_Qoty == null ? string.Empty : mi_Qoty.FieldGet(StringTable.Get(-371543814)),
-                new ValidationHandler(mi_Tu.cvb),
+                new ValidationHandler(mi_Tu.ValidateRequired),
                 BalanceLabel,
                 BalanceBox,
                 null,
                 null
             ));
 
-            mi_Tu.Fields.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.CreateField(
                 StringTable.Get(-371543828),
                 mi_Qoty == null ? string.Empty : mi_Qoty.FieldGet(StringTable.Get(-371543828)),
                 new ValidationHandler(ValidateStart),
@@ -178,7 +178,7 @@ namespace Reports
                 StartCodeBox
             ));
 
-            mi_Tu.Fields.Add(mi_Tu.cur(
+            mi_Tu.Fields.Add(mi_Tu.CreateField(
                 StringTable.Get(-371543842),
                 mi_Qoty == null ? string.Empty : mi_Qoty.FieldGet(StringTable.Get(-371543842)),
                 new ValidationHandler(ValidateEnd),
@@ -197,7 +197,7 @@ namespace Reports
             ));
 
             mi_Tu.Fields.Add(
-                ((FormController)mi_Tu).cur(
+                ((FormController)mi_Tu).CreateField(
                     StringTable.Get(-371543802),
                     mi_Qoty == null ? 0 : mi_Qoty.FieldGetDouble(StringTable.Get(-371543802)),
                     mi_Ult.Translate(StringTable.Get(-371543802)),
@@ -205,7 +205,7 @@ namespace Reports
                     14,
                     2,
                     StringTable.Get(-371467824),
-                    new ValidationHandler(mi_Tu.cuz),
+                    new ValidationHandler(mi_Tu.ValidateValue),
                     DebitLabel,
                     DebitBox,
                     null,
@@ -214,7 +214,7 @@ namespace Reports
             );
 
             mi_Tu.Fields.Add(
-                ((FormController)mi_Tu).cur(
+                ((FormController)mi_Tu).CreateField(
                     StringTable.Get(-371543800),
                     mi_Qoty == null ? 0 : mi_Qoty.FieldGetDouble(StringTable.Get(-371543800)),
                     mi_Ult.Translate(StringTable.Get(-371543800)),
@@ -222,7 +222,7 @@ namespace Reports
                     14,
                     2,
                     StringTable.Get(-371467824),
-                    new ValidationHandler(mi_Tu.cuz),
+                    new ValidationHandler(mi_Tu.ValidateValue),
                     CreditLabel,
                     CreditBox,
                     null,
@@ -230,7 +230,7 @@ namespace Reports
                 )
             );
 
-            mi_Tu.cur();
+            mi_Tu.Start();
         }
 
         // Kód ellenőrzése
@@ -242,7 +242,7 @@ namespace Reports
             List<QueryParameter> loKord = new List<QueryParameter>();
             loKord.Add(loPar);
 
-            return mi_UwCe.ccw(mi_Tu, StringTable.Get(-371543716), mi_Tu.cus(StringTable.Get(-371543716)), 3, 0, StringTable.Get(-371555577), loKord, StringTable.Get(-371555588), StatusBox);
+            return mi_UwCe.ccw(mi_Tu, StringTable.Get(-371543716), mi_Tu.GetText(StringTable.Get(-371543716)), 3, 0, StringTable.Get(-371555577), loKord, StringTable.Get(-371555588), StatusBox);
         }
 
         // Kód keresése gombbal

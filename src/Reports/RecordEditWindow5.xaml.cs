@@ -55,10 +55,10 @@ namespace Reports {
 				Save = new SaveCallback(Save), StatusPanel = StatusView, SaveButton = CancelButton
 			};
 
-			formController.Fields.Add(formController.cur(StringTable.Get(-371565473), currentCode == string.Empty ? initialCode : currentCode, new ValidationHandler(ValidateCode), FirstLabel, FirstBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new CommandHandler(Search), Button = LookupButton } }));
-			formController.Fields.Add(formController.cur(StringTable.Get(-371548984), context != null ? (int)context.Mode == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371548984)) : string.Empty, new ValidationHandler(ValidateSequence), SecondLabel, SecondBox));
-			formController.Fields.Add(formController.cur(StringTable.Get(-371549012), context != null ? (int)context.Mode == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371549012)) : string.Empty, new ValidationHandler(formController.cvb), ThirdLabel, ThirdBox));
-			formController.cur();
+			formController.Fields.Add(formController.CreateField(StringTable.Get(-371565473), currentCode == string.Empty ? initialCode : currentCode, new ValidationHandler(ValidateCode), FirstLabel, FirstBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new CommandHandler(Search), Button = LookupButton } }));
+			formController.Fields.Add(formController.CreateField(StringTable.Get(-371548984), context != null ? (int)context.Mode == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371548984)) : string.Empty, new ValidationHandler(ValidateSequence), SecondLabel, SecondBox));
+			formController.Fields.Add(formController.CreateField(StringTable.Get(-371549012), context != null ? (int)context.Mode == 0 ? string.Empty : query.FieldGet(StringTable.Get(-371549012)) : string.Empty, new ValidationHandler(formController.ValidateRequired), ThirdLabel, ThirdBox));
+			formController.Start();
 		}
 
 		private bool Search() {
@@ -76,7 +76,7 @@ namespace Reports {
 			var lookupParameter = new QueryParameter();
 			lookupParameter.SetName(StringTable.Get(-371555574));
 			lookupParameter.SetValue(string.Empty);
-			bool by = validator.ccw(formController, StringTable.Get(-371565473), formController.cus(StringTable.Get(-371565473)), 3, ValidationMode.Normal, StringTable.Get(-371555577), new List<QueryParameter> { lookupParameter }, StringTable.Get(-371555588), out string s);
+			bool by = validator.ccw(formController, StringTable.Get(-371565473), formController.GetText(StringTable.Get(-371565473)), 3, ValidationMode.Normal, StringTable.Get(-371555577), new List<QueryParameter> { lookupParameter }, StringTable.Get(-371555588), out string s);
 			MessageBox.Text = s;
 			return by;
 		}

@@ -43,7 +43,7 @@ namespace Reports
                 SaveButton = saveButton
             };
 
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371524298), context.GetValue(StringTable.Get(-371524298)), localizer.Translate(StringTable.Get(-371524298)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ValidateSource, sourceLabel, sourceTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371524298), context.GetValue(StringTable.Get(-371524298)), localizer.Translate(StringTable.Get(-371524298)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), ValidateSource, sourceLabel, sourceTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -52,9 +52,9 @@ namespace Reports
                     Handler = OpenSourceLookup
                 }
             }, resultTextBox));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371516539), StringTable.Get(-371521743), localizer.Translate(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeStartTextBox, (List<KeyBinding>)null, (TextBox)null));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371516559), StringTable.Get(-371521780), localizer.Translate(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeEndTextBox, (List<KeyBinding>)null, (TextBox)null));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371526026), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, firstDateLabel, firstDateTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371516539), StringTable.Get(-371521743), localizer.Translate(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeStartTextBox, (List<KeyBinding>)null, (TextBox)null));
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371516559), StringTable.Get(-371521780), localizer.Translate(StringTable.Get(-371523756)), StringTable.Get(-371555410), 6, 0, StringTable.Get(-371539025), bindingHost.cuu, rangeLabel, rangeEndTextBox, (List<KeyBinding>)null, (TextBox)null));
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371526026), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, firstDateLabel, firstDateTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -62,7 +62,7 @@ namespace Reports
                     Handler = bindingHost.odt
                 }
             }, (TextBox)null));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371526046), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateFirstDatesChecked, firstDateLabel, secondDateTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371526046), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateFirstDatesChecked, firstDateLabel, secondDateTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -70,7 +70,7 @@ namespace Reports
                     Handler = bindingHost.odt
                 }
             }, (TextBox)null));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371531365), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, secondLabel, secondTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371531365), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, secondLabel, secondTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -78,7 +78,7 @@ namespace Reports
                     Handler = bindingHost.odt
                 }
             }, (TextBox)null));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371531401), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateSecondDatesChecked, secondLabel, secondAltTextBox, new List<KeyBinding>
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371531401), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateSecondDatesChecked, secondLabel, secondAltTextBox, new List<KeyBinding>
             {
                 new KeyBinding
                 {
@@ -86,7 +86,7 @@ namespace Reports
                     Handler = bindingHost.odt
                 }
             }, (TextBox)null));
-            bindingHost.cur();
+            bindingHost.Start();
         }
 
         private bool UpdateFirstDatesChecked()
@@ -103,7 +103,7 @@ namespace Reports
 
         private bool ValidateSource()
         {
-            return codeValidator.ccw(bindingHost, StringTable.Get(-371524298), bindingHost.cus(StringTable.Get(-371524298)), 3, ValidationMode.Default, StringTable.Get(-371555577), new List<QueryParameter>
+            return codeValidator.ccw(bindingHost, StringTable.Get(-371524298), bindingHost.GetText(StringTable.Get(-371524298)), 3, ValidationMode.Default, StringTable.Get(-371555577), new List<QueryParameter>
             {
                 new QueryParameter
                 {

@@ -51,7 +51,7 @@ namespace Reports
 				StatusPanel = this.optionsPanel,
 				SaveButton = this.saveButton
 			};
-			host.Fields.Add(host.cur(
+			host.Fields.Add(host.CreateField(
 				StringTable.Get(-371562624),
 				this.kodstr,
 				szotar.Translate(StringTable.Get(-371513672)),
@@ -72,7 +72,7 @@ namespace Reports
 					}
 				},
 				null));
-			host.Fields.Add(host.cur(
+			host.Fields.Add(host.CreateField(
 				StringTable.Get(-371562637),
 				this.cikkstr,
 				szotar.Translate(StringTable.Get(-371562637)),
@@ -93,7 +93,7 @@ namespace Reports
 					}
 				},
 				null));
-			host.cur();
+			host.Start();
 		}
 
 		private bool Khiba()
@@ -120,7 +120,7 @@ namespace Reports
 			CodeValidator tabla = this.osztalyid;
 			BindingHost fth = this.host;
 			string mezo = StringTable.Get(-371562624);
-			string forras = this.host.cus(StringTable.Get(-371562624));
+			string forras = this.host.GetText(StringTable.Get(-371562624));
 			int hossz = 3;
 			ValidationMode elsohossz = ValidationMode.None;
 			string forrasnev = StringTable.Get(-371476975);
@@ -156,7 +156,7 @@ namespace Reports
 			CodeValidator tabla = this.osztalyid;
 			BindingHost fth = this.host;
 			string mezo = StringTable.Get(-371562637);
-			string forras = this.host.cus(StringTable.Get(-371562637));
+			string forras = this.host.GetText(StringTable.Get(-371562637));
 			int hossz = 8;
 			ValidationMode elsohossz = ValidationMode.LeadingZeros;
 			string forrasnev = StringTable.Get(-371476899);

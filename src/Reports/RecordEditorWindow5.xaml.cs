@@ -60,27 +60,27 @@ namespace Reports
             string text = StringTable.Get(-371555410), date = StringTable.Get(-371555547);
 
             controller.Fields.Add(Field(-371555574, value(-371555574), text, 3, new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCompanyLookup), Button = CodeButton } }));
-            controller.Fields.Add(Field(-371555588, value(-371555588), text, 50, new ActionHandler(controller.cvb), NameLabel, NameBox));
+            controller.Fields.Add(Field(-371555588, value(-371555588), text, 50, new ActionHandler(controller.ValidateRequired), NameLabel, NameBox));
             controller.Fields.Add(Field(-371549322, record != null ? value(-371549322) : StringTable.Get(-371539712), text, 3, new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCurrencyLookup), Button = CurrencyButton } }, CurrencyNameBox));
-            controller.Fields.Add(Field(-371487959, record != null ? value(-371487959) : formatter.FormatDate(new DateTime(year, 1, 1)), date, 10, new ActionHandler(controller.cus), YearStartLabel, YearStartBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.Fields.Add(Field(-371487959, record != null ? value(-371487959) : formatter.FormatDate(new DateTime(year, 1, 1)), date, 10, new ActionHandler(controller.ValidateDate), YearStartLabel, YearStartBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
             controller.Fields.Add(Field(-371487973, record != null ? value(-371487973) : formatter.FormatDate(new DateTime(year, 12, 31)), date, 10, new ActionHandler(ValidateYearEnd), YearEndLabel, YearEndBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
-            controller.Fields.Add(Field(-371585680, value(-371585680), text, 13, new ActionHandler(controller.cva), TaxNumberLabel, TaxNumberBox));
-            controller.Fields.Add(Field(-371540030, value(-371540030), text, 10, new ActionHandler(controller.cva), ZipLabel, ZipBox));
-            controller.Fields.Add(Field(-371540044, value(-371540044), text, 30, new ActionHandler(controller.cva), CityLabel, CityBox));
-            controller.Fields.Add(Field(-371540058, value(-371540058), text, 30, new ActionHandler(controller.cva), StreetLabel, StreetBox));
-            controller.Fields.Add(Field(-371585707, value(-371585707), text, 30, new ActionHandler(controller.cva), BankAccountLabel, BankAccountBox));
-            controller.Fields.Add(Field(-371527302, value(-371527302), text, 20, new ActionHandler(controller.cva), PhoneLabel, PhoneBox));
-            controller.Fields.Add(Field(-371527316, value(-371527316), text, 40, new ActionHandler(controller.cva), EmailLabel, EmailBox));
+            controller.Fields.Add(Field(-371585680, value(-371585680), text, 13, new ActionHandler(controller.ValidateValue), TaxNumberLabel, TaxNumberBox));
+            controller.Fields.Add(Field(-371540030, value(-371540030), text, 10, new ActionHandler(controller.ValidateValue), ZipLabel, ZipBox));
+            controller.Fields.Add(Field(-371540044, value(-371540044), text, 30, new ActionHandler(controller.ValidateValue), CityLabel, CityBox));
+            controller.Fields.Add(Field(-371540058, value(-371540058), text, 30, new ActionHandler(controller.ValidateValue), StreetLabel, StreetBox));
+            controller.Fields.Add(Field(-371585707, value(-371585707), text, 30, new ActionHandler(controller.ValidateValue), BankAccountLabel, BankAccountBox));
+            controller.Fields.Add(Field(-371527302, value(-371527302), text, 20, new ActionHandler(controller.ValidateValue), PhoneLabel, PhoneBox));
+            controller.Fields.Add(Field(-371527316, value(-371527316), text, 40, new ActionHandler(controller.ValidateValue), EmailLabel, EmailBox));
             controller.Fields.Add(Field(-371549320, record != null ? value(-371549320) : "5", text, 1, new ActionHandler(ValidateCostClass), CostClassLabel, CostClassBox));
             if (record != null)
                 record.FreeQuery();
-            controller.cur();
+            controller.Start();
         }
 
         private ViewItem Field(int p_Key, string p_Value, string p_Type, int p_Width, ActionHandler p_Validator, System.Windows.Controls.TextBlock p_Label, System.Windows.Controls.TextBox p_Box, List<KeyBinding> p_Keys = null, System.Windows.Controls.TextBox p_NameBox = null)
         {
             string name = StringTable.Get(p_Key);
-            return controller.cur(name, p_Value, localizer.Translate(name), p_Type, p_Width, 0, string.Empty, p_Validator, p_Label, p_Box, p_Keys, p_NameBox);
+            return controller.CreateField(name, p_Value, localizer.Translate(name), p_Type, p_Width, 0, string.Empty, p_Validator, p_Label, p_Box, p_Keys, p_NameBox);
         }
 
         /// <summary>F1 a kódon: a meglévő cégek listája</summary>
@@ -101,20 +101,20 @@ namespace Reports
         private bool ValidateCode()
         {
             string code = StringTable.Get(-371555574);
-            return controller.cvb() && configStore.ccw(controller, code, controller.cus(code), 3, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+            return controller.ValidateRequired() && configStore.ccw(controller, code, controller.GetText(code), 3, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
         }
 
         /// <summary>A devizanem létező devizanem (DEVIZANEMEK)</summary>
         private bool ValidateCurrency()
         {
             string currency = StringTable.Get(-371549322);
-            return configStore.ccw(controller, currency, controller.cus(currency).ToUpperInvariant(), 3, ValidationMode.Default, StringTable.Get(-371478104), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371562403), Value = string.Empty } }, StringTable.Get(-371562417), CurrencyNameBox);
+            return configStore.ccw(controller, currency, controller.GetText(currency).ToUpperInvariant(), 3, ValidationMode.Default, StringTable.Get(-371478104), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371562403), Value = string.Empty } }, StringTable.Get(-371562417), CurrencyNameBox);
         }
 
         /// <summary>Az üzleti év vége érvényes dátum, nem korábbi a kezdeténél</summary>
         private bool ValidateYearEnd()
         {
-            if (!controller.cus())
+            if (!controller.ValidateDate())
                 return false;
             if (controller.odx(StringTable.Get(-371487973)) < controller.odx(StringTable.Get(-371487959)))
             {
@@ -127,7 +127,7 @@ namespace Reports
         /// <summary>A költségek számlaosztálya 5 vagy 6</summary>
         private bool ValidateCostClass()
         {
-            string costClass = controller.cus(StringTable.Get(-371549320));
+            string costClass = controller.GetText(StringTable.Get(-371549320));
             if (costClass != "5" && costClass != "6")
             {
                 controller.ShowStatus(localizer.Translate(StringTable.Get(-371549320)));
@@ -167,22 +167,22 @@ namespace Reports
         private bool SaveRecord()
         {
             string code = StringTable.Get(-371555574);
-            return controller.SaveListRecord(request, code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.cus(code) } }, query =>
+            return controller.SaveListRecord(request, code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.GetText(code) } }, query =>
             {
                 foreach (int key in textFields)
                     query.FieldPut(StringTable.Get(key), controller.odv(StringTable.Get(key)));
-                query.FieldPut(StringTable.Get(-371549322), controller.cus(StringTable.Get(-371549322)));
+                query.FieldPut(StringTable.Get(-371549322), controller.GetText(StringTable.Get(-371549322)));
                 query.FieldPutDate(StringTable.Get(-371487959), controller.odx(StringTable.Get(-371487959)));
                 query.FieldPutDate(StringTable.Get(-371487973), controller.odx(StringTable.Get(-371487973)));
-                query.FieldPut(StringTable.Get(-371549320), controller.cus(StringTable.Get(-371549320)));
+                query.FieldPut(StringTable.Get(-371549320), controller.GetText(StringTable.Get(-371549320)));
                 if (controller.Mode == EditMode.Insert)
                 {
-                    query.FieldPut(code, controller.cus(code));
+                    query.FieldPut(code, controller.GetText(code));
                     query.FieldPut(StringTable.Get(-371539219), StringTable.Get(-371548330));
                 }
             }, transaction =>
             {
-                if (!IsUsed(controller.cus(code), transaction))
+                if (!IsUsed(controller.GetText(code), transaction))
                     return 0;
                 controller.ShowStatus(localizer.Translate(StringTable.Get(-371400576)));
                 return -1;

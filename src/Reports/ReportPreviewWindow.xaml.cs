@@ -90,24 +90,24 @@ namespace Reports
                 StatusPanel = summaryPanel,
                 SaveButton = closeButton
             };
-            controller.Fields.Add(controller.cur(StringTable.Get(-371555396), accountCode, otthon.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.LookupAndFill), labelAccount, accountCodeBox,
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371555396), accountCode, otthon.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.LookupAndFill), labelAccount, accountCodeBox,
                         new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = accountSearchButton, Handler = new IsValidCheck(controller.ShowDetailsDialog) } }, accountNameBox));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371531269), StringTable.Get(-371531305), otthon.Translate(StringTable.Get(-371531301)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ActionHandler(controller.cuu), labelFirstCode, firstCodeBox,
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371531269), StringTable.Get(-371531305), otthon.Translate(StringTable.Get(-371531301)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ActionHandler(controller.cuu), labelFirstCode, firstCodeBox,
                         new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = firstCodeButton, Handler = new IsValidCheck(controller.ShowNotice) } }, null));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371531335), StringTable.Get(-371531369), otthon.Translate(StringTable.Get(-371531301)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ActionHandler(controller.cuu), labelFirstCode, secondCodeBox,
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371531335), StringTable.Get(-371531369), otthon.Translate(StringTable.Get(-371531301)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ActionHandler(controller.cuu), labelFirstCode, secondCodeBox,
                         new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = secondCodeButton, Handler = new IsValidCheck(controller.ShowWarning) } }, null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371526026), d1, otthon.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelFromDate, fromDateBox,
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371526026), d1, otthon.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), labelFromDate, fromDateBox,
                         new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }, null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371526046), d2, otthon.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelFromDate, toDateBox,
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371526046), d2, otthon.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), labelFromDate, toDateBox,
                         new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }, null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371546958), d2, otthon.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelToDate, reportDateBox,
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371546958), d2, otthon.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), labelToDate, reportDateBox,
                         new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }, null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371526064), DateTime.Now, otthon.Translate(StringTable.Get(-371526074)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), labelPrintDate, printDateBox,
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371526064), DateTime.Now, otthon.Translate(StringTable.Get(-371526074)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), labelPrintDate, printDateBox,
                         new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }, null));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371526089), string.Empty, otthon.Translate(StringTable.Get(-371526088)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.cuz), labelCustomerName, customerNameBox, null, null));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371526116), string.Empty, otthon.Translate(StringTable.Get(-371526142)), StringTable.Get(-371555410), 20, 0, StringTable.Get(-371527184), new ActionHandler(controller.cuz), labelCustomerCode, customerCodeBox, null, null));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371527193), string.Empty, otthon.Translate(StringTable.Get(-371527193)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.cva), labelCustomerAddress, customerAddressBox, null, null));
-            controller.cur();
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371526089), string.Empty, otthon.Translate(StringTable.Get(-371526088)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.ValidateValue), labelCustomerName, customerNameBox, null, null));
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371526116), string.Empty, otthon.Translate(StringTable.Get(-371526142)), StringTable.Get(-371555410), 20, 0, StringTable.Get(-371527184), new ActionHandler(controller.ValidateValue), labelCustomerCode, customerCodeBox, null, null));
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371527193), string.Empty, otthon.Translate(StringTable.Get(-371527193)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.ValidateValue), labelCustomerAddress, customerAddressBox, null, null));
+            controller.Start();
         }
 
         private void Open(object sender, RoutedEventArgs e)

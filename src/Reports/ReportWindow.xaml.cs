@@ -112,23 +112,23 @@ namespace Reports {
                 TableName = string.Empty, Window = this, Prepare = new IsReadyCheck(LoadSettings), Mode = EditMode.Report,
                 Save = new IsEnabledCheck(PrintReport), StatusPanel = HeaderControl, SaveButton = ExportButton
             };
-            controller.Fields.Add(controller.cur(StringTable.Get(-371555396), defaultCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.LookupAndFill), CodeLabel, CodeInput, new List<KeyBinding>() {
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371555396), defaultCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(controller.LookupAndFill), CodeLabel, CodeInput, new List<KeyBinding>() {
                 new KeyBinding { Key = System.Windows.Input.Key.F1, Button = CodeButton, Handler = new IsValidCheck(controller.ShowDetailsDialog) } },
                 ResultInput));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameFromInput, new List<KeyBinding>() {
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371548378), StringTable.Get(-371548398), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameFromInput, new List<KeyBinding>() {
                 new KeyBinding { Key = System.Windows.Input.Key.F1, Button = NameFromButton, Handler = new IsValidCheck(controller.CloseRecord) } },
                 (TextBox)null));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameToInput, new List<KeyBinding>() {
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371548446), StringTable.Get(-371548464), localizer.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ActionHandler(controller.cuv), NameLabel, NameToInput, new List<KeyBinding>() {
                 new KeyBinding { Key = System.Windows.Input.Key.F1, Button = NameToButton, Handler = new IsValidCheck(controller.ArchiveRecord) } },
                 (TextBox)null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371555520), ldtFirstDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), PeriodLabel, PeriodFromInput, new List<KeyBinding>() {
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555520), ldtFirstDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), PeriodLabel, PeriodFromInput, new List<KeyBinding>() {
                 new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new IsValidCheck(controller.odt) } },
                 (TextBox)null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371555566), ldtLastDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.cus), PeriodLabel, PeriodToInput, new List<KeyBinding>() {
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555566), ldtLastDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), PeriodLabel, PeriodToInput, new List<KeyBinding>() {
                 new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new IsValidCheck(controller.odt) } },
                 (TextBox)null));
 
-            controller.cur();
+            controller.Start();
         }
 
         // Loads the previously stored preferences into the window

@@ -75,25 +75,25 @@ namespace Reports {
                 SaveButton = runButton
             };
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371555396), englishWord, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371555396), englishWord, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
                 new ValidationHandler(controller.LookupAndFill), yearLabel, yearBox,
                 new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = yearHelpButton, Handler = new CommandHandler(controller.ShowDetailsDialog) } }, yearValueBox));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371555462), string.Empty, localizer.Translate(StringTable.Get(-371555462)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371555462), string.Empty, localizer.Translate(StringTable.Get(-371555462)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
                 new ValidationHandler(controller.CheckPageCode), startLabel, startBox,
                 new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = startHelpButton, Handler = new CommandHandler(controller.AddEntryWithSecondary) } }, filterBox));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371585857), StringTable.Get(-371548398), localizer.Translate(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425),
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371585857), StringTable.Get(-371548398), localizer.Translate(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425),
                 new ValidationHandler(controller.cuv), filterLabel, filterNameBox,
                 new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = filterNameHelpButton, Handler = new CommandHandler(controller.ReviewRecord) } }, (TextBox)null));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371585891), StringTable.Get(-371548464), localizer.Translate(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425),
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371585891), StringTable.Get(-371548464), localizer.Translate(StringTable.Get(-371585877)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425),
                 new ValidationHandler(controller.cuv), filterLabel, filterValueBox,
                 new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = filterValueHelpButton, Handler = new CommandHandler(controller.ApproveRecord) } }, (TextBox)null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371555520), yearStart, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
-                new ValidationHandler(controller.cus), rangeLabel, rangeStartBox,
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555520), yearStart, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+                new ValidationHandler(controller.ValidateDate), rangeLabel, rangeStartBox,
                 new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(controller.odt) } }, (TextBox)null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371555566), yearEnd, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
-                new ValidationHandler(controller.cus), rangeLabel, rangeEndBox,
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555566), yearEnd, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+                new ValidationHandler(controller.ValidateDate), rangeLabel, rangeEndBox,
                 new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(controller.odt) } }, (TextBox)null));
-            controller.cur();
+            controller.Start();
         }
 
         bool OnInitialShowingEvent() {

@@ -164,7 +164,7 @@ namespace Reports
                 StatusPanel = commandBar,
                 SaveButton = runButton
             };
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0,
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0,
                 StringTable.Get(-371555434), new ValidationHandler(bindingHost.RunReportProcedure), titleLabel, codeTextBox, new System.Collections.Generic.List<KeyBinding>
                 {
                     new KeyBinding
@@ -174,11 +174,11 @@ namespace Reports
                         Handler = new CommandHandler(bindingHost.ShowDetailsDialog)
                     }
                 }, nameTextBox));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371588772), businessYear + StringTable.Get(-371588792),
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371588772), businessYear + StringTable.Get(-371588792),
                 localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(bindingHost.cuw), dateLabel, startDateTextBox));
-            bindingHost.Fields.Add(bindingHost.cur(StringTable.Get(-371588847), businessYear + StringTable.Get(-371588849),
+            bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371588847), businessYear + StringTable.Get(-371588849),
                 localizer.Translate(StringTable.Get(-371588802)), StringTable.Get(-371588832), 7, 0, StringTable.Get(-371588824), new ValidationHandler(bindingHost.cuw), dateLabel, endDateTextBox));
-            bindingHost.cur();
+            bindingHost.Start();
         }
 
         private bool LoadName()

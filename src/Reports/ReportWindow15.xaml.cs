@@ -61,7 +61,7 @@ namespace Reports
                 StatusPanel = toolbarControl,
                 SaveButton = submitButton
             };
-            controller.Fields.Add(controller.cur(StringTable.Get(-371555396), accountCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(controller.RunReportProcedure), accountLabel, accountBox, new System.Collections.Generic.List<KeyBinding>() {
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371555396), accountCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(controller.RunReportProcedure), accountLabel, accountBox, new System.Collections.Generic.List<KeyBinding>() {
                 new KeyBinding()
                 {
                     Key= Key.F1,
@@ -70,7 +70,7 @@ namespace Reports
                 }
             }, lookupResultBox));
             //■Kezdődátum
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371555520), yearStart, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(controller.cus), fromLabel, fromDateBox, new System.Collections.Generic.List<KeyBinding>() {
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555520), yearStart, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(controller.ValidateDate), fromLabel, fromDateBox, new System.Collections.Generic.List<KeyBinding>() {
                 new KeyBinding()
                 {
                     Key=Key.F1,
@@ -78,7 +78,7 @@ namespace Reports
                 }
             }));
             //■Végdátum
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371555566), yearEnd, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(controller.cus), fromLabel, toDateBox, new System.Collections.Generic.List<KeyBinding>() {
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555566), yearEnd, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(controller.ValidateDate), fromLabel, toDateBox, new System.Collections.Generic.List<KeyBinding>() {
                 new KeyBinding()
                 {
                     Key= Key.F1,
@@ -86,7 +86,7 @@ namespace Reports
                 }
             }));
             //■Mentési útvonal
-            controller.Fields.Add(controller.cur(StringTable.Get(-371550794), Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + StringTable.Get(-371550788), localizer.Translate(StringTable.Get(-371550825)), StringTable.Get(-371555410), 200, 0, StringTable.Get(-371550844), new ValidationHandler(CheckFolder), folderLabel, folderBox, new System.Collections.Generic.List<KeyBinding>() {
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371550794), Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + StringTable.Get(-371550788), localizer.Translate(StringTable.Get(-371550825)), StringTable.Get(-371555410), 200, 0, StringTable.Get(-371550844), new ValidationHandler(CheckFolder), folderLabel, folderBox, new System.Collections.Generic.List<KeyBinding>() {
                 new KeyBinding()
                 {
                     Key= Key.F1,
@@ -95,7 +95,7 @@ namespace Reports
                 }
             }));
             //■Inicializálom a formot
-            controller.cur();
+            controller.Start();
         }
         bool LookupAccount()
         {

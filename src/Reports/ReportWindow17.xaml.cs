@@ -107,32 +107,32 @@ namespace Reports {
                     Save = new SaveCallback(this.RunReport),
                     StatusPanel = this.statusPanel,
                     SaveButton = this.runButton};
-            this.binding.Fields.Add(this.binding.cur(StringTable.Get(-371555396), this.initialCode, this.localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.binding.LookupAndFill), this.queryLabel, this.queryBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.Fields.Add(this.binding.CreateField(StringTable.Get(-371555396), this.initialCode, this.localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(this.binding.LookupAndFill), this.queryLabel, this.queryBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 Key = System.Windows.Input.Key.F1,
                                 Button = this.queryButton,
                                 Handler = new CommandHandler(this.binding.ShowDetailsDialog)}}), this.outputBox));
-            this.binding.Fields.Add(this.binding.cur(StringTable.Get(-371541269), this.initialStartDate, this.localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.startBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.Fields.Add(this.binding.CreateField(StringTable.Get(-371541269), this.initialStartDate, this.localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.startBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 Key = System.Windows.Input.Key.F1,
                                 Button = this.startButton,
                                 Handler = new CommandHandler(this.SelectStartDate)}}), null));
-            this.binding.Fields.Add(this.binding.cur(StringTable.Get(-371541338), this.initialEndDate, this.localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.endBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.Fields.Add(this.binding.CreateField(StringTable.Get(-371541338), this.initialEndDate, this.localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410), 7, 0, StringTable.Get(-371541304), new ValidationHandler(this.binding.cuu), this.startLabel, this.endBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 Key = System.Windows.Input.Key.F1,
                                 Button = this.endButton,
                                 Handler = new CommandHandler(this.SelectEndDate)}}), null));
-            this.binding.Fields.Add(this.binding.cur(StringTable.Get(-371541353), this.initialRangeStart, this.localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.minBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.Fields.Add(this.binding.CreateField(StringTable.Get(-371541353), this.initialRangeStart, this.localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.minBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 Key = System.Windows.Input.Key.F1,
                                 Button = this.minButton,
                                 Handler = new CommandHandler(this.SelectRangeStart)}}), null));
-            this.binding.Fields.Add(this.binding.cur(StringTable.Get(-371541388), this.initialRangeEnd, this.localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.maxBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
+            this.binding.Fields.Add(this.binding.CreateField(StringTable.Get(-371541388), this.initialRangeEnd, this.localizer.Translate(StringTable.Get(-371541374)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(this.binding.cuv), this.amountLabel, this.maxBox, new System.Collections.Generic.List<KeyBinding>(new KeyBinding[] {
                             new KeyBinding() {
                                 Key = System.Windows.Input.Key.F1,
                                 Button = this.maxButton,
                                 Handler = new CommandHandler(this.SelectRangeEnd)}}), null));
-            this.binding.cur();
+            this.binding.Start();
         }
         
         private bool SelectStartDate() {

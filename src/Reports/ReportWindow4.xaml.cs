@@ -101,10 +101,10 @@ namespace Reports
                 SaveButton = ExportButton
             };
 
-            _Core.Fields.Add(_Core.cur(StringTable.Get(-371555396), _Path, _DesLoc.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(_Core.RunReportProcedure), FirstLabel, FirstInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = FirstHelpButton, Handler = new CommandHandler(_Core.ShowDetailsDialog) } }, FirstResult));
-            _Core.Fields.Add(_Core.cur(StringTable.Get(-371548378), StringTable.Get(-371548398), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, SecondInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = SecondHelpButton, Handler = new CommandHandler(_Core.CloseRecord) } }, null));
-            _Core.Fields.Add(_Core.cur(StringTable.Get(-371548446), StringTable.Get(-371548464), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, ThirdInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = ThirdHelpButton, Handler = new CommandHandler(_Core.ArchiveRecord) } }, null));
-            _Core.cur();
+            _Core.Fields.Add(_Core.CreateField(StringTable.Get(-371555396), _Path, _DesLoc.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(_Core.RunReportProcedure), FirstLabel, FirstInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = FirstHelpButton, Handler = new CommandHandler(_Core.ShowDetailsDialog) } }, FirstResult));
+            _Core.Fields.Add(_Core.CreateField(StringTable.Get(-371548378), StringTable.Get(-371548398), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, SecondInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = SecondHelpButton, Handler = new CommandHandler(_Core.CloseRecord) } }, null));
+            _Core.Fields.Add(_Core.CreateField(StringTable.Get(-371548446), StringTable.Get(-371548464), _DesLoc.Translate(StringTable.Get(-371548411)), StringTable.Get(-371555410), 8, 0, StringTable.Get(-371548425), new ValidationHandler(_Core.cuv), SecondLabel, ThirdInput, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = ThirdHelpButton, Handler = new CommandHandler(_Core.ArchiveRecord) } }, null));
+            _Core.Start();
         }
         #region Simple Part.
 

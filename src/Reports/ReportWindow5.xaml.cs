@@ -108,7 +108,7 @@ namespace Reports
                 StatusPanel = statusBar,
                 SaveButton = runButton
             };
-            controller.Fields.Add(controller.cur(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371555396), initialCode, localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434),
                 new ValidationHandler(controller.RunReportProcedure), yearLabel, yearBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -119,7 +119,7 @@ namespace Reports
                     }
                 }, resultBox));
 
-            controller.Fields.Add(controller.cur(StringTable.Get(-371534248), StringTable.Get(-371541257), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371534248), StringTable.Get(-371541257), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
                 7, 0, StringTable.Get(-371541304), new ValidationHandler(controller.cuu), firstFilterLabel, firstFilterBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -129,7 +129,7 @@ namespace Reports
                         Handler = new CommandHandler(LookupFirstFilter)
                     }
                 }, null));
-            controller.Fields.Add(controller.cur(StringTable.Get(-371534284), StringTable.Get(-371541255), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
+            controller.Fields.Add(controller.CreateField(StringTable.Get(-371534284), StringTable.Get(-371541255), localizer.Translate(StringTable.Get(-371541306)), StringTable.Get(-371555410),
                 7, 0, StringTable.Get(-371541304), new ValidationHandler(controller.cuu), firstFilterLabel, secondFilterBox, new List<KeyBinding>
                 {
                     new KeyBinding
@@ -139,8 +139,8 @@ namespace Reports
                         Handler = new CommandHandler(LookupSecondFilter)
                     }
                 }, null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371534302), startOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
-                new ValidationHandler(controller.cus), startDateLabel, startDateBox, new List<KeyBinding>
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371534302), startOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+                new ValidationHandler(controller.ValidateDate), startDateLabel, startDateBox, new List<KeyBinding>
                 {
                     new KeyBinding
                     {
@@ -148,8 +148,8 @@ namespace Reports
                         Handler = new CommandHandler(controller.odt)
                     }
                 }, null));
-            controller.Fields.Add(((FormController)controller).cur(StringTable.Get(-371534306), endOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
-                new ValidationHandler(controller.cus), startDateLabel, endDateBox, new List<KeyBinding>
+            controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371534306), endOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
+                new ValidationHandler(controller.ValidateDate), startDateLabel, endDateBox, new List<KeyBinding>
                 {
                     new KeyBinding
                     {
@@ -158,7 +158,7 @@ namespace Reports
                     }
                 }, null));
 
-            controller.cur();
+            controller.Start();
         }
 
         private bool LookupFirstFilter()

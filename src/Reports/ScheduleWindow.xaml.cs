@@ -49,14 +49,14 @@ namespace Reports
             if (mode != EditMode.Insert)
                 record = connection.AddQuery("SELECT * FROM " + controller.TableName + " WHERE " + account + " = @" + account, new List<QueryParameter> { new QueryParameter { Name = account, Value = request.GetValue(account) } }, true);
             string text = StringTable.Get(-371555410);
-            controller.Fields.Add(controller.cur(account, record != null ? record.FieldGet(account) : string.Empty, localizer.Translate(account), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton)));
-            controller.Fields.Add(controller.cur(name, record != null ? record.FieldGet(name) : string.Empty, localizer.Translate(name), text, 100, 0, string.Empty, new ActionHandler(controller.cvb), NameLabel, NameBox));
-            controller.Fields.Add(controller.cur(category, record != null ? record.FieldGet(category) : string.Empty, localizer.Translate(category), text, 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCategory), CategoryLabel, CategoryBox, Keys(ShowCategoryLookup, CategoryButton), CategoryNameBox));
-            controller.Fields.Add(controller.cur(vatAccount, record != null ? record.FieldGet(vatAccount) : string.Empty, localizer.Translate(vatAccount), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
-            controller.Fields.Add(controller.cur(vatCode, record != null ? record.FieldGet(vatCode) : string.Empty, localizer.Translate(vatCode), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
+            controller.Fields.Add(controller.CreateField(account, record != null ? record.FieldGet(account) : string.Empty, localizer.Translate(account), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateAccount), AccountLabel, AccountBox, Keys(ShowAccountLookup, AccountButton)));
+            controller.Fields.Add(controller.CreateField(name, record != null ? record.FieldGet(name) : string.Empty, localizer.Translate(name), text, 100, 0, string.Empty, new ActionHandler(controller.ValidateRequired), NameLabel, NameBox));
+            controller.Fields.Add(controller.CreateField(category, record != null ? record.FieldGet(category) : string.Empty, localizer.Translate(category), text, 10, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCategory), CategoryLabel, CategoryBox, Keys(ShowCategoryLookup, CategoryButton), CategoryNameBox));
+            controller.Fields.Add(controller.CreateField(vatAccount, record != null ? record.FieldGet(vatAccount) : string.Empty, localizer.Translate(vatAccount), text, 8, 0, StringTable.Get(-371548425), new ActionHandler(ValidateVatAccount), VatAccountLabel, VatAccountBox, Keys(ShowVatAccountLookup, VatAccountButton), VatAccountNameBox));
+            controller.Fields.Add(controller.CreateField(vatCode, record != null ? record.FieldGet(vatCode) : string.Empty, localizer.Translate(vatCode), text, 5, 0, StringTable.Get(-371467881), new ActionHandler(ValidateVatCode), VatCodeLabel, VatCodeBox, Keys(ShowVatCodeLookup, VatCodeButton), VatCodeNameBox));
             if (record != null)
                 record.FreeQuery();
-            controller.cur();
+            controller.Start();
         }
 
         private static List<KeyBinding> Keys(IsValidCheck p_Command, Button p_Button)
@@ -82,29 +82,29 @@ namespace Reports
         private bool ValidateAccount()
         {
             string account = StringTable.Get(-371571746);
-            return controller.cvb() && controller.cuv() && configStore.ccw(controller, account, controller.cus(account), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = account, Value = string.Empty } });
+            return controller.ValidateRequired() && controller.cuv() && configStore.ccw(controller, account, controller.GetText(account), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = account, Value = string.Empty } });
         }
 
         /// <summary>A kategória kötelező és létezik (KATEGORIAK)</summary>
         private bool ValidateCategory()
         {
             string category = StringTable.Get(-371564944);
-            return configStore.ccw(controller, category, controller.cus(category), 10, ValidationMode.Default, StringTable.Get(-371479946), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371580988), Value = string.Empty } }, StringTable.Get(-371458208), CategoryNameBox);
+            return configStore.ccw(controller, category, controller.GetText(category), 10, ValidationMode.Default, StringTable.Get(-371479946), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371580988), Value = string.Empty } }, StringTable.Get(-371458208), CategoryNameBox);
         }
 
         /// <summary>Az áfa számla üres, vagy létező mintaszámla</summary>
         private bool ValidateVatAccount()
         {
             string vatAccount = StringTable.Get(-371458909);
-            if (controller.cus(vatAccount).Length == 0)
+            if (controller.GetText(vatAccount).Length == 0)
                 return true;
             if (!controller.cuv())
                 return false;
             // A saját táblában keres, de felvitelkor is léteznie kell (nem a felvitt számla maga)
-            VatAccountNameBox.Text = queryService.BuildSelectedFieldValue(controller.TableName, StringTable.Get(-371571746), controller.cus(vatAccount), StringTable.Get(-371588557), null);
+            VatAccountNameBox.Text = queryService.BuildSelectedFieldValue(controller.TableName, StringTable.Get(-371571746), controller.GetText(vatAccount), StringTable.Get(-371588557), null);
             if (VatAccountNameBox.Text.Length == 0)
             {
-                controller.ShowStatus(localizer.Translate(StringTable.Get(-371400563)) + StringTable.Get(-371548970) + controller.cus(vatAccount));
+                controller.ShowStatus(localizer.Translate(StringTable.Get(-371400563)) + StringTable.Get(-371548970) + controller.GetText(vatAccount));
                 return false;
             }
             return true;
@@ -114,9 +114,9 @@ namespace Reports
         private bool ValidateVatCode()
         {
             string vatCode = StringTable.Get(-371458100);
-            if (controller.cus(vatCode).Length == 0)
+            if (controller.GetText(vatCode).Length == 0)
                 return true;
-            return configStore.ccw(controller, vatCode, controller.cus(vatCode), 5, ValidationMode.Default, StringTable.Get(-371479902), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371572162), Value = string.Empty } }, StringTable.Get(-371551662), VatCodeNameBox);
+            return configStore.ccw(controller, vatCode, controller.GetText(vatCode), 5, ValidationMode.Default, StringTable.Get(-371479902), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371572162), Value = string.Empty } }, StringTable.Get(-371551662), VatCodeNameBox);
         }
 
         /// <summary>Módosításnál a számlaszám, törlésnél minden mező csak olvasható; a nevek a név-dobozokba</summary>
@@ -138,14 +138,14 @@ namespace Reports
         private bool SaveRecord()
         {
             string account = StringTable.Get(-371571746);
-            return controller.SaveListRecord(request, account + " = @" + account, new List<QueryParameter> { new QueryParameter { Name = account, Value = controller.cus(account) } }, query =>
+            return controller.SaveListRecord(request, account + " = @" + account, new List<QueryParameter> { new QueryParameter { Name = account, Value = controller.GetText(account) } }, query =>
             {
-                query.FieldPut(StringTable.Get(-371564944), controller.cus(StringTable.Get(-371564944)));
+                query.FieldPut(StringTable.Get(-371564944), controller.GetText(StringTable.Get(-371564944)));
                 query.FieldPut(StringTable.Get(-371588557), controller.odv(StringTable.Get(-371588557)));
-                query.FieldPut(StringTable.Get(-371458909), controller.cus(StringTable.Get(-371458909)), true);
-                query.FieldPut(StringTable.Get(-371458100), controller.cus(StringTable.Get(-371458100)), true);
+                query.FieldPut(StringTable.Get(-371458909), controller.GetText(StringTable.Get(-371458909)), true);
+                query.FieldPut(StringTable.Get(-371458100), controller.GetText(StringTable.Get(-371458100)), true);
                 if (controller.Mode == EditMode.Insert)
-                    query.FieldPut(account, controller.cus(account));
+                    query.FieldPut(account, controller.GetText(account));
             });
         }
     }

@@ -43,18 +43,18 @@ namespace Reports
             };
             string key = StringTable.Get(-371563225), type = StringTable.Get(-371563340), value = StringTable.Get(-371563242), description = StringTable.Get(-371563381);
             string text = StringTable.Get(-371555410);
-            controller.Fields.Add(controller.cur(key, insert ? string.Empty : request.GetValue(key), localizer.Translate(key), text, 50, 0, string.Empty, new ActionHandler(ValidateKey), KeyLabel, KeyBox));
-            controller.Fields.Add(controller.cur(type, insert ? text : request.GetValue(type), localizer.Translate(type), text, 1, 0, string.Empty, new ActionHandler(controller.cva), TypeLabel, TypeBox));
-            controller.Fields.Add(controller.cur(value, insert ? string.Empty : request.GetValue(value), localizer.Translate(value), text, 4000, 0, string.Empty, new ActionHandler(controller.cva), ValueLabel, ValueBox));
-            controller.Fields.Add(controller.cur(description, insert ? string.Empty : request.GetValue(description), localizer.Translate(description), text, 250, 0, string.Empty, new ActionHandler(controller.cva), DescriptionLabel, DescriptionBox));
-            controller.cur();
+            controller.Fields.Add(controller.CreateField(key, insert ? string.Empty : request.GetValue(key), localizer.Translate(key), text, 50, 0, string.Empty, new ActionHandler(ValidateKey), KeyLabel, KeyBox));
+            controller.Fields.Add(controller.CreateField(type, insert ? text : request.GetValue(type), localizer.Translate(type), text, 1, 0, string.Empty, new ActionHandler(controller.ValidateValue), TypeLabel, TypeBox));
+            controller.Fields.Add(controller.CreateField(value, insert ? string.Empty : request.GetValue(value), localizer.Translate(value), text, 4000, 0, string.Empty, new ActionHandler(controller.ValidateValue), ValueLabel, ValueBox));
+            controller.Fields.Add(controller.CreateField(description, insert ? string.Empty : request.GetValue(description), localizer.Translate(description), text, 250, 0, string.Empty, new ActionHandler(controller.ValidateValue), DescriptionLabel, DescriptionBox));
+            controller.Start();
         }
 
         /// <summary>A név kötelező, nagybetűs; felvitelkor még nem létezhet</summary>
         private bool ValidateKey()
         {
             string key = StringTable.Get(-371563225);
-            return controller.cvb() && configStore.ccw(controller, key, controller.cus(key).ToUpperInvariant(), 50, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = key, Value = string.Empty } });
+            return controller.ValidateRequired() && configStore.ccw(controller, key, controller.GetText(key).ToUpperInvariant(), 50, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = key, Value = string.Empty } });
         }
 
         /// <summary>Módosításnál a név, törlésnél minden mező csak olvasható</summary>
@@ -73,13 +73,13 @@ namespace Reports
         private bool SaveRecord()
         {
             string key = StringTable.Get(-371563225);
-            return controller.SaveListRecord(request, key + " = @" + key, new List<QueryParameter> { new QueryParameter { Name = key, Value = controller.cus(key) } }, query =>
+            return controller.SaveListRecord(request, key + " = @" + key, new List<QueryParameter> { new QueryParameter { Name = key, Value = controller.GetText(key) } }, query =>
             {
-                query.FieldPut(StringTable.Get(-371563340), controller.cus(StringTable.Get(-371563340)));
+                query.FieldPut(StringTable.Get(-371563340), controller.GetText(StringTable.Get(-371563340)));
                 query.FieldPut(StringTable.Get(-371563242), controller.odv(StringTable.Get(-371563242)));
                 query.FieldPut(StringTable.Get(-371563381), controller.odv(StringTable.Get(-371563381)));
                 if (controller.Mode == EditMode.Insert)
-                    query.FieldPut(key, controller.cus(key));
+                    query.FieldPut(key, controller.GetText(key));
             });
         }
     }

@@ -74,7 +74,7 @@ namespace Fokonyv.Tests
             bool saved = false, lastChecked = false;
             var form = new FormController { Mode = EditMode.etpModify, Save = () => saved = true };
             form.Fields.Add(Field("ELSO", () => true));
-            form.Fields.Add(Field("MASODIK", form.cvb));
+            form.Fields.Add(Field("MASODIK", form.ValidateRequired));
             form.Fields.Add(Field("HARMADIK", () => lastChecked = true));
 
             // A kötelező, üres második mezőnél megáll: a harmadikat nem ellenőrzi, nem ment
