@@ -161,6 +161,7 @@ public class BufferedFile
         using (var reader = new StreamReader(stream, System.Text.Encoding.UTF8, true, bufferSize, true))
             return reader.ReadToEnd();
     }
+
     public static void WriteLog(string p_Message) { Write(p_Message); }
     public static void Log(string p_Message) { Write(p_Message); }
 

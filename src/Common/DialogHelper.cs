@@ -34,6 +34,7 @@ public static partial class DialogHelper
         browser.ShowDialog();
         return browser.Tag as string ?? string.Empty;
     }
+
     public static string apg(Window p_Owner, string p_Folder) { return apf(p_Owner, p_Folder); }
 
     /// <summary>Fájl választása megnyitásra a megadott mappától (FolderPickerWindow2), a megadott szűrővel (minta és neve) vagy minden fájlból;

@@ -17,5 +17,6 @@ public class FieldValue2
     public string djo() { return field; }
     public string djp() { return value; }
     public int ogq() { return index; }
+
     public string chy() { return djp(); }
 }

@@ -49,6 +49,7 @@ public partial class Formatter
         lock (globals)
             return globals.TryGetValue(p_Name, out value) ? value : null;
     }
+
     public static object GetSetting(string p_Name) { return GetGlobal(p_Name); }
     public static object GetResource(string p_Name) { return GetGlobal(p_Name); }
     public static object GetValue(string p_Name) { return GetGlobal(p_Name); }
@@ -207,6 +208,7 @@ public partial class Formatter
     {
         return p_Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
     }
+
     public string ToDbDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatDbDate(DateTime p_Date) { return FormatDate(p_Date); }
     public string FormatIsoDate(DateTime p_Date) { return FormatDate(p_Date); }
@@ -240,6 +242,7 @@ public partial class Formatter
     {
         return new string((p_Text ?? string.Empty).Where(char.IsLetterOrDigit).ToArray());
     }
+
     public string CleanFileName(string p_Text) { return ToFileName(p_Text); }
     public string Normalize(string p_Text) { return ToFileName(p_Text); }
     public string SafeFileName(string p_Text) { return ToFileName(p_Text); }

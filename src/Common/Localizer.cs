@@ -28,6 +28,7 @@ public class Localizer
         string text;
         return p_Key != null && texts.TryGetValue(p_Key, out text) ? text : p_Key;
     }
+
     public string Text(string p_Key) { return Translate(p_Key); }
     public string GetString(string p_Key) { return Translate(p_Key); }
 }

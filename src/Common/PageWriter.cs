@@ -294,6 +294,7 @@ public class PageWriter
     {
         Process.Start(new ProcessStartInfo(path) { UseShellExecute = true, Verb = p_Print ? "print" : string.Empty });
     }
+
     public void ResizerImage() { NewPage(); }
     public double ScaleSize(double p_Size) { return ToFontSize(p_Size); }
     public double FontSize(double p_Size) { return ToFontSize(p_Size); }

@@ -14,5 +14,6 @@ public class QueryParameter
 
     public void SetName(string p_Name) { name = p_Name; }
     public void SetValue(object p_Value) { value = p_Value; }
+
     public void SetField(string p_Name) { SetName(p_Name); }
 }

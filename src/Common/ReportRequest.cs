@@ -216,6 +216,7 @@ public partial class ReportRequest
                 return Shared.MyQuery.AsText(row.GetValue(i));
         return string.Empty;
     }
+
     public string GetFieldValue(string p_Column) { return GetValue(p_Column); }
 
     /// <summary>Egy sor adott sorszámú oszlopának értéke szövegként (üres, ha nincs ilyen oszlop)</summary>
@@ -283,6 +284,7 @@ public partial class ReportRequest
     {
         dcb = p_Children ?? new List<ReportRequest>();
     }
+
     public void AddBrotherCB(ReportRequest p_Parent) { SetParent(p_Parent); }
     public void AddBrotherCB(List<ReportRequest> p_Children) { SetChildren(p_Children); }
 
@@ -485,6 +487,7 @@ public partial class ReportRequest
     public Window ParentWindow { get { return Window; } }
     /// <summary>A lista maga (a kiválasztott sorának értékeivel)</summary>
     public ReportRequest Record { get { return this; } }
+
     public bool Changed { get { return Saved; } set { Saved = value; } }
     public bool IsChanged { get { return Saved; } set { Saved = value; } }
     public bool Succeeded { get { return Saved; } set { Saved = value; } }
