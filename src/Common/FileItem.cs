@@ -10,7 +10,6 @@ public sealed class FileItem
     public string Size { get; set; } = string.Empty;
     public string Create { get; set; } = string.Empty;
     public string Modify { get; set; } = string.Empty;
-    public string l1lilliIililI { get { return Modify; } set { Modify = value; } }
     /// <summary>A fájltípus ikonja (hálózati útvonalon nincs)</summary>
     public ImageSource Icon { get; set; }
     /// <summary>A keresőszó illik-e a nevére</summary>

@@ -7,5 +7,4 @@ public sealed class ImageItem
 {
     public string FileName { get; set; } = string.Empty;
     public ImageSource Image { get; set; }
-    public ImageSource l1lilliIililI { get { return Image; } set { Image = value; } }
 }

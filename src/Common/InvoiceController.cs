@@ -205,30 +205,30 @@ public sealed class InvoiceController
                 ItemRow item = new ItemRow
                 {
                     T001_02 = query.FieldGet(StringTable.Get(-371549026)),
-                    l1lilliIililI = query.FieldGet(StringTable.Get(-371549400)),
-                    ii1i1i1IIlll = query.FieldGet(StringTable.Get(-371549173)) == StringTable.Get(-371548163) ? query.FieldGetDouble(StringTable.Get(-371548201)) : query.FieldGetDouble(StringTable.Get(-371548187)),
-                    I1iIil1Il1II = query.FieldGet(StringTable.Get(-371549133)),
-                    l11iIIlIi1iI1 = query.FieldGet(StringTable.Get(-371549070)),
-                    l1IllliilI1li = query.FieldGet(StringTable.Get(-371549084)),
-                    iilIIiiiliIl = query.FieldGet(StringTable.Get(-371549098)),
-                    IiIIIiIi11lI = query.FieldGet(StringTable.Get(-371551648)),
-                    IllliIiiilli = query.FieldGetDouble(StringTable.Get(-371549096)),
-                    l11ii11Il1iI1 = query.FieldGetDate(StringTable.Get(-371557088)).Year != 1 ? formatter.bll(query.FieldGetDate(StringTable.Get(-371557088))) : string.Empty,
-                    li1lll1i1IIl = query.FieldGetDate(StringTable.Get(-371549538)).Year != 1 ? formatter.bll(query.FieldGetDate(StringTable.Get(-371549538))) : string.Empty,
-                    Illi1lIi11i1 = query.FieldGet(StringTable.Get(-371549147)),
-                    lIi1iIlIIIII = query.FieldGet(StringTable.Get(-371549161)),
-                    l1li1iill1Il = query.FieldGet(StringTable.Get(-371549159)),
-                    lIl11lilI1ll = mode == EditMode.Modify ? StringTable.Get(-371560864) : mode == EditMode.New ? StringTable.Get(-371557116) : StringTable.Get(-371555547),
-                    IlIiI1IlI1lI = query.FieldGet(StringTable.Get(-371549560)),
-                    l1lIiIillIii1 = query.FieldGet(StringTable.Get(-371549173)) == StringTable.Get(-371548163) ? query.FieldGetDouble(StringTable.Get(-371549574)) : query.FieldGetDouble(StringTable.Get(-371549588)),
-                    ii1Ilillli1l = query.FieldGetDouble(StringTable.Get(-371557108)),
-                    lIiIlili1l1i = query.FieldGet(StringTable.Get(-371551604)),
-                    ill1lIlIIlI1 = query.FieldGet(StringTable.Get(-371557122)),
-                    il1IIi11ll1l = (int)query.FieldGetDouble(StringTable.Get(-371557152))
+                    AccountName = query.FieldGet(StringTable.Get(-371549400)),
+                    Amount = query.FieldGet(StringTable.Get(-371549173)) == StringTable.Get(-371548163) ? query.FieldGetDouble(StringTable.Get(-371548201)) : query.FieldGetDouble(StringTable.Get(-371548187)),
+                    CounterAccount = query.FieldGet(StringTable.Get(-371549133)),
+                    DocumentNumber = query.FieldGet(StringTable.Get(-371549070)),
+                    Group = query.FieldGet(StringTable.Get(-371549084)),
+                    Text = query.FieldGet(StringTable.Get(-371549098)),
+                    VatCode = query.FieldGet(StringTable.Get(-371551648)),
+                    VatRate = query.FieldGetDouble(StringTable.Get(-371549096)),
+                    DueDate = query.FieldGetDate(StringTable.Get(-371557088)).Year != 1 ? formatter.bll(query.FieldGetDate(StringTable.Get(-371557088))) : string.Empty,
+                    FulfilmentDate = query.FieldGetDate(StringTable.Get(-371549538)).Year != 1 ? formatter.bll(query.FieldGetDate(StringTable.Get(-371549538))) : string.Empty,
+                    CostCentre = query.FieldGet(StringTable.Get(-371549147)),
+                    Project = query.FieldGet(StringTable.Get(-371549161)),
+                    JobNumber = query.FieldGet(StringTable.Get(-371549159)),
+                    Source = mode == EditMode.Modify ? StringTable.Get(-371560864) : mode == EditMode.New ? StringTable.Get(-371557116) : StringTable.Get(-371555547),
+                    Currency = query.FieldGet(StringTable.Get(-371549560)),
+                    CurrencyAmount = query.FieldGet(StringTable.Get(-371549173)) == StringTable.Get(-371548163) ? query.FieldGetDouble(StringTable.Get(-371549574)) : query.FieldGetDouble(StringTable.Get(-371549588)),
+                    Rate = query.FieldGetDouble(StringTable.Get(-371557108)),
+                    DocumentType = query.FieldGet(StringTable.Get(-371551604)),
+                    LinkedItem = query.FieldGet(StringTable.Get(-371557122)),
+                    RecordType = (int)query.FieldGetDouble(StringTable.Get(-371557152))
                 };
                 item.cwv(query.FieldGet(StringTable.Get(-371549173)));
-                item.II11IliI1lI1 = query.FieldGetDate(StringTable.Get(-371549056)).Year != 1 ? formatter.bll(query.FieldGetDate(StringTable.Get(-371549056))) : string.Empty;
-                item.l1I1il1I1lI1i = query.FieldGet(StringTable.Get(-371557102));
+                item.EntryDate = query.FieldGetDate(StringTable.Get(-371549056)).Year != 1 ? formatter.bll(query.FieldGetDate(StringTable.Get(-371549056))) : string.Empty;
+                item.Sequence = query.FieldGet(StringTable.Get(-371557102));
                 item.cwk(0);
                 item.cwl(0);
                 item.Icon = mode == EditMode.Delete ? StatusIcons[3] : StatusIcons[0];
@@ -247,12 +247,12 @@ public sealed class InvoiceController
 
     public void UpdateItemText(ItemRow item)
     {
-        item.cxc(item.T001_02 + StringTable.Get(-371544408) + item.l1lilliIililI + StringTable.Get(-371544408) + formatter.FormatValue(item.ii1i1i1IIlll, 2) + StringTable.Get(-371544408) + formatter.FormatValue(item.l1lIiIillIii1, 2)
-                    + StringTable.Get(-371544408) + item.I1iIil1Il1II + StringTable.Get(-371544408) + item.l11iIIlIi1iI1 + StringTable.Get(-371544408) + item.l1IllliilI1li + StringTable.Get(-371544408)
-                    + item.iilIIiiiliIl + StringTable.Get(-371544408) + item.IiIIIiIi11lI + StringTable.Get(-371544408) + formatter.FormatValue(item.IllliIiiilli, 2) + StringTable.Get(-371544408) + item.l11ii11Il1iI1
-                    + StringTable.Get(-371544408) + item.li1lll1i1IIl + StringTable.Get(-371544408) + item.Illi1lIi11i1 + StringTable.Get(-371544408) + item.lIi1iIlIIIII + StringTable.Get(-371544408) + item.l1li1iill1Il
-                    + StringTable.Get(-371544408) + item.II11IliI1lI1 + StringTable.Get(-371544408) + item.IlIiI1IlI1lI + StringTable.Get(-371544408) + formatter.FormatValue(item.ii1Ilillli1l, 6) +
-                    StringTable.Get(-371544408) + item.ill1lIlIIlI1 + StringTable.Get(-371544408));
+        item.cxc(item.T001_02 + StringTable.Get(-371544408) + item.AccountName + StringTable.Get(-371544408) + formatter.FormatValue(item.Amount, 2) + StringTable.Get(-371544408) + formatter.FormatValue(item.CurrencyAmount, 2)
+                    + StringTable.Get(-371544408) + item.CounterAccount + StringTable.Get(-371544408) + item.DocumentNumber + StringTable.Get(-371544408) + item.Group + StringTable.Get(-371544408)
+                    + item.Text + StringTable.Get(-371544408) + item.VatCode + StringTable.Get(-371544408) + formatter.FormatValue(item.VatRate, 2) + StringTable.Get(-371544408) + item.DueDate
+                    + StringTable.Get(-371544408) + item.FulfilmentDate + StringTable.Get(-371544408) + item.CostCentre + StringTable.Get(-371544408) + item.Project + StringTable.Get(-371544408) + item.JobNumber
+                    + StringTable.Get(-371544408) + item.EntryDate + StringTable.Get(-371544408) + item.Currency + StringTable.Get(-371544408) + formatter.FormatValue(item.Rate, 6) +
+                    StringTable.Get(-371544408) + item.LinkedItem + StringTable.Get(-371544408));
     }
 
     public bool SaveInvoice(InvoiceDraft draft, bool validate, QueryOptions options)
@@ -361,7 +361,7 @@ public sealed class InvoiceController
         {
             if (item.oed() != 3)
             {
-                debitTotal += item.ii1i1i1IIlll;
+                debitTotal += item.Amount;
                 count++;
             }
         }
@@ -374,7 +374,7 @@ public sealed class InvoiceController
         {
             if (item.oed() != 3)
             {
-                creditTotal += item.ii1i1i1IIlll;
+                creditTotal += item.Amount;
                 count++;
             }
         }
@@ -441,51 +441,51 @@ public sealed class InvoiceController
             ok = queries.TryGetFieldWithTransaction(company, item.T001_02, out found, null);
             if (ok)
             {
-                ok = item.ii1i1i1IIlll != 0;
+                ok = item.Amount != 0;
                 if (ok)
                 {
-                    ok = item.I1iIil1Il1II != string.Empty;
+                    ok = item.CounterAccount != string.Empty;
                     if (ok)
                     {
-                        ok = item.iilIIiiiliIl != string.Empty;
+                        ok = item.Text != string.Empty;
                         if (ok)
                         {
-                            if (item.IiIIIiIi11lI.Trim() != string.Empty)
+                            if (item.VatCode.Trim() != string.Empty)
                             {
-                                Shared.MyQuery vatQuery = queries.OpenByRateCode(item.IiIIIiIi11lI);
+                                Shared.MyQuery vatQuery = queries.OpenByRateCode(item.VatCode);
                                 ok = vatQuery.Status;
                                 vatQuery.FreeQuery();
                                 if (!ok)
-                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557933)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.IiIIIiIi11lI);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557933)), item.T001_02, item.AccountName, item.Amount.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.VatCode);
                             }
-                            if (item.Illi1lIi11i1 != string.Empty & ok)
+                            if (item.CostCentre != string.Empty & ok)
                             {
-                                found = queries.BuildSelectedFieldValue(StringTable.Get(-371541554), StringTable.Get(-371540449), item.Illi1lIi11i1, StringTable.Get(-371541579), null);
+                                found = queries.BuildSelectedFieldValue(StringTable.Get(-371541554), StringTable.Get(-371540449), item.CostCentre, StringTable.Get(-371541579), null);
 
                                 ok = found != string.Empty;
                                 if (!ok)
-                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557951)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.Illi1lIi11i1);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557951)), item.T001_02, item.AccountName, item.Amount.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.CostCentre);
                             }
-                            if (item.lIi1iIlIIIII != string.Empty & ok)
+                            if (item.Project != string.Empty & ok)
                             {
-                                found = queries.BuildSelectedFieldValue(StringTable.Get(-371541606), StringTable.Get(-371541532), item.lIi1iIlIIIII, StringTable.Get(-371541631), null);
+                                found = queries.BuildSelectedFieldValue(StringTable.Get(-371541606), StringTable.Get(-371541532), item.Project, StringTable.Get(-371541631), null);
                                 ok = found != string.Empty;
                                 if (!ok)
-                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557953)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.lIi1iIlIIIII);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557953)), item.T001_02, item.AccountName, item.Amount.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.Project);
                             }
-                            if (item.l1li1iill1Il != string.Empty & ok)
+                            if (item.JobNumber != string.Empty & ok)
                             {
-                                found = queries.BuildSelectedFieldValue(StringTable.Get(-371541674), StringTable.Get(-371541540), item.l1li1iill1Il, StringTable.Get(-371541667), null);
+                                found = queries.BuildSelectedFieldValue(StringTable.Get(-371541674), StringTable.Get(-371541540), item.JobNumber, StringTable.Get(-371541667), null);
 
                                 ok = found != string.Empty;
                                 if (!ok)
-                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557971)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.l1li1iill1Il);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557971)), item.T001_02, item.AccountName, item.Amount.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.JobNumber);
                             }
                             if (ok)
                             {
-                                ok = formatter.nxm(formatter.nwr(item.II11IliI1lI1));
+                                ok = formatter.nxm(formatter.nwr(item.EntryDate));
                                 if (!ok)
-                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557989)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.II11IliI1lI1);
+                                    errors += string.Format(localizer.Translate(StringTable.Get(-371557989)), item.T001_02, item.AccountName, item.Amount.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.EntryDate);
                             }
                         }
                         else
@@ -495,7 +495,7 @@ public sealed class InvoiceController
                         errors += string.Format(localizer.Translate(StringTable.Get(-371558041)), company, item.T001_02);
                 }
                 else
-                    errors += string.Format(localizer.Translate(StringTable.Get(-371558059)), item.T001_02, item.l1lilliIililI, item.ii1i1i1IIlll.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture));
+                    errors += string.Format(localizer.Translate(StringTable.Get(-371558059)), item.T001_02, item.AccountName, item.Amount.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture));
             }
             else
                 errors += string.Format(localizer.Translate(StringTable.Get(-371558077)), company, item.T001_02);
@@ -562,42 +562,42 @@ public sealed class InvoiceController
                 query.FieldPut(StringTable.Get(-371548998), company);
                 query.FieldPut(StringTable.Get(-371549026), item.T001_02);
                 query.FieldPut(StringTable.Get(-371548683), date);
-                query.FieldPut(StringTable.Get(-371549056), formatter.nwr(item.II11IliI1lI1));
+                query.FieldPut(StringTable.Get(-371549056), formatter.nwr(item.EntryDate));
                 query.FieldPut(StringTable.Get(-371555837), journal);
-                query.FieldPut(StringTable.Get(-371549070), item.l11iIIlIi1iI1);
-                query.FieldPut(StringTable.Get(-371549098), item.iilIIiiiliIl);
-                query.FieldPut(StringTable.Get(-371549147), item.Illi1lIi11i1, true);
-                query.FieldPut(StringTable.Get(-371549161), item.lIi1iIlIIIII, true);
-                query.FieldPut(StringTable.Get(-371549159), item.l1li1iill1Il, true);
-                query.FieldPut(StringTable.Get(-371549133), item.I1iIil1Il1II);
+                query.FieldPut(StringTable.Get(-371549070), item.DocumentNumber);
+                query.FieldPut(StringTable.Get(-371549098), item.Text);
+                query.FieldPut(StringTable.Get(-371549147), item.CostCentre, true);
+                query.FieldPut(StringTable.Get(-371549161), item.Project, true);
+                query.FieldPut(StringTable.Get(-371549159), item.JobNumber, true);
+                query.FieldPut(StringTable.Get(-371549133), item.CounterAccount);
                 query.FieldPut(StringTable.Get(-371549173), item.cwv());
-                query.FieldPut(StringTable.Get(-371548201), item.cwv() == StringTable.Get(-371548163) ? item.ii1i1i1IIlll : 0, 2, false);
-                query.FieldPut(StringTable.Get(-371549096), item.IllliIiiilli, 2, false);
+                query.FieldPut(StringTable.Get(-371548201), item.cwv() == StringTable.Get(-371548163) ? item.Amount : 0, 2, false);
+                query.FieldPut(StringTable.Get(-371549096), item.VatRate, 2, false);
                 query.FieldPut(StringTable.Get(-371551618), documentNumber);
-                query.FieldPut(StringTable.Get(-371557102), item.l1I1il1I1lI1i);
+                query.FieldPut(StringTable.Get(-371557102), item.Sequence);
                 if (mode == EditMode.New)
                     query.FieldPutDateTime(StringTable.Get(-371556593), formatter.nxn(DateTime.Now));
                 query.FieldPut(StringTable.Get(-371556623), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
-                query.FieldPut(StringTable.Get(-371551648), item.IiIIIiIi11lI);
-                query.FieldPut(StringTable.Get(-371548187), item.cwv() == StringTable.Get(-371549568) ? item.ii1i1i1IIlll : 0, 2, false);
-                query.FieldPut(StringTable.Get(-371549084), item.l1IllliilI1li);
-                query.FieldPut(StringTable.Get(-371557088), item.l11ii11Il1iI1 == string.Empty ? emptyDate : formatter.nwr(item.l11ii11Il1iI1));
-                query.FieldPut(StringTable.Get(-371549538), item.li1lll1i1IIl == string.Empty ? emptyDate : formatter.nwr(item.li1lll1i1IIl));
-                query.FieldPut(StringTable.Get(-371549560), item.IlIiI1IlI1lI);
-                query.FieldPut(StringTable.Get(-371549574), item.cwv() == StringTable.Get(-371548163) ? item.l1lIiIillIii1 : 0, 2, false);
-                query.FieldPut(StringTable.Get(-371549588), item.cwv() == StringTable.Get(-371549568) ? item.l1lIiIillIii1 : 0, 2, false);
-                query.FieldPut(StringTable.Get(-371557108), item.ii1Ilillli1l, 6, false);
+                query.FieldPut(StringTable.Get(-371551648), item.VatCode);
+                query.FieldPut(StringTable.Get(-371548187), item.cwv() == StringTable.Get(-371549568) ? item.Amount : 0, 2, false);
+                query.FieldPut(StringTable.Get(-371549084), item.Group);
+                query.FieldPut(StringTable.Get(-371557088), item.DueDate == string.Empty ? emptyDate : formatter.nwr(item.DueDate));
+                query.FieldPut(StringTable.Get(-371549538), item.FulfilmentDate == string.Empty ? emptyDate : formatter.nwr(item.FulfilmentDate));
+                query.FieldPut(StringTable.Get(-371549560), item.Currency);
+                query.FieldPut(StringTable.Get(-371549574), item.cwv() == StringTable.Get(-371548163) ? item.CurrencyAmount : 0, 2, false);
+                query.FieldPut(StringTable.Get(-371549588), item.cwv() == StringTable.Get(-371549568) ? item.CurrencyAmount : 0, 2, false);
+                query.FieldPut(StringTable.Get(-371557108), item.Rate, 6, false);
                 query.FieldPut(StringTable.Get(-371551604), documentType);
-                query.FieldPut(StringTable.Get(-371557122), item.ill1lIlIIlI1);
+                query.FieldPut(StringTable.Get(-371557122), item.LinkedItem);
                 query.FieldPutDateTime(StringTable.Get(-371557495), formatter.nxn(DateTime.Now));
                 query.FieldPut(StringTable.Get(-371556737), Environment.MachineName);
                 query.FieldPut(StringTable.Get(-371556767), StringTable.Get(-371548322));
                 query.FieldPut(StringTable.Get(-371556781), StringTable.Get(-371551224));
-                query.FieldPut(StringTable.Get(-371557152), item.il1IIi11ll1l, 0, false);
+                query.FieldPut(StringTable.Get(-371557152), item.RecordType, 0, false);
                 query.FieldPut(StringTable.Get(-371556795), StringTable.Get(-371548330));
                 query.FieldPut(StringTable.Get(-371556809), StringTable.Get(-371548330));
-                query.FieldPut(StringTable.Get(-371556807), item.ii1Ilillli1l, 6, false);
-                if (item.il1IIi11ll1l == Formatter.bkx)
+                query.FieldPut(StringTable.Get(-371556807), item.Rate, 6, false);
+                if (item.RecordType == Formatter.bkx)
                     hasLinked = true;
                 if (mode == EditMode.New)
                     ok = query.Insert(StringTable.Get(-371556821), options) >= 0;
@@ -606,14 +606,14 @@ public sealed class InvoiceController
                 else if (item.oed() == 1)
                     ok = query.Update(StringTable.Get(-371556821), keyCondition, new List<QueryParameter>() {
                                                             NewParameter(StringTable.Get(-371548998), company), NewParameter(StringTable.Get(-371551604), documentType),
-                                                            NewParameter(StringTable.Get(-371551618), documentNumber), NewParameter(StringTable.Get(-371557122), item.ill1lIlIIlI1),
-                                                            NewParameter(StringTable.Get(-371557102), item.l1I1il1I1lI1i)
+                                                            NewParameter(StringTable.Get(-371551618), documentNumber), NewParameter(StringTable.Get(-371557122), item.LinkedItem),
+                                                            NewParameter(StringTable.Get(-371557102), item.Sequence)
                                                         }, options) >= 0;
                 else if (item.oed() == 3)
                     ok = query.Delete(StringTable.Get(-371556821), keyCondition, new List<QueryParameter>() {
                                                         NewParameter(StringTable.Get(-371548998), company), NewParameter(StringTable.Get(-371551604), documentType),
-                                                        NewParameter(StringTable.Get(-371551618), documentNumber), NewParameter(StringTable.Get(-371557122), item.ill1lIlIIlI1),
-                                                        NewParameter(StringTable.Get(-371557102), item.l1I1il1I1lI1i)
+                                                        NewParameter(StringTable.Get(-371551618), documentNumber), NewParameter(StringTable.Get(-371557122), item.LinkedItem),
+                                                        NewParameter(StringTable.Get(-371557102), item.Sequence)
                                                     }, options) >= 0;
 
                 if (!ok)
@@ -634,15 +634,15 @@ public sealed class InvoiceController
                 ItemRow current = sortedItems[index];
                 while (index < sortedItems.Count && current != null && ok)
                 {
-                    string groupKey = current.l1IllliilI1li;
-                    string documentRef = current.l11iIIlIi1iI1;
-                    DateTime dueDate = formatter.nwr(current.II11IliI1lI1);
-                    string currency = current.IlIiI1IlI1lI;
-                    double rate = current.ii1Ilillli1l;
+                    string groupKey = current.Group;
+                    string documentRef = current.DocumentNumber;
+                    DateTime dueDate = formatter.nwr(current.EntryDate);
+                    string currency = current.Currency;
+                    double rate = current.Rate;
                     double amount = 0.0;
                     double foreignAmount = 0.0;
                     string account = string.Empty;
-                    while (index < sortedItems.Count && current != null && groupKey == current.l1IllliilI1li)
+                    while (index < sortedItems.Count && current != null && groupKey == current.Group)
                     {
                         if (current.T001_02.Substring(0, supplierPrefix.Length) == supplierPrefix)
                         {
@@ -654,8 +654,8 @@ public sealed class InvoiceController
                             isCustomer = true;
                             account = current.T001_02;
                         }
-                        amount += current.ii1i1i1IIlll;
-                        foreignAmount += current.l1lIiIillIii1;
+                        amount += current.Amount;
+                        foreignAmount += current.CurrencyAmount;
                         ++index;
                         current = index < sortedItems.Count ? sortedItems[index] : null;
                     }
@@ -772,8 +772,8 @@ public sealed class InvoiceController
 
     private int CompareItems(ItemRow first, ItemRow second)
     {
-        string firstKey = first.l1IllliilI1li.PadRight(25, ' ') + first.T001_02 + formatter.FormatValue(first.oed(), 0) + first.IlIiI1IlI1lI + formatter.FormatValue(first.ii1Ilillli1l, 6);
-        string secondKey = second.l1IllliilI1li.PadRight(25, ' ') + second.T001_02 + formatter.FormatValue(second.oed(), 0) + second.IlIiI1IlI1lI + formatter.FormatValue(second.ii1Ilillli1l, 6);
+        string firstKey = first.Group.PadRight(25, ' ') + first.T001_02 + formatter.FormatValue(first.oed(), 0) + first.Currency + formatter.FormatValue(first.Rate, 6);
+        string secondKey = second.Group.PadRight(25, ' ') + second.T001_02 + formatter.FormatValue(second.oed(), 0) + second.Currency + formatter.FormatValue(second.Rate, 6);
         return firstKey.CompareTo(secondKey);
     }
 
@@ -783,7 +783,7 @@ public sealed class InvoiceController
 
         foreach (ItemRow item in items)
         {
-            if (item.il1IIi11ll1l == Formatter.bkx)
+            if (item.RecordType == Formatter.bkx)
             {
                 found = true;
                 break;
@@ -1584,9 +1584,9 @@ public sealed class InvoiceController
                         t136_28 = query.FieldGetDouble(StringTable.Get(-371586793)),
                         t136_29 = query.FieldGetDouble(StringTable.Get(-371586805)),
                         t136_37 = query.FieldGetDouble(StringTable.Get(-371560390)),
-                        l1lilliIililI = value,
-                        ii1i1i1IIlll = quantity,
-                        I1iIil1Il1II = averagePrice
+                        StockValue = value,
+                        StockQuantity = quantity,
+                        AveragePrice = averagePrice
                     };
                     row.bpw(query.FieldGet(StringTable.Get(-371525681)));
                     row.bpx(query.FieldGet(StringTable.Get(-371525711)));

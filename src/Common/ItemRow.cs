@@ -16,49 +16,49 @@ public class ItemRow
     /// <summary>Főkönyvi számla</summary>
     public string T001_02 { get; set; }
     /// <summary>A főkönyvi számla neve</summary>
-    public string l1lilliIililI { get; set; }
+    public string AccountName { get; set; }
     /// <summary>Összeg forintban (a tartozik vagy a követel oszlopból, az oldal szerint)</summary>
-    public double ii1i1i1IIlll { get; set; }
+    public double Amount { get; set; }
     /// <summary>Ellenszámla</summary>
-    public string I1iIil1Il1II { get; set; }
+    public string CounterAccount { get; set; }
     /// <summary>Bizonylatszám (T001_11)</summary>
-    public string l11iIIlIi1iI1 { get; set; }
+    public string DocumentNumber { get; set; }
     /// <summary>Csoport: a kiegyenlített számla száma, az összetartozó sorok közös kulcsa</summary>
-    public string l1IllliilI1li { get; set; }
+    public string Group { get; set; }
     /// <summary>Szöveg (T001_12)</summary>
-    public string iilIIiiiliIl { get; set; }
+    public string Text { get; set; }
     /// <summary>Áfakód</summary>
-    public string IiIIIiIi11lI { get; set; }
+    public string VatCode { get; set; }
     /// <summary>Az áfakód kulcsa (AFAKODOK_03)</summary>
-    public double IllliIiiilli { get; set; }
+    public double VatRate { get; set; }
     /// <summary>Fizetési határidő (szövegként, üres: nincs)</summary>
-    public string l11ii11Il1iI1 { get; set; }
+    public string DueDate { get; set; }
     /// <summary>Teljesítés dátuma (szövegként, üres: nincs)</summary>
-    public string li1lll1i1IIl { get; set; }
+    public string FulfilmentDate { get; set; }
     /// <summary>Első elemzőkód (a költséghelyek között ellenőrzik)</summary>
-    public string Illi1lIi11i1 { get; set; }
+    public string CostCentre { get; set; }
     /// <summary>Második elemzőkód (a projektkódok között ellenőrzik)</summary>
-    public string lIi1iIlIIIII { get; set; }
+    public string Project { get; set; }
     /// <summary>Harmadik elemzőkód (a munkaszámok között ellenőrzik)</summary>
-    public string l1li1iill1Il { get; set; }
+    public string JobNumber { get; set; }
     /// <summary>A sor forrásának jele (betöltéskor az ablak üzemmódja szerint)</summary>
-    public string lIl11lilI1ll { get; set; }
+    public string Source { get; set; }
     /// <summary>Devizanem</summary>
-    public string IlIiI1IlI1lI { get; set; }
+    public string Currency { get; set; }
     /// <summary>Összeg devizában</summary>
-    public double l1lIiIillIii1 { get; set; }
+    public double CurrencyAmount { get; set; }
     /// <summary>Árfolyam</summary>
-    public double ii1Ilillli1l { get; set; }
+    public double Rate { get; set; }
     /// <summary>Bizonylattípus (T001_04)</summary>
-    public string lIiIlili1l1i { get; set; }
+    public string DocumentType { get; set; }
     /// <summary>Kapcsolt tétel</summary>
-    public string ill1lIlIIlI1 { get; set; }
+    public string LinkedItem { get; set; }
     /// <summary>Rekordtípus (Formatter rekordtípus-állandói)</summary>
-    public int il1IIi11ll1l { get; set; }
+    public int RecordType { get; set; }
     /// <summary>Rögzítés dátuma (szövegként)</summary>
-    public string II11IliI1lI1 { get; set; }
+    public string EntryDate { get; set; }
     /// <summary>Sorszám (T001_05)</summary>
-    public string l1I1il1I1lI1i { get; set; }
+    public string Sequence { get; set; }
     /// <summary>Az állapot ikonja a listában</summary>
     public ImageSource Icon { get; set; }
 
@@ -92,69 +92,69 @@ public class ItemRow
 
     // A tételszerkesztő (RecordEditWindow16) ugyanezeket a mezőket RecordItem néven, olvasható nevekkel írja.
     /// <summary>A főkönyvi számla neve</summary>
-    public string CodeName { get => l1lilliIililI; set => l1lilliIililI = value; }
+    public string CodeName { get => AccountName; set => AccountName = value; }
     /// <summary>Összeg forintban</summary>
-    public double Price { get => ii1i1i1IIlll; set => ii1i1i1IIlll = value; }
+    public double Price { get => Amount; set => Amount = value; }
     /// <summary>Ellenszámla (több is, vesszővel elválasztva)</summary>
-    public string Tags { get => I1iIil1Il1II; set => I1iIil1Il1II = value; }
+    public string Tags { get => CounterAccount; set => CounterAccount = value; }
     /// <summary>Bizonylatszám (T001_11)</summary>
-    public string Notes { get => l11iIIlIi1iI1; set => l11iIIlIi1iI1 = value; }
+    public string Notes { get => DocumentNumber; set => DocumentNumber = value; }
     /// <summary>Hivatkozás (T001_13): a kiegyenlített számla száma</summary>
-    public string OwnerCode { get => l1IllliilI1li; set => l1IllliilI1li = value; }
+    public string OwnerCode { get => Group; set => Group = value; }
     /// <summary>Szöveg (T001_12)</summary>
-    public string Location { get => iilIIiiiliIl; set => iilIIiiiliIl = value; }
+    public string Location { get => Text; set => Text = value; }
     /// <summary>Áfakód (T001_20)</summary>
-    public string ContactCode { get => IiIIIiIi11lI; set => IiIIIiIi11lI = value; }
+    public string ContactCode { get => VatCode; set => VatCode = value; }
     /// <summary>Az áfakód kulcsa (T001_14)</summary>
-    public double ContactValue { get => IllliIiiilli; set => IllliIiiilli = value; }
+    public double ContactValue { get => VatRate; set => VatRate = value; }
     /// <summary>Fizetési határidő (T001_23)</summary>
-    public string Reference { get => l11ii11Il1iI1; set => l11ii11Il1iI1 = value; }
+    public string Reference { get => DueDate; set => DueDate = value; }
     /// <summary>Számla kelte (T001_24)</summary>
-    public string Comment { get => li1lll1i1IIl; set => li1lll1i1IIl = value; }
+    public string Comment { get => FulfilmentDate; set => FulfilmentDate = value; }
     /// <summary>Költséghely (T001_16)</summary>
-    public string GroupCode { get => Illi1lIi11i1; set => Illi1lIi11i1 = value; }
+    public string GroupCode { get => CostCentre; set => CostCentre = value; }
     /// <summary>Projektkód (T001_17)</summary>
-    public string CategoryCode { get => lIi1iIlIIIII; set => lIi1iIlIIIII = value; }
+    public string CategoryCode { get => Project; set => Project = value; }
     /// <summary>Munkaszám (T001_18)</summary>
-    public string SubcategoryCode { get => l1li1iill1Il; set => l1li1iill1Il = value; }
+    public string SubcategoryCode { get => JobNumber; set => JobNumber = value; }
     /// <summary>Devizanem (T001_25)</summary>
-    public string AltName { get => IlIiI1IlI1lI; set => IlIiI1IlI1lI = value; }
+    public string AltName { get => Currency; set => Currency = value; }
     /// <summary>Összeg devizában</summary>
-    public double Quantity { get => l1lIiIillIii1; set => l1lIiIillIii1 = value; }
+    public double Quantity { get => CurrencyAmount; set => CurrencyAmount = value; }
     /// <summary>Árfolyam (T001_28)</summary>
-    public double UnitFactor { get => ii1Ilillli1l; set => ii1Ilillli1l = value; }
+    public double UnitFactor { get => Rate; set => Rate = value; }
     /// <summary>Bizonylattípus (T001_04)</summary>
-    public string Kind { get => lIiIlili1l1i; set => lIiIlili1l1i = value; }
+    public string Kind { get => DocumentType; set => DocumentType = value; }
     /// <summary>Kapcsolt tétel (T001_29)</summary>
-    public string SourceTag { get => ill1lIlIIlI1; set => ill1lIlIIlI1 = value; }
+    public string SourceTag { get => LinkedItem; set => LinkedItem = value; }
     /// <summary>Teljesítés dátuma (T001_09)</summary>
-    public string Remarks { get => II11IliI1lI1; set => II11IliI1lI1 = value; }
+    public string Remarks { get => EntryDate; set => EntryDate = value; }
     /// <summary>Sorszám (T001_05)</summary>
-    public string SequenceCode { get => l1I1il1I1lI1i; set => l1I1il1I1lI1i = value; }
+    public string SequenceCode { get => Sequence; set => Sequence = value; }
     /// <summary>Tétel fajtája (T001_34)</summary>
-    public int ActiveFlag { get => il1IIi11ll1l; set => il1IIi11ll1l = value; }
+    public int ActiveFlag { get => RecordType; set => RecordType = value; }
 
     // A vegyes könyvelés ablakának (DetailWindow) oszlopai és rendezésük (InvoiceController.SortListViewOnHeaderClick)
     // ugyanezeket a mezőket az oszlopuk nevén olvassák.
-    public string T001_02Desc => l1lilliIililI;
-    public double TETEL_OSSZEG => ii1i1i1IIlll;
-    public string T001_15 => I1iIil1Il1II;
-    public string T001_11 => l11iIIlIi1iI1;
-    public string T001_13 => l1IllliilI1li;
-    public string T001_12 => iilIIiiiliIl;
-    public string T001_20 => IiIIIiIi11lI;
-    public double T001_14 => IllliIiiilli;
-    public string T001_23 => l11ii11Il1iI1;
-    public string T001_24 => li1lll1i1IIl;
-    public string T001_16 => Illi1lIi11i1;
-    public string T001_17 => lIi1iIlIIIII;
-    public string T001_18 => l1li1iill1Il;
-    public string T001_09 => II11IliI1lI1;
+    public string T001_02Desc => AccountName;
+    public double TETEL_OSSZEG => Amount;
+    public string T001_15 => CounterAccount;
+    public string T001_11 => DocumentNumber;
+    public string T001_13 => Group;
+    public string T001_12 => Text;
+    public string T001_20 => VatCode;
+    public double T001_14 => VatRate;
+    public string T001_23 => DueDate;
+    public string T001_24 => FulfilmentDate;
+    public string T001_16 => CostCentre;
+    public string T001_17 => Project;
+    public string T001_18 => JobNumber;
+    public string T001_09 => EntryDate;
 
     /// <summary>A tétel kiegyenlítés (a hivatkozott számlát egyenlíti ki): a fajtája Formatter.bkx</summary>
-    public bool IsActive() { return il1IIi11ll1l == Formatter.bkx; }
+    public bool IsActive() { return RecordType == Formatter.bkx; }
     /// <summary>Kiegyenlítő tétel (Formatter.bkx) vagy alaptétel (Formatter.bku)</summary>
-    public void SetActive(bool p_Active) { il1IIi11ll1l = p_Active ? Formatter.bkx : Formatter.bku; }
+    public void SetActive(bool p_Active) { RecordType = p_Active ? Formatter.bkx : Formatter.bku; }
 
     public string GetListType() { return cwv(); }
     public void SetListType(string p_Side) { cwv(p_Side); }

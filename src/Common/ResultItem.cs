@@ -23,11 +23,11 @@ public class ResultItem
     /// <summary>Egységár (könyvelési árfolyam)</summary>
     public double t136_37 { get; set; }
     /// <summary>A készlet értéke a tétel után</summary>
-    public double l1lilliIililI { get; set; }
+    public double StockValue { get; set; }
     /// <summary>A készlet mennyisége a tétel után</summary>
-    public double ii1i1i1IIlll { get; set; }
+    public double StockQuantity { get; set; }
     /// <summary>Átlagár a tétel után</summary>
-    public double I1iIil1Il1II { get; set; }
+    public double AveragePrice { get; set; }
 
     /// <summary>A tétel bizonylattípusa (T136_01)</summary>
     public void bpw(string p_Type) { documentType = p_Type; }

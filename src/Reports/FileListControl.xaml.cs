@@ -90,7 +90,7 @@ namespace Reports
                         files.Add(new FileItem { Name       = file.Name,
                                                  Size       = file.Length.ToString().PadLeft(14, ' '),
                                                  Create     = formatter.nxn(file.CreationTime),
-                                                 l1lilliIililI = formatter.nxn(file.LastWriteTime),
+                                                 Modify = formatter.nxn(file.LastWriteTime),
                                                  Icon       = icon != null ? System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions()) : null
                         });
                     }

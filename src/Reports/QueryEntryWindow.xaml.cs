@@ -872,30 +872,30 @@ namespace Reports
                     ItemRow item = new ItemRow
                     {
                         T001_02 = current.cmf().Text,
-                        l1lilliIililI = itemName,
-                        ii1i1i1IIlll = formatter.ParseNumber(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty)),
-                        I1iIil1Il1II = pairedItems,
-                        l11iIIlIi1iI1 = Input7.Text,
-                        l1IllliilI1li = Input9.Text,
-                        iilIIiiiliIl = Input5.Text,
-                        IiIIIiIi11lI = current.cmg().Text,
-                        IllliIiiilli = queries.GetAmountTotal(current.cmg().Text, null),
-                        l11ii11Il1iI1 = Input13.Text,
-                        li1lll1i1IIl = Input15.Text,
-                        Illi1lIi11i1 = string.Empty,
-                        lIi1iIlIIIII = string.Empty,
-                        l1li1iill1Il = current.cmj().Text
+                        AccountName = itemName,
+                        Amount = formatter.ParseNumber(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty)),
+                        CounterAccount = pairedItems,
+                        DocumentNumber = Input7.Text,
+                        Group = Input9.Text,
+                        Text = Input5.Text,
+                        VatCode = current.cmg().Text,
+                        VatRate = queries.GetAmountTotal(current.cmg().Text, null),
+                        DueDate = Input13.Text,
+                        FulfilmentDate = Input15.Text,
+                        CostCentre = string.Empty,
+                        Project = string.Empty,
+                        JobNumber = current.cmj().Text
                     };
                     item.cwv(sideKey);
-                    item.II11IliI1lI1 = Input11.Text;
-                    item.l1I1il1I1lI1i = number;
-                    item.lIl11lilI1ll = StringTable.Get(-371557116);
-                    item.IlIiI1IlI1lI = headerValue;
-                    item.l1lIiIillIii1 = formatter.ParseNumber(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty));
-                    item.ii1Ilillli1l = 1.0;
-                    item.lIiIlili1l1i = StringTable.Get(-371556368);
-                    item.ill1lIlIIlI1 = StringTable.Get(-371487431);
-                    item.il1IIi11ll1l = Formatter.bku;
+                    item.EntryDate = Input11.Text;
+                    item.Sequence = number;
+                    item.Source = StringTable.Get(-371557116);
+                    item.Currency = headerValue;
+                    item.CurrencyAmount = formatter.ParseNumber(current.cmi().Text.Replace(StringTable.Get(-371549532), string.Empty));
+                    item.Rate = 1.0;
+                    item.DocumentType = StringTable.Get(-371556368);
+                    item.LinkedItem = StringTable.Get(-371487431);
+                    item.RecordType = Formatter.bku;
                     item.cwk(0);
                     item.cxb(string.Empty);
                     item.cwn(0.0);

@@ -167,7 +167,7 @@ namespace Reports
 						images.Add(new ImageItem
 						{
 							FileName = file.Substring(file.LastIndexOf(Path.DirectorySeparatorChar) + 1),
-							l1lilliIililI = new BitmapImage(new Uri(file))
+							Image = new BitmapImage(new Uri(file))
 						});
 					}
 				}

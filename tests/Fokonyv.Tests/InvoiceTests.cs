@@ -293,9 +293,9 @@ namespace Fokonyv.Tests
             double[][] expected = { new[] { 1000d, 10d, 100d }, new[] { 2300d, 20d, 115d }, new[] { 1725d, 15d, 115d }, new[] { 2500d, 20d, 125d }, new[] { 1500d, 12d, 125d } };
             for (int i = 0; i < expected.Length; i++)
             {
-                Assert.Equal(expected[i][0], rows[i].l1lilliIililI, 6);
-                Assert.Equal(expected[i][1], rows[i].ii1i1i1IIlll, 6);
-                Assert.Equal(expected[i][2], rows[i].I1iIil1Il1II, 6);
+                Assert.Equal(expected[i][0], rows[i].StockValue, 6);
+                Assert.Equal(expected[i][1], rows[i].StockQuantity, 6);
+                Assert.Equal(expected[i][2], rows[i].AveragePrice, 6);
             }
             Assert.Equal(expected.Length, rows.Count);
 
@@ -320,10 +320,10 @@ namespace Fokonyv.Tests
         {
             var item = new ItemRow
             {
-                T001_02 = account, ii1i1i1IIlll = amount, I1iIil1Il1II = side == "T" ? Supplier : Cost, l11iIIlIi1iI1 = "VK-1", l1IllliilI1li = string.Empty,
-                iilIIiiiliIl = "Vegyes tétel", IiIIIiIi11lI = string.Empty, l11ii11Il1iI1 = string.Empty, li1lll1i1IIl = string.Empty,
-                Illi1lIi11i1 = string.Empty, lIi1iIlIIIII = string.Empty, l1li1iill1Il = string.Empty, IlIiI1IlI1lI = "HUF", l1lIiIillIii1 = amount,
-                ii1Ilillli1l = 1d, lIiIlili1l1i = "VK", ill1lIlIIlI1 = "000000", il1IIi11ll1l = Formatter.bku, II11IliI1lI1 = "2026-03-02", l1I1il1I1lI1i = sequence
+                T001_02 = account, Amount = amount, CounterAccount = side == "T" ? Supplier : Cost, DocumentNumber = "VK-1", Group = string.Empty,
+                Text = "Vegyes tétel", VatCode = string.Empty, DueDate = string.Empty, FulfilmentDate = string.Empty,
+                CostCentre = string.Empty, Project = string.Empty, JobNumber = string.Empty, Currency = "HUF", CurrencyAmount = amount,
+                Rate = 1d, DocumentType = "VK", LinkedItem = "000000", RecordType = Formatter.bku, EntryDate = "2026-03-02", Sequence = sequence
             };
             item.cwv(side);
             item.cwk(0);
@@ -448,8 +448,8 @@ namespace Fokonyv.Tests
 
             // A szállító kifizetése: a kapcsolt (a számla számával csoportosított) sor kiegyenlíti a számlát
             var debit = new ObservableCollection<ItemRow> { Item("T", Supplier, 1270d, "0000001") };
-            debit[0].il1IIi11ll1l = Formatter.bkx;
-            debit[0].l1IllliilI1li = record.t171_03;
+            debit[0].RecordType = Formatter.bkx;
+            debit[0].Group = record.t171_03;
             var credit = new ObservableCollection<ItemRow> { Item("K", "38400000", 1270d, "0000002") };
 
             // Egy sor nem írható (a sorszáma ütközik): a bizonylat és a kapcsolt sor kiegyenlítése sem marad bent
@@ -501,8 +501,8 @@ namespace Fokonyv.Tests
             credit[0].cwl(0);
             debit.Add(Item("T", Vat, 100d, "0000003"));
             credit.Add(Item("K", Supplier, 100d, "0000004"));
-            debit[1].IiIIIiIi11lI = "00000";
-            MyQuery vat = new QueryService().OpenByRateCode(debit[1].IiIIIiIi11lI);
+            debit[1].VatCode = "00000";
+            MyQuery vat = new QueryService().OpenByRateCode(debit[1].VatCode);
             Assert.True(vat.Status);
             vat.FreeQuery();
             Assert.True(controller.PersistItems("372", "VKN", date, document, debit, credit, EditMode.Modify, "TE"), connection.LastError);
