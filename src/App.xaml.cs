@@ -29,10 +29,10 @@ namespace Reports
                 type = e.Args[0];
                 database = e.Args[1];
             }
-            Formatter.bli(StringTable.Get(-371474225), (object)type);
-            Formatter.bli(StringTable.Get(-371474256), (object)database);
-            Formatter.bli(StringTable.Get(-371484211), (object)server);
-            Formatter.bli(StringTable.Get(-371555386), (object)language);
+            Formatter.SetGlobal(StringTable.Get(-371474225), (object)type);
+            Formatter.SetGlobal(StringTable.Get(-371474256), (object)database);
+            Formatter.SetGlobal(StringTable.Get(-371484211), (object)server);
+            Formatter.SetGlobal(StringTable.Get(-371555386), (object)language);
 
             MainWindow = new MainWindow2();
             MainWindow.Show();

@@ -67,7 +67,7 @@ public static partial class DialogHelper
     {
         Formatter formatter = new Formatter();
         Reports.CalendarStyleControl style = new Reports.CalendarStyleControl();
-        System.DateTime date = formatter.nwr(p_Box.Text);
+        System.DateTime date = formatter.ParseDate(p_Box.Text);
         Window window = new Window { Content = style, SizeToContent = SizeToContent.WidthAndHeight, WindowStyle = WindowStyle.ToolWindow, Owner = Window.GetWindow(p_Box), WindowStartupLocation = WindowStartupLocation.CenterOwner };
         string chosen = string.Empty;
         style.Loaded += (sender, e) =>

@@ -213,10 +213,10 @@ public sealed partial class DocumentController : FormController
     nameBox.Text = _nev;
     if (!_valasz)
     {
-      StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371488665)) + numberBox.Text;
+      StatusPanel.MessageText.Text = _localizer.Translate(StringTable.Get(-371488665)) + numberBox.Text;
       return _valasz;
     }
-    StatusPanel.gcd.Text = String.Empty;
+    StatusPanel.MessageText.Text = String.Empty;
     return _valasz;
   }
 
@@ -227,10 +227,10 @@ public sealed partial class DocumentController : FormController
     nameBox.Text = _nev;
     if (!_valasz)
     {
-      StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371488740)) + numberBox.Text;
+      StatusPanel.MessageText.Text = _localizer.Translate(StringTable.Get(-371488740)) + numberBox.Text;
       return _valasz;
     }
-    StatusPanel.gcd.Text = String.Empty;
+    StatusPanel.MessageText.Text = String.Empty;
     return _valasz;
   }
 
@@ -249,12 +249,12 @@ public sealed partial class DocumentController : FormController
         _valasz = _record.FieldGet(StringTable.Get(-371547357)) != StringTable.Get(-371555223);
 
       if (!_valasz)
-        StatusPanel.gcd.Text = _localizer.Translate(mustMatch ? StringTable.Get(-371487752) : StringTable.Get(-371488759)) + _record.FieldGet(StringTable.Get(-371548411)) + StringTable.Get(-371548964) + _record.FieldGet(StringTable.Get(-371549400));
+        StatusPanel.MessageText.Text = _localizer.Translate(mustMatch ? StringTable.Get(-371487752) : StringTable.Get(-371488759)) + _record.FieldGet(StringTable.Get(-371548411)) + StringTable.Get(-371548964) + _record.FieldGet(StringTable.Get(-371549400));
     }
     else
     {
       if (nameBox != null) nameBox.Text = String.Empty;
-      StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371488574)) + codeBox.Text;
+      StatusPanel.MessageText.Text = _localizer.Translate(StringTable.Get(-371488574)) + codeBox.Text;
     }
     _record.FreeQuery();
     return _valasz;
@@ -417,7 +417,7 @@ public sealed partial class DocumentController : FormController
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371551662));
 
         amountBox.IsEnabled = field1.IsEnabled = button1.IsEnabled = field2.IsEnabled = button2.IsEnabled = field3.IsEnabled = button3.IsEnabled = field4.IsEnabled = button4.IsEnabled = true;
-        StatusPanel.gcd.Text = String.Empty;
+        StatusPanel.MessageText.Text = String.Empty;
 
         double _osszeg = percent / 100d * _record.FieldGetDouble(StringTable.Get(-371588604));
         if (amountBox.Text.Trim() == String.Empty)
@@ -425,7 +425,7 @@ public sealed partial class DocumentController : FormController
       }
       else
       {
-        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.MessageText.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
 
         amountBox.IsEnabled = field1.IsEnabled = button1.IsEnabled = field2.IsEnabled = button2.IsEnabled = field3.IsEnabled = button3.IsEnabled = field4.IsEnabled = button4.IsEnabled = false;
         amountBox.Text = field1.Text = field2.Text = field3.Text = field4.Text = String.Empty;
@@ -456,11 +456,11 @@ public sealed partial class DocumentController : FormController
       if (_valasz)
       {
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371551662));
-        StatusPanel.gcd.Text = String.Empty;
+        StatusPanel.MessageText.Text = String.Empty;
       }
       else
       {
-        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.MessageText.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
       }
       _record.FreeQuery();
     }
@@ -526,11 +526,11 @@ public sealed partial class DocumentController : FormController
       if (_valasz)
       {
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371541667));
-        StatusPanel.gcd.Text = String.Empty;
+        StatusPanel.MessageText.Text = String.Empty;
       }
       else
       {
-        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.MessageText.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
       }
     }
     return _valasz;
@@ -547,11 +547,11 @@ public sealed partial class DocumentController : FormController
       if (_valasz)
       {
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371541579));
-        StatusPanel.gcd.Text = String.Empty;
+        StatusPanel.MessageText.Text = String.Empty;
       }
       else
       {
-        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.MessageText.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
         if (nameBox != null) nameBox.Text = String.Empty;
       }
     }
@@ -569,11 +569,11 @@ public sealed partial class DocumentController : FormController
       if (_valasz)
       {
         if (nameBox != null) nameBox.Text = _record.FieldGet(StringTable.Get(-371541631));
-        StatusPanel.gcd.Text = String.Empty;
+        StatusPanel.MessageText.Text = String.Empty;
       }
       else
       {
-        StatusPanel.gcd.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
+        StatusPanel.MessageText.Text = _localizer.Translate(StringTable.Get(-371539121)) + codeBox.Text;
         if (nameBox != null) nameBox.Text = String.Empty;
       }
     }
@@ -625,7 +625,7 @@ public sealed partial class DocumentController : FormController
     if (page != null)
     {
       _valasz = _query.TryGetFieldByName(page.ValueBox.Text, Fields[CurrentIndex].ValueBox.Text, out string nev);
-      if (!_valasz) StatusPanel.gcd.Text = String.Format(_localizer.Translate(StringTable.Get(-371539121)) + StringTable.Get(-371539140), Fields[CurrentIndex].TitleBlock.Text.ToLower(), Fields[CurrentIndex].ValueBox.Text);
+      if (!_valasz) StatusPanel.MessageText.Text = String.Format(_localizer.Translate(StringTable.Get(-371539121)) + StringTable.Get(-371539140), Fields[CurrentIndex].TitleBlock.Text.ToLower(), Fields[CurrentIndex].ValueBox.Text);
 
       Fields[CurrentIndex].HintBox.Text = nev;
     }
@@ -694,10 +694,10 @@ public sealed partial class DocumentController : FormController
       _valasz = _record.Status;
       if (_valasz)
       {
-        DateTime _datum = _formatter.nwr(Fields[CurrentIndex].ValueBox.Text);
+        DateTime _datum = _formatter.ParseDate(Fields[CurrentIndex].ValueBox.Text);
         _valasz = _datum >= _record.FieldGetDate(StringTable.Get(-371487959)) && _datum <= _record.FieldGetDate(StringTable.Get(-371487973));
         if (!_valasz)
-          StatusPanel.gcd.Text = String.Format(_localizer.Translate(StringTable.Get(-371487987)), _formatter.bll(_datum), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487959))), _formatter.bll(_record.FieldGetDate(StringTable.Get(-371487973))));
+          StatusPanel.MessageText.Text = String.Format(_localizer.Translate(StringTable.Get(-371487987)), _formatter.ToDateText(_datum), _formatter.ToDateText(_record.FieldGetDate(StringTable.Get(-371487959))), _formatter.ToDateText(_record.FieldGetDate(StringTable.Get(-371487973))));
       }
       _record.FreeQuery();
     }

@@ -16,7 +16,7 @@ public sealed class FieldLookupHelper {
             if (found) {
                 nameBox.Text = name;
             } else {
-                form.StatusPanel.gcd.Text = this.localizer.Translate(StringTable.Get(-371488574)) + codeBox.Text;
+                form.StatusPanel.MessageText.Text = this.localizer.Translate(StringTable.Get(-371488574)) + codeBox.Text;
                 nameBox.Text = string.Empty;
             }
 
@@ -25,7 +25,7 @@ public sealed class FieldLookupHelper {
 
         nameBox.Text = string.Empty;
         if (!allowEmpty) {
-            form.StatusPanel.gcd.Text = this.localizer.Translate(StringTable.Get(-371488577));
+            form.StatusPanel.MessageText.Text = this.localizer.Translate(StringTable.Get(-371488577));
             return false;
         }
 
@@ -63,12 +63,12 @@ public sealed class FieldLookupHelper {
         Shared.MyQuery query = this.queryService.OpenByLinkedPair(table, codeBox.Text);
         bool found = query.Status;
         if (!found) {
-            form.StatusPanel.gcd.Text = this.localizer.Translate(StringTable.Get(-371488665)) + codeBox.Text;
+            form.StatusPanel.MessageText.Text = this.localizer.Translate(StringTable.Get(-371488665)) + codeBox.Text;
             if (nameBox != null) {
                 nameBox.Text = string.Empty;
             }
         } else {
-            form.StatusPanel.gcd.Text = string.Empty;
+            form.StatusPanel.MessageText.Text = string.Empty;
             if (nameBox != null) {
                 nameBox.Text = query.FieldGet(StringTable.Get(-371549012));
             }

@@ -301,7 +301,7 @@ public partial class FormController
     void StatusText(string p_Text)
     {
         if (StatusPanel != null)
-            StatusPanel.gcd.Text = p_Text;
+            StatusPanel.MessageText.Text = p_Text;
     }
 
     string CurrentText()
@@ -342,7 +342,7 @@ public partial class FormController
     /// <summary>Ellenőrzés: az éppen ellenőrzött mező érvényes dátum (éééé-hh-nn)</summary>
     public bool ValidateDate()
     {
-        return formatter.nwr(CurrentText()) == DateTime.MinValue ? Fail(StringTable.Get(-371400510)) : Normalize(formatter.FormatDate(formatter.nwr(CurrentText())));
+        return formatter.ParseDate(CurrentText()) == DateTime.MinValue ? Fail(StringTable.Get(-371400510)) : Normalize(formatter.FormatDate(formatter.ParseDate(CurrentText())));
     }
 
     /// <summary>Ellenőrzés: az éppen ellenőrzött mező üres vagy érvényes dátum</summary>
@@ -509,7 +509,7 @@ public partial class FormController
     /// <summary>A mező értéke dátumként (hibás szövegre DateTime.MinValue)</summary>
     public DateTime odx(string p_Name)
     {
-        return formatter.nwr(GetText(p_Name));
+        return formatter.ParseDate(GetText(p_Name));
     }
 
     public DateTime GetDate(string p_Name) { return odx(p_Name); }

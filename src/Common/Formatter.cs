@@ -36,7 +36,7 @@ public partial class Formatter
     public const bool TrueValue = true;
 
     /// <summary>Globális érték beállítása</summary>
-    public static void bli(string p_Name, object p_Value)
+    public static void SetGlobal(string p_Name, object p_Value)
     {
         lock (globals)
             globals[p_Name] = p_Value;
@@ -153,14 +153,13 @@ public partial class Formatter
     public bool bli(char p_Char) { return char.IsDigit(p_Char); }
 
     /// <summary>Szöveg egész számként; hibás szövegre 0</summary>
-    public int nxb(string p_Text)
+    public int ToInt(string p_Text)
     {
         return (int)ParseNumber(p_Text);
     }
 
-    public int ToInt(string p_Text) { return nxb(p_Text); }
-    public int GetYear(string p_Text) { return nxb(p_Text); }
-    public int ToInt32(string p_Text) { return nxb(p_Text); }
+    public int GetYear(string p_Text) { return ToInt(p_Text); }
+    public int ToInt32(string p_Text) { return ToInt(p_Text); }
     public double ParseDouble(string p_Text) { return ParseNumber(p_Text); }
     public double ParseInvariant(string p_Text) { return ParseNumber(p_Text); }
 
@@ -172,9 +171,9 @@ public partial class Formatter
     public double nxq(object p_Value) { return ParseNumber(Convert.ToString(p_Value, CultureInfo.InvariantCulture)); }
     /// <summary>Egész szám szövegként (pl. az évszám)</summary>
     public string bli(int p_Value) { return p_Value.ToString(CultureInfo.InvariantCulture); }
-    public int ParseYear(string p_Text) { return nxb(p_Text); }
+    public int ParseYear(string p_Text) { return ToInt(p_Text); }
     /// <summary>Dátum az adatbázis formájában (éééé-hh-nn) a szövegből (éééé-hh-nn, éééé.hh.nn., ééééhhnn)</summary>
-    public string Clean(string p_Text) { return FormatDate(nwr(p_Text)); }
+    public string Clean(string p_Text) { return FormatDate(ParseDate(p_Text)); }
     /// <summary>Időpont az adatbázis formájában (éééé-hh-nn óó:pp:mm), a FieldPutDateTime-nak</summary>
     public string ToDate(DateTime p_Time) { return nxn(p_Time); }
     public double ToNumber(string p_Text) { return ParseNumber(p_Text); }
@@ -234,7 +233,7 @@ public partial class Formatter
     /// <summary>A dátum szövege tömören (ééééhhnn), pl. fájlnévben</summary>
     public string ToCompactDate(string p_Date)
     {
-        return nwr(p_Date).ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+        return ParseDate(p_Date).ToString("yyyyMMdd", CultureInfo.InvariantCulture);
     }
 
     /// <summary>Az adószám, bankszámlaszám csak a betűivel és számjegyeivel (kötőjelek, szóközök nélkül)</summary>
@@ -260,11 +259,10 @@ public partial class Formatter
     public bool IsValidDate(DateTime p_Date) { return nxm(p_Date); }
 
     /// <summary>Érvényes dátum-e a szöveg</summary>
-    public bool nxg(string p_Text) { return nxm(nwr(p_Text)); }
-    public DateTime ParseDate(string p_Text) { return nwr(p_Text); }
+    public bool nxg(string p_Text) { return nxm(ParseDate(p_Text)); }
     /// <summary>Üres vagy érvénytelen dátum-e a szöveg</summary>
     public bool nxa(string p_Text) { return !nxg(p_Text); }
-    public DateTime ToDate(string p_Text) { return nwr(p_Text); }
+    public DateTime ToDate(string p_Text) { return ParseDate(p_Text); }
 
     /// <summary>Szám szövege az adatbázis formájában (tizedespont, kerekítés nélkül)</summary>
     public string blm(string p_Number) { return ParseNumber(p_Number).ToString(CultureInfo.InvariantCulture); }
@@ -276,17 +274,16 @@ public partial class Formatter
     }
 
     /// <summary>Dátum a magyar írásmóddal (éééé.hh.nn.)</summary>
-    public string bll(DateTime p_Date)
+    public string ToDateText(DateTime p_Date)
     {
         return p_Date.ToString("yyyy.MM.dd.", CultureInfo.InvariantCulture);
     }
 
-    public string ToDateText(DateTime p_Date) { return bll(p_Date); }
-    public string FormatPrintDate(DateTime p_Date) { return bll(p_Date); }
-    public string ToDateTimeText(DateTime p_Date) { return bll(p_Date); }
+    public string FormatPrintDate(DateTime p_Date) { return ToDateText(p_Date); }
+    public string ToDateTimeText(DateTime p_Date) { return ToDateText(p_Date); }
 
     /// <summary>Szöveg dátumként (éééé-hh-nn, éééé.hh.nn., ééééhhnn, időponttal is); hibás szövegre DateTime.MinValue</summary>
-    public DateTime nwr(string p_Text)
+    public DateTime ParseDate(string p_Text)
     {
         DateTime result;
         string text = (p_Text ?? string.Empty).Trim().TrimEnd('.');

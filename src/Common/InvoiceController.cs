@@ -43,7 +43,7 @@ public sealed class InvoiceController
 
     public InvoiceController()
     {
-        amountDecimals = formatter.nxb(queries.SaveRecordFields(StringTable.Get(-371563907), null, null, null)) > 0 ? 0 : 2;
+        amountDecimals = formatter.ToInt(queries.SaveRecordFields(StringTable.Get(-371563907), null, null, null)) > 0 ? 0 : 2;
     }
 
     private static QueryParameter NewParameter(string name, string value)
@@ -213,8 +213,8 @@ public sealed class InvoiceController
                     Text = query.FieldGet(StringTable.Get(-371549098)),
                     VatCode = query.FieldGet(StringTable.Get(-371551648)),
                     VatRate = query.FieldGetDouble(StringTable.Get(-371549096)),
-                    DueDate = query.FieldGetDate(StringTable.Get(-371557088)).Year != 1 ? formatter.bll(query.FieldGetDate(StringTable.Get(-371557088))) : string.Empty,
-                    FulfilmentDate = query.FieldGetDate(StringTable.Get(-371549538)).Year != 1 ? formatter.bll(query.FieldGetDate(StringTable.Get(-371549538))) : string.Empty,
+                    DueDate = query.FieldGetDate(StringTable.Get(-371557088)).Year != 1 ? formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371557088))) : string.Empty,
+                    FulfilmentDate = query.FieldGetDate(StringTable.Get(-371549538)).Year != 1 ? formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371549538))) : string.Empty,
                     CostCentre = query.FieldGet(StringTable.Get(-371549147)),
                     Project = query.FieldGet(StringTable.Get(-371549161)),
                     JobNumber = query.FieldGet(StringTable.Get(-371549159)),
@@ -227,7 +227,7 @@ public sealed class InvoiceController
                     RecordType = (int)query.FieldGetDouble(StringTable.Get(-371557152))
                 };
                 item.cwv(query.FieldGet(StringTable.Get(-371549173)));
-                item.EntryDate = query.FieldGetDate(StringTable.Get(-371549056)).Year != 1 ? formatter.bll(query.FieldGetDate(StringTable.Get(-371549056))) : string.Empty;
+                item.EntryDate = query.FieldGetDate(StringTable.Get(-371549056)).Year != 1 ? formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371549056))) : string.Empty;
                 item.Sequence = query.FieldGet(StringTable.Get(-371557102));
                 item.cwk(0);
                 item.cwl(0);
@@ -275,54 +275,54 @@ public sealed class InvoiceController
             headerNodes = draft.bpc(rootNodes, StringTable.Get(-371557232));
             List<TreeNode> itemNodes = draft.bpc(headerNodes, StringTable.Get(-371557248));
             TreeNode documentTypeNode, bookRateNode, foreignDebitNode, foreignCreditNode;
-            TreeNode companyNode = draft.nzg(rootNodes, StringTable.Get(-371557249));
-            documentTypeNode = draft.nzg(headerNodes, StringTable.Get(-371557267));
-            TreeNode journalNode = draft.nzg(headerNodes, StringTable.Get(-371557306));
-            TreeNode currencyNode = draft.nzg(headerNodes, StringTable.Get(-371557302));
-            rateNode = draft.nzg(headerNodes, StringTable.Get(-371557318));
-            bookRateNode = draft.nzg(headerNodes, StringTable.Get(-371557331));
-            TreeNode statusNode = draft.nzg(headerNodes, StringTable.Get(-371557366));
+            TreeNode companyNode = draft.FindNode(rootNodes, StringTable.Get(-371557249));
+            documentTypeNode = draft.FindNode(headerNodes, StringTable.Get(-371557267));
+            TreeNode journalNode = draft.FindNode(headerNodes, StringTable.Get(-371557306));
+            TreeNode currencyNode = draft.FindNode(headerNodes, StringTable.Get(-371557302));
+            rateNode = draft.FindNode(headerNodes, StringTable.Get(-371557318));
+            bookRateNode = draft.FindNode(headerNodes, StringTable.Get(-371557331));
+            TreeNode statusNode = draft.FindNode(headerNodes, StringTable.Get(-371557366));
             string userName = (string)Formatter.GetGlobal(StringTable.Get(-371586104));
             string documentNumber = queries.NextNumberCode(StringTable.Get(-371556368), options);
-            sequence = formatter.nxb(queries.NextNumberCode(StringTable.Get(-371556359), options));
+            sequence = formatter.ToInt(queries.NextNumberCode(StringTable.Get(-371556359), options));
             foreach (TreeNode itemNode in itemNodes)
             {
                 children = itemNode.GetChildren();
                 query.ClearFieldsInfo();
                 query.FieldPut(StringTable.Get(-371548998), companyNode.GetDate());
-                query.FieldPut(StringTable.Get(-371549026), draft.nzg(children, StringTable.Get(-371556370)).GetDate());
-                query.FieldPut(StringTable.Get(-371548683), formatter.FormatDate(formatter.nwr(draft.nzg(children, StringTable.Get(-371556385)).GetDate())));
-                query.FieldPut(StringTable.Get(-371549056), formatter.FormatDate(formatter.nwr(draft.nzg(children, StringTable.Get(-371556425)).GetDate())));
+                query.FieldPut(StringTable.Get(-371549026), draft.FindNode(children, StringTable.Get(-371556370)).GetDate());
+                query.FieldPut(StringTable.Get(-371548683), formatter.FormatDate(formatter.ParseDate(draft.FindNode(children, StringTable.Get(-371556385)).GetDate())));
+                query.FieldPut(StringTable.Get(-371549056), formatter.FormatDate(formatter.ParseDate(draft.FindNode(children, StringTable.Get(-371556425)).GetDate())));
                 query.FieldPut(StringTable.Get(-371555837), journalNode.GetDate());
-                query.FieldPut(StringTable.Get(-371549070), draft.nzg(children, StringTable.Get(-371556448)).GetDate());
-                query.FieldPut(StringTable.Get(-371549098), draft.nzg(children, StringTable.Get(-371556452)).GetDate());
-                linkNode = draft.nzg(children, StringTable.Get(-371556489));
+                query.FieldPut(StringTable.Get(-371549070), draft.FindNode(children, StringTable.Get(-371556448)).GetDate());
+                query.FieldPut(StringTable.Get(-371549098), draft.FindNode(children, StringTable.Get(-371556452)).GetDate());
+                linkNode = draft.FindNode(children, StringTable.Get(-371556489));
                 query.FieldPut(StringTable.Get(-371549147), linkNode != null ? linkNode.GetDate() : string.Empty, linkNode == null);
-                partnerNode = draft.nzg(children, StringTable.Get(-371556508));
+                partnerNode = draft.FindNode(children, StringTable.Get(-371556508));
                 query.FieldPut(StringTable.Get(-371549161), partnerNode != null ? partnerNode.GetDate() : string.Empty, partnerNode == null);
-                partnerRefNode = draft.nzg(children, StringTable.Get(-371556526));
+                partnerRefNode = draft.FindNode(children, StringTable.Get(-371556526));
                 query.FieldPut(StringTable.Get(-371549159), partnerRefNode != null ? partnerRefNode.GetDate() : string.Empty, partnerRefNode == null);
-                query.FieldPut(StringTable.Get(-371549133), draft.nzg(children, StringTable.Get(-371556530)).GetDate());
-                query.FieldPut(StringTable.Get(-371549173), draft.nzg(children, StringTable.Get(-371556548)).GetDate());
-                query.FieldPut(StringTable.Get(-371548201), formatter.blm(draft.nzg(children, StringTable.Get(-371556571)).GetDate()));
-                query.FieldPut(StringTable.Get(-371549096), draft.nzg(children, StringTable.Get(-371556591)) != null ? formatter.blm(draft.nzg(children, StringTable.Get(-371556591)).GetDate()) : StringTable.Get(-371550229));
+                query.FieldPut(StringTable.Get(-371549133), draft.FindNode(children, StringTable.Get(-371556530)).GetDate());
+                query.FieldPut(StringTable.Get(-371549173), draft.FindNode(children, StringTable.Get(-371556548)).GetDate());
+                query.FieldPut(StringTable.Get(-371548201), formatter.blm(draft.FindNode(children, StringTable.Get(-371556571)).GetDate()));
+                query.FieldPut(StringTable.Get(-371549096), draft.FindNode(children, StringTable.Get(-371556591)) != null ? formatter.blm(draft.FindNode(children, StringTable.Get(-371556591)).GetDate()) : StringTable.Get(-371550229));
                 query.FieldPut(StringTable.Get(-371551618), documentNumber);
                 query.FieldPut(StringTable.Get(-371557102), formatter.blj(sequence++, 7));
                 query.FieldPutDateTime(StringTable.Get(-371556593), formatter.nxn(DateTime.Now));
                 query.FieldPut(StringTable.Get(-371556623), userName);
-                vatNode = draft.nzg(children, StringTable.Get(-371556637));
+                vatNode = draft.FindNode(children, StringTable.Get(-371556637));
                 query.FieldPut(StringTable.Get(-371551648), vatNode == null || vatNode.GetDate().Trim() == string.Empty ? string.Empty.PadLeft(5, ' ') : vatNode.GetDate());
-                query.FieldPut(StringTable.Get(-371548187), formatter.blm(draft.nzg(children, StringTable.Get(-371556652)).GetDate()));
-                groupNode = draft.nzg(children, StringTable.Get(-371556669));
+                query.FieldPut(StringTable.Get(-371548187), formatter.blm(draft.FindNode(children, StringTable.Get(-371556652)).GetDate()));
+                groupNode = draft.FindNode(children, StringTable.Get(-371556669));
                 query.FieldPut(StringTable.Get(-371549084), groupNode != null ? groupNode.GetDate() : string.Empty, groupNode == null);
                 query.FieldPut(StringTable.Get(-371549560), currencyNode.GetDate());
-                foreignDebitNode = draft.nzg(children, StringTable.Get(-371556675));
-                query.FieldPut(StringTable.Get(-371549574), foreignDebitNode != null ? formatter.blm(foreignDebitNode.GetDate()) : formatter.blm(draft.nzg(children, StringTable.Get(-371556571)).GetDate()));
-                foreignCreditNode = draft.nzg(children, StringTable.Get(-371556716));
-                query.FieldPut(StringTable.Get(-371549588), foreignCreditNode != null ? formatter.blm(foreignCreditNode.GetDate()) : formatter.blm(draft.nzg(children, StringTable.Get(-371556652)).GetDate()));
+                foreignDebitNode = draft.FindNode(children, StringTable.Get(-371556675));
+                query.FieldPut(StringTable.Get(-371549574), foreignDebitNode != null ? formatter.blm(foreignDebitNode.GetDate()) : formatter.blm(draft.FindNode(children, StringTable.Get(-371556571)).GetDate()));
+                foreignCreditNode = draft.FindNode(children, StringTable.Get(-371556716));
+                query.FieldPut(StringTable.Get(-371549588), foreignCreditNode != null ? formatter.blm(foreignCreditNode.GetDate()) : formatter.blm(draft.FindNode(children, StringTable.Get(-371556652)).GetDate()));
                 query.FieldPut(StringTable.Get(-371557108), rateNode != null ? formatter.blm(rateNode.GetDate()) : StringTable.Get(-371551224));
                 query.FieldPut(StringTable.Get(-371551604), documentTypeNode.GetDate());
-                query.FieldPut(StringTable.Get(-371557122), draft.nzg(children, StringTable.Get(-371556722)).GetDate());
+                query.FieldPut(StringTable.Get(-371557122), draft.FindNode(children, StringTable.Get(-371556722)).GetDate());
                 query.FieldPut(StringTable.Get(-371556737), Environment.MachineName);
                 query.FieldPut(StringTable.Get(-371556767), StringTable.Get(-371548322));
                 query.FieldPut(StringTable.Get(-371556781), StringTable.Get(-371551224));
@@ -483,7 +483,7 @@ public sealed class InvoiceController
                             }
                             if (ok)
                             {
-                                ok = formatter.nxm(formatter.nwr(item.EntryDate));
+                                ok = formatter.nxm(formatter.ParseDate(item.EntryDate));
                                 if (!ok)
                                     errors += string.Format(localizer.Translate(StringTable.Get(-371557989)), item.T001_02, item.AccountName, item.Amount.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), item.EntryDate);
                             }
@@ -562,7 +562,7 @@ public sealed class InvoiceController
                 query.FieldPut(StringTable.Get(-371548998), company);
                 query.FieldPut(StringTable.Get(-371549026), item.T001_02);
                 query.FieldPut(StringTable.Get(-371548683), date);
-                query.FieldPut(StringTable.Get(-371549056), formatter.nwr(item.EntryDate));
+                query.FieldPut(StringTable.Get(-371549056), formatter.ParseDate(item.EntryDate));
                 query.FieldPut(StringTable.Get(-371555837), journal);
                 query.FieldPut(StringTable.Get(-371549070), item.DocumentNumber);
                 query.FieldPut(StringTable.Get(-371549098), item.Text);
@@ -581,8 +581,8 @@ public sealed class InvoiceController
                 query.FieldPut(StringTable.Get(-371551648), item.VatCode);
                 query.FieldPut(StringTable.Get(-371548187), item.cwv() == StringTable.Get(-371549568) ? item.Amount : 0, 2, false);
                 query.FieldPut(StringTable.Get(-371549084), item.Group);
-                query.FieldPut(StringTable.Get(-371557088), item.DueDate == string.Empty ? emptyDate : formatter.nwr(item.DueDate));
-                query.FieldPut(StringTable.Get(-371549538), item.FulfilmentDate == string.Empty ? emptyDate : formatter.nwr(item.FulfilmentDate));
+                query.FieldPut(StringTable.Get(-371557088), item.DueDate == string.Empty ? emptyDate : formatter.ParseDate(item.DueDate));
+                query.FieldPut(StringTable.Get(-371549538), item.FulfilmentDate == string.Empty ? emptyDate : formatter.ParseDate(item.FulfilmentDate));
                 query.FieldPut(StringTable.Get(-371549560), item.Currency);
                 query.FieldPut(StringTable.Get(-371549574), item.cwv() == StringTable.Get(-371548163) ? item.CurrencyAmount : 0, 2, false);
                 query.FieldPut(StringTable.Get(-371549588), item.cwv() == StringTable.Get(-371549568) ? item.CurrencyAmount : 0, 2, false);
@@ -636,7 +636,7 @@ public sealed class InvoiceController
                 {
                     string groupKey = current.Group;
                     string documentRef = current.DocumentNumber;
-                    DateTime dueDate = formatter.nwr(current.EntryDate);
+                    DateTime dueDate = formatter.ParseDate(current.EntryDate);
                     string currency = current.Currency;
                     double rate = current.Rate;
                     double amount = 0.0;
@@ -965,7 +965,7 @@ public sealed class InvoiceController
             line.t136_02 = documentNumber;
             line.t136_03 = formatter.blj(entryNumber, 6);
             line.t136_04 = record.t136_04;
-            line.t136_05 = formatter.nwr(record.t171_05);
+            line.t136_05 = formatter.ParseDate(record.t171_05);
             line.t136_06 = reference;
             line.t136_07 = side;
             line.t136_08 = account;
@@ -996,8 +996,8 @@ public sealed class InvoiceController
             line.t136_31 = lineKind;
             line.t136_32 = string.Empty;
             line.t136_33 = isFlagged ? StringTable.Get(-371548322) : StringTable.Get(-371548330);
-            line.t136_34 = formatter.nwr(record.t171_07);
-            line.t136_35 = formatter.nwr(record.t171_06);
+            line.t136_34 = formatter.ParseDate(record.t171_07);
+            line.t136_35 = formatter.ParseDate(record.t171_06);
             line.t136_36 = StringTable.Get(-371548330);
             line.t136_37 = bookRate;
             line.t136_38 = string.Empty;
@@ -1014,7 +1014,7 @@ public sealed class InvoiceController
             line.t136_02 = documentNumber;
             line.t136_03 = formatter.blj(entryNumber, 6);
             line.t136_04 = record.t136_04;
-            line.t136_05 = formatter.nwr(record.t171_05);
+            line.t136_05 = formatter.ParseDate(record.t171_05);
             line.t136_06 = reference;
             line.t136_08 = account;
             queries.TryGetFieldWithTransaction(record.t171_17, account, out accountName, options);
@@ -1039,8 +1039,8 @@ public sealed class InvoiceController
             line.t136_31 = lineKind;
             line.t136_32 = string.Empty;
             line.t136_33 = isFlagged ? StringTable.Get(-371548322) : StringTable.Get(-371548330);
-            line.t136_34 = formatter.nwr(record.t171_07);
-            line.t136_35 = formatter.nwr(record.t171_06);
+            line.t136_34 = formatter.ParseDate(record.t171_07);
+            line.t136_35 = formatter.ParseDate(record.t171_06);
             line.t136_36 = StringTable.Get(-371548330);
             line.t136_37 = bookRate;
             line.t136_38 = string.Empty;
@@ -1318,7 +1318,7 @@ public sealed class InvoiceController
                                     {
                                         line.Error = true;
                                         line.brush = new SolidColorBrush(errorColor);
-                                        errors += string.Format(localizer.Translate(StringTable.Get(-371557989)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), formatter.bll(line.t136_05));
+                                        errors += string.Format(localizer.Translate(StringTable.Get(-371557989)), line.t136_08, line.t136_08Desc, line.t136_07 == StringTable.Get(-371548163) ? line.t136_10.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture) : line.t136_26.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture), formatter.ToDateText(line.t136_05));
                                     }
                                     else
                                         line.Error = false;
@@ -1384,7 +1384,7 @@ public sealed class InvoiceController
             string entryNumber = string.Empty;
             if (!keepEntryNumbers && ok)
             {
-                if (formatter.nxb(record.t136_records[0].t136_03) != 0)
+                if (formatter.ToInt(record.t136_records[0].t136_03) != 0)
                 {
                     entryNumber = record.t136_records[0].t136_03;
                     ok = connection.Execute(StringTable.Get(-371560103), new List<QueryParameter>
@@ -1563,7 +1563,7 @@ public sealed class InvoiceController
                     }
                     if (quantity < 0)
                     {
-                        report(localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559717)), query.FieldGet(StringTable.Get(-371551166)), query.FieldGet(StringTable.Get(-371586877)), formatter.bll(query.FieldGetDate(StringTable.Get(-371586863))), formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586805)), 2)), MessageKind.Error);
+                        report(localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559717)), query.FieldGet(StringTable.Get(-371551166)), query.FieldGet(StringTable.Get(-371586877)), formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371586863))), formatter.FormatValue(query.FieldGetDouble(StringTable.Get(-371586805)), 2)), MessageKind.Error);
                         break;
                     }
                     if (quantity == 0)
@@ -1576,7 +1576,7 @@ public sealed class InvoiceController
                 {
                     ResultItem row = new ResultItem
                     {
-                        t136_05 = formatter.bll(query.FieldGetDate(StringTable.Get(-371586863))),
+                        t136_05 = formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371586863))),
                         t136_06 = query.FieldGet(StringTable.Get(-371586891)),
                         t136_07 = query.FieldGet(StringTable.Get(-371560266)),
                         t136_10 = query.FieldGetDouble(StringTable.Get(-371586779)),
@@ -1690,16 +1690,16 @@ public sealed class InvoiceController
                                     failed = !accountQuery.Status;
                                     if (accountQuery.Status)
                                     {
-                                        bookingDate = formatter.nwr(SafeSubstring(line, 13, 10));
-                                        valueDate = formatter.nwr(SafeSubstring(line, 24, 10));
-                                        failed = bookingDate.Year != formatter.nxb(year) || !formatter.nxm(bookingDate) || !formatter.nxm(valueDate);
+                                        bookingDate = formatter.ParseDate(SafeSubstring(line, 13, 10));
+                                        valueDate = formatter.ParseDate(SafeSubstring(line, 24, 10));
+                                        failed = bookingDate.Year != formatter.ToInt(year) || !formatter.nxm(bookingDate) || !formatter.nxm(valueDate);
                                         if (line.Length > 145 && !failed)
                                         {
-                                            dueDate = formatter.nwr(SafeSubstring(line, 135, 10));
+                                            dueDate = formatter.ParseDate(SafeSubstring(line, 135, 10));
                                             failed = !formatter.nxm(dueDate);
                                             if (!failed)
                                             {
-                                                performanceDate = formatter.nwr(SafeSubstring(line, 146, 10));
+                                                performanceDate = formatter.ParseDate(SafeSubstring(line, 146, 10));
                                                 failed = !formatter.nxm(performanceDate);
                                                 if (!failed)
                                                 {
@@ -1718,10 +1718,10 @@ public sealed class InvoiceController
                                                     connection.FreeQuery(vatQuery);
                                                 }
                                                 else
-                                                    MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559903)), formatter.bll(performanceDate), lineCount + 1), MessageKind.Error);
+                                                    MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559903)), formatter.ToDateText(performanceDate), lineCount + 1), MessageKind.Error);
                                             }
                                             else
-                                                MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559905)), formatter.bll(dueDate), lineCount + 1), MessageKind.Error);
+                                                MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371559905)), formatter.ToDateText(dueDate), lineCount + 1), MessageKind.Error);
                                         }
                                         else if (!failed)
                                         {
@@ -1769,7 +1769,7 @@ public sealed class InvoiceController
                                             }
                                         }
                                         else
-                                            MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371487255)), formatter.bll(bookingDate), formatter.bll(valueDate), lineCount + 1), MessageKind.Error);
+                                            MessageDialog.apf(owner, localizer.Translate(StringTable.Get(-371548216)), string.Format(localizer.Translate(StringTable.Get(-371487255)), formatter.ToDateText(bookingDate), formatter.ToDateText(valueDate), lineCount + 1), MessageKind.Error);
                                         found = true;
                                     }
                                     else
@@ -1817,8 +1817,8 @@ public sealed class InvoiceController
                         accountCode = SafeSubstring(line, 4, 8);
                         query.FieldPut(StringTable.Get(-371548998), SafeSubstring(line, 0, 3));
                         query.FieldPut(StringTable.Get(-371549026), accountCode);
-                        bookingDate = formatter.nwr(SafeSubstring(line, 13, 10));
-                        valueDate = formatter.nwr(SafeSubstring(line, 24, 10));
+                        bookingDate = formatter.ParseDate(SafeSubstring(line, 13, 10));
+                        valueDate = formatter.ParseDate(SafeSubstring(line, 24, 10));
                         query.FieldPut(StringTable.Get(-371548683), bookingDate);
                         query.FieldPut(StringTable.Get(-371549056), valueDate);
                         query.FieldPut(StringTable.Get(-371555837), SafeSubstring(line, 35, 3));
@@ -1830,7 +1830,7 @@ public sealed class InvoiceController
                         query.FieldPut(StringTable.Get(-371549098), SafeSubstring(line, 50, 30).Trim());
                         query.FieldPut(StringTable.Get(-371551618), documentNumber);
                         query.FieldPut(StringTable.Get(-371557102), sequence);
-                        sequence = formatter.blj(formatter.nxb(sequence) + 1, 7);
+                        sequence = formatter.blj(formatter.ToInt(sequence) + 1, 7);
                         query.FieldPutDateTime(StringTable.Get(-371556593), formatter.nxn(DateTime.Now));
                         query.FieldPut(StringTable.Get(-371556623), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
                         if (line.Length > 145)
@@ -1845,10 +1845,10 @@ public sealed class InvoiceController
                             query.FieldPut(StringTable.Get(-371549173), side);
                             query.FieldPut(StringTable.Get(-371548201), debitTotal, 2, false);
                             query.FieldPut(StringTable.Get(-371548187), creditTotal, 2, false);
-                            dueDate = formatter.nwr(SafeSubstring(line, 135, 10));
+                            dueDate = formatter.ParseDate(SafeSubstring(line, 135, 10));
                             if (formatter.nxm(dueDate))
                                 query.FieldPut(StringTable.Get(-371557088), dueDate);
-                            performanceDate = formatter.nwr(SafeSubstring(line, 146, 10));
+                            performanceDate = formatter.ParseDate(SafeSubstring(line, 146, 10));
                             if (formatter.nxm(performanceDate))
                                 query.FieldPut(StringTable.Get(-371549538), performanceDate);
                             vatCode = SafeSubstring(line, 157, 2);
@@ -1903,7 +1903,7 @@ public sealed class InvoiceController
                     }
                     if (query.Status)
                     {
-                        queries.ExecuteUpdateWithCode(StringTable.Get(-371556359), formatter.nxb(sequence) - 1, transaction);
+                        queries.ExecuteUpdateWithCode(StringTable.Get(-371556359), formatter.ToInt(sequence) - 1, transaction);
                         connection.Commit(transaction);
                         if (archive)
                             failed = !ArchiveService.bdj(archivePath);
@@ -2087,7 +2087,7 @@ public sealed class InvoiceController
             if (fieldName == StringTable.Get(-371555462))
                 result = record.t136_13;
             else if (fieldName == StringTable.Get(-371555533))
-                result = formatter.bll(record.t136_04);
+                result = formatter.ToDateText(record.t136_04);
             else if (fieldName == StringTable.Get(-371586863))
                 result = record.t171_05;
             else if (fieldName == StringTable.Get(-371586891))
@@ -2115,7 +2115,7 @@ public sealed class InvoiceController
         string sql;
         string currency = queries.ReadFieldByKey(company, null);
         string dateFilter = StringTable.Get(-371487662);
-        DateTime yearStart = formatter.nwr(year + StringTable.Get(-371487681));
+        DateTime yearStart = formatter.ParseDate(year + StringTable.Get(-371487681));
 
         if (codeBox.Text.Length > 0)
         {

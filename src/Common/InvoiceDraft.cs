@@ -69,7 +69,7 @@ public class InvoiceDraft
     /// Az első p_Name nevű csomópont a listában vagy (szintenként lefelé) a leszármazottaik között;
     /// null: a dokumentum minden csomópontja között. Nincs ilyen: null.
     /// </summary>
-    public TreeNode nzg(List<TreeNode> p_Nodes, string p_Name)
+    public TreeNode FindNode(List<TreeNode> p_Nodes, string p_Name)
     {
         List<TreeNode> level = p_Nodes ?? nodes;
         TreeNode found = null;
@@ -90,14 +90,13 @@ public class InvoiceDraft
         return found;
     }
 
-    public TreeNode FindNode(List<TreeNode> p_Nodes, string p_Name) { return nzg(p_Nodes, p_Name); }
 
     /// <summary>
     /// A p_Name nevű csomópont (keresés, mint nzg) gyermekeinek listája; null, ha nincs ilyen csomópont.
     /// </summary>
     public List<TreeNode> bpc(List<TreeNode> p_Nodes, string p_Name)
     {
-        TreeNode node = nzg(p_Nodes, p_Name);
+        TreeNode node = FindNode(p_Nodes, p_Name);
         return node == null ? null : node.Children ?? new List<TreeNode>();
     }
 

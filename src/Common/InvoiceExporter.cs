@@ -117,7 +117,7 @@ public class InvoiceExporter
     /// <summary>A p_Key nevű (adatnévtérbeli) elem szövege a csomópontok között; üres, ha nincs ilyen</summary>
     string Text(InvoiceDraft p_Invoice, List<TreeNode> p_Nodes, int p_Key)
     {
-        TreeNode node = p_Nodes == null ? null : p_Invoice.nzg(p_Nodes, FormatQueryKey(summaryElementPath, StringTable.Get(p_Key)));
+        TreeNode node = p_Nodes == null ? null : p_Invoice.FindNode(p_Nodes, FormatQueryKey(summaryElementPath, StringTable.Get(p_Key)));
         return node == null || node.GetDate() == null ? string.Empty : node.GetDate().Trim();
     }
 

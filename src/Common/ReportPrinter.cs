@@ -142,14 +142,14 @@ public sealed class ReportPrinter {
       this.invoiceNodes = this.invoice.bpc((List<TreeNode>)null, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536218)));
       success = this.invoiceNodes != null;
       if (success) {
-        this.invoiceNumberNode = this.invoice.nzg(this.invoiceNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536236)));
-        this.issueDateNode = this.invoice.nzg(this.invoiceNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536256)));
+        this.invoiceNumberNode = this.invoice.FindNode(this.invoiceNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536236)));
+        this.issueDateNode = this.invoice.FindNode(this.invoiceNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536256)));
         success = this.invoiceNumberNode != null && this.issueDateNode != null;
         if (success) {
           this.modifiedInvoiceNumber = string.Empty;
           this.modificationNodes = this.invoice.bpc(this.invoiceNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536261)));
           if (this.modificationNodes != null) {
-            this.modifiedInvoiceNode = this.invoice.nzg(this.modificationNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536302)));
+            this.modifiedInvoiceNode = this.invoice.FindNode(this.modificationNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536302)));
             this.modifiedInvoiceNumber = this.modifiedInvoiceNode.GetDate();
           }
           this.supplierNodes = this.invoice.bpc(this.invoiceNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536330)));
@@ -161,43 +161,43 @@ public sealed class ReportPrinter {
           this.hasBodyBlocks = exporter.bhp(this.invoice, this.lineNodes, this.bodyBlocks, ref blocksFound, !(mode == StringTable.Get(-371546903)) ? StringTable.Get(-371537413) : StringTable.Get(-371537427));
           success = this.supplierNodes != null && this.customerNodes != null && this.detailNodes != null;
           if (success) {
-            this.supplierNameNode = this.invoice.nzg(this.supplierNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537441)));
+            this.supplierNameNode = this.invoice.FindNode(this.supplierNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537441)));
             this.supplierTaxNumberNodes = this.invoice.bpc(this.supplierNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537462)));
-            this.supplierTaxpayerIdNode = this.supplierTaxNumberNodes != null ? this.invoice.nzg(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537502))) : (TreeNode)null;
-            this.supplierVatCodeNode = this.supplierTaxNumberNodes != null ? this.invoice.nzg(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537517))) : (TreeNode)null;
-            this.supplierCountyCodeNode = this.supplierTaxNumberNodes != null ? this.invoice.nzg(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537531))) : (TreeNode)null;
+            this.supplierTaxpayerIdNode = this.supplierTaxNumberNodes != null ? this.invoice.FindNode(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537502))) : (TreeNode)null;
+            this.supplierVatCodeNode = this.supplierTaxNumberNodes != null ? this.invoice.FindNode(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537517))) : (TreeNode)null;
+            this.supplierCountyCodeNode = this.supplierTaxNumberNodes != null ? this.invoice.FindNode(this.supplierTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537531))) : (TreeNode)null;
             this.supplierTaxNumber = (this.supplierTaxpayerIdNode != null ? this.supplierTaxpayerIdNode.GetDate() : string.Empty) + StringTable.Get(-371548739) + (this.supplierVatCodeNode != null ? this.supplierVatCodeNode.GetDate() : string.Empty) + StringTable.Get(-371548739) + (this.supplierCountyCodeNode != null ? this.supplierCountyCodeNode.GetDate() : string.Empty);
-            this.supplierAccountNode = this.invoice.nzg(this.supplierNodes, StringTable.Get(-371537550));
+            this.supplierAccountNode = this.invoice.FindNode(this.supplierNodes, StringTable.Get(-371537550));
             this.supplierAddressNodes = this.invoice.bpc(this.supplierNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537582)));
             this.supplierSimpleAddressNodes = this.invoice.bpc(this.supplierAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537588)));
             this.supplierDetailedAddressNodes = this.invoice.bpc(this.supplierAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537608)));
             if (this.supplierSimpleAddressNodes != null) {
-              this.supplierAddressPart1 = this.invoice.nzg(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))) != null ? this.invoice.nzg(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))).GetDate().Trim() : string.Empty;
-              this.supplierAddressPart2 = this.invoice.nzg(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))) != null ? this.invoice.nzg(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))).GetDate().Trim() : string.Empty;
-              this.supplierAddressPart3 = this.invoice.nzg(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537674))) != null ? this.invoice.nzg(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537674))).GetDate().Trim() : string.Empty;
+              this.supplierAddressPart1 = this.invoice.FindNode(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))) != null ? this.invoice.FindNode(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))).GetDate().Trim() : string.Empty;
+              this.supplierAddressPart2 = this.invoice.FindNode(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))) != null ? this.invoice.FindNode(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))).GetDate().Trim() : string.Empty;
+              this.supplierAddressPart3 = this.invoice.FindNode(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537674))) != null ? this.invoice.FindNode(this.supplierSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537674))).GetDate().Trim() : string.Empty;
             } else if (this.supplierDetailedAddressNodes != null) {
-              this.supplierAddressPart1 = this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))) != null ? this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))).GetDate().Trim() : string.Empty;
-              this.supplierAddressPart2 = this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))) != null ? this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))).GetDate().Trim() : string.Empty;
-              this.supplierAddressPart3 = this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537688))) != null ? this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537688))).GetDate().Trim() : string.Empty;
-              this.supplierAddressPart3 += this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537703))) != null ? StringTable.Get(-371548964) + this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537703))).GetDate().Trim() : string.Empty;
-              this.supplierAddressPart3 += this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537729))) != null ? StringTable.Get(-371548964) + this.invoice.nzg(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537729))).GetDate().Trim() : string.Empty;
+              this.supplierAddressPart1 = this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))) != null ? this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))).GetDate().Trim() : string.Empty;
+              this.supplierAddressPart2 = this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))) != null ? this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))).GetDate().Trim() : string.Empty;
+              this.supplierAddressPart3 = this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537688))) != null ? this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537688))).GetDate().Trim() : string.Empty;
+              this.supplierAddressPart3 += this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537703))) != null ? StringTable.Get(-371548964) + this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537703))).GetDate().Trim() : string.Empty;
+              this.supplierAddressPart3 += this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537729))) != null ? StringTable.Get(-371548964) + this.invoice.FindNode(this.supplierDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537729))).GetDate().Trim() : string.Empty;
               this.supplierAddressPart3 = this.supplierAddressPart3.Trim();
             }
-            this.customerNameNode = this.invoice.nzg(this.customerNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537760)));
+            this.customerNameNode = this.invoice.FindNode(this.customerNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537760)));
             this.customerName = this.customerNameNode == null ? this.localizer.Translate(StringTable.Get(-371537761)) : this.customerNameNode.GetDate();
             this.customerVatDataNodes = this.invoice.bpc(this.customerNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537782)));
             if (this.customerVatDataNodes != null) {
               this.customerTaxNumberNodes = this.invoice.bpc(this.customerVatDataNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537820)));
-              this.communityVatNumberNode = this.invoice.nzg(this.customerVatDataNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537828)));
-              this.thirdStateTaxIdNode = this.invoice.nzg(this.customerVatDataNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537867)));
+              this.communityVatNumberNode = this.invoice.FindNode(this.customerVatDataNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537828)));
+              this.thirdStateTaxIdNode = this.invoice.FindNode(this.customerVatDataNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537867)));
             }
-            this.customerVatStatusNode = this.invoice.nzg(this.customerNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537873)));
+            this.customerVatStatusNode = this.invoice.FindNode(this.customerNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537873)));
             success = this.customerTaxNumberNodes != null || this.communityVatNumberNode != null || this.thirdStateTaxIdNode != null || this.customerVatStatusNode != null && this.customerVatStatusNode.GetDate() == StringTable.Get(-371537913);
             if (success) {
               if (this.customerTaxNumberNodes != null) {
-                this.customerTaxpayerIdNode = this.customerTaxNumberNodes != null ? this.invoice.nzg(this.customerTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537502))) : (TreeNode)null;
-                this.customerVatCodeNode = this.customerTaxNumberNodes != null ? this.invoice.nzg(this.customerTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537517))) : (TreeNode)null;
-                this.customerCountyCodeNode = this.invoice.nzg(this.customerTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537531)));
+                this.customerTaxpayerIdNode = this.customerTaxNumberNodes != null ? this.invoice.FindNode(this.customerTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537502))) : (TreeNode)null;
+                this.customerVatCodeNode = this.customerTaxNumberNodes != null ? this.invoice.FindNode(this.customerTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537517))) : (TreeNode)null;
+                this.customerCountyCodeNode = this.invoice.FindNode(this.customerTaxNumberNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537531)));
                 this.customerTaxNumber = (this.customerTaxpayerIdNode != null ? this.customerTaxpayerIdNode.GetDate() : string.Empty) + StringTable.Get(-371548739) + (this.customerVatCodeNode != null ? this.customerVatCodeNode.GetDate() : string.Empty) + StringTable.Get(-371548739) + (this.customerCountyCodeNode != null ? this.customerCountyCodeNode.GetDate() : string.Empty);
               } else if (this.communityVatNumberNode != null)
                 this.customerTaxNumber = this.communityVatNumberNode.GetDate();
@@ -211,15 +211,15 @@ public sealed class ReportPrinter {
               this.customerSimpleAddressNodes = this.customerAddressNodes != null ? this.invoice.bpc(this.customerAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537588))) : null;
               this.customerDetailedAddressNodes = this.customerAddressNodes != null ? this.invoice.bpc(this.customerAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537608))) : null;
               if (this.customerSimpleAddressNodes != null) {
-                this.customerAddressPart1 = this.invoice.nzg(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))) != null ? this.invoice.nzg(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))).GetDate().Trim() : string.Empty;
-                this.customerAddressPart2 = this.invoice.nzg(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))) != null ? this.invoice.nzg(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))).GetDate().Trim() : string.Empty;
-                this.customerAddressPart3 = this.invoice.nzg(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537674))) != null ? this.invoice.nzg(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537674))).GetDate().Trim() : string.Empty;
+                this.customerAddressPart1 = this.invoice.FindNode(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))) != null ? this.invoice.FindNode(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))).GetDate().Trim() : string.Empty;
+                this.customerAddressPart2 = this.invoice.FindNode(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))) != null ? this.invoice.FindNode(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))).GetDate().Trim() : string.Empty;
+                this.customerAddressPart3 = this.invoice.FindNode(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537674))) != null ? this.invoice.FindNode(this.customerSimpleAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537674))).GetDate().Trim() : string.Empty;
               } else if (this.customerDetailedAddressNodes != null) {
-                this.customerAddressPart1 = this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))) != null ? this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))).GetDate().Trim() : string.Empty;
-                this.customerAddressPart2 = this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))) != null ? this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))).GetDate().Trim() : string.Empty;
-                this.customerAddressPart3 = this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537688))) != null ? this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537688))).GetDate().Trim() : string.Empty;
-                this.customerAddressPart3 += this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537703))) != null ? StringTable.Get(-371548964) + this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537703))).GetDate().Trim() : string.Empty;
-                this.customerAddressPart3 += this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537729))) != null ? StringTable.Get(-371548964) + this.invoice.nzg(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537729))).GetDate().Trim() : string.Empty;
+                this.customerAddressPart1 = this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))) != null ? this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537646))).GetDate().Trim() : string.Empty;
+                this.customerAddressPart2 = this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))) != null ? this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537661))).GetDate().Trim() : string.Empty;
+                this.customerAddressPart3 = this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537688))) != null ? this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537688))).GetDate().Trim() : string.Empty;
+                this.customerAddressPart3 += this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537703))) != null ? StringTable.Get(-371548964) + this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537703))).GetDate().Trim() : string.Empty;
+                this.customerAddressPart3 += this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537729))) != null ? StringTable.Get(-371548964) + this.invoice.FindNode(this.customerDetailedAddressNodes, exporter.FormatQueryKey(exporter.addressElementPath, StringTable.Get(-371537729))).GetDate().Trim() : string.Empty;
                 this.customerAddressPart3 = this.customerAddressPart3.Trim();
               } else {
                 this.customerAddressPart1 = string.Empty;
@@ -238,71 +238,71 @@ public sealed class ReportPrinter {
               string fontName = this.queryService.SaveRecordFields(StringTable.Get(-371536984), (string)null, (string)null, (string)null);
               this.titleStyle = new TextStyle() {
                 Name = fontName,
-                ced = new System.Windows.Media.FontFamily(fontName)
+                Family = new System.Windows.Media.FontFamily(fontName)
               };
-              this.titleStyle.ceg(true);
-              this.titleStyle.cef(false);
-              this.titleStyle.ceh(false);
+              this.titleStyle.SetBold(true);
+              this.titleStyle.SetItalic(false);
+              this.titleStyle.SetUnderline(false);
               this.titleStyle.Size = this.document.ToFontSize(14);
-              this.titleStyle.cee = this.document.CreateFont(fontName, false, true, false);
+              this.titleStyle.Font = this.document.CreateFont(fontName, false, true, false);
               this.normalStyle = new TextStyle() {
                 Name = fontName,
-                ced = new System.Windows.Media.FontFamily(fontName)
+                Family = new System.Windows.Media.FontFamily(fontName)
               };
-              this.normalStyle.ceg(false);
-              this.normalStyle.cef(false);
-              this.normalStyle.ceh(false);
+              this.normalStyle.SetBold(false);
+              this.normalStyle.SetItalic(false);
+              this.normalStyle.SetUnderline(false);
               this.normalStyle.Size = this.document.ToFontSize(10);
-              this.normalStyle.cee = this.document.CreateFont(fontName, false, false, false);
+              this.normalStyle.Font = this.document.CreateFont(fontName, false, false, false);
               this.boldStyle = new TextStyle() {
                 Name = fontName,
-                ced = new System.Windows.Media.FontFamily(fontName)
+                Family = new System.Windows.Media.FontFamily(fontName)
               };
-              this.boldStyle.ceg(true);
-              this.boldStyle.cef(false);
-              this.boldStyle.ceh(false);
+              this.boldStyle.SetBold(true);
+              this.boldStyle.SetItalic(false);
+              this.boldStyle.SetUnderline(false);
               this.boldStyle.Size = this.document.ToFontSize(10);
-              this.boldStyle.cee = this.document.CreateFont(fontName, false, true, false);
+              this.boldStyle.Font = this.document.CreateFont(fontName, false, true, false);
               this.smallStyle = new TextStyle() {
                 Name = fontName,
-                ced = new System.Windows.Media.FontFamily(fontName)
+                Family = new System.Windows.Media.FontFamily(fontName)
               };
-              this.smallStyle.ceg(false);
-              this.smallStyle.cef(false);
-              this.smallStyle.ceh(false);
+              this.smallStyle.SetBold(false);
+              this.smallStyle.SetItalic(false);
+              this.smallStyle.SetUnderline(false);
               this.smallStyle.Size = this.document.ToFontSize(8);
-              this.smallStyle.cee = this.document.CreateFont(fontName, false, false, false);
+              this.smallStyle.Font = this.document.CreateFont(fontName, false, false, false);
               this.smallBoldStyle = new TextStyle() {
                 Name = fontName,
-                ced = new System.Windows.Media.FontFamily(fontName)
+                Family = new System.Windows.Media.FontFamily(fontName)
               };
-              this.smallBoldStyle.ceg(true);
-              this.smallBoldStyle.cef(false);
-              this.smallBoldStyle.ceh(false);
+              this.smallBoldStyle.SetBold(true);
+              this.smallBoldStyle.SetItalic(false);
+              this.smallBoldStyle.SetUnderline(false);
               this.smallBoldStyle.Size = this.document.ToFontSize(8);
-              this.smallBoldStyle.cee = this.document.CreateFont(fontName, false, true, false);
+              this.smallBoldStyle.Font = this.document.CreateFont(fontName, false, true, false);
               this.footerStyle = new TextStyle() {
                 Name = fontName,
-                ced = new System.Windows.Media.FontFamily(fontName)
+                Family = new System.Windows.Media.FontFamily(fontName)
               };
-              this.footerStyle.ceg(false);
-              this.footerStyle.cef(false);
-              this.footerStyle.ceh(false);
+              this.footerStyle.SetBold(false);
+              this.footerStyle.SetItalic(false);
+              this.footerStyle.SetUnderline(false);
               this.footerStyle.Size = this.document.ToFontSize(7);
-              this.footerStyle.cee = this.document.CreateFont(fontName, false, false, false);
+              this.footerStyle.Font = this.document.CreateFont(fontName, false, false, false);
               double vatRate = 0.0;
               double netAmount = 0.0;
               double summaryRate = 0.0;
               double vatAmount = 0.0;
               double unitPrice = 0.0;
               double quantity = 0.0;
-              this.deliveryDateNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536997)));
-              this.currencyNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537039)));
-              this.exchangeRateNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537044)));
-              this.paymentMethodNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537061)));
+              this.deliveryDateNode = this.invoice.FindNode(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371536997)));
+              this.currencyNode = this.invoice.FindNode(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537039)));
+              this.exchangeRateNode = this.invoice.FindNode(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537044)));
+              this.paymentMethodNode = this.invoice.FindNode(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537061)));
               this.paymentMethodText = this.paymentMethodNode == null ? this.localizer.Translate(StringTable.Get(-371537217)) : (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537097)) ? (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537109)) ? (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537141)) ? (!(this.paymentMethodNode.GetDate() == StringTable.Get(-371537169)) ? this.localizer.Translate(StringTable.Get(-371537202)) : this.localizer.Translate(StringTable.Get(-371537199))) : this.localizer.Translate(StringTable.Get(-371537154))) : this.localizer.Translate(StringTable.Get(-371537126))) : this.localizer.Translate(StringTable.Get(-371537094)));
-              this.paymentDateNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537238)));
-              this.appearanceNode = this.invoice.nzg(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537256)));
+              this.paymentDateNode = this.invoice.FindNode(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537238)));
+              this.appearanceNode = this.invoice.FindNode(this.detailNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537256)));
               this.summaryNodes = this.invoice.bpc(this.invoiceNodes, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371537286)));
               string description = string.Empty;
               string unitName = string.Empty;
@@ -347,8 +347,8 @@ public sealed class ReportPrinter {
                           List<TreeNode> netNodes = this.invoice.bpc(amountNodes, StringTable.Get(-371538496));
                           if (netNodes != null)
                           {
-                            TreeNode netNode = this.invoice.nzg(netNodes, StringTable.Get(-371538504));
-                            TreeNode netHomeNode = this.invoice.nzg(netNodes, StringTable.Get(-371538540));
+                            TreeNode netNode = this.invoice.FindNode(netNodes, StringTable.Get(-371538504));
+                            TreeNode netHomeNode = this.invoice.FindNode(netNodes, StringTable.Get(-371538540));
                             if (netNode != null && netHomeNode != null)
                               netAmount = this.formatter.ParseNumber(netNode.GetDate());
                             else
@@ -357,7 +357,7 @@ public sealed class ReportPrinter {
                           List<TreeNode> rateNodes = this.invoice.bpc(amountNodes, StringTable.Get(-371538545));
                           if (rateNodes != null)
                           {
-                            TreeNode percentageNode = this.invoice.nzg(rateNodes, StringTable.Get(-371538563));
+                            TreeNode percentageNode = this.invoice.FindNode(rateNodes, StringTable.Get(-371538563));
                             if (percentageNode != null)
                               vatRate = this.formatter.ParseNumber(percentageNode.GetDate()) * 100.0;
                             else
@@ -366,8 +366,8 @@ public sealed class ReportPrinter {
                           List<TreeNode> vatNodes = this.invoice.bpc(amountNodes, StringTable.Get(-371538583));
                           if (vatNodes != null)
                           {
-                            TreeNode vatNode = this.invoice.nzg(vatNodes, StringTable.Get(-371538617));
-                            TreeNode vatHomeNode = this.invoice.nzg(vatNodes, StringTable.Get(-371538637));
+                            TreeNode vatNode = this.invoice.FindNode(vatNodes, StringTable.Get(-371538617));
+                            TreeNode vatHomeNode = this.invoice.FindNode(vatNodes, StringTable.Get(-371538637));
                             if (vatNode != null && vatHomeNode != null)
                               vatAmount = this.formatter.ParseNumber(vatNode.GetDate());
                           }
@@ -385,7 +385,7 @@ public sealed class ReportPrinter {
                           List<TreeNode> rateNodes = this.invoice.bpc(simplifiedNodes, StringTable.Get(-371538545));
                           if (rateNodes != null)
                           {
-                            TreeNode contentNode = this.invoice.nzg(rateNodes, StringTable.Get(-371538674));
+                            TreeNode contentNode = this.invoice.FindNode(rateNodes, StringTable.Get(-371538674));
                             if (contentNode != null)
                             {
                               vatRate = !(contentNode.GetDate() == StringTable.Get(-371538689)) ? (!(contentNode.GetDate() == StringTable.Get(-371538720)) ? (!(contentNode.GetDate() == StringTable.Get(-371538731)) ? System.Math.Round(this.formatter.ParseNumber(contentNode.GetDate()) / (1.0 - this.formatter.ParseNumber(contentNode.GetDate())), 2, MidpointRounding.AwayFromZero) * 100.0 : 5.0) : 18.0) : 27.0;
@@ -393,8 +393,8 @@ public sealed class ReportPrinter {
                             else
                               vatRate = 0.0;
                           }
-                          TreeNode grossNode = this.invoice.nzg(simplifiedNodes, StringTable.Get(-371538746));
-                          TreeNode grossHomeNode = this.invoice.nzg(simplifiedNodes, StringTable.Get(-371538778));
+                          TreeNode grossNode = this.invoice.FindNode(simplifiedNodes, StringTable.Get(-371538746));
+                          TreeNode grossHomeNode = this.invoice.FindNode(simplifiedNodes, StringTable.Get(-371538778));
                           if (grossNode != null && grossHomeNode != null)
                           {
                             netAmount = this.formatter.ParseNumber(grossNode.GetDate()) / (100.0 + vatRate) * 100.0;
@@ -452,7 +452,7 @@ public sealed class ReportPrinter {
                       List<TreeNode> rateNodes = this.invoice.bpc(rateChildren, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371538919)));
                       if (rateNodes != null)
                       {
-                        TreeNode percentageNode = this.invoice.nzg(rateNodes, StringTable.Get(-371538563));
+                        TreeNode percentageNode = this.invoice.FindNode(rateNodes, StringTable.Get(-371538563));
                         if (percentageNode != null)
                         {
                           summaryRate = this.formatter.ParseNumber(percentageNode.GetDate()) * 100.0;
@@ -464,8 +464,8 @@ public sealed class ReportPrinter {
                           List<TreeNode> exemptionNodes = this.invoice.bpc(rateNodes, StringTable.Get(-371537933));
                           if (exemptionNodes != null)
                           {
-                            TreeNode codeNode = this.invoice.nzg(exemptionNodes, StringTable.Get(-371537938));
-                            TreeNode reasonNode = this.invoice.nzg(exemptionNodes, StringTable.Get(-371537963));
+                            TreeNode codeNode = this.invoice.FindNode(exemptionNodes, StringTable.Get(-371537938));
+                            TreeNode reasonNode = this.invoice.FindNode(exemptionNodes, StringTable.Get(-371537963));
                             rateCode = codeNode.GetDate();
                             rateLabel = reasonNode.GetDate();
                           }
@@ -474,19 +474,19 @@ public sealed class ReportPrinter {
                             List<TreeNode> outOfScopeNodes = this.invoice.bpc(rateNodes, StringTable.Get(-371537978));
                             if (outOfScopeNodes != null)
                             {
-                              TreeNode codeNode = this.invoice.nzg(outOfScopeNodes, StringTable.Get(-371537938));
-                              TreeNode reasonNode = this.invoice.nzg(outOfScopeNodes, StringTable.Get(-371537963));
+                              TreeNode codeNode = this.invoice.FindNode(outOfScopeNodes, StringTable.Get(-371537938));
+                              TreeNode reasonNode = this.invoice.FindNode(outOfScopeNodes, StringTable.Get(-371537963));
                               rateCode = codeNode.GetDate();
                               rateLabel = reasonNode.GetDate();
                             }
-                            else if (this.invoice.nzg(rateNodes, StringTable.Get(-371537998)) != null)
+                            else if (this.invoice.FindNode(rateNodes, StringTable.Get(-371537998)) != null)
                             {
                               rateCode = StringTable.Get(-371538027);
                               rateLabel = this.localizer.Translate(StringTable.Get(-371538022));
                             }
                             else
                             {
-                              TreeNode caseNode = this.invoice.nzg(rateNodes, StringTable.Get(-371538037));
+                              TreeNode caseNode = this.invoice.FindNode(rateNodes, StringTable.Get(-371538037));
                               if (caseNode != null)
                               {
                                 rateCode = caseNode.GetDate();
@@ -497,7 +497,7 @@ public sealed class ReportPrinter {
                                 List<TreeNode> marginNodes = this.invoice.bpc(rateNodes, StringTable.Get(-371538218));
                                 if (marginNodes != null)
                                 {
-                                  TreeNode marginCodeNode = this.invoice.nzg(marginNodes, StringTable.Get(-371537938));
+                                  TreeNode marginCodeNode = this.invoice.FindNode(marginNodes, StringTable.Get(-371537938));
                                   rateCode = marginCodeNode.GetDate();
                                   if (rateCode == StringTable.Get(-371538226))
                                     rateLabel = this.localizer.Translate(StringTable.Get(-371538245));
@@ -506,7 +506,7 @@ public sealed class ReportPrinter {
                                 }
                                 else
                                 {
-                                  TreeNode noVatNode = this.invoice.nzg(rateNodes, StringTable.Get(-371538319));
+                                  TreeNode noVatNode = this.invoice.FindNode(rateNodes, StringTable.Get(-371538319));
                                   if (noVatNode != null)
                                   {
                                     rateCode = noVatNode.GetDate();
@@ -525,10 +525,10 @@ public sealed class ReportPrinter {
                       }
                       List<TreeNode> netNodes = this.invoice.bpc(rateChildren, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371538340)));
                       if (netNodes != null)
-                        rateNetNode = this.invoice.nzg(netNodes, StringTable.Get(-371538359));
+                        rateNetNode = this.invoice.FindNode(netNodes, StringTable.Get(-371538359));
                       List<TreeNode> vatNodes = this.invoice.bpc(rateChildren, exporter.FormatQueryKey(exporter.summaryElementPath, StringTable.Get(-371538426)));
                       if (vatNodes != null)
-                        rateVatNode = this.invoice.nzg(vatNodes, StringTable.Get(-371539469));
+                        rateVatNode = this.invoice.FindNode(vatNodes, StringTable.Get(-371539469));
                       if (rateLabel != string.Empty)
                         this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), rateLabel, this.smallStyle, Colors.Black, TextAlignment.Left);
                       if (summaryRate != 0.0)

@@ -32,7 +32,7 @@ public sealed class StartupTasks
 
         string userCode = (string)Formatter.GetGlobal(StringTable.Get(-371586104));
         UserRecord user = new QueryService().LoadRecordDetails(null, userCode);
-        Formatter.bli(StringTable.Get(-371484176), user.GetCheckRights());
+        Formatter.SetGlobal(StringTable.Get(-371484176), user.GetCheckRights());
 
         new MenuBuilder().BuildMenus(userCode, (Menu)Formatter.GetGlobal(StringTable.Get(-371484336)), (ToolBar)Formatter.GetGlobal(StringTable.Get(-371484349)));
         ((Image)Formatter.GetGlobal(StringTable.Get(-371484367))).Source = new BitmapImage(new Uri(StringTable.Get(-371507724), UriKind.Absolute));
@@ -52,7 +52,7 @@ public sealed class StartupTasks
     /// <summary>A beállításban megadott menüpont futtatása</summary>
     public Task cjw(Window p_Window, string p_Setting)
     {
-        int id = new Formatter().nxb(queryService.SaveRecordFields(p_Setting, null, null, null));
+        int id = new Formatter().ToInt(queryService.SaveRecordFields(p_Setting, null, null, null));
         MenuBuilder.RunMenuAction((string)Formatter.GetGlobal(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.GetGlobal(StringTable.Get(-371508114)), id, (bool)Formatter.GetGlobal(StringTable.Get(-371484176)));
         p_Window.Activate();
         return Task.CompletedTask;

@@ -16,20 +16,15 @@ public sealed class TextStyle
     public PdfSharp.Drawing.XFont Font { get; set; }
 
     // Betűcsalád
-    public System.Windows.Media.FontFamily ced { get { return Family; } set { Family = value; } }
     public System.Windows.Media.FontFamily FontFamily { get { return Family; } set { Family = value; } }
     public System.Windows.Media.FontFamily fteUnicode { get { return Family; } set { Family = value; } }
 
     // Félkövér, dőlt, aláhúzott
-    public void ceg(bool p_Value) { Bold = p_Value; }
     public void SetBold(bool p_Value) { Bold = p_Value; }
-    public void cef(bool p_Value) { Italic = p_Value; }
     public void SetItalic(bool p_Value) { Italic = p_Value; }
-    public void ceh(bool p_Value) { Underline = p_Value; }
     public void SetUnderline(bool p_Value) { Underline = p_Value; }
 
     // A nyomtatási motor betűje
-    public PdfSharp.Drawing.XFont cee { get { return Font; } set { Font = value; } }
     public PdfSharp.Drawing.XFont PdfFont { get { return Font; } set { Font = value; } }
     public PdfSharp.Drawing.XFont Handle { get { return Font; } set { Font = value; } }
     public PdfSharp.Drawing.XFont fntSign { get { return Font; } set { Font = value; } }

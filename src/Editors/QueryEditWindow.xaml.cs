@@ -118,9 +118,9 @@ namespace Editors {
 			bool b = !z.Status;
 
 			if (z.Status) {
-				statusPanel.gcd.Text = localizer.Translate(StringTable.Get(-371459666)) + codeBox.Text;
+				statusPanel.MessageText.Text = localizer.Translate(StringTable.Get(-371459666)) + codeBox.Text;
 			} else {
-				statusPanel.gcd.Text = string.Empty;
+				statusPanel.MessageText.Text = string.Empty;
 			}
 
 			z.FreeQuery();

@@ -174,10 +174,10 @@ namespace Editors
 			bool isFree = !queryService.TryGetFieldWithTransaction(codeBox.Text, numberBox.Text, out string existingValue, null);
 			if (!isFree)
 			{
-				itemSelector.gcd.Text = localizer.Translate(StringTable.Get(-371468249)) + numberBox.Text;
+				itemSelector.MessageText.Text = localizer.Translate(StringTable.Get(-371468249)) + numberBox.Text;
 				return isFree;
 			}
-			itemSelector.gcd.Text = string.Empty;
+			itemSelector.MessageText.Text = string.Empty;
 			return isFree;
 		}
 

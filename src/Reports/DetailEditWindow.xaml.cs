@@ -141,11 +141,11 @@ namespace Reports
             bool tmpRes = queryService.TryGetFieldWithTransaction(CodeTextBox.Text, LevelTextBox.Text, out tmpReg, null);
             if (!tmpRes)
             {
-                StatusView.gcd.Text = localizer.Translate(StringTable.Get(-371488574)) + LevelTextBox.Text;
+                StatusView.MessageText.Text = localizer.Translate(StringTable.Get(-371488574)) + LevelTextBox.Text;
                 return tmpRes;
             }
             LevelDescriptionBox.Text = tmpReg;
-            StatusView.gcd.Text = string.Empty;
+            StatusView.MessageText.Text = string.Empty;
             return tmpRes;
         }
 

@@ -166,8 +166,8 @@ namespace Reports
             string year = queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
             bool success = true;
             int count = 0;
-            DateTime yearStart = new DateTime(formatter.nxb(year), 1, 1);
-            DateTime yearEnd = new DateTime(formatter.nxb(year), 12, 31);
+            DateTime yearStart = new DateTime(formatter.ToInt(year), 1, 1);
+            DateTime yearEnd = new DateTime(formatter.ToInt(year), 12, 31);
             Shared.MyQuery headerQuery = connection.AddQuery(StringTable.Get(-371466795), new List<QueryParameter>(), true);
             Shared.MyQuery itemQuery = connection.AddQuery(StringTable.Get(-371466843), new List<QueryParameter>(), true);
             Shared.MyQuery accountQuery = connection.AddQuery(StringTable.Get(-371466894), new List<QueryParameter>(), true);
@@ -247,7 +247,7 @@ namespace Reports
                                             itemQuery.FieldPut(StringTable.Get(-371466968), StringTable.Get(-371489001));
                                             itemQuery.FieldPut(StringTable.Get(-371527089), code);
                                             success &= itemQuery.Insert(StringTable.Get(-371564777), transaction) >= 0;
-                                            itemCode = formatter.blj(formatter.nxb(itemCode) + 1, 5);
+                                            itemCode = formatter.blj(formatter.ToInt(itemCode) + 1, 5);
                                             itemTable.MoveBy(1);
                                         }
                                         itemTable.Close();
@@ -289,7 +289,7 @@ namespace Reports
                                 break;
                             }
                         }
-                        code = formatter.blj(formatter.nxb(code) + 1, 3);
+                        code = formatter.blj(formatter.ToInt(code) + 1, 3);
                     }
                     accountQuery.FreeQuery();
                     itemQuery.FreeQuery();

@@ -97,8 +97,8 @@ namespace Reports
         {
             GLOBAL_yearText = GLOBAL_query.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
 
-            DateTime date1 = new DateTime(GLOBAL_formatter.nxb(GLOBAL_yearText), 1, 1);
-            DateTime date2 = new DateTime(GLOBAL_formatter.nxb(GLOBAL_yearText), 12, 31);
+            DateTime date1 = new DateTime(GLOBAL_formatter.ToInt(GLOBAL_yearText), 1, 1);
+            DateTime date2 = new DateTime(GLOBAL_formatter.ToInt(GLOBAL_yearText), 12, 31);
             GLOBAL_binding = new BindingHost(this)
             {
                 TableName = String.Empty,
@@ -151,12 +151,12 @@ namespace Reports
 
         private TextStyle CreateFont(string fontName, bool bold, int size)
         {
-            TextStyle font = new TextStyle() { Name = fontName, ced = new FontFamily(fontName) };
-            font.ceg(bold);
-            font.cef(false);
-            font.ceh(false);
+            TextStyle font = new TextStyle() { Name = fontName, Family = new FontFamily(fontName) };
+            font.SetBold(bold);
+            font.SetItalic(false);
+            font.SetUnderline(false);
             font.Size = GLOBAL_class_MSPrint.ToFontSize(size);
-            font.cee = GLOBAL_class_MSPrint.CreateFont(fontName, false, bold, false);
+            font.Font = GLOBAL_class_MSPrint.CreateFont(fontName, false, bold, false);
             return font;
         }
 
@@ -186,8 +186,8 @@ namespace Reports
             {
                 GLOBAL_class_MSPrint.NewPage();
             }
-            PrintCell(1d, 26d, GLOBAL_formatter.bll(dtDATE1), TextAlignment.Left);
-            PrintCell(26d, 51d, GLOBAL_formatter.bll(dtDATE2), TextAlignment.Left);
+            PrintCell(1d, 26d, GLOBAL_formatter.ToDateText(dtDATE1), TextAlignment.Left);
+            PrintCell(26d, 51d, GLOBAL_formatter.ToDateText(dtDATE2), TextAlignment.Left);
             PrintCell(52d, 74d, sREFERENCE, TextAlignment.Left);
             PrintCell(75d, 92d, sREFERENCE_TYPE, TextAlignment.Left);
             PrintCell(92d, 116d, dbJAVITOTT.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
@@ -577,9 +577,9 @@ namespace Reports
                 AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587910)), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587928)), TextAlignment.Right, 1d, 194d, GLOBAL_fontHeBCalibri, true);
 
-                AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_dateFrom), TextAlignment.Left, 1d, 194d, GLOBAL_fontHeCalibri, false);
-                AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_dateTo), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeCalibri, false);
-                AddHeaderCell(GLOBAL_formatter.bll(GLOBAL_asOfDate), TextAlignment.Right, 1d, 194d, GLOBAL_fontHeCalibri, true);
+                AddHeaderCell(GLOBAL_formatter.ToDateText(GLOBAL_dateFrom), TextAlignment.Left, 1d, 194d, GLOBAL_fontHeCalibri, false);
+                AddHeaderCell(GLOBAL_formatter.ToDateText(GLOBAL_dateTo), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeCalibri, false);
+                AddHeaderCell(GLOBAL_formatter.ToDateText(GLOBAL_asOfDate), TextAlignment.Right, 1d, 194d, GLOBAL_fontHeCalibri, true);
 
                 GLOBAL_class_MSPrint.DrawHeader(GLOBAL_table);
                 GLOBAL_class_MSPrint.DrawBox(97d, 10d, 97d, GLOBAL_table.cnr() * v4, Color.FromRgb(0, 0, 0), 1);

@@ -49,7 +49,7 @@ namespace Reports
             remainderBox.Text = string.Empty;
 
             UpdateLayout();
-            int savedIndex = formatter.nxb(queryService.SaveRecordFields(StringTable.Get(-371462962), string.Empty, null, null));
+            int savedIndex = formatter.ToInt(queryService.SaveRecordFields(StringTable.Get(-371462962), string.Empty, null, null));
             if (savedIndex < items.Count)
                 itemList.SelectedIndex = savedIndex;
             else

@@ -42,8 +42,8 @@ namespace Reports
 
             foreach (InvoiceLine line in record.t136_records)
             {
-                if (formatter.nxb(line.t136_03) > nextCode)
-                    nextCode = formatter.nxb(line.t136_03);
+                if (formatter.ToInt(line.t136_03) > nextCode)
+                    nextCode = formatter.ToInt(line.t136_03);
 
                 if (line.t136_03 == groupCode)
                     groupCount++;

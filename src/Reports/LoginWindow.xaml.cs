@@ -108,7 +108,7 @@ namespace Reports
 
                 if (tmpRes = serverConnection.Connect(UserTextBox.Text, PasswordBox.Password, approectk, appro))
                 {
-                    Formatter.bli(StringTable.Get(-371555370), serverConnection);
+                    Formatter.SetGlobal(StringTable.Get(-371555370), serverConnection);
 
                     if (serverConnection.GetDatabaseType() == StringTable.Get(-371480318))
                     {
@@ -131,12 +131,12 @@ namespace Reports
                             return tmpRes;
                         }
                     }
-                    Formatter.bli(StringTable.Get(-371480579), dataConnection);
+                    Formatter.SetGlobal(StringTable.Get(-371480579), dataConnection);
 
                     queryService = new QueryService();
-                    Formatter.bli(StringTable.Get(-371474267), (object)StringTable.Get(-371474287));
+                    Formatter.SetGlobal(StringTable.Get(-371474267), (object)StringTable.Get(-371474287));
 
-                    Formatter.bli(StringTable.Get(-371581409), (object)queryService.SaveRecordFields(StringTable.Get(-371581409), null, null, null));
+                    Formatter.SetGlobal(StringTable.Get(-371581409), (object)queryService.SaveRecordFields(StringTable.Get(-371581409), null, null, null));
 
                     UserRecord tmpDataSet = queryService.LoadRecordDetails(null, UserTextBox.Text);
                     tmpRes = tmpDataSet != null;
@@ -164,7 +164,7 @@ namespace Reports
                     if (tmpRes)
                     {
                         serverName = UserTextBox.Text;
-                        Formatter.bli(StringTable.Get(-371586104), (object)serverName);
+                        Formatter.SetGlobal(StringTable.Get(-371586104), (object)serverName);
                         queryService.WriteLogEntry(localizer.Translate(StringTable.Get(-371474298)), null);
                         DialogResult = tmpRes;
                     }

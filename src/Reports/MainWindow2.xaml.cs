@@ -14,13 +14,13 @@ namespace Reports
         public MainWindow2()
         {
             InitializeComponent();
-            Formatter.bli(StringTable.Get(-371514848), this);
-            Formatter.bli(StringTable.Get(-371484336), MainMenu);
-            Formatter.bli(StringTable.Get(-371484349), MainToolBar);
-            Formatter.bli(StringTable.Get(-371484367), TrayImage);
-            Formatter.bli(StringTable.Get(-371484227), TitleText);
-            Formatter.bli(StringTable.Get(-371484244), StatusText);
-            Formatter.bli(StringTable.Get(-371482834), (object)StringTable.Get(-371514857));
+            Formatter.SetGlobal(StringTable.Get(-371514848), this);
+            Formatter.SetGlobal(StringTable.Get(-371484336), MainMenu);
+            Formatter.SetGlobal(StringTable.Get(-371484349), MainToolBar);
+            Formatter.SetGlobal(StringTable.Get(-371484367), TrayImage);
+            Formatter.SetGlobal(StringTable.Get(-371484227), TitleText);
+            Formatter.SetGlobal(StringTable.Get(-371484244), StatusText);
+            Formatter.SetGlobal(StringTable.Get(-371482834), (object)StringTable.Get(-371514857));
         }
 
         private void TrayImage_MouseRightButtonDown(object b, MouseButtonEventArgs e)
@@ -224,7 +224,7 @@ namespace Reports
                 if (DialogHelper.Show(this, localizer.Translate(StringTable.Get(-371489227)), localizer.Translate(StringTable.Get(-371508098)), MessageKind.Question))
                     Environment.Exit(0);
             }
-            if (command != string.Empty) MenuBuilder.RunMenuAction((string)Formatter.GetGlobal(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.GetGlobal(StringTable.Get(-371508114)), formatter.nxb(command), (bool)Formatter.GetGlobal(StringTable.Get(-371484176)));
+            if (command != string.Empty) MenuBuilder.RunMenuAction((string)Formatter.GetGlobal(StringTable.Get(-371586104)), (List<MenuBuilder.MenuEntry>)Formatter.GetGlobal(StringTable.Get(-371508114)), formatter.ToInt(command), (bool)Formatter.GetGlobal(StringTable.Get(-371484176)));
         }
     }
 }

@@ -520,7 +520,7 @@ namespace Reports
                 string code = document.Fields[document.CurrentIndex].sr.Text.Trim().PadRight(8, '0');
                 if (!code.Contains(StringTable.Get(-371548964)))
                 {
-                    bool unrestricted = formatter.nxb(queries.SaveRecordFields(StringTable.Get(-371471800), null, null, null)) > 0;
+                    bool unrestricted = formatter.ToInt(queries.SaveRecordFields(StringTable.Get(-371471800), null, null, null)) > 0;
                     bool allowed = true;
                     if (!unrestricted)
                     {
@@ -552,24 +552,24 @@ namespace Reports
                             valid = myQuery.FieldGet(StringTable.Get(-371547357)) != StringTable.Get(-371555223);
                             if (!valid)
                             {
-                                StatusBar.gcd.Text = localizer.Translate(StringTable.Get(-371467896));
+                                StatusBar.MessageText.Text = localizer.Translate(StringTable.Get(-371467896));
                             }
                         }
                         else
                         {
-                            StatusBar.gcd.Text = string.Format(localizer.Translate(StringTable.Get(-371467930)), code);
+                            StatusBar.MessageText.Text = string.Format(localizer.Translate(StringTable.Get(-371467930)), code);
                         }
                         myQuery.FreeQuery();
                     }
                     else
                     {
-                        StatusBar.gcd.Text = localizer.Translate(StringTable.Get(-371467948));
+                        StatusBar.MessageText.Text = localizer.Translate(StringTable.Get(-371467948));
                         valid = false;
                     }
                 }
                 else
                 {
-                    StatusBar.gcd.Text = localizer.Translate(StringTable.Get(-371467966));
+                    StatusBar.MessageText.Text = localizer.Translate(StringTable.Get(-371467966));
                     valid = false;
                 }
             }
@@ -792,7 +792,7 @@ namespace Reports
                 Shared.MyQuery myQuery = queries.OpenByIdentifier(Input109.Text);
                 while (myQuery.Status)
                 {
-                    int slot = formatter.nxb(myQuery.FieldGet(StringTable.Get(-371468172))) - 1;
+                    int slot = formatter.ToInt(myQuery.FieldGet(StringTable.Get(-371468172))) - 1;
                     if (slot < 5)
                     {
                         int offset;

@@ -99,7 +99,7 @@ namespace Reports
 
 		private bool ValidateAmount()
 			{
-			if (this.formatter.nxb(this.AmountBox.Text) != 0)
+			if (this.formatter.ToInt(this.AmountBox.Text) != 0)
 				return this.controller.VerifyCodeState(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.AmountBox, this.AmountResultBox, false);
 			else
 				{
@@ -115,7 +115,7 @@ namespace Reports
 
 		private bool ValidateRate()
 			{
-			if (this.formatter.nxb(this.RateBox.Text) != 0)
+			if (this.formatter.ToInt(this.RateBox.Text) != 0)
 				return this.controller.VerifyCodeState(this.queryService.SaveRecordFields(StringTable.Get(-371471653), null, null, null), this.RateBox, this.RateResultBox, false);
 			else
 				{

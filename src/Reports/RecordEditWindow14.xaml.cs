@@ -128,47 +128,47 @@ namespace Reports {
 				Button = CostCenterLookupButton
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543220), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543220))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), StartDateLabel, StartDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543220), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543220))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), StartDateLabel, StartDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543296), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543296))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), EndDateLabel, EndDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543296), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543296))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), EndDateLabel, EndDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
-			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543337), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543337))) : string.Empty, new ValidationHandler(this.ValidateReviewDate), ReviewDateLabel, ReviewDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543337), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543337))) : string.Empty, new ValidationHandler(this.ValidateReviewDate), ReviewDateLabel, ReviewDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371530156), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371530156)) : 0.0, this.localizer.Translate(StringTable.Get(-371530156)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.ValidateAmount), AmountLabel, AmountTextBox, null, null));
-			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543114), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543114))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), PostDateLabel, PostDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543114), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543114))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), PostDateLabel, PostDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371481773), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481773)) : 0.0, this.localizer.Translate(StringTable.Get(-371481773)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateRate), RateLabel, RateTextBox, null, null));
-			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543141), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543141))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), ExpiryDateLabel, ExpiryDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543141), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543141))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), ExpiryDateLabel, ExpiryDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371544036), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544036)) : 0.0, this.localizer.Translate(StringTable.Get(-371544036)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.ValidateValue), InterestLabel, InterestTextBox, null, null));
-			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543112), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543112))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), MaturityLabel, MaturityTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543112), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543112))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), MaturityLabel, MaturityTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
 				}
 			}, null));
 			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371481787), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481787)) : 0.0, this.localizer.Translate(StringTable.Get(-371481787)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateAccrualRate), AccrualRateLabel, AccrualRateTextBox, null, null));
-			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543155), (this.record != null) ? this.formatter.bll(this.record.FieldGetDate(StringTable.Get(-371543155))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), AccrualDateLabel, AccrualDateTextBox, new List<KeyBinding> {
+			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543155), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543155))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), AccrualDateLabel, AccrualDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
 				Handler = new CommandHandler(this.controller.odt)
@@ -250,7 +250,7 @@ namespace Reports {
 					v = this.controller.odx(StringTable.Get(-371543337));
 					long days = (long)(365.0 / num * 100.0);
 					v = v.AddDays((double)days);
-					this.controller.SetValue(StringTable.Get(-371543141), this.formatter.bll(v));
+					this.controller.SetValue(StringTable.Get(-371543141), this.formatter.ToDateText(v));
 				}
 			}
 			return true;
@@ -264,7 +264,7 @@ namespace Reports {
 					v = this.controller.odx(StringTable.Get(-371543337));
 					long days = (long)(365.0 / num * 100.0);
 					v = v.AddDays((double)days);
-					this.controller.SetValue(StringTable.Get(-371543155), this.formatter.bll(v));
+					this.controller.SetValue(StringTable.Get(-371543155), this.formatter.ToDateText(v));
 				}
 			}
 			return true;
@@ -660,7 +660,7 @@ namespace Reports {
 				} else {
 					Shared.MyQuery sequence = this.queryService.OpenByIdWithTransaction(code, transaction);
 					if (sequence.Status) {
-						partnerCode = this.formatter.blj(this.formatter.nxb(sequence.FieldGet(StringTable.Get(-371481913))) + 1, 7);
+						partnerCode = this.formatter.blj(this.formatter.ToInt(sequence.FieldGet(StringTable.Get(-371481913))) + 1, 7);
 					} else {
 						partnerCode = this.formatter.blj(1, 7);
 					}

@@ -100,12 +100,12 @@ namespace Reports
                 {
                     this.field30Box.Text = query.FieldGet(StringTable.Get(-371473868));
                 }
-                this.controller.StatusPanel.gcd.Text = string.Empty;
+                this.controller.StatusPanel.MessageText.Text = string.Empty;
             }
             else
             {
                 this.statusBox.Text = string.Empty;
-                this.controller.StatusPanel.gcd.Text = this.localizer.Translate(StringTable.Get(-371523072));
+                this.controller.StatusPanel.MessageText.Text = this.localizer.Translate(StringTable.Get(-371523072));
             }
             query.FreeQuery();
             return status;
@@ -163,11 +163,11 @@ namespace Reports
                 Shared.MyQuery query = connect.AddQuery(queryString, pars, true);
                 if (query.Status)
                 {
-                    this.controller.StatusPanel.gcd.Text = this.localizer.Translate(StringTable.Get(-371516031));
+                    this.controller.StatusPanel.MessageText.Text = this.localizer.Translate(StringTable.Get(-371516031));
                 }
                 else
                 {
-                    this.controller.StatusPanel.gcd.Text = string.Empty;
+                    this.controller.StatusPanel.MessageText.Text = string.Empty;
                 }
                 query.FreeQuery();
             }
@@ -221,7 +221,7 @@ namespace Reports
                 int num = (int) (DateTime.Now - time).TotalDays;
                 if ((num > 365) || (num < -365))
                 {
-                    this.controller.StatusPanel.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
+                    this.controller.StatusPanel.MessageText.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
                 }
             }
             return flag;
@@ -238,7 +238,7 @@ namespace Reports
                     int num = (int) (DateTime.Now - time).TotalDays;
                     if ((num > 365) || (num < -365))
                     {
-                        this.controller.StatusPanel.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
+                        this.controller.StatusPanel.MessageText.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace Reports
                     int num = (int) (DateTime.Now - time).TotalDays;
                     if ((num > 365) || (num < -365))
                     {
-                        this.controller.StatusPanel.gcd.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
+                        this.controller.StatusPanel.MessageText.Text = string.Format(this.localizer.Translate(StringTable.Get(-371516035)), num);
                     }
                 }
             }
@@ -358,7 +358,7 @@ namespace Reports
         {
             double num = this.controller.odw(StringTable.Get(-371587775));
             double num2 = this.controller.odw(StringTable.Get(-371523684));
-            int index = (this.formatter.nxb(this.queryService.SaveRecordFields(StringTable.Get(-371563907), null, null, null)) > 0) ? 0 : 2;
+            int index = (this.formatter.ToInt(this.queryService.SaveRecordFields(StringTable.Get(-371563907), null, null, null)) > 0) ? 0 : 2;
             this.controller.SetValue(StringTable.Get(-371523670), num * num2, index);
             return true;
         }

@@ -44,7 +44,7 @@ namespace Reports
         {
             if (context.Mode != EditMode.Insert)
             {
-                record = queryService.OpenByDateRange(formatter.nwr(context.GetFieldValue(StringTable.Get(-371587803))), formatter.nwr(context.GetFieldValue(StringTable.Get(-371587789))));
+                record = queryService.OpenByDateRange(formatter.ParseDate(context.GetFieldValue(StringTable.Get(-371587803))), formatter.ParseDate(context.GetFieldValue(StringTable.Get(-371587789))));
             }
             var str = new[] { localizer.Translate(StringTable.Get(-371466609)), localizer.Translate(StringTable.Get(-371466640)), localizer.Translate(StringTable.Get(-371466651)) };
             Title = context.GetTitle() + StringTable.Get(-371551719) + str[(int)context.Mode];

@@ -64,10 +64,10 @@ namespace Reports
             binder.Fields.Add(binder.CreateField(StringTable.Get(-371568572), context.Mode == EditMode.etpAdd ? string.Empty : context.GetValue(StringTable.Get(-371568572)), new ValidationHandler(ValidateCode), CodeLabel, CodeTextBox, new List<KeyBinding>
             { new KeyBinding() { Key=Key.F1, Handler=new CommandHandler(LookupCode), Button=CodeLookupButton } }, CodeNameBox));
 
-            binder.Fields.Add(binder.CreateField(StringTable.Get(-371458686), context.Mode == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.GetValue(StringTable.Get(-371458686)))), new ValidationHandler(binder.ValidateDate), FirstLabel, FirstTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.CreateField(StringTable.Get(-371458686), context.Mode == EditMode.etpAdd ? string.Empty : formatter.ToDateText(formatter.ParseDate(context.GetValue(StringTable.Get(-371458686)))), new ValidationHandler(binder.ValidateDate), FirstLabel, FirstTextBox, new List<KeyBinding>
             { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
 
-            binder.Fields.Add(binder.CreateField(StringTable.Get(-371458700), context.Mode == EditMode.etpAdd ? string.Empty : formatter.bll(formatter.nwr(context.GetValue(StringTable.Get(-371458700)))), new ValidationHandler(binder.ValidateDate), SecondLabel, SecondTextBox, new List<KeyBinding>
+            binder.Fields.Add(binder.CreateField(StringTable.Get(-371458700), context.Mode == EditMode.etpAdd ? string.Empty : formatter.ToDateText(formatter.ParseDate(context.GetValue(StringTable.Get(-371458700)))), new ValidationHandler(binder.ValidateDate), SecondLabel, SecondTextBox, new List<KeyBinding>
             { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
             binder.Start();
         }

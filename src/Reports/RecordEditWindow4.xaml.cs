@@ -135,7 +135,7 @@ namespace Reports
 
             mi_Tu.Fields.Add(mi_Tu.CreateField(
                 StringTable.Get(-371543774),
-                mi_Qoty == null ? string.Empty : mi_GwCe.bll(mi_Qoty.FieldGetDate(StringTable.Get(-371543774))),
+                mi_Qoty == null ? string.Empty : mi_GwCe.ToDateText(mi_Qoty.FieldGetDate(StringTable.Get(-371543774))),
                 new ValidationHandler(ValidateDate),
                 DateLabel,
                 DateBox,

@@ -85,9 +85,9 @@ namespace Reports {
 			SecondBox.Text = SecondBox.Text.PadLeft(3, '0');
 			bool by = !queryService.TryGetFieldValue(FirstBox.Text, SecondBox.Text, out _);
 			if(!by) {
-				StatusView.gcd.Text = localizer.Translate(StringTable.Get(-371469254)) + SecondBox.Text;
+				StatusView.MessageText.Text = localizer.Translate(StringTable.Get(-371469254)) + SecondBox.Text;
 			} else {
-				StatusView.gcd.Text = string.Empty;
+				StatusView.MessageText.Text = string.Empty;
 			}
 			return by;
 		}

@@ -54,7 +54,7 @@ namespace Reports
             if (mode != EditMode.Insert)
                 record = connection.AddQuery("SELECT * FROM " + controller.TableName + " WHERE " + code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = request.GetValue(code) } }, true);
             Func<int, string> value = key => record != null ? record.FieldGet(StringTable.Get(key)) : string.Empty;
-            int year = formatter.nxb(queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null));
+            int year = formatter.ToInt(queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null));
             if (year < 1900)
                 year = DateTime.Today.Year;
             string text = StringTable.Get(-371555410), date = StringTable.Get(-371555547);

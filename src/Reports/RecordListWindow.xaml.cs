@@ -351,13 +351,13 @@ namespace Reports
                 else
                 {
                     var formatter = new Formatter();
-                    var rowFormId = formatter.nxb(context.GetValue(StringTable.Get(-371563531)));
+                    var rowFormId = formatter.ToInt(context.GetValue(StringTable.Get(-371563531)));
                     if (context.GetValue(StringTable.Get(-371525681)) != string.Empty && rowFormId != 9 && rowFormId != 10)
                     {
                         var firstValue = context.Parent.GetValue(StringTable.Get(-371524298));
                         var secondValue = context.Parent.GetValue(StringTable.Get(-371546905));
                         var key = context.GetValue(StringTable.Get(-371525711));
-                        formId = formatter.nxb(context.GetValue(StringTable.Get(-371560350)));
+                        formId = formatter.ToInt(context.GetValue(StringTable.Get(-371560350)));
                         if (formId == Formatter.bkq)
                         {
                             _ = new EntryWindow(context, context.Window, formId, firstValue, secondValue, key, StringTable.Get(-371487633), context.Mode, true)

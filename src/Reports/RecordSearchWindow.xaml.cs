@@ -79,7 +79,7 @@ namespace Reports
                         return;
                     }
 
-                    StrKeres = g.FormatDate(g.nwr(searchBox.Text));
+                    StrKeres = g.FormatDate(g.ParseDate(searchBox.Text));
                 }
                 else if (sTipus == "TEXT" || sTipus == "VARCHAR")
                 {
@@ -141,7 +141,7 @@ namespace Reports
             }
             else if (sTipus == "INTEGER")
             {
-                dtIdo = g.nwr(searchBox.Text);
+                dtIdo = g.ParseDate(searchBox.Text);
             }
             IDataRecord dr;
             IList<DataGridCellInfo> Gridcells = dm.dbz.SelectedCells;

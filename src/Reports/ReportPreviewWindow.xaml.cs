@@ -77,8 +77,8 @@ namespace Reports
         {
             businessYear = liKonyvteca.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
 
-            DateTime d1 = new DateTime(formatter.nxb(businessYear), 1, 1);
-            DateTime d2 = new DateTime(formatter.nxb(businessYear), 12, 31);
+            DateTime d1 = new DateTime(formatter.ToInt(businessYear), 1, 1);
+            DateTime d2 = new DateTime(formatter.ToInt(businessYear), 12, 31);
 
             controller = new DocumentController(this)
             {
@@ -190,7 +190,7 @@ namespace Reports
             DateTime toDate = controller.odx(StringTable.Get(-371526046));
             DateTime reportDate = controller.odx(StringTable.Get(-371546958));
             DateTime printedOn = controller.odx(StringTable.Get(-371526064));
-            int kind = formatter.nxb((string)reportTypeCombo.SelectedValue);
+            int kind = formatter.ToInt((string)reportTypeCombo.SelectedValue);
             string firstCode = controller.odv(StringTable.Get(-371531269));
             string secondCode = controller.odv(StringTable.Get(-371531335));
             customerName = controller.odv(StringTable.Get(-371526089));
@@ -321,9 +321,9 @@ namespace Reports
                     if (layout.Row > layout.cnq() - layout.cnr() * 4)
                         varazsloszelvenye.NewPage();
                     varazsloszelvenye.WriteText(Cell(1d, 40d), rugot.FieldGet(StringTable.Get(-371546891)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                    varazsloszelvenye.WriteText(Cell(40d, 65d), formatter.bll(rugot.FieldGetDate(StringTable.Get(-371546914))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                    varazsloszelvenye.WriteText(Cell(63d, 90d), formatter.bll(rugot.FieldGetDate(StringTable.Get(-371546958))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                    varazsloszelvenye.WriteText(Cell(90d, 115d), formatter.bll(rugot.FieldGetDate(StringTable.Get(-371546944))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                    varazsloszelvenye.WriteText(Cell(40d, 65d), formatter.ToDateText(rugot.FieldGetDate(StringTable.Get(-371546914))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                    varazsloszelvenye.WriteText(Cell(63d, 90d), formatter.ToDateText(rugot.FieldGetDate(StringTable.Get(-371546958))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                    varazsloszelvenye.WriteText(Cell(90d, 115d), formatter.ToDateText(rugot.FieldGetDate(StringTable.Get(-371546944))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
                     varazsloszelvenye.WriteText(Cell(115d, 145d), rugot.FieldGetDouble(StringTable.Get(-371523670)).ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
                     varazsloszelvenye.WriteText(Cell(145d, 175d), paid.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
                     varazsloszelvenye.WriteText(Cell(176d, 194d), rugot.FieldGet(StringTable.Get(-371523656)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
@@ -376,7 +376,7 @@ namespace Reports
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371585721)));
                 AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371539975)), 40d, (double)(layout.cnp() - 1));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371585738)));
-                AddHeaderValue(formatter.bll(printDate), 40d, (double)(layout.cnp() / 2));
+                AddHeaderValue(formatter.ToDateText(printDate), 40d, (double)(layout.cnp() / 2));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371526088)));
                 AddHeaderValue(customerName, 40d, (double)(layout.cnp() - 1));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371526142)));
@@ -402,7 +402,7 @@ namespace Reports
                 ReportCell2 footer = new ReportCell2 { Left = 1d, Top = layout.cnq() - layout.cnr() * 2 };
                 footer.dbs((double)(layout.cnp() - 1));
                 footer.dbt((double)(layout.cnq() - layout.cnr()));
-                varazsloszelvenye.WriteText(footer, partnerQuery.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + formatter.bll(printDate), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+                varazsloszelvenye.WriteText(footer, partnerQuery.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + formatter.ToDateText(printDate), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
             }
         }
 
@@ -419,13 +419,13 @@ namespace Reports
             TextStyle style = new TextStyle
             {
                 Name = fontName,
-                ced = new FontFamily(fontName)
+                Family = new FontFamily(fontName)
             };
-            style.ceg(bold);
-            style.cef(false);
-            style.ceh(false);
+            style.SetBold(bold);
+            style.SetItalic(false);
+            style.SetUnderline(false);
             style.Size = varazsloszelvenye.ToFontSize(size);
-            style.cee = varazsloszelvenye.CreateFont(fontName, false, bold, false);
+            style.Font = varazsloszelvenye.CreateFont(fontName, false, bold, false);
             return style;
         }
 

@@ -105,8 +105,8 @@ namespace Reports {
         void SetupFields() {
             businessYear = queryService.SaveRecordFields(StringTable.Get(-371555379), (string)null, (string)null, (string)null);
 
-            DateTime ldtFirstDay = new DateTime(formatter.nxb(businessYear), 1, 1);
-            DateTime ldtLastDay = new DateTime(formatter.nxb(businessYear), 12, 31);
+            DateTime ldtFirstDay = new DateTime(formatter.ToInt(businessYear), 1, 1);
+            DateTime ldtLastDay = new DateTime(formatter.ToInt(businessYear), 12, 31);
 
             controller = new DocumentController(this) {
                 TableName = string.Empty, Window = this, Prepare = new IsReadyCheck(LoadSettings), Mode = EditMode.Report,
@@ -160,8 +160,8 @@ namespace Reports {
                 BufferedFile csvFile = null;
 
                 string fontName = queryService.SaveRecordFields(StringTable.Get(-371549935), (string)null, (string)null, (string)null);
-                DateTime periodFrom = formatter.nwr(PeriodFromInput.Text);
-                DateTime periodTo = formatter.nwr(PeriodToInput.Text);
+                DateTime periodFrom = formatter.ParseDate(PeriodFromInput.Text);
+                DateTime periodTo = formatter.ParseDate(PeriodToInput.Text);
                 layout.Row = 999;
                 layout.cns(0);
 
@@ -197,7 +197,7 @@ namespace Reports {
                     layout.cnq(businessYear);
                     layout.cnr(resultText);
                     layout.cns(string.Empty);
-                    layout.cnt(formatter.bll(reportTime));
+                    layout.cnt(formatter.ToDateText(reportTime));
                     layout.cne = titleStyle;
                     layout.cnf = boldStyle;
                     layout.cng = plainStyle;
@@ -273,7 +273,7 @@ namespace Reports {
                             exportCsv = csvFile.ald(FileMode.Create);
                             if (exportCsv) {
                                 csvFile.ald(fileHeader, 0, fileHeader.Length);
-                                csvLine = string.Format(titleTemplate, resultText, localizer.Translate(StringTable.Get(-371549963)), formatter.bll(DateTime.Now), string.Format(StringTable.Get(-371549382), localizer.Translate(StringTable.Get(-371555396)), accountCode, accountName));
+                                csvLine = string.Format(titleTemplate, resultText, localizer.Translate(StringTable.Get(-371549963)), formatter.ToDateText(DateTime.Now), string.Format(StringTable.Get(-371549382), localizer.Translate(StringTable.Get(-371555396)), accountCode, accountName));
                                 csvFile.ald(csvLine, 0, csvLine.Length);
                             } else {
                                 csvFile.ald();
@@ -306,7 +306,7 @@ namespace Reports {
                             PrintCell(1d, 100d, string.Format(StringTable.Get(-371549414), localizer.Translate(StringTable.Get(-371549450)), partner, partnerName), regularStyle, TextAlignment.Left);
 
                             if (csvFile != null) {
-                                csvLine = string.Format(partnerTemplate, useSecondDate ? localizer.Translate(StringTable.Get(-371549481)) : localizer.Translate(StringTable.Get(-371549447)), partner, partnerName, formatter.bll(periodFrom), formatter.bll(periodTo));
+                                csvLine = string.Format(partnerTemplate, useSecondDate ? localizer.Translate(StringTable.Get(-371549481)) : localizer.Translate(StringTable.Get(-371549447)), partner, partnerName, formatter.ToDateText(periodFrom), formatter.ToDateText(periodTo));
                                 csvFile.ald(csvLine, 0, csvLine.Length);
                             }
 
@@ -353,12 +353,12 @@ namespace Reports {
                                 }
 
                                 string dateKey = useSecondDate ? StringTable.Get(-371549538) : StringTable.Get(-371549056);
-                                string secondDate = formatter.nxm(query.FieldGetDate(dateKey)) ? formatter.bll(query.FieldGetDate(dateKey)) : string.Empty;
+                                string secondDate = formatter.nxm(query.FieldGetDate(dateKey)) ? formatter.ToDateText(query.FieldGetDate(dateKey)) : string.Empty;
                                 string side = query.FieldGet(StringTable.Get(-371549173));
                                 bool isDebitSide = side == StringTable.Get(-371548163);
                                 bool isCreditSide = side == StringTable.Get(-371549568);
 
-                                PrintCell(1d, 12d, formatter.bll(query.FieldGetDate(StringTable.Get(-371548683))).Substring(2), regularStyle, TextAlignment.Left);
+                                PrintCell(1d, 12d, formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371548683))).Substring(2), regularStyle, TextAlignment.Left);
                                 PrintCell(13d, 24d, secondDate.Length >= 2 ? secondDate.Substring(2) : string.Empty, regularStyle, TextAlignment.Left);
                                 PrintCell(25d, 55d, query.FieldGet(StringTable.Get(-371549070)), regularStyle, TextAlignment.Left);
                                 PrintCell(55d, 70d, dueDate, regularStyle, TextAlignment.Left);
@@ -392,8 +392,8 @@ namespace Reports {
 
                                 if (csvFile != null) {
                                     csvLine = string.Format(entryTemplate,
-                                        formatter.bll(query.FieldGetDate(StringTable.Get(-371548683))),
-                                        formatter.bll(query.FieldGetDate(dateKey)),
+                                        formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371548683))),
+                                        formatter.ToDateText(query.FieldGetDate(dateKey)),
                                         FieldOrEmpty(query, StringTable.Get(-371549070), emptyValue),
                                         useShiftedDate && !formatter.nxa(query.FieldGet(StringTable.Get(-371549602))) ? query.FieldGet(StringTable.Get(-371549602)) : FieldOrEmpty(query, StringTable.Get(-371549084), emptyValue),
                                         FieldOrEmpty(query, StringTable.Get(-371549098), emptyValue),
@@ -551,12 +551,12 @@ namespace Reports {
         }
 
         TextStyle CreateStyle(string fontName, int size, bool bold) {
-            TextStyle style = new TextStyle { Name = fontName, ced = new FontFamily(fontName) };
-            style.ceg(bold);
-            style.cef(false);
-            style.ceh(false);
+            TextStyle style = new TextStyle { Name = fontName, Family = new FontFamily(fontName) };
+            style.SetBold(bold);
+            style.SetItalic(false);
+            style.SetUnderline(false);
             style.Size = document.ToFontSize(size);
-            style.cee = document.CreateFont(fontName, false, bold, false);
+            style.Font = document.CreateFont(fontName, false, bold, false);
             return style;
         }
 

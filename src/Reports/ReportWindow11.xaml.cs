@@ -62,8 +62,8 @@ namespace Reports {
 
         void InitializeFields() {
             periodText = queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
-            DateTime yearStart = new DateTime(formatter.nxb(periodText), 1, 1);
-            DateTime yearEnd = new DateTime(formatter.nxb(periodText), 12, 31);
+            DateTime yearStart = new DateTime(formatter.ToInt(periodText), 1, 1);
+            DateTime yearEnd = new DateTime(formatter.ToInt(periodText), 12, 31);
 
             controller = new BindingHost(this) {
                 TableName = string.Empty,
@@ -127,12 +127,12 @@ namespace Reports {
         }
 
         TextStyle CreateStyle(string fontName, bool bold, int size) {
-            TextStyle style = new TextStyle() { Name = fontName, ced = new FontFamily(fontName) };
-            style.ceg(bold);
-            style.cef(false);
-            style.ceh(false);
+            TextStyle style = new TextStyle() { Name = fontName, Family = new FontFamily(fontName) };
+            style.SetBold(bold);
+            style.SetItalic(false);
+            style.SetUnderline(false);
             style.Size = writer.ToFontSize(size);
-            style.cee = writer.CreateFont(fontName, false, bold, false);
+            style.Font = writer.CreateFont(fontName, false, bold, false);
             return style;
         }
 
@@ -206,7 +206,7 @@ namespace Reports {
                     layout.cnq(periodText);
                     layout.cnr(selectedName);
                     layout.cns(string.Empty);
-                    layout.cnt(formatter.bll(DateTime.Now));
+                    layout.cnt(formatter.ToDateText(DateTime.Now));
                     layout.cne = titleStyle;
                     layout.cnf = boldStyle;
                     layout.cng = smallStyle;
@@ -352,7 +352,7 @@ namespace Reports {
                                 codes = codes.Substring(0, codes.Length - 1);
                             }
 
-                            DrawCell(1d, 16d, formatter.bll(query.FieldGetDate(StringTable.Get(-371586863))), textStyle, TextAlignment.Left);
+                            DrawCell(1d, 16d, formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371586863))), textStyle, TextAlignment.Left);
                             DrawCell(17d, 41d, query.FieldGet(StringTable.Get(-371551166)), textStyle, TextAlignment.Left);
                             DrawCell(42d, 69d, query.FieldGet(StringTable.Get(-371586877)), textStyle, TextAlignment.Left);
                             DrawCell(70d, 110d, query.FieldGet(StringTable.Get(-371586891)), textStyle, TextAlignment.Left);

@@ -332,50 +332,50 @@ namespace Reports
                     titleStyle = new TextStyle
                     {
                         Name = fontName,
-                        ced = new FontFamily(fontName)
+                        Family = new FontFamily(fontName)
                     };
-                    titleStyle.ceg(true);
-                    titleStyle.cef(false);
-                    titleStyle.ceh(false);
+                    titleStyle.SetBold(true);
+                    titleStyle.SetItalic(false);
+                    titleStyle.SetUnderline(false);
                     titleStyle.Size = pageWriter.ToFontSize(14);
-                    titleStyle.cee = pageWriter.CreateFont(fontName, false, true, false);
+                    titleStyle.Font = pageWriter.CreateFont(fontName, false, true, false);
                     textStyle = new TextStyle
                     {
                         Name = fontName,
-                        ced = new FontFamily(fontName)
+                        Family = new FontFamily(fontName)
                     };
-                    textStyle.ceg(false);
-                    textStyle.cef(false);
-                    textStyle.ceh(false);
+                    textStyle.SetBold(false);
+                    textStyle.SetItalic(false);
+                    textStyle.SetUnderline(false);
                     textStyle.Size = pageWriter.ToFontSize(7);
-                    textStyle.cee = pageWriter.CreateFont(fontName, false, false, false);
+                    textStyle.Font = pageWriter.CreateFont(fontName, false, false, false);
                     totalStyle = new TextStyle
                     {
                         Name = fontName,
-                        ced = new FontFamily(fontName)
+                        Family = new FontFamily(fontName)
                     };
-                    totalStyle.ceg(true);
-                    totalStyle.cef(false);
-                    totalStyle.ceh(false);
+                    totalStyle.SetBold(true);
+                    totalStyle.SetItalic(false);
+                    totalStyle.SetUnderline(false);
                     totalStyle.Size = pageWriter.ToFontSize(7);
-                    totalStyle.cee = pageWriter.CreateFont(fontName, false, true, false);
+                    totalStyle.Font = pageWriter.CreateFont(fontName, false, true, false);
                     subtitleStyle = new TextStyle
                     {
                         Name = fontName,
-                        ced = new FontFamily(fontName)
+                        Family = new FontFamily(fontName)
                     };
-                    subtitleStyle.ceg(false);
-                    subtitleStyle.cef(false);
-                    subtitleStyle.ceh(false);
+                    subtitleStyle.SetBold(false);
+                    subtitleStyle.SetItalic(false);
+                    subtitleStyle.SetUnderline(false);
                     subtitleStyle.Size = pageWriter.ToFontSize(7);
-                    subtitleStyle.cee = pageWriter.CreateFont(fontName, false, false, false);
+                    subtitleStyle.Font = pageWriter.CreateFont(fontName, false, false, false);
                     layout.Row = 999;
                     layout.cns(0);
                     layout.cnp(queryService.SaveRecordFields(StringTable.Get(-371581646), null, null, null));
                     layout.cnq(businessYear);
                     layout.cnr(selectedName);
                     layout.cns(string.Empty);
-                    layout.cnt(formatter.bll(printTime));
+                    layout.cnt(formatter.ToDateText(printTime));
                     layout.cne = titleStyle;
                     layout.cnf = totalStyle;
                     layout.cng = subtitleStyle;
@@ -470,7 +470,7 @@ namespace Reports
                                 documentNumber = entries.FieldGet(StringTable.Get(-371581450));
                                 pageWriter.WriteText(CreateCell(1.0, 10.0), documentNumber, textStyle, Color.FromRgb(0, 0, 0),
                                     TextAlignment.Left);
-                                pageWriter.WriteText(CreateCell(11.0, 24.0), formatter.bll(entries.FieldGetDate(StringTable.Get(-371581448))), textStyle,
+                                pageWriter.WriteText(CreateCell(11.0, 24.0), formatter.ToDateText(entries.FieldGetDate(StringTable.Get(-371581448))), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
                                 pageWriter.WriteText(CreateCell(25.0, 44.0), entries.FieldGet(StringTable.Get(-371581462)), textStyle, Color.FromRgb(0, 0, 0),
                                     TextAlignment.Left);
@@ -527,7 +527,7 @@ namespace Reports
                                 {
                                     line = string.Format(StringTable.Get(-371581189), new object[]
                                     {
-                                        documentNumber, formatter.bll(entries.FieldGetDate(StringTable.Get(-371581448))),
+                                        documentNumber, formatter.ToDateText(entries.FieldGetDate(StringTable.Get(-371581448))),
                                         entries.FieldGet(StringTable.Get(-371581462)), entries.FieldGet(StringTable.Get(-371581476)),
                                         (!(entries.FieldGet(StringTable.Get(-371581557)) == StringTable.Get(-371539228)))
                                             ? StringTable.Get(-371550229)
@@ -564,7 +564,7 @@ namespace Reports
                                 documentNumber = entries.FieldGet(StringTable.Get(-371581450));
                                 pageWriter.WriteText(CreateCell(1.0, 10.0), entries.FieldGet(StringTable.Get(-371581450)), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
-                                pageWriter.WriteText(CreateCell(11.0, 24.0), formatter.bll(entries.FieldGetDate(StringTable.Get(-371581448))), textStyle,
+                                pageWriter.WriteText(CreateCell(11.0, 24.0), formatter.ToDateText(entries.FieldGetDate(StringTable.Get(-371581448))), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
                                 pageWriter.WriteText(CreateCell(24.0, 44.0), entries.FieldGet(StringTable.Get(-371581462)), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
@@ -597,7 +597,7 @@ namespace Reports
                                 {
                                     line = string.Format(StringTable.Get(-371581189), new object[]
                                     {
-                                        entries.FieldGet(StringTable.Get(-371581450)), formatter.bll(entries.FieldGetDate(StringTable.Get(-371581448))),
+                                        entries.FieldGet(StringTable.Get(-371581450)), formatter.ToDateText(entries.FieldGetDate(StringTable.Get(-371581448))),
                                         entries.FieldGet(StringTable.Get(-371581462)), entries.FieldGet(StringTable.Get(-371581476)),
                                         (!(entries.FieldGet(StringTable.Get(-371581557)) == StringTable.Get(-371539228)))
                                             ? StringTable.Get(-371550229)

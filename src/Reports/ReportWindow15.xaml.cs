@@ -49,8 +49,8 @@ namespace Reports
         void SetupFields()
         {
             reportSetting = queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
-            DateTime yearStart = new DateTime(formatter.nxb(reportSetting), 1, 1);
-            DateTime yearEnd = new DateTime(formatter.nxb(reportSetting), 12, 31);
+            DateTime yearStart = new DateTime(formatter.ToInt(reportSetting), 1, 1);
+            DateTime yearEnd = new DateTime(formatter.ToInt(reportSetting), 12, 31);
             controller = new BindingHost(this)
             {
                 TableName = string.Empty,

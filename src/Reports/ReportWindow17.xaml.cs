@@ -230,43 +230,43 @@ namespace Reports {
                     this.writer = new PageWriter(this, this.localizer.Translate(StringTable.Get(-371530008)), ReportKind.Portrait, FontUnit.Millimeter, this.WritePageHeader, PageSetting.A4, (((this.formatSelector.PrimaryCombo.SelectedValue as string) == StringTable.Get(-371548732)) ? ShowMode.Spreadsheet : ShowMode.Document), this.layout.cnp(), outputPath, (this.formatter.ToFileName(this.accountName) + (StringTable.Get(-371548739) + (this.formatter.ToFileName(this.localizer.Translate(StringTable.Get(-371530008))) + (StringTable.Get(-371548739) + (startDate + (StringTable.Get(-371548739) + (endDate + (StringTable.Get(-371552548) + (this.formatSelector.PrimaryCombo.SelectedValue as string).ToLower())))))))));
                     this.titleStyle = new TextStyle() {
                             Name = fontName,
-                            ced = new System.Windows.Media.FontFamily(fontName)};
-                    this.titleStyle.ceg(true);
-                    this.titleStyle.cef(false);
-                    this.titleStyle.ceh(false);
+                            Family = new System.Windows.Media.FontFamily(fontName)};
+                    this.titleStyle.SetBold(true);
+                    this.titleStyle.SetItalic(false);
+                    this.titleStyle.SetUnderline(false);
                     this.titleStyle.Size = this.writer.ToFontSize(14);
-                    this.titleStyle.cee = this.writer.CreateFont(fontName, false, true, false);
+                    this.titleStyle.Font = this.writer.CreateFont(fontName, false, true, false);
                     this.normalStyle = new TextStyle() {
                             Name = fontName,
-                            ced = new System.Windows.Media.FontFamily(fontName)};
-                    this.normalStyle.ceg(false);
-                    this.normalStyle.cef(false);
-                    this.normalStyle.ceh(false);
+                            Family = new System.Windows.Media.FontFamily(fontName)};
+                    this.normalStyle.SetBold(false);
+                    this.normalStyle.SetItalic(false);
+                    this.normalStyle.SetUnderline(false);
                     this.normalStyle.Size = this.writer.ToFontSize(8);
-                    this.normalStyle.cee = this.writer.CreateFont(fontName, false, false, false);
+                    this.normalStyle.Font = this.writer.CreateFont(fontName, false, false, false);
                     this.boldStyle = new TextStyle() {
                             Name = fontName,
-                            ced = new System.Windows.Media.FontFamily(fontName)};
-                    this.boldStyle.ceg(true);
-                    this.boldStyle.cef(false);
-                    this.boldStyle.ceh(false);
+                            Family = new System.Windows.Media.FontFamily(fontName)};
+                    this.boldStyle.SetBold(true);
+                    this.boldStyle.SetItalic(false);
+                    this.boldStyle.SetUnderline(false);
                     this.boldStyle.Size = this.writer.ToFontSize(8);
-                    this.boldStyle.cee = this.writer.CreateFont(fontName, false, true, false);
+                    this.boldStyle.Font = this.writer.CreateFont(fontName, false, true, false);
                     this.smallStyle = new TextStyle() {
                             Name = fontName,
-                            ced = new System.Windows.Media.FontFamily(fontName)};
-                    this.smallStyle.ceg(false);
-                    this.smallStyle.cef(false);
-                    this.smallStyle.ceh(false);
+                            Family = new System.Windows.Media.FontFamily(fontName)};
+                    this.smallStyle.SetBold(false);
+                    this.smallStyle.SetItalic(false);
+                    this.smallStyle.SetUnderline(false);
                     this.smallStyle.Size = this.writer.ToFontSize(7);
-                    this.smallStyle.cee = this.writer.CreateFont(fontName, false, false, false);
+                    this.smallStyle.Font = this.writer.CreateFont(fontName, false, false, false);
                     this.layout.Row = 999;
                     this.layout.cns(0);
                     this.layout.cnp(this.localizer.Translate(StringTable.Get(-371530008)));
                     this.layout.cnq(this.headerText);
                     this.layout.cnr(this.accountName);
                     this.layout.cns(string.Empty);
-                    this.layout.cnt(this.formatter.bll(this.printedAt));
+                    this.layout.cnt(this.formatter.ToDateText(this.printedAt));
                     this.layout.cne = this.titleStyle;
                     this.layout.cnf = this.boldStyle;
                     this.layout.cng = this.smallStyle;
@@ -358,7 +358,7 @@ namespace Reports {
                                 cell = new CellBox() {Left = 1, Top = this.layout.Row};
                                 cell.dbs(18d);
                                 cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
-                                this.writer.WriteText(cell, this.formatter.bll(query.FieldGetDate(StringTable.Get(-371543337))), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
+                                this.writer.WriteText(cell, this.formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371543337))), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                                 cell = new CellBox() {Left = 19, Top = this.layout.Row};
                                 cell.dbs(35d);
                                 cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));

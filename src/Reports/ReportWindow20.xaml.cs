@@ -76,8 +76,8 @@ namespace Reports
         private void BuildFields()
         {
             this.businessYear = queryService.SaveRecordFields(StringTable.Get(-371555379), null!, null!, null!);
-            System.DateTime yearStart = new System.DateTime(this.formatter.nxb(this.businessYear), 1, 1);
-            System.DateTime yearEnd = new System.DateTime(this.formatter.nxb(this.businessYear), 12, 31);
+            System.DateTime yearStart = new System.DateTime(this.formatter.ToInt(this.businessYear), 1, 1);
+            System.DateTime yearEnd = new System.DateTime(this.formatter.ToInt(this.businessYear), 12, 31);
             this.controller = new BindingHost(this)
             {
                 TableName = string.Empty,
@@ -163,8 +163,8 @@ namespace Reports
                 int counter;
                 string queryText = StringTable.Get(-371534805);
                 fontName = this.queryService.SaveRecordFields(StringTable.Get(-371533989), null!, null!, null!);
-                System.DateTime dateFrom = this.formatter.nwr(this.dateFromBox.Text);
-                System.DateTime dateTo = this.formatter.nwr(this.dateToBox.Text);
+                System.DateTime dateFrom = this.formatter.ParseDate(this.dateFromBox.Text);
+                System.DateTime dateTo = this.formatter.ParseDate(this.dateToBox.Text);
                 this.layout.Row = 999;
                 this.layout.cns(0);
                 query = this.connection.AddQuery(queryText,
@@ -190,20 +190,20 @@ namespace Reports
                     this.dateToBox.Text.Replace('.', '-') + (this.optionsPanel.SecondaryCombo.SelectedValue as string == StringTable.Get(-371548763) ? StringTable.Get(-371548739) +
                     this.formatter.blj(System.DateTime.Now) : string.Empty) +
                     StringTable.Get(-371552548) + (this.optionsPanel.PrimaryCombo.SelectedValue as string)!.ToLower());
-                    this.titleStyle = new() { Name = fontName, ced = new(fontName) };
-                    this.titleStyle.ceg(true); this.titleStyle.cef(false); this.titleStyle.ceh(false); this.titleStyle.Size = this.writer.ToFontSize(14); this.titleStyle.cee = this.writer.CreateFont(fontName, false, true, false);
-                    this.normalStyle = new() { Name = fontName, ced = new(fontName) };
-                    this.normalStyle.ceg(false); this.normalStyle.cef(false); this.normalStyle.ceh(false); this.normalStyle.Size = this.writer.ToFontSize(10); this.normalStyle.cee = this.writer.CreateFont(fontName, false, false, false);
-                    this.boldStyle = new() { Name = fontName, ced = new(fontName) };
-                    this.boldStyle.ceg(true); this.boldStyle.cef(false); this.boldStyle.ceh(false); this.boldStyle.Size = this.writer.ToFontSize(10); this.boldStyle.cee = this.writer.CreateFont(fontName, false, true, false);
-                    this.smallStyle = new() { Name = fontName, ced = new(fontName) };
-                    this.smallStyle.ceg(false); this.smallStyle.cef(false); this.smallStyle.ceh(false); this.smallStyle.Size = this.writer.ToFontSize(7); this.smallStyle.cee = this.writer.CreateFont(fontName, false, false, false);
+                    this.titleStyle = new() { Name = fontName, Family = new(fontName) };
+                    this.titleStyle.SetBold(true); this.titleStyle.SetItalic(false); this.titleStyle.SetUnderline(false); this.titleStyle.Size = this.writer.ToFontSize(14); this.titleStyle.Font = this.writer.CreateFont(fontName, false, true, false);
+                    this.normalStyle = new() { Name = fontName, Family = new(fontName) };
+                    this.normalStyle.SetBold(false); this.normalStyle.SetItalic(false); this.normalStyle.SetUnderline(false); this.normalStyle.Size = this.writer.ToFontSize(10); this.normalStyle.Font = this.writer.CreateFont(fontName, false, false, false);
+                    this.boldStyle = new() { Name = fontName, Family = new(fontName) };
+                    this.boldStyle.SetBold(true); this.boldStyle.SetItalic(false); this.boldStyle.SetUnderline(false); this.boldStyle.Size = this.writer.ToFontSize(10); this.boldStyle.Font = this.writer.CreateFont(fontName, false, true, false);
+                    this.smallStyle = new() { Name = fontName, Family = new(fontName) };
+                    this.smallStyle.SetBold(false); this.smallStyle.SetItalic(false); this.smallStyle.SetUnderline(false); this.smallStyle.Size = this.writer.ToFontSize(7); this.smallStyle.Font = this.writer.CreateFont(fontName, false, false, false);
                     this.layout.Row = 999; this.layout.cns(0);
                     this.layout.cnp(this.localizer.Translate(StringTable.Get(-371534006)));
                     this.layout.cnq(this.businessYear);
                     this.layout.cnr(this.outputName);
                     this.layout.cns(string.Empty);
-                    this.layout.cnt(this.formatter.bll(this.createdAt));
+                    this.layout.cnt(this.formatter.ToDateText(this.createdAt));
                     this.layout.cne = this.titleStyle; this.layout.cnf = this.boldStyle; this.layout.cng = this.smallStyle;
 
                     this.layout.cnp(new List<ColumnDefinition>());
@@ -246,9 +246,9 @@ namespace Reports
                                 if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.NewPage(); }
                                 this.layout.Row += this.layout.cnr();
                                 this.DrawCell(1, 20,
-                                this.formatter.bll(query.FieldGetDate(StringTable.Get(-371548683))), this.normalStyle, System.Windows.TextAlignment.Left);
+                                this.formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371548683))), this.normalStyle, System.Windows.TextAlignment.Left);
                                 this.DrawCell(21, 40,
-                                this.formatter.bll(query.FieldGetDate(StringTable.Get(-371549056))), this.normalStyle, System.Windows.TextAlignment.Left);
+                                this.formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371549056))), this.normalStyle, System.Windows.TextAlignment.Left);
                                 this.DrawCell(41, 85,
                                 query.FieldGet(StringTable.Get(-371549070)), this.normalStyle, System.Windows.TextAlignment.Left);
                                 this.DrawCell(86, 135,

@@ -94,8 +94,8 @@ namespace Reports
         {
             year = queryService.SaveRecordFields(StringTable.Get(-371555379), null, null, null);
 
-            var startOfYear = new DateTime(formatter.nxb(year), 1, 1);
-            var endOfYear = new DateTime(formatter.nxb(year), 12, 31);
+            var startOfYear = new DateTime(formatter.ToInt(year), 1, 1);
+            var endOfYear = new DateTime(formatter.ToInt(year), 12, 31);
 
             controller = new BindingHost(this)
             {
@@ -234,8 +234,8 @@ namespace Reports
                 var lineTemplate = string.Empty;
                 var footer = string.Empty;
                 var emptyCell = StringTable.Get(-371549952);
-                var groupIndex = formatter.nxb((string)yearCombo.SelectedValue);
-                var periodIndex = formatter.nxb((string)monthCombo.SelectedValue);
+                var groupIndex = formatter.ToInt((string)yearCombo.SelectedValue);
+                var periodIndex = formatter.ToInt((string)monthCombo.SelectedValue);
                 var otherTables = new[] { StringTable.Get(-371543988), StringTable.Get(-371544002) };
                 var mainTables = new[] { StringTable.Get(-371543802), StringTable.Get(-371543800) };
                 var periodFilters = new[] { string.Empty, StringTable.Get(-371536796), StringTable.Get(-371536805) };
@@ -341,7 +341,7 @@ namespace Reports
                     reportLayout.cnq(year);
                     reportLayout.cnr(companyName);
                     reportLayout.cns(string.Empty);
-                    reportLayout.cnt(formatter.bll(printTime));
+                    reportLayout.cnt(formatter.ToDateText(printTime));
                     reportLayout.cne = titleStyle;
                     reportLayout.cnf = boldStyle;
                     reportLayout.cng = smallStyle;
@@ -411,8 +411,8 @@ namespace Reports
                                         firstFilterBox.Text,
                                         secondFilterBox.Text,
                                         localizer.Translate(StringTable.Get(-371530630)),
-                                        formatter.bll(startDate),
-                                        formatter.bll(endDate),
+                                        formatter.ToDateText(startDate),
+                                        formatter.ToDateText(endDate),
                                         selectedGroup.Desc,
                                         showDetails ? localizer.Translate(StringTable.Get(-371530492)) : localizer.Translate(StringTable.Get(-371530477)),
                                         localizer.Translate(StringTable.Get(-371530512)),
@@ -518,7 +518,7 @@ namespace Reports
 
                                     if (exportFile != null)
                                     {
-                                        WriteExportLine(exportFile, lineTemplate, detail.ctd(), detail.cte(), formatter.bll(detail.odp()), formatter.bll(detail.odr()), detailAmounts);
+                                        WriteExportLine(exportFile, lineTemplate, detail.ctd(), detail.cte(), formatter.ToDateText(detail.odp()), formatter.ToDateText(detail.odr()), detailAmounts);
                                     }
                                 }
                             }
@@ -747,13 +747,13 @@ namespace Reports
             var style = new TextStyle
             {
                 Name = fontName,
-                ced = new FontFamily(fontName)
+                Family = new FontFamily(fontName)
             };
-            style.ceg(bold);
-            style.cef(false);
-            style.ceh(false);
+            style.SetBold(bold);
+            style.SetItalic(false);
+            style.SetUnderline(false);
             style.Size = document.ToFontSize(size);
-            style.cee = document.CreateFont(fontName, false, bold, false);
+            style.Font = document.CreateFont(fontName, false, bold, false);
             return style;
         }
 

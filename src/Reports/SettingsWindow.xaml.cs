@@ -156,7 +156,7 @@ namespace Reports
 
         bool IsSettingOn(int key)
         {
-            return formatter.nxb(ReadSetting(key)) != 0;
+            return formatter.ToInt(ReadSetting(key)) != 0;
         }
 
         void ShowName(TextBox codeBox, TextBox nameBox)

@@ -67,7 +67,7 @@ namespace Reports
             };
 
             // szöveges mezők
-            databaseNameBox.Text = StringTable.Get(-371477399) + formatter.bli(formatter.nxb(queryService.SaveRecordFields(StringTable.Get(-371555379))) + 1);
+            databaseNameBox.Text = StringTable.Get(-371477399) + formatter.bli(formatter.ToInt(queryService.SaveRecordFields(StringTable.Get(-371555379))) + 1);
             serverBox.Text = queryService.SaveRecordFields(StringTable.Get(-371480922));
             userBox.Text = queryService.SaveRecordFields(StringTable.Get(-371480938));
 
@@ -264,7 +264,7 @@ namespace Reports
             string locOldYear;
             locOldYear = queryService.SaveRecordFields(StringTable.Get(-371555379));
             string locDatabase;
-            locDatabase = formatter.bli(formatter.nxb(locOldYear) + 1);
+            locDatabase = formatter.bli(formatter.ToInt(locOldYear) + 1);
             string locMdfFileName = string.Empty;
 
             if (locSelectedItem.Item == StringTable.Get(-371480318))
@@ -546,8 +546,8 @@ namespace Reports
                             DateTime locStart;
                             DateTime locEnd;
 
-                            locStart = new DateTime(formatter.nxb(locDatabase), 1, 1);
-                            locEnd = new DateTime(formatter.nxb(locDatabase), 12, 31);
+                            locStart = new DateTime(formatter.ToInt(locDatabase), 1, 1);
+                            locEnd = new DateTime(formatter.ToInt(locDatabase), 12, 31);
 
                             QueryParameter locStartParameter = new QueryParameter();
                             locStartParameter.SetName(StringTable.Get(-371487959));

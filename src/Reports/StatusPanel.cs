@@ -8,14 +8,13 @@ namespace Reports
     public class StatusPanel : UserControl
     {
         /// <summary>Az üzenet szövege</summary>
-        public readonly TextBlock gcd = new TextBlock { Foreground = System.Windows.Media.Brushes.Red, TextWrapping = System.Windows.TextWrapping.Wrap };
+        public readonly TextBlock MessageText = new TextBlock { Foreground = System.Windows.Media.Brushes.Red, TextWrapping = System.Windows.TextWrapping.Wrap };
 
         public StatusPanel()
         {
-            Content = gcd;
+            Content = MessageText;
         }
 
-        public TextBlock MessageText { get { return gcd; } }
-        public TextBlock MessageBlock { get { return gcd; } }
+        public TextBlock MessageBlock { get { return MessageText; } }
     }
 }

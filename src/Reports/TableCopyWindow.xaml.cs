@@ -49,13 +49,13 @@ namespace Reports
             this.ActionComboBox.SelectedIndex = !(databaseType == StringTable.Get(-371480318)) ? 1 : 0;
             if (databaseType != StringTable.Get(-371480318))
             {
-                this.DatabaseBox.Text = databaseName.Replace(year, this.formatter.FormatValue(this.formatter.nxb(year) - 1, 0));
+                this.DatabaseBox.Text = databaseName.Replace(year, this.formatter.FormatValue(this.formatter.ToInt(year) - 1, 0));
                 this.ServerBox.Text = this.queryService.SaveRecordFields(StringTable.Get(-371480922), (string)null, (string)null, (string)null);
                 this.UserNameBox.Text = this.queryService.SaveRecordFields(StringTable.Get(-371480938), (string)null, (string)null, (string)null);
             }
             else
             {
-                this.FolderPathBox.Text = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371480933) + this.formatter.FormatValue(this.formatter.nxb(year) - 1, 0) + StringTable.Get(-371480950));
+                this.FolderPathBox.Text = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371480933) + this.formatter.FormatValue(this.formatter.ToInt(year) - 1, 0) + StringTable.Get(-371480950));
                 this.LoadTables();
             }
         }
@@ -72,13 +72,13 @@ namespace Reports
             {
                 if (!(this.FolderPathBox.Text == string.Empty))
                     return;
-                this.FolderPathBox.Text = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371480933) + this.formatter.FormatValue(this.formatter.nxb(year) - 1, 0) + StringTable.Get(-371480950));
+                this.FolderPathBox.Text = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), StringTable.Get(-371480933) + this.formatter.FormatValue(this.formatter.ToInt(year) - 1, 0) + StringTable.Get(-371480950));
             }
             else
             {
                 string databaseName = this.queryService.SaveRecordFields(StringTable.Get(-371480896), (string)null, (string)null, (string)null);
                 if (this.DatabaseBox.Text == string.Empty)
-                    this.DatabaseBox.Text = databaseName.Replace(year, this.formatter.FormatValue(this.formatter.nxb(year) - 1, 0));
+                    this.DatabaseBox.Text = databaseName.Replace(year, this.formatter.FormatValue(this.formatter.ToInt(year) - 1, 0));
                 if (this.ServerBox.Text == string.Empty)
                     this.ServerBox.Text = this.queryService.SaveRecordFields(StringTable.Get(-371480922), (string)null, (string)null, (string)null);
                 if (!(this.UserNameBox.Text == string.Empty))
@@ -307,7 +307,7 @@ namespace Reports
                         headerTarget.FieldPut(StringTable.Get(-371481787), headerSource.FieldGetDouble(StringTable.Get(-371481787)), 2, false);
                         if (dateFieldsAvailable)
                         {
-                            headerTarget.FieldPutDateTime(StringTable.Get(-371481603), this.formatter.nxn(this.formatter.nwr(headerSource.FieldGet(StringTable.Get(-371482613)))));
+                            headerTarget.FieldPutDateTime(StringTable.Get(-371481603), this.formatter.nxn(this.formatter.ParseDate(headerSource.FieldGet(StringTable.Get(-371482613)))));
                             headerTarget.FieldPut(StringTable.Get(-371481801), headerSource.FieldGet(StringTable.Get(-371481801)));
                             headerTarget.FieldPut(StringTable.Get(-371481799), headerSource.FieldGet(StringTable.Get(-371481799)));
                         }
@@ -344,7 +344,7 @@ namespace Reports
                                 lineTarget.FieldPut(StringTable.Get(-371568479), lineSource.FieldGet(StringTable.Get(-371568479)));
                                 if (dateFieldsAvailable)
                                 {
-                                    lineTarget.FieldPutDateTime(StringTable.Get(-371481871), this.formatter.nxn(this.formatter.nwr(lineSource.FieldGet(StringTable.Get(-371481871)))));
+                                    lineTarget.FieldPutDateTime(StringTable.Get(-371481871), this.formatter.nxn(this.formatter.ParseDate(lineSource.FieldGet(StringTable.Get(-371481871)))));
                                     lineTarget.FieldPut(StringTable.Get(-371481885), lineSource.FieldGet(StringTable.Get(-371481885)));
                                     lineTarget.FieldPut(StringTable.Get(-371481899), lineSource.FieldGet(StringTable.Get(-371481899)));
                                 }

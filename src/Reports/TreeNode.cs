@@ -93,19 +93,19 @@ namespace Reports {
 
 		public string GetShortDate() {
 			Formatter formatter = new Formatter();
-			System.DateTime date = formatter.nwr(Date);
+			System.DateTime date = formatter.ParseDate(Date);
 			return formatter.FormatDate(date);
 		}
 
 		public string GetLongDate() {
 			Formatter formatter = new Formatter();
-			System.DateTime date = formatter.nwr(Date);
-			return formatter.bll(date);
+			System.DateTime date = formatter.ParseDate(Date);
+			return formatter.ToDateText(date);
 		}
 
 		public string GetSortableDate() {
 			Formatter formatter = new Formatter();
-			System.DateTime date = formatter.nwr(Date);
+			System.DateTime date = formatter.ParseDate(Date);
 			return formatter.nxn(date);
 		}
 

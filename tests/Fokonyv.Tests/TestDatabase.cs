@@ -43,8 +43,8 @@ namespace Fokonyv.Tests
                         Assert.True(connection.Execute(statement, new List<QueryParameter>(), null) >= 0, file + ": " + connection.LastError + "\n" + statement);
                 connections[engine] = connection;
             }
-            Formatter.bli(StringTable.Get(-371555370), connection);
-            Formatter.bli(StringTable.Get(-371555386), (object)"hu");
+            Formatter.SetGlobal(StringTable.Get(-371555370), connection);
+            Formatter.SetGlobal(StringTable.Get(-371555386), (object)"hu");
             return connection;
         }
 
