@@ -42,8 +42,6 @@ public class ReportLayout
     public TextStyle SmallStyle { get; set; }
 
     // Sormagasság
-    public void cnr(int p_Value) { RowHeight = p_Value; }
-    public int cnr() { return RowHeight; }
     public void SetRowHeight(int p_Value) { RowHeight = p_Value; }
     public int GetRowHeight() { return RowHeight; }
     public void SetLineHeight(int p_Value) { RowHeight = p_Value; }
@@ -51,24 +49,18 @@ public class ReportLayout
     public int LineHeight { get { return RowHeight; } set { RowHeight = value; } }
 
     // Lapszélesség
-    public void cnp(int p_Value) { PageWidth = p_Value; }
-    public int cnp() { return PageWidth; }
     public void SetPageWidth(int p_Value) { PageWidth = p_Value; }
     public int GetPageWidth() { return PageWidth; }
     public void SetWidth(int p_Value) { PageWidth = p_Value; }
     public int GetWidth() { return PageWidth; }
 
     // Lapmagasság
-    public void cnq(int p_Value) { PageHeight = p_Value; }
-    public int cnq() { return PageHeight; }
     public void SetPageHeight(int p_Value) { PageHeight = p_Value; }
     public int GetPageHeight() { return PageHeight; }
     public void SetHeight(int p_Value) { PageHeight = p_Value; }
     public int GetHeight() { return PageHeight; }
 
     // Lapszám
-    public void cns(int p_Value) { PageNumber = p_Value; }
-    public int cns() { return PageNumber; }
     public void SetPageNumber(int p_Value) { PageNumber = p_Value; }
     public int GetPageNumber() { return PageNumber; }
     public void SetPage(int p_Value) { PageNumber = p_Value; }
@@ -77,11 +69,9 @@ public class ReportLayout
     public void TopMargin(int p_Value) { PageNumber = p_Value; }
 
     // Cím
-    public void cnp(string p_Value) { Title = p_Value; }
     public void SetTitle(string p_Value) { Title = p_Value; }
 
     // Időszak
-    public void cnq(string p_Value) { Period = p_Value; }
     public void SetPeriod(string p_Value) { Period = p_Value; }
     public void SetYear(string p_Value) { Period = p_Value; }
     public void SetHeader(string p_Value) { Period = p_Value; }
@@ -90,7 +80,6 @@ public class ReportLayout
     public string SubTitle { get { return Period; } set { Period = value; } }
 
     // Cég / számla neve
-    public void cnr(string p_Value) { Company = p_Value; }
     public void SetCompany(string p_Value) { Company = p_Value; }
     public void SetAccount(string p_Value) { Company = p_Value; }
     public void SetHeaderName(string p_Value) { Company = p_Value; }
@@ -99,28 +88,22 @@ public class ReportLayout
     public string Description { get { return Company; } set { Company = value; } }
 
     // Kiegészítő szöveg
-    public void cns(string p_Value) { Extra = p_Value; }
     public void SetNote(string p_Value) { Extra = p_Value; }
     public void SetExtraText(string p_Value) { Extra = p_Value; }
     public string Note { get { return Extra; } set { Extra = value; } }
     public string SectionTitle { get { return Extra; } set { Extra = value; } }
 
     // A jobb felső sarok szövege
-    public void cnt(string p_Value) { PageText = p_Value; }
     public void SetFooter(string p_Value) { PageText = p_Value; }
     public void SetFooterText(string p_Value) { PageText = p_Value; }
     public void SetRightText(string p_Value) { PageText = p_Value; }
     public string PageInfo { get { return PageText; } set { PageText = value; } }
 
     // Oszlopok
-    public void cnp(List<ColumnDefinition> p_Value) { Columns = p_Value; }
-    public List<ColumnDefinition> odb() { return Columns; }
     public void SetColumns(List<ColumnDefinition> p_Value) { Columns = p_Value; }
     public List<ColumnDefinition> GetColumns() { return Columns; }
 
     // A fejléc szövegsorai
-    public void cnp(List<SummaryRow> p_Value) { SummaryRows = p_Value; }
-    public List<SummaryRow> odc() { return SummaryRows; }
     public void SetSummaryRows(List<SummaryRow> p_Value) { SummaryRows = p_Value; }
     public List<SummaryRow> GetSummaryRows() { return SummaryRows; }
     public void SetHeaderRows(List<SummaryRow> p_Value) { SummaryRows = p_Value; }
@@ -132,8 +115,6 @@ public class ReportLayout
     public List<SummaryRow> HeaderCells { get { return SummaryRows; } set { SummaryRows = value; } }
 
     // A fejléc sorainak száma
-    public void cnt(int p_Value) { HeaderRowCount = p_Value; }
-    public int odg() { return HeaderRowCount; }
     public void SetLineCount(int p_Value) { HeaderRowCount = p_Value; }
     public int GetLineCount() { return HeaderRowCount; }
     public void SetRowCounter(int p_Value) { HeaderRowCount = p_Value; }
@@ -148,14 +129,11 @@ public class ReportLayout
     public int HeaderRow { get { return HeaderRowCount; } set { HeaderRowCount = value; } }
 
     // Betűstílusok
-    public TextStyle cne { get { return TitleStyle; } set { TitleStyle = value; } }
     public TextStyle TitleFont { get { return TitleStyle; } set { TitleStyle = value; } }
-    public TextStyle cnf { get { return HeaderStyle; } set { HeaderStyle = value; } }
     public TextStyle BoldStyle { get { return HeaderStyle; } set { HeaderStyle = value; } }
     public TextStyle BoldFont { get { return HeaderStyle; } set { HeaderStyle = value; } }
     public TextStyle HeaderFont { get { return HeaderStyle; } set { HeaderStyle = value; } }
     public TextStyle ColumnFont { get { return HeaderStyle; } set { HeaderStyle = value; } }
-    public TextStyle cng { get { return SmallStyle; } set { SmallStyle = value; } }
     public TextStyle SmallFont { get { return SmallStyle; } set { SmallStyle = value; } }
     public TextStyle BodyFont { get { return SmallStyle; } set { SmallStyle = value; } }
     public TextStyle BodyStyle { get { return SmallStyle; } set { SmallStyle = value; } }

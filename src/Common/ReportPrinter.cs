@@ -100,10 +100,10 @@ public sealed class ReportPrinter {
     this.layout = new ReportLayout() {
       Row = 999
     };
-    this.layout.cnr(4);
-    this.layout.cnp(195);
-    this.layout.cnq(270);
-    this.layout.cns(0);
+    this.layout.SetRowHeight(4);
+    this.layout.SetPageWidth(195);
+    this.layout.SetPageHeight(270);
+    this.layout.SetPageNumber(0);
     this.customerName = string.Empty;
     this.extraText = string.Empty;
     this.extraNote = string.Empty;
@@ -232,9 +232,9 @@ public sealed class ReportPrinter {
               string directoryName = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
               string fileName = string.Format(StringTable.Get(-371536918), (object)this.formatter.ToFileName(this.entityName));
               string outputPath = Path.Combine(directoryName, fileName);
-              this.document = new ReportDocument(owner, this.localizer.Translate(StringTable.Get(-371536961)), PageOrientation.Portrait, PageOrientation2.Portrait, (Action)(() => this.DrawPageHeader()), PageMargin.Normal, SortOrder.None, this.layout.cnp(), outputPath, this.formatter.ToFileName(this.entityName) + StringTable.Get(-371548739) + this.formatter.ToFileName(this.localizer.Translate(StringTable.Get(-371536961))) + StringTable.Get(-371548739) + this.formatter.ToFileName(this.invoiceNumberNode.GetDate()) + StringTable.Get(-371536987));
+              this.document = new ReportDocument(owner, this.localizer.Translate(StringTable.Get(-371536961)), PageOrientation.Portrait, PageOrientation2.Portrait, (Action)(() => this.DrawPageHeader()), PageMargin.Normal, SortOrder.None, this.layout.GetPageWidth(), outputPath, this.formatter.ToFileName(this.entityName) + StringTable.Get(-371548739) + this.formatter.ToFileName(this.localizer.Translate(StringTable.Get(-371536961))) + StringTable.Get(-371548739) + this.formatter.ToFileName(this.invoiceNumberNode.GetDate()) + StringTable.Get(-371536987));
               this.document.dab(true);
-              this.document.ToFontSize((double)this.layout.cnr());
+              this.document.ToFontSize((double)this.layout.GetRowHeight());
               string fontName = this.queryService.SaveRecordFields(StringTable.Get(-371536984), (string)null, (string)null, (string)null);
               this.titleStyle = new TextStyle() {
                 Name = fontName,
@@ -310,7 +310,7 @@ public sealed class ReportPrinter {
               {
                 if (lineNode.GetName() == StringTable.Get(-371537321))
                 {
-                  if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
+                  if (this.layout.Row > this.layout.GetPageHeight() - this.layout.GetRowHeight() * 3)
                     this.document.NewPage();
                   List<TreeNode> lineChildren = lineNode.GetChildren();
                   quantity = unitPrice = vatAmount = summaryRate = netAmount = vatRate = 0.0;
@@ -409,16 +409,16 @@ public sealed class ReportPrinter {
                       }
                     }
                   }
-                  this.document.WriteText(CreateCell(1.0, this.layout.Row, 80.0, this.layout.Row + this.layout.cnr()), description, this.smallStyle, Colors.Black, TextAlignment.Left);
-                  this.document.WriteText(CreateCell(81.0, this.layout.Row, 99.0, this.layout.Row + this.layout.cnr()), quantity.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.WriteText(CreateCell(100.0, this.layout.Row, 109.0, this.layout.Row + this.layout.cnr()), unitName, this.smallStyle, Colors.Black, TextAlignment.Left);
-                  this.document.WriteText(CreateCell(110.0, this.layout.Row, 128.0, this.layout.Row + this.layout.cnr()), unitPrice.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(1.0, this.layout.Row, 80.0, this.layout.Row + this.layout.GetRowHeight()), description, this.smallStyle, Colors.Black, TextAlignment.Left);
+                  this.document.WriteText(CreateCell(81.0, this.layout.Row, 99.0, this.layout.Row + this.layout.GetRowHeight()), quantity.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(100.0, this.layout.Row, 109.0, this.layout.Row + this.layout.GetRowHeight()), unitName, this.smallStyle, Colors.Black, TextAlignment.Left);
+                  this.document.WriteText(CreateCell(110.0, this.layout.Row, 128.0, this.layout.Row + this.layout.GetRowHeight()), unitPrice.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                   if (vatRate != 0.0)
-                    this.document.WriteText(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), vatRate.ToString(StringTable.Get(-371550286)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), netAmount.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), vatAmount.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (netAmount + vatAmount).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.layout.Row += this.layout.cnr();
+                    this.document.WriteText(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.GetRowHeight()), vatRate.ToString(StringTable.Get(-371550286)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.GetRowHeight()), netAmount.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.GetRowHeight()), vatAmount.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.GetRowHeight()), (netAmount + vatAmount).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.layout.Row += this.layout.GetRowHeight();
                 }
               }
               if (this.summaryNodes != null)
@@ -430,16 +430,16 @@ public sealed class ReportPrinter {
                 {
                   double summaryNet = 0.0;
                   double summaryVat = 0.0;
-                  this.layout.Row += this.layout.cnr();
-                  if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
+                  this.layout.Row += this.layout.GetRowHeight();
+                  if (this.layout.Row > this.layout.GetPageHeight() - this.layout.GetRowHeight() * 3)
                     this.document.NewPage();
-                  this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538831)), this.smallStyle, Colors.Black, TextAlignment.Left);
-                  this.document.WriteText(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538833)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538849)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538865)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), this.localizer.Translate(StringTable.Get(-371538895)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                  this.layout.Row += this.layout.cnr();
-                  if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
+                  this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.GetRowHeight()), this.localizer.Translate(StringTable.Get(-371538831)), this.smallStyle, Colors.Black, TextAlignment.Left);
+                  this.document.WriteText(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.GetRowHeight()), this.localizer.Translate(StringTable.Get(-371538833)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.GetRowHeight()), this.localizer.Translate(StringTable.Get(-371538849)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.GetRowHeight()), this.localizer.Translate(StringTable.Get(-371538865)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.GetRowHeight()), this.localizer.Translate(StringTable.Get(-371538895)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                  this.layout.Row += this.layout.GetRowHeight();
+                  if (this.layout.Row > this.layout.GetPageHeight() - this.layout.GetRowHeight() * 3)
                     this.document.NewPage();
                   foreach (TreeNode summaryNode in rateSummaryNodes)
                   {
@@ -530,16 +530,16 @@ public sealed class ReportPrinter {
                       if (vatNodes != null)
                         rateVatNode = this.invoice.FindNode(vatNodes, StringTable.Get(-371539469));
                       if (rateLabel != string.Empty)
-                        this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), rateLabel, this.smallStyle, Colors.Black, TextAlignment.Left);
+                        this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.GetRowHeight()), rateLabel, this.smallStyle, Colors.Black, TextAlignment.Left);
                       if (summaryRate != 0.0)
-                        this.document.WriteText(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.cnr()), summaryRate.ToString(StringTable.Get(-371550286)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.WriteText(CreateCell(129.0, this.layout.Row, 137.0, this.layout.Row + this.layout.GetRowHeight()), summaryRate.ToString(StringTable.Get(-371550286)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       if (rateNetNode != null)
-                        this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), this.formatter.ParseNumber(rateNetNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.GetRowHeight()), this.formatter.ParseNumber(rateNetNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       if (rateVatNode != null)
-                        this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), this.formatter.ParseNumber(rateVatNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                        this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.GetRowHeight()), this.formatter.ParseNumber(rateVatNode.GetDate()).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                       if (rateNetNode != null && rateVatNode != null)
-                        this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (this.formatter.ParseNumber(rateNetNode.GetDate()) + this.formatter.ParseNumber(rateVatNode.GetDate())).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                      this.layout.Row += this.layout.cnr();
+                        this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.GetRowHeight()), (this.formatter.ParseNumber(rateNetNode.GetDate()) + this.formatter.ParseNumber(rateVatNode.GetDate())).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                      this.layout.Row += this.layout.GetRowHeight();
                     }
                     else if (summaryNode.GetName() == StringTable.Get(-371539596))
                       summaryNet = this.formatter.ParseNumber(summaryNode.GetDate());
@@ -551,34 +551,34 @@ public sealed class ReportPrinter {
                     {
                       if (summaryNet != 0.0)
                       {
-                        this.layout.Row += this.layout.cnr();
-                        if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
+                        this.layout.Row += this.layout.GetRowHeight();
+                        if (this.layout.Row > this.layout.GetPageHeight() - this.layout.GetRowHeight() * 3)
                           this.document.NewPage();
-                        this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)this.currencyNode.GetDate()), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+                        this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.GetRowHeight()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)this.currencyNode.GetDate()), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
                         if (summaryNet != 0.0)
-                          this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), summaryNet.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                          this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.GetRowHeight()), summaryNet.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                         if (summaryVat != 0.0)
-                          this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), summaryVat.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                          this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.GetRowHeight()), summaryVat.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                         if (summaryNet != 0.0)
-                          this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), (summaryNet + summaryVat).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                          this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.GetRowHeight()), (summaryNet + summaryVat).ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                         if (this.currencyNode.GetDate() != StringTable.Get(-371539712) && this.exchangeRateNode != null)
                         {
-                          this.layout.Row += this.layout.cnr();
-                          if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
+                          this.layout.Row += this.layout.GetRowHeight();
+                          if (this.layout.Row > this.layout.GetPageHeight() - this.layout.GetRowHeight() * 3)
                             this.document.NewPage();
-                          this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539722)), (object)this.currencyNode.GetDate(), (object)this.exchangeRateNode.GetDate(), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+                          this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.GetRowHeight()), string.Format(this.localizer.Translate(StringTable.Get(-371539722)), (object)this.currencyNode.GetDate(), (object)this.exchangeRateNode.GetDate(), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
                           double netInHomeCurrency = summaryNet * this.formatter.ParseNumber(this.exchangeRateNode.GetDate());
                           double vatInHomeCurrency = summaryVat * this.formatter.ParseNumber(this.exchangeRateNode.GetDate());
                           double grossInHomeCurrency = netInHomeCurrency + vatInHomeCurrency;
                           if (grossInHomeCurrency != 0.0)
                           {
-                            this.layout.Row += this.layout.cnr();
-                            if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 3)
+                            this.layout.Row += this.layout.GetRowHeight();
+                            if (this.layout.Row > this.layout.GetPageHeight() - this.layout.GetRowHeight() * 3)
                               this.document.NewPage();
-                            this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
-                            this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.cnr()), netInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                            this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.cnr()), vatInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
-                            this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.cnr()), grossInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                            this.document.WriteText(CreateCell(1.0, this.layout.Row, 125.0, this.layout.Row + this.layout.GetRowHeight()), string.Format(this.localizer.Translate(StringTable.Get(-371539694)), (object)StringTable.Get(-371539712)), this.smallBoldStyle, Colors.Black, TextAlignment.Left);
+                            this.document.WriteText(CreateCell(138.0, this.layout.Row, 155.0, this.layout.Row + this.layout.GetRowHeight()), netInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                            this.document.WriteText(CreateCell(156.0, this.layout.Row, 173.0, this.layout.Row + this.layout.GetRowHeight()), vatInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
+                            this.document.WriteText(CreateCell(174.0, this.layout.Row, 194.0, this.layout.Row + this.layout.GetRowHeight()), grossInHomeCurrency.ToString(StringTable.Get(-371549110)), this.smallStyle, Colors.Black, TextAlignment.Right);
                           }
                         }
                       }
@@ -605,34 +605,34 @@ public sealed class ReportPrinter {
   private void DrawPageHeader() {
     this.layout.Row = 0;
     ReportLayout currentLayout = this.layout;
-    int pageNumber = currentLayout.cns();
-    currentLayout.cns(pageNumber + 1);
-    this.layout.cnr(5);
-    this.document.DrawBox(0.0, 10.0, (double) this.layout.cnp(), 45.0, Colors.Black, 1);
+    int pageNumber = currentLayout.GetPageNumber();
+    currentLayout.SetPageNumber(pageNumber + 1);
+    this.layout.SetRowHeight(5);
+    this.document.DrawBox(0.0, 10.0, (double) this.layout.GetPageWidth(), 45.0, Colors.Black, 1);
     this.document.DrawBox(98.0, 10.0, 98.0, 45.0, Colors.Black, 1);
     this.document.DrawBox(0.0, 46.0, 49.0, 56.0, Colors.Black, 1);
     this.document.DrawBox(49.0, 46.0, 98.0, 56.0, Colors.Black, 1);
     this.document.DrawBox(98.0, 46.0, 147.0, 56.0, Colors.Black, 1);
     this.document.DrawBox(147.0, 46.0, 195.0, 56.0, Colors.Black, 1);
-    this.document.DrawBox(0.0, 62.0, (double) this.layout.cnp(), 62.0, Colors.Black, 1);
-    this.document.DrawBox(0.0, 260.0, (double) this.layout.cnp(), 260.0, Colors.Black, 1);
+    this.document.DrawBox(0.0, 62.0, (double) this.layout.GetPageWidth(), 62.0, Colors.Black, 1);
+    this.document.DrawBox(0.0, 260.0, (double) this.layout.GetPageWidth(), 260.0, Colors.Black, 1);
     this.document.WriteText(CreateCell(0.0, 0.0, 100.0, 10.0), this.localizer.Translate(StringTable.Get(-371536961)), this.titleStyle, Colors.Black, TextAlignment.Left);
-    this.document.WriteText(CreateCell(110.0, 0.0, (double) this.layout.cnp(), (double) this.layout.cnr()), string.Format(this.localizer.Translate(StringTable.Get(-371539720)), (object)this.invoiceNumberNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(110.0, 0.0, (double) this.layout.GetPageWidth(), (double) this.layout.GetRowHeight()), string.Format(this.localizer.Translate(StringTable.Get(-371539720)), (object)this.invoiceNumberNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
     if (this.modifiedInvoiceNode != null)
-      this.document.WriteText(CreateCell(110.0, 5.0, (double) this.layout.cnp(), (double) (5 + this.layout.cnr())), string.Format(this.localizer.Translate(StringTable.Get(-371539733)), (object)this.modifiedInvoiceNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
-    this.document.WriteText(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.Translate(StringTable.Get(-371539770)), this.footerStyle, Colors.Black, TextAlignment.Left);
-    this.document.WriteText(CreateCell(0.0, 260.0, (double) this.layout.cnp(), 265.0), string.Format(this.localizer.Translate(StringTable.Get(-371539768)), (object)this.layout.cns()), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.document.WriteText(CreateCell(0.0, 265.0, (double) this.layout.cnp(), 270.0), this.localizer.Translate(StringTable.Get(-371539784)), this.footerStyle, Colors.Black, TextAlignment.Right);
+      this.document.WriteText(CreateCell(110.0, 5.0, (double) this.layout.GetPageWidth(), (double) (5 + this.layout.GetRowHeight())), string.Format(this.localizer.Translate(StringTable.Get(-371539733)), (object)this.modifiedInvoiceNode.GetDate()), this.boldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(0.0, 265.0, (double) this.layout.GetPageWidth(), 270.0), this.localizer.Translate(StringTable.Get(-371539770)), this.footerStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(0.0, 260.0, (double) this.layout.GetPageWidth(), 265.0), string.Format(this.localizer.Translate(StringTable.Get(-371539768)), (object)this.layout.GetPageNumber()), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
+    this.document.WriteText(CreateCell(0.0, 265.0, (double) this.layout.GetPageWidth(), 270.0), this.localizer.Translate(StringTable.Get(-371539784)), this.footerStyle, Colors.Black, TextAlignment.Right);
     this.document.WriteText(CreateCell(1.0, 12.0, 98.0, 17.0), this.localizer.Translate(StringTable.Get(-371539800)), this.boldStyle, Colors.Black, TextAlignment.Left);
     this.document.WriteText(CreateCell(1.0, 19.0, 98.0, 24.0), this.supplierNameNode.GetDate(), this.boldStyle, Colors.Black, TextAlignment.Left);
     this.document.WriteText(CreateCell(1.0, 26.0, 98.0, 31.0), this.supplierAddressPart1 + StringTable.Get(-371548964) + this.supplierAddressPart2 + StringTable.Get(-371548964) + this.supplierAddressPart3, this.normalStyle, Colors.Black, TextAlignment.Left);
     this.document.WriteText(CreateCell(1.0, 31.0, 98.0, 36.0), this.localizer.Translate(StringTable.Get(-371539816)) + this.supplierTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
     this.document.WriteText(CreateCell(1.0, 36.0, 98.0, 41.0), this.localizer.Translate(StringTable.Get(-371539850)) + (this.supplierAccountNode != null ? this.supplierAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.WriteText(CreateCell(99.0, 12.0, (double) (this.layout.cnp() - 1), 17.0), this.localizer.Translate(StringTable.Get(-371539857)), this.boldStyle, Colors.Black, TextAlignment.Left);
-    this.document.WriteText(CreateCell(99.0, 19.0, (double) (this.layout.cnp() - 1), 24.0), this.customerName, this.boldStyle, Colors.Black, TextAlignment.Left);
-    this.document.WriteText(CreateCell(99.0, 26.0, (double) (this.layout.cnp() - 1), 31.0), this.customerAddressPart1 + StringTable.Get(-371548964) + this.customerAddressPart2 + StringTable.Get(-371548964) + this.customerAddressPart3, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.WriteText(CreateCell(99.0, 31.0, (double) (this.layout.cnp() - 1), 36.0), this.localizer.Translate(StringTable.Get(-371539816)) + this.customerTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
-    this.document.WriteText(CreateCell(99.0, 36.0, (double) (this.layout.cnp() - 1), 41.0), this.localizer.Translate(StringTable.Get(-371539850)) + (this.customerAccountNode != null ? this.customerAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 12.0, (double) (this.layout.GetPageWidth() - 1), 17.0), this.localizer.Translate(StringTable.Get(-371539857)), this.boldStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 19.0, (double) (this.layout.GetPageWidth() - 1), 24.0), this.customerName, this.boldStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 26.0, (double) (this.layout.GetPageWidth() - 1), 31.0), this.customerAddressPart1 + StringTable.Get(-371548964) + this.customerAddressPart2 + StringTable.Get(-371548964) + this.customerAddressPart3, this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 31.0, (double) (this.layout.GetPageWidth() - 1), 36.0), this.localizer.Translate(StringTable.Get(-371539816)) + this.customerTaxNumber, this.normalStyle, Colors.Black, TextAlignment.Left);
+    this.document.WriteText(CreateCell(99.0, 36.0, (double) (this.layout.GetPageWidth() - 1), 41.0), this.localizer.Translate(StringTable.Get(-371539850)) + (this.customerAccountNode != null ? this.customerAccountNode.GetDate() : string.Empty), this.normalStyle, Colors.Black, TextAlignment.Left);
     this.document.WriteText(CreateCell(1.0, 47.0, 48.0, 51.0), this.localizer.Translate(StringTable.Get(-371539874)), this.boldStyle, Colors.Black, TextAlignment.Center);
     this.document.WriteText(CreateCell(50.0, 47.0, 97.0, 51.0), this.localizer.Translate(StringTable.Get(-371539903)), this.boldStyle, Colors.Black, TextAlignment.Center);
     this.document.WriteText(CreateCell(99.0, 47.0, 146.0, 51.0), this.localizer.Translate(StringTable.Get(-371539920)), this.boldStyle, Colors.Black, TextAlignment.Center);
@@ -649,7 +649,7 @@ public sealed class ReportPrinter {
     this.document.WriteText(CreateCell(138.0, 57.0, 155.0, 61.0), this.localizer.Translate(StringTable.Get(-371538849)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
     this.document.WriteText(CreateCell(156.0, 57.0, 173.0, 61.0), this.localizer.Translate(StringTable.Get(-371538865)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
     this.document.WriteText(CreateCell(174.0, 57.0, 194.0, 61.0), this.localizer.Translate(StringTable.Get(-371538895)), this.smallBoldStyle, Colors.Black, TextAlignment.Right);
-    this.layout.cnr(4);
+    this.layout.SetRowHeight(4);
     this.layout.Row = 63;
   }
 }

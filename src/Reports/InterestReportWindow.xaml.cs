@@ -86,10 +86,10 @@ namespace Reports
         private static ReportLayout CreateTable()
         {
             ReportLayout table = new ReportLayout() { Row = 999 };
-            table.cnr(5);
-            table.cnp(195);
-            table.cnq(270);
-            table.cns(0);
+            table.SetRowHeight(5);
+            table.SetPageWidth(195);
+            table.SetPageHeight(270);
+            table.SetPageNumber(0);
             return table;
         }
 
@@ -162,7 +162,7 @@ namespace Reports
 
         private void AddColumn(double left, double right, string desc, TextAlignment alignment)
         {
-            List<ColumnDefinition> columns = GLOBAL_table.odb();
+            List<ColumnDefinition> columns = GLOBAL_table.GetColumns();
             ColumnDefinition column = new ColumnDefinition() { Left = left };
             column.aiy(right);
             column.Desc = desc;
@@ -175,14 +175,14 @@ namespace Reports
         {
             CellBox cell = new CellBox() { Left = left, Top = GLOBAL_table.Row };
             cell.dbs(right);
-            cell.dbt((double)(GLOBAL_table.Row + GLOBAL_table.cnr()));
+            cell.dbt((double)(GLOBAL_table.Row + GLOBAL_table.GetRowHeight()));
             GLOBAL_class_MSPrint.WriteText(cell, text, GLOBAL_fontHeCalibri, Color.FromRgb(0, 0, 0), alignment);
         }
 
         private void PrintInterestRow(DateTime dtDATE1, DateTime dtDATE2, string sREFERENCE, string sREFERENCE_TYPE, double dbJAVITOTT, double dbKamatDates, long retVal, double dbValue, double dtTMDByVALUE)
         {
             // Ha a következő sor már nem fér ki, új oldal kezdődik
-            if (GLOBAL_table.Row > GLOBAL_table.cnq() - GLOBAL_table.cnr() * 2)
+            if (GLOBAL_table.Row > GLOBAL_table.GetPageHeight() - GLOBAL_table.GetRowHeight() * 2)
             {
                 GLOBAL_class_MSPrint.NewPage();
             }
@@ -195,7 +195,7 @@ namespace Reports
             PrintCell(136d, 144d, retVal.ToString(), TextAlignment.Right);
             PrintCell(144d, 168d, dbValue.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
             PrintCell(168d, 194d, dtTMDByVALUE.ToString(StringTable.Get(-371549110)), TextAlignment.Right);
-            GLOBAL_table.Row += GLOBAL_table.cnr();
+            GLOBAL_table.Row += GLOBAL_table.GetRowHeight();
         }
 
         /// <summary>
@@ -236,24 +236,24 @@ namespace Reports
                     Mouse.OverrideCursor = Cursors.Wait;
 
                     String ezHufe = sqKerdes.FieldGet(StringTable.Get(-371549322));
-                    GLOBAL_class_MSPrint = new PageWriter(this, GLOBAL_localizer.Translate(StringTable.Get(-371586149)), ReportKind.Table, FontUnit.Millimeter, new Action(PrintPageHeader), PageSetting.Default, ((String)sortCombo.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Alternate : ShowMode.Default), GLOBAL_table.cnp(), outputPath, GLOBAL_formatter.ToFileName(GLOBAL_selectedName) + GLOBAL_formatter.ToFileName(GLOBAL_localizer.Translate(StringTable.Get(-371586149))) + GLOBAL_formatter.FormatDate(GLOBAL_dateFrom) + StringTable.Get(-371548739) + GLOBAL_formatter.FormatDate(GLOBAL_dateTo) + ((String)sortCombo.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + GLOBAL_formatter.blj(DateTime.Now) : String.Empty) + StringTable.Get(-371552548) + ((String)sortCombo.PrimaryCombo.SelectedValue).ToLower());
+                    GLOBAL_class_MSPrint = new PageWriter(this, GLOBAL_localizer.Translate(StringTable.Get(-371586149)), ReportKind.Table, FontUnit.Millimeter, new Action(PrintPageHeader), PageSetting.Default, ((String)sortCombo.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Alternate : ShowMode.Default), GLOBAL_table.GetPageWidth(), outputPath, GLOBAL_formatter.ToFileName(GLOBAL_selectedName) + GLOBAL_formatter.ToFileName(GLOBAL_localizer.Translate(StringTable.Get(-371586149))) + GLOBAL_formatter.FormatDate(GLOBAL_dateFrom) + StringTable.Get(-371548739) + GLOBAL_formatter.FormatDate(GLOBAL_dateTo) + ((String)sortCombo.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + GLOBAL_formatter.blj(DateTime.Now) : String.Empty) + StringTable.Get(-371552548) + ((String)sortCombo.PrimaryCombo.SelectedValue).ToLower());
 
                     GLOBAL_fontHeDejavu = CreateFont(fontName, true, 14);
                     GLOBAL_fontHeCalibri = CreateFont(fontName, false, 9);
                     GLOBAL_fontHeBCalibri = CreateFont(fontName, true, 9);
                     GLOBAL_fontHeBCalibri08 = CreateFont(fontName, false, 7);
 
-                    GLOBAL_table.cns(0);
-                    GLOBAL_table.cnp(GLOBAL_localizer.Translate(StringTable.Get(-371586149)));
-                    GLOBAL_table.cnq(String.Empty);
-                    GLOBAL_table.cnr(String.Empty);
-                    GLOBAL_table.cns(String.Empty);
-                    GLOBAL_table.cnt(String.Empty);
-                    GLOBAL_table.cne = GLOBAL_fontHeDejavu;
-                    GLOBAL_table.cnf = GLOBAL_fontHeBCalibri;
-                    GLOBAL_table.cng = GLOBAL_fontHeBCalibri08;
+                    GLOBAL_table.SetPageNumber(0);
+                    GLOBAL_table.SetTitle(GLOBAL_localizer.Translate(StringTable.Get(-371586149)));
+                    GLOBAL_table.SetPeriod(String.Empty);
+                    GLOBAL_table.SetCompany(String.Empty);
+                    GLOBAL_table.SetExtraText(String.Empty);
+                    GLOBAL_table.SetFooter(String.Empty);
+                    GLOBAL_table.TitleStyle = GLOBAL_fontHeDejavu;
+                    GLOBAL_table.HeaderStyle = GLOBAL_fontHeBCalibri;
+                    GLOBAL_table.SmallStyle = GLOBAL_fontHeBCalibri08;
 
-                    GLOBAL_table.cnp(new List<ColumnDefinition>());
+                    GLOBAL_table.SetColumns(new List<ColumnDefinition>());
                     AddColumn(1d, 26d, GLOBAL_localizer.Translate(StringTable.Get(-371587618)), TextAlignment.Left);
                     AddColumn(26d, 51d, GLOBAL_localizer.Translate(StringTable.Get(-371587647)), TextAlignment.Left);
                     AddColumn(52d, 74d, GLOBAL_localizer.Translate(StringTable.Get(-371587664)), TextAlignment.Left);
@@ -264,8 +264,8 @@ namespace Reports
                     AddColumn(144d, 168d, GLOBAL_localizer.Translate(StringTable.Get(-371587742)), TextAlignment.Right);
                     AddColumn(168d, 194d, String.Format(GLOBAL_localizer.Translate(StringTable.Get(-371587758)), (object)ezHufe), TextAlignment.Right);
 
-                    GLOBAL_table.cnt(0);
-                    GLOBAL_table.cnp(new List<SummaryRow>());
+                    GLOBAL_table.SetLineCount(0);
+                    GLOBAL_table.SetSummaryRows(new List<SummaryRow>());
                     while (sq1.Status)
                     {
                         GLOBAL_table.Row = 999;
@@ -517,7 +517,7 @@ namespace Reports
 
         private void AddHeaderCell(string text, TextAlignment alignment, double left, double right, TextStyle font, bool lastInRow)
         {
-            List<SummaryRow> cells = GLOBAL_table.odc();
+            List<SummaryRow> cells = GLOBAL_table.GetSummaryRows();
             SummaryRow cell = new SummaryRow() { Desc = text };
             cell.atg(alignment);
             cell.Left = left;
@@ -525,21 +525,21 @@ namespace Reports
             cell.atf = font;
             if (lastInRow)
             {
-                int row = GLOBAL_table.odg();
-                GLOBAL_table.cnt(row + 1);
+                int row = GLOBAL_table.GetLineCount();
+                GLOBAL_table.SetLineCount(row + 1);
                 cell.atg(row);
             }
             else
             {
-                cell.atg(GLOBAL_table.odg());
+                cell.atg(GLOBAL_table.GetLineCount());
             }
             cells.Add(cell);
         }
 
         private void PrintPageHeader()
         {
-            GLOBAL_table.cnt(0);
-            GLOBAL_table.odc().Clear();
+            GLOBAL_table.SetLineCount(0);
+            GLOBAL_table.GetSummaryRows().Clear();
             if (sqKerdes != null && sqKerdes.Status && sq1 != null && sq1.Status)
             {
                 AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587815)) + StringTable.Get(-371549647), TextAlignment.Left, 1d, 96d, GLOBAL_fontHeBCalibri, false);
@@ -569,9 +569,9 @@ namespace Reports
                 AddHeaderCell(StringTable.Get(-371549186), TextAlignment.Left, 30d, 32d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(sqKerdes.FieldGet(StringTable.Get(-371585707)), TextAlignment.Left, 33d, 98d, GLOBAL_fontHeCalibri, true);
 
-                var v3 = GLOBAL_table.odg();
-                GLOBAL_table.cnt(v3 + 1);
-                double v4 = GLOBAL_table.odg() + 2;
+                var v3 = GLOBAL_table.GetLineCount();
+                GLOBAL_table.SetLineCount(v3 + 1);
+                double v4 = GLOBAL_table.GetLineCount() + 2;
 
                 AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587890)), TextAlignment.Left, 1d, 194d, GLOBAL_fontHeBCalibri, false);
                 AddHeaderCell(GLOBAL_localizer.Translate(StringTable.Get(-371587910)), TextAlignment.Center, 1d, 194d, GLOBAL_fontHeBCalibri, false);
@@ -582,9 +582,9 @@ namespace Reports
                 AddHeaderCell(GLOBAL_formatter.ToDateText(GLOBAL_asOfDate), TextAlignment.Right, 1d, 194d, GLOBAL_fontHeCalibri, true);
 
                 GLOBAL_class_MSPrint.DrawHeader(GLOBAL_table);
-                GLOBAL_class_MSPrint.DrawBox(97d, 10d, 97d, GLOBAL_table.cnr() * v4, Color.FromRgb(0, 0, 0), 1);
+                GLOBAL_class_MSPrint.DrawBox(97d, 10d, 97d, GLOBAL_table.GetRowHeight() * v4, Color.FromRgb(0, 0, 0), 1);
                 //A VÍZSZINTES VONAL KIHÚZÁSA
-                GLOBAL_class_MSPrint.DrawBox(0d, GLOBAL_table.cnr() * v4, 195d, GLOBAL_table.cnr() * v4, Color.FromRgb(0, 0, 0), 1);
+                GLOBAL_class_MSPrint.DrawBox(0d, GLOBAL_table.GetRowHeight() * v4, 195d, GLOBAL_table.GetRowHeight() * v4, Color.FromRgb(0, 0, 0), 1);
             }
         }
 

@@ -40,10 +40,10 @@ namespace Reports
         public ReportPreviewWindow(string fromdate, string todate, string company, string partner, int autos)
         {
             layout = new ReportLayout { Row = 999 };
-            layout.cnr(5);
-            layout.cnp(195);
-            layout.cnq(270);
-            layout.cns(0);
+            layout.SetRowHeight(5);
+            layout.SetPageWidth(195);
+            layout.SetPageHeight(270);
+            layout.SetPageNumber(0);
             InitializeComponent();
             Owner = Application.Current.MainWindow;
             act_startdate = fromdate;
@@ -56,10 +56,10 @@ namespace Reports
         public ReportPreviewWindow(Window wi, string account)
         {
             layout = new ReportLayout { Row = 999 };
-            layout.cnr(5);
-            layout.cnp(195);
-            layout.cnq(270);
-            layout.cns(0);
+            layout.SetRowHeight(5);
+            layout.SetPageWidth(195);
+            layout.SetPageHeight(270);
+            layout.SetPageNumber(0);
             accountCode = account;
             Owner = wi;
             InitializeComponent();
@@ -214,7 +214,7 @@ namespace Reports
 
                 varazsloszelvenye = new ReportDocument(this, title, PageOrientation.Portrait, PageOrientation2.Portrait, new Action(Oke), PageMargin.Normal,
                     (string)printOptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending,
-                    layout.cnp(), outputPath,
+                    layout.GetPageWidth(), outputPath,
                     formatter.ToFileName(accountName) + StringTable.Get(-371548739) + formatter.ToFileName(tip.Desc) + StringTable.Get(-371548739) + formatter.FormatDate(fromDate) + StringTable.Get(-371548739) + formatter.FormatDate(toDate)
                     + (((string)printOptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763)) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty)
                     + StringTable.Get(-371552548) + ((string)printOptionsPanel.PrimaryCombo.SelectedValue).ToLower());
@@ -224,15 +224,15 @@ namespace Reports
                 vegso = NewStyle(fontName, true, 10);
                 fooldaltablazat = NewStyle(fontName, false, 7);
                 printDate = printedOn;
-                layout.cnp(tip.Desc);
-                layout.cnq(string.Empty);
-                layout.cnr(string.Empty);
-                layout.cns(string.Empty);
-                layout.cnt(string.Empty);
-                layout.cne = normal;
-                layout.cnf = vegso;
-                layout.cng = fooldaltablazat;
-                layout.cnp(new List<ReportColumn>());
+                layout.SetTitle(tip.Desc);
+                layout.SetPeriod(string.Empty);
+                layout.SetCompany(string.Empty);
+                layout.SetExtraText(string.Empty);
+                layout.SetFooter(string.Empty);
+                layout.TitleStyle = normal;
+                layout.HeaderStyle = vegso;
+                layout.SmallStyle = fooldaltablazat;
+                layout.SetColumns(new List<ReportColumn>());
                 AddColumn(1d, 40d, otthon.Translate(StringTable.Get(-371527136)), TextAlignment.Left);
                 AddColumn(40d, 65d, otthon.Translate(StringTable.Get(-371527149)), TextAlignment.Left);
                 AddColumn(63d, 88d, otthon.Translate(StringTable.Get(-371527163)), TextAlignment.Left);
@@ -240,13 +240,13 @@ namespace Reports
                 AddColumn(115d, 145d, otthon.Translate(StringTable.Get(-371585561)), TextAlignment.Right);
                 AddColumn(145d, 175d, otthon.Translate(StringTable.Get(-371585580)), TextAlignment.Right);
                 AddColumn(176d, 194d, otthon.Translate(StringTable.Get(-371585596)), TextAlignment.Left);
-                layout.cnt(0);
-                layout.cnp(new List<ReportCell>());
+                layout.SetLineCount(0);
+                layout.SetSummaryRows(new List<ReportCell>());
                 paramok = new List<QueryParameter>();
 
                 while (innen.Status)
                 {
-                    layout.cns(0);
+                    layout.SetPageNumber(0);
                     layout.Row = 9999;
                     paramok.Clear();
                     paramok.Add(Param(StringTable.Get(-371524298), account));
@@ -296,7 +296,7 @@ namespace Reports
 
             while (rugot.Status)
             {
-                if (layout.Row > layout.cnq() - layout.cnr() * 4)
+                if (layout.Row > layout.GetPageHeight() - layout.GetRowHeight() * 4)
                     varazsloszelvenye.NewPage();
 
                 ujlekerdezes = myConnect.AddQuery(itemQuery, new List<QueryParameter>
@@ -318,7 +318,7 @@ namespace Reports
 
                 if (rugot.FieldGetDouble(StringTable.Get(-371523670)).ToString(StringTable.Get(-371549110)) != paid.ToString(StringTable.Get(-371549110)))
                 {
-                    if (layout.Row > layout.cnq() - layout.cnr() * 4)
+                    if (layout.Row > layout.GetPageHeight() - layout.GetRowHeight() * 4)
                         varazsloszelvenye.NewPage();
                     varazsloszelvenye.WriteText(Cell(1d, 40d), rugot.FieldGet(StringTable.Get(-371546891)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
                     varazsloszelvenye.WriteText(Cell(40d, 65d), formatter.ToDateText(rugot.FieldGetDate(StringTable.Get(-371546914))), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
@@ -330,15 +330,15 @@ namespace Reports
 
                     Osszbrutto += rugot.FieldGetDouble(StringTable.Get(-371523670));
                     Osszbrutto_forintban += paid;
-                    layout.Row += layout.cnr();
+                    layout.Row += layout.GetRowHeight();
                 }
                 rugot.Skip();
             }
             remaining = Osszbrutto;
             remaining -= Osszbrutto_forintban;
 
-            varazsloszelvenye.DrawBox(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
-            if (layout.Row > layout.cnq() - layout.cnr() * 4)
+            varazsloszelvenye.DrawBox(0d, (double)layout.Row, (double)layout.GetPageWidth(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
+            if (layout.Row > layout.GetPageHeight() - layout.GetRowHeight() * 4)
                 varazsloszelvenye.NewPage();
 
             varazsloszelvenye.WriteText(Cell(1d, 40d), otthon.Translate(StringTable.Get(-371546986)) + StringTable.Get(-371549647), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
@@ -346,62 +346,62 @@ namespace Reports
             varazsloszelvenye.WriteText(Cell(145d, 175d), Osszbrutto_forintban.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
             varazsloszelvenye.WriteText(Cell(176d, 194d), azon, fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
-            layout.Row += layout.cnr();
-            if (layout.Row > layout.cnq() - layout.cnr() * 4)
+            layout.Row += layout.GetRowHeight();
+            if (layout.Row > layout.GetPageHeight() - layout.GetRowHeight() * 4)
                 varazsloszelvenye.NewPage();
 
             varazsloszelvenye.WriteText(Cell(1d, 40d), otthon.Translate(StringTable.Get(-371585629)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
             varazsloszelvenye.WriteText(Cell(145d, 175d), remaining.ToString(StringTable.Get(-371549110)), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Right);
             varazsloszelvenye.WriteText(Cell(176d, 194d), azon, fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
-            layout.Row += layout.cnr();
-            varazsloszelvenye.DrawBox(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
+            layout.Row += layout.GetRowHeight();
+            varazsloszelvenye.DrawBox(0d, (double)layout.Row, (double)layout.GetPageWidth(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
         }
 
         private void Oke()
         {
-            layout.cns(layout.cns() + 1);
-            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + otthon.Translate(StringTable.Get(-371548228)));
-            layout.cnt(0);
-            layout.odc().Clear();
+            layout.SetPageNumber(layout.GetPageNumber() + 1);
+            layout.SetFooter(layout.GetPageNumber().ToString() + StringTable.Get(-371552548) + otthon.Translate(StringTable.Get(-371548228)));
+            layout.SetLineCount(0);
+            layout.GetSummaryRows().Clear();
             if (innen != null && innen.Status && partnerQuery != null && partnerQuery.Status)
             {
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371585647)));
-                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371555588)), 40d, (double)(layout.cnp() - 1));
-                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371540030)) + StringTable.Get(-371548964) + partnerQuery.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + partnerQuery.FieldGet(StringTable.Get(-371540058)), 40d, (double)(layout.cnp() - 1));
+                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371555588)), 40d, (double)(layout.GetPageWidth() - 1));
+                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371540030)) + StringTable.Get(-371548964) + partnerQuery.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + partnerQuery.FieldGet(StringTable.Get(-371540058)), 40d, (double)(layout.GetPageWidth() - 1));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371585650)));
-                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371585680)), 40d, (double)(layout.cnp() - 1));
+                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371585680)), 40d, (double)(layout.GetPageWidth() - 1));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371585694)));
-                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371585707)), 40d, (double)(layout.cnp() - 1));
+                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371585707)), 40d, (double)(layout.GetPageWidth() - 1));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371585721)));
-                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371539975)), 40d, (double)(layout.cnp() - 1));
+                AddHeaderValue(partnerQuery.FieldGet(StringTable.Get(-371539975)), 40d, (double)(layout.GetPageWidth() - 1));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371585738)));
-                AddHeaderValue(formatter.ToDateText(printDate), 40d, (double)(layout.cnp() / 2));
+                AddHeaderValue(formatter.ToDateText(printDate), 40d, (double)(layout.GetPageWidth() / 2));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371526088)));
-                AddHeaderValue(customerName, 40d, (double)(layout.cnp() - 1));
+                AddHeaderValue(customerName, 40d, (double)(layout.GetPageWidth() - 1));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371526142)));
-                AddHeaderValue(customerCode, 40d, (double)(layout.cnp() - 1));
+                AddHeaderValue(customerCode, 40d, (double)(layout.GetPageWidth() - 1));
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371527193)));
-                AddHeaderValue(customerAddress, 40d, (double)(layout.cnp() - 1));
+                AddHeaderValue(customerAddress, 40d, (double)(layout.GetPageWidth() - 1));
 
-                layout.cnt(layout.odg() + 1);
+                layout.SetLineCount(layout.GetLineCount() + 1);
 
                 AddHeaderLabel(otthon.Translate(StringTable.Get(-371585735)));
-                AddHeaderValue(innen.FieldGet(StringTable.Get(-371546817)), 40d, (double)(layout.cnp() - 1));
-                AddHeaderValue(innen.FieldGet(StringTable.Get(-371585769)) + StringTable.Get(-371548964) + innen.FieldGet(StringTable.Get(-371585767)) + StringTable.Get(-371552553) + innen.FieldGet(StringTable.Get(-371585781)), 40d, (double)(layout.cnp() - 1));
+                AddHeaderValue(innen.FieldGet(StringTable.Get(-371546817)), 40d, (double)(layout.GetPageWidth() - 1));
+                AddHeaderValue(innen.FieldGet(StringTable.Get(-371585769)) + StringTable.Get(-371548964) + innen.FieldGet(StringTable.Get(-371585767)) + StringTable.Get(-371552553) + innen.FieldGet(StringTable.Get(-371585781)), 40d, (double)(layout.GetPageWidth() - 1));
 
-                layout.cnt(layout.odg() + 1);
+                layout.SetLineCount(layout.GetLineCount() + 1);
 
                 string[] mini = notes.Replace('\r', ' ').Split('\n');
                 for (int v = 0; v < mini.Length; v++)
                 {
-                    AddHeaderValue(mini[v], 1d, (double)(layout.cnp() - 1));
+                    AddHeaderValue(mini[v], 1d, (double)(layout.GetPageWidth() - 1));
                 }
                 varazsloszelvenye.DrawHeader(layout);
 
-                ReportCell2 footer = new ReportCell2 { Left = 1d, Top = layout.cnq() - layout.cnr() * 2 };
-                footer.dbs((double)(layout.cnp() - 1));
-                footer.dbt((double)(layout.cnq() - layout.cnr()));
+                ReportCell2 footer = new ReportCell2 { Left = 1d, Top = layout.GetPageHeight() - layout.GetRowHeight() * 2 };
+                footer.dbs((double)(layout.GetPageWidth() - 1));
+                footer.dbt((double)(layout.GetPageHeight() - layout.GetRowHeight()));
                 varazsloszelvenye.WriteText(footer, partnerQuery.FieldGet(StringTable.Get(-371540044)) + StringTable.Get(-371552553) + formatter.ToDateText(printDate), fejlec, Color.FromRgb(0, 0, 0), TextAlignment.Left);
             }
         }
@@ -436,14 +436,14 @@ namespace Reports
             column.Desc = desc;
             column.aiy(alignment);
             column.aix = fejlec;
-            layout.odb().Add(column);
+            layout.GetColumns().Add(column);
         }
 
         private ReportCell2 Cell(double left, double right)
         {
             ReportCell2 cell = new ReportCell2 { Left = left, Top = layout.Row };
             cell.dbs(right);
-            cell.dbt((double)(layout.Row + layout.cnr()));
+            cell.dbt((double)(layout.Row + layout.GetRowHeight()));
             return cell;
         }
 
@@ -454,16 +454,16 @@ namespace Reports
             label.Left = 1d;
             label.atg(35d);
             label.atf = vegso;
-            label.atg(layout.odg());
-            layout.odc().Add(label);
+            label.atg(layout.GetLineCount());
+            layout.GetSummaryRows().Add(label);
 
             ReportCell mark = new ReportCell { Desc = StringTable.Get(-371549186) };
             mark.atg(TextAlignment.Left);
             mark.Left = 35d;
             mark.atg(37d);
             mark.atf = vegso;
-            mark.atg(layout.odg());
-            layout.odc().Add(mark);
+            mark.atg(layout.GetLineCount());
+            layout.GetSummaryRows().Add(mark);
         }
 
         private void AddHeaderValue(string desc, double left, double right)
@@ -473,10 +473,10 @@ namespace Reports
             value.Left = left;
             value.atg(right);
             value.atf = fejlec;
-            int row = layout.odg();
-            layout.cnt(row + 1);
+            int row = layout.GetLineCount();
+            layout.SetLineCount(row + 1);
             value.atg(row);
-            layout.odc().Add(value);
+            layout.GetSummaryRows().Add(value);
         }
     }
 }

@@ -36,10 +36,10 @@ namespace Reports {
             localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             queryService = new QueryService();
             ReportLayout pageLayout = new ReportLayout { Row = 999 };
-            pageLayout.cnr(4);
-            pageLayout.cnp(287);
-            pageLayout.cnq(195);
-            pageLayout.cns(0);
+            pageLayout.SetRowHeight(4);
+            pageLayout.SetPageWidth(287);
+            pageLayout.SetPageHeight(195);
+            pageLayout.SetPageNumber(0);
             this.layout = pageLayout;
             defaultCode = string.Empty;
 
@@ -66,10 +66,10 @@ namespace Reports {
             localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
             queryService = new QueryService();
             ReportLayout pageLayout = new ReportLayout { Row = 999 };
-            pageLayout.cnr(4);
-            pageLayout.cnp(287);
-            pageLayout.cnq(195);
-            pageLayout.cns(0);
+            pageLayout.SetRowHeight(4);
+            pageLayout.SetPageWidth(287);
+            pageLayout.SetPageHeight(195);
+            pageLayout.SetPageNumber(0);
             this.layout = pageLayout;
             defaultCode = code;
 
@@ -163,7 +163,7 @@ namespace Reports {
                 DateTime periodFrom = formatter.ParseDate(PeriodFromInput.Text);
                 DateTime periodTo = formatter.ParseDate(PeriodToInput.Text);
                 layout.Row = 999;
-                layout.cns(0);
+                layout.SetPageNumber(0);
 
                 Shared.MyQuery query = connection.AddQuery(queryName, new List<QueryParameter> {
                     CreateParameter(StringTable.Get(-371555396), CodeInput.Text),
@@ -183,7 +183,7 @@ namespace Reports {
                     string numberFormat = StringTable.Get(-371549110);
                     string csvLine;
 
-                    document = new ReportDocument(this, localizer.Translate(StringTable.Get(-371549963)), PageOrientation.Landscape, PageOrientation2.Landscape, new Action(StartNewPage), PageMargin.Narrow, (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, layout.cnp(), outputFolder, formatter.ToFileName(resultText) + StringTable.Get(-371549982) + PeriodFromInput.Text.Replace('.', '-') + StringTable.Get(-371548739) + PeriodToInput.Text.Replace('.', '-') + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string)OptionsPanel.PrimaryCombo.SelectedValue).ToLower());
+                    document = new ReportDocument(this, localizer.Translate(StringTable.Get(-371549963)), PageOrientation.Landscape, PageOrientation2.Landscape, new Action(StartNewPage), PageMargin.Narrow, (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? SortOrder.Descending : SortOrder.Ascending, layout.GetPageWidth(), outputFolder, formatter.ToFileName(resultText) + StringTable.Get(-371549982) + PeriodFromInput.Text.Replace('.', '-') + StringTable.Get(-371548739) + PeriodToInput.Text.Replace('.', '-') + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string)OptionsPanel.PrimaryCombo.SelectedValue).ToLower());
 
                     // Fonts of the report
                     titleStyle = CreateStyle(fontName, 14, true);
@@ -192,18 +192,18 @@ namespace Reports {
                     plainStyle = CreateStyle(fontName, 8, false);
 
                     layout.Row = 999;
-                    layout.cns(0);
-                    layout.cnp(localizer.Translate(StringTable.Get(-371549963)));
-                    layout.cnq(businessYear);
-                    layout.cnr(resultText);
-                    layout.cns(string.Empty);
-                    layout.cnt(formatter.ToDateText(reportTime));
-                    layout.cne = titleStyle;
-                    layout.cnf = boldStyle;
-                    layout.cng = plainStyle;
+                    layout.SetPageNumber(0);
+                    layout.SetTitle(localizer.Translate(StringTable.Get(-371549963)));
+                    layout.SetPeriod(businessYear);
+                    layout.SetCompany(resultText);
+                    layout.SetExtraText(string.Empty);
+                    layout.SetFooter(formatter.ToDateText(reportTime));
+                    layout.TitleStyle = titleStyle;
+                    layout.HeaderStyle = boldStyle;
+                    layout.SmallStyle = plainStyle;
 
                     // Heading area
-                    layout.cnp(new List<ReportColumn>());
+                    layout.SetColumns(new List<ReportColumn>());
                     AddColumn(1d, 12d, localizer.Translate(StringTable.Get(-371549989)), TextAlignment.Left);
                     AddColumn(13d, 24d, useSecondDate ? localizer.Translate(StringTable.Get(-371550022)) : localizer.Translate(StringTable.Get(-371550003)), TextAlignment.Left);
                     AddColumn(25d, 55d, localizer.Translate(StringTable.Get(-371550040)), TextAlignment.Left);
@@ -219,19 +219,19 @@ namespace Reports {
                     AddColumn(260d, 279d, localizer.Translate(StringTable.Get(-371550172)), TextAlignment.Right);
                     AddColumn(280d, 286d, localizer.Translate(StringTable.Get(-371550196)), TextAlignment.Left);
 
-                    layout.cnt(0);
-                    layout.cnp(new List<ReportCell>());
+                    layout.SetLineCount(0);
+                    layout.SetSummaryRows(new List<ReportCell>());
 
                     ReportCell periodCell = new ReportCell();
                     periodCell.Desc = localizer.Translate(StringTable.Get(-371555533)) + StringTable.Get(-371549186) + PeriodFromInput.Text + StringTable.Get(-371548739) + PeriodToInput.Text;
                     periodCell.atg(TextAlignment.Center);
                     periodCell.Left = 1d;
-                    periodCell.atg((double)(layout.cnp() - 1));
+                    periodCell.atg((double)(layout.GetPageWidth() - 1));
                     periodCell.atf = plainStyle;
-                    int headerRow = layout.odg();
-                    layout.cnt(headerRow + 1);
+                    int headerRow = layout.GetLineCount();
+                    layout.SetLineCount(headerRow + 1);
                     periodCell.atg(headerRow);
-                    layout.odc().Add(periodCell);
+                    layout.GetSummaryRows().Add(periodCell);
 
                     // Templates of the exported files
                     string fileHeader, titleTemplate, partnerTemplate, openingTemplate, entryTemplate, totalTemplate, fileFooter, partnerFooter;
@@ -302,7 +302,7 @@ namespace Reports {
 
                             CheckPageBottom();
 
-                            layout.Row += layout.cnr();
+                            layout.Row += layout.GetRowHeight();
                             PrintCell(1d, 100d, string.Format(StringTable.Get(-371549414), localizer.Translate(StringTable.Get(-371549450)), partner, partnerName), regularStyle, TextAlignment.Left);
 
                             if (csvFile != null) {
@@ -310,7 +310,7 @@ namespace Reports {
                                 csvFile.ald(csvLine, 0, csvLine.Length);
                             }
 
-                            layout.Row += layout.cnr();
+                            layout.Row += layout.GetRowHeight();
                             PrintCell(1d, 100d, string.Format(StringTable.Get(-371549502), localizer.Translate(StringTable.Get(-371549514))), regularStyle, TextAlignment.Left);
                             PrintCell(145d, 170d, debit.ToString(numberFormat), boldStyle, TextAlignment.Right);
                             PrintCell(170d, 195d, credit.ToString(numberFormat), boldStyle, TextAlignment.Right);
@@ -320,7 +320,7 @@ namespace Reports {
                                 csvFile.ald(csvLine, 0, csvLine.Length);
                             }
 
-                            layout.Row += layout.cnr();
+                            layout.Row += layout.GetRowHeight();
 
                             double periodDebit = 0d;
                             double periodCredit = 0d;
@@ -345,7 +345,7 @@ namespace Reports {
                                     references = references.Substring(0, references.Length - 1);
                                 }
 
-                                layout.Row += layout.cnr();
+                                layout.Row += layout.GetRowHeight();
 
                                 string dueDate = query.FieldGet(useShiftedDate && !formatter.nxa(query.FieldGet(StringTable.Get(-371549524))) ? StringTable.Get(-371549524) : StringTable.Get(-371549084));
                                 if (dueDate.Length > 10) {
@@ -424,7 +424,7 @@ namespace Reports {
 
                             // Turnover of the period
                             CheckPageBottom();
-                            layout.Row += layout.cnr();
+                            layout.Row += layout.GetRowHeight();
                             string turnoverCaption = localizer.Translate(StringTable.Get(-371549632)) + StringTable.Get(-371549647);
                             PrintCell(1d, 100d, turnoverCaption, boldStyle, TextAlignment.Left);
                             PrintCell(145d, 170d, periodDebit.ToString(numberFormat), boldStyle, TextAlignment.Right);
@@ -437,7 +437,7 @@ namespace Reports {
 
                             // Cumulated totals
                             CheckPageBottom();
-                            layout.Row += layout.cnr();
+                            layout.Row += layout.GetRowHeight();
                             string totalCaption = localizer.Translate(StringTable.Get(-371549658)) + StringTable.Get(-371549647);
                             PrintCell(1d, 100d, totalCaption, boldStyle, TextAlignment.Left);
                             PrintCell(145d, 170d, debit.ToString(numberFormat), boldStyle, TextAlignment.Right);
@@ -450,7 +450,7 @@ namespace Reports {
 
                             // Closing balance
                             CheckPageBottom();
-                            layout.Row += layout.cnr();
+                            layout.Row += layout.GetRowHeight();
                             string balanceCaption = localizer.Translate(StringTable.Get(-371550172)) + StringTable.Get(-371549647);
                             PrintCell(1d, 100d, balanceCaption, boldStyle, TextAlignment.Left);
 
@@ -466,8 +466,8 @@ namespace Reports {
                             if (pageBreakAfterPartner) {
                                 layout.Row = 9999;
                             } else {
-                                layout.Row += layout.cnr();
-                                document.DrawBox(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
+                                layout.Row += layout.GetRowHeight();
+                                document.DrawBox(0d, (double)layout.Row, (double)layout.GetPageWidth(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
                             }
 
                             if (csvFile != null) {
@@ -480,11 +480,11 @@ namespace Reports {
                         if (printGrandTotal && recordCount > 0) {
                             CheckPageBottom();
 
-                            layout.Row += layout.cnr();
+                            layout.Row += layout.GetRowHeight();
                             PrintCell(1d, 100d, localizer.Translate(StringTable.Get(-371549676)) + StringTable.Get(-371549647) + NameFromInput.Text + StringTable.Get(-371548739) + NameToInput.Text, boldStyle, TextAlignment.Left);
                             PrintCell(145d, 170d, accountDebit.ToString(numberFormat), boldStyle, TextAlignment.Right);
                             PrintCell(170d, 195d, accountCredit.ToString(numberFormat), boldStyle, TextAlignment.Right);
-                            layout.Row += layout.cnr();
+                            layout.Row += layout.GetRowHeight();
                         }
 
                         if (csvFile != null) {
@@ -522,14 +522,14 @@ namespace Reports {
 
         // Called by the document when a new page starts
         void StartNewPage() {
-            layout.cns(layout.cns() + 1);
-            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
+            layout.SetPageNumber(layout.GetPageNumber() + 1);
+            layout.SetFooter(layout.GetPageNumber().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
 
             document.DrawHeader(layout);
         }
 
         void CheckPageBottom() {
-            if (layout.Row > layout.cnq() - layout.cnr() * 3) {
+            if (layout.Row > layout.GetPageHeight() - layout.GetRowHeight() * 3) {
                 document.NewPage();
             }
         }
@@ -537,7 +537,7 @@ namespace Reports {
         void PrintCell(double left, double right, string text, TextStyle style, TextAlignment alignment) {
             ReportCell2 cell = new ReportCell2 { Left = left, Top = layout.Row };
             cell.dbs(right);
-            cell.dbt((double)(layout.Row + layout.cnr()));
+            cell.dbt((double)(layout.Row + layout.GetRowHeight()));
             document.WriteText(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
         }
 
@@ -547,7 +547,7 @@ namespace Reports {
             column.Desc = caption;
             column.aiy(alignment);
             column.aix = regularStyle;
-            layout.odb().Add(column);
+            layout.GetColumns().Add(column);
         }
 
         TextStyle CreateStyle(string fontName, int size, bool bold) {

@@ -53,10 +53,10 @@ namespace Reports {
 
         static ReportLayout CreateLayout() {
             ReportLayout result = new ReportLayout() { Row = 999 };
-            result.cnr(4);
-            result.cnp(285);
-            result.cnq(195);
-            result.cns(0);
+            result.SetRowHeight(4);
+            result.SetPageWidth(285);
+            result.SetPageHeight(195);
+            result.SetPageNumber(0);
             return result;
         }
 
@@ -137,7 +137,7 @@ namespace Reports {
         }
 
         void AddColumn(double left, double right, int captionKey, TextAlignment alignment) {
-            List<ColumnDefinition> columns = layout.odb();
+            List<ColumnDefinition> columns = layout.GetColumns();
             ColumnDefinition column = new ColumnDefinition() { Left = left };
             column.aiy(right);
             column.Desc = localizer.Translate(StringTable.Get(captionKey));
@@ -147,7 +147,7 @@ namespace Reports {
         }
 
         void EnsureRoom() {
-            if (layout.Row > layout.cnq() - layout.cnr()) {
+            if (layout.Row > layout.GetPageHeight() - layout.GetRowHeight()) {
                 writer.NewPage();
             }
         }
@@ -155,7 +155,7 @@ namespace Reports {
         void DrawCell(double left, double right, string text, TextStyle style, TextAlignment alignment) {
             CellBox cell = new CellBox() { Left = left, Top = layout.Row };
             cell.dbs(right);
-            cell.dbt((double)(layout.Row + layout.cnr()));
+            cell.dbt((double)(layout.Row + layout.GetRowHeight()));
             writer.WriteText(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
         }
 
@@ -184,7 +184,7 @@ namespace Reports {
                     string.Format(StringTable.Get(-371532021) + formatter.ToFileName(reportTitle), (object)formatter.ToFileName(selectedName)));
                 string fontName = queryService.SaveRecordFields(StringTable.Get(-371585457), null, null, null);
                 layout.Row = 999;
-                layout.cns(0);
+                layout.SetPageNumber(0);
 
                 Shared.MyQuery query = connection.AddQuery(listSql, CreateListParameters(yearCode, startCode, filterName, filterValue, startDate, endDate), true);
                 if (query.Status) {
@@ -192,7 +192,7 @@ namespace Reports {
                     string primaryFormat = (string)formatPanel.PrimaryCombo.SelectedValue;
                     writer = new PageWriter(this, reportTitle, ReportKind.Normal, FontUnit.Millimeter, new Action(PrintPageHeader), PageSetting.Landscape,
                         primaryFormat == StringTable.Get(-371548732) ? ShowMode.Save : ShowMode.Preview,
-                        layout.cnp(), outputFolder,
+                        layout.GetPageWidth(), outputFolder,
                         BuildFileBaseName(reportTitle) + StringTable.Get(-371552548) + ((string)formatPanel.PrimaryCombo.SelectedValue).ToLower());
 
                     titleStyle = CreateStyle(fontName, true, 14);
@@ -201,17 +201,17 @@ namespace Reports {
                     smallStyle = CreateStyle(fontName, false, 7);
 
                     layout.Row = 999;
-                    layout.cns(0);
-                    layout.cnp(reportTitle);
-                    layout.cnq(periodText);
-                    layout.cnr(selectedName);
-                    layout.cns(string.Empty);
-                    layout.cnt(formatter.ToDateText(DateTime.Now));
-                    layout.cne = titleStyle;
-                    layout.cnf = boldStyle;
-                    layout.cng = smallStyle;
+                    layout.SetPageNumber(0);
+                    layout.SetTitle(reportTitle);
+                    layout.SetPeriod(periodText);
+                    layout.SetCompany(selectedName);
+                    layout.SetExtraText(string.Empty);
+                    layout.SetFooter(formatter.ToDateText(DateTime.Now));
+                    layout.TitleStyle = titleStyle;
+                    layout.HeaderStyle = boldStyle;
+                    layout.SmallStyle = smallStyle;
 
-                    layout.cnp(new List<ColumnDefinition>());
+                    layout.SetColumns(new List<ColumnDefinition>());
                     AddColumn(1d, 16d, -371585474, TextAlignment.Left);
                     AddColumn(17d, 41d, -371585489, TextAlignment.Left);
                     AddColumn(42d, 69d, -371585519, TextAlignment.Left);
@@ -225,9 +225,9 @@ namespace Reports {
                     AddColumn(240d, 262d, -371586641, TextAlignment.Right);
                     AddColumn(262d, 284d, -371586672, TextAlignment.Right);
 
-                    layout.cnt(0);
-                    layout.cnp(new List<SummaryRow>());
-                    List<SummaryRow> summaryRows = layout.odc();
+                    layout.SetLineCount(0);
+                    layout.SetSummaryRows(new List<SummaryRow>());
+                    List<SummaryRow> summaryRows = layout.GetSummaryRows();
                     SummaryRow heading = new SummaryRow();
                     heading.Desc = localizer.Translate(StringTable.Get(-371548984)) + StringTable.Get(-371548970) + startBox.Text
                         + StringTable.Get(-371548964) + filterBox.Text + StringTable.Get(-371551719)
@@ -235,10 +235,10 @@ namespace Reports {
                         + rangeStartBox.Text + StringTable.Get(-371548739) + rangeEndBox.Text;
                     heading.atg(TextAlignment.Center);
                     heading.Left = 1d;
-                    heading.atg((double)(layout.cnp() - 1));
+                    heading.atg((double)(layout.GetPageWidth() - 1));
                     heading.atf = smallStyle;
-                    int rowIndex = layout.odg();
-                    layout.cnt(rowIndex + 1);
+                    int rowIndex = layout.GetLineCount();
+                    layout.SetLineCount(rowIndex + 1);
                     heading.atg(rowIndex);
                     summaryRows.Add(heading);
 
@@ -330,7 +330,7 @@ namespace Reports {
                             DrawAmount(240d, 262d, credit2, amountFormat, boldStyle);
                             DrawAmount(262d, 284d, balance2, amountFormat, boldStyle);
                         }
-                        layout.Row += layout.cnr();
+                        layout.Row += layout.GetRowHeight();
 
                         while (query.Status && account == query.FieldGet(StringTable.Get(-371585877)) && groupKey == query.FieldGet(StringTable.Get(-371586683))) {
                             EnsureRoom();
@@ -364,10 +364,10 @@ namespace Reports {
                             DrawAmount(218d, 240d, debit2, amountFormat, textStyle);
                             DrawAmount(240d, 262d, credit2, amountFormat, textStyle);
                             DrawAmount(262d, 284d, balance2, amountFormat, textStyle);
-                            layout.Row += layout.cnr();
+                            layout.Row += layout.GetRowHeight();
                             query.Skip();
                         }
-                        writer.DrawBox(0d, (double)layout.Row, (double)layout.cnp(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
+                        writer.DrawBox(0d, (double)layout.Row, (double)layout.GetPageWidth(), (double)layout.Row, Color.FromRgb(0, 0, 0), 1);
                     }
                     Mouse.OverrideCursor = Cursors.Arrow;
                     writer.ClosePage();
@@ -416,10 +416,10 @@ namespace Reports {
         }
 
         void PrintPageHeader() {
-            int page = layout.cns();
-            layout.cns(page + 1);
-            page = layout.cns();
-            layout.cnt(page.ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
+            int page = layout.GetPageNumber();
+            layout.SetPageNumber(page + 1);
+            page = layout.GetPageNumber();
+            layout.SetFooter(page.ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
             writer.DrawHeader(layout);
         }
     }

@@ -110,10 +110,10 @@ namespace Reports
             {
                 Row = 999
             };
-            result.cnr(4);
-            result.cnp(285);
-            result.cnq(195);
-            result.cns(0);
+            result.SetRowHeight(4);
+            result.SetPageWidth(285);
+            result.SetPageHeight(195);
+            result.SetPageNumber(0);
             return result;
         }
 
@@ -132,7 +132,7 @@ namespace Reports
                 Left = left,
                 Top = layout.Row
             };
-            double bottom = layout.Row + layout.cnr();
+            double bottom = layout.Row + layout.GetRowHeight();
             cell.dbs(right);
             cell.dbt(bottom);
             return cell;
@@ -148,7 +148,7 @@ namespace Reports
             column.Desc = description;
             column.aiy(alignment);
             column.aix = textStyle;
-            layout.odb().Add(column);
+            layout.GetColumns().Add(column);
         }
 
         private void InitializeEditors()
@@ -275,7 +275,7 @@ namespace Reports
                 columnCount = 0;
                 nextColumnPosition = 85;
                 layout.Row = 999;
-                layout.cns(0);
+                layout.SetPageNumber(0);
                 entries = connection.AddQuery(entriesSql, new global::System.Collections.Generic.List<QueryParameter>
                 {
                     CreateParameter(StringTable.Get(-371588322), code),
@@ -328,7 +328,7 @@ namespace Reports
                         }
                     }
 
-                    pageWriter = new PageWriter(this, companyName, ReportKind.List, FontUnit.Millimeter, OnNewPage, PageSetting.Landscape, ((string) optionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732)) ? ShowMode.Alternative : ShowMode.Default, layout.cnp(), outputFolder, formatter.ToFileName(selectedName) + StringTable.Get(-371548739) + formatter.ToFileName(companyName) + StringTable.Get(-371548739) + startDate + StringTable.Get(-371548739) + endDate + (((string) optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763)) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string) optionsPanel.PrimaryCombo.SelectedValue).ToLower());
+                    pageWriter = new PageWriter(this, companyName, ReportKind.List, FontUnit.Millimeter, OnNewPage, PageSetting.Landscape, ((string) optionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732)) ? ShowMode.Alternative : ShowMode.Default, layout.GetPageWidth(), outputFolder, formatter.ToFileName(selectedName) + StringTable.Get(-371548739) + formatter.ToFileName(companyName) + StringTable.Get(-371548739) + startDate + StringTable.Get(-371548739) + endDate + (((string) optionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763)) ? StringTable.Get(-371548739) + formatter.blj(DateTime.Now) : string.Empty) + StringTable.Get(-371552548) + ((string) optionsPanel.PrimaryCombo.SelectedValue).ToLower());
                     titleStyle = new TextStyle
                     {
                         Name = fontName,
@@ -370,16 +370,16 @@ namespace Reports
                     subtitleStyle.Size = pageWriter.ToFontSize(7);
                     subtitleStyle.Font = pageWriter.CreateFont(fontName, false, false, false);
                     layout.Row = 999;
-                    layout.cns(0);
-                    layout.cnp(queryService.SaveRecordFields(StringTable.Get(-371581646), null, null, null));
-                    layout.cnq(businessYear);
-                    layout.cnr(selectedName);
-                    layout.cns(string.Empty);
-                    layout.cnt(formatter.ToDateText(printTime));
-                    layout.cne = titleStyle;
-                    layout.cnf = totalStyle;
-                    layout.cng = subtitleStyle;
-                    layout.cnp(new System.Collections.Generic.List<ColumnDefinition>());
+                    layout.SetPageNumber(0);
+                    layout.SetTitle(queryService.SaveRecordFields(StringTable.Get(-371581646), null, null, null));
+                    layout.SetPeriod(businessYear);
+                    layout.SetCompany(selectedName);
+                    layout.SetExtraText(string.Empty);
+                    layout.SetFooter(formatter.ToDateText(printTime));
+                    layout.TitleStyle = titleStyle;
+                    layout.HeaderStyle = totalStyle;
+                    layout.SmallStyle = subtitleStyle;
+                    layout.SetColumns(new System.Collections.Generic.List<ColumnDefinition>());
                     AddColumn(1.0, 10.0, localizer.Translate(StringTable.Get(-371588400)), TextAlignment.Left);
                     AddColumn(11.0, 24.0, localizer.Translate(StringTable.Get(-371588416)), TextAlignment.Left);
                     AddColumn(25.0, 44.0, localizer.Translate(StringTable.Get(-371588432)), TextAlignment.Left);
@@ -400,19 +400,19 @@ namespace Reports
                         AddColumn(left, right, localizer.Translate(StringTable.Get(-371581151)), TextAlignment.Right);
                     }
 
-                    layout.cnt(0);
-                    layout.cnp(new System.Collections.Generic.List<SummaryRow>());
+                    layout.SetLineCount(0);
+                    layout.SetSummaryRows(new System.Collections.Generic.List<SummaryRow>());
                     subtitleRow = new SummaryRow();
                     subtitleRow.Desc = localizer.Translate(StringTable.Get(-371588802)) + StringTable.Get(-371548970) + startDateTextBox.Text + StringTable.Get(-371548739) + endDateTextBox.Text;
                     subtitleRow.atg(TextAlignment.Center);
                     subtitleRow.Left = 1.0;
-                    double subtitleRight = layout.cnp() - 1;
+                    double subtitleRight = layout.GetPageWidth() - 1;
                     subtitleRow.atg(subtitleRight);
                     subtitleRow.atf = subtitleStyle;
-                    int subtitleIndex = layout.odg();
-                    layout.cnt(subtitleIndex + 1);
+                    int subtitleIndex = layout.GetLineCount();
+                    layout.SetLineCount(subtitleIndex + 1);
                     subtitleRow.atg(subtitleIndex);
-                    layout.odc().Add(subtitleRow);
+                    layout.GetSummaryRows().Add(subtitleRow);
                     openingBalance = 0.0;
                     debitSum = 0.0;
                     creditSum = 0.0;
@@ -460,7 +460,7 @@ namespace Reports
                         while (entries.Status && groupKey == entries.FieldGet(StringTable.Get(-371588352)) &&
                                endDate.CompareTo(entries.FieldGet(StringTable.Get(-371588352))) >= 0)
                         {
-                            if (layout.Row > layout.cnq() - (layout.cnr() * 2))
+                            if (layout.Row > layout.GetPageHeight() - (layout.GetRowHeight() * 2))
                             {
                                 pageWriter.NewPage();
                             }
@@ -560,7 +560,7 @@ namespace Reports
                             }
                             else
                             {
-                                layout.Row += layout.cnr();
+                                layout.Row += layout.GetRowHeight();
                                 documentNumber = entries.FieldGet(StringTable.Get(-371581450));
                                 pageWriter.WriteText(CreateCell(1.0, 10.0), entries.FieldGet(StringTable.Get(-371581450)), textStyle,
                                     Color.FromRgb(0, 0, 0), TextAlignment.Left);
@@ -632,13 +632,13 @@ namespace Reports
                             entries.Skip();
                         }
 
-                        layout.Row += layout.cnr();
-                        if (layout.Row > layout.cnq() - (layout.cnr() * 2))
+                        layout.Row += layout.GetRowHeight();
+                        if (layout.Row > layout.GetPageHeight() - (layout.GetRowHeight() * 2))
                         {
                             pageWriter.NewPage();
                         }
 
-                        pageWriter.DrawBox(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
+                        pageWriter.DrawBox(0.0, layout.Row, layout.GetPageWidth(), layout.Row, Color.FromRgb(0, 0, 0), 1);
                         pageWriter.WriteText(CreateCell(1.0, 85.0), string.Format(localizer.Translate(StringTable.Get(-371581247)), groupKey), totalStyle, Color.FromRgb(0, 0, 0),
                             TextAlignment.Left);
                         groupTotals[debitTotalIndex] = 0.0;
@@ -663,13 +663,13 @@ namespace Reports
                             }
                         }
 
-                        layout.Row += layout.cnr();
-                        if (layout.Row > layout.cnq() - (layout.cnr() * 2))
+                        layout.Row += layout.GetRowHeight();
+                        if (layout.Row > layout.GetPageHeight() - (layout.GetRowHeight() * 2))
                         {
                             pageWriter.NewPage();
                         }
 
-                        layout.Row += layout.cnr();
+                        layout.Row += layout.GetRowHeight();
                         pageWriter.WriteText(CreateCell(1.0, 85.0), string.Format(localizer.Translate(StringTable.Get(-371581247)), startDate + StringTable.Get(-371548739) + groupKey), totalStyle,
                             Color.FromRgb(0, 0, 0), TextAlignment.Left);
                         columnData[1, debitTotalIndex] = 0.0;
@@ -694,8 +694,8 @@ namespace Reports
                             }
                         }
 
-                        layout.Row += layout.cnr();
-                        pageWriter.DrawBox(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
+                        layout.Row += layout.GetRowHeight();
+                        pageWriter.DrawBox(0.0, layout.Row, layout.GetPageWidth(), layout.Row, Color.FromRgb(0, 0, 0), 1);
                     }
 
                     if (exportFile != null)
@@ -763,8 +763,8 @@ namespace Reports
             double balance = 0.0;
             int left, right;
             int lastPosition = 0;
-            layout.cns(layout.cns() + 1);
-            layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
+            layout.SetPageNumber(layout.GetPageNumber() + 1);
+            layout.SetFooter(layout.GetPageNumber().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
             pageWriter.DrawHeader(layout);
             columnData[1, debitTotalIndex] = 0.0;
             columnData[1, creditTotalIndex] = 0.0;
@@ -788,8 +788,8 @@ namespace Reports
                 balance -= columnData[1, creditTotalIndex];
             }
 
-            pageWriter.WriteText(CreateCell(1.0, layout.cnp() - 1), localizer.Translate(StringTable.Get(-371581326)), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Left);
-            layout.Row += layout.cnr();
+            pageWriter.WriteText(CreateCell(1.0, layout.GetPageWidth() - 1), localizer.Translate(StringTable.Get(-371581326)), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Left);
+            layout.Row += layout.GetRowHeight();
             for (columnIndex = 0; columnIndex < columnCount; columnIndex++)
             {
                 if (columnData[1, columnIndex] > 0.0)
@@ -809,9 +809,9 @@ namespace Reports
                 pageWriter.WriteText(CreateCell(left, right), balance.ToString(numberFormat), textStyle, Color.FromRgb(0, 0, 0), TextAlignment.Right);
             }
 
-            layout.Row += layout.cnr();
-            pageWriter.DrawBox(0.0, layout.Row, layout.cnp(), layout.Row, Color.FromRgb(0, 0, 0), 1);
-            layout.Row -= layout.cnr();
+            layout.Row += layout.GetRowHeight();
+            pageWriter.DrawBox(0.0, layout.Row, layout.GetPageWidth(), layout.Row, Color.FromRgb(0, 0, 0), 1);
+            layout.Row -= layout.GetRowHeight();
         }
     }
 }

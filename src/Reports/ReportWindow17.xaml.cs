@@ -73,10 +73,10 @@ namespace Reports {
         
         private static ReportLayout CreateLayout() {
             ReportLayout created = new ReportLayout() {Row = 999};
-            created.cnr(4);
-            created.cnp(200);
-            created.cnq(270);
-            created.cns(0);
+            created.SetRowHeight(4);
+            created.SetPageWidth(200);
+            created.SetPageHeight(270);
+            created.SetPageNumber(0);
             return created;
         }
         
@@ -202,7 +202,7 @@ namespace Reports {
                         string.Empty};
                 string fontName = this.queryService.SaveRecordFields(StringTable.Get(-371529991), null, null, null);
                 this.layout.Row = 999;
-                this.layout.cns(0);
+                this.layout.SetPageNumber(0);
                 System.Collections.Generic.List<QueryParameter> parameters = new System.Collections.Generic.List<QueryParameter>();
                 QueryParameter parameter = new QueryParameter();
                 parameter.SetName(StringTable.Get(-371542214));
@@ -227,7 +227,7 @@ namespace Reports {
                 Shared.MyQuery query = this.connection.AddQuery(string.Format(sql, ((object)(filters[System.Convert.ToInt32(withZeros)]))), parameters, true);
                 if (query.Status) {
                     System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
-                    this.writer = new PageWriter(this, this.localizer.Translate(StringTable.Get(-371530008)), ReportKind.Portrait, FontUnit.Millimeter, this.WritePageHeader, PageSetting.A4, (((this.formatSelector.PrimaryCombo.SelectedValue as string) == StringTable.Get(-371548732)) ? ShowMode.Spreadsheet : ShowMode.Document), this.layout.cnp(), outputPath, (this.formatter.ToFileName(this.accountName) + (StringTable.Get(-371548739) + (this.formatter.ToFileName(this.localizer.Translate(StringTable.Get(-371530008))) + (StringTable.Get(-371548739) + (startDate + (StringTable.Get(-371548739) + (endDate + (StringTable.Get(-371552548) + (this.formatSelector.PrimaryCombo.SelectedValue as string).ToLower())))))))));
+                    this.writer = new PageWriter(this, this.localizer.Translate(StringTable.Get(-371530008)), ReportKind.Portrait, FontUnit.Millimeter, this.WritePageHeader, PageSetting.A4, (((this.formatSelector.PrimaryCombo.SelectedValue as string) == StringTable.Get(-371548732)) ? ShowMode.Spreadsheet : ShowMode.Document), this.layout.GetPageWidth(), outputPath, (this.formatter.ToFileName(this.accountName) + (StringTable.Get(-371548739) + (this.formatter.ToFileName(this.localizer.Translate(StringTable.Get(-371530008))) + (StringTable.Get(-371548739) + (startDate + (StringTable.Get(-371548739) + (endDate + (StringTable.Get(-371552548) + (this.formatSelector.PrimaryCombo.SelectedValue as string).ToLower())))))))));
                     this.titleStyle = new TextStyle() {
                             Name = fontName,
                             Family = new System.Windows.Media.FontFamily(fontName)};
@@ -261,70 +261,70 @@ namespace Reports {
                     this.smallStyle.Size = this.writer.ToFontSize(7);
                     this.smallStyle.Font = this.writer.CreateFont(fontName, false, false, false);
                     this.layout.Row = 999;
-                    this.layout.cns(0);
-                    this.layout.cnp(this.localizer.Translate(StringTable.Get(-371530008)));
-                    this.layout.cnq(this.headerText);
-                    this.layout.cnr(this.accountName);
-                    this.layout.cns(string.Empty);
-                    this.layout.cnt(this.formatter.ToDateText(this.printedAt));
-                    this.layout.cne = this.titleStyle;
-                    this.layout.cnf = this.boldStyle;
-                    this.layout.cng = this.smallStyle;
-                    this.layout.cnp(new System.Collections.Generic.List<ColumnDefinition>());
+                    this.layout.SetPageNumber(0);
+                    this.layout.SetTitle(this.localizer.Translate(StringTable.Get(-371530008)));
+                    this.layout.SetPeriod(this.headerText);
+                    this.layout.SetCompany(this.accountName);
+                    this.layout.SetExtraText(string.Empty);
+                    this.layout.SetFooter(this.formatter.ToDateText(this.printedAt));
+                    this.layout.TitleStyle = this.titleStyle;
+                    this.layout.HeaderStyle = this.boldStyle;
+                    this.layout.SmallStyle = this.smallStyle;
+                    this.layout.SetColumns(new System.Collections.Generic.List<ColumnDefinition>());
                     ColumnDefinition column = new ColumnDefinition() {Left = 1};
                     column.aiy(18d);
                     column.Desc = this.localizer.Translate(StringTable.Get(-371530018));
                     column.aiy(System.Windows.TextAlignment.Left);
                     column.aix = this.normalStyle;
-                    this.layout.odb().Add(column);
+                    this.layout.GetColumns().Add(column);
                     column = new ColumnDefinition() {Left = 19};
                     column.aiy(35d);
                     column.Desc = this.localizer.Translate(StringTable.Get(-371530038));
                     column.aiy(System.Windows.TextAlignment.Left);
                     column.aix = this.normalStyle;
-                    this.layout.odb().Add(column);
+                    this.layout.GetColumns().Add(column);
                     column = new ColumnDefinition() {Left = 35};
                     column.aiy(90d);
                     column.Desc = this.localizer.Translate(StringTable.Get(-371530073));
                     column.aiy(System.Windows.TextAlignment.Left);
                     column.aix = this.normalStyle;
-                    this.layout.odb().Add(column);
+                    this.layout.GetColumns().Add(column);
                     column = new ColumnDefinition() {Left = 90};
                     column.aiy(115d);
                     column.Desc = this.localizer.Translate(StringTable.Get(-371530090));
                     column.aiy(System.Windows.TextAlignment.Right);
                     column.aix = this.normalStyle;
-                    this.layout.odb().Add(column);
+                    this.layout.GetColumns().Add(column);
                     column = new ColumnDefinition() {Left = 116};
                     column.aiy(155d);
                     column.Desc = this.localizer.Translate(StringTable.Get(-371530087));
                     column.aiy(System.Windows.TextAlignment.Left);
                     column.aix = this.normalStyle;
-                    this.layout.odb().Add(column);
+                    this.layout.GetColumns().Add(column);
                     column = new ColumnDefinition() {Left = 156};
                     column.aiy(179d);
                     column.Desc = this.localizer.Translate(StringTable.Get(-371530124));
                     column.aiy(System.Windows.TextAlignment.Right);
                     column.aix = this.normalStyle;
-                    this.layout.odb().Add(column);
+                    this.layout.GetColumns().Add(column);
                     column = new ColumnDefinition() {Left = 179};
                     column.aiy(199d);
                     column.Desc = this.localizer.Translate(StringTable.Get(-371530140));
                     column.aiy(System.Windows.TextAlignment.Right);
                     column.aix = this.normalStyle;
-                    this.layout.odb().Add(column);
-                    this.layout.cnt(0);
-                    this.layout.cnp(new System.Collections.Generic.List<SummaryRow>());
+                    this.layout.GetColumns().Add(column);
+                    this.layout.SetLineCount(0);
+                    this.layout.SetSummaryRows(new System.Collections.Generic.List<SummaryRow>());
                     SummaryRow criteria = new SummaryRow();
                     criteria.Desc = (this.localizer.Translate(StringTable.Get(-371541306)) + (StringTable.Get(-371548970) + (this.startBox.Text + (StringTable.Get(-371548739) + (this.endBox.Text + (StringTable.Get(-371551719) + (this.localizer.Translate(StringTable.Get(-371541374)) + (StringTable.Get(-371548970) + (this.minBox.Text + (StringTable.Get(-371548739) + this.maxBox.Text))))))))));
                     criteria.atg(System.Windows.TextAlignment.Center);
                     criteria.Left = 1;
-                    criteria.atg(((double)((this.layout.cnp() - 1))));
+                    criteria.atg(((double)((this.layout.GetPageWidth() - 1))));
                     criteria.atf = this.smallStyle;
-                    int criteriaRow = this.layout.odg();
-                    this.layout.cnt((criteriaRow + 1));
+                    int criteriaRow = this.layout.GetLineCount();
+                    this.layout.SetLineCount((criteriaRow + 1));
                     criteria.atg(criteriaRow);
-                    this.layout.odc().Add(criteria);
+                    this.layout.GetSummaryRows().Add(criteria);
                     while (query.Status) {
                         this.layout.Row = 9999;
                         string group = query.FieldGet(StringTable.Get(-371542214));
@@ -333,23 +333,23 @@ namespace Reports {
                         while ((query.Status && (group == query.FieldGet(StringTable.Get(-371542214))))) {
                             amountTotal = 0;
                             balanceTotal = 0;
-                            this.layout.Row = (this.layout.Row + this.layout.cnr());
-                            if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
+                            this.layout.Row = (this.layout.Row + this.layout.GetRowHeight());
+                            if ((this.layout.Row > (this.layout.GetPageHeight() - (this.layout.GetRowHeight() * 3)))) {
                                 this.writer.NewPage();
                             }
                             string account = query.FieldGet(StringTable.Get(-371541374));
                             string accountTitle = ((query.FieldGet(StringTable.Get(-371549400)).Length > 50) ? query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : query.FieldGet(StringTable.Get(-371549400)));
                             CellBox cell = new CellBox() {Left = 1, Top = this.layout.Row};
                             cell.dbs(18d);
-                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                             this.writer.WriteText(cell, account, this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
                             cell = new CellBox() {Left = 19, Top = this.layout.Row};
                             cell.dbs(74d);
-                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                             this.writer.WriteText(cell, accountTitle, this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
-                            this.layout.Row = (this.layout.Row + this.layout.cnr());
+                            this.layout.Row = (this.layout.Row + this.layout.GetRowHeight());
                             while ((query.Status && ((group == query.FieldGet(StringTable.Get(-371542214))) && (account == query.FieldGet(StringTable.Get(-371541374)))))) {
-                                if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
+                                if ((this.layout.Row > (this.layout.GetPageHeight() - (this.layout.GetRowHeight() * 3)))) {
                                     this.writer.NewPage();
                                 }
                                 double balance = (query.FieldGetDouble(StringTable.Get(-371530156)) - query.FieldGetDouble((netTotals ? StringTable.Get(-371543084) : StringTable.Get(-371543070))));
@@ -357,64 +357,64 @@ namespace Reports {
                                 balanceTotal = (balanceTotal + balance);
                                 cell = new CellBox() {Left = 1, Top = this.layout.Row};
                                 cell.dbs(18d);
-                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                                 this.writer.WriteText(cell, this.formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371543337))), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                                 cell = new CellBox() {Left = 19, Top = this.layout.Row};
                                 cell.dbs(35d);
-                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                                 this.writer.WriteText(cell, query.FieldGet(StringTable.Get(-371541306)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                                 cell = new CellBox() {Left = 35, Top = this.layout.Row};
                                 cell.dbs(90d);
-                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                                 this.writer.WriteText(cell, query.FieldGet(StringTable.Get(-371543885)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                                 cell = new CellBox() {Left = 90, Top = this.layout.Row};
                                 cell.dbs(115d);
-                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                                 this.writer.WriteText(cell, query.FieldGetDouble(StringTable.Get(-371530156)).ToString(StringTable.Get(-371550286)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
                                 cell = new CellBox() {Left = 116, Top = this.layout.Row};
                                 cell.dbs(155d);
-                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                                 this.writer.WriteText(cell, query.FieldGet(StringTable.Get(-371543249)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                                 cell = new CellBox() {Left = 156, Top = this.layout.Row};
                                 cell.dbs(179d);
-                                cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                                cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                                 this.writer.WriteText(cell, balance.ToString(StringTable.Get(-371550286)), this.normalStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
-                                this.writer.DrawBox(180d, ((double)((this.layout.Row + (this.layout.cnr() - 1)))), ((double)(this.layout.cnp())), ((double)((this.layout.Row + (this.layout.cnr() - 1)))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
-                                this.layout.Row = (this.layout.Row + this.layout.cnr());
+                                this.writer.DrawBox(180d, ((double)((this.layout.Row + (this.layout.GetRowHeight() - 1)))), ((double)(this.layout.GetPageWidth())), ((double)((this.layout.Row + (this.layout.GetRowHeight() - 1)))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
+                                this.layout.Row = (this.layout.Row + this.layout.GetRowHeight());
                                 query.Skip();
                             }
-                            this.layout.Row = (this.layout.Row + this.layout.cnr());
-                            if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
+                            this.layout.Row = (this.layout.Row + this.layout.GetRowHeight());
+                            if ((this.layout.Row > (this.layout.GetPageHeight() - (this.layout.GetRowHeight() * 3)))) {
                                 this.writer.NewPage();
                             }
                             cell = new CellBox() {Left = 1, Top = this.layout.Row};
                             cell.dbs(90d);
-                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                             this.writer.WriteText(cell, (account + (StringTable.Get(-371548964) + (accountTitle + (StringTable.Get(-371548964) + this.localizer.Translate(StringTable.Get(-371535972)))))), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Left);
                             cell = new CellBox() {Left = 90, Top = this.layout.Row};
                             cell.dbs(115d);
-                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                             this.writer.WriteText(cell, amountTotal.ToString(StringTable.Get(-371550286)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Right);
                             cell = new CellBox() {Left = 156, Top = this.layout.Row};
                             cell.dbs(179d);
-                            cell.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                            cell.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                             this.writer.WriteText(cell, balanceTotal.ToString(StringTable.Get(-371550286)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(255))), System.Windows.TextAlignment.Right);
-                            this.layout.Row = (this.layout.Row + (this.layout.cnr() * 2));
+                            this.layout.Row = (this.layout.Row + (this.layout.GetRowHeight() * 2));
                         }
-                        this.layout.Row = (this.layout.Row + (this.layout.cnr() * 2));
-                        if ((this.layout.Row > (this.layout.cnq() - (this.layout.cnr() * 3)))) {
+                        this.layout.Row = (this.layout.Row + (this.layout.GetRowHeight() * 2));
+                        if ((this.layout.Row > (this.layout.GetPageHeight() - (this.layout.GetRowHeight() * 3)))) {
                             this.writer.NewPage();
                         }
-                        this.writer.DrawBox(0d, ((double)((this.layout.Row + this.layout.cnr()))), 30d, ((double)((this.layout.Row + this.layout.cnr()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
-                        this.writer.DrawBox(170d, ((double)((this.layout.Row + this.layout.cnr()))), ((double)(this.layout.cnp())), ((double)((this.layout.Row + this.layout.cnr()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
-                        this.layout.Row = (this.layout.Row + this.layout.cnr());
+                        this.writer.DrawBox(0d, ((double)((this.layout.Row + this.layout.GetRowHeight()))), 30d, ((double)((this.layout.Row + this.layout.GetRowHeight()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
+                        this.writer.DrawBox(170d, ((double)((this.layout.Row + this.layout.GetRowHeight()))), ((double)(this.layout.GetPageWidth())), ((double)((this.layout.Row + this.layout.GetRowHeight()))), System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), 1);
+                        this.layout.Row = (this.layout.Row + this.layout.GetRowHeight());
                         CellBox footer = new CellBox() {Left = 1, Top = this.layout.Row};
                         footer.dbs(30d);
-                        footer.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                        footer.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                         this.writer.WriteText(footer, this.localizer.Translate(StringTable.Get(-371530170)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Left);
                         footer = new CellBox() {Left = 170, Top = this.layout.Row};
                         footer.dbs(199d);
-                        footer.dbt(((double)((this.layout.Row + this.layout.cnr()))));
+                        footer.dbt(((double)((this.layout.Row + this.layout.GetRowHeight()))));
                         this.writer.WriteText(footer, this.localizer.Translate(StringTable.Get(-371530185)), this.boldStyle, System.Windows.Media.Color.FromRgb(((byte)(0)), ((byte)(0)), ((byte)(0))), System.Windows.TextAlignment.Right);
                     }
                     this.writer.ClosePage();
@@ -436,8 +436,8 @@ namespace Reports {
         }
         
         private void WritePageHeader() {
-            this.layout.cns((this.layout.cns() + 1));
-            this.layout.cnt((this.layout.cns().ToString() + (StringTable.Get(-371552548) + this.localizer.Translate(StringTable.Get(-371548228)))));
+            this.layout.SetPageNumber((this.layout.GetPageNumber() + 1));
+            this.layout.SetFooter((this.layout.GetPageNumber().ToString() + (StringTable.Get(-371552548) + this.localizer.Translate(StringTable.Get(-371548228)))));
             this.writer.DrawHeader(this.layout);
         }
     }

@@ -63,10 +63,10 @@ namespace Reports
         private static ReportLayout CreateLayout()
         {
             ReportLayout result = new ReportLayout() { Row = 999 };
-            result.cnr(5);
-            result.cnp(285);
-            result.cnq(195);
-            result.cns(0);
+            result.SetRowHeight(5);
+            result.SetPageWidth(285);
+            result.SetPageHeight(195);
+            result.SetPageNumber(0);
             return result;
         }
 
@@ -166,7 +166,7 @@ namespace Reports
                 System.DateTime dateFrom = this.formatter.ParseDate(this.dateFromBox.Text);
                 System.DateTime dateTo = this.formatter.ParseDate(this.dateToBox.Text);
                 this.layout.Row = 999;
-                this.layout.cns(0);
+                this.layout.SetPageNumber(0);
                 query = this.connection.AddQuery(queryText,
                 new List<QueryParameter>
                 {
@@ -185,7 +185,7 @@ namespace Reports
                     this.writer = new PageWriter(this,
                     this.localizer.Translate(StringTable.Get(-371534006)), ReportKind.Portre, FontUnit.Save,
                     this.WriteHeader, PageSetting.Export, this.optionsPanel.PrimaryCombo.SelectedValue as string == StringTable.Get(-371548732) ? ShowMode.With_cell_border : ShowMode.No_border,
-                    this.layout.cnp(), outputFolder, this.formatter.ToFileName(this.outputName) + StringTable.Get(-371534019) +
+                    this.layout.GetPageWidth(), outputFolder, this.formatter.ToFileName(this.outputName) + StringTable.Get(-371534019) +
                     this.dateFromBox.Text.Replace('.', '-') + StringTable.Get(-371548739) +
                     this.dateToBox.Text.Replace('.', '-') + (this.optionsPanel.SecondaryCombo.SelectedValue as string == StringTable.Get(-371548763) ? StringTable.Get(-371548739) +
                     this.formatter.blj(System.DateTime.Now) : string.Empty) +
@@ -198,15 +198,15 @@ namespace Reports
                     this.boldStyle.SetBold(true); this.boldStyle.SetItalic(false); this.boldStyle.SetUnderline(false); this.boldStyle.Size = this.writer.ToFontSize(10); this.boldStyle.Font = this.writer.CreateFont(fontName, false, true, false);
                     this.smallStyle = new() { Name = fontName, Family = new(fontName) };
                     this.smallStyle.SetBold(false); this.smallStyle.SetItalic(false); this.smallStyle.SetUnderline(false); this.smallStyle.Size = this.writer.ToFontSize(7); this.smallStyle.Font = this.writer.CreateFont(fontName, false, false, false);
-                    this.layout.Row = 999; this.layout.cns(0);
-                    this.layout.cnp(this.localizer.Translate(StringTable.Get(-371534006)));
-                    this.layout.cnq(this.businessYear);
-                    this.layout.cnr(this.outputName);
-                    this.layout.cns(string.Empty);
-                    this.layout.cnt(this.formatter.ToDateText(this.createdAt));
-                    this.layout.cne = this.titleStyle; this.layout.cnf = this.boldStyle; this.layout.cng = this.smallStyle;
+                    this.layout.Row = 999; this.layout.SetPageNumber(0);
+                    this.layout.SetTitle(this.localizer.Translate(StringTable.Get(-371534006)));
+                    this.layout.SetPeriod(this.businessYear);
+                    this.layout.SetCompany(this.outputName);
+                    this.layout.SetExtraText(string.Empty);
+                    this.layout.SetFooter(this.formatter.ToDateText(this.createdAt));
+                    this.layout.TitleStyle = this.titleStyle; this.layout.HeaderStyle = this.boldStyle; this.layout.SmallStyle = this.smallStyle;
 
-                    this.layout.cnp(new List<ColumnDefinition>());
+                    this.layout.SetColumns(new List<ColumnDefinition>());
                     this.AddColumn(1, 20, this.localizer.Translate(StringTable.Get(-371534059)), System.Windows.TextAlignment.Left);
                     this.AddColumn(21, 40, this.localizer.Translate(StringTable.Get(-371534073)), System.Windows.TextAlignment.Left);
                     this.AddColumn(41, 85, this.localizer.Translate(StringTable.Get(-371534090)), System.Windows.TextAlignment.Left);
@@ -214,19 +214,19 @@ namespace Reports
                     this.AddColumn(136, 234, this.localizer.Translate(StringTable.Get(-371534104)), System.Windows.TextAlignment.Left);
                     this.AddColumn(235, 260, this.localizer.Translate(StringTable.Get(-371534115)), System.Windows.TextAlignment.Right);
                     this.AddColumn(260, 284, this.localizer.Translate(StringTable.Get(-371534143)), System.Windows.TextAlignment.Right);
-                    this.layout.cnt(0);
-                    this.layout.cnp(new List<SummaryRow>());
+                    this.layout.SetLineCount(0);
+                    this.layout.SetSummaryRows(new List<SummaryRow>());
                     summaryRow = new SummaryRow();
                     summaryRow.Desc = string.Format(this.localizer.Translate(StringTable.Get(-371534155)),
                         this.accountFromBox.Text, this.accountToBox.Text, this.dateFromBox.Text, this.dateToBox.Text, this.customerFromBox.Text, this.customerToBox.Text);
                     summaryRow.atg(System.Windows.TextAlignment.Center);
                     summaryRow.Left = 1;
-                    summaryRow.atg((double)(this.layout.cnp() - 1));
+                    summaryRow.atg((double)(this.layout.GetPageWidth() - 1));
                     summaryRow.atf = this.smallStyle;
-                    counter = this.layout.odg();
-                    this.layout.cnt(counter + 1);
+                    counter = this.layout.GetLineCount();
+                    this.layout.SetLineCount(counter + 1);
                     summaryRow.atg(counter);
-                    this.layout.odc().Add(summaryRow);
+                    this.layout.GetSummaryRows().Add(summaryRow);
                     while (query.Status)
                     {
                         groupKey = query.FieldGet(StringTable.Get(-371548998));
@@ -236,15 +236,15 @@ namespace Reports
                             partnerName = query.FieldGet(StringTable.Get(-371541667));
                             debitTotal = 0;
                             creditTotal = 0;
-                            if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.NewPage(); }
-                            this.layout.Row += this.layout.cnr();
+                            if (this.layout.Row > this.layout.GetPageHeight() - this.layout.GetRowHeight() * 2) { this.writer.NewPage(); }
+                            this.layout.Row += this.layout.GetRowHeight();
                             this.DrawCell(1, 100,
                             string.Format(StringTable.Get(-371534169), this.localizer.Translate(StringTable.Get(-371534189)), partnerCode, partnerName), this.boldStyle, System.Windows.TextAlignment.Left);
-                            this.layout.Row += this.layout.cnr();
+                            this.layout.Row += this.layout.GetRowHeight();
                             while (query.Status && groupKey == query.FieldGet(StringTable.Get(-371548998)) && partnerCode == query.FieldGet(StringTable.Get(-371549159)))
                             {
-                                if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.NewPage(); }
-                                this.layout.Row += this.layout.cnr();
+                                if (this.layout.Row > this.layout.GetPageHeight() - this.layout.GetRowHeight() * 2) { this.writer.NewPage(); }
+                                this.layout.Row += this.layout.GetRowHeight();
                                 this.DrawCell(1, 20,
                                 this.formatter.ToDateText(query.FieldGetDate(StringTable.Get(-371548683))), this.normalStyle, System.Windows.TextAlignment.Left);
                                 this.DrawCell(21, 40,
@@ -271,13 +271,13 @@ namespace Reports
                                 }
                                 query.Skip();
                             }
-                            this.layout.Row += this.layout.cnr() + this.layout.cnr();
-                            if (this.layout.Row > this.layout.cnq() - this.layout.cnr() * 2) { this.writer.NewPage(); }
+                            this.layout.Row += this.layout.GetRowHeight() + this.layout.GetRowHeight();
+                            if (this.layout.Row > this.layout.GetPageHeight() - this.layout.GetRowHeight() * 2) { this.writer.NewPage(); }
                             this.DrawCell(1, 100,
                             this.localizer.Translate(StringTable.Get(-371534204)) + partnerName, this.boldStyle, System.Windows.TextAlignment.Left);
                             if (debitTotal != 0) { this.DrawCell(235, 260, debitTotal.ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.TextAlignment.Right); }
                             if (creditTotal != 0) { this.DrawCell(260, 284, creditTotal.ToString(StringTable.Get(-371549110)), this.normalStyle, System.Windows.TextAlignment.Right); }
-                            this.layout.Row += this.layout.cnr();
+                            this.layout.Row += this.layout.GetRowHeight();
                         }
                     }
                     writer.ClosePage();
@@ -334,7 +334,7 @@ namespace Reports
             column.Desc = caption;
             column.aiy(alignment);
             column.aix = this.normalStyle;
-            this.layout.odb().Add(column);
+            this.layout.GetColumns().Add(column);
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace Reports
         {
             CellBox cell = new CellBox() { Left = left, Top = this.layout.Row };
             cell.dbs(right);
-            cell.dbt((double)(this.layout.Row + this.layout.cnr()));
+            cell.dbt((double)(this.layout.Row + this.layout.GetRowHeight()));
             this.writer.WriteText(cell, text, style, System.Windows.Media.Color.FromRgb(0, 0, 0), alignment);
         }
 
@@ -353,8 +353,8 @@ namespace Reports
         /// </summary>
         private void WriteHeader()
         {
-            this.layout.cns(layout.cns() + 1);
-            this.layout.cnt(layout.cns().ToString() + StringTable.Get(-371552548) + this.localizer.Translate(StringTable.Get(-371548228)));
+            this.layout.SetPageNumber(layout.GetPageNumber() + 1);
+            this.layout.SetFooter(layout.GetPageNumber().ToString() + StringTable.Get(-371552548) + this.localizer.Translate(StringTable.Get(-371548228)));
             writer.DrawHeader(this.layout);
         }
     }

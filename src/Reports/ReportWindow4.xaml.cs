@@ -81,10 +81,10 @@ namespace Reports
         private static ReportLayout _CreateControl()
         {
             var i_Control = new ReportLayout { Row = 999 };
-            i_Control.cnr(5);
-            i_Control.cnp(195);
-            i_Control.cnq(270);
-            i_Control.cns(0);
+            i_Control.SetRowHeight(5);
+            i_Control.SetPageWidth(195);
+            i_Control.SetPageHeight(270);
+            i_Control.SetPageNumber(0);
             return i_Control;
         }
 
@@ -127,7 +127,7 @@ namespace Reports
                 var i_SubTitle = _Function.SaveRecordFields("SZAMLATUKOR_BETUTIPUS", null, null, null);
                 var i_Columns = new List<QueryParameter>();
                 _Control.Row = 999;
-                _Control.cns(0);
+                _Control.SetPageNumber(0);
                 var i_FirstParam = new QueryParameter();
                 i_FirstParam.SetName(StringTable.Get(-371555396));
                 i_FirstParam.SetValue(_Core.odv(StringTable.Get(-371555396)));
@@ -145,7 +145,7 @@ namespace Reports
                 {
                     Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                     _Report = new PageWriter(this, _DesLoc.Translate(StringTable.Get(-371584706)), ReportKind.A4, FontUnit.Vertical, _Report_AddGridHeader_Simple, PageSetting.Free
-                        , (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Yes : ShowMode.No, _Control.cnp(), i_FullName
+                        , (string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.Yes : ShowMode.No, _Control.GetPageWidth(), i_FullName
                         , _Functions.ToFileName(_FileName) + StringTable.Get(-371584731) + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text
                     + ((string)OptionsPanel.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? StringTable.Get(-371548739) + _Functions.blj(DateTime.Now) : string.Empty)
                     + ((string)OptionsPanel.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? StringTable.Get(-371584751) : StringTable.Get(-371536987)));
@@ -178,25 +178,25 @@ namespace Reports
                     i_RowFontL.Font = _Report.CreateFont(i_SubTitle, false, false, false);
                     _ReportGridRowFontL = i_RowFontL;
                     _Control.Row = 999;
-                    _Control.cns(0);
-                    _Control.cnp(_DesLoc.Translate(StringTable.Get(-371584706)));
-                    _Control.cnq(string.Empty);
-                    _Control.cnr(_FileName);
-                    _Control.cns(_Functions.ToDateText(_SnapShot));
-                    _Control.cnt(string.Empty);
-                    _Control.cne = _ReportGridFirstRowFont;
-                    _Control.cnf = _ReportGridFirstRowFontL;
-                    _Control.cng = _ReportGridRowFontL;
+                    _Control.SetPageNumber(0);
+                    _Control.SetTitle(_DesLoc.Translate(StringTable.Get(-371584706)));
+                    _Control.SetPeriod(string.Empty);
+                    _Control.SetCompany(_FileName);
+                    _Control.SetExtraText(_Functions.ToDateText(_SnapShot));
+                    _Control.SetFooter(string.Empty);
+                    _Control.TitleStyle = _ReportGridFirstRowFont;
+                    _Control.HeaderStyle = _ReportGridFirstRowFontL;
+                    _Control.SmallStyle = _ReportGridRowFontL;
 
-                    _Control.cnp(new List<ColumnDefinition>());
-                    var i_FirstColumns = _Control.odb();
+                    _Control.SetColumns(new List<ColumnDefinition>());
+                    var i_FirstColumns = _Control.GetColumns();
                     var i_FirstColumn = new ColumnDefinition { Left = 1 };
                     i_FirstColumn.aiy(25);
                     i_FirstColumn.Desc = _DesLoc.Translate(StringTable.Get(-371548411));
                     i_FirstColumn.aiy(TextAlignment.Left);
                     i_FirstColumn.aix = _ReportGridRowFont;
                     i_FirstColumns.Add(i_FirstColumn);
-                    var i_SecondColumns = _Control.odb();
+                    var i_SecondColumns = _Control.GetColumns();
                     var i_SecondColumn = new ColumnDefinition { Left = 26 };
                     i_SecondColumn.aiy(194);
                     i_SecondColumn.Desc = _DesLoc.Translate(StringTable.Get(-371549400));
@@ -204,37 +204,37 @@ namespace Reports
                     i_SecondColumn.aix = _ReportGridRowFont;
                     i_SecondColumns.Add(i_SecondColumn);
 
-                    _Control.cnt(0);
-                    _Control.cnp(new List<SummaryRow>());
-                    var i_Rows = _Control.odc();
+                    _Control.SetLineCount(0);
+                    _Control.SetSummaryRows(new List<SummaryRow>());
+                    var i_Rows = _Control.GetSummaryRows();
                     var i_Row = new SummaryRow();
                     i_Row.Desc = _DesLoc.Translate(StringTable.Get(-371584706)) + StringTable.Get(-371551719) + SecondInput.Text + StringTable.Get(-371548739) + ThirdInput.Text;
                     i_Row.atg(TextAlignment.Center);
                     i_Row.Left = 1;
-                    i_Row.atg((double)(_Control.cnp() - 1));
+                    i_Row.atg((double)(_Control.GetPageWidth() - 1));
                     i_Row.atf = _ReportGridRowFontL;
-                    var i_Top = _Control.odg();
-                    _Control.cnt(i_Top + 1);
+                    var i_Top = _Control.GetLineCount();
+                    _Control.SetLineCount(i_Top + 1);
                     i_Row.atg(i_Top);
                     i_Rows.Add(i_Row);
 
                     while (i_Query.Status)
                     {
-                        if (_Control.Row > _Control.cnq() - _Control.cnr())
+                        if (_Control.Row > _Control.GetPageHeight() - _Control.GetRowHeight())
                             _Report.NewPage();
                         var i_CodeCell = new CellBox { Left = 1, Top = _Control.Row };
                         i_CodeCell.dbs(25);
-                        i_CodeCell.dbt((double)(_Control.Row + _Control.cnr()));
+                        i_CodeCell.dbt((double)(_Control.Row + _Control.GetRowHeight()));
                         _Report.WriteText(i_CodeCell, i_Query.FieldGet(StringTable.Get(-371548411)), i_Query.FieldGet(StringTable.Get(-371547357)) == StringTable.Get(-371555223) ? _ReportGridFirstRowFontL : _ReportGridRowFont
                         , System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
                         var i_DescCell = new CellBox { Left = 26, Top = _Control.Row };
                         i_DescCell.dbs(194);
-                        i_DescCell.dbt((double)(_Control.Row + _Control.cnr()));
+                        i_DescCell.dbt((double)(_Control.Row + _Control.GetRowHeight()));
                         _Report.WriteText(i_DescCell, i_Query.FieldGet(StringTable.Get(-371549400)).Length > 100 ? i_Query.FieldGet(StringTable.Get(-371549400)).Substring(0, 50) : i_Query.FieldGet(StringTable.Get(-371549400)), i_Query.FieldGet(StringTable.Get(-371547357)) == StringTable.Get(-371555223) ? _ReportGridFirstRowFontL : _ReportGridRowFont
                         , System.Windows.Media.Color.FromRgb(0, 0, 0), TextAlignment.Left);
 
-                        _Control.Row += _Control.cnr();
+                        _Control.Row += _Control.GetRowHeight();
                         i_Query.Skip();
                     }
                     _Report.ClosePage();
@@ -263,8 +263,8 @@ namespace Reports
 
         private void _Report_AddGridHeader_Simple()
         {
-            _Control.cns(_Control.cns() + 1);
-            _Control.cnt(_Control.cns().ToString() + StringTable.Get(-371552548) + _DesLoc.Translate(StringTable.Get(-371548228)));
+            _Control.SetPageNumber(_Control.GetPageNumber() + 1);
+            _Control.SetFooter(_Control.GetPageNumber().ToString() + StringTable.Get(-371552548) + _DesLoc.Translate(StringTable.Get(-371548228)));
             _Report.DrawHeader(_Control);
         }
 

@@ -83,10 +83,10 @@ namespace Reports
         private static ReportLayout CreateLayout()
         {
             var layout = new ReportLayout { Row = 999 };
-            layout.cnr(4);
-            layout.cnp(285);
-            layout.cnq(195);
-            layout.cns(0);
+            layout.SetRowHeight(4);
+            layout.SetPageWidth(285);
+            layout.SetPageHeight(195);
+            layout.SetPageNumber(0);
             return layout;
         }
 
@@ -318,14 +318,14 @@ namespace Reports
                 }
 
                 reportLayout.Row = 999;
-                reportLayout.cns(0);
+                reportLayout.SetPageNumber(0);
                 if (accounts.Count > 0)
                 {
                     var selectedGroup = (ListItem)yearCombo.SelectedItem;
                     var separator = StringTable.Get(-371548739);
 
                     document = new PageWriter(this, localizer.Translate(StringTable.Get(-371534324)), ReportKind.Normal, FontUnit.Millimeter, delegate { OnNewPage(); }, PageSetting.Landscape,
-                        (string)formatOptions.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.File : ShowMode.Screen, reportLayout.cnp(), outputFolder,
+                        (string)formatOptions.PrimaryCombo.SelectedValue == StringTable.Get(-371548732) ? ShowMode.File : ShowMode.Screen, reportLayout.GetPageWidth(), outputFolder,
                         string.Concat(formatter.ToFileName(companyName), separator, formatter.ToFileName(localizer.Translate(StringTable.Get(-371534324))), separator, fromAccount,
                         separator, toAccount, separator, formatter.FormatDate(startDate), separator, formatter.FormatDate(endDate),
                         (string)formatOptions.SecondaryCombo.SelectedValue == StringTable.Get(-371548763) ? (separator + formatter.blj(DateTime.Now)) : string.Empty, StringTable.Get(-371552548), ((string)formatOptions.PrimaryCombo.SelectedValue).ToLower()));
@@ -336,17 +336,17 @@ namespace Reports
                     smallStyle = CreateStyle(fontName, 7, false);
 
                     reportLayout.Row = 999;
-                    reportLayout.cns(0);
-                    reportLayout.cnp(localizer.Translate(StringTable.Get(-371534324)));
-                    reportLayout.cnq(year);
-                    reportLayout.cnr(companyName);
-                    reportLayout.cns(string.Empty);
-                    reportLayout.cnt(formatter.ToDateText(printTime));
-                    reportLayout.cne = titleStyle;
-                    reportLayout.cnf = boldStyle;
-                    reportLayout.cng = smallStyle;
+                    reportLayout.SetPageNumber(0);
+                    reportLayout.SetTitle(localizer.Translate(StringTable.Get(-371534324)));
+                    reportLayout.SetPeriod(year);
+                    reportLayout.SetCompany(companyName);
+                    reportLayout.SetExtraText(string.Empty);
+                    reportLayout.SetFooter(formatter.ToDateText(printTime));
+                    reportLayout.TitleStyle = titleStyle;
+                    reportLayout.HeaderStyle = boldStyle;
+                    reportLayout.SmallStyle = smallStyle;
 
-                    reportLayout.cnp(new List<ColumnDefinition>());
+                    reportLayout.SetColumns(new List<ColumnDefinition>());
                     AddColumn(1d, 18d, showDetails ? localizer.Translate(StringTable.Get(-371530492)) : localizer.Translate(StringTable.Get(-371530477)), TextAlignment.Left);
                     AddColumn(19d, 62d, localizer.Translate(StringTable.Get(-371530512)), TextAlignment.Left);
                     AddColumn(62d, 84d, localizer.Translate(StringTable.Get(-371530525)), TextAlignment.Right);
@@ -360,19 +360,19 @@ namespace Reports
                     AddColumn(238d, 260d, localizer.Translate(StringTable.Get(-371530601)), TextAlignment.Right);
                     AddColumn(260d, 284d, localizer.Translate(StringTable.Get(-371530572)), TextAlignment.Right);
 
-                    reportLayout.cnt(0);
-                    reportLayout.cnp(new List<SummaryRow>());
-                    var headerRows = reportLayout.odc();
+                    reportLayout.SetLineCount(0);
+                    reportLayout.SetSummaryRows(new List<SummaryRow>());
+                    var headerRows = reportLayout.GetSummaryRows();
                     var header = new SummaryRow();
                     header.Desc = localizer.Translate(StringTable.Get(-371530623)) + StringTable.Get(-371548970) + firstFilterBox.Text + separator + secondFilterBox.Text
                         + StringTable.Get(-371551719) + localizer.Translate(StringTable.Get(-371530630)) + StringTable.Get(-371548970) + startDateBox.Text
                         + separator + endDateBox.Text + StringTable.Get(-371551719) + selectedGroup.Desc;
                     header.atg(TextAlignment.Center);
                     header.Left = 1d;
-                    header.atg((double)(reportLayout.cnp() - 1));
+                    header.atg((double)(reportLayout.GetPageWidth() - 1));
                     header.atf = smallStyle;
-                    var rowIndex = reportLayout.odg();
-                    reportLayout.cnt(rowIndex + 1);
+                    var rowIndex = reportLayout.GetLineCount();
+                    reportLayout.SetLineCount(rowIndex + 1);
                     header.atg(rowIndex);
                     headerRows.Add(header);
 
@@ -450,7 +450,7 @@ namespace Reports
 
                         for (; index < accountCount && groupName == accounts[index].ctd().Substring(0, 2); index++)
                         {
-                            if (reportLayout.Row > reportLayout.cnq() - reportLayout.cnr() * 2)
+                            if (reportLayout.Row > reportLayout.GetPageHeight() - reportLayout.GetRowHeight() * 2)
                             {
                                 document.NewPage();
                             }
@@ -504,7 +504,7 @@ namespace Reports
 
                                 foreach (var detail in details)
                                 {
-                                    if (reportLayout.Row > reportLayout.cnq() - reportLayout.cnr() * 2)
+                                    if (reportLayout.Row > reportLayout.GetPageHeight() - reportLayout.GetRowHeight() * 2)
                                     {
                                         document.NewPage();
                                     }
@@ -514,7 +514,7 @@ namespace Reports
                                     DrawCell(19d, 62d, detail.cte(), normalStyle, TextAlignment.Left);
                                     DrawAmounts(detailAmounts);
 
-                                    reportLayout.Row += reportLayout.cnr();
+                                    reportLayout.Row += reportLayout.GetRowHeight();
 
                                     if (exportFile != null)
                                     {
@@ -535,10 +535,10 @@ namespace Reports
                             }
 
                             AddAmounts(groupTotals, amounts);
-                            reportLayout.Row += reportLayout.cnr();
+                            reportLayout.Row += reportLayout.GetRowHeight();
                         }
 
-                        if (reportLayout.Row > reportLayout.cnq() - reportLayout.cnr() * 2)
+                        if (reportLayout.Row > reportLayout.GetPageHeight() - reportLayout.GetRowHeight() * 2)
                         {
                             document.NewPage();
                         }
@@ -562,10 +562,10 @@ namespace Reports
                             exportFile.ald(emptyLine, 0, emptyLine.Length);
                         }
 
-                        reportLayout.Row += reportLayout.cnr() * 2;
+                        reportLayout.Row += reportLayout.GetRowHeight() * 2;
                     }
 
-                    if (reportLayout.Row > reportLayout.cnq() - reportLayout.cnr() * 2)
+                    if (reportLayout.Row > reportLayout.GetPageHeight() - reportLayout.GetRowHeight() * 2)
                     {
                         document.NewPage();
                     }
@@ -618,9 +618,9 @@ namespace Reports
 
         private void OnNewPage()
         {
-            reportLayout.cns(reportLayout.cns() + 1);
+            reportLayout.SetPageNumber(reportLayout.GetPageNumber() + 1);
 
-            reportLayout.cnt(reportLayout.cns().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
+            reportLayout.SetFooter(reportLayout.GetPageNumber().ToString() + StringTable.Get(-371552548) + localizer.Translate(StringTable.Get(-371548228)));
 
             document.DrawHeader(reportLayout);
         }
@@ -764,7 +764,7 @@ namespace Reports
             column.Desc = description;
             column.aiy(alignment);
             column.aix = boldStyle;
-            reportLayout.odb().Add(column);
+            reportLayout.GetColumns().Add(column);
         }
 
         private void DrawCell(double left, double right, string text, TextStyle style, TextAlignment alignment)
@@ -775,7 +775,7 @@ namespace Reports
                 Top = reportLayout.Row
             };
             cell.dbs(right);
-            cell.dbt(reportLayout.Row + reportLayout.cnr());
+            cell.dbt(reportLayout.Row + reportLayout.GetRowHeight());
             document.WriteText(cell, text, style, Color.FromRgb(0, 0, 0), alignment);
         }
 
