@@ -39,7 +39,7 @@ public class CodeValidator
     /// <param name="p_Table">A tábla, amelyben a kódot keresi</param>
     /// <param name="p_Params">A kód oszlopa (üres értékkel) és a szűrő oszlopok értékeikkel</param>
     /// <param name="p_NameField">A megnevezés oszlopa (üres: nincs)</param>
-    public bool ccw(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name)
+    public bool Validate(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name)
     {
         p_Name = string.Empty;
         Localizer localizer = new Localizer((string)Formatter.GetGlobal(StringTable.Get(-371555386)));
@@ -89,17 +89,17 @@ public class CodeValidator
         return true;
     }
 
-    public bool ccw(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params)
+    public bool Validate(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params)
     {
         string name;
-        return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, string.Empty, out name);
+        return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, string.Empty, out name);
     }
 
     /// <summary>Ellenőrzés, a megnevezés a megadott dobozba kerül</summary>
-    public bool ccw(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox)
+    public bool Validate(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox)
     {
         string name;
-        bool result = ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out name);
+        bool result = Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out name);
         if (p_NameBox != null)
             p_NameBox.Text = name;
         return result;
@@ -112,17 +112,14 @@ public class CodeValidator
         return false;
     }
 
-    public bool Validate(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
-    public bool Validate(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out p_Name); }
-    public bool ValidateCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
-    public bool ValidateCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out p_Name); }
-    public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
-    public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out p_Name); }
-    public bool IsUnique(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
-    public bool Validate(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
-    public bool ValidateCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
-    public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
-    public bool CheckLookup(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
-    public bool OpenLookup(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
-    public bool ValidateLookup(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return ccw(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
+    public bool ValidateCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
+    public bool ValidateCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out p_Name); }
+    public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
+    public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, out string p_Name) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, out p_Name); }
+    public bool IsUnique(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params); }
+    public bool ValidateCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
+    public bool CheckCode(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
+    public bool CheckLookup(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
+    public bool OpenLookup(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
+    public bool ValidateLookup(FormController p_Form, string p_Field, string p_Text, int p_Length, ValidationMode p_Mode, string p_Table, List<QueryParameter> p_Params, string p_NameField, TextBox p_NameBox) { return Validate(p_Form, p_Field, p_Text, p_Length, p_Mode, p_Table, p_Params, p_NameField, p_NameBox); }
 }

@@ -87,7 +87,7 @@ public sealed partial class DocumentController : FormController
     _parameter.SetValue(String.Empty);
     _parameterek.Add(_parameter);
 
-    bool _valasz = _config.ccw(this, StringTable.Get(-371555396), GetText(StringTable.Get(-371555396)), 3, ExecutionMode.Standard, StringTable.Get(-371555577), _parameterek, StringTable.Get(-371555588), out string _ertek);
+    bool _valasz = _config.Validate(this, StringTable.Get(-371555396), GetText(StringTable.Get(-371555396)), 3, ExecutionMode.Standard, StringTable.Get(-371555577), _parameterek, StringTable.Get(-371555588), out string _ertek);
     if (Fields[CurrentIndex].HintBox != null) Fields[CurrentIndex].HintBox.Text = _ertek;
     return _valasz;
   }
@@ -640,7 +640,7 @@ public sealed partial class DocumentController : FormController
     _parameter.SetValue(String.Empty);
     _parameterek.Add(_parameter);
 
-    bool _valasz = _config.ccw(this, StringTable.Get(-371571746), GetText(StringTable.Get(-371571746)), 8, ExecutionMode.Extended, StringTable.Get(-371564915), _parameterek, StringTable.Get(-371588557), out string _ertek);
+    bool _valasz = _config.Validate(this, StringTable.Get(-371571746), GetText(StringTable.Get(-371571746)), 8, ExecutionMode.Extended, StringTable.Get(-371564915), _parameterek, StringTable.Get(-371588557), out string _ertek);
     if (Fields[CurrentIndex].HintBox != null) Fields[CurrentIndex].HintBox.Text = _ertek;
     return _valasz;
   }

@@ -378,7 +378,7 @@ public partial class FormController
     public bool ValidateFields() { return cut(); }
     public bool ValidateLookup() { return ValidateValue(); }
     public bool ValidateOptionalText() { return cut(); }
-    public bool OpenTextEditor() { return odt(); }
+    public bool OpenTextEditor() { return ShowCalendar(); }
     public bool NoValidation() { return ValidateValue(); }
     public bool ValidateOptionalDate() { return cut(); }
 
@@ -456,11 +456,11 @@ public partial class FormController
     public bool ValidateField() { return ValidateValue(); }
     public bool ValidateRecordKey() { return ValidateRequired(); }
     public bool CheckDate() { return ValidateDate(); }
-    public bool PickDate() { return odt(); }
-    public bool PickText() { return odt(); }
+    public bool PickDate() { return ShowCalendar(); }
+    public bool PickText() { return ShowCalendar(); }
 
     /// <summary>Naptár a dátummezőhöz (F1): a kiválasztott nap kerül a mezőbe</summary>
-    public bool odt()
+    public bool ShowCalendar()
     {
         ViewItem item = CurrentIndex >= 0 && CurrentIndex < Items.Count ? Items[CurrentIndex] : null;
         if (item == null || item.ValueBox == null)
@@ -471,8 +471,7 @@ public partial class FormController
         return true;
     }
 
-    public bool ShowCalendar() { return odt(); }
-    public bool ShowDatePicker() { return odt(); }
+    public bool ShowDatePicker() { return ShowCalendar(); }
 
     /// <summary>A mező beviteli dobozának szövege (szóközök nélkül)</summary>
     public string GetText(string p_Name)
@@ -482,7 +481,7 @@ public partial class FormController
     }
 
     /// <summary>A mező beviteli dobozának szövege, ahogy áll</summary>
-    public string odv(string p_Name)
+    public string GetRawText(string p_Name)
     {
         ViewItem item = Find(p_Name);
         return item == null || !boxes ? string.Empty : BoxText(item);
@@ -497,24 +496,22 @@ public partial class FormController
     public string GetFieldString(string p_Name) { return GetText(p_Name); }
 
     /// <summary>A mező értéke számként</summary>
-    public double odw(string p_Name)
+    public double GetNumber(string p_Name)
     {
         return formatter.ParseNumber(GetText(p_Name));
     }
 
-    public double GetNumber(string p_Name) { return odw(p_Name); }
-    public double GetDouble(string p_Name) { return odw(p_Name); }
-    public double GetFieldDouble(string p_Name) { return odw(p_Name); }
+    public double GetDouble(string p_Name) { return GetNumber(p_Name); }
+    public double GetFieldDouble(string p_Name) { return GetNumber(p_Name); }
 
     /// <summary>A mező értéke dátumként (hibás szövegre DateTime.MinValue)</summary>
-    public DateTime odx(string p_Name)
+    public DateTime GetDate(string p_Name)
     {
         return formatter.ParseDate(GetText(p_Name));
     }
 
-    public DateTime GetDate(string p_Name) { return odx(p_Name); }
-    public DateTime GetDateValue(string p_Name) { return odx(p_Name); }
-    public DateTime GetFieldDate(string p_Name) { return odx(p_Name); }
+    public DateTime GetDateValue(string p_Name) { return GetDate(p_Name); }
+    public DateTime GetFieldDate(string p_Name) { return GetDate(p_Name); }
 
     /// <summary>A mező beviteli dobozába írás</summary>
     public void SetValue(string p_Name, string p_Value)

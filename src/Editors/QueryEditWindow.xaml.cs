@@ -107,7 +107,7 @@ namespace Editors {
 			parameter.SetValue(string.Empty);
 			r.Add(parameter);
 
-			bool q = validator.ccw(controller, StringTable.Get(-371571837), controller.GetText(StringTable.Get(-371571837)), 3, default(ValidationMode), StringTable.Get(-371555577), r, StringTable.Get(-371555588), out var s);
+			bool q = validator.Validate(controller, StringTable.Get(-371571837), controller.GetText(StringTable.Get(-371571837)), 3, default(ValidationMode), StringTable.Get(-371555577), r, StringTable.Get(-371555588), out var s);
 			messageBox.Text = s;
 			return q;
 		}

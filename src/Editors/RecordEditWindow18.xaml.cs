@@ -163,7 +163,7 @@ namespace Editors
 			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 			string text;
-			bool result = codeValidator.ccw(controller, StringTable.Get(-371555396), controller.GetText(StringTable.Get(-371555396)), 3, ValidationMode.Default, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out text);
+			bool result = codeValidator.Validate(controller, StringTable.Get(-371555396), controller.GetText(StringTable.Get(-371555396)), 3, ValidationMode.Default, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out text);
 			statusBox.Text = text;
 			return result;
 		}

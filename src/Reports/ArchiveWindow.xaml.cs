@@ -98,7 +98,7 @@ namespace Reports
             List<QueryParameter> parameters = new List<QueryParameter>();
             parameters.Add(new QueryParameter() { cqz = StringTable.Get(-371580988), cra = string.Empty });
 
-            return _validator.ccw(_form, /* ctx */ StringTable.Get(-371580988), _form.GetText(StringTable.Get(-371580988)) /* text */,
+            return _validator.Validate(_form, /* ctx */ StringTable.Get(-371580988), _form.GetText(StringTable.Get(-371580988)) /* text */,
                 /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.TableName /* nev */, parameters);
         }
 

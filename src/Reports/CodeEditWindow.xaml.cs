@@ -111,7 +111,7 @@ namespace Reports
             List<QueryParameter> loKord = new List<QueryParameter>();
             loKord.Add(loPar);
 
-            return mi_UwCe.ccw(mi_Tu, StringTable.Get(-371532978), mi_Tu.GetText(StringTable.Get(-371532978)), 3, 0, mi_Tu.TableName, loKord);
+            return mi_UwCe.Validate(mi_Tu, StringTable.Get(-371532978), mi_Tu.GetText(StringTable.Get(-371532978)), 3, 0, mi_Tu.TableName, loKord);
         }
 
         // Űrlap initializálása a rekord alapján

@@ -95,7 +95,7 @@ namespace Reports
         private bool ValidateCode()
         {
             string tmpText;
-            bool tmpRes = codeValidator.ccw(controller, StringTable.Get(-371547371), controller.GetText(StringTable.Get(-371547371)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter>()
+            bool tmpRes = codeValidator.Validate(controller, StringTable.Get(-371547371), controller.GetText(StringTable.Get(-371547371)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter>()
             {
                 new QueryParameter() { Name = StringTable.Get(-371555574), Value = string.Empty }
             }, StringTable.Get(-371555588), out tmpText);
@@ -115,7 +115,7 @@ namespace Reports
         private bool ValidateName()
         {
             string tmpText;
-            bool tmpRes = codeValidator.ccw(controller, StringTable.Get(-371547385), controller.GetText(StringTable.Get(-371547385)), 2, ValidationMode.mdcOwnName, StringTable.Get(-371546168), new List<QueryParameter>()
+            bool tmpRes = codeValidator.Validate(controller, StringTable.Get(-371547385), controller.GetText(StringTable.Get(-371547385)), 2, ValidationMode.mdcOwnName, StringTable.Get(-371546168), new List<QueryParameter>()
             {
                 new QueryParameter() { Name = StringTable.Get(-371546156), Value = string.Empty }
             }, StringTable.Get(-371546170), out tmpText);

@@ -70,7 +70,7 @@ namespace Reports
         private bool ValidateId()
         {
             string id = StringTable.Get(-371561666);
-            return controller.ValidateRequired() && configStore.ccw(controller, id, controller.GetText(id), 9, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = id, Value = string.Empty } });
+            return controller.ValidateRequired() && configStore.Validate(controller, id, controller.GetText(id), 9, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = id, Value = string.Empty } });
         }
 
         /// <summary>Kötelező, csupa számjegy, balról nullákkal a mező hosszára</summary>
@@ -113,14 +113,14 @@ namespace Reports
             string id = StringTable.Get(-371561666);
             return controller.SaveListRecord(request, id + " = @" + id, new List<QueryParameter> { new QueryParameter { Name = id, Value = controller.GetText(id) } }, query =>
             {
-                query.FieldPut(StringTable.Get(-371561695), controller.odv(StringTable.Get(-371561695)));
+                query.FieldPut(StringTable.Get(-371561695), controller.GetRawText(StringTable.Get(-371561695)));
                 query.FieldPut(StringTable.Get(-371512333), controller.GetText(StringTable.Get(-371512333)));
                 query.FieldPut(StringTable.Get(-371513485), controller.GetText(StringTable.Get(-371513485)));
                 query.FieldPut(StringTable.Get(-371512364), controller.GetText(StringTable.Get(-371512364)));
                 query.FieldPut(StringTable.Get(-371509429), controller.GetText(StringTable.Get(-371509429)));
                 query.FieldPut(StringTable.Get(-371509471), controller.GetText(StringTable.Get(-371509471)));
                 if (controller.Mode == EditMode.Insert)
-                    query.FieldPut(id, controller.odw(id), 0, false);
+                    query.FieldPut(id, controller.GetNumber(id), 0, false);
             }, transaction => connection.Execute("DELETE FROM MENUJOGOK WHERE MENUJOGOK_03 = @MENUJOGOK_03", new List<QueryParameter> { new QueryParameter { Name = "MENUJOGOK_03", Value = controller.GetText(id) } }, transaction));
         }
     }

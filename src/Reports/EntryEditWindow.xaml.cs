@@ -83,7 +83,7 @@ namespace Reports
             controller.Fields.Add(controller.CreateField("NYOMTATVANYSOR_04", RowValue("NYOMTATVANYSOR_04").Length > 0 ? RowValue("NYOMTATVANYSOR_04") : StringTable.Get(-371539228), localizer.Translate(StringTable.Get(-371532435)), text, 2, 0, string.Empty, new ActionHandler(ValidateDirection), DirectionLabel, DirectionBox));
             controller.Fields.Add(controller.CreateField("NYOMTATVANYSOR_07", selected ? VoucherAddress(company, RowValue("NYOMTATVANYSOR_02"), RowValue("NYOMTATVANYSOR_03")) : string.Empty, localizer.Translate(StringTable.Get(-371532697)), text, 100, 0, string.Empty, new ActionHandler(controller.ValidateValue), AddressLabel, AddressBox));
 
-            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate(StringTable.Get(-371532695)), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_25", DateTime.Today, localizer.Translate(StringTable.Get(-371532695)), date, 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateLineDate), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } }));
             controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_07", string.Empty, localizer.Translate(StringTable.Get(-371531800)), text, 40, 0, string.Empty, new ActionHandler(ValidateLineRequired), TextLabel, LineTextBox));
             controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_24", string.Empty, localizer.Translate(StringTable.Get(-371461247)), text, 30, 0, string.Empty, new ActionHandler(controller.ValidateValue), PartnerLabel, PartnerBox));
             controller.Fields.Add(controller.CreateField("BIZONYLATTETELEK_08", string.Empty, localizer.Translate(StringTable.Get(-371532798)), number, 14, 2, StringTable.Get(-371467824), new ActionHandler(ValidateLineRequired), AmountLabel, AmountBox));
@@ -141,13 +141,13 @@ namespace Reports
         /// <summary>A cég kötelező és létezik (T103)</summary>
         private bool ValidateCompany()
         {
-            return configStore.ccw(controller, "NYOMTATVANYSOR_01", Company(), 3, ValidationMode.Default, "T103", new List<QueryParameter> { new QueryParameter { Name = "T103_01", Value = string.Empty } }, "T103_02", CompanyNameBox);
+            return configStore.Validate(controller, "NYOMTATVANYSOR_01", Company(), 3, ValidationMode.Default, "T103", new List<QueryParameter> { new QueryParameter { Name = "T103_01", Value = string.Empty } }, "T103_02", CompanyNameBox);
         }
 
         /// <summary>A pénztár kötelező és a cég pénztára (KODLISTA)</summary>
         private bool ValidateDesk()
         {
-            return configStore.ccw(controller, "NYOMTATVANYSOR_02", Desk(), 3, ValidationMode.Default, "KODLISTA", new List<QueryParameter> { new QueryParameter { Name = "KODLISTA_02", Value = string.Empty }, new QueryParameter { Name = "KODLISTA_01", Value = Company() } }, "KODLISTA_03", DeskNameBox);
+            return configStore.Validate(controller, "NYOMTATVANYSOR_02", Desk(), 3, ValidationMode.Default, "KODLISTA", new List<QueryParameter> { new QueryParameter { Name = "KODLISTA_02", Value = string.Empty }, new QueryParameter { Name = "KODLISTA_01", Value = Company() } }, "KODLISTA_03", DeskNameBox);
         }
 
         /// <summary>A sorszám üres (új bizonylat a következő sorszámmal) vagy csupa számjegy, balról nullákkal 6 jegyre</summary>
@@ -182,21 +182,21 @@ namespace Reports
         {
             if (!HasLine() || !p_Required && controller.GetText(p_Field).Length == 0)
                 return true;
-            return configStore.ccw(controller, p_Field, controller.GetText(p_Field), 8, ValidationMode.Default, "SZAMLATUKOR", new List<QueryParameter> { new QueryParameter { Name = "SZAMLATUKOR_02", Value = string.Empty }, new QueryParameter { Name = "SZAMLATUKOR_01", Value = Company() } }, "SZAMLATUKOR_03", p_NameBox);
+            return configStore.Validate(controller, p_Field, controller.GetText(p_Field), 8, ValidationMode.Default, "SZAMLATUKOR", new List<QueryParameter> { new QueryParameter { Name = "SZAMLATUKOR_02", Value = string.Empty }, new QueryParameter { Name = "SZAMLATUKOR_01", Value = Company() } }, "SZAMLATUKOR_03", p_NameBox);
         }
 
         /// <summary>A tétel számlája kötelező, a cég számlatükrében</summary>
         private bool ValidateAccount() { return ValidateAccountCode("BIZONYLATTETELEK_09", AccountNameBox, true); }
 
         /// <summary>Az áfa számlája kötelező, ha van áfa összeg</summary>
-        private bool ValidateVatAccount() { return ValidateAccountCode("BIZONYLATTETELEK_11", VatAccountNameBox, controller.odw("BIZONYLATTETELEK_10") != 0d); }
+        private bool ValidateVatAccount() { return ValidateAccountCode("BIZONYLATTETELEK_11", VatAccountNameBox, controller.GetNumber("BIZONYLATTETELEK_10") != 0d); }
 
         /// <summary>Az áfakód üres, vagy létező áfakód (AFAKODOK)</summary>
         private bool ValidateVatCode()
         {
             if (!HasLine() || controller.GetText("BIZONYLATTETELEK_06").Length == 0)
                 return true;
-            return configStore.ccw(controller, "BIZONYLATTETELEK_06", controller.GetText("BIZONYLATTETELEK_06"), 5, ValidationMode.Default, "AFAKODOK", new List<QueryParameter> { new QueryParameter { Name = "AFAKODOK_01", Value = string.Empty } }, "AFAKODOK_02", VatCodeNameBox);
+            return configStore.Validate(controller, "BIZONYLATTETELEK_06", controller.GetText("BIZONYLATTETELEK_06"), 5, ValidationMode.Default, "AFAKODOK", new List<QueryParameter> { new QueryParameter { Name = "AFAKODOK_01", Value = string.Empty } }, "AFAKODOK_02", VatCodeNameBox);
         }
 
         private List<QueryParameter> VoucherKeys(string p_Serial)
@@ -250,7 +250,7 @@ namespace Reports
                     serial = CashVoucherPosting.NextSerial(MaxValue("NYOMTATVANYSOR_03", "NYOMTATVANYSOR", "NYOMTATVANYSOR_01 = @NYOMTATVANYSOR_01 AND NYOMTATVANYSOR_02 = @NYOMTATVANYSOR_02", VoucherKeys(string.Empty).GetRange(0, 2), transaction), 6);
                 Shared.MyQuery voucher = connection.AddQuery("SELECT * FROM NYOMTATVANYSOR WHERE 1 = 0", new List<QueryParameter>(), true, transaction);
                 voucher.FieldPut("NYOMTATVANYSOR_04", controller.GetText("NYOMTATVANYSOR_04"));
-                voucher.FieldPut("NYOMTATVANYSOR_07", controller.odv("NYOMTATVANYSOR_07"), true);
+                voucher.FieldPut("NYOMTATVANYSOR_07", controller.GetRawText("NYOMTATVANYSOR_07"), true);
                 if (exists)
                     success = voucher.Update("NYOMTATVANYSOR", VoucherFilter, VoucherKeys(serial), transaction) >= 0;
                 else
@@ -310,14 +310,14 @@ namespace Reports
             record.FieldPut("BIZONYLATTETELEK_03", p_Serial);
             record.FieldPut("BIZONYLATTETELEK_04", line);
             record.FieldPut("BIZONYLATTETELEK_06", vatCode.Length == 0 ? string.Empty.PadLeft(5, ' ') : vatCode);
-            record.FieldPut("BIZONYLATTETELEK_07", controller.odv("BIZONYLATTETELEK_07"));
-            record.FieldPut("BIZONYLATTETELEK_08", controller.odw("BIZONYLATTETELEK_08"), 2, false);
+            record.FieldPut("BIZONYLATTETELEK_07", controller.GetRawText("BIZONYLATTETELEK_07"));
+            record.FieldPut("BIZONYLATTETELEK_08", controller.GetNumber("BIZONYLATTETELEK_08"), 2, false);
             record.FieldPut("BIZONYLATTETELEK_09", controller.GetText("BIZONYLATTETELEK_09"));
-            record.FieldPut("BIZONYLATTETELEK_10", controller.odw("BIZONYLATTETELEK_10"), 2, false);
+            record.FieldPut("BIZONYLATTETELEK_10", controller.GetNumber("BIZONYLATTETELEK_10"), 2, false);
             record.FieldPut("BIZONYLATTETELEK_11", controller.GetText("BIZONYLATTETELEK_11"), true);
             record.FieldPut("BIZONYLATTETELEK_13", vatCode.Length == 0 ? 0d : queryService.GetAmountTotal(vatCode, p_Transaction), 0, false);
-            record.FieldPut("BIZONYLATTETELEK_24", controller.odv("BIZONYLATTETELEK_24"), true);
-            record.FieldPutDate("BIZONYLATTETELEK_25", controller.odx("BIZONYLATTETELEK_25"));
+            record.FieldPut("BIZONYLATTETELEK_24", controller.GetRawText("BIZONYLATTETELEK_24"), true);
+            record.FieldPutDate("BIZONYLATTETELEK_25", controller.GetDate("BIZONYLATTETELEK_25"));
             record.FieldPut("BIZONYLATTETELEK_26", StringTable.Get(-371548330));
             bool success = record.Insert("BIZONYLATTETELEK", p_Transaction) >= 0;
             record.FreeQuery();

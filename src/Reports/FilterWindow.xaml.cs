@@ -58,7 +58,7 @@ namespace Reports
         private bool ValidateCode()
         {
             string code = StringTable.Get(-371463027);
-            return controller.ValidateRequired() && configStore.ccw(controller, code, controller.GetText(code), 10, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+            return controller.ValidateRequired() && configStore.Validate(controller, code, controller.GetText(code), 10, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
         }
 
         /// <summary>Módosításnál a kód, törlésnél minden mező csak olvasható</summary>
@@ -79,7 +79,7 @@ namespace Reports
             string code = StringTable.Get(-371463027);
             return controller.SaveListRecord(request, code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.GetText(code) } }, query =>
             {
-                query.FieldPut(StringTable.Get(-371463041), controller.odv(StringTable.Get(-371463041)));
+                query.FieldPut(StringTable.Get(-371463041), controller.GetRawText(StringTable.Get(-371463041)));
                 if (controller.Mode == EditMode.Insert)
                     query.FieldPut(code, controller.GetText(code));
             });

@@ -91,7 +91,7 @@ namespace Reports
         private bool ValidateCode()
         {
             string code = StringTable.Get(tableKeys[2]);
-            return controller.ValidateRequired() && controller.cuv() && configStore.ccw(controller, code, controller.GetText(code), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+            return controller.ValidateRequired() && controller.cuv() && configStore.Validate(controller, code, controller.GetText(code), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
         }
 
         /// <summary>Módosításnál a kód, törlésnél minden mező csak olvasható</summary>

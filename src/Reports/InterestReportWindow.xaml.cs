@@ -113,9 +113,9 @@ namespace Reports
             GLOBAL_binding.Fields.Add(GLOBAL_binding.CreateField(StringTable.Get(-371555396), GLOBAL_startCode, GLOBAL_localizer.Translate(StringTable.Get(-371555396)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ValidationHandler(GLOBAL_binding.RunReportProcedure), titleLabel, searchBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = searchButton, Handler = new CommandHandler(GLOBAL_binding.ShowDetailsDialog) } }, fromDateBox));
             GLOBAL_binding.Fields.Add(GLOBAL_binding.CreateField(StringTable.Get(-371531269), StringTable.Get(-371531305), GLOBAL_localizer.Translate(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, toDateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = toDateButton, Handler = new CommandHandler(GLOBAL_binding.ShowNotice) } }, (TextBox)null));
             GLOBAL_binding.Fields.Add(GLOBAL_binding.CreateField(StringTable.Get(-371531335), StringTable.Get(-371531369), GLOBAL_localizer.Translate(StringTable.Get(-371587029)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ValidationHandler(GLOBAL_binding.cuu), rangeLabel, accountBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = accountButton, Handler = new CommandHandler(GLOBAL_binding.ShowWarning) } }, (TextBox)null));
-            GLOBAL_binding.Fields.Add(((FormController)GLOBAL_binding).CreateField(StringTable.Get(-371526026), date1, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.ValidateDate), rateLabel, rateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
-            GLOBAL_binding.Fields.Add(((FormController)GLOBAL_binding).CreateField(StringTable.Get(-371526046), date2, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.ValidateDate), rateLabel, asOfBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
-            GLOBAL_binding.Fields.Add(((FormController)GLOBAL_binding).CreateField(StringTable.Get(-371587046), DateTime.Now, GLOBAL_localizer.Translate(StringTable.Get(-371587072)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.ValidateDate), asOfLabel, asOfDateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.odt) } }, (TextBox)null));
+            GLOBAL_binding.Fields.Add(((FormController)GLOBAL_binding).CreateField(StringTable.Get(-371526026), date1, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.ValidateDate), rateLabel, rateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.ShowCalendar) } }, (TextBox)null));
+            GLOBAL_binding.Fields.Add(((FormController)GLOBAL_binding).CreateField(StringTable.Get(-371526046), date2, GLOBAL_localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.ValidateDate), rateLabel, asOfBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.ShowCalendar) } }, (TextBox)null));
+            GLOBAL_binding.Fields.Add(((FormController)GLOBAL_binding).CreateField(StringTable.Get(-371587046), DateTime.Now, GLOBAL_localizer.Translate(StringTable.Get(-371587072)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ValidationHandler(GLOBAL_binding.ValidateDate), asOfLabel, asOfDateBox, new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(GLOBAL_binding.ShowCalendar) } }, (TextBox)null));
             GLOBAL_binding.Fields.Add(GLOBAL_binding.CreateField(StringTable.Get(-371586062), GLOBAL_query.SaveRecordFields(StringTable.Get(-371586055), null, null, null), GLOBAL_localizer.Translate(StringTable.Get(-371586071)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(GLOBAL_binding.ValidateRequired), noteLabel, noteBox, (List<KeyBinding>)null, (TextBox)null));
 
             GLOBAL_binding.Start();
@@ -214,13 +214,13 @@ namespace Reports
                 string ratesSql = StringTable.Get(-371586504);
                 string fontName = GLOBAL_query.SaveRecordFields(StringTable.Get(-371587601), null, null, null);
                 string code = searchBox.Text;
-                GLOBAL_dateFrom = GLOBAL_binding.odx(StringTable.Get(-371526026));
-                GLOBAL_dateTo = GLOBAL_binding.odx(StringTable.Get(-371526046));
-                GLOBAL_asOfDate = GLOBAL_binding.odx(StringTable.Get(-371587046));
+                GLOBAL_dateFrom = GLOBAL_binding.GetDate(StringTable.Get(-371526026));
+                GLOBAL_dateTo = GLOBAL_binding.GetDate(StringTable.Get(-371526046));
+                GLOBAL_asOfDate = GLOBAL_binding.GetDate(StringTable.Get(-371587046));
                 DateTime date1_1 = new DateTime(1, 1, 1);
-                var dtDispDateKif = GLOBAL_binding.odv(StringTable.Get(-371531269));
-                var dtDispDateNev = GLOBAL_binding.odv(StringTable.Get(-371531335));
-                double dbNev = GLOBAL_binding.odw(StringTable.Get(-371586062));
+                var dtDispDateKif = GLOBAL_binding.GetRawText(StringTable.Get(-371531269));
+                var dtDispDateNev = GLOBAL_binding.GetRawText(StringTable.Get(-371531335));
+                double dbNev = GLOBAL_binding.GetNumber(StringTable.Get(-371586062));
 
                 sqKerdes = GLOBAL_query.OpenByIdWithTransaction(code, null);
 

@@ -81,7 +81,7 @@ namespace Reports
             var parameter = new QueryParameter();
             parameter.SetName(StringTable.Get(-371555574));
             parameter.SetValue(string.Empty);
-            return validator.ccw(bindingHost, StringTable.Get(-371555574), bindingHost.GetText(StringTable.Get(-371555574)), 3, default(ValidationMode), StringTable.Get(-371555577),
+            return validator.Validate(bindingHost, StringTable.Get(-371555574), bindingHost.GetText(StringTable.Get(-371555574)), 3, default(ValidationMode), StringTable.Get(-371555577),
                 new System.Collections.Generic.List<QueryParameter>() { parameter }, StringTable.Get(-371555588), resultBox);
         }
 

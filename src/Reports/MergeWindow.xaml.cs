@@ -72,7 +72,7 @@ namespace Reports
             List<QueryParameter> parameters = new List<QueryParameter>();
             parameters.Add(new QueryParameter() { cqz = StringTable.Get(-371458459), cra = string.Empty }); // olyan mintha le lenne kérdezve, ez minden adatra igaz
 
-            return _validator.ccw(_form, /* ctx */ StringTable.Get(-371458459), _form.GetText(StringTable.Get(-371458459)) /* text */,
+            return _validator.Validate(_form, /* ctx */ StringTable.Get(-371458459), _form.GetText(StringTable.Get(-371458459)) /* text */,
                 /* len */ 2 /* command */, ValidationMode.Kod /* select */, _form.TableName /* nev */, parameters);
         }
 
@@ -108,8 +108,8 @@ namespace Reports
             {
                 cmd.FieldPut(StringTable.Get(-371458459), AccountBox.Text);
             }
-            cmd.FieldPut(StringTable.Get(-371458473), _form.odv(StringTable.Get(-371458473)));
-            cmd.FieldPut(StringTable.Get(-371458471), _form.odw(StringTable.Get(-371458471)), 0, false);
+            cmd.FieldPut(StringTable.Get(-371458473), _form.GetRawText(StringTable.Get(-371458473)));
+            cmd.FieldPut(StringTable.Get(-371458471), _form.GetNumber(StringTable.Get(-371458471)), 0, false);
 
             int res;                                  // Az eredmény, 
             if (_form.Mode == EditMode.Uj)         // Mindegyik a transaction szerint!

@@ -50,7 +50,7 @@ namespace Reports
             string currency = StringTable.Get(-371463336), quote = StringTable.Get(-371463350), date = StringTable.Get(-371463364), rate = StringTable.Get(-371463378);
             controller.Fields.Add(controller.CreateField(currency, insert ? string.Empty : request.GetValue(currency), localizer.Translate(currency), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, Keys(ShowCurrencyLookup, CurrencyButton), CurrencyNameBox));
             controller.Fields.Add(controller.CreateField(quote, insert ? StringTable.Get(-371539712) : request.GetValue(quote), localizer.Translate(quote), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371555434), new ActionHandler(ValidateQuoteCurrency), QuoteCurrencyLabel, QuoteCurrencyBox, Keys(ShowQuoteCurrencyLookup, QuoteCurrencyButton), QuoteCurrencyNameBox));
-            controller.Fields.Add(controller.CreateField(date, insert ? string.Empty : request.GetValue(date), localizer.Translate(date), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateKey), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.Fields.Add(controller.CreateField(date, insert ? string.Empty : request.GetValue(date), localizer.Translate(date), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(ValidateKey), DateLabel, DateBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } }));
             controller.Fields.Add(controller.CreateField(rate, insert ? 0d : formatter.ParseNumber(request.GetValue(rate)), localizer.Translate(rate), StringTable.Get(-371548330), 15, 6, string.Empty, new ActionHandler(controller.ValidateRequired), RateLabel, RateBox));
             controller.Start();
         }
@@ -73,7 +73,7 @@ namespace Reports
         private bool ValidateCurrencyCode(string p_Field, TextBox p_NameBox)
         {
             string code = controller.GetText(p_Field).ToUpperInvariant();
-            return configStore.ccw(controller, p_Field, code, 3, ValidationMode.Default, StringTable.Get(-371478104), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371562403), Value = string.Empty } }, StringTable.Get(-371562417), p_NameBox);
+            return configStore.Validate(controller, p_Field, code, 3, ValidationMode.Default, StringTable.Get(-371478104), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371562403), Value = string.Empty } }, StringTable.Get(-371562417), p_NameBox);
         }
 
         private bool ValidateCurrency() { return ValidateCurrencyCode(StringTable.Get(-371463336), CurrencyNameBox); }
@@ -85,7 +85,7 @@ namespace Reports
             {
                 new QueryParameter { Name = StringTable.Get(-371463336), Value = controller.GetText(StringTable.Get(-371463336)) },
                 new QueryParameter { Name = StringTable.Get(-371463350), Value = controller.GetText(StringTable.Get(-371463350)) },
-                new QueryParameter { Name = StringTable.Get(-371463364), Value = formatter.FormatDate(controller.odx(StringTable.Get(-371463364))) }
+                new QueryParameter { Name = StringTable.Get(-371463364), Value = formatter.FormatDate(controller.GetDate(StringTable.Get(-371463364))) }
             };
         }
 
@@ -129,12 +129,12 @@ namespace Reports
         {
             return controller.SaveListRecord(request, KeyFilter(), KeyParameters(), query =>
             {
-                query.FieldPut(StringTable.Get(-371463378), controller.odw(StringTable.Get(-371463378)), 6, false);
+                query.FieldPut(StringTable.Get(-371463378), controller.GetNumber(StringTable.Get(-371463378)), 6, false);
                 if (controller.Mode == EditMode.Insert)
                 {
                     query.FieldPut(StringTable.Get(-371463336), controller.GetText(StringTable.Get(-371463336)));
                     query.FieldPut(StringTable.Get(-371463350), controller.GetText(StringTable.Get(-371463350)));
-                    query.FieldPutDate(StringTable.Get(-371463364), controller.odx(StringTable.Get(-371463364)));
+                    query.FieldPutDate(StringTable.Get(-371463364), controller.GetDate(StringTable.Get(-371463364)));
                 }
             });
         }

@@ -103,7 +103,7 @@ namespace Reports
                 new KeyBinding()
                 {
                     Key = Key.F1,
-                    Handler = new IsValidCheck(document.odt)
+                    Handler = new IsValidCheck(document.ShowCalendar)
                 }
             }, null));
             document.Fields.Add(document.CreateField(StringTable.Get(-371557088), string.Empty, localizer.Translate(StringTable.Get(-371557088)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label12, Input13, new List<KeyBinding>
@@ -111,7 +111,7 @@ namespace Reports
                 new KeyBinding()
                 {
                     Key = Key.F1,
-                    Handler = new IsValidCheck(document.odt)
+                    Handler = new IsValidCheck(document.ShowCalendar)
                 }
             }, null));
             document.Fields.Add(document.CreateField(StringTable.Get(-371549538), string.Empty, localizer.Translate(StringTable.Get(-371549538)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(document.cut), Label14, Input15, new List<KeyBinding>
@@ -119,7 +119,7 @@ namespace Reports
                 new KeyBinding()
                 {
                     Key = Key.F1,
-                    Handler = new IsValidCheck(document.odt)
+                    Handler = new IsValidCheck(document.ShowCalendar)
                 }
             }, null));
             document.Fields.Add(document.CreateField(StringTable.Get(-371461261), string.Empty, localizer.Translate(StringTable.Get(-371461279)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ActionHandler(DefaultRowAmounts), Label16, Input17, null, null));
@@ -194,8 +194,8 @@ namespace Reports
         {
             if (fieldRows[0].cmi().Text == string.Empty && fieldRows[5].cmi().Text == string.Empty)
             {
-                fieldRows[0].cmi().Text = document.odv(StringTable.Get(-371461261));
-                fieldRows[5].cmi().Text = document.odv(StringTable.Get(-371461261));
+                fieldRows[0].cmi().Text = document.GetRawText(StringTable.Get(-371461261));
+                fieldRows[5].cmi().Text = document.GetRawText(StringTable.Get(-371461261));
             }
             return true;
         }
@@ -678,14 +678,14 @@ namespace Reports
                 parameter.SetValue(string.Empty);
                 parameters.Add(parameter);
                 string taxName;
-                result = configStore.ccw((FormController)document, document.Fields[document.CurrentIndex].Name, document.GetText(document.Fields[document.CurrentIndex].Name), 5, ExecutionMode.Validate, StringTable.Get(-371479902), parameters, StringTable.Get(-371551662), out taxName);
+                result = configStore.Validate((FormController)document, document.Fields[document.CurrentIndex].Name, document.GetText(document.Fields[document.CurrentIndex].Name), 5, ExecutionMode.Validate, StringTable.Get(-371479902), parameters, StringTable.Get(-371551662), out taxName);
                 for (int i = 0; i < fieldRows.Count; i++)
                 {
                     string fieldName = fieldRows[i].oct() + separator + formatter.blj(index + 1, 2);
                     string currentName = document.Fields[document.CurrentIndex].Name;
                     if (fieldName == currentName)
                     {
-                        Shared.MyQuery myQuery = queries.OpenByRateCode(document.odv(document.Fields[document.CurrentIndex].Name));
+                        Shared.MyQuery myQuery = queries.OpenByRateCode(document.GetRawText(document.Fields[document.CurrentIndex].Name));
                         if (!myQuery.Status)
                         {
                             break;
@@ -698,7 +698,7 @@ namespace Reports
                                 break;
                             }
                         }
-                        double gross = document.odw(StringTable.Get(-371461261));
+                        double gross = document.GetNumber(StringTable.Get(-371461261));
                         double net = gross / (myQuery.FieldGetDouble(StringTable.Get(-371588604)) + 100.0) * 100.0;
                         document.SetValue(fieldRows[i].ocv() + separator + formatter.blj(index + 1, 2), net, 2);
                         if (column <= 8)
@@ -788,7 +788,7 @@ namespace Reports
                     fieldRow.cmi().Text = string.Empty;
                     fieldRow.cmj().Text = string.Empty;
                 }
-                double gross = document.odw(StringTable.Get(-371461261));
+                double gross = document.GetNumber(StringTable.Get(-371461261));
                 Shared.MyQuery myQuery = queries.OpenByIdentifier(Input109.Text);
                 while (myQuery.Status)
                 {

@@ -94,7 +94,7 @@ namespace Reports
 			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 
-			return this.configStore.ccw((FormController)this.controller, StringTable.Get(-371572162), this.controller.GetText(StringTable.Get(-371572162)), 5, ExecutionMode.Validate, this.controller.TableName, parameters);
+			return this.configStore.Validate((FormController)this.controller, StringTable.Get(-371572162), this.controller.GetText(StringTable.Get(-371572162)), 5, ExecutionMode.Validate, this.controller.TableName, parameters);
 			}
 
 		private bool ValidateAmount()

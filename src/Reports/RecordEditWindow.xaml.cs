@@ -106,7 +106,7 @@ namespace Reports
             parameter.SetValue(string.Empty);
             parameters.Add(parameter);
 
-            return validator.ccw(controller, StringTable.Get(-371562403), controller.GetText(StringTable.Get(-371562403)), 3, ValidationMode.Normal, controller.TableName, parameters);
+            return validator.Validate(controller, StringTable.Get(-371562403), controller.GetText(StringTable.Get(-371562403)), 3, ValidationMode.Normal, controller.TableName, parameters);
         }
 
         private bool PrepareFields()

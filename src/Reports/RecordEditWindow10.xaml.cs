@@ -92,7 +92,7 @@ namespace Reports
             keyParam.SetName(StringTable.Get(-371565326));
             keyParam.SetValue(String.Empty);
             List<QueryParameter> whParams = new List<QueryParameter> { keyParam };
-            return validator.ccw(form, StringTable.Get(-371565326), form.GetText(StringTable.Get(-371565326)), 2, ValidationMode.Unique, form.TableName, whParams);
+            return validator.Validate(form, StringTable.Get(-371565326), form.GetText(StringTable.Get(-371565326)), 2, ValidationMode.Unique, form.TableName, whParams);
         }
 
         /// <summary> Adatok visszaolvasása </summary>

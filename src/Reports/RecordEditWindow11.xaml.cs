@@ -78,7 +78,7 @@ namespace Reports
 			parameter.SetValue(string.Empty);
 			parameters.Add(parameter);
 
-			return this.configStore.ccw(this.controller, StringTable.Get(-371541540), this.controller.GetText(StringTable.Get(-371541540)), 8, ExecutionMode.Validate, this.controller.TableName, parameters);
+			return this.configStore.Validate(this.controller, StringTable.Get(-371541540), this.controller.GetText(StringTable.Get(-371541540)), 8, ExecutionMode.Validate, this.controller.TableName, parameters);
 			}
 
 

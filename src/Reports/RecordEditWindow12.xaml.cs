@@ -168,7 +168,7 @@ namespace Reports {
             parameter.SetValue(string.Empty);
             parameters.Add(parameter);
             string name;
-            bool valid = configStore.ccw(controller, StringTable.Get(-371527089), controller.GetText(StringTable.Get(-371527089)), 3, ExecutionMode.Required, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out name);
+            bool valid = configStore.Validate(controller, StringTable.Get(-371527089), controller.GetText(StringTable.Get(-371527089)), 3, ExecutionMode.Required, StringTable.Get(-371555577), parameters, StringTable.Get(-371555588), out name);
             codeResultBox.Text = name;
             return valid;
         }
@@ -184,7 +184,7 @@ namespace Reports {
             parameter.SetValue(string.Empty);
             parameters.Add(parameter);
             string name;
-            configStore.ccw(controller, StringTable.Get(-371585769), controller.GetText(StringTable.Get(-371585769)), 10, ExecutionMode.Optional, StringTable.Get(-371462336), parameters, StringTable.Get(-371462292), out name);
+            configStore.Validate(controller, StringTable.Get(-371585769), controller.GetText(StringTable.Get(-371585769)), 10, ExecutionMode.Optional, StringTable.Get(-371462336), parameters, StringTable.Get(-371462292), out name);
             remarksBox.Text = name;
             return true;
         }
@@ -204,7 +204,7 @@ namespace Reports {
             parameter.SetValue(string.Empty);
             parameters.Add(parameter);
             string name;
-            bool valid = configStore.ccw(controller, StringTable.Get(-371466968), controller.GetText(StringTable.Get(-371466968)), 2, ExecutionMode.Required, StringTable.Get(-371479895), parameters, StringTable.Get(-371546972), out name);
+            bool valid = configStore.Validate(controller, StringTable.Get(-371466968), controller.GetText(StringTable.Get(-371466968)), 2, ExecutionMode.Required, StringTable.Get(-371479895), parameters, StringTable.Get(-371546972), out name);
             field23ResultBox.Text = name;
             return valid;
         }
@@ -224,7 +224,7 @@ namespace Reports {
             parameter.SetValue(string.Empty);
             parameters.Add(parameter);
             string name;
-            bool valid = configStore.ccw(controller, StringTable.Get(-371564773), controller.GetText(StringTable.Get(-371564773)), 2, ExecutionMode.Optional, StringTable.Get(-371546168), parameters, StringTable.Get(-371546170), out name);
+            bool valid = configStore.Validate(controller, StringTable.Get(-371564773), controller.GetText(StringTable.Get(-371564773)), 2, ExecutionMode.Optional, StringTable.Get(-371546168), parameters, StringTable.Get(-371546170), out name);
             field24ResultBox.Text = name;
             return valid;
         }

@@ -131,47 +131,47 @@ namespace Reports {
 			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543220), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543220))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), StartDateLabel, StartDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
-				Handler = new CommandHandler(this.controller.odt)
+				Handler = new CommandHandler(this.controller.ShowCalendar)
 				}
 			}, null));
 			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543296), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543296))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), EndDateLabel, EndDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
-				Handler = new CommandHandler(this.controller.odt)
+				Handler = new CommandHandler(this.controller.ShowCalendar)
 				}
 			}, null));
 			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543337), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543337))) : string.Empty, new ValidationHandler(this.ValidateReviewDate), ReviewDateLabel, ReviewDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
-				Handler = new CommandHandler(this.controller.odt)
+				Handler = new CommandHandler(this.controller.ShowCalendar)
 				}
 			}, null));
 			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371530156), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371530156)) : 0.0, this.localizer.Translate(StringTable.Get(-371530156)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.ValidateAmount), AmountLabel, AmountTextBox, null, null));
 			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543114), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543114))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), PostDateLabel, PostDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
-				Handler = new CommandHandler(this.controller.odt)
+				Handler = new CommandHandler(this.controller.ShowCalendar)
 				}
 			}, null));
 			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371481773), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481773)) : 0.0, this.localizer.Translate(StringTable.Get(-371481773)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateRate), RateLabel, RateTextBox, null, null));
 			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543141), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543141))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), ExpiryDateLabel, ExpiryDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
-				Handler = new CommandHandler(this.controller.odt)
+				Handler = new CommandHandler(this.controller.ShowCalendar)
 				}
 			}, null));
 			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371544036), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544036)) : 0.0, this.localizer.Translate(StringTable.Get(-371544036)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.ValidateValue), InterestLabel, InterestTextBox, null, null));
 			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543112), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543112))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), MaturityLabel, MaturityTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
-				Handler = new CommandHandler(this.controller.odt)
+				Handler = new CommandHandler(this.controller.ShowCalendar)
 				}
 			}, null));
 			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371481787), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371481787)) : 0.0, this.localizer.Translate(StringTable.Get(-371481787)), StringTable.Get(-371548330), 6, 2, StringTable.Get(-371586088), new ValidationHandler(this.ValidateAccrualRate), AccrualRateLabel, AccrualRateTextBox, null, null));
 			this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371543155), (this.record != null) ? this.formatter.ToDateText(this.record.FieldGetDate(StringTable.Get(-371543155))) : string.Empty, new ValidationHandler(this.controller.ValidateDate), AccrualDateLabel, AccrualDateTextBox, new List<KeyBinding> {
 				new KeyBinding {
 				Key = System.Windows.Input.Key.F1, 
-				Handler = new CommandHandler(this.controller.odt)
+				Handler = new CommandHandler(this.controller.ShowCalendar)
 				}
 			}, null));
 			this.controller.Fields.Add(((FormController)this.controller).CreateField(StringTable.Get(-371544050), (this.record != null) ? this.record.FieldGetDouble(StringTable.Get(-371544050)) : 0.0, this.localizer.Translate(StringTable.Get(-371544050)), StringTable.Get(-371548330), 14, 2, StringTable.Get(-371467824), new ValidationHandler(this.controller.ValidateValue), FeeLabel, FeeTextBox, null, null));
@@ -227,14 +227,14 @@ namespace Reports {
 		}
 
 		private bool ValidateAmount() {
-			double num = this.controller.odw(StringTable.Get(-371530156));
-			if (this.controller.Fields[this.controller.CurrentIndex].sz() != this.controller.odv(StringTable.Get(-371530156)) && num != 0.0) {
+			double num = this.controller.GetNumber(StringTable.Get(-371530156));
+			if (this.controller.Fields[this.controller.CurrentIndex].sz() != this.controller.GetRawText(StringTable.Get(-371530156)) && num != 0.0) {
 				double nsq = this.formatter.ParseNumber(this.queryService.SaveRecordFields(StringTable.Get(-371473066), null, null, null));
 				double val = Math.Round(num * nsq / 100.0, 0, MidpointRounding.AwayFromZero);
-				if (this.controller.odw(StringTable.Get(-371544036)) == 0.0) {
+				if (this.controller.GetNumber(StringTable.Get(-371544036)) == 0.0) {
 					this.controller.SetValue(StringTable.Get(-371544036), val, 0);
 				}
-				if (this.controller.odw(StringTable.Get(-371544050)) == 0.0) {
+				if (this.controller.GetNumber(StringTable.Get(-371544050)) == 0.0) {
 					this.controller.SetValue(StringTable.Get(-371544050), val, 0);
 				}
 				this.TertiaryAmountTextBox.Text = (this.SecondaryAmountTextBox.Text = num.ToString(StringTable.Get(-371549110), CultureInfo.InvariantCulture));
@@ -243,11 +243,11 @@ namespace Reports {
 		}
 
 		private bool ValidateRate() {
-			DateTime v = this.controller.odx(StringTable.Get(-371543141));
+			DateTime v = this.controller.GetDate(StringTable.Get(-371543141));
 			if (!this.formatter.nxm(v)) {
-				double num = this.controller.odw(StringTable.Get(-371481773));
+				double num = this.controller.GetNumber(StringTable.Get(-371481773));
 				if (num > 0.0) {
-					v = this.controller.odx(StringTable.Get(-371543337));
+					v = this.controller.GetDate(StringTable.Get(-371543337));
 					long days = (long)(365.0 / num * 100.0);
 					v = v.AddDays((double)days);
 					this.controller.SetValue(StringTable.Get(-371543141), this.formatter.ToDateText(v));
@@ -257,11 +257,11 @@ namespace Reports {
 		}
 
 		private bool ValidateAccrualRate() {
-			DateTime v = this.controller.odx(StringTable.Get(-371543155));
+			DateTime v = this.controller.GetDate(StringTable.Get(-371543155));
 			if (!this.formatter.nxm(v)) {
-				double num = this.controller.odw(StringTable.Get(-371481787));
+				double num = this.controller.GetNumber(StringTable.Get(-371481787));
 				if (num > 0.0) {
-					v = this.controller.odx(StringTable.Get(-371543337));
+					v = this.controller.GetDate(StringTable.Get(-371543337));
 					long days = (long)(365.0 / num * 100.0);
 					v = v.AddDays((double)days);
 					this.controller.SetValue(StringTable.Get(-371543155), this.formatter.ToDateText(v));
@@ -274,7 +274,7 @@ namespace Reports {
 			QueryParameter parameter = new QueryParameter();
 			parameter.SetName(StringTable.Get(-371555574));
 			parameter.SetValue(string.Empty);
-			return this.codeValidator.ccw(
+			return this.codeValidator.Validate(
 				this.controller, StringTable.Get(-371542214), this.controller.GetText(StringTable.Get(-371542214)), 3, ValidationMode.Standard, StringTable.Get(-371555577), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371555588), this.NameTextBox
@@ -301,7 +301,7 @@ namespace Reports {
 			QueryParameter parameter = new QueryParameter();
 			parameter.SetName(StringTable.Get(-371458459));
 			parameter.SetValue(string.Empty);
-			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481617), this.controller.GetText(StringTable.Get(-371481617)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
+			return this.codeValidator.Validate(this.controller, StringTable.Get(-371481617), this.controller.GetText(StringTable.Get(-371481617)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371458473), this.AccountNameTextBox);
 		}
@@ -326,7 +326,7 @@ namespace Reports {
 			QueryParameter parameter = new QueryParameter();
 			parameter.SetName(StringTable.Get(-371458459));
 			parameter.SetValue(string.Empty);
-			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481647), this.controller.GetText(StringTable.Get(-371481647)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
+			return this.codeValidator.Validate(this.controller, StringTable.Get(-371481647), this.controller.GetText(StringTable.Get(-371481647)), 2, ValidationMode.Standard, StringTable.Get(-371478082), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371458473), this.SecondAccountNameTextBox);
 		}
@@ -351,7 +351,7 @@ namespace Reports {
 			QueryParameter parameter = new QueryParameter();
 			parameter.SetName(StringTable.Get(-371459814));
 			parameter.SetValue(string.Empty);
-			return this.codeValidator.ccw(this.controller, StringTable.Get(-371481661), this.controller.GetText(StringTable.Get(-371481661)), 2, ValidationMode.Standard, StringTable.Get(-371478107), new List<QueryParameter> {
+			return this.codeValidator.Validate(this.controller, StringTable.Get(-371481661), this.controller.GetText(StringTable.Get(-371481661)), 2, ValidationMode.Standard, StringTable.Get(-371478107), new List<QueryParameter> {
 					parameter
 				}, StringTable.Get(-371543188), this.ThirdAccountNameTextBox);
 		}
@@ -386,7 +386,7 @@ namespace Reports {
 				QueryParameter parameter = new QueryParameter();
 				parameter.SetName(StringTable.Get(-371541532));
 				parameter.SetValue(string.Empty);
-				flag = this.codeValidator.ccw(this.controller, StringTable.Get(-371543400), this.controller.GetText(StringTable.Get(-371543400)), 8, ValidationMode.Optional, StringTable.Get(-371541606), new List<QueryParameter> {
+				flag = this.codeValidator.Validate(this.controller, StringTable.Get(-371543400), this.controller.GetText(StringTable.Get(-371543400)), 8, ValidationMode.Optional, StringTable.Get(-371541606), new List<QueryParameter> {
 						parameter
 					}, StringTable.Get(-371541631), out string s);
 				this.CurrencyNameTextBox.Text = s;
@@ -471,7 +471,7 @@ namespace Reports {
 				QueryParameter parameter = new QueryParameter();
 				parameter.SetName(StringTable.Get(-371463027));
 				parameter.SetValue(string.Empty);
-				flag = this.codeValidator.ccw(this.controller, StringTable.Get(-371543458), this.controller.GetText(StringTable.Get(-371543458)), 10, ValidationMode.Required, StringTable.Get(-371480012), new List<QueryParameter> {
+				flag = this.codeValidator.Validate(this.controller, StringTable.Get(-371543458), this.controller.GetText(StringTable.Get(-371543458)), 10, ValidationMode.Required, StringTable.Get(-371480012), new List<QueryParameter> {
 						parameter
 					}, StringTable.Get(-371463041), this.CostCenterNameTextBox);
 			}
@@ -724,14 +724,14 @@ namespace Reports {
 						journal.ClearFieldsInfo();
 						journal.FieldPut(StringTable.Get(-371543716), code);
 						journal.FieldPut(StringTable.Get(-371543730), partnerCode);
-						journal.FieldPut(StringTable.Get(-371543774), this.controller.odx(StringTable.Get(-371543337)));
+						journal.FieldPut(StringTable.Get(-371543774), this.controller.GetDate(StringTable.Get(-371543337)));
 						journal.FieldPut(StringTable.Get(-371543814), this.queryService.ReadFieldAndUpdate(transaction, StringTable.Get(-371473016), null));
 						journal.FieldPut(StringTable.Get(-371543828), this.ReferenceTextBox.Text);
 						journal.FieldPut(StringTable.Get(-371543842), this.AltReferenceTextBox.Text);
-						journal.FieldPut(StringTable.Get(-371543802), this.controller.odw(StringTable.Get(-371530156)), 2, false);
+						journal.FieldPut(StringTable.Get(-371543802), this.controller.GetNumber(StringTable.Get(-371530156)), 2, false);
 						journal.FieldPut(StringTable.Get(-371543788), StringTable.Get(-371548322));
 						journal.FieldPut(StringTable.Get(-371587533), StringTable.Get(-371548330));
-						journal.FieldPut(StringTable.Get(-371543800), this.controller.odw(StringTable.Get(-371530156)), 2, false);
+						journal.FieldPut(StringTable.Get(-371543800), this.controller.GetNumber(StringTable.Get(-371530156)), 2, false);
 						journal.FieldPut(StringTable.Get(-371481813), DateTime.Now);
 						journal.FieldPut(StringTable.Get(-371481827), (string)Formatter.GetGlobal(StringTable.Get(-371586104)));
 						journal.FieldPut(StringTable.Get(-371481841), Environment.MachineName);

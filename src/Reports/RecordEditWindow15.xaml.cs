@@ -68,13 +68,13 @@ namespace Reports
                 new KeyBinding() { Key = Key.F1, Button = this.field16LookupButton, Handler = new IsValidCheck(this.LookupField16) }
             }, this.field16DescBox));
             this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371546914), this.record.t171_05, this.localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField05), this.field05Label, this.field05Box, new List<KeyBinding> {
-                new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.odt) }
+                new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.ShowCalendar) }
             }, null));
             this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371546944), this.record.t171_06, this.localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField06), this.field06Label, this.field06Box, new List<KeyBinding> {
-                new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.odt) }
+                new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.ShowCalendar) }
             }, null));
             this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371546958), this.record.t171_07, this.localizer.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(this.ValidateField07), this.field07Label, this.field07Box, new List<KeyBinding> {
-                new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.odt) }
+                new KeyBinding() { Key = Key.F1, Handler = new IsValidCheck(this.controller.ShowCalendar) }
             }, null));
             this.controller.Fields.Add(this.controller.CreateField(StringTable.Get(-371523656), this.record.t171_08, this.localizer.Translate(StringTable.Get(-371523656)), StringTable.Get(-371555410), 3, 0, StringTable.Get(-371467791), new ActionHandler(this.ValidateField08), this.field08Label, this.field08Box, new List<KeyBinding> {
                 new KeyBinding() { Key = Key.F1, Button = this.field08LookupButton, Handler = new IsValidCheck(this.LookupField08) }
@@ -188,7 +188,7 @@ namespace Reports
             parameter.SetName(StringTable.Get(-371565326));
             parameter.SetValue(string.Empty);
             pars.Add(parameter);
-            return store.ccw(docController, name, value, length, mode, procedure, pars, StringTable.Get(-371546972), this.field16DescBox);
+            return store.Validate(docController, name, value, length, mode, procedure, pars, StringTable.Get(-371546972), this.field16DescBox);
         }
 
         private bool LookupField16()
@@ -217,7 +217,7 @@ namespace Reports
             bool flag = this.controller.ValidateDate();
             if (flag)
             {
-                DateTime time = this.controller.odx(StringTable.Get(-371546914));
+                DateTime time = this.controller.GetDate(StringTable.Get(-371546914));
                 int num = (int) (DateTime.Now - time).TotalDays;
                 if ((num > 365) || (num < -365))
                 {
@@ -232,7 +232,7 @@ namespace Reports
             bool flag = this.controller.cut();
             if (flag)
             {
-                DateTime time = this.controller.odx(StringTable.Get(-371546944));
+                DateTime time = this.controller.GetDate(StringTable.Get(-371546944));
                 if (this.formatter.nxm(time))
                 {
                     int num = (int) (DateTime.Now - time).TotalDays;
@@ -250,7 +250,7 @@ namespace Reports
             bool flag = this.controller.cut();
             if (flag)
             {
-                DateTime time = this.controller.odx(StringTable.Get(-371546958));
+                DateTime time = this.controller.GetDate(StringTable.Get(-371546958));
                 if (this.formatter.nxm(time))
                 {
                     int num = (int) (DateTime.Now - time).TotalDays;
@@ -290,7 +290,7 @@ namespace Reports
             parameter.SetName(StringTable.Get(-371562403));
             parameter.SetValue(string.Empty);
             pars.Add(parameter);
-            bool flag2 = store.ccw(docController, name, value, length, mode, procedure, pars, StringTable.Get(-371562417), this.field08DescBox);
+            bool flag2 = store.Validate(docController, name, value, length, mode, procedure, pars, StringTable.Get(-371562417), this.field08DescBox);
             if (flag2)
             {
                 if (str != this.field08Box.Text)
@@ -304,7 +304,7 @@ namespace Reports
                     return flag2;
                 }
                 this.field10Box.Text = this.formatter.FormatValue(1, 6);
-                this.controller.SetValue(StringTable.Get(-371523684), this.controller.odw(StringTable.Get(-371523670)), 2);
+                this.controller.SetValue(StringTable.Get(-371523684), this.controller.GetNumber(StringTable.Get(-371523670)), 2);
                 this.field11Box.IsReadOnly = false;
                 this.field11Box.Focus();
                 this.field10Box.IsReadOnly = true;
@@ -337,7 +337,7 @@ namespace Reports
             if (this.field08Box.Text == str)
             {
                 this.field10Box.Text = this.formatter.FormatValue(1, 6);
-                this.controller.SetValue(StringTable.Get(-371523684), this.controller.odw(StringTable.Get(-371523670)), 2);
+                this.controller.SetValue(StringTable.Get(-371523684), this.controller.GetNumber(StringTable.Get(-371523670)), 2);
             }
             return true;
         }
@@ -346,7 +346,7 @@ namespace Reports
 
         private async Task<bool> FetchRateAsync()
         {
-            string result = await this.invoiceController.GetExchangeRateAsync(this.field08Box.Text, this.controller.odx(StringTable.Get(-371546944)));
+            string result = await this.invoiceController.GetExchangeRateAsync(this.field08Box.Text, this.controller.GetDate(StringTable.Get(-371546944)));
             if (result != string.Empty)
             {
                 this.field10Box.Text = result;
@@ -356,8 +356,8 @@ namespace Reports
 
         private bool ValidateField12()
         {
-            double num = this.controller.odw(StringTable.Get(-371587775));
-            double num2 = this.controller.odw(StringTable.Get(-371523684));
+            double num = this.controller.GetNumber(StringTable.Get(-371587775));
+            double num2 = this.controller.GetNumber(StringTable.Get(-371523684));
             int index = (this.formatter.ToInt(this.queryService.SaveRecordFields(StringTable.Get(-371563907), null, null, null)) > 0) ? 0 : 2;
             this.controller.SetValue(StringTable.Get(-371523670), num * num2, index);
             return true;
@@ -399,22 +399,22 @@ namespace Reports
         private bool SaveRecord()
         {
             bool flag = true;
-            this.record.t171_03 = this.controller.odv(StringTable.Get(-371546891));
+            this.record.t171_03 = this.controller.GetRawText(StringTable.Get(-371546891));
             this.record.t171_04 = this.codeBox.Text;
             this.record.t171_04Desc = this.nameBox.Text;
-            this.record.t171_05 = this.controller.odv(StringTable.Get(-371546914));
-            this.record.t171_06 = this.controller.odv(StringTable.Get(-371546944));
-            this.record.t171_07 = this.controller.odv(StringTable.Get(-371546958));
-            this.record.t171_08 = this.controller.odv(StringTable.Get(-371523656));
-            this.record.t171_10 = this.controller.odw(StringTable.Get(-371587775));
-            this.record.t171_11 = this.controller.odw(StringTable.Get(-371523670));
-            this.record.t171_12 = this.controller.odw(StringTable.Get(-371523684));
-            this.record.t171_16 = this.controller.odv(StringTable.Get(-371564707));
+            this.record.t171_05 = this.controller.GetRawText(StringTable.Get(-371546914));
+            this.record.t171_06 = this.controller.GetRawText(StringTable.Get(-371546944));
+            this.record.t171_07 = this.controller.GetRawText(StringTable.Get(-371546958));
+            this.record.t171_08 = this.controller.GetRawText(StringTable.Get(-371523656));
+            this.record.t171_10 = this.controller.GetNumber(StringTable.Get(-371587775));
+            this.record.t171_11 = this.controller.GetNumber(StringTable.Get(-371523670));
+            this.record.t171_12 = this.controller.GetNumber(StringTable.Get(-371523684));
+            this.record.t171_16 = this.controller.GetRawText(StringTable.Get(-371564707));
             this.record.t171_16Desc = this.field16DescBox.Text;
-            this.record.t171_18 = this.controller.odv(StringTable.Get(-371523840));
-            this.record.t171_21 = this.controller.odv(StringTable.Get(-371570604));
-            this.record.t171_29 = this.controller.odv(StringTable.Get(-371549524));
-            this.record.t171_30 = this.controller.odv(StringTable.Get(-371558865));
+            this.record.t171_18 = this.controller.GetRawText(StringTable.Get(-371523840));
+            this.record.t171_21 = this.controller.GetRawText(StringTable.Get(-371570604));
+            this.record.t171_29 = this.controller.GetRawText(StringTable.Get(-371549524));
+            this.record.t171_30 = this.controller.GetRawText(StringTable.Get(-371558865));
             if ((this.listView != null) && (this.listView.ItemsSource != null))
             {
                 this.record.Icon = InvoiceController.StatusIcons[4];

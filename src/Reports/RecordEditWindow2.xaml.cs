@@ -65,16 +65,16 @@ namespace Reports
             { new KeyBinding() { Key=Key.F1, Handler=new CommandHandler(LookupCode), Button=CodeLookupButton } }, CodeNameBox));
 
             binder.Fields.Add(binder.CreateField(StringTable.Get(-371458686), context.Mode == EditMode.etpAdd ? string.Empty : formatter.ToDateText(formatter.ParseDate(context.GetValue(StringTable.Get(-371458686)))), new ValidationHandler(binder.ValidateDate), FirstLabel, FirstTextBox, new List<KeyBinding>
-            { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
+            { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.ShowCalendar) } }));
 
             binder.Fields.Add(binder.CreateField(StringTable.Get(-371458700), context.Mode == EditMode.etpAdd ? string.Empty : formatter.ToDateText(formatter.ParseDate(context.GetValue(StringTable.Get(-371458700)))), new ValidationHandler(binder.ValidateDate), SecondLabel, SecondTextBox, new List<KeyBinding>
-            { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.odt) } }));
+            { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(binder.ShowCalendar) } }));
             binder.Start();
         }
 
         private bool ValidateKey()
         {
-            return codeValidator.ccw(binder, StringTable.Get(-371568558), binder.GetText(StringTable.Get(-371568558)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371555574), Value = string.Empty } }, StringTable.Get(-371555588), KeyDescriptionBox);
+            return codeValidator.Validate(binder, StringTable.Get(-371568558), binder.GetText(StringTable.Get(-371568558)), 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371555574), Value = string.Empty } }, StringTable.Get(-371555588), KeyDescriptionBox);
         }
 
         private bool LookupKey()
@@ -126,8 +126,8 @@ namespace Reports
             List<QueryParameter> selapbe = new List<QueryParameter> {
                     new QueryParameter { Name = StringTable.Get(-371568558), Value = KeyTextBox.Text },
                     new QueryParameter { Name = StringTable.Get(-371568572), Value = CodeTextBox.Text },
-                    new QueryParameter { Name = StringTable.Get(-371458686), Value = formatter.FormatDate(binder.odx(StringTable.Get(-371458686))) },
-                    new QueryParameter { Name = StringTable.Get(-371458700), Value = formatter.FormatDate(binder.odx(StringTable.Get(-371458700))) }
+                    new QueryParameter { Name = StringTable.Get(-371458686), Value = formatter.FormatDate(binder.GetDate(StringTable.Get(-371458686))) },
+                    new QueryParameter { Name = StringTable.Get(-371458700), Value = formatter.FormatDate(binder.GetDate(StringTable.Get(-371458700))) }
                 };
             tmpQuery = connection.AddQuery(StringTable.Get(-371458772) + elapche, selapbe, true);
             tmpTud = connection.BeginTransaction();

@@ -144,7 +144,7 @@ namespace Reports
                     new KeyBinding()
                     {
                         Key = Key.F1,
-                        Handler = new CommandHandler(mi_Tu.odt)
+                        Handler = new CommandHandler(mi_Tu.ShowCalendar)
                     }
                 },
                 null
@@ -242,7 +242,7 @@ namespace Reports
             List<QueryParameter> loKord = new List<QueryParameter>();
             loKord.Add(loPar);
 
-            return mi_UwCe.ccw(mi_Tu, StringTable.Get(-371543716), mi_Tu.GetText(StringTable.Get(-371543716)), 3, 0, StringTable.Get(-371555577), loKord, StringTable.Get(-371555588), StatusBox);
+            return mi_UwCe.Validate(mi_Tu, StringTable.Get(-371543716), mi_Tu.GetText(StringTable.Get(-371543716)), 3, 0, StringTable.Get(-371555577), loKord, StringTable.Get(-371555588), StatusBox);
         }
 
         // Kód keresése gombbal
@@ -400,7 +400,7 @@ namespace Reports
 
             List<QueryParameter> loKord = new List<QueryParameter>();
 
-            DateTime loOtWg = mi_Tu.odx(StringTable.Get(-371543774));
+            DateTime loOtWg = mi_Tu.GetDate(StringTable.Get(-371543774));
             DateTime now = DateTime.Now;
             DateTime loDdlYhWg = new DateTime(1, 1, 1);
 
@@ -538,14 +538,14 @@ namespace Reports
                             {
                                 if (PrimaryCheckBox.IsChecked == true)
                                 {
-                                    loFsdo += mi_Tu.odw(StringTable.Get(-371543802));
+                                    loFsdo += mi_Tu.GetNumber(StringTable.Get(-371543802));
                                     loGlz = loFsdo;
                                     loGlzmj = loFsdo;
                                 }
                                 else
                                 {
-                                    loFkdg += mi_Tu.odw(StringTable.Get(-371543802));
-                                    loFmux += mi_Tu.odw(StringTable.Get(-371543800));
+                                    loFkdg += mi_Tu.GetNumber(StringTable.Get(-371543802));
+                                    loFmux += mi_Tu.GetNumber(StringTable.Get(-371543800));
                                 }
                             }
                             else if (mi_Tu.Mode == EditMode.Modify)
@@ -553,18 +553,18 @@ namespace Reports
                                 if (PrimaryCheckBox.IsChecked == true)
                                 {
                                     loFsdo -= loIaux;
-                                    loFsdo += mi_Tu.odw(StringTable.Get(-371543802));
+                                    loFsdo += mi_Tu.GetNumber(StringTable.Get(-371543802));
                                     loGlz -= loIaux;
-                                    loGlz += mi_Tu.odw(StringTable.Get(-371543802));
+                                    loGlz += mi_Tu.GetNumber(StringTable.Get(-371543802));
                                     loGlzmj -= loFaux;
-                                    loGlzmj += mi_Tu.odw(StringTable.Get(-371543800));
+                                    loGlzmj += mi_Tu.GetNumber(StringTable.Get(-371543800));
                                 }
                                 else
                                 {
                                     loFkdg -= loIaux;
-                                    loFkdg += mi_Tu.odw(StringTable.Get(-371543802));
+                                    loFkdg += mi_Tu.GetNumber(StringTable.Get(-371543802));
                                     loFmux -= loFaux;
-                                    loFmux += mi_Tu.odw(StringTable.Get(-371543800));
+                                    loFmux += mi_Tu.GetNumber(StringTable.Get(-371543800));
                                 }
                             }
                             else if (mi_Tu.Mode == EditMode.Delete)

@@ -76,7 +76,7 @@ namespace Reports {
 			var lookupParameter = new QueryParameter();
 			lookupParameter.SetName(StringTable.Get(-371555574));
 			lookupParameter.SetValue(string.Empty);
-			bool by = validator.ccw(formController, StringTable.Get(-371565473), formController.GetText(StringTable.Get(-371565473)), 3, ValidationMode.Normal, StringTable.Get(-371555577), new List<QueryParameter> { lookupParameter }, StringTable.Get(-371555588), out string s);
+			bool by = validator.Validate(formController, StringTable.Get(-371565473), formController.GetText(StringTable.Get(-371565473)), 3, ValidationMode.Normal, StringTable.Get(-371555577), new List<QueryParameter> { lookupParameter }, StringTable.Get(-371555588), out string s);
 			MessageBox.Text = s;
 			return by;
 		}

@@ -59,7 +59,7 @@ namespace Reports
                 new KeyBinding
                 {
                     Key = Key.F1,
-                    Handler = bindingHost.odt
+                    Handler = bindingHost.ShowCalendar
                 }
             }, (TextBox)null));
             bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371526046), string.Empty, localizer.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateFirstDatesChecked, firstDateLabel, secondDateTextBox, new List<KeyBinding>
@@ -67,7 +67,7 @@ namespace Reports
                 new KeyBinding
                 {
                     Key = Key.F1,
-                    Handler = bindingHost.odt
+                    Handler = bindingHost.ShowCalendar
                 }
             }, (TextBox)null));
             bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371531365), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), bindingHost.cut, secondLabel, secondTextBox, new List<KeyBinding>
@@ -75,7 +75,7 @@ namespace Reports
                 new KeyBinding
                 {
                     Key = Key.F1,
-                    Handler = bindingHost.odt
+                    Handler = bindingHost.ShowCalendar
                 }
             }, (TextBox)null));
             bindingHost.Fields.Add(bindingHost.CreateField(StringTable.Get(-371531401), string.Empty, localizer.Translate(StringTable.Get(-371546944)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), UpdateSecondDatesChecked, secondLabel, secondAltTextBox, new List<KeyBinding>
@@ -83,7 +83,7 @@ namespace Reports
                 new KeyBinding
                 {
                     Key = Key.F1,
-                    Handler = bindingHost.odt
+                    Handler = bindingHost.ShowCalendar
                 }
             }, (TextBox)null));
             bindingHost.Start();
@@ -91,19 +91,19 @@ namespace Reports
 
         private bool UpdateFirstDatesChecked()
         {
-            firstDatesCheckBox.IsChecked = formatter.nxm(bindingHost.odx(StringTable.Get(-371526026))) && formatter.nxm(bindingHost.odx(StringTable.Get(-371526046)));
+            firstDatesCheckBox.IsChecked = formatter.nxm(bindingHost.GetDate(StringTable.Get(-371526026))) && formatter.nxm(bindingHost.GetDate(StringTable.Get(-371526046)));
             return true;
         }
 
         private bool UpdateSecondDatesChecked()
         {
-            secondDatesCheckBox.IsChecked = formatter.nxm(bindingHost.odx(StringTable.Get(-371531365))) && formatter.nxm(bindingHost.odx(StringTable.Get(-371531401)));
+            secondDatesCheckBox.IsChecked = formatter.nxm(bindingHost.GetDate(StringTable.Get(-371531365))) && formatter.nxm(bindingHost.GetDate(StringTable.Get(-371531401)));
             return true;
         }
 
         private bool ValidateSource()
         {
-            return codeValidator.ccw(bindingHost, StringTable.Get(-371524298), bindingHost.GetText(StringTable.Get(-371524298)), 3, ValidationMode.Default, StringTable.Get(-371555577), new List<QueryParameter>
+            return codeValidator.Validate(bindingHost, StringTable.Get(-371524298), bindingHost.GetText(StringTable.Get(-371524298)), 3, ValidationMode.Default, StringTable.Get(-371555577), new List<QueryParameter>
             {
                 new QueryParameter
                 {
@@ -161,10 +161,10 @@ namespace Reports
                 string subcategory = (string)subcategoryComboBox.SelectedValue;
                 string type = (string)typeComboBox.SelectedValue;
                 string storedValue = queryService.ReadFieldByKey(sourceTextBox.Text, null);
-                DateTime firstFrom = bindingHost.odx(StringTable.Get(-371526026));
-                DateTime firstTo = bindingHost.odx(StringTable.Get(-371526046));
-                DateTime secondFrom = bindingHost.odx(StringTable.Get(-371531365));
-                DateTime secondTo = bindingHost.odx(StringTable.Get(-371531401));
+                DateTime firstFrom = bindingHost.GetDate(StringTable.Get(-371526026));
+                DateTime firstTo = bindingHost.GetDate(StringTable.Get(-371526046));
+                DateTime secondFrom = bindingHost.GetDate(StringTable.Get(-371531365));
+                DateTime secondTo = bindingHost.GetDate(StringTable.Get(-371531401));
                 string firstClause = string.Empty;
                 string secondClause = string.Empty;
                 string replaceFormat = StringTable.Get(-371516561);

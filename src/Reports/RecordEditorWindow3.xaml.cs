@@ -129,7 +129,7 @@ namespace Reports
 			szoveg.SetName(StringTable.Get(-371476633));
 			szoveg.SetValue(string.Empty);
 			parm.Add(szoveg);
-			bool volt = tabla.ccw(fth, mezo, forras, hossz, elsohossz, forrasnev, parm, StringTable.Get(-371513764), out vanadat);
+			bool volt = tabla.Validate(fth, mezo, forras, hossz, elsohossz, forrasnev, parm, StringTable.Get(-371513764), out vanadat);
 			return volt;
 		}
 
@@ -165,7 +165,7 @@ namespace Reports
 			szoveg.SetName(StringTable.Get(-371561946));
 			szoveg.SetValue(string.Empty);
 			parm.Add(szoveg);
-			bool volt = tabla.ccw(fth, mezo, forras, hossz, elsohossz, forrasnev, parm, StringTable.Get(-371561943), out vanadat);
+			bool volt = tabla.Validate(fth, mezo, forras, hossz, elsohossz, forrasnev, parm, StringTable.Get(-371561943), out vanadat);
 			return volt;
 		}
 

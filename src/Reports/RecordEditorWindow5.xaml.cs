@@ -62,8 +62,8 @@ namespace Reports
             controller.Fields.Add(Field(-371555574, value(-371555574), text, 3, new ActionHandler(ValidateCode), CodeLabel, CodeBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCompanyLookup), Button = CodeButton } }));
             controller.Fields.Add(Field(-371555588, value(-371555588), text, 50, new ActionHandler(controller.ValidateRequired), NameLabel, NameBox));
             controller.Fields.Add(Field(-371549322, record != null ? value(-371549322) : StringTable.Get(-371539712), text, 3, new ActionHandler(ValidateCurrency), CurrencyLabel, CurrencyBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(ShowCurrencyLookup), Button = CurrencyButton } }, CurrencyNameBox));
-            controller.Fields.Add(Field(-371487959, record != null ? value(-371487959) : formatter.FormatDate(new DateTime(year, 1, 1)), date, 10, new ActionHandler(controller.ValidateDate), YearStartLabel, YearStartBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
-            controller.Fields.Add(Field(-371487973, record != null ? value(-371487973) : formatter.FormatDate(new DateTime(year, 12, 31)), date, 10, new ActionHandler(ValidateYearEnd), YearEndLabel, YearEndBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }));
+            controller.Fields.Add(Field(-371487959, record != null ? value(-371487959) : formatter.FormatDate(new DateTime(year, 1, 1)), date, 10, new ActionHandler(controller.ValidateDate), YearStartLabel, YearStartBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } }));
+            controller.Fields.Add(Field(-371487973, record != null ? value(-371487973) : formatter.FormatDate(new DateTime(year, 12, 31)), date, 10, new ActionHandler(ValidateYearEnd), YearEndLabel, YearEndBox, new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } }));
             controller.Fields.Add(Field(-371585680, value(-371585680), text, 13, new ActionHandler(controller.ValidateValue), TaxNumberLabel, TaxNumberBox));
             controller.Fields.Add(Field(-371540030, value(-371540030), text, 10, new ActionHandler(controller.ValidateValue), ZipLabel, ZipBox));
             controller.Fields.Add(Field(-371540044, value(-371540044), text, 30, new ActionHandler(controller.ValidateValue), CityLabel, CityBox));
@@ -101,14 +101,14 @@ namespace Reports
         private bool ValidateCode()
         {
             string code = StringTable.Get(-371555574);
-            return controller.ValidateRequired() && configStore.ccw(controller, code, controller.GetText(code), 3, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
+            return controller.ValidateRequired() && configStore.Validate(controller, code, controller.GetText(code), 3, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = code, Value = string.Empty } });
         }
 
         /// <summary>A devizanem létező devizanem (DEVIZANEMEK)</summary>
         private bool ValidateCurrency()
         {
             string currency = StringTable.Get(-371549322);
-            return configStore.ccw(controller, currency, controller.GetText(currency).ToUpperInvariant(), 3, ValidationMode.Default, StringTable.Get(-371478104), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371562403), Value = string.Empty } }, StringTable.Get(-371562417), CurrencyNameBox);
+            return configStore.Validate(controller, currency, controller.GetText(currency).ToUpperInvariant(), 3, ValidationMode.Default, StringTable.Get(-371478104), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371562403), Value = string.Empty } }, StringTable.Get(-371562417), CurrencyNameBox);
         }
 
         /// <summary>Az üzleti év vége érvényes dátum, nem korábbi a kezdeténél</summary>
@@ -116,7 +116,7 @@ namespace Reports
         {
             if (!controller.ValidateDate())
                 return false;
-            if (controller.odx(StringTable.Get(-371487973)) < controller.odx(StringTable.Get(-371487959)))
+            if (controller.GetDate(StringTable.Get(-371487973)) < controller.GetDate(StringTable.Get(-371487959)))
             {
                 controller.ShowStatus(localizer.Translate(StringTable.Get(-371400510)));
                 return false;
@@ -170,10 +170,10 @@ namespace Reports
             return controller.SaveListRecord(request, code + " = @" + code, new List<QueryParameter> { new QueryParameter { Name = code, Value = controller.GetText(code) } }, query =>
             {
                 foreach (int key in textFields)
-                    query.FieldPut(StringTable.Get(key), controller.odv(StringTable.Get(key)));
+                    query.FieldPut(StringTable.Get(key), controller.GetRawText(StringTable.Get(key)));
                 query.FieldPut(StringTable.Get(-371549322), controller.GetText(StringTable.Get(-371549322)));
-                query.FieldPutDate(StringTable.Get(-371487959), controller.odx(StringTable.Get(-371487959)));
-                query.FieldPutDate(StringTable.Get(-371487973), controller.odx(StringTable.Get(-371487973)));
+                query.FieldPutDate(StringTable.Get(-371487959), controller.GetDate(StringTable.Get(-371487959)));
+                query.FieldPutDate(StringTable.Get(-371487973), controller.GetDate(StringTable.Get(-371487973)));
                 query.FieldPut(StringTable.Get(-371549320), controller.GetText(StringTable.Get(-371549320)));
                 if (controller.Mode == EditMode.Insert)
                 {

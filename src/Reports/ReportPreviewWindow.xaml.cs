@@ -97,13 +97,13 @@ namespace Reports
             controller.Fields.Add(controller.CreateField(StringTable.Get(-371531335), StringTable.Get(-371531369), otthon.Translate(StringTable.Get(-371531301)), StringTable.Get(-371555410), 5, 0, StringTable.Get(-371531319), new ActionHandler(controller.cuu), labelFirstCode, secondCodeBox,
                         new List<KeyBinding> { new KeyBinding { Key = Key.F1, Button = secondCodeButton, Handler = new IsValidCheck(controller.ShowWarning) } }, null));
             controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371526026), d1, otthon.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), labelFromDate, fromDateBox,
-                        new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }, null));
+                        new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } }, null));
             controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371526046), d2, otthon.Translate(StringTable.Get(-371546914)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), labelFromDate, toDateBox,
-                        new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }, null));
+                        new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } }, null));
             controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371546958), d2, otthon.Translate(StringTable.Get(-371546958)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), labelToDate, reportDateBox,
-                        new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }, null));
+                        new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } }, null));
             controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371526064), DateTime.Now, otthon.Translate(StringTable.Get(-371526074)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), labelPrintDate, printDateBox,
-                        new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.odt) } }, null));
+                        new List<KeyBinding> { new KeyBinding { Key = Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } }, null));
             controller.Fields.Add(controller.CreateField(StringTable.Get(-371526089), string.Empty, otthon.Translate(StringTable.Get(-371526088)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.ValidateValue), labelCustomerName, customerNameBox, null, null));
             controller.Fields.Add(controller.CreateField(StringTable.Get(-371526116), string.Empty, otthon.Translate(StringTable.Get(-371526142)), StringTable.Get(-371555410), 20, 0, StringTable.Get(-371527184), new ActionHandler(controller.ValidateValue), labelCustomerCode, customerCodeBox, null, null));
             controller.Fields.Add(controller.CreateField(StringTable.Get(-371527193), string.Empty, otthon.Translate(StringTable.Get(-371527193)), StringTable.Get(-371555410), 40, 0, StringTable.Get(-371526103), new ActionHandler(controller.ValidateValue), labelCustomerAddress, customerAddressBox, null, null));
@@ -186,16 +186,16 @@ namespace Reports
             string itemQuery = StringTable.Get(-371526878);
             string firstTable = StringTable.Get(-371526981);
             string secondTable = StringTable.Get(-371527051);
-            DateTime fromDate = controller.odx(StringTable.Get(-371526026));
-            DateTime toDate = controller.odx(StringTable.Get(-371526046));
-            DateTime reportDate = controller.odx(StringTable.Get(-371546958));
-            DateTime printedOn = controller.odx(StringTable.Get(-371526064));
+            DateTime fromDate = controller.GetDate(StringTable.Get(-371526026));
+            DateTime toDate = controller.GetDate(StringTable.Get(-371526046));
+            DateTime reportDate = controller.GetDate(StringTable.Get(-371546958));
+            DateTime printedOn = controller.GetDate(StringTable.Get(-371526064));
             int kind = formatter.ToInt((string)reportTypeCombo.SelectedValue);
-            string firstCode = controller.odv(StringTable.Get(-371531269));
-            string secondCode = controller.odv(StringTable.Get(-371531335));
-            customerName = controller.odv(StringTable.Get(-371526089));
-            customerCode = controller.odv(StringTable.Get(-371526116));
-            customerAddress = controller.odv(StringTable.Get(-371527193));
+            string firstCode = controller.GetRawText(StringTable.Get(-371531269));
+            string secondCode = controller.GetRawText(StringTable.Get(-371531335));
+            customerName = controller.GetRawText(StringTable.Get(-371526089));
+            customerCode = controller.GetRawText(StringTable.Get(-371526116));
+            customerAddress = controller.GetRawText(StringTable.Get(-371527193));
             notes = notesBox.Text;
             string partnerField = liKonyvteca.BuildSelectedFieldValue(StringTable.Get(-371555577), StringTable.Get(-371555574), account, StringTable.Get(-371549322), (QueryOptions)null);
             string partnerKind = StringTable.Get(-371540775);

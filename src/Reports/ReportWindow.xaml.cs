@@ -122,10 +122,10 @@ namespace Reports {
                 new KeyBinding { Key = System.Windows.Input.Key.F1, Button = NameToButton, Handler = new IsValidCheck(controller.ArchiveRecord) } },
                 (TextBox)null));
             controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555520), ldtFirstDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), PeriodLabel, PeriodFromInput, new List<KeyBinding>() {
-                new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new IsValidCheck(controller.odt) } },
+                new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } },
                 (TextBox)null));
             controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555566), ldtLastDay, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539), new ActionHandler(controller.ValidateDate), PeriodLabel, PeriodToInput, new List<KeyBinding>() {
-                new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new IsValidCheck(controller.odt) } },
+                new KeyBinding { Key = System.Windows.Input.Key.F1, Handler = new IsValidCheck(controller.ShowCalendar) } },
                 (TextBox)null));
 
             controller.Start();

@@ -89,10 +89,10 @@ namespace Reports {
                 new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Button = filterValueHelpButton, Handler = new CommandHandler(controller.ApproveRecord) } }, (TextBox)null));
             controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555520), yearStart, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
                 new ValidationHandler(controller.ValidateDate), rangeLabel, rangeStartBox,
-                new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(controller.odt) } }, (TextBox)null));
+                new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(controller.ShowCalendar) } }, (TextBox)null));
             controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371555566), yearEnd, localizer.Translate(StringTable.Get(-371555533)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
                 new ValidationHandler(controller.ValidateDate), rangeLabel, rangeEndBox,
-                new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(controller.odt) } }, (TextBox)null));
+                new List<KeyBinding>() { new KeyBinding() { Key = Key.F1, Handler = new CommandHandler(controller.ShowCalendar) } }, (TextBox)null));
             controller.Start();
         }
 
@@ -172,8 +172,8 @@ namespace Reports {
                 string startCode = startBox.Text;
                 string filterName = filterNameBox.Text;
                 string filterValue = filterValueBox.Text;
-                DateTime startDate = controller.odx(StringTable.Get(-371555520));
-                DateTime endDate = controller.odx(StringTable.Get(-371555566));
+                DateTime startDate = controller.GetDate(StringTable.Get(-371555520));
+                DateTime endDate = controller.GetDate(StringTable.Get(-371555566));
                 bool exportHtml = includeTotalsCheck.IsChecked == true;
                 string openingSql = StringTable.Get(-371585909);
                 string balanceSql = StringTable.Get(-371548153);

@@ -74,7 +74,7 @@ namespace Reports
                 new KeyBinding()
                 {
                     Key=Key.F1,
-                    Handler = new CommandHandler(controller.odt)
+                    Handler = new CommandHandler(controller.ShowCalendar)
                 }
             }));
             //■Végdátum
@@ -82,7 +82,7 @@ namespace Reports
                 new KeyBinding()
                 {
                     Key= Key.F1,
-                    Handler= new CommandHandler(controller.odt)
+                    Handler= new CommandHandler(controller.ShowCalendar)
                 }
             }));
             //■Mentési útvonal
@@ -120,15 +120,15 @@ namespace Reports
             ReportBuilder builder = new ReportBuilder();
             if (reportSetting == StringTable.Get(-371550840))
             {
-                builder.ExportReportGrouped(this, accountBox.Text, controller.odx(StringTable.Get(-371555520)), controller.odx(StringTable.Get(-371555566)), includeYesRadio.IsChecked == true, folderBox.Text, StringTable.Get(-371550976), StringTable.Get(-371550849));
+                builder.ExportReportGrouped(this, accountBox.Text, controller.GetDate(StringTable.Get(-371555520)), controller.GetDate(StringTable.Get(-371555566)), includeYesRadio.IsChecked == true, folderBox.Text, StringTable.Get(-371550976), StringTable.Get(-371550849));
             }
             else if (reportSetting == StringTable.Get(-371550877))
             {
-                builder.ExportReportGrouped(this, accountBox.Text, controller.odx(StringTable.Get(-371555520)), controller.odx(StringTable.Get(-371555566)), includeYesRadio.IsChecked == true, folderBox.Text, StringTable.Get(-371550988), StringTable.Get(-371550890));
+                builder.ExportReportGrouped(this, accountBox.Text, controller.GetDate(StringTable.Get(-371555520)), controller.GetDate(StringTable.Get(-371555566)), includeYesRadio.IsChecked == true, folderBox.Text, StringTable.Get(-371550988), StringTable.Get(-371550890));
             }
             else if (reportSetting == StringTable.Get(-371550886))
             {
-                builder.ExportReport(this, accountBox.Text, controller.odx(StringTable.Get(-371555520)), controller.odx(StringTable.Get(-371555566)), includeYesRadio.IsChecked == true, folderBox.Text, StringTable.Get(-371550984), StringTable.Get(-371550911));
+                builder.ExportReport(this, accountBox.Text, controller.GetDate(StringTable.Get(-371555520)), controller.GetDate(StringTable.Get(-371555566)), includeYesRadio.IsChecked == true, folderBox.Text, StringTable.Get(-371550984), StringTable.Get(-371550911));
             }
             return false;
         }

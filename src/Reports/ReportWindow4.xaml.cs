@@ -130,15 +130,15 @@ namespace Reports
                 _Control.SetPageNumber(0);
                 var i_FirstParam = new QueryParameter();
                 i_FirstParam.SetName(StringTable.Get(-371555396));
-                i_FirstParam.SetValue(_Core.odv(StringTable.Get(-371555396)));
+                i_FirstParam.SetValue(_Core.GetRawText(StringTable.Get(-371555396)));
                 i_Columns.Add(i_FirstParam);
                 var i_SecondParam = new QueryParameter();
                 i_SecondParam.SetName(StringTable.Get(-371548411));
-                i_SecondParam.SetValue(_Core.odv(StringTable.Get(-371548378)));
+                i_SecondParam.SetValue(_Core.GetRawText(StringTable.Get(-371548378)));
                 i_Columns.Add(i_SecondParam);
                 var i_ThirdParam = new QueryParameter();
                 i_ThirdParam.SetName(StringTable.Get(-371548411));
-                i_ThirdParam.SetValue(_Core.odv(StringTable.Get(-371548446)));
+                i_ThirdParam.SetValue(_Core.GetRawText(StringTable.Get(-371548446)));
                 i_Columns.Add(i_ThirdParam);
                 var i_Query = _msSQL.AddQuery("SELECT * FROM SZAMLATUKOR WHERE SZAMLATUKOR_01 = @SZAMLATUKOR_01 AND SZAMLATUKOR_02 >= @SZAMLATUKOR_02 AND SZAMLATUKOR_02 <= @SZAMLATUKOR_02 ORDER BY SZAMLATUKOR_02", i_Columns, true);
                 if (i_Query.Status)

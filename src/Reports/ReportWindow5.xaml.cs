@@ -145,7 +145,7 @@ namespace Reports
                     new KeyBinding
                     {
                         Key = Key.F1,
-                        Handler = new CommandHandler(controller.odt)
+                        Handler = new CommandHandler(controller.ShowCalendar)
                     }
                 }, null));
             controller.Fields.Add(((FormController)controller).CreateField(StringTable.Get(-371534306), endOfYear, localizer.Translate(StringTable.Get(-371543337)), StringTable.Get(-371555547), 10, 0, StringTable.Get(-371555539),
@@ -154,7 +154,7 @@ namespace Reports
                     new KeyBinding
                     {
                         Key = Key.F1,
-                        Handler = new CommandHandler(controller.odt)
+                        Handler = new CommandHandler(controller.ShowCalendar)
                     }
                 }, null));
 
@@ -226,8 +226,8 @@ namespace Reports
                 var outputFolder = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
                     string.Format(StringTable.Get(-371532021) + formatter.ToFileName(localizer.Translate(StringTable.Get(-371534324))), formatter.ToFileName(companyName)));
                 var yearCode = yearBox.Text;
-                DateTime startDate = controller.odx(StringTable.Get(-371534302));
-                DateTime endDate = controller.odx(StringTable.Get(-371534306));
+                DateTime startDate = controller.GetDate(StringTable.Get(-371534302));
+                DateTime endDate = controller.GetDate(StringTable.Get(-371534306));
                 var fromAccount = firstFilterBox.Text;
                 var toAccount = secondFilterBox.Text;
                 var headerTemplate = string.Empty;

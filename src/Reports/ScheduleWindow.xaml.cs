@@ -82,14 +82,14 @@ namespace Reports
         private bool ValidateAccount()
         {
             string account = StringTable.Get(-371571746);
-            return controller.ValidateRequired() && controller.cuv() && configStore.ccw(controller, account, controller.GetText(account), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = account, Value = string.Empty } });
+            return controller.ValidateRequired() && controller.cuv() && configStore.Validate(controller, account, controller.GetText(account), 8, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = account, Value = string.Empty } });
         }
 
         /// <summary>A kategória kötelező és létezik (KATEGORIAK)</summary>
         private bool ValidateCategory()
         {
             string category = StringTable.Get(-371564944);
-            return configStore.ccw(controller, category, controller.GetText(category), 10, ValidationMode.Default, StringTable.Get(-371479946), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371580988), Value = string.Empty } }, StringTable.Get(-371458208), CategoryNameBox);
+            return configStore.Validate(controller, category, controller.GetText(category), 10, ValidationMode.Default, StringTable.Get(-371479946), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371580988), Value = string.Empty } }, StringTable.Get(-371458208), CategoryNameBox);
         }
 
         /// <summary>Az áfa számla üres, vagy létező mintaszámla</summary>
@@ -116,7 +116,7 @@ namespace Reports
             string vatCode = StringTable.Get(-371458100);
             if (controller.GetText(vatCode).Length == 0)
                 return true;
-            return configStore.ccw(controller, vatCode, controller.GetText(vatCode), 5, ValidationMode.Default, StringTable.Get(-371479902), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371572162), Value = string.Empty } }, StringTable.Get(-371551662), VatCodeNameBox);
+            return configStore.Validate(controller, vatCode, controller.GetText(vatCode), 5, ValidationMode.Default, StringTable.Get(-371479902), new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371572162), Value = string.Empty } }, StringTable.Get(-371551662), VatCodeNameBox);
         }
 
         /// <summary>Módosításnál a számlaszám, törlésnél minden mező csak olvasható; a nevek a név-dobozokba</summary>
@@ -141,7 +141,7 @@ namespace Reports
             return controller.SaveListRecord(request, account + " = @" + account, new List<QueryParameter> { new QueryParameter { Name = account, Value = controller.GetText(account) } }, query =>
             {
                 query.FieldPut(StringTable.Get(-371564944), controller.GetText(StringTable.Get(-371564944)));
-                query.FieldPut(StringTable.Get(-371588557), controller.odv(StringTable.Get(-371588557)));
+                query.FieldPut(StringTable.Get(-371588557), controller.GetRawText(StringTable.Get(-371588557)));
                 query.FieldPut(StringTable.Get(-371458909), controller.GetText(StringTable.Get(-371458909)), true);
                 query.FieldPut(StringTable.Get(-371458100), controller.GetText(StringTable.Get(-371458100)), true);
                 if (controller.Mode == EditMode.Insert)

@@ -54,7 +54,7 @@ namespace Reports
         private bool ValidateKey()
         {
             string key = StringTable.Get(-371563225);
-            return controller.ValidateRequired() && configStore.ccw(controller, key, controller.GetText(key).ToUpperInvariant(), 50, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = key, Value = string.Empty } });
+            return controller.ValidateRequired() && configStore.Validate(controller, key, controller.GetText(key).ToUpperInvariant(), 50, ValidationMode.Default, controller.TableName, new List<QueryParameter> { new QueryParameter { Name = key, Value = string.Empty } });
         }
 
         /// <summary>Módosításnál a név, törlésnél minden mező csak olvasható</summary>
@@ -76,8 +76,8 @@ namespace Reports
             return controller.SaveListRecord(request, key + " = @" + key, new List<QueryParameter> { new QueryParameter { Name = key, Value = controller.GetText(key) } }, query =>
             {
                 query.FieldPut(StringTable.Get(-371563340), controller.GetText(StringTable.Get(-371563340)));
-                query.FieldPut(StringTable.Get(-371563242), controller.odv(StringTable.Get(-371563242)));
-                query.FieldPut(StringTable.Get(-371563381), controller.odv(StringTable.Get(-371563381)));
+                query.FieldPut(StringTable.Get(-371563242), controller.GetRawText(StringTable.Get(-371563242)));
+                query.FieldPut(StringTable.Get(-371563381), controller.GetRawText(StringTable.Get(-371563381)));
                 if (controller.Mode == EditMode.Insert)
                     query.FieldPut(key, controller.GetText(key));
             });

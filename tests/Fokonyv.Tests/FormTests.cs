@@ -25,23 +25,23 @@ namespace Fokonyv.Tests
             var form = new FormController { TableName = "SZAMLATUKOR", Mode = EditMode.etpModify };
             string name;
 
-            Assert.True(validator.ccw(form, "KOD", "071", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
+            Assert.True(validator.Validate(form, "KOD", "071", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
             Assert.Equal("Ellenőrzött Kft.", name);
             // Számkód: a bevezető nullák pótolódnak
-            Assert.True(validator.ccw(form, "KOD", "71", 3, ValidationMode.LeadingZeros, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
+            Assert.True(validator.Validate(form, "KOD", "71", 3, ValidationMode.LeadingZeros, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
             Assert.Equal("Ellenőrzött Kft.", name);
             // Kiegészítés nélkül a rövid kód nem létezik; a hosszú kód hibás; az ismeretlen kód hibás
-            Assert.False(validator.ccw(form, "KOD", "71", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
-            Assert.False(validator.ccw(form, "KOD", "0071", 3, ValidationMode.LeadingZeros, StringTable.Get(-371555577), CompanyCode()));
-            Assert.False(validator.ccw(form, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
+            Assert.False(validator.Validate(form, "KOD", "71", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+            Assert.False(validator.Validate(form, "KOD", "0071", 3, ValidationMode.LeadingZeros, StringTable.Get(-371555577), CompanyCode()));
+            Assert.False(validator.Validate(form, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode(), StringTable.Get(-371555588), out name));
             Assert.Equal(string.Empty, name);
             // A menüjogok felhasználója: a nem számkód úgy marad, ahogy beírták; az egész számkód csak számjegy lehet
             var user = new List<QueryParameter> { new QueryParameter { Name = StringTable.Get(-371561946), Value = string.Empty } };
-            Assert.True(validator.ccw(form, "KOD", "admin", 8, ValidationMode.LeadingZeros, StringTable.Get(-371476899), user));
-            Assert.False(validator.ccw(form, "KOD", "admin", 8, ValidationMode.Integer, StringTable.Get(-371476899), user));
+            Assert.True(validator.Validate(form, "KOD", "admin", 8, ValidationMode.LeadingZeros, StringTable.Get(-371476899), user));
+            Assert.False(validator.Validate(form, "KOD", "admin", 8, ValidationMode.Integer, StringTable.Get(-371476899), user));
             // Üres kód csak a nem kötelező mezőben jó
-            Assert.False(validator.ccw(form, "KOD", " ", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
-            Assert.True(validator.ccw(form, "KOD", string.Empty, 3, ValidationMode.Optional, StringTable.Get(-371555577), CompanyCode()));
+            Assert.False(validator.Validate(form, "KOD", " ", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+            Assert.True(validator.Validate(form, "KOD", string.Empty, 3, ValidationMode.Optional, StringTable.Get(-371555577), CompanyCode()));
         }
 
         [Theory]
@@ -54,9 +54,9 @@ namespace Fokonyv.Tests
             var insert = new FormController { TableName = StringTable.Get(-371555577), Mode = EditMode.etpAdd };
             var modify = new FormController { TableName = StringTable.Get(-371555577), Mode = EditMode.etpModify };
 
-            Assert.False(validator.ccw(insert, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
-            Assert.True(validator.ccw(insert, "KOD", "073", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
-            Assert.True(validator.ccw(modify, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+            Assert.False(validator.Validate(insert, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+            Assert.True(validator.Validate(insert, "KOD", "073", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
+            Assert.True(validator.Validate(modify, "KOD", "072", 3, ValidationMode.mdcDefault, StringTable.Get(-371555577), CompanyCode()));
         }
 
         static ViewItem Field(string name, ActionHandler check)
