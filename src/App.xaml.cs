@@ -29,10 +29,10 @@ namespace Reports
                 type = e.Args[0];
                 database = e.Args[1];
             }
-            Formatter.SetGlobal(StringTable.Get(-371474225), (object)type);
-            Formatter.SetGlobal(StringTable.Get(-371474256), (object)database);
-            Formatter.SetGlobal(StringTable.Get(-371484211), (object)server);
-            Formatter.SetGlobal(StringTable.Get(-371555386), (object)language);
+            Formatter.SetGlobal(StringTable.Get(-371474225), type);
+            Formatter.SetGlobal(StringTable.Get(-371474256), database);
+            Formatter.SetGlobal(StringTable.Get(-371484211), server);
+            Formatter.SetGlobal(StringTable.Get(-371555386), language);
 
             MainWindow = new MainWindow2();
             MainWindow.Show();

@@ -7,6 +7,6 @@ public static class ConnectionSettings
     public static void cbp(string p_Server)
     {
         if (!string.IsNullOrEmpty(p_Server))
-            Formatter.SetGlobal(StringTable.Get(-371484211), (object)p_Server);
+            Formatter.SetGlobal(StringTable.Get(-371484211), p_Server);
     }
 }

@@ -21,7 +21,7 @@ internal sealed class MenuBuilder
         List<MenuItem> menuItems = new List<MenuItem>();
         List<MenuBuilder.MenuEntry> entries = new List<MenuBuilder.MenuEntry>();
         this.LoadEntries(entries, userCode);
-        Formatter.SetGlobal(StringTable.Get(-371508114), (object) entries);
+        Formatter.SetGlobal(StringTable.Get(-371508114), entries);
         this.BuildMenuItems(menu, menuItems, entries);
         menu.ItemsSource = (System.Collections.IEnumerable) menuItems;
         this.BuildToolbar(entries, toolBar);
@@ -133,18 +133,18 @@ internal sealed class MenuBuilder
                     imageName = StringTable.Get(-371500553);
                     backgroundPath = imageFolder + imageName;
                 }
-                Formatter.SetGlobal(StringTable.Get(-371514317), (object) imageFolder);
+                Formatter.SetGlobal(StringTable.Get(-371514317), imageFolder);
                 if (File.Exists(backgroundPath))
                 {
-                    Formatter.SetGlobal(StringTable.Get(-371484383), (object) backgroundPath);
+                    Formatter.SetGlobal(StringTable.Get(-371484383), backgroundPath);
                 }
                 else
                 {
                     defaultPath = imageFolder + StringTable.Get(-371500572);
                     if (File.Exists(defaultPath))
-                        Formatter.SetGlobal(StringTable.Get(-371484383), (object) defaultPath);
+                        Formatter.SetGlobal(StringTable.Get(-371484383), defaultPath);
                     else
-                        Formatter.SetGlobal(StringTable.Get(-371484383), (object) string.Empty);
+                        Formatter.SetGlobal(StringTable.Get(-371484383), string.Empty);
                 }
             }
             settingsQuery.FreeQuery();
@@ -314,7 +314,7 @@ internal sealed class MenuBuilder
     public static void RunMenuAction(string userCode, List<MenuBuilder.MenuEntry> entries, int id, bool checkStatus)
     {
         MyConnect connection = (MyConnect) Formatter.GetGlobal(StringTable.Get(-371555370));
-        Formatter.SetGlobal(StringTable.Get(-371500606), (object) string.Empty);
+        Formatter.SetGlobal(StringTable.Get(-371500606), string.Empty);
         QueryService queryService = new QueryService();
         Formatter formatter = new Formatter();
         // First of all we retrieves the actual status of the button

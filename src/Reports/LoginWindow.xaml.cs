@@ -134,9 +134,9 @@ namespace Reports
                     Formatter.SetGlobal(StringTable.Get(-371480579), dataConnection);
 
                     queryService = new QueryService();
-                    Formatter.SetGlobal(StringTable.Get(-371474267), (object)StringTable.Get(-371474287));
+                    Formatter.SetGlobal(StringTable.Get(-371474267), StringTable.Get(-371474287));
 
-                    Formatter.SetGlobal(StringTable.Get(-371581409), (object)queryService.SaveRecordFields(StringTable.Get(-371581409), null, null, null));
+                    Formatter.SetGlobal(StringTable.Get(-371581409), queryService.SaveRecordFields(StringTable.Get(-371581409), null, null, null));
 
                     UserRecord tmpDataSet = queryService.LoadRecordDetails(null, UserTextBox.Text);
                     tmpRes = tmpDataSet != null;
@@ -164,7 +164,7 @@ namespace Reports
                     if (tmpRes)
                     {
                         serverName = UserTextBox.Text;
-                        Formatter.SetGlobal(StringTable.Get(-371586104), (object)serverName);
+                        Formatter.SetGlobal(StringTable.Get(-371586104), serverName);
                         queryService.WriteLogEntry(localizer.Translate(StringTable.Get(-371474298)), null);
                         DialogResult = tmpRes;
                     }

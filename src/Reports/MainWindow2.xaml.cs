@@ -20,7 +20,7 @@ namespace Reports
             Formatter.SetGlobal(StringTable.Get(-371484367), TrayImage);
             Formatter.SetGlobal(StringTable.Get(-371484227), TitleText);
             Formatter.SetGlobal(StringTable.Get(-371484244), StatusText);
-            Formatter.SetGlobal(StringTable.Get(-371482834), (object)StringTable.Get(-371514857));
+            Formatter.SetGlobal(StringTable.Get(-371482834), StringTable.Get(-371514857));
         }
 
         private void TrayImage_MouseRightButtonDown(object b, MouseButtonEventArgs e)

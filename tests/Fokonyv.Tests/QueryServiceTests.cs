@@ -15,7 +15,7 @@ namespace Fokonyv.Tests
         {
             QueryService service = TestDatabase.Service(engine);
             MyConnect connection = TestDatabase.Open(engine);
-            Formatter.SetGlobal(StringTable.Get(-371586104), (object)"naplozo");
+            Formatter.SetGlobal(StringTable.Get(-371586104), "naplozo");
             service.WriteLogEntry("Belépés " + engine, null);
 
             string message = StringTable.Get(-371571464);

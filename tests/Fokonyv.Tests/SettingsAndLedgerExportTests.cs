@@ -220,14 +220,14 @@ namespace Fokonyv.Tests
                     new LedgerRow { t103_01 = "081", t103_02 = "Első Kft.", t002_02Start = "10000000", t002_02End = "99999999", t002_02Ellenszamla = "492", Checked = true },
                     new LedgerRow { t103_01 = "082", t103_02 = "Második Kft.", t002_02Start = "10000000", t002_02End = "49999999", t002_02Ellenszamla = "492", t002_02Eredmeny = "419" }
                 };
-                Formatter.SetGlobal(userKey, (object)"h46elso");
+                Formatter.SetGlobal(userKey, "h46elso");
                 Assert.Equal(string.Empty, service.UserSetting(key, null, null));
                 service.UserSetting(key, JsonConvert.SerializeObject(stack), null);
 
-                Formatter.SetGlobal(userKey, (object)"h46masodik");
+                Formatter.SetGlobal(userKey, "h46masodik");
                 Assert.Equal(string.Empty, service.UserSetting(key, null, null));
 
-                Formatter.SetGlobal(userKey, (object)"h46elso");
+                Formatter.SetGlobal(userKey, "h46elso");
                 IList<LedgerRow> read = JsonConvert.DeserializeObject<IList<LedgerRow>>(service.UserSetting(key, null, null), new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 Assert.Equal(2, read.Count);
                 Assert.Equal("Második Kft.", read[1].t103_02);

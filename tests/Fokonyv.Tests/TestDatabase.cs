@@ -44,7 +44,7 @@ namespace Fokonyv.Tests
                 connections[engine] = connection;
             }
             Formatter.SetGlobal(StringTable.Get(-371555370), connection);
-            Formatter.SetGlobal(StringTable.Get(-371555386), (object)"hu");
+            Formatter.SetGlobal(StringTable.Get(-371555386), "hu");
             return connection;
         }
 
