@@ -554,7 +554,7 @@ public partial class FormController
     public bool ApplyCurrent() { return ValidateValue(); }
 
     /// <summary>
-    /// A lista sorának mentése a táblába (ctx) egy tranzakcióban, az üzemmód szerint: törlésnél előbb a p_BeforeDelete (ha
+    /// A lista sorának mentése a táblába (TableName) egy tranzakcióban, az üzemmód szerint: törlésnél előbb a p_BeforeDelete (ha
     /// van; negatív eredményre nincs törlés), majd törlés a kulcs szerint; különben a p_Put írja a mezőket, és felvitel vagy
     /// módosítás a kulcs szerint. Hibánál visszagörgetés; sikernél a lista (p_Request) frissül.
     /// </summary>

@@ -92,7 +92,7 @@ public class InvoiceDraft
 
 
     /// <summary>
-    /// A p_Name nevű csomópont (keresés, mint nzg) gyermekeinek listája; null, ha nincs ilyen csomópont.
+    /// A p_Name nevű csomópont (keresés, mint FindNode) gyermekeinek listája; null, ha nincs ilyen csomópont.
     /// </summary>
     public List<TreeNode> bpc(List<TreeNode> p_Nodes, string p_Name)
     {

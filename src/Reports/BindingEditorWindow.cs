@@ -7,7 +7,7 @@ namespace Reports
 {
     /// <summary>
     /// A cég kódlistája (pénztárak: főkönyvi számla, napló, nyitó egyenleg, keret, devizanem; V_KODLISTA): a hívó
-    /// lista kiválasztott cégének (ddz) sorai, a hívó által átadott kód (dea, pl. a kiválasztott bizonylat
+    /// lista kiválasztott cégének (Argument) sorai, a hívó által átadott kód (dea, pl. a kiválasztott bizonylat
     /// pénztára) sorára állva. A billentyűk és gombok a lista definíciója szerint nyitják a szerkesztőt, a hívó
     /// jogaival; Esc vagy a Bezárás gomb zárja.
     /// </summary>

@@ -4,7 +4,7 @@ using System.Windows;
 namespace Reports
 {
     /// <summary>
-    /// Csoportszerkesztő: a lista kiválasztott cégének (a lista átadott értéke, ddz) főkönyvi számlái a
+    /// Csoportszerkesztő: a lista kiválasztott cégének (a lista átadott értéke, Argument) főkönyvi számlái a
     /// csoportjukkal (besorolásukkal, SZAMLATUKOR_05: vevő, szállító, pénztár ...), amely itt soronként átírható és
     /// egyszerre menthető. Menteni a módosítási joggal (a jogok második betűje I) lehet.
     /// </summary>

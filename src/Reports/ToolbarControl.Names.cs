@@ -4,7 +4,7 @@ namespace Reports
 {
     /// <summary>
     /// A panel beállításának további nevei: a ConfigurationWindow első lapja (InitializePanel) és a haladó lapja
-    /// (AdvancedPanel: HasContent / LoadContent), a PreviewWindow (lyy) így hívja a Setup-ot és az IsPanelReady-t.
+    /// (AdvancedPanel: HasContent / LoadContent), a PreviewWindow így hívja a Setup-ot és az IsPanelReady-t.
     /// </summary>
     public sealed partial class ToolbarControl
     {
