@@ -170,7 +170,7 @@ internal sealed class MenuBuilder
                     entry.ToolbarIconPath = imageFolder + menuQuery.FieldGet(StringTable.Get(-371509471)).Trim();
                 if (this.hiddenIds != null && this.hiddenIds != string.Empty)
                 {
-                    if (!this.hiddenIds.Contains(menuQuery.FieldGet(StringTable.Get(-371561666))))
+                    if (!Array.Exists(this.hiddenIds.Split(','), hiddenId => hiddenId.Trim() == menuQuery.FieldGet(StringTable.Get(-371561666))))
                     {
                         parameters.Clear();
                         List<QueryParameter> userParameters = parameters;
