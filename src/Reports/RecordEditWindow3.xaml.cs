@@ -322,6 +322,9 @@ namespace Reports {
             if (linkedNumber != string.Empty && controller.GetDouble(StringTable.Get(-371458923)) != 0) {
                 query.FieldPut(StringTable.Get(-371581175), StringTable.Get(-371548322));
             }
+            else if (controller.Mode == EditMode.Update && controller.GetDouble(StringTable.Get(-371458923)) == 0) {
+                query.FieldPut(StringTable.Get(-371581175), string.Empty);
+            }
             query.FieldPut(StringTable.Get(-371588352), MonthBox.Text);
             query.FieldPut(StringTable.Get(-371588322), PeriodBox.Text);
             query.FieldPut(StringTable.Get(-371581490), accountKind.Trim() == string.Empty ? StringTable.Get(-371562802) : accountKind);
@@ -329,7 +332,7 @@ namespace Reports {
             else if (controller.Mode == EditMode.Update) { saved = query.Update(controller.TableName, condition, firstFilter, transaction) >= 0; }
             else { saved = query.Delete(controller.TableName, condition, firstFilter, transaction) >= 0; }
             if (saved) {
-                if (SecondNumberBox.Text.Trim() != string.Empty && controller.GetDouble(StringTable.Get(-371458923)) != 0) {
+                if (SecondNumberBox.Text.Trim() != string.Empty && (controller.GetDouble(StringTable.Get(-371458923)) != 0 || controller.Mode == EditMode.Update)) {
                     query.ClearFieldsInfo();
                     query.FieldPut(StringTable.Get(-371581450), secondCode);
                     query.FieldPut(StringTable.Get(-371581448), controller.GetFieldValue(StringTable.Get(-371581448)));
@@ -347,7 +350,7 @@ namespace Reports {
                     query.FieldPut(StringTable.Get(-371588322), PeriodBox.Text);
                     query.FieldPut(StringTable.Get(-371581490), StringTable.Get(-371562802));
                     if (controller.Mode == EditMode.Insert) { saved = query.Insert(controller.TableName, transaction) >= 0; }
-                    else if (controller.Mode == EditMode.Update) { saved = query.Update(controller.TableName, condition, secondFilter, transaction) >= 0; }
+                    else if (controller.Mode == EditMode.Update && controller.GetDouble(StringTable.Get(-371458923)) != 0) { saved = query.Update(controller.TableName, condition, secondFilter, transaction) >= 0; }
                     else { saved = query.Delete(controller.TableName, condition, secondFilter, transaction) >= 0; }
                 }
                 if (saved) {
